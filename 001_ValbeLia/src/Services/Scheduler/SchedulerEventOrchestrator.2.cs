@@ -1,0 +1,185 @@
+using Microsoft.EntityFrameworkCore;
+using ValbeLia.Models.Enums;
+using ValbeLia.Models.Scheduler;
+using ValbeLia.WebServer.DataTransferObjects.Scheduler;
+
+namespace ValbeLia.Services.Scheduler;
+
+/// <summary>
+/// Owns scheduled-event state transitions and publishes the AudioEngine-facing room snapshot that
+/// the audio core actuates by sync.
+/// </summary>
+public partial class SchedulerEventOrchestrator {
+    /// <summary>
+    /// How far ahead of an event's start the server proactively pushes every accepted participant a prepare request, so cores
+    /// actuate early and the scheduled part's audio is up the moment the event begins.
+    /// </summary>
+    public static readonly TimeSpan PushLead = TimeSpan.FromMinutes(2);
+
+    public static SchedulerStreamFormat StreamFormatOf(SchedulerEventModel schedulerEvent) => new() {
+        Codec = schedulerEvent.StreamCodec,
+        SampleRate = schedulerEvent.StreamSampleRate,
+        PacketTimeMicroseconds = schedulerEvent.StreamPacketTimeMicroseconds
+    };
+
+    /// <summary>
+    /// The (party-line, resource) bindings an event actually uses, derived from the resource bindings on one of its cores.
+    /// One binding per distinct party-line+resource — this is what a core allocates into the candidate allowlist, so a peer doesn't
+    /// reserve a port for a connection that won't happen. Static and DB-taking so a geo site resolves them for whoever it relays an
+    /// invite to without needing its own ports.
+    /// </summary>
+    public static async Task<IReadOnlyList<SchedulerResourceBindingDefinition>> ResourceBindingsOf(AppDbContext context, long eventCoreId, CancellationToken cancellationToken) {
+        // Direction maps to both flags by exclusion: Channel gives outbound only, Return gives
+        // inbound only, and any other direction gives both.
+        var rows = await (from b in context.SchedulerEventResourceBinding
+                          join r in context.SchedulerSiteResource on b.SchedulerSiteResourceModelId equals r.Id
+                          where b.SchedulerEventCoreModelId == eventCoreId
+                          select new { b.PartyLineKey, Label = b.Label, r.EntityType, r.SessionId, r.ChannelIndex, Inbound = b.Direction != SchedulerHostPortDirection.Channel, Outbound = b.Direction != SchedulerHostPortDirection.Return, r.ExclusionKeys }).ToListAsync(cancellationToken);
+        // Several bindings of one party line to the same resource collapse into one entry. Its
+        // labels are the distinct labels joined by ", ", its direction flags are OR'ed across the
+        // rows, and its exclusion keys are the union of every row's keys, passed through the
+        // shared join and split. Entity type, session and channel come from the group's first row.
+        return rows.GroupBy(r => (r.PartyLineKey, ResourceKey: SchedulerPrepareRequestFactory.ResourceKeyOf(r.EntityType, r.SessionId, r.ChannelIndex))).Select(g => new SchedulerResourceBindingDefinition {
+            PartyLineKey = g.Key.PartyLineKey,
+            ResourceKey = g.Key.ResourceKey,
+            Label = string.Join(", ", g.Select(r => r.Label).Distinct()),
+            EntityType = g.First().EntityType,
+            SessionId = g.First().SessionId,
+            ChannelIndex = g.First().ChannelIndex,
+            Inbound = g.Any(r => r.Inbound),
+            Outbound = g.Any(r => r.Outbound),
+            ExclusionKeys = SchedulerRouting.SplitExclusionKeys(SchedulerRouting.JoinExclusionKeys(g.SelectMany(r => SchedulerRouting.SplitExclusionKeys(r.ExclusionKeys))))
+        }).ToList();
+    }
+
+    /// <summary>
+    /// The party-line roles a local core is operating in, from its own site's role grants: the persisted party-line key IS the
+    /// room key the core logs (a Studio key is the literal "Studio"), and a site building carries the grants of its whole federation,
+    /// so peers'/geo parties are included and resolve on the core by meeting folder. Static and DB-taking so a geo site reads its own.
+    /// </summary>
+    public static async Task<IReadOnlyDictionary<string, IReadOnlyList<long>>> PartyLineRolesOf(
+        AppDbContext context, long eventId, long quameniaInstanceId, CancellationToken cancellationToken) {
+        // Only party-line grants count, and only on this event's modules owned by the given
+        // instance. Grants of other owner types are ignored.
+        var rows = await (from m in context.SchedulerSiteModule
+                          join g in context.SchedulerSiteRoleGrant on m.Id equals g.SchedulerSiteModuleModelId
+                          where m.SchedulerEventModelId == eventId && m.QuameniaInstanceModelId == quameniaInstanceId
+                             && g.OwnerType == SchedulerAssetOwnerType.PartyLine
+                          select new { g.PartyLineKey, g.RoleId })
+            .ToListAsync(cancellationToken);
+        // A party line with no grant is absent from the dictionary rather than mapped to an empty
+        // list. Role ids are not de-duplicated.
+        return rows.GroupBy(x => x.PartyLineKey).ToDictionary(g => g.Key, g => (IReadOnlyList<long>)g.Select(x => x.RoleId).ToList());
+    }
+
+    private Task<IReadOnlyDictionary<string, IReadOnlyList<long>>> PartyLineRolesOf(long eventId, long quameniaInstanceId, CancellationToken cancellationToken)
+        => PartyLineRolesOf(db, eventId, quameniaInstanceId, cancellationToken);
+
+    private Task<IReadOnlyList<SchedulerResourceBindingDefinition>> ResourceBindingsOf(long eventCoreId, CancellationToken cancellationToken) => ResourceBindingsOf(db, eventCoreId, cancellationToken);
+
+    private static SchedulerFederationParticipantDto Describe(SchedulerParticipantModel participant) => SchedulerFederationClient.Describe(participant);
+
+    /// <summary>
+    /// A core bound to a local instance reports the version read through the instance manager. A
+    /// remote core reports the version stored on its row.
+    /// </summary>
+    private SchedulerFederationCoreDto ToFederationCore(SchedulerEventCoreModel core) => new() {
+        PeerKey = core.PeerKey,
+        DisplayName = core.DisplayName,
+        AudioIpAddress = core.AudioIpAddress,
+        PublicIpAddress = core.PublicIpAddress,
+        PortBase = core.PortBase,
+        PeerIndex = core.PeerIndex,
+        CoreVersion = core.QuameniaInstanceModelId is { } coreId ? SchedulerCoreVersions.OfLocalCore(quameniaInstanceManager, core.QuameniaInstanceModelId) : core.CoreVersion
+    };
+
+    /// <summary>
+    /// The distinct core versions among the event's local cores.
+    /// </summary>
+    private async Task<List<string>> LocalCoreVersions(SchedulerEventModel schedulerEvent, CancellationToken cancellationToken) {
+        // Only cores bound to a local instance are read. Remote cores carry no instance id and are
+        // left out.
+        var ids = await db.SchedulerEventCore.Where(c => c.SchedulerEventModelId == schedulerEvent.Id!.Value && c.QuameniaInstanceModelId != null).Select(c => c.QuameniaInstanceModelId).ToListAsync(cancellationToken);
+        return SchedulerCoreVersions.Known(ids.Select(id => SchedulerCoreVersions.OfLocalCore(quameniaInstanceManager, id)));
+    }
+
+    /// <summary>
+    /// Retires invites nobody decided on by the start, which otherwise stay Undecided forever. They go to Expired — not
+    /// Declined — because Declined is the irrevocable "don't ask again".
+    /// </summary>
+    private async Task ExpireUndecidedRequests(SchedulerEventModel schedulerEvent, CancellationToken cancellationToken) {
+        // Participant is loaded so the notice can name the site. Rows admitted despite a version
+        // mismatch stay Undecided and are never expired here.
+        var stale = await db.SchedulerEventParticipant.Include(s => s.Participant)
+            .Where(s => s.SchedulerEventModelId == schedulerEvent.Id!.Value && s.InviteStatus == SchedulerParticipantInviteStatus.Undecided && !s.AdmittedDespiteMismatch)
+            .ToListAsync(cancellationToken);
+        // Nothing is saved here. The status changes persist only when the caller saves the
+        // context.
+        foreach (var row in stale) {
+            row.InviteStatus = SchedulerParticipantInviteStatus.Expired;
+            // The response time is stamped as the expiry moment, so an expired row looks answered
+            // at the start.
+            row.RespondedAtUtcMs = Now();
+            SchedulerActivity.Notify(db, schedulerEvent, SchedulerEventChangeType.ParticipantInviteExpired, row.Participant?.Name, $"{row.Participant?.Name} was not admitted: the event started before anyone decided on its core versions.");
+        }
+    }
+
+    /// <summary>
+    /// Unlike the federation form, this carries no core version.
+    /// </summary>
+    private static SchedulerMeshCore ToMeshCore(SchedulerEventCoreModel core) => new() {
+        PeerKey = core.PeerKey,
+        DisplayName = core.DisplayName,
+        AudioIpAddress = core.AudioIpAddress,
+        PublicIpAddress = core.PublicIpAddress,
+        PortBase = core.PortBase,
+        PeerIndex = core.PeerIndex
+    };
+
+    /// <summary>
+    /// Every remote site in the event with its status as THIS site holds it — the site's own row is the source of truth about
+    /// itself. Sites whose status has no roster counterpart are left out; the rest are ordered by invite order.
+    /// </summary>
+    private async Task<List<SchedulerFederationRosterEntryDto>> Roster(SchedulerEventModel schedulerEvent, CancellationToken cancellationToken) {
+        // Local sites and sites lacking a base URL or access token can never appear in the roster.
+        var rows = await (from s in db.SchedulerEventParticipant
+                          join participant in db.SchedulerParticipant on s.SchedulerParticipantModelId equals participant.Id
+                          where s.SchedulerEventModelId == schedulerEvent.Id!.Value && !participant.IsLocal
+                              && participant.BaseUrl != null && participant.AccessToken != null
+                          select new { s.InviteStatus, s.InviteOrder, Participant = participant }).ToListAsync(cancellationToken);
+        // A base URL of only whitespace passes the null check above, so it is dropped here. Only
+        // Pending, Accepted, Declined and Error survive the status filter, with Error shown as
+        // Declined. Undecided and Expired rows are left out. Participant id breaks ties in invite
+        // order, so sites sharing an order always list the same way.
+        return rows
+            .Where(x => !string.IsNullOrWhiteSpace(x.Participant.BaseUrl))
+            .Select(x => (Participant: x.Participant, InviteOrder: x.InviteOrder, Status: RosterStatus(x.InviteStatus)))
+            .Where(x => x.Status.HasValue)
+            .OrderBy(x => x.InviteOrder)
+            .ThenBy(x => x.Participant.Id)
+            .Select(x => new SchedulerFederationRosterEntryDto { Participant = Describe(x.Participant), Status = x.Status!.Value, InviteOrder = x.InviteOrder })
+            .ToList();
+    }
+
+    /// <summary>
+    /// Maps a per-site participant invite status to the roster status everyone else sees. Errors are reported as declined;
+    /// statuses without a roster counterpart map to null.
+    /// </summary>
+    private static SchedulerParticipantInviteStatus? RosterStatus(SchedulerParticipantInviteStatus status) => status switch {
+        SchedulerParticipantInviteStatus.Pending => SchedulerParticipantInviteStatus.Pending,
+        SchedulerParticipantInviteStatus.Declined or SchedulerParticipantInviteStatus.Error => SchedulerParticipantInviteStatus.Declined,
+        SchedulerParticipantInviteStatus.Accepted => SchedulerParticipantInviteStatus.Accepted,
+        _ => null
+    };
+
+    /// <summary>
+    /// Accepted peer (remote) participants — the set the mesh connects to regardless of whether this admin actually runs a core,
+    /// so the globals/routes broadcast and the version/link checks consider every peer of the mesh, not just those that have one.
+    /// </summary>
+    private async Task<List<SchedulerParticipantModel>> AcceptedPeerParticipants(SchedulerEventModel schedulerEvent, CancellationToken cancellationToken) =>
+        await db.SchedulerEventParticipant
+            .Where(s => s.SchedulerEventModelId == schedulerEvent.Id!.Value && s.InviteStatus == SchedulerParticipantInviteStatus.Accepted)
+            .Join(db.SchedulerParticipant, s => s.SchedulerParticipantModelId, participant => participant.Id, (s, participant) => participant)
+            .Where(participant => !participant.IsLocal && participant.BaseUrl != null)
+            .ToListAsync(cancellationToken);
+}

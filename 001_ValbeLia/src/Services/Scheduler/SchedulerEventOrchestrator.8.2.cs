@@ -1,0 +1,143 @@
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Logging;
+using ValbeLia.Models.Enums;
+using ValbeLia.Models.Scheduler;
+using ValbeLia.WebServer.DataTransferObjects.Scheduler;
+using ValbeLia.WebServer.Servers.LicenseDependent;
+namespace ValbeLia.Services.Scheduler
+{
+    public partial class SchedulerEventOrchestrator
+    {
+        /// <summary>
+        /// Freezes an event's mesh and sends it to every accepted peer participant.
+        /// Validation problems are recorded as a log line and a change line and the mesh is left unfrozen.
+        /// </summary>
+        public async Task<bool> FreezeAndDistributeAsync(SchedulerEventModel schedulerEvent, SchedulerParticipantModel localParticipant, long now, CancellationToken cancellationToken)
+        {
+            // Sorted by participant then id so indices come out in a fixed order on every run and
+            // every site.
+            var cores = await context.SchedulerEventCore
+                .Where(c => c.SchedulerEventModelId == schedulerEvent.Id.Value)
+                .OrderBy(c => c.SchedulerEventParticipantModelId)
+                .ThenBy(c => c.Id)
+                .ToListAsync(cancellationToken);
+
+            if (cores.Count == 0)
+            {
+                logger.LogWarning("Scheduler: event {Guid} has no cores to distribute", schedulerEvent.EventGuid);
+                return false;
+            }
+
+            // Indices must be set before the cores are turned into mesh cores and DTOs, which both
+            // carry PeerIndex.
+            AssignIndices(cores);
+
+            var partyLines = (await context.SchedulerEventPartyLine
+                .Where(p => p.SchedulerEventModelId == schedulerEvent.Id.Value)
+                .ToListAsync(cancellationToken))
+                .Select(SchedulerMeshPartyLineDefinition.Of)
+                .ToList();
+
+            var meshCores = cores.Select(ToMeshCore).ToList();
+            var problems = SchedulerMeshBuilder.Validate(meshCores, partyLines, schedulerEvent.ReservedPortSlots);
+            // On problems the mesh stays unfrozen and nothing is sent; only the change line is
+            // saved, so the result is false.
+            if (problems.Count > 0)
+            {
+                foreach (var problem in problems)
+                    logger.LogError("Scheduler: event {Guid} cannot be distributed: {Problem}", schedulerEvent.EventGuid, problem);
+                AddChange(schedulerEvent, SchedulerEventChangeType.Modified, null, $"could not be started: {string.Join("; ", problems)}");
+                await context.SaveChangesAsync(cancellationToken);
+                return false;
+            }
+
+            // The freeze time is saved before any peer is contacted, so a failed send still leaves
+            // the event frozen.
+            schedulerEvent.MeshFrozenAtUtcMs = now;
+            await context.SaveChangesAsync(cancellationToken);
+
+            var dto = new SchedulerFederationMeshDto
+            {
+                EventGuid = schedulerEvent.EventGuid,
+                OriginParticipant = Describe(localParticipant),
+                FrozenAtUtcMs = now,
+                StartUtcMs = schedulerEvent.StartUtcMs,
+                EndUtcMs = schedulerEvent.EndUtcMs,
+                Cores = cores.Select(c => new SchedulerFederationCoreDto
+                {
+                    PeerKey = c.PeerKey,
+                    DisplayName = c.DisplayName,
+                    AudioIpAddress = c.AudioIpAddress,
+                    PortBase = c.PortBase,
+                    PeerIndex = c.PeerIndex
+                }).ToList(),
+                Participants = await Roster(schedulerEvent, cancellationToken)
+            };
+
+            var participants = await context.SchedulerEventParticipant
+                .Where(s => s.SchedulerEventModelId == schedulerEvent.Id.Value)
+                .ToListAsync(cancellationToken);
+
+            // Organisers count as taking part next to accepted participants; every other status is
+            // listed by name.
+            logger.LogInformation("Scheduler: event {Guid} mesh distributed with {Cores} core(s) across {In} participant(s); {Out} participant(s) not taking part ({Statuses}){Live}", schedulerEvent.EventGuid,
+                cores.Count,
+                participants.Count(s => s.InviteStatus is SchedulerParticipantInviteStatus.ParticipationAccepted or SchedulerParticipantInviteStatus.Organiser),
+                participants.Count(s => s.InviteStatus is not (SchedulerParticipantInviteStatus.ParticipationAccepted or SchedulerParticipantInviteStatus.Organiser)),
+                string.Join(", ", participants.Where(s => s.InviteStatus is not (SchedulerParticipantInviteStatus.ParticipationAccepted or SchedulerParticipantInviteStatus.Organiser)).Select(s => s.InviteStatus.ToString())),
+                now >= schedulerEvent.StartUtcMs ? ", while it runs, so every core changes in place" : "");
+
+            var peers = await AcceptedPeerParticipants(schedulerEvent, cancellationToken);
+            foreach (var peer in peers)
+            {
+                // A failed send is only logged; the loop goes on to the other peers and the method
+                // still returns true.
+                var result = await federation.SendMesh(peer.BaseUrl, dto, cancellationToken);
+                if (!result.Success)
+                    logger.LogWarning("Scheduler: event {Guid} mesh did not reach {Participant}: {Error}", schedulerEvent.EventGuid, peer.Name, result.Message);
+                else
+                    peer.LastSeenAtUtcMs = Now();
+            }
+            await context.SaveChangesAsync(cancellationToken);
+            return true;
+        }
+
+        /// <summary>
+        /// Numbers every core of the event from 0 in participant-id then core-id order, the same
+        /// order FreezeAndDistributeAsync reads cores in, so both see one numbering. Returns, per
+        /// peer key, the indices of at most CoresPerPeer of its cores; every core is still
+        /// numbered. An event with no cores gives an empty dictionary.
+        /// </summary>
+        public async Task<IReadOnlyDictionary<string, IReadOnlyList<long>>> AssignCoreIndicesAsync(long eventId, long quameniaInstanceId, AppDbContext context, CancellationToken cancellationToken)
+        {
+            var rows = await context.SchedulerEventCore
+                .Where(c => c.SchedulerEventModelId == eventId)
+                .OrderBy(c => c.SchedulerEventParticipantModelId)
+                .ThenBy(c => c.Id)
+                .Select(c => new { c.PeerKey, c.SchedulerEventParticipantModelId, Id = c.Id.Value })
+                .ToListAsync(cancellationToken);
+
+            var byPeer = new Dictionary<string, List<long>>();
+            int index = 0;
+            foreach (var row in rows)
+            {
+                // Each core is written with its own statement, so one round trip per core; the
+                // extra event-id condition keeps a stray id from touching another event's row.
+                await context.Database.ExecuteSqlRawAsync(
+                    "UPDATE \"SchedulerEventCore\" SET \"PeerIndex\" = {0} WHERE \"Id\" = {1} AND \"SchedulerEventModelId\" = {2}",
+                    new object[] { index, row.Id, eventId });
+
+                if (!byPeer.TryGetValue(row.PeerKey, out var list))
+                    byPeer[row.PeerKey] = list = new List<long>();
+                // Cores past CoresPerPeer for a peer still take an index and move the counter on,
+                // but are left out of that peer's list.
+                if (list.Count < MeshCorePeerSlot.CoresPerPeer)
+                    list.Add(index);
+
+                index++;
+            }
+
+            return byPeer.ToDictionary(kv => kv.Key, kv => (IReadOnlyList<long>)kv.Value);
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Grpc.Net.Client;
+using ValbeLia.Agents;
+using ValbeLia.Data;
+using ValbeLia.Models;
+using ValbeLia.Services;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.EntityFrameworkCore;
+using static ValbeLia.DataExchange.ColouredFormatted;
+
+namespace ValbeLia.WebServer.Controllers
+{
+    [ApiController]
+    [Route("api/[controller]/[Action]")]
+    public partial class AudioNetworkConfigurationController : ControllerBase
+    {
+        [HttpGet]
+        public async Task<ActionResult<IEnumerable<AudioNetworkConfigurationModel>>> GetItems()
+        {
+            var itemList = await _context.AudioNetworkConfiguration.ToListAsync();
+
+            return itemList;
+        }
+    
+    }
+}

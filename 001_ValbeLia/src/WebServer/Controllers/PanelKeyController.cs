@@ -1,0 +1,161 @@
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.EntityFrameworkCore;
+using ValbeLia.Models;
+
+namespace ValbeLia.WebServer.Controllers;
+
+[ApiController]
+[Route("api/[controller]/[Action]")]
+public class PanelKeyController : ControllerBase
+{
+    AppDbContext eof;
+    public PanelKeyController(AppDbContext context)
+    {
+        eof = context;
+    }
+
+    [AllowAnonymous]
+    [HttpGet]
+    public async Task<ActionResult<IEnumerable<PanelKeyModel>>> GetItems()
+    {
+        return await eof.PanelKey
+                .Include(key => key.Channels)
+                .ToListAsync();
+    }
+
+    [AllowAnonymous]
+    [HttpGet("{id:long}")]
+    public async Task<ActionResult<IEnumerable<PanelKeyModel>>> GetItemByParent(long id)
+    {
+        var configurationModel = await (from key in eof.PanelKey
+                                        where  key.PanelConfigurationModelId == id
+                                        select key)
+                .Include(str => str.Channels) // Eagerly load the channels
+                .ToListAsync();
+            
+            if (configurationModel == null)
+            {
+                return NotFound();
+            }
+            
+            return configurationModel;
+    }
+
+    [AllowAnonymous]
+    [HttpGet("{id:long}")]
+    public async Task<ActionResult<PanelKeyModel>> GetItem(long id)
+    {
+        var Panel = await eof.PanelKey.FindAsync(id);
+
+        if (Panel == null)
+        {
+            return NotFound();
+        }
+
+        return Panel;
+    }
+
+    [AllowAnonymous]
+    [HttpPost]
+    public async Task<ActionResult<PanelKeyModel>> PostItem([FromBody] PanelKeyModel PanelKeyItem)
+    {
+        eof.PanelKey.Add(PanelKeyItem);
+        await eof.SaveChangesAsync();
+
+        return CreatedAtAction(nameof(PostItem), new { id = PanelKeyItem.Id }, PanelKeyItem);
+    }
+
+    [AllowAnonymous]
+    [HttpPut("{id}")]
+    public async Task<IActionResult> PutItem(long id, [FromBody] PanelKeyModel PanelKeyItem)
+    {
+        if (id != PanelKeyItem.Id)
+        {
+            return BadRequest();
+        }
+
+        eof.Entry(PanelKeyItem).State = EntityState.Modified;
+
+        try
+        {
+            await eof.SaveChangesAsync();
+        }
+        catch (DbUpdateConcurrencyException)
+        {
+            if (!PanelKeyItemExists(id))
+            {
+                return NotFound();
+            }
+            else
+            {
+                throw;
+            }
+        }
+
+        return NoContent();
+    }
+
+    [AllowAnonymous]
+    [HttpDelete("{id:long}")]
+    public async Task<IActionResult> DeleteItem(long id)
+    {
+        var Panel = await eof.PanelKey.FindAsync(id);
+        if (Panel == null)
+        {
+            return NotFound();
+        }
+
+        eof.PanelKey.Remove(Panel);
+        await eof.SaveChangesAsync();
+
+        return NoContent();
+    }
+
+    #region AudioEntity
+
+    [AllowAnonymous]
+    [HttpGet("{id:long}")]
+    public async Task<ActionResult<IEnumerable<PanelKeyAudioEntityModel>>> GetAssociatedAudioEntity(long id)
+    {
+        return await (from key in eof.PanelKeyAudioEntity
+                      where key.PanelKeyModelId == id
+                      select key)
+                .Include(str => str.AudioEntity)
+                .ToListAsync();
+    }
+
+    [AllowAnonymous]
+    [HttpPost]
+    public async Task<ActionResult<bool>> AssociatedAudioEntity([FromBody] PanelKeyAudioEntityModel PanelKeyAudioEntityItem)
+    {
+        this.eof.PanelKeyAudioEntity.Add(PanelKeyAudioEntityItem);
+        await this.eof.SaveChangesAsync();
+
+        return true;
+    }
+
+    [AllowAnonymous]
+    [HttpDelete("{id:long}")]
+    public async Task<ActionResult<bool>> RemoveAssociatedAudioEntity(long id)
+    {
+        var Panel = await eof.PanelKeyAudioEntity.FindAsync(id);
+
+        if (Panel == null)
+        {
+            return NotFound();
+        }
+
+        eof.PanelKeyAudioEntity.Remove(Panel);
+        await eof.SaveChangesAsync();
+
+        return NoContent();
+    }
+
+    #endregion
+
+    private bool PanelKeyItemExists(long id)
+    {
+        return eof.PanelKey.Any(e => e.Id == id);
+    }
+}

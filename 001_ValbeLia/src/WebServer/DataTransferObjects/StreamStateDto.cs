@@ -1,0 +1,7 @@
+namespace ValbeLia.WebServer.DataTransferObjects
+{
+    public class StreamStateDto
+    {
+        public bool Active { get; set; }
+    }
+}

@@ -1,0 +1,47 @@
+using System.Text.Json.Serialization;
+
+namespace ValbeLia.WebServer.Models;
+
+public class WebSocketMessage<T>
+{
+    public WebSocketChannel Channel { get; set; }
+
+    public T? Payload { get; set; }
+}
+
+/// <summary>
+/// Channels are serialised by name, so renaming a member breaks clients.
+/// </summary>
+[JsonConverter(typeof(JsonStringEnumConverter<WebSocketChannel>))]
+public enum WebSocketChannel
+{
+    InstanceAudioSettings,
+    InstanceEngineStatistics,
+    InstanceUpgradeProgress,
+
+    /// <summary>Not cached for replay on subscribe.</summary>
+    InstanceSystemEvents
+}
+
+public class WebSocketSubscription
+{
+    public WebSocketChannel Channel { get; set; }
+
+    /// <summary>
+    /// The action is also matched by name in incoming JSON.
+    /// </summary>
+    [JsonConverter(typeof(JsonStringEnumConverter))]
+    public WebSocketSubscriptionAction Action { get; set; }
+}
+
+public enum WebSocketSubscriptionAction
+{
+    Subscribe,
+    Unsubscribe
+}
+
+public class WebSocketError
+{
+    public string? Message { get; set; }
+    public string? Details { get; set; }
+}

@@ -1,0 +1,16 @@
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+
+#nullable disable
+
+namespace ValbeLia.Migrations.MySql.Migrations
+{
+    [DbContext(typeof(AppDbContext))]
+    [Migration("20261117105625_AddEarlyWindowMs")]
+    /// <inheritdoc />
+    
+    public partial class AddEarlyWindowMs : Migration
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using Microsoft.EntityFrameworkCore.Migrations;
+
+#nullable disable
+
+namespace ValbeLia.Migrations.MySql.Migrations
+{
+    /// <inheritdoc />
+    public partial class AddInterfaceMulticastCapability : Migration
+    {
+    }
+}

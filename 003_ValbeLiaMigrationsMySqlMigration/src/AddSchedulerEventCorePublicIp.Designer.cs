@@ -1,0 +1,15 @@
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
+
+#nullable disable
+
+namespace ValbeLia.Migrations.MySql.Migrations
+{
+    [DbContext(typeof(AppDbContext))]
+    [Migration("20261126175603_AddSchedulerEventCorePublicIp")]
+    public partial class AddSchedulerEventCorePublicIp : Migration
+    {
+    }
+}

@@ -1,0 +1,8 @@
+#nullable disable
+
+namespace ValbeLia.Migrations.MySql.Migrations
+{
+    public partial class AddSchedulerFeedShowInPanel : Microsoft.EntityFrameworkCore.Migrations.Migration
+    {
+    }
+}

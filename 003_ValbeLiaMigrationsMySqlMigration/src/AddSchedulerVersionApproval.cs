@@ -1,0 +1,10 @@
+using Microsoft.EntityFrameworkCore.Migrations;
+
+#nullable disable
+
+namespace ValbeLia.Migrations.MySql.Migrations;
+
+/// <inheritdoc />
+public partial class AddSchedulerVersionApproval : Migration
+{
+}

@@ -1,0 +1,15 @@
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+using ValbeLia.Data;
+
+#nullable disable
+
+namespace ValbeLia.Migrations.SqlServer.Migrations
+{
+    /// <inheritdoc />
+    [DbContext(typeof(AppDbContext))]
+    [Migration("20261117105618_AddEarlyWindowMs")]
+    public partial class AddEarlyWindowMs : Migration
+    {
+    }
+}

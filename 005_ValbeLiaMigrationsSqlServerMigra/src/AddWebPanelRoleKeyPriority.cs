@@ -1,0 +1,11 @@
+using Microsoft.EntityFrameworkCore.Migrations;
+
+#nullable disable
+
+namespace ValbeLia.Migrations.SqlServer.Migrations
+{
+    /// <inheritdoc />
+    public partial class AddWebPanelRoleKeyPriority : Migration
+    {
+    }
+}

@@ -1,0 +1,9 @@
+#pragma warning disable CA1861
+using Microsoft.EntityFrameworkCore.Migrations;
+
+namespace ValbeLia.Migrations.SqlServer.Migrations;
+
+/// <inheritdoc />
+public partial class AddWebcams : Migration
+{
+}

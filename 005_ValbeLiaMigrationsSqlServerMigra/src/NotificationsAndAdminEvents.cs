@@ -1,0 +1,10 @@
+using Microsoft.EntityFrameworkCore.Migrations;
+
+#nullable disable
+
+namespace ValbeLia.Migrations.SqlServer.Migrations;
+
+/// <inheritdoc />
+public partial class NotificationsAndAdminEvents : Migration
+{
+}

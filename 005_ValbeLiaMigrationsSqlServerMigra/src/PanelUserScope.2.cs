@@ -1,0 +1,7 @@
+namespace ValbeLia.Migrations.SqlServer.Migrations;
+
+[Microsoft.EntityFrameworkCore.Infrastructure.DbContext(typeof(ValbeLia.Data.AppDbContext))]
+[Microsoft.EntityFrameworkCore.Migrations.Migration("20261203072326_PanelUserScope")]
+public partial class PanelUserScope : Microsoft.EntityFrameworkCore.Migrations.Migration
+{
+}

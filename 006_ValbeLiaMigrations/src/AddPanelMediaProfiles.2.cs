@@ -1,0 +1,16 @@
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+using ValbeLia.Data;
+
+#nullable disable
+
+namespace ValbeLia.Migrations
+{
+    [DbContext(typeof(AppDbContext))]
+    [Migration("20261205143016_AddPanelMediaProfiles")]
+    /// <inheritdoc />
+    public partial class AddPanelMediaProfiles : Migration
+    {
+    }
+}

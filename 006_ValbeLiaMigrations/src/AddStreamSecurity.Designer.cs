@@ -1,0 +1,8 @@
+#nullable disable
+
+namespace ValbeLia.Migrations
+{
+    partial class AddStreamSecurity
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace ValbeLia.Migrations
+{
+    public partial class WebPanelDirectorySignIn : Microsoft.EntityFrameworkCore.Migrations.Migration
+    {
+    }
+}
