@@ -3,7 +3,6 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Pomelo.EntityFrameworkCore.MySql.Infrastructure;
 using ValbeLia.Models;
-using ValbeLia.Partitions;
 
 namespace ValbeLia
 {

@@ -1,9 +1,7 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
-using ValbeLia.IdentityPool;
 using ValbeLia.Models;
 using ValbeLia.Models.Scheduler;
-using ValbeLia.Scale;
 
 namespace ValbeLia;
 

@@ -85,6 +85,7 @@ public static class Partitions
         }
         context.PartitionInstance.Add(new PartitionInstanceModel
         {
+            Id = null,
             PartitionId = partitionId,
             AtherInstanceModelId = instanceId
         });

@@ -3,13 +3,13 @@ namespace ValbeLia.Models;
 /// <summary>
 /// Audio hardware device enumerated by a core host.
 /// </summary>
-public interface IQuameniaInstanceAudioDevice
+public interface IAtherInstanceAudioDevice
 {
     /// <summary>
     /// Id is nullable, unlike the non-nullable QuameniaInstanceModelId and DeviceId.
     /// </summary>
     long? Id { get; set; }
-    long QuameniaInstanceModelId { get; set; }
+    long AtherInstanceModelId { get; set; }
     int DeviceId { get; set; }
     string? DeviceUid { get; set; }
     string? Name { get; set; }

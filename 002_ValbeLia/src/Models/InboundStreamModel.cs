@@ -76,6 +76,18 @@ public class InboundStreamModel
     [MaxLength(2000)]
     public string? SrtSettingsJson { get; set; }
 
+    [MaxLength(4000)]
+    public string? SecurityJson { get; set; }
+
+    [MaxLength(20)]
+    public string? MediaTransport { get; set; }
+
+    [MaxLength(1000)]
+    public string? AvbSettingsJson { get; set; }
+
+    /// <summary>The primary stream this one mirrors as a redundant leg; null for a primary.</summary>
+    public long? RedundantOfInboundStreamId { get; set; }
+
     [Required]
     public required int SampleRate { get; set; }
 

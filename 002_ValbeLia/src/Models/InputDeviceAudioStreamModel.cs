@@ -24,6 +24,12 @@ public class InputDeviceAudioStreamModel
     [Required]
     public required int DeviceId { get; set; }
 
+    [MaxLength(500)]
+    public string? DeviceName { get; set; }
+
+    [MaxLength(1000)]
+    public string? DeviceUid { get; set; }
+
     [Required]
     [MaxLength(100)]
     public required string StreamName { get; set; } = string.Empty;
@@ -38,4 +44,20 @@ public class InputDeviceAudioStreamModel
     /// Zero until it is set; the shown code does not say what sets it.
     /// </summary>
     public long ProvisionedAt { get; set; }
+
+    /// <summary>
+    /// Direct out sends this device's audio straight to the destinations in
+    /// DirectOutDestinationsJson (a JSON array of DirectOutDestination).
+    /// </summary>
+    public bool DirectOutEnabled { get; set; }
+
+    public long DirectOutSessionId { get; set; }
+
+    [MaxLength(100)]
+    public string? DirectOutCodec { get; set; }
+
+    public int DirectOutPacketTimeMicroseconds { get; set; }
+
+    [MaxLength(8000)]
+    public string? DirectOutDestinationsJson { get; set; }
 }

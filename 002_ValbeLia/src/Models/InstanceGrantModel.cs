@@ -15,7 +15,7 @@ public class InstanceGrantModel
     /// <summary>
     /// The instance this grant applies to.
     /// </summary>
-    public long QuameniaInstanceModelId { get; set; }
+    public long AtherInstanceModelId { get; set; }
 
     /// <summary>
     /// Decides whether PrincipalId names a user or an admin group.

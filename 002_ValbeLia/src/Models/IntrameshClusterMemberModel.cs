@@ -17,6 +17,8 @@ public class IntrameshClusterMemberModel
     [Required]
     public required long AtherInstanceModelId { get; set; }
 
+    public long? RedundancyClusterModelId { get; set; }
+
     /// <summary>
     /// Kept out of JSON so serializing a cluster with its members does not loop.
     /// </summary>

@@ -3,6 +3,7 @@ namespace ValbeLia.Models;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Text.Json.Serialization;
+using ValbeLia.Models.Enums;
 
 /// <summary>
 /// A named group of nodes within one audio network configuration.
@@ -18,6 +19,8 @@ public class IntrameshClusterModel
     [Required]
     [MaxLength(200)]
     public required string Name { get; set; }
+
+    public IntrameshAudioEncryption AudioEncryption { get; set; }
 
     /// <summary>
     /// Null when not loaded; members point back through IntrameshClusterModelId.

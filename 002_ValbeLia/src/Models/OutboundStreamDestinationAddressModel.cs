@@ -43,4 +43,13 @@ public class OutboundStreamDestinationAddressModel
 
     [MaxLength(2000)]
     public string? SrtSettingsJson { get; set; }
+
+    [MaxLength(4000)]
+    public string? SecurityJson { get; set; }
+
+    [MaxLength(20)]
+    public string? MediaTransport { get; set; }
+
+    [MaxLength(1000)]
+    public string? AvbSettingsJson { get; set; }
 }

@@ -41,6 +41,12 @@ public class OutputDeviceAudioModel
     [Required]
     public required int DeviceId { get; set; }
 
+    [MaxLength(500)]
+    public string? DeviceName { get; set; }
+
+    [MaxLength(1000)]
+    public string? DeviceUid { get; set; }
+
     [Required]
     public required int SampleRate { get; set; }
 

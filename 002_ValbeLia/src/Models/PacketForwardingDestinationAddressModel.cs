@@ -35,6 +35,15 @@ public class PacketForwardingDestinationAddressModel
     [MaxLength(2000)]
     public string? SrtSettingsJson { get; set; }
 
+    [MaxLength(4000)]
+    public string? SecurityJson { get; set; }
+
+    [MaxLength(20)]
+    public string? MediaTransport { get; set; }
+
+    [MaxLength(1000)]
+    public string? AvbSettingsJson { get; set; }
+
     /// <summary>
     /// Needed by the data layer; kept out of JSON to avoid a loop.
     /// </summary>

@@ -7,13 +7,13 @@ namespace ValbeLia.Models;
 /// <summary>
 /// Input audio device reported by an instance's audio adapter.
 /// </summary>
-public class QuameniaInstanceInputAudioDeviceModel : IQuameniaInstanceAudioDevice
+public class AtherInstanceInputAudioDeviceModel : IAtherInstanceAudioDevice
 {
     [JsonRequired]
     public required long? Id { get; set; }
 
     [Required]
-    public required long QuameniaInstanceModelId { get; set; }
+    public required long AtherInstanceModelId { get; set; }
 
     [Required]
     public required int DeviceId { get; set; }
@@ -56,5 +56,5 @@ public class QuameniaInstanceInputAudioDeviceModel : IQuameniaInstanceAudioDevic
     /// instance.
     /// </summary>
     [JsonIgnore]
-    public QuameniaInstanceModel? QuameniaInstance { get; set; }
+    public AtherInstanceModel? AtherInstance { get; set; }
 }

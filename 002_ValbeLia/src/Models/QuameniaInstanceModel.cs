@@ -9,7 +9,7 @@ namespace ValbeLia.Models;
 /// <summary>
 /// An audio engine instance managed by the admin service, with its network, clock, port and connection settings.
 /// </summary>
-public class QuameniaInstanceModel
+public class AtherInstanceModel
 {
     /// <summary>
     /// Must appear in JSON, though its value may be null.
@@ -306,11 +306,11 @@ public class QuameniaInstanceModel
     /// Null unless loaded, for example with Include. An empty collection means it was loaded and
     /// has no rows.
     /// </summary>
-    public ICollection<QuameniaInstanceAudioNetworkConfigurationModel>? AudioNetworkConfigurations { get; set; }
+    public ICollection<AtherInstanceAudioNetworkConfigurationModel>? AudioNetworkConfigurations { get; set; }
 
-    public ICollection<QuameniaInstanceNetworkInterfaceModel>? NetworkInterfaces { get; set; }
+    public ICollection<AtherInstanceNetworkInterfaceModel>? NetworkInterfaces { get; set; }
 
-    public ICollection<QuameniaInstanceInputAudioDeviceModel>? InputAudioDevices { get; set; }
+    public ICollection<AtherInstanceInputAudioDeviceModel>? InputAudioDevices { get; set; }
 
-    public ICollection<QuameniaInstanceOutputAudioDeviceModel>? OutputAudioDevices { get; set; }
+    public ICollection<AtherInstanceOutputAudioDeviceModel>? OutputAudioDevices { get; set; }
 }

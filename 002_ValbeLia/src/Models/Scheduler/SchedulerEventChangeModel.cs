@@ -36,5 +36,17 @@ namespace ValbeLia.Models.Scheduler
 
         [MaxLength(1000)]
         public string? Note { get; set; }
+
+        [MaxLength(64)]
+        public string ChangeGuid { get; set; } = string.Empty;
+
+        /// <summary>True when the change came from another participant.</summary>
+        public bool Federated { get; set; }
+
+        /// <summary>UTC epoch milliseconds at which the change was read; null while unread.</summary>
+        public long? ReadAtUtcMs { get; set; }
+
+        /// <summary>The event's ScheduleVersion after this change.</summary>
+        public int ScheduleVersion { get; set; }
     }
 }

@@ -49,6 +49,15 @@ namespace ValbeLia.Models.Scheduler
         [MaxLength(100)]
         public required string AudioIpAddress { get; set; }
 
+        /// <summary>Where AudioIpAddress came from.</summary>
+        public SchedulerAudioAddressSource AudioAddressSource { get; set; }
+
+        [MaxLength(45)]
+        public string? PublicIpAddress { get; set; }
+
+        [MaxLength(100)]
+        public string? CoreVersion { get; set; }
+
         /// <summary>
         /// First port of the range this core uses, as set aside by the event's port slots.
         /// </summary>

@@ -31,6 +31,9 @@ namespace ValbeLia.Models.Scheduler
         [MaxLength(200)]
         public string? OwnerName { get; set; }
 
+        /// <summary>The partition that scopes the event; 1 is the Default partition.</summary>
+        public long PartitionId { get; set; } = 1;
+
         [Required]
         public required SchedulerEventStatus Status { get; set; }
 
@@ -93,6 +96,21 @@ namespace ValbeLia.Models.Scheduler
         [MaxLength(1000)]
         public string? HostCancelReason { get; set; }
         public SchedulerHostCancelResolution? HostCancelResolution { get; set; }
+
+        /// <summary>True when the host cancelled the event for every participant.</summary>
+        public bool CancelledForEveryone { get; set; }
+
+        /// <summary>The participant the host handed the event over to; null while the host keeps it.</summary>
+        public long? HandedOverToSchedulerParticipantModelId { get; set; }
+
+        /// <summary>A locked event takes no further schedule changes.</summary>
+        public bool IsLocked { get; set; }
+
+        /// <summary>The host's Core versions, joined; null when unknown.</summary>
+        [MaxLength(500)]
+        public string? HostCoreVersions { get; set; }
+
+        public SchedulerMismatchedCorePolicy MismatchedCorePolicy { get; set; }
 
         [Required]
         public required long CreatedAtUtcMs { get; set; }

@@ -62,6 +62,20 @@ namespace ValbeLia.Models.Scheduler
         [Required]
         public int DeliveredScheduleVersion { get; set; } = 0;
 
+        /// <summary>Order in which the participant was invited.</summary>
+        public int InviteOrder { get; set; }
+
+        /// <summary>UTC time a change of administrator reached this participant; null until then.</summary>
+        public long? AdministratorChangeDeliveredAtUtcMs { get; set; }
+
+        /// <summary>The participant's Core versions that differ from the host's; null when none.</summary>
+        [MaxLength(500)]
+        public string? MismatchedCoreVersions { get; set; }
+
+        public bool AwaitingHostApproval { get; set; }
+
+        public bool AdmittedDespiteMismatch { get; set; }
+
         /// <summary>
         /// The cores this participant brings to the event.
         /// </summary>

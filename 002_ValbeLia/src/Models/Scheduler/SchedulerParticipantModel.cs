@@ -56,6 +56,12 @@ namespace ValbeLia.Models.Scheduler
         public string? CaFingerprint { get; set; }
 
         /// <summary>
+        /// Version of the participant's admin server, as it last reported it.
+        /// </summary>
+        [MaxLength(100)]
+        public string? AdminVersion { get; set; }
+
+        /// <summary>
         /// The sites that belong to this participant.
         /// </summary>
         public ICollection<SchedulerSiteModel>? Sites { get; set; }

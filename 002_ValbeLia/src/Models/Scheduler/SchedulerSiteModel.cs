@@ -34,20 +34,24 @@ public class SchedulerSiteModel
     /// <summary>
     /// Optional link to an instance; null when the site has none.
     /// </summary>
-    public long? QuameniaInstanceModelId { get; set; }
-    public QuameniaInstanceModel? QuameniaInstance { get; set; }
+    public long? AtherInstanceModelId { get; set; }
+    public AtherInstanceModel? AtherInstance { get; set; }
 
     /// <summary>The selected AoIP NIC on the QuameniaCore instance (which fabric the streams ride).
     /// Null until chosen.</summary>
-    public long? QuameniaInstanceAudioNetworkConfigurationModelId { get; set; }
+    public long? AtherInstanceAudioNetworkConfigurationModelId { get; set; }
     /// <summary>
-    /// Navigation for QuameniaInstanceAudioNetworkConfigurationModelId; it stays null while no NIC
+    /// Navigation for AtherInstanceAudioNetworkConfigurationModelId; it stays null while no NIC
     /// has been chosen.
     /// </summary>
-    public QuameniaInstanceAudioNetworkConfigurationModel? AudioNetworkConfiguration { get; set; }
+    public AtherInstanceAudioNetworkConfigurationModel? AudioNetworkConfiguration { get; set; }
 
     [MaxLength(1000)]
     public string? Description { get; set; }
+
+    /// <summary>Audio address of the site's core for scheduler streams; null uses the NIC's address.</summary>
+    [MaxLength(45)]
+    public string? SchedulerAudioAddress { get; set; }
 
     /// <summary>
     /// Effective Opus bitrate (in bps) for media at this site — applied to the
