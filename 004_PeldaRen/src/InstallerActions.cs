@@ -24,10 +24,10 @@ public static class InstallerActions
 
     /// <summary>
     /// Shared by the service and its per-user desktops, under
-    /// %ProgramData%\quamenia-admin.
+    /// %ProgramData%\ather-admin, the machine folder ServerSettings reads.
     /// </summary>
     public static string MachineDataDirectory =>
-        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "quamenia-admin");
+        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ather-admin");
 
     /// <returns>true when an installer action was requested (the desktop should exit without starting).</returns>
     public static bool TryHandle(string[] args, out int exitCode)
@@ -224,7 +224,7 @@ public static class InstallerActions
             return;
         }
         // Replaces the whole Environment value, so any other variables stored there are dropped.
-        key.SetValue("Environment", new[] { "QUAMENIA_ADMIN_DATA_DIR=" + MachineDataDirectory }, RegistryValueKind.MultiString);
+        key.SetValue("Environment", new[] { ServerSettings.DataDirectoryOverrideVariable + "=" + MachineDataDirectory }, RegistryValueKind.MultiString);
         Log.Write("Service data directory set to " + MachineDataDirectory);
     }
 
