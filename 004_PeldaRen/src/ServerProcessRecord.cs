@@ -23,7 +23,7 @@ public sealed class ServerProcessRecord(string stateDirectory)
             // write is ignored, and ownership just can't be recovered later.
             File.WriteAllText(_path, $"{process.Id}|{process.StartTime.ToUniversalTime().Ticks}");
         }
-        catch (Exception ex) when (ex is IOException or UnauthorizedAccessException or InvalidOperationException)
+        catch (Exception ex) when (ex is IOException or UnauthorizedAccessException or InvalidOperationException or System.ComponentModel.Win32Exception)
         {
         }
     }
@@ -52,9 +52,10 @@ public sealed class ServerProcessRecord(string stateDirectory)
             // Throws ArgumentException when no process has this id. The catch below handles it,
             // and the record is deleted.
             var process = Process.GetProcessById(pid);
-            // Matching UTC ticks tells a reused pid apart, because a new process with the same id
-            // has a different start time.
-            if (!process.HasExited && process.StartTime.ToUniversalTime().Ticks == startTicks)
+            // A matching start time tells a reused pid apart, because a new process with the same id
+            // has a different start time. Within a second, not to the tick: on Linux each process
+            // works start times out from its own reading of the boot time.
+            if (!process.HasExited && Math.Abs(process.StartTime.ToUniversalTime().Ticks - startTicks) < TimeSpan.TicksPerSecond)
             {
                 return process;
             }
