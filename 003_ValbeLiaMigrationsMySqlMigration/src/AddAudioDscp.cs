@@ -4,8 +4,6 @@ using ValbeLia.Data;
 
 namespace ValbeLia.Migrations.MySql.Migrations
 {
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261130003045_AddAudioDscp")]
     public partial class AddAudioDscp : Migration
     {
         protected override void Up(MigrationBuilder migrationBuilder)

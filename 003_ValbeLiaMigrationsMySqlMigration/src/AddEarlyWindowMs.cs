@@ -7,8 +7,6 @@ using Microsoft.EntityFrameworkCore.Migrations;
 
 namespace ValbeLia.Migrations.MySql.Migrations
 {
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261117105625_AddEarlyWindowMs")]
     public partial class AddEarlyWindowMs : Migration
     {
         protected override void Up(MigrationBuilder migrationBuilder)

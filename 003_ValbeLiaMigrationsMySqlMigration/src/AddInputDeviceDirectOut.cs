@@ -1,6 +1,4 @@
 namespace ValbeLia.Migrations.MySql.Migrations {
-    [global::Microsoft.EntityFrameworkCore.Infrastructure.DbContext(typeof(global::ValbeLia.Data.AppDbContext))]
-    [global::Microsoft.EntityFrameworkCore.Migrations.Migration("20261125205543_AddInputDeviceDirectOut")]
     /// <inheritdoc />
     public partial class AddInputDeviceDirectOut : global::Microsoft.EntityFrameworkCore.Migrations.Migration {
         /// <inheritdoc />

@@ -1,12 +1,42 @@
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Migrations;
 using Pomelo.EntityFrameworkCore.MySql.Infrastructure;
-using ValbeLia.Data.DbContext;
 
 #nullable disable
 
 namespace ValbeLia.Migrations.MySql.Migrations;
 
+[DbContext(typeof(AppDbContext))]
+[Migration("20261124054045_AddIpv6Settings")]
 public partial class AddIpv6Settings : Migration
 {
+    /// <inheritdoc />
+    protected override void Up(MigrationBuilder migrationBuilder)
+    {
+        migrationBuilder.AddColumn<bool>(
+            name: "Ipv6Enabled",
+            table: "SystemConfiguration",
+            type: "tinyint(1)",
+            nullable: false,
+            defaultValue: false);
+
+        migrationBuilder.AddColumn<int>(
+            name: "AddressFamilyPreference",
+            table: "SystemConfiguration",
+            type: "int",
+            nullable: false,
+            defaultValue: 0);
+    }
+
+    // The same steps as the SQLite migration of this name.
+    protected override void Down(MigrationBuilder migrationBuilder)
+    {
+        migrationBuilder.DropColumn(
+            name: "AddressFamilyPreference",
+            table: "SystemConfiguration");
+
+        migrationBuilder.DropColumn(
+            name: "Ipv6Enabled",
+            table: "SystemConfiguration");
+    }
 }

@@ -6,8 +6,6 @@ using ValbeLia.Data;
 
 namespace ValbeLia.Migrations.MySql.Migrations
 {
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261126230139_AddKeyTextMessaging")]
     public partial class AddKeyTextMessaging : Migration
     {
         protected override void Up(MigrationBuilder migrationBuilder)

@@ -3,7 +3,6 @@ using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Migrations;
 using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
 using ValbeLia.Data;
-using ValbeLia.Data.Enums;
 using System.Linq.Expressions;
 using System.Text.Json;
 
@@ -12,6 +11,8 @@ using System.Text.Json;
 
 namespace ValbeLia.Migrations.MySql.Migrations
 {
+    [DbContext(typeof(AppDbContext))]
+    [Migration("20261128081422_AddNetworkInterfaceSubnet")]
     /// <inheritdoc />
     public partial class AddNetworkInterfaceSubnet : Migration
     {
@@ -21,6 +22,36 @@ namespace ValbeLia.Migrations.MySql.Migrations
         /// </summary>
         public AddNetworkInterfaceSubnet()
         {
+        }
+
+        /// <inheritdoc />
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            migrationBuilder.AddColumn<int>(
+                name: "PrefixLength",
+                table: "AtherInstanceNetworkInterface",
+                type: "int",
+                nullable: true);
+
+            migrationBuilder.AddColumn<string>(
+                name: "Gateway",
+                table: "AtherInstanceNetworkInterface",
+                type: "varchar(100)",
+                maxLength: 100,
+                nullable: true)
+                .Annotation("MySql:CharSet", "utf8mb4");
+        }
+
+        // The same steps as the SQLite migration of this name.
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            migrationBuilder.DropColumn(
+                name: "Gateway",
+                table: "AtherInstanceNetworkInterface");
+
+            migrationBuilder.DropColumn(
+                name: "PrefixLength",
+                table: "AtherInstanceNetworkInterface");
         }
     }
 }

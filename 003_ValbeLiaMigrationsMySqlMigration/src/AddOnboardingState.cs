@@ -8,8 +8,6 @@ using ValbeLia.Data;
 namespace ValbeLia.Migrations.MySql.Migrations
 {
     /// <inheritdoc />
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261121221326_AddOnboardingState")]
     public partial class AddOnboardingState : Migration
     {
         /// <inheritdoc />

@@ -21,5 +21,24 @@ namespace ValbeLia.Migrations.MySql.Migrations
         public AddPanelEncryption()
         {
         }
+
+        /// <inheritdoc />
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            migrationBuilder.AddColumn<int>(
+                name: "PanelEncryption",
+                table: "WebPanelRole",
+                type: "int",
+                nullable: false,
+                defaultValue: 0);
+        }
+
+        // The same steps as the SQL Server migration of this name.
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            migrationBuilder.DropColumn(
+                name: "PanelEncryption",
+                table: "WebPanelRole");
+        }
     }
 }

@@ -6,8 +6,6 @@ using ValbeLia.Data;
 
 namespace ValbeLia.Migrations.MySql.Migrations;
 
-[DbContext(typeof(AppDbContext))]
-[Migration("20261117182131_AddParticipantNameConfirmedAt")]
 public partial class AddParticipantNameConfirmedAt : Migration
 {
     protected override void Up(MigrationBuilder migrationBuilder)

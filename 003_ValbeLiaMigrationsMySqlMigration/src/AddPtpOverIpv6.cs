@@ -1,15 +1,12 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Migrations;
-using ValbeLia.Data.Db;
 
 #nullable disable
 
 namespace ValbeLia.Migrations.MySql.Migrations
 {
     /// <inheritdoc />
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261124070602_AddPtpOverIpv6")]
     public partial class AddPtpOverIpv6 : Migration
     {
         /// <inheritdoc />

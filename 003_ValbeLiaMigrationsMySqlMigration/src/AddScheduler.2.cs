@@ -12,6 +12,8 @@ using ValbeLia.Data;
 
 namespace ValbeLia.Migrations.MySql.Migrations
 {
+    [DbContext(typeof(AppDbContext))]
+    [Migration("20261113022030_AddScheduler")]
     public partial class AddScheduler : Migration
     {
     }

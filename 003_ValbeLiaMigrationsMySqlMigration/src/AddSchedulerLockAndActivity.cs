@@ -7,23 +7,11 @@ using ValbeLia.Data;
 
 namespace ValbeLia.Migrations.MySql.Migrations
 {
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261123225900_AddSchedulerLockAndActivity")]
-    public class AddSchedulerLockAndActivity : Migration
+    public partial class AddSchedulerLockAndActivity : Migration
     {
         protected override void Up(MigrationBuilder migrationBuilder)
         {
-            // The composite index created at the end of Up still leads with SchedulerEventModelId,
-            // so lookups by event id alone stay indexed once this single-column index is gone.
-            migrationBuilder.DropIndex(
-                name: "IX_SchedulerEventChange_SchedulerEventModelId",
-                table: "SchedulerEventChange");
-
-            // Dropping this column discards its values. Down re-adds it with every row set to
-            // false, so the original values cannot be recovered.
-            migrationBuilder.DropColumn(
-                name: "CanInviteOthers",
-                table: "SchedulerEventParticipant");
+            // SchedulerEventParticipant keeps CanInviteOthers, which the model still has.
 
             // Existing participants get null here, as do the other nullable columns added in Up.
             migrationBuilder.AddColumn<long>(
@@ -98,14 +86,26 @@ namespace ValbeLia.Migrations.MySql.Migrations
                 name: "IX_SchedulerEventChange_SchedulerEventModelId_ChangeGuid",
                 table: "SchedulerEventChange",
                 columns: new[] { "SchedulerEventModelId", "ChangeGuid" });
+
+            // The composite index leads with SchedulerEventModelId, so lookups by event id alone
+            // stay indexed once this single-column index is gone. MySQL keeps an index that a
+            // foreign key needs, so this one goes only after the composite one stands.
+            migrationBuilder.DropIndex(
+                name: "IX_SchedulerEventChange_SchedulerEventModelId",
+                table: "SchedulerEventChange");
         }
 
         /// <summary>
-        /// Down runs in reverse. It drops the composite index before removing ChangeGuid, and only
-        /// then restores the old column and index.
+        /// Down runs in reverse. It restores the single-column index first, so the foreign key
+        /// keeps an index, then drops the composite index before removing ChangeGuid.
         /// </summary>
         protected override void Down(MigrationBuilder migrationBuilder)
         {
+            migrationBuilder.CreateIndex(
+                name: "IX_SchedulerEventChange_SchedulerEventModelId",
+                table: "SchedulerEventChange",
+                column: "SchedulerEventModelId");
+
             migrationBuilder.DropIndex(
                 name: "IX_SchedulerEventChange_SchedulerEventModelId_ChangeGuid",
                 table: "SchedulerEventChange");
@@ -145,18 +145,6 @@ namespace ValbeLia.Migrations.MySql.Migrations
             migrationBuilder.DropColumn(
                 name: "IsLocked",
                 table: "SchedulerEvent");
-
-            migrationBuilder.AddColumn<bool>(
-                name: "CanInviteOthers",
-                table: "SchedulerEventParticipant",
-                type: "tinyint(1)",
-                nullable: false,
-                defaultValue: false);
-
-            migrationBuilder.CreateIndex(
-                name: "IX_SchedulerEventChange_SchedulerEventModelId",
-                table: "SchedulerEventChange",
-                column: "SchedulerEventModelId");
         }
     }
 }

@@ -8,8 +8,6 @@ using ValbeLia.Data;
 
 namespace ValbeLia.Migrations.MySql.Migrations;
 
-[DbContext(typeof(AppDbContext))]
-[Migration("20261130014256_AddVideoDscp")]
     public partial class AddVideoDscp : Migration
     {
         /// <inheritdoc />

@@ -1,9 +1,12 @@
 using Microsoft.EntityFrameworkCore.Migrations;
+using Microsoft.EntityFrameworkCore.Infrastructure;
 
 #nullable disable
 
 namespace ValbeLia.Migrations.MySql.Migrations
 {
+    [DbContext(typeof(AppDbContext))]
+    [Migration("20261119081225_AddWebPanelRoleKeysAndPush")]
     /// <inheritdoc />
     public partial class AddWebPanelRoleKeysAndPush : Migration
     {

@@ -9,8 +9,6 @@ using ValbeLia.MigrationSql;
 namespace ValbeLia.Migrations.MySql.Migrations
 {
     /// <inheritdoc />
-    [DbContext(typeof(ValbeLia.Data.AppDbContext))]
-    [Migration("20261203041138_GlobalPartyLines")]
     public partial class GlobalPartyLines : Microsoft.EntityFrameworkCore.Migrations.Migration
     {
         protected override void Up(Microsoft.EntityFrameworkCore.Migrations.MigrationBuilder migrationBuilder)

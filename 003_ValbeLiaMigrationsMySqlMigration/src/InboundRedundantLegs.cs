@@ -4,8 +4,6 @@ using ValbeLia.Data;
 
 #nullable disable
 namespace ValbeLia.Migrations.MySql.Migrations {
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261203132538_InboundRedundantLegs")]
     public partial class InboundRedundantLegs : Migration {
 
         protected override void Up(MigrationBuilder migrationBuilder) {

@@ -1,7 +1,10 @@
 using Microsoft.EntityFrameworkCore.Migrations;
+using Microsoft.EntityFrameworkCore.Infrastructure;
 
 namespace ValbeLia.Migrations.MySql.Migrations
 {
+    [DbContext(typeof(AppDbContext))]
+    [Migration("20261102044640_InitialCreate")]
     public partial class InitialCreate : Migration
     {
         /// <summary>

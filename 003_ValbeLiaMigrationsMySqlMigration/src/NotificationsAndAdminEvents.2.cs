@@ -8,6 +8,8 @@ using ValbeLia.Data;
 
 namespace ValbeLia.Migrations.MySql.Migrations
 {
+    [DbContext(typeof(AppDbContext))]
+    [Migration("20261208120010_NotificationsAndAdminEvents")]
     public partial class NotificationsAndAdminEvents : Migration
     {
     }

@@ -5,8 +5,6 @@ using Microsoft.EntityFrameworkCore.Migrations;
 
 namespace ValbeLia.Migrations.MySql.Migrations
 {
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261203072337_PanelUserScope")]
     public partial class PanelUserScope : Migration
     {
         protected override void Up(MigrationBuilder migrationBuilder)

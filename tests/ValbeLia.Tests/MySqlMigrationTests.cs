@@ -1,0 +1,65 @@
+using Microsoft.AspNetCore.Identity;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Metadata;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.Logging.Abstractions;
+using MySqlConnector;
+using ValbeLia.Configuration;
+using ValbeLia.Models;
+
+namespace ValbeLia.Tests;
+
+public class MySqlMigrationTests
+{
+    // The MariaDB server that the test command starts on loopback; VALBELIA_TEST_MYSQL points
+    // elsewhere. The test makes and drops its own database there.
+    private static string Server =>
+        Environment.GetEnvironmentVariable("VALBELIA_TEST_MYSQL") ?? "Server=127.0.0.1;Port=3307;User=valbelia;Password=valbelia";
+
+    // An empty database is migrated with the MySQL migrations as the program configures them
+    // (Pomelo, Database:MySql:ServerVersion, the MySQL migrations assembly). Afterwards nothing is
+    // pending, every entity set reads, and admin/admin stands in the Administrators group.
+    [Fact]
+    public void MigratesEmptyDatabaseToTheModel()
+    {
+        var settings = new ConfigurationBuilder().AddEnvironmentVariables().Build()
+            .GetSection(DatabaseOptions.SectionName).Get<DatabaseOptions>() ?? new DatabaseOptions();
+        var connectionString = new MySqlConnectionStringBuilder(Server) { Database = "valbelia_migration_test" }.ConnectionString;
+        var options = new DbContextOptionsBuilder<AppDbContext>()
+            .UseMySql(connectionString, ServerVersion.Parse(settings.MySql.ServerVersion),
+                b => b.MigrationsAssembly("ValbeLia.Migrations.MySql"))
+            .Options;
+        using var context = new AppDbContext(options, NullLogger<AppDbContext>.Instance);
+        context.Database.EnsureDeleted();
+        try
+        {
+            context.Database.Migrate();
+
+            Assert.Empty(context.Database.GetPendingMigrations());
+            Assert.False(context.Database.HasPendingModelChanges());
+            foreach (var entityType in context.Model.GetEntityTypes().Where(e => e.GetTableName() != null && !e.IsOwned()))
+            {
+                typeof(MySqlMigrationTests).GetMethod(nameof(ReadOne), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!
+                    .MakeGenericMethod(entityType.ClrType).Invoke(null, [context, entityType]);
+            }
+
+            var admin = context.AdminUser.Single(u => u.Kind == AdminUserKind.Local && u.UserName == "admin");
+            Assert.NotEqual(PasswordVerificationResult.Failed,
+                new PasswordHasher<AdminUserModel>().VerifyHashedPassword(admin, admin.PasswordHash!, "admin"));
+            var administrators = context.AdminGroup.Single(g => g.Name == "Administrators");
+            Assert.True(administrators.IsAdministrators);
+            Assert.True(context.AdminGroupMember.Any(m =>
+                m.AdminGroupId == administrators.Id && m.PrincipalKind == PrincipalKind.User && m.PrincipalId == admin.Id));
+        }
+        finally
+        {
+            context.Database.EnsureDeleted();
+        }
+    }
+
+    private static void ReadOne<T>(AppDbContext context, IEntityType entityType) where T : class
+    {
+        var set = entityType.HasSharedClrType ? context.Set<T>(entityType.Name) : context.Set<T>();
+        _ = set.AsNoTracking().Take(1).ToList();
+    }
+}
