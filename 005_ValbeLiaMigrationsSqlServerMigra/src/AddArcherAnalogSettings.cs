@@ -11,5 +11,23 @@ namespace ValbeLia.Migrations.SqlServer.Migrations
     [Migration("20261202010005_AddArcherAnalogSettings")]
     public partial class AddArcherAnalogSettings : Migration
     {
+        /// <inheritdoc />
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            migrationBuilder.AddColumn<string>(
+                name: "ArcherAnalogSettings",
+                table: "AtherInstance",
+                type: "nvarchar(4000)",
+                maxLength: 4000,
+                nullable: true);
+        }
+
+        // The same steps as the MySQL migration and the SQLite AddArcherAnalogSettings.cs of this name.
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            migrationBuilder.DropColumn(
+                name: "ArcherAnalogSettings",
+                table: "AtherInstance");
+        }
     }
 }

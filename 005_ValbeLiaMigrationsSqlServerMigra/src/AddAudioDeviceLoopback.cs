@@ -6,8 +6,6 @@ using Microsoft.EntityFrameworkCore.Migrations;
 
 namespace ValbeLia.Migrations.SqlServer.Migrations
 {
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261125203049_AddAudioDeviceLoopback")]
     public partial class AddAudioDeviceLoopback : Migration
     {
         protected override void Up(MigrationBuilder migrationBuilder)

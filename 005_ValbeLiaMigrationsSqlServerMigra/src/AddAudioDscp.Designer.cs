@@ -8,8 +8,6 @@ using ValbeLia.Data;
 
 namespace ValbeLia.Migrations.SqlServer.Migrations
 {
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261130003035_AddAudioDscp")]
     public partial class AddAudioDscp : Migration
     {
         protected override void Up(MigrationBuilder migrationBuilder)

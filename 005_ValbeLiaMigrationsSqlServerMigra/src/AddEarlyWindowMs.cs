@@ -6,8 +6,6 @@ using ValbeLia.Migrations.SqlServer;
 
 namespace ValbeLia.Migrations.SqlServer.Migrations
 {
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261117105618_AddEarlyWindowMs")]
     public partial class AddEarlyWindowMs : Migration
     {
         protected override void Up(MigrationBuilder migrationBuilder)

@@ -8,8 +8,6 @@ using ValbeLia.Data;
 
 namespace ValbeLia.Migrations.SqlServer.Migrations
 {
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261125205534_AddInputDeviceDirectOut")]
     public partial class AddInputDeviceDirectOut : Migration
     {
         /// <summary>

@@ -7,8 +7,6 @@ using ValbeLia.Data;
 
 namespace ValbeLia.Migrations.SqlServer.Migrations
 {
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261130211120_AddIntrameshAudioEncryption")]
     public partial class AddIntrameshAudioEncryption : Migration
     {
         protected override void Up(MigrationBuilder migrationBuilder)

@@ -1,15 +1,12 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Migrations;
-using ValbeLia.Data.AppDbContextModels;
 
 #nullable disable
 
 namespace ValbeLia.Migrations.SqlServer.Migrations
 {
     /// <inheritdoc />
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261127142915_AddPanelEncryption")]
     public partial class AddPanelEncryption : Migration
     {
         /// <inheritdoc />

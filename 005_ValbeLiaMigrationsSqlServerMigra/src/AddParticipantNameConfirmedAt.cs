@@ -6,8 +6,6 @@ using ValbeLia.Data;
 
 namespace ValbeLia.Migrations.SqlServer.Migrations
 {
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261117182121_AddParticipantNameConfirmedAt")]
     /// <inheritdoc />
     public partial class AddParticipantNameConfirmedAt : Migration
     {

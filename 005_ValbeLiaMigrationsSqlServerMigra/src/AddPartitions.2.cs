@@ -9,13 +9,6 @@ public partial class AddPartitions : Migration
 {
     protected override void Down(MigrationBuilder migrationBuilder)
     {
-        // Nullable, so existing rows can take the column without a value.
-        migrationBuilder.AddColumn<long>(
-            name: "ActiveConfigurationId",
-            table: "LicenseProfile",
-            type: "bigint",
-            nullable: true);
-
         // Runs while the partition tables, keys and columns still exist, so these statements can
         // still reference them.
         foreach (var s in ValbeLia.MigrationSql.PartitionsSql.Down(ValbeLia.MigrationSql.SqlDialect.SqlServer))

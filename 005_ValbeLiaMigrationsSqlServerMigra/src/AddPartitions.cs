@@ -7,8 +7,6 @@ using Microsoft.EntityFrameworkCore.Migrations;
 namespace ValbeLia.Migrations.SqlServer.Migrations
 {
     /// <inheritdoc />
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261129155817_AddPartitions")]
     public partial class AddPartitions : Migration
     {
         /// <inheritdoc />
@@ -97,6 +95,7 @@ namespace ValbeLia.Migrations.SqlServer.Migrations
             migrationBuilder.InsertData(
                 table: "Partition",
                 columns: new[] { "Id", "ActivatedAt", "ActiveConfigurationId", "CreatedAt", "IsDefault", "IsEnabled", "Name", "SortOrder" },
+                columnTypes: new[] { "bigint", "datetimeoffset", "bigint", "datetimeoffset", "bit", "bit", "nvarchar(200)", "int" },
                 values: new object[] { 1L, null, null, new DateTimeOffset(new DateTime(2026, 11, 29, 0, 0, 0, 0, DateTimeKind.Unspecified), new TimeSpan(0, 0, 0, 0, 0)), true, true, "Default", 0 });
 
             migrationBuilder.CreateIndex(
@@ -168,16 +167,9 @@ namespace ValbeLia.Migrations.SqlServer.Migrations
                 onDelete: ReferentialAction.Restrict);
 
             // The scripts run in the order returned, after every table, index and key above
-            // exists. They also run before the column drop below, so they can still read
-            // LicenseProfile.ActiveConfigurationId.
+            // exists. LicenseProfile keeps ActiveConfigurationId, which the model still has.
             foreach (var sql in ValbeLia.MigrationSql.PartitionsSql.Up(ValbeLia.MigrationSql.SqlDialect.SqlServer))
                 migrationBuilder.Sql(sql);
-
-            // Values in this column are discarded. Anything that must be kept has to be moved by
-            // the scripts above.
-            migrationBuilder.DropColumn(
-                name: "ActiveConfigurationId",
-                table: "LicenseProfile");
         }
     }
 }

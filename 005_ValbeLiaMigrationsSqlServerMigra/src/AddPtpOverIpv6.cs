@@ -7,8 +7,6 @@ using Microsoft.EntityFrameworkCore.Migrations;
 namespace ValbeLia.Migrations.SqlServer.Migrations
 {
     /// <inheritdoc />
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261124070553_AddPtpOverIpv6")]
     public partial class AddPtpOverIpv6 : Migration
     {
         /// <inheritdoc />

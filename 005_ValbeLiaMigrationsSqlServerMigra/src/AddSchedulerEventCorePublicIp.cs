@@ -6,8 +6,6 @@ using Microsoft.EntityFrameworkCore.Migrations;
 namespace ValbeLia.Migrations.SqlServer.Migrations
 {
     /// <inheritdoc />
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261126175547_AddSchedulerEventCorePublicIp")]
     public partial class AddSchedulerEventCorePublicIp : Migration
     {
         /// <inheritdoc />

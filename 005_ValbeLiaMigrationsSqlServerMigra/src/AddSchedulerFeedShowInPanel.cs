@@ -9,8 +9,6 @@ namespace ValbeLia.Migrations.SqlServer.Migrations
     /// <summary>
     /// Fügt der Tabelle <c>SchedulerEventPartyLine</c> die Spalte <c>ShowInPanel</c> (bit, Default false) hinzu.
     /// </summary>
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261119223650_AddSchedulerFeedShowInPanel")]
     public partial class AddSchedulerFeedShowInPanel : Migration
     {
         protected override void Up(MigrationBuilder migrationBuilder)

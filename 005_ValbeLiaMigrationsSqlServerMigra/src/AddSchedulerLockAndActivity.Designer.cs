@@ -4,8 +4,6 @@ using Microsoft.EntityFrameworkCore.Migrations;
 
 namespace ValbeLia.Migrations.SqlServer.Migrations
 {
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261123225848_AddSchedulerLockAndActivity")]
     public partial class AddSchedulerLockAndActivity : Migration
     {
         protected override void Up(MigrationBuilder migrationBuilder)
@@ -14,9 +12,7 @@ namespace ValbeLia.Migrations.SqlServer.Migrations
                 name: "IX_SchedulerEventChange_SchedulerEventModelId",
                 table: "SchedulerEventChange");
 
-            migrationBuilder.DropColumn(
-                name: "CanInviteOthers",
-                table: "SchedulerEventParticipant");
+            // SchedulerEventParticipant keeps CanInviteOthers, which the model still has.
 
             migrationBuilder.AddColumn<long>(
                 name: "AdministratorChangeDeliveredAtUtcMs",
@@ -129,13 +125,6 @@ namespace ValbeLia.Migrations.SqlServer.Migrations
             migrationBuilder.DropColumn(
                 name: "IsLocked",
                 table: "SchedulerEvent");
-
-            migrationBuilder.AddColumn<bool>(
-                name: "CanInviteOthers",
-                table: "SchedulerEventParticipant",
-                type: "bit",
-                nullable: false,
-                defaultValue: false);
 
             migrationBuilder.CreateIndex(
                 name: "IX_SchedulerEventChange_SchedulerEventModelId",

@@ -6,8 +6,6 @@ using Microsoft.EntityFrameworkCore.Migrations;
 
 namespace ValbeLia.Migrations.SqlServer.Migrations
 {
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261120205011_AddSchedulerResourcePairing")]
     public partial class AddSchedulerResourcePairing : Migration
     {
         /// <inheritdoc />

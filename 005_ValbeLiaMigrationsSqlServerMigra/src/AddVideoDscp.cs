@@ -4,8 +4,6 @@ using ValbeLia.Data;
 
 namespace ValbeLia.Migrations.SqlServer.Migrations
 {
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261130014236_AddVideoDscp")]
     public partial class AddVideoDscp : Migration
     {
         protected override void Up(MigrationBuilder migrationBuilder)

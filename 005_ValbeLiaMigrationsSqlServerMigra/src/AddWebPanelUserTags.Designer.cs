@@ -6,8 +6,6 @@ using Microsoft.EntityFrameworkCore.Migrations;
 
 namespace ValbeLia.Migrations.SqlServer.Migrations
 {
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261120164917_AddWebPanelUserTags")]
     public partial class AddWebPanelUserTags : Migration
     {
         /// <inheritdoc />

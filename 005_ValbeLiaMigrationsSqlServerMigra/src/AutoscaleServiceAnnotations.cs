@@ -3,7 +3,6 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Migrations;
 using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
-using ValbeLia.Data.DataContexts;
 
 #nullable disable
 
@@ -13,5 +12,34 @@ namespace ValbeLia.Migrations.SqlServer.Migrations
     [Migration("20261206220340_AutoscaleServiceAnnotations")]
     public partial class AutoscaleServiceAnnotations : Migration
     {
+        /// <inheritdoc />
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            migrationBuilder.AddColumn<string>(
+                name: "ServiceAnnotations",
+                table: "AutoscalePolicy",
+                type: "nvarchar(4000)",
+                maxLength: 4000,
+                nullable: true);
+
+            migrationBuilder.AddColumn<string>(
+                name: "LoadBalancerClass",
+                table: "AutoscalePolicy",
+                type: "nvarchar(253)",
+                maxLength: 253,
+                nullable: true);
+        }
+
+        // The same steps as the SQLite migration of this name.
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            migrationBuilder.DropColumn(
+                name: "LoadBalancerClass",
+                table: "AutoscalePolicy");
+
+            migrationBuilder.DropColumn(
+                name: "ServiceAnnotations",
+                table: "AutoscalePolicy");
+        }
     }
 }

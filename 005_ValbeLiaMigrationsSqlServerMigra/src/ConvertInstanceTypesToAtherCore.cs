@@ -6,8 +6,6 @@ using ValbeLia.Data;
 
 namespace ValbeLia.Migrations.SqlServer.Migrations
 {
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261117120059_ConvertInstanceTypesToAtherCore")]
     public partial class ConvertInstanceTypesToAtherCore : Migration
     {
         /// <summary>

@@ -2,15 +2,6 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Migrations;
-using ValbeLia.Data.Ampm.Models;
-using ValbeLia.Data.Aries.Logging;
-using ValbeLia.Data.Ather.Models.ApiModels;
-using ValbeLia.Data.Gemini;
-using ValbeLia.Domains.Ampm.Tables;
-using ValbeLia.Domains.Aries.Tables;
-using ValbeLia.Domains.Ather;
-using ValbeLia.Domains.Ather.Tables;
-using ValbeLia.Domains.Intramesh.Tables;
 using ValbeLia.MigrationSql;
 using System;
 
@@ -19,7 +10,7 @@ namespace ValbeLia.Migrations.SqlServer.Migrations
     /// <inheritdoc />
     [DbContext(typeof(AppDbContext))]
     [Migration("20261203041128_GlobalPartyLines")]
-    public class GlobalPartyLines : Migration
+    public partial class GlobalPartyLines : Migration
     {
         /// <inheritdoc />
         protected override void Up(MigrationBuilder migrationBuilder)

@@ -7,13 +7,12 @@ using ValbeLia.Data;
 namespace ValbeLia.Migrations.SqlServer.Migrations
 {
     /// <inheritdoc />
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261115165712_IntrameshClusters")]
     public partial class IntrameshClusters : Migration
     {
         /// <inheritdoc />
         protected override void Up(MigrationBuilder migrationBuilder)
         {
+            // The cluster's label column is Name, as the model and the other providers have it.
             migrationBuilder.CreateTable(
                 name: "IntrameshCluster",
                 columns: table => new
@@ -21,7 +20,7 @@ namespace ValbeLia.Migrations.SqlServer.Migrations
                     Id = table.Column<long>(type: "bigint", nullable: false)
                         .Annotation("SqlServer:Identity", "1, 1"),
                     AudioNetworkConfigurationModelId = table.Column<long>(type: "bigint", nullable: false),
-                    Code = table.Column<string>(type: "nvarchar(200)", maxLength: 200, nullable: false)
+                    Name = table.Column<string>(type: "nvarchar(200)", maxLength: 200, nullable: false)
                 },
                 constraints: table =>
                 {

@@ -16,5 +16,44 @@ namespace ValbeLia.Migrations.SqlServer.Migrations
         public LicensePools()
         {
         }
+
+        /// <inheritdoc />
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            migrationBuilder.CreateTable(
+                name: "LicensePool",
+                columns: table => new
+                {
+                    Id = table.Column<long>(type: "bigint", nullable: false)
+                        .Annotation("SqlServer:Identity", "1, 1"),
+                    IntrameshClusterModelId = table.Column<long>(type: "bigint", nullable: false),
+                    QUANTITIES = table.Column<string>(type: "nvarchar(1000)", maxLength: 1000, nullable: true),
+                    HEADROOM = table.Column<string>(type: "nvarchar(1000)", maxLength: 1000, nullable: true),
+                    UpdatedAt = table.Column<DateTimeOffset>(type: "datetimeoffset", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_LicensePool", x => x.Id);
+                    table.ForeignKey(
+                        name: "FK_LicensePool_IntrameshCluster_IntrameshClusterModelId",
+                        column: x => x.IntrameshClusterModelId,
+                        principalTable: "IntrameshCluster",
+                        principalColumn: "Id",
+                        onDelete: ReferentialAction.Cascade);
+                });
+
+            migrationBuilder.CreateIndex(
+                name: "IX_LicensePool_IntrameshClusterModelId",
+                table: "LicensePool",
+                column: "IntrameshClusterModelId",
+                unique: true);
+        }
+
+        // No provider holds this migration's steps; the pool table is the one its name gives.
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            migrationBuilder.DropTable(
+                name: "LicensePool");
+        }
     }
 }

@@ -67,33 +67,34 @@ namespace ValbeLia.Migrations.SqlServer.Migrations
                 nullable: true);
 
             // The old table and columns are created before the scripts run so the scripts have
-            // somewhere to write.
+            // somewhere to write. WebPanelUser has the columns that PanelUsersToAdminSql.Down writes.
             migrationBuilder.CreateTable(
                 name: "WebPanelUser",
                 columns: table => new
                 {
                     Id = table.Column<long>(type: "bigint", nullable: false)
                         .Annotation("SqlServer:Identity", "1, 1"),
-                    IsActive = table.Column<bool>(type: "bit", nullable: false),
-                    AtherInstanceAudioNetworkConfigurationModelId = table.Column<long>(type: "bigint", nullable: true),
                     AudioNetworkConfigurationModelId = table.Column<long>(type: "bigint", nullable: false),
-                    RandomIndex = table.Column<int>(type: "int", nullable: false),
-                    CreatedUnixMs = table.Column<long>(type: "bigint", nullable: false),
-                    UserId = table.Column<string>(type: "nvarchar(128)", maxLength: 128, nullable: false),
-                    Email = table.Column<string>(type: "nvarchar(2000)", maxLength: 2000, nullable: true),
-                    CountryCode = table.Column<string>(type: "nvarchar(64)", maxLength: 64, nullable: false)
+                    AtherInstanceAudioNetworkConfigurationModelId = table.Column<long>(type: "bigint", nullable: true),
+                    UserId = table.Column<string>(type: "nvarchar(64)", maxLength: 64, nullable: false),
+                    DisplayName = table.Column<string>(type: "nvarchar(128)", maxLength: 128, nullable: false),
+                    CreatedAt = table.Column<long>(type: "bigint", nullable: false),
+                    AllowEmptyPassword = table.Column<bool>(type: "bit", nullable: false),
+                    AuthSource = table.Column<int>(type: "int", nullable: false),
+                    Tags = table.Column<string>(type: "nvarchar(2000)", maxLength: 2000, nullable: true)
                 },
                 constraints: table =>
                 {
                     table.PrimaryKey("PK_WebPanelUser", x => x.Id);
-                    // Deleting an Ather instance configuration removes its panel users. An
-                    // AudioNetworkConfiguration that still has panel users cannot be deleted.
+                    // No cascade from the instance configuration: SQL Server refuses a second
+                    // cascading path to the role and core-state rows. An AudioNetworkConfiguration
+                    // that still has panel users cannot be deleted.
                     table.ForeignKey(
                         name: "FK_WebPanelUser_AtherInstanceAudioNetworkConfiguration_AtherInstanceAudioNetworkConfigurationModelId",
                         column: x => x.AtherInstanceAudioNetworkConfigurationModelId,
                         principalTable: "AtherInstanceAudioNetworkConfiguration",
                         principalColumn: "Id",
-                        onDelete: ReferentialAction.Cascade);
+                        onDelete: ReferentialAction.NoAction);
                     table.ForeignKey(
                         name: "FK_WebPanelUser_AudioNetworkConfiguration_AudioNetworkConfigurationModelId",
                         column: x => x.AudioNetworkConfigurationModelId,

@@ -7,8 +7,6 @@ using Microsoft.EntityFrameworkCore.Migrations;
 namespace ValbeLia.Migrations.SqlServer.Migrations
 {
     /// <inheritdoc />
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261128172626_MovePanelUsersToAdmin")]
     public partial class MovePanelUsersToAdmin : Migration
     {
         /// <inheritdoc />
@@ -70,8 +68,8 @@ namespace ValbeLia.Migrations.SqlServer.Migrations
                         .Annotation("SqlServer:Identity", "1, 1"),
                     AtherInstanceModelId = table.Column<long>(type: "bigint", nullable: false),
                     CoreId = table.Column<string>(type: "nvarchar(128)", maxLength: 128, nullable: false),
-                    PublicKeyPem = table.Column<string>(type: "nvarchar(500)", maxLength: 500, nullable: false),
-                    RegisteredUnixMs = table.Column<long>(type: "bigint", nullable: false)
+                    Secret = table.Column<string>(type: "nvarchar(500)", maxLength: 500, nullable: false),
+                    CreatedUnixMs = table.Column<long>(type: "bigint", nullable: false)
                 },
                 constraints: table =>
                 {
@@ -84,22 +82,24 @@ namespace ValbeLia.Migrations.SqlServer.Migrations
                         onDelete: ReferentialAction.Cascade);
                 });
 
+            // PanelUser and PanelAuthCoreSecret take the columns that PanelUsersToAdminSql fills and
+            // the model reads.
             migrationBuilder.CreateTable(
                 name: "PanelUser",
                 columns: table => new
                 {
                     Id = table.Column<Guid>(type: "uniqueidentifier", nullable: false),
                     Username = table.Column<string>(type: "nvarchar(64)", maxLength: 64, nullable: false),
-                    PasswordHash = table.Column<string>(type: "nvarchar(128)", maxLength: 128, nullable: false),
-                    TotpSecret = table.Column<string>(type: "nvarchar(4000)", maxLength: 4000, nullable: true),
-                    FailedLoginAttempts = table.Column<int>(type: "int", nullable: false),
-                    TotpEnabled = table.Column<bool>(type: "bit", nullable: false),
-                    RecoveryEmail = table.Column<string>(type: "nvarchar(255)", maxLength: 255, nullable: true),
-                    PasswordResetExpiryUnixMs = table.Column<long>(type: "bigint", nullable: true),
-                    PasswordResetToken = table.Column<string>(type: "nvarchar(500)", maxLength: 500, nullable: true),
-                    PasswordResetRequested = table.Column<bool>(type: "bit", nullable: false),
-                    CreatedUnixMs = table.Column<long>(type: "bigint", nullable: false),
-                    LastLoginUnixMs = table.Column<long>(type: "bigint", nullable: true)
+                    DisplayName = table.Column<string>(type: "nvarchar(128)", maxLength: 128, nullable: false),
+                    Tags = table.Column<string>(type: "nvarchar(4000)", maxLength: 4000, nullable: true),
+                    AuthSource = table.Column<int>(type: "int", nullable: false),
+                    AllowEmptyPassword = table.Column<bool>(type: "bit", nullable: false),
+                    PasswordHash = table.Column<string>(type: "nvarchar(255)", maxLength: 255, nullable: true),
+                    PasswordChangedAt = table.Column<long>(type: "bigint", nullable: true),
+                    ResetCode = table.Column<string>(type: "nvarchar(500)", maxLength: 500, nullable: true),
+                    NeedsSetup = table.Column<bool>(type: "bit", nullable: false),
+                    CreatedAt = table.Column<long>(type: "bigint", nullable: false),
+                    LastLoginAt = table.Column<long>(type: "bigint", nullable: true)
                 },
                 constraints: table =>
                 {

@@ -3,8 +3,6 @@ using Microsoft.EntityFrameworkCore.Migrations;
 
 namespace ValbeLia.Migrations.SqlServer.Migrations
 {
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261203072326_PanelUserScope")]
     public partial class PanelUserScope : Migration
     {
         protected override void Up(MigrationBuilder migrationBuilder)

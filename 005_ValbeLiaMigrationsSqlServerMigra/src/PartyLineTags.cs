@@ -8,8 +8,6 @@ using ValbeLia.MigrationSql;
 namespace ValbeLia.Migrations.SqlServer.Migrations
 {
     /// <inheritdoc />
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261129175554_PartyLineTags")]
     public partial class PartyLineTags : Migration
     {
         /// <inheritdoc />
@@ -33,8 +31,8 @@ namespace ValbeLia.Migrations.SqlServer.Migrations
                 {
                     Id = table.Column<long>(type: "bigint", nullable: false)
                         .Annotation("SqlServer:Identity", "1, 1"),
-                    Category = table.Column<long>(type: "bigint", nullable: false),
-                    PartyLineModelId = table.Column<string>(type: "nvarchar(200)", maxLength: 200, nullable: false)
+                    PartyLineModelId = table.Column<long>(type: "bigint", nullable: false),
+                    Category = table.Column<string>(type: "nvarchar(200)", maxLength: 200, nullable: false)
                 },
                 constraints: table =>
                 {

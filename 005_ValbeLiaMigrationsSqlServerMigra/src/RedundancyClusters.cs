@@ -7,27 +7,26 @@ using ValbeLia.Data;
 namespace ValbeLia.Migrations.SqlServer.Migrations
 {
     /// <inheritdoc />
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261115171006_RedundancyClusters")]
     public partial class RedundancyClusters : Migration
     {
         /// <inheritdoc />
         protected override void Up(MigrationBuilder migrationBuilder)
         {
-            // The database assigns Id starting at 1. Only LeaderKey may be null.
+            // The database assigns Id starting at 1. Only VirtualIp may be null. The columns are
+            // the model's (active, standby and witness instances), as in the other providers.
             migrationBuilder.CreateTable(
                 name: "RedundancyCluster",
                 columns: table => new
                 {
                     Id = table.Column<long>(type: "bigint", nullable: false)
                         .Annotation("SqlServer:Identity", "1, 1"),
-                    UD = table.Column<long>(type: "bigint", nullable: false),
-                    LeadingUserUD = table.Column<string>(type: "nvarchar(200)", maxLength: 200, nullable: false),
-                    Generation = table.Column<long>(type: "bigint", nullable: false),
-                    UpdatedAt = table.Column<long>(type: "bigint", nullable: false),
                     AudioNetworkConfigurationModelId = table.Column<long>(type: "bigint", nullable: false),
-                    LeaderKey = table.Column<string>(type: "nvarchar(64)", maxLength: 64, nullable: true),
-                    Srv = table.Column<int>(type: "int", nullable: false)
+                    Name = table.Column<string>(type: "nvarchar(200)", maxLength: 200, nullable: false),
+                    ActiveInstanceId = table.Column<long>(type: "bigint", nullable: false),
+                    StandbyInstanceId = table.Column<long>(type: "bigint", nullable: false),
+                    WitnessInstanceId = table.Column<long>(type: "bigint", nullable: false),
+                    VirtualIp = table.Column<string>(type: "nvarchar(64)", maxLength: 64, nullable: true),
+                    HoldMs = table.Column<int>(type: "int", nullable: false)
                 },
                 constraints: table =>
                 {

@@ -7,8 +7,6 @@ using Microsoft.EntityFrameworkCore;
 
 namespace ValbeLia.Migrations.SqlServer.Migrations
 {
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261203112055_RemoteMicKill")]
     public partial class RemoteMicKill : Migration
     {
         /// <inheritdoc />

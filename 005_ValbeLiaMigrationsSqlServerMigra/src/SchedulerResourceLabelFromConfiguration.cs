@@ -6,8 +6,6 @@ using ValbeLia.Data;
 namespace ValbeLia.Migrations.SqlServer.Migrations
 {
     /// <inheritdoc />
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261119024737_SchedulerResourceLabelFromConfiguration")]
     public partial class SchedulerResourceLabelFromConfiguration : Migration
     {
         /// <summary>

@@ -7,7 +7,7 @@ namespace ValbeLia.Migrations.SqlServer.Migrations
 {
     [DbContext(typeof(AppDbContext))]
     [Migration("20261105180428_TrackAppliedConfiguration")]
-    public class TrackAppliedConfiguration : Migration
+    public partial class TrackAppliedConfiguration : Migration
     {
         /// <summary>
         /// Both columns are added as nullable, so rows that already exist need no default and no
