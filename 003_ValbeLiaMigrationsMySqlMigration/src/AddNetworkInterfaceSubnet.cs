@@ -11,9 +11,9 @@ using System.Text.Json;
 
 namespace ValbeLia.Migrations.MySql.Migrations
 {
+    /// <inheritdoc />
     [DbContext(typeof(AppDbContext))]
     [Migration("20261128081422_AddNetworkInterfaceSubnet")]
-    /// <inheritdoc />
     public partial class AddNetworkInterfaceSubnet : Migration
     {
         /// <summary>

@@ -5,9 +5,9 @@ using Microsoft.EntityFrameworkCore.Infrastructure;
 
 namespace ValbeLia.Migrations.MySql.Migrations;
 
+/// <inheritdoc />
 [DbContext(typeof(AppDbContext))]
 [Migration("20261207183835_AddSchedulerVersionApproval")]
-/// <inheritdoc />
 public partial class AddSchedulerVersionApproval : Migration
 {
     /// <inheritdoc />

@@ -5,9 +5,9 @@ using Microsoft.EntityFrameworkCore.Infrastructure;
 
 namespace ValbeLia.Migrations.MySql.Migrations
 {
+    /// <inheritdoc />
     [DbContext(typeof(AppDbContext))]
     [Migration("20261112165630_AddTranscribers")]
-    /// <inheritdoc />
     public partial class AddTranscribers : Migration
     {
     }

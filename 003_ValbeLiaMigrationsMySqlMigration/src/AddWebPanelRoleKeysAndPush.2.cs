@@ -5,9 +5,9 @@ using Microsoft.EntityFrameworkCore.Infrastructure;
 
 namespace ValbeLia.Migrations.MySql.Migrations
 {
+    /// <inheritdoc />
     [DbContext(typeof(AppDbContext))]
     [Migration("20261119081225_AddWebPanelRoleKeysAndPush")]
-    /// <inheritdoc />
     public partial class AddWebPanelRoleKeysAndPush : Migration
     {
     }
