@@ -509,7 +509,8 @@ namespace ValbeLia.Migrations.MySql.Migrations
 
         protected override void Down(MigrationBuilder migrationBuilder)
         {
-            // The old identity tables come back empty, and IdentitySql.Down refills them from the new ones.
+            // The old identity tables come back empty, and IdentitySql.Down refills them from the
+            // new ones.
             migrationBuilder.CreateTable(
                 name: "ActiveDirectoryGroup",
                 columns: table => new

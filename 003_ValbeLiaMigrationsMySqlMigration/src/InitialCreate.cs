@@ -1841,9 +1841,10 @@ namespace ValbeLia.Migrations.MySql.Migrations
                 columns: new[] { "AtherInstanceAudioNetworkConfigurationModelId", "SessionId" },
                 unique: true);
 
-            // The local admin account, admin with password admin, that onboarding and the first sign-in
-            // expect. The password is stored as an ASP.NET PasswordHasher hash; AdminIdentityAndDirectories
-            // moves the account into AdminUser and the Administrators group.
+            // The local admin account, admin with password admin, that onboarding and the first
+            // sign-in expect. The password is stored as an ASP.NET PasswordHasher hash;
+            // AdminIdentityAndDirectories moves the account into AdminUser and the Administrators
+            // group.
             migrationBuilder.InsertData(
                 table: "LocalUserGroup",
                 columns: new[] { "GroupId", "GroupName" },

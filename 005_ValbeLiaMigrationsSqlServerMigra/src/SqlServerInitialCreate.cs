@@ -11,8 +11,8 @@ namespace ValbeLia.Migrations.SqlServer.Migrations
     public partial class SqlServerInitialCreate : Migration
     {
         /// <summary>
-        /// Creates the tables that the later migrations start from: everything that no later migration
-        /// creates, in the state the next one expects.
+        /// Creates the tables that the later migrations start from: everything that no later
+        /// migration creates, in the state the next one expects.
         /// </summary>
         protected override void Up(MigrationBuilder migrationBuilder)
         {
@@ -1457,9 +1457,10 @@ namespace ValbeLia.Migrations.SqlServer.Migrations
                 columns: new[] { "WebPanelUserId", "WebPanelRoleId" },
                 unique: true);
 
-            // The local admin account, admin with password admin, that onboarding and the first sign-in
-            // expect. The password is stored as an ASP.NET PasswordHasher hash; AdminIdentityAndDirectories
-            // moves the account into AdminUser and the Administrators group.
+            // The local admin account, admin with password admin, that onboarding and the first
+            // sign-in expect. The password is stored as an ASP.NET PasswordHasher hash;
+            // AdminIdentityAndDirectories moves the account into AdminUser and the Administrators
+            // group.
             migrationBuilder.InsertData(
                 table: "LocalUserGroup",
                 columns: new[] { "GroupId", "GroupName" },

@@ -11,10 +11,10 @@ namespace ValbeLia.Tests;
 
 public class MySqlMigrationTests
 {
-    // The MariaDB server that the test command starts on loopback; VALBELIA_TEST_MYSQL points
-    // elsewhere. The test makes and drops its own database there.
-    private static string Server =>
-        Environment.GetEnvironmentVariable("VALBELIA_TEST_MYSQL") ?? "Server=127.0.0.1;Port=3307;User=valbelia;Password=valbelia";
+    // VALBELIA_TEST_MYSQL, which the test command sets, names the MariaDB server that it started on
+    // loopback. The test makes and drops its own database there.
+    private static string Server => Environment.GetEnvironmentVariable("VALBELIA_TEST_MYSQL")
+        ?? "Server=127.0.0.1;Port=3307;User=valbelia;Password=valbelia";
 
     // An empty database is migrated with the MySQL migrations as the program configures them
     // (Pomelo, Database:MySql:ServerVersion, the MySQL migrations assembly). Afterwards nothing is
@@ -24,7 +24,8 @@ public class MySqlMigrationTests
     {
         var settings = new ConfigurationBuilder().AddEnvironmentVariables().Build()
             .GetSection(DatabaseOptions.SectionName).Get<DatabaseOptions>() ?? new DatabaseOptions();
-        var connectionString = new MySqlConnectionStringBuilder(Server) { Database = "valbelia_migration_test" }.ConnectionString;
+        var connectionString =
+            new MySqlConnectionStringBuilder(Server) { Database = "valbelia_migration_test" }.ConnectionString;
         var options = new DbContextOptionsBuilder<AppDbContext>()
             .UseMySql(connectionString, ServerVersion.Parse(settings.MySql.ServerVersion),
                 b => b.MigrationsAssembly("ValbeLia.Migrations.MySql"))
@@ -37,10 +38,11 @@ public class MySqlMigrationTests
 
             Assert.Empty(context.Database.GetPendingMigrations());
             Assert.False(context.Database.HasPendingModelChanges());
+            var readOne = typeof(MySqlMigrationTests).GetMethod(nameof(ReadOne),
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!;
             foreach (var entityType in context.Model.GetEntityTypes().Where(e => e.GetTableName() != null && !e.IsOwned()))
             {
-                typeof(MySqlMigrationTests).GetMethod(nameof(ReadOne), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!
-                    .MakeGenericMethod(entityType.ClrType).Invoke(null, [context, entityType]);
+                readOne.MakeGenericMethod(entityType.ClrType).Invoke(null, [context, entityType]);
             }
 
             var admin = context.AdminUser.Single(u => u.Kind == AdminUserKind.Local && u.UserName == "admin");
