@@ -2,7 +2,6 @@
 
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Migrations;
-using ValbeLia.Services;
 
 namespace ValbeLia.Migrations
 {

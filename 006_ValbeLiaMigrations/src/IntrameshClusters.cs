@@ -20,7 +20,7 @@ namespace ValbeLia.Migrations
                     Id = table.Column<long>(type: "INTEGER", nullable: false)
                         .Annotation("Sqlite:Autoincrement", true),
                     AudioNetworkConfigurationModelId = table.Column<long>(type: "INTEGER", nullable: false),
-                    BrokerId = table.Column<string>(type: "TEXT", maxLength: 200, nullable: false)
+                    Name = table.Column<string>(type: "TEXT", maxLength: 200, nullable: false)
                 },
                 constraints: table =>
                 {

@@ -5,7 +5,7 @@
 namespace ValbeLia.Migrations
 {
     /// <inheritdoc />
-    [global::Microsoft.EntityFrameworkCore.Infrastructure.DbContextAttribute(typeof(ValbeLia.Data.AppDbContext))]
+    [global::Microsoft.EntityFrameworkCore.Infrastructure.DbContextAttribute(typeof(AppDbContext))]
     [global::Microsoft.EntityFrameworkCore.Migrations.MigrationAttribute("20261115072934_LicensingProfiles")]
     public partial class LicensingProfiles : global::Microsoft.EntityFrameworkCore.Migrations.Migration
     {
@@ -27,11 +27,11 @@ namespace ValbeLia.Migrations
                     Id = table.Column<long>(type: "INTEGER", nullable: false)
                         .Annotation("Sqlite:Autoincrement", true),
                     Name = table.Column<string>(type: "TEXT", maxLength: 200, nullable: false),
-                    DateAdded = table.Column<bool>(type: "INTEGER", nullable: false),
-                    DateUpdated = table.Column<long>(type: "INTEGER", nullable: true),
-                    StartTimeUtc = table.Column<System.DateTimeOffset>(type: "TEXT", nullable: true),
-                    EndTimeUtc = table.Column<System.DateTimeOffset>(type: "TEXT", nullable: false),
-                    Duration = table.Column<System.DateTimeOffset>(type: "TEXT", nullable: false)
+                    IsActive = table.Column<bool>(type: "INTEGER", nullable: false),
+                    ActiveConfigurationId = table.Column<long>(type: "INTEGER", nullable: true),
+                    ActivatedAt = table.Column<System.DateTimeOffset>(type: "TEXT", nullable: true),
+                    CreatedAt = table.Column<System.DateTimeOffset>(type: "TEXT", nullable: false),
+                    UpdatedAt = table.Column<System.DateTimeOffset>(type: "TEXT", nullable: false)
                 },
                 constraints: table =>
                 {
@@ -46,7 +46,7 @@ namespace ValbeLia.Migrations
                         .Annotation("Sqlite:Autoincrement", true),
                     LicenseProfileModelId = table.Column<long>(type: "INTEGER", nullable: false),
                     AtherInstanceModelId = table.Column<long>(type: "INTEGER", nullable: false),
-                    Notes = table.Column<string>(type: "TEXT", maxLength: 1000, nullable: true)
+                    QUANTITIES = table.Column<string>(type: "TEXT", maxLength: 1000, nullable: true)
                 },
                 constraints: table =>
                 {

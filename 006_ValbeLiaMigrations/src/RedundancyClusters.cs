@@ -12,21 +12,21 @@ public partial class RedundancyClusters : Microsoft.EntityFrameworkCore.Migratio
 {
     protected override void Up(MigrationBuilder migrationBuilder)
     {
-        // The three group and device reference ids are required but carry no foreign key here, so
-        // the database does not check what they point to.
+        // The active, standby and witness instance ids are required but carry no foreign key
+        // here, so the database does not check what they point to.
         migrationBuilder.CreateTable(
             name: "RedundancyCluster",
             columns: table => new
             {
                 Id = table.Column<long>(type: "INTEGER", nullable: false)
                     .Annotation("Sqlite:Autoincrement", true),
-                Index = table.Column<long>(type: "INTEGER", nullable: false),
+                AudioNetworkConfigurationModelId = table.Column<long>(type: "INTEGER", nullable: false),
                 Name = table.Column<string>(type: "TEXT", maxLength: 200, nullable: false),
-                PrimaryGroupReferenceId = table.Column<long>(type: "INTEGER", nullable: false),
-                SecondaryGroupReferenceId = table.Column<long>(type: "INTEGER", nullable: false),
-                OutputDeviceReferenceId = table.Column<long>(type: "INTEGER", nullable: false),
-                SwitchType = table.Column<string>(type: "TEXT", maxLength: 64, nullable: true),
-                AudioNetworkConfigurationModelId = table.Column<int>(type: "INTEGER", nullable: false)
+                ActiveInstanceId = table.Column<long>(type: "INTEGER", nullable: false),
+                StandbyInstanceId = table.Column<long>(type: "INTEGER", nullable: false),
+                WitnessInstanceId = table.Column<long>(type: "INTEGER", nullable: false),
+                VirtualIp = table.Column<string>(type: "TEXT", maxLength: 64, nullable: true),
+                HoldMs = table.Column<int>(type: "INTEGER", nullable: false)
             },
             constraints: table =>
             {

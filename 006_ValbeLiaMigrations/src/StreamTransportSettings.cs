@@ -10,7 +10,7 @@ namespace ValbeLia.Migrations
     /// <inheritdoc />
     [DbContext(typeof(AppDbContext))]
     [Migration("20261115230054_StreamTransportSettings")]
-    public class StreamTransportSettings : Migration
+    public partial class StreamTransportSettings : Migration
     {
         /// <inheritdoc />
         protected override void Up(MigrationBuilder migrationBuilder)
