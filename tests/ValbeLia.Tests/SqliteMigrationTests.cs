@@ -1,7 +1,8 @@
 using System.Collections;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.EntityFrameworkCore;
-using ValbeLia.DesignTime;
+using Microsoft.Extensions.Logging.Abstractions;
+using ValbeLia.Configuration;
 using ValbeLia.Models;
 
 namespace ValbeLia.Tests;
@@ -15,11 +16,12 @@ public class SqliteMigrationTests
     public void FreshSqliteDatabaseMigratesToTheModel()
     {
         var file = Path.Combine(Path.GetTempPath(), $"sqlite-migration-{Guid.NewGuid():N}.db");
-        Environment.SetEnvironmentVariable("DATABASE_PROVIDER", null);
-        Environment.SetEnvironmentVariable("DOTNET_CONNECTION_STRING", $"Data Source={file};Pooling=False");
+        var options = new DbContextOptionsBuilder<AppDbContext>()
+            .UseSqlite($"Data Source={file};Pooling=False", b => b.MigrationsAssembly(DatabaseMigrationAssemblies.Sqlite))
+            .Options;
         try
         {
-            using var context = new AppDbContextFactory().CreateDbContext([]);
+            using var context = new AppDbContext(options, NullLogger<AppDbContext>.Instance);
             context.Database.Migrate();
 
             Assert.Empty(context.Database.GetPendingMigrations());
