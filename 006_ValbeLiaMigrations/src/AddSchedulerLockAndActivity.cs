@@ -19,11 +19,7 @@ namespace ValbeLia.Migrations
                 name: "IX_SchedulerEventChange_SchedulerEventModelId",
                 table: "SchedulerEventChange");
 
-            // Stored values are lost here; Down re-adds the column with false for every row rather
-            // than the earlier values.
-            migrationBuilder.DropColumn(
-                name: "CanInviteOthers",
-                table: "SchedulerEventParticipant");
+            // SchedulerEventParticipant keeps CanInviteOthers, which the model still has.
 
             // Existing participants all get 0, so they share one invite order until rewritten.
             migrationBuilder.AddColumn<int>(
@@ -139,15 +135,6 @@ namespace ValbeLia.Migrations
             migrationBuilder.DropColumn(
                 name: "InviteOrder",
                 table: "SchedulerEventParticipant");
-
-            // Non-nullable with default false, so every existing participant loses any invite
-            // permission it held.
-            migrationBuilder.AddColumn<bool>(
-                name: "CanInviteOthers",
-                table: "SchedulerEventParticipant",
-                type: "INTEGER",
-                nullable: false,
-                defaultValue: false);
 
             // Restores the single-column index that Up dropped.
             migrationBuilder.CreateIndex(

@@ -118,13 +118,6 @@ namespace ValbeLia.Migrations
                 oldMaxLength: 4000,
                 oldNullable: true);
 
-            migrationBuilder.AddColumn<bool>(
-                name: "CanInviteOthers",
-                table: "SchedulerEventParticipant",
-                type: "INTEGER",
-                nullable: false,
-                defaultValue: false);
-
             migrationBuilder.AddColumn<DateTimeOffset>(
                 name: "CreatedAt",
                 table: "PartyLine",
@@ -458,10 +451,6 @@ namespace ValbeLia.Migrations
             migrationBuilder.DropIndex(
                 name: "IX_AtherInstance_GrpcUri",
                 table: "AtherInstance");
-
-            migrationBuilder.DropColumn(
-                name: "CanInviteOthers",
-                table: "SchedulerEventParticipant");
 
             migrationBuilder.DropColumn(
                 name: "CreatedAt",
