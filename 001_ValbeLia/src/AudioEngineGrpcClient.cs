@@ -2,7 +2,6 @@ using Google.Protobuf;
 using Grpc.Core;
 using Grpc.Net.Client;
 using ValbeLia.Protos;
-using ValbeLia.Services;
 using ValbeLia.Services.Scheduler;
 using ValbeLia.WebServer.Models;
 using ValbeLia.WebServer.Services;
@@ -10,6 +9,9 @@ using ValbeLia.WebServer.DataTransferObjects;
 
 namespace ValbeLia
 {
+    // Inside the namespace, so the service wrappers win over the generated services of the same name.
+    using ValbeLia.Services;
+
     /// <summary>
     /// gRPC client for calling remote AudioEngine services
     /// </summary>
@@ -825,7 +827,7 @@ namespace ValbeLia
                                     var evt = response.Event;
                                     var broadcast = new AutomationEventWebSocketDto
                                     {
-                                        QuameniaInstanceId = _quameniaInstanceId,
+                                        AtherInstanceId = _quameniaInstanceId,
                                         RuleId = evt.RuleId,
                                         RuleName = evt.RuleName ?? string.Empty,
                                         Timestamp = evt.Timestamp,
@@ -905,7 +907,7 @@ namespace ValbeLia
                                 var response = call.ResponseStream.Current;
                                 var broadcast = new SdpRecordWebSocketDto
                                 {
-                                    QuameniaInstanceId = _quameniaInstanceId,
+                                    AtherInstanceId = _quameniaInstanceId,
                                     SdpRecordBase64 = Convert.ToBase64String(response.SdpRecord.ToByteArray())
                                 };
                                 await _websockets.BroadcastMessage(WebSocketChannel.SdpRecords, broadcast);
@@ -1023,7 +1025,7 @@ namespace ValbeLia
         /// <summary>
         /// listenDbLevel and coreId default to 0 when they are not given.
         /// </summary>
-        public Task<AudioActionStatus> JoinPartyLine(uint partyLineId, AudioChannel talkChannel, AudioChannel listenChannel, int listenDbLevel = 0, int coreId = 0) => _partyLineService.JoinPartyLine(partyLineId, talkChannel, listenChannel, listenDbLevel, coreId);
+        public Task<AudioActionStatus> JoinPartyLine(uint partyLineId, AudioChannel talkChannel, AudioChannel listenChannel, int listenDbLevel = 0, int coreId = 0) => _partyLineService.JoinPartyLine(partyLineId, talkChannel, listenChannel, listenDbLevel);
         public Task<AudioActionStatus> LeavePartyLine(uint partyLineId, AudioChannel talkChannel, AudioChannel listenChannel) => _partyLineService.LeavePartyLine(partyLineId, talkChannel, listenChannel);
         public Task<SchedulerCoreCallResult> PrepareEvent(ValbeLia.Protos.PrepareEventRequest request, CancellationToken cancellationToken = default)
             => _schedulerService.PrepareEvent(request, cancellationToken);

@@ -207,7 +207,7 @@ public static class Utilities
             case Protos.EntityType.Unknown:
                 return EntityType.Unknown;
             case Protos.EntityType.Partyline:
-                return EntityType.Partyline;
+                return EntityType.PartyLine;
             case Protos.EntityType.System:
                 return EntityType.System;
             case Protos.EntityType.PanelKey:
@@ -215,7 +215,7 @@ public static class Utilities
             case Protos.EntityType.Panel:
                 return EntityType.Panel;
             case Protos.EntityType.Audiochannel:
-                return EntityType.Audiochannel;
+                return EntityType.AudioChannel;
             case Protos.EntityType.InputDevice:
                 return EntityType.InputDevice;
             case Protos.EntityType.OutputDevice:
@@ -227,7 +227,7 @@ public static class Utilities
             case Protos.EntityType.SipChannel:
                 return EntityType.SipChannel;
             case Protos.EntityType.WebrtcChannel:
-                return EntityType.WebrtcChannel;
+                return EntityType.WebRtcChannel;
             case Protos.EntityType.StreamRoutingChannel:
                 return EntityType.StreamRoutingChannel;
             case Protos.EntityType.PacketForwardingChannel:
@@ -255,7 +255,7 @@ public static class Utilities
         {
             case EntityType.Unknown:
                 return Protos.EntityType.Unknown;
-            case EntityType.Partyline:
+            case EntityType.PartyLine:
                 return Protos.EntityType.Partyline;
             case EntityType.System:
                 return Protos.EntityType.System;
@@ -263,7 +263,7 @@ public static class Utilities
                 return Protos.EntityType.PanelKey;
             case EntityType.Panel:
                 return Protos.EntityType.Panel;
-            case EntityType.Audiochannel:
+            case EntityType.AudioChannel:
                 return Protos.EntityType.Audiochannel;
             case EntityType.InputDevice:
                 return Protos.EntityType.InputDevice;
@@ -275,7 +275,7 @@ public static class Utilities
                 return Protos.EntityType.OutboundChannel;
             case EntityType.SipChannel:
                 return Protos.EntityType.SipChannel;
-            case EntityType.WebrtcChannel:
+            case EntityType.WebRtcChannel:
                 return Protos.EntityType.WebrtcChannel;
             case EntityType.StreamRoutingChannel:
                 return Protos.EntityType.StreamRoutingChannel;
@@ -333,7 +333,7 @@ public static class Utilities
             EntityType.AudioFileChannel => true,
             EntityType.ToneChannel => true,
             EntityType.SipChannel => true,
-            EntityType.WebrtcChannel => true,
+            EntityType.WebRtcChannel => true,
             _ => false
         };
     }
@@ -346,7 +346,7 @@ public static class Utilities
     {
         switch (activationType)
         {
-            case ActivationType.Unknown: return Activation.Unknown;
+            case ActivationType.Unassigned: return Activation.Unknown;
             case ActivationType.Talk: return Activation.Talk;
             case ActivationType.Listen: return Activation.Listen;
             default: return Activation.Unknown; ;
@@ -356,10 +356,10 @@ public static class Utilities
     {
         switch (activationType)
         {
-            case Activation.Unknown: return ActivationType.Unknown;
+            case Activation.Unknown: return ActivationType.Unassigned;
             case Activation.Talk: return ActivationType.Talk;
             case Activation.Listen: return ActivationType.Listen;
-            default: return ActivationType.Unknown; ;
+            default: return ActivationType.Unassigned; ;
         }
     }
 
@@ -370,7 +370,7 @@ public static class Utilities
     {
         switch (audioDirection)
         {
-            case AudioDirection.Unknown: return Protos.AudioDirection.Unknown;
+            case AudioDirection.Unassigned: return Protos.AudioDirection.Unknown;
             case AudioDirection.Inbound: return Protos.AudioDirection.Inbound;
             case AudioDirection.Outbound: return Protos.AudioDirection.Outbound;
             default: return Protos.AudioDirection.Unknown; ;
@@ -380,10 +380,10 @@ public static class Utilities
     {
         switch (audioDirection)
         {
-            case Protos.AudioDirection.Unknown: return AudioDirection.Unknown;
+            case Protos.AudioDirection.Unknown: return AudioDirection.Unassigned;
             case Protos.AudioDirection.Inbound: return AudioDirection.Inbound;
             case Protos.AudioDirection.Outbound: return AudioDirection.Outbound;
-            default: return AudioDirection.Unknown; ;
+            default: return AudioDirection.Unassigned; ;
         }
     }
 

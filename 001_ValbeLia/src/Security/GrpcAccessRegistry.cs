@@ -19,13 +19,13 @@ namespace ValbeLia.Security;
 public static class GrpcAccessRegistry
 {
     /// <summary>
-    /// Each Ather Core's enforcement mode. A missing entry reads None — off — the same as a
+    /// Each Ather Core's enforcement mode. A missing entry reads Off, the same as a
     /// Core that was never switched on.
     /// </summary>
     private static readonly ConcurrentDictionary<long, GrpcAuthMode> Modes = new();
 
     /// <summary>
-    /// Sets this instance's mode; a null mode removes the entry, which then reads as None.
+    /// Sets this instance's mode; a null mode removes the entry, which then reads as Off.
     /// </summary>
     public static void SetMode(long instanceId, GrpcAuthMode? mode)
     {
@@ -36,11 +36,11 @@ public static class GrpcAccessRegistry
     }
 
     /// <summary>
-    /// The interceptor's own read path. A Core this registry has no mode for falls to None,
-    /// the same as one that genuinely is None.
+    /// The interceptor's own read path. A Core this registry has no mode for falls to Off,
+    /// the same as one that genuinely is Off.
     /// </summary>
     public static GrpcAuthMode ModeOf(long instanceId) =>
-        Modes.GetValueOrDefault(instanceId, GrpcAuthMode.None);
+        Modes.GetValueOrDefault(instanceId, GrpcAuthMode.Off);
 
     /// <summary>
     /// Volatile and replaced as a whole reference by <see cref="ReloadAsync"/>, so readers
@@ -133,13 +133,13 @@ public static class GrpcAccessRegistry
 
     /// <summary>
     /// The no-DB read path, called by the interceptor on every call. Returns (true, null)
-    /// when there is no caller or this Core's mode is None; otherwise (false, key) with the
+    /// when there is no caller or this Core's mode is Off; otherwise (false, key) with the
     /// caller's best key on this Core, or a null key when the caller has none.
     /// </summary>
     public static (bool, string?) ResolveForCall(long instanceId)
     {
         var caller = GrpcCaller.Current;
-        if (caller is null || ModeOf(instanceId) == GrpcAuthMode.None)
+        if (caller is null || ModeOf(instanceId) == GrpcAuthMode.Off)
             return (true, null);
 
         // (false, null) means enforcement is on and the caller has no grant. This differs from
@@ -149,12 +149,12 @@ public static class GrpcAccessRegistry
 
     /// <summary>
     /// Every distinct key the caller may present to this instance: the best key, the best
-    /// local key and the best inherited key. Empty when there is no caller or the mode is None.
+    /// local key and the best inherited key. Empty when there is no caller or the mode is Off.
     /// </summary>
     public static IReadOnlyList<string> UserKeysForCall(long instanceId)
     {
         var caller = GrpcCaller.Current;
-        if (caller is null || ModeOf(instanceId) == GrpcAuthMode.None)
+        if (caller is null || ModeOf(instanceId) == GrpcAuthMode.Off)
             return Array.Empty<string>();
         var best = BestKey(instanceId, caller)?.ApiKey;
         // best always equals one of the other two keys, so Distinct leaves at most two entries.
@@ -171,14 +171,14 @@ public static class GrpcAccessRegistry
     }
 
     /// <summary>
-    /// Shared mode only: throws GrpcAccessDeniedException when the calling user has no
+    /// Required mode only: throws GrpcAccessDeniedException when the calling user has no
     /// grant for the given Core.
     /// </summary>
     public static void EnsureCallerMayUse(long instanceId)
     {
         var caller = GrpcCaller.Current;
-        // Only Shared mode can deny. Every other mode, or no caller, returns without a check.
-        if (caller is null || ModeOf(instanceId) != GrpcAuthMode.Shared)
+        // Only Required mode can deny. Every other mode, or no caller, returns without a check.
+        if (caller is null || ModeOf(instanceId) != GrpcAuthMode.Required)
             return;
         if (BestKey(instanceId, caller) is null)
             throw new GrpcAccessDeniedException(
@@ -209,15 +209,15 @@ public static class GrpcAccessRegistry
         // An instance with no entry in this map yields no grant.
         if (!byInstance.TryGetValue(instanceId, out var keys))
             return null;
-        // AwayProbe grants are never returned. A local user matches User grants by name, ignoring
-        // case. Anyone else matches Group grants through caller.Groups. The highest role by enum
+        // Peer grants are never returned. A local user matches AdminUser grants by name, ignoring
+        // case. Anyone else matches ActiveDirectoryGroup grants through caller.Groups. The highest role by enum
         // value wins, and ties keep query order.
         return keys
-            .Where(k => k.Role != GrpcAuthRole.AwayProbe &&
+            .Where(k => k.Role != GrpcAuthRole.Peer &&
                 (caller.IsLocalUser
-                    ? k.OwnerKind == GrpcCredentialOwnerKind.User &&
+                    ? k.OwnerKind == GrpcCredentialOwnerKind.AdminUser &&
                       string.Equals(k.OwnerName, caller.UserName, StringComparison.OrdinalIgnoreCase)
-                    : k.OwnerKind == GrpcCredentialOwnerKind.Group && caller.Groups.Contains(k.OwnerName)))
+                    : k.OwnerKind == GrpcCredentialOwnerKind.ActiveDirectoryGroup && caller.Groups.Contains(k.OwnerName)))
             .OrderByDescending(k => k.Role)
             .FirstOrDefault();
     }

@@ -170,7 +170,7 @@ namespace ValbeLia.Services
                         {
                             state.CoreTransferId = progress.TransferId;
                         }
-                        if (progress.Phase != SpeechModelTransferPhase.Unspecified)
+                        if (progress.Phase != SpeechModelTransferPhase.Unknown)
                         {
                             state.Phase = progress.Phase;
                         }

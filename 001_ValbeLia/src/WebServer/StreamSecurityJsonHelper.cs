@@ -49,7 +49,7 @@ namespace ValbeLia.WebServer
 
             // A method of None counts as not encrypted, the same as null, so the host never
             // receives settings that turn encryption off.
-            if (security == null || security.Encryption == StreamSecurity.Types.Method.None)
+            if (security == null || security.Encryption == StreamEncryption.None)
                 return null;
 
             // A copy saved earlier must not carry a derived key. `pairingId` is set from
@@ -69,7 +69,7 @@ namespace ValbeLia.WebServer
         public static string Format(StreamSecurity security)
         {
             // This matches ToProto: None formats as null, and null parses back as not encrypted.
-            if (security == null || security.Encryption == StreamSecurity.Types.Method.None)
+            if (security == null || security.Encryption == StreamEncryption.None)
                 return null;
 
             return JsonFormatter.Default.Format(security);

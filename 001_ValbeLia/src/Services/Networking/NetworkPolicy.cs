@@ -19,7 +19,7 @@ public static class NetworkPolicy
     /// <summary>
     /// IPv6 stays off with no family preference until Set is called.
     /// </summary>
-    private static NetworkPolicySnapshot _current = new(false, AddressFamilyPreference.None);
+    private static NetworkPolicySnapshot _current = new(false, AddressFamilyPreference.Auto);
 
     /// <summary>Outbound name resolution.</summary>
     public static Func<string, CancellationToken, Task<IPAddress[]>> Resolver { get; set; }
@@ -81,8 +81,8 @@ public static class NetworkPolicy
         // empty list.
         return policy.Preference switch
         {
-            AddressFamilyPreference.Ipv4 => filtered.OrderBy(a => a.AddressFamily == AddressFamily.InterNetwork ? 0 : 1).ToList(),
-            AddressFamilyPreference.Ipv6 => filtered.OrderBy(a => a.AddressFamily == AddressFamily.InterNetworkV6 ? 0 : 1).ToList(),
+            AddressFamilyPreference.PreferIpv4 => filtered.OrderBy(a => a.AddressFamily == AddressFamily.InterNetwork ? 0 : 1).ToList(),
+            AddressFamilyPreference.PreferIpv6 => filtered.OrderBy(a => a.AddressFamily == AddressFamily.InterNetworkV6 ? 0 : 1).ToList(),
             _ => filtered
         };
     }

@@ -20,7 +20,7 @@ public sealed class SchedulerResourceBindingDefinition
     public required string PartyLineKey { get; init; }
     public required string ResourceKey { get; init; }
     public required string Label { get; init; }
-    public required EntityType EntityType { get; init; }
+    public required Models.Enums.EntityType EntityType { get; init; }
     public required long SessionId { get; init; }
     public required int ChannelIndex { get; init; }
     public IReadOnlyList<string> ExclusionKeys { get; init; } = [];
@@ -40,7 +40,7 @@ public static class SchedulerPrepareRequestFactory
     /// Participants carry no channel index of their own, so it is always zero for them.
     /// </summary>
     public static int EffectiveChannelIndex(Models.Enums.EntityType entityType, int channelIndex) =>
-        entityType == Models.Enums.EntityType.Participant ? 0 : channelIndex;
+        entityType == Models.Enums.EntityType.PartyLine ? 0 : channelIndex;
 
     /// <summary>
     /// Resource key in the form <c>res-{type}-{sessionId}-{channel}</c>.

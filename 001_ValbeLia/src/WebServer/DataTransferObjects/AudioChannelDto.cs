@@ -10,7 +10,7 @@ public class AudioChannelDto
 {
     public uint SessionId { get; set; }
     public int ChannelIndex { get; set; } 
-    public EntityType EntityType { get; set; }
+    public ValbeLia.Models.Enums.EntityType EntityType { get; set; }
     public float? ChannelLevelDb { get; set; }
     public ChannelActivity Activity { get; set; }
     public string? Label { get; set; } // NULL when unset; never an empty string

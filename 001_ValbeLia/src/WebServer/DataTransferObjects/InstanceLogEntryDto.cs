@@ -15,7 +15,7 @@ namespace ValbeLia.WebServer.DataTransferObjects
         /// Nanoseconds within TimestampSeconds, kept apart to keep full precision.
         /// </summary>
         public int TimestampNanos { get; set; }
-        public LogSeverity Severity { get; set; }
+        public ValbeLia.Models.Enums.LogSeverity Severity { get; set; }
         public string Message { get; set; } = string.Empty;
 
         public static InstanceLogEntryDto FromProto(StreamLogsResponse response, int atherInstanceId) => new()

@@ -1,8 +1,6 @@
-using BradaVik.Models;
 using ValbeLia.Models;
 using ValbeLia.Protos;
 using System.ComponentModel.DataAnnotations;
-using static ValbeLia.Protos.QuameniaInstance;
 
 namespace ValbeLia.WebServer.DataTransferObjects
 {

@@ -36,7 +36,7 @@ public class RemoteAddressDto
     /// <summary>The exact sender host this Multicast stream learns its path from (SMPTE 2022-7 path separation); empty for unicast.</summary>
     public string? MulticastSenderIp { get; set; }
 
-    public ClockReference ClockReference { get; set; }
+    public ValbeLia.Protos.ClockReference ClockReference { get; set; }
 
     [JsonConverter(typeof(RedactedSecurityJsonConverter))]
     public string? SecurityJson { get; set; }

@@ -181,7 +181,7 @@ namespace ValbeLia.WebServer.DataTransferObjects
             SrtStatistics = status.SrtStatistics?.ToDto(),
             StreamsSharingPort = status.StreamsSharingPort,
             FilteredSenderPackets = status.FilteredSenderPackets,
-            ClockReference = status.ClockReference,
+            ClockReference = (ValbeLia.Models.Enums.ClockReference)status.ClockReference,
             LatencyMs = status.HasLatencyMs ? status.LatencyMs : null,
             JitterMs = status.HasJitterMs ? status.JitterMs : null,
             ReceiveStatistics = status.ReceiveStatistics?.ToDto(),

@@ -9,20 +9,6 @@ public class WebSocketMessage<T>
     public T? Payload { get; set; }
 }
 
-/// <summary>
-/// Channels are serialised by name, so renaming a member breaks clients.
-/// </summary>
-[JsonConverter(typeof(JsonStringEnumConverter<WebSocketChannel>))]
-public enum WebSocketChannel
-{
-    InstanceAudioSettings,
-    InstanceEngineStatistics,
-    InstanceUpgradeProgress,
-
-    /// <summary>Not cached for replay on subscribe.</summary>
-    InstanceSystemEvents
-}
-
 public class WebSocketSubscription
 {
     public WebSocketChannel Channel { get; set; }
@@ -32,12 +18,6 @@ public class WebSocketSubscription
     /// </summary>
     [JsonConverter(typeof(JsonStringEnumConverter))]
     public WebSocketSubscriptionAction Action { get; set; }
-}
-
-public enum WebSocketSubscriptionAction
-{
-    Subscribe,
-    Unsubscribe
 }
 
 public class WebSocketError
