@@ -15,7 +15,7 @@ namespace ValbeLia
     /// <summary>
     /// gRPC client for calling remote AudioEngine services
     /// </summary>
-    public class AudioEngineGrpcClient : IDisposable
+    public partial class AudioEngineGrpcClient : IDisposable
     {
         private readonly string _serviceEndpoint;
         private readonly WebsocketsService _websockets;

@@ -40,7 +40,7 @@ public static class ConfigurationSnapshotBuilder
         // 7 give stream 7 three channels, and none gives 0.
         List<AudioEntityModel> audioEntities =
             await context.AudioEntity
-                .Where(ae => ae.QuameniaInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId)
+                .Where(ae => ae.AtherInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId)
                 .ToListAsync();
         // Whether the fleet has an intraMESH scope at all. Only then do the FIRST legs of
         // a marked stream carry intramesh_global: an instance with no intraMESH button gets
@@ -51,7 +51,7 @@ public static class ConfigurationSnapshotBuilder
         List<OutboundStreamModel> outboundStreams = await context
             .OutboundStream
             .Include(stream => stream.DestinationAddresses)
-            .Where(os => os.QuameniaInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
+            .Where(os => os.AtherInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
             && os.Enabled)
             .ToListAsync();
 
@@ -105,7 +105,7 @@ public static class ConfigurationSnapshotBuilder
         // to the next.
         List<InboundStreamModel> allInboundStreams = await context
             .InboundStream
-            .Where(os => os.QuameniaInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId)
+            .Where(os => os.AtherInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId)
             .OrderBy(os => os.Id)
             .ToListAsync();
 
@@ -173,7 +173,7 @@ public static class ConfigurationSnapshotBuilder
 
         List<InputDeviceAudioStreamModel> inputDeviceStreams = await context
             .InputDeviceAudioStream
-            .Where(os => os.QuameniaInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
+            .Where(os => os.AtherInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
             && os.Enabled)
             .ToListAsync();
 
@@ -200,7 +200,7 @@ public static class ConfigurationSnapshotBuilder
         }
 
         List<OutputDeviceAudioModel> OutputDeviceAudio = await context.OutputDeviceAudio
-            .Where(os => os.QuameniaInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId && os.Enabled).ToListAsync();
+            .Where(os => os.AtherInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId && os.Enabled).ToListAsync();
 
         foreach (var device in OutputDeviceAudio)
         {
@@ -267,7 +267,7 @@ public static class ConfigurationSnapshotBuilder
         // One duplex row yields both halves, which share the session id, name, codec, packet time,
         // sample rate and channel count.
         var duplexStreams = await context.DuplexStream
-            .Where(d => d.QuameniaInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
+            .Where(d => d.AtherInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
                 && d.Enabled)
             .ToListAsync();
 
@@ -354,7 +354,7 @@ public static class ConfigurationSnapshotBuilder
             .Include(a => a.SourceEntity)
             .Include(a => a.DestinationEntity)
             .Where(a => a.DestinationEntity != null &&
-                        a.DestinationEntity.QuameniaInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId)
+                        a.DestinationEntity.AtherInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId)
             .ToListAsync();
 
         // The null-forgiving access holds because the query already required DestinationEntity to
@@ -381,7 +381,7 @@ public static class ConfigurationSnapshotBuilder
             // Only a source belonging to another instance consults TryRemoteSource, which also
             // supplies its core. A local source keeps core 0. A foreign source that can't be
             // resolved is logged with the reason and skipped, not sent as local.
-            if (oca.SourceEntity.QuameniaInstanceAudioNetworkConfigurationModelId != quameniaInstanceAudioNetworkConfigurationModelId &&
+            if (oca.SourceEntity.AtherInstanceAudioNetworkConfigurationModelId != quameniaInstanceAudioNetworkConfigurationModelId &&
                 !intrameshScope.TryRemoteSource(oca.SourceEntity, out sourceCore, out string reason))
             {
                 Log.Warning("Skipping outbound association {SourceLabel} -> {DestinationLabel}: {Reason}", oca.SourceEntity.Label, oca.DestinationEntity.Label, reason);
@@ -430,7 +430,7 @@ public static class ConfigurationSnapshotBuilder
             .PanelConfiguration
             .Include(panel => panel.KeyConfigurations)
             .ThenInclude(key => key.Channels)
-            .Where(os => os.QuameniaInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
+            .Where(os => os.AtherInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
             && os.Enabled)
             .ToListAsync();
 
@@ -622,7 +622,7 @@ public static class ConfigurationSnapshotBuilder
         }
 
         var audioFiles = await context.AudioFile
-            .Where(af => af.QuameniaInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
+            .Where(af => af.AtherInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
             && af.Enabled)
             .ToListAsync();
 
@@ -643,7 +643,7 @@ public static class ConfigurationSnapshotBuilder
         }
 
         var toneChannels = await context.ToneChannel
-            .Where(tc => tc.QuameniaInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
+            .Where(tc => tc.AtherInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
                 && tc.Enabled)
             .ToListAsync();
 
@@ -666,7 +666,7 @@ public static class ConfigurationSnapshotBuilder
         List<StreamRoutingIncomingStreamModel> incomingStreams =
             await context.StreamRoutingIncomingStream
                 .Where(s =>
-                    s.QuameniaInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
+                    s.AtherInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
                     && s.Enabled)
                 .ToListAsync();
 
@@ -710,7 +710,7 @@ public static class ConfigurationSnapshotBuilder
         var outgoingStreams = await context
             .StreamRoutingOutgoingStream
             .Include(s => s.DestinationAddresses)
-            .Where(s => s.QuameniaInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
+            .Where(s => s.AtherInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
             && s.Enabled)
             .ToListAsync();
 
@@ -761,7 +761,7 @@ public static class ConfigurationSnapshotBuilder
         // below.
         List<StreamChannelMappingModel> streamChannelMappings =
             await context.StreamChannelMapping
-                .Where(m => m.QuameniaInstanceAudioNetworkConfigurationModelId
+                .Where(m => m.AtherInstanceAudioNetworkConfigurationModelId
                             == quameniaInstanceAudioNetworkConfigurationModelId)
                 .ToListAsync();
 
@@ -796,7 +796,7 @@ public static class ConfigurationSnapshotBuilder
 
         var packetForwardingStreams = await context.PacketForwardingStream
             .Include(p => p.DestinationAddresses)
-            .Where(p => p.QuameniaInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
+            .Where(p => p.AtherInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
             && p.Enabled)
             .ToListAsync();
 
@@ -881,7 +881,7 @@ public static class ConfigurationSnapshotBuilder
         // cores do - they're DESTINATIONS, so the device connects to the sender rather
         // than listening.
         foreach (var v in await context.VideoInboundStream
-            .Where(v => v.QuameniaInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
+            .Where(v => v.AtherInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
                         && v.Enabled)
             .OrderBy(v => v.SessionId)
             .ToListAsync())
@@ -893,7 +893,7 @@ public static class ConfigurationSnapshotBuilder
 
         foreach (var v in await context.VideoOutboundStream
             .Include(v => v.DestinationAddresses)
-            .Where(v => v.QuameniaInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
+            .Where(v => v.AtherInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
                         && v.Enabled)
             .OrderBy(v => v.SessionId)
             .ToListAsync())
@@ -903,7 +903,7 @@ public static class ConfigurationSnapshotBuilder
 
         foreach (var v in await context.VideoFile
             .Include(v => v.DestinationAddresses)
-            .Where(v => v.QuameniaInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
+            .Where(v => v.AtherInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
                         && v.Enabled)
             .OrderBy(v => v.SessionId)
             .ToListAsync())
@@ -915,7 +915,7 @@ public static class ConfigurationSnapshotBuilder
         // A recording rides along whole: its bookkeeping row (so the forward keeps its file
         // and its stillborn marker). A rack switcher "plays" clocked video by recording it.
         foreach (var v in await context.VideoRecording
-            .Where(v => v.QuameniaInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
+            .Where(v => v.AtherInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
                         && v.Enabled)
             .OrderBy(v => v.SessionId)
             .ToListAsync())
@@ -926,7 +926,7 @@ public static class ConfigurationSnapshotBuilder
         // Webcams ride along: the shared definition every cluster carries the same, with
         // placement riding a switcher's player like a clocked video file does
         foreach (var v in await context.Webcam
-            .Where(v => v.QuameniaInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
+            .Where(v => v.AtherInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
                         && v.Enabled)
             .OrderBy(v => v.SessionId)
             .ToListAsync())
@@ -935,7 +935,7 @@ public static class ConfigurationSnapshotBuilder
         }
 
         foreach (var row in await context.AutomationRule
-            .Where(a => a.QuameniaInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId && a.Enabled).ToListAsync())
+            .Where(a => a.AtherInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId && a.Enabled).ToListAsync())
         {
             // Any exception from parsing drops that one rule without a log entry, and the rest of
             // the configuration still builds.
@@ -959,7 +959,7 @@ public static class ConfigurationSnapshotBuilder
         // authority, so a "configure" that omitted it would silently delete every account already on
         // the core.
         foreach (var externalParty in await context.SipAccount
-            .Where(s => s.QuameniaInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId && s.Enabled)
+            .Where(s => s.AtherInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId && s.Enabled)
             .ToListAsync())
         {
             // All three of username, password and domain must be non-empty, or the account is
@@ -993,7 +993,7 @@ public static class ConfigurationSnapshotBuilder
         List<AudioRecordingModel> audioRecordingModel = await context.AudioRecording
             .Include(r => r.SourceChannelAssociations)
             .ThenInclude(a => a.SourceAudioEntity)
-            .Where(os => os.QuameniaInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
+            .Where(os => os.AtherInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
             && os.Enabled).ToListAsync();
 
         foreach (var row in audioRecordingModel)
@@ -1070,7 +1070,7 @@ public static class ConfigurationSnapshotBuilder
         List<TranscriberModel> transcribers = await context.Transcriber
             .Include(t => t.Keywords)
             .Include(t => t.SourceAudioEntity)
-            .Where(t => t.QuameniaInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
+            .Where(t => t.AtherInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
                 && t.Enabled)
             .OrderBy(t => t.SessionId)
             .ToListAsync();

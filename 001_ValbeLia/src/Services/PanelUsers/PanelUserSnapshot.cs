@@ -2,7 +2,6 @@ using Microsoft.EntityFrameworkCore;
 using ValbeLia.Models;
 using ValbeLia.Models.Enums;
 using ValbeLia.Protos;
-using ValbeLia.Services.Mesh;
 using ValbeLia.Services.WebPanel;
 
 namespace ValbeLia.Services.PanelUsers;

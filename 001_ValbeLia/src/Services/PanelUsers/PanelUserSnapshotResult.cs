@@ -1,6 +1,5 @@
 using ValbeLia.Data;
 using ValbeLia.Protos;
-using ValbeLia.Services.Rbac;
 using Microsoft.EntityFrameworkCore;
 
 namespace ValbeLia.Services.PanelUsers

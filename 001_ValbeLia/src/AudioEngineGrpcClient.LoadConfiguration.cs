@@ -1,0 +1,73 @@
+using Google.Protobuf;
+using Grpc.Core;
+using Microsoft.EntityFrameworkCore;
+using ValbeLia.Models;
+using ValbeLia.Protos;
+using ValbeLia.Services;
+using ValbeLia.WebServer.Services;
+
+namespace ValbeLia
+{
+    /// <summary>
+    /// The outcome of loading one configuration onto one core, with the problems met on the way:
+    /// first what the snapshot left out, then what the core reported.
+    /// </summary>
+    public sealed record LoadConfigurationResult(LoadConfigurationOutcome Outcome, IReadOnlyList<string> Problems);
+
+    public partial class AudioEngineGrpcClient
+    {
+        /// <summary>
+        /// Builds the configuration of junction <paramref name="junctionId"/> (one instance in one
+        /// audio network configuration) and loads it onto <paramref name="target"/>, which is that
+        /// instance or, after a failover, the core that runs its part now. The load goes through
+        /// ApplyConfigurationChanges, which reports its problems; a core too old for it takes the
+        /// whole configuration through FullConfiguration and gives no reasons. The configuration
+        /// version is the time of the load, so each load is told apart on the core. A successful
+        /// load is recorded on the junction: its version, time and the snapshot that was sent.
+        /// </summary>
+        public static async Task<LoadConfigurationResult> LoadConfigurationDetailed(AppDbContext context, long junctionId,
+            WebsocketsService websockets, AtherInstanceModel target)
+        {
+            var junction = await context.AtherInstanceAudioNetworkConfiguration
+                .Include(j => j.AudioNetworkConfiguration)
+                .FirstAsync(j => j.Id == junctionId);
+
+            var version = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+            var problems = new List<string>();
+            var snapshot = await ConfigurationSnapshotBuilder.BuildAsync(context, junctionId,
+                junction.AudioNetworkConfiguration?.Name, version, problems);
+            // The panel login hashes never leave with a load.
+            var request = ConfigurationSnapshotBuilder.WithoutPanelPasswords(snapshot);
+
+            using var client = new AudioEngineGrpcClient((int)target.Id!.Value, target.GrpcUri, websockets);
+            SystemActionStatus status;
+            try
+            {
+                var response = await client.ApplyConfigurationChanges(new ApplyConfigurationChangesRequest { Configuration = request });
+                status = response.Status;
+                problems.AddRange(response.Problems);
+            }
+            catch (RpcException ex) when (ex.StatusCode == StatusCode.Unimplemented)
+            {
+                status = await client.FullConfiguration(request);
+            }
+
+            var outcome = status switch
+            {
+                SystemActionStatus.Success => LoadConfigurationOutcome.Success,
+                SystemActionStatus.Unlicensed => LoadConfigurationOutcome.Unlicensed,
+                _ => LoadConfigurationOutcome.Failed
+            };
+
+            if (outcome == LoadConfigurationOutcome.Success)
+            {
+                junction.LastAppliedConfigurationVersion = version;
+                junction.LastAppliedAt = DateTimeOffset.UtcNow;
+                junction.LastAppliedSnapshot = request.ToByteArray();
+                await context.SaveChangesAsync();
+            }
+
+            return new LoadConfigurationResult(outcome, problems);
+        }
+    }
+}
