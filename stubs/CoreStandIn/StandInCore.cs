@@ -1,0 +1,32 @@
+// CoreStandIn: the host of the stand-in core; it maps every service the stand-in answers and
+// gRPC server reflection. See Program.cs.
+using System.Net;
+using Microsoft.AspNetCore.Server.Kestrel.Core;
+
+namespace CoreStandIn;
+
+public static class StandInCore
+{
+    /// <summary>
+    /// Builds the stand-in core listening on 127.0.0.1:<paramref name="port"/>, HTTP/2 only and
+    /// without TLS, the way the server reaches an http:// core address.
+    /// </summary>
+    public static WebApplication Build(int port)
+    {
+        var builder = WebApplication.CreateSlimBuilder();
+        builder.WebHost.ConfigureKestrel(kestrel =>
+            kestrel.Listen(IPAddress.Loopback, port, listen => listen.Protocols = HttpProtocols.Http2));
+        builder.Logging.SetMinimumLevel(LogLevel.Warning);
+        builder.Services.AddGrpc();
+        builder.Services.AddGrpcReflection();
+        builder.Services.AddSingleton<CoreState>();
+
+        var app = builder.Build();
+        app.MapGrpcService<SystemServiceImpl>();
+        app.MapGrpcService<AuthServiceImpl>();
+        app.MapGrpcService<LicenseServiceImpl>();
+        ContractOnlyServices.Map(app);
+        app.MapGrpcReflectionService();
+        return app;
+    }
+}

@@ -1,0 +1,179 @@
+// CoreStandIn: the stand-in core's SystemService - server info, heartbeat, settings, the
+// configuration it is sent and what it reads of this machine. See Program.cs.
+using System.Net.Sockets;
+using System.Runtime.InteropServices;
+using Google.Protobuf.WellKnownTypes;
+using Grpc.Core;
+using ValbeLia.Protos;
+using NetInterface = System.Net.NetworkInformation.NetworkInterface;
+
+namespace CoreStandIn;
+
+public sealed class SystemServiceImpl(CoreState state) : SystemService.SystemServiceBase
+{
+    private static readonly TimeSpan HeartbeatInterval = TimeSpan.FromSeconds(1);
+    private static readonly TimeSpan SystemInfoInterval = TimeSpan.FromSeconds(5);
+
+    /// <summary>The version of this build, the one the schema it serves came with.</summary>
+    private static readonly Version BuildVersion = typeof(SystemServiceImpl).Assembly.GetName().Version ?? new Version(0, 0, 0);
+
+    public override Task<ServerInfo> GetServerInfo(Empty request, ServerCallContext context) =>
+        Task.FromResult(new ServerInfo
+        {
+            Semver = $"{BuildVersion.Major}.{BuildVersion.Minor}.{Math.Max(BuildVersion.Build, 0)}",
+            BuildId = "CoreStandIn",
+            // Not a release of the engine, so the server treats its version as unverified.
+            IsRelease = false,
+            StartUnixTime = state.StartedAt.ToUnixTimeSeconds(),
+            UptimeSeconds = (long)(DateTimeOffset.UtcNow - state.StartedAt).TotalSeconds,
+        });
+
+    public override Task<GetSystemVersionResponse> GetSystemVersion(Empty request, ServerCallContext context) =>
+        Task.FromResult(new GetSystemVersionResponse
+        {
+            Major = BuildVersion.Major,
+            Minor = BuildVersion.Minor,
+            Patch = Math.Max(BuildVersion.Build, 0),
+        });
+
+    /// <summary>Beats once a second until the caller cancels.</summary>
+    public override async Task GetHeartbeatStream(Empty request, IServerStreamWriter<GetHeartbeatStreamResponse> responseStream,
+        ServerCallContext context)
+    {
+        var token = context.CancellationToken;
+        try
+        {
+            while (!token.IsCancellationRequested)
+            {
+                await responseStream.WriteAsync(new GetHeartbeatStreamResponse { Timestamp = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds() }, token);
+                await Task.Delay(HeartbeatInterval, token);
+            }
+        }
+        catch (OperationCanceledException)
+        {
+        }
+    }
+
+    public override Task<GetSystemSettingsResponse> GetSystemSettings(GetSystemSettingsRequest request, ServerCallContext context)
+    {
+        lock (state.Gate)
+            return Task.FromResult(new GetSystemSettingsResponse { UserData = request.UserData, SystemSettings = state.Settings.Clone() });
+    }
+
+    public override Task<SetSystemSettingsResponse> SetSystemSettings(SetSystemSettingsRequest request, ServerCallContext context)
+    {
+        lock (state.Gate)
+            state.Settings = request.SystemSettings?.Clone() ?? new SystemSettings();
+        return Task.FromResult(new SetSystemSettingsResponse { UserData = request.UserData, Status = SystemActionStatus.Success });
+    }
+
+    public override Task<FullConfigurationResponse> FullConfiguration(FullConfigurationRequest request, ServerCallContext context)
+    {
+        lock (state.Gate)
+        {
+            state.Configuration = request.Clone();
+            state.PartyLineMembers.Clear();
+        }
+        return Task.FromResult(new FullConfigurationResponse { UserData = request.UserData, Status = SystemActionStatus.Success });
+    }
+
+    public override Task<ApplyConfigurationChangesResponse> ApplyConfigurationChanges(ApplyConfigurationChangesRequest request,
+        ServerCallContext context)
+    {
+        lock (state.Gate)
+        {
+            state.Configuration = request.Configuration?.Clone() ?? new FullConfigurationRequest();
+            if (request.ReplacePartyLineMembers)
+                state.PartyLineMembers.Clear();
+            state.PartyLineMembers.AddRange(request.PartyLineMembers.Select(m => m.Clone()));
+        }
+        return Task.FromResult(new ApplyConfigurationChangesResponse { UserData = request.UserData, Status = SystemActionStatus.Success });
+    }
+
+    public override Task<GetFullConfigurationResponse> GetFullConfiguration(GetFullConfigurationRequest request, ServerCallContext context)
+    {
+        var response = new GetFullConfigurationResponse { UserData = request.UserData };
+        lock (state.Gate)
+        {
+            CoreState.CopyByName(state.Configuration, response);
+            response.PartyLineMembers.AddRange(state.PartyLineMembers.Select(m => m.Clone()));
+        }
+        return Task.FromResult(response);
+    }
+
+    /// <summary>This machine's network interfaces, as the operating system reports them.</summary>
+    public override Task<GetNetworkInterfacesResponse> GetNetworkInterfaces(GetNetworkInterfacesRequest request, ServerCallContext context)
+    {
+        var response = new GetNetworkInterfacesResponse { UserData = request.UserData };
+        var sampled = (ulong)DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() * 1_000_000;
+        foreach (var nic in NetInterface.GetAllNetworkInterfaces())
+        {
+            var properties = nic.GetIPProperties();
+            var statistics = nic.GetIPStatistics();
+            var item = new NetworkInterface
+            {
+                InterfaceName = nic.Name,
+                RxBytes = (ulong)statistics.BytesReceived,
+                TxBytes = (ulong)statistics.BytesSent,
+                RxPackets = (ulong)(statistics.UnicastPacketsReceived + statistics.NonUnicastPacketsReceived),
+                TxPackets = (ulong)(statistics.UnicastPacketsSent + statistics.NonUnicastPacketsSent),
+                RxErrors = (ulong)statistics.IncomingPacketsWithErrors,
+                TxErrors = (ulong)statistics.OutgoingPacketsWithErrors,
+                RxDropped = (ulong)statistics.IncomingPacketsDiscarded,
+                TxDropped = (ulong)statistics.OutgoingPacketsDiscarded,
+                StatsSampleTimeUnixNs = sampled,
+                MulticastCapable = nic.SupportsMulticast,
+            };
+            foreach (var unicast in properties.UnicastAddresses)
+            {
+                item.Addresses.Add(new NetworkInterfaceAddress { Address = unicast.Address.ToString(), PrefixLength = (uint)unicast.PrefixLength });
+                if (item.IpAddress.Length == 0 && unicast.Address.AddressFamily == AddressFamily.InterNetwork)
+                {
+                    item.IpAddress = unicast.Address.ToString();
+                    item.PrefixLength = (uint)unicast.PrefixLength;
+                }
+            }
+            foreach (var gateway in properties.GatewayAddresses)
+            {
+                if (gateway.Address.AddressFamily == AddressFamily.InterNetwork && item.Gateway.Length == 0)
+                    item.Gateway = gateway.Address.ToString();
+                else if (gateway.Address.AddressFamily == AddressFamily.InterNetworkV6 && item.GatewayV6.Length == 0)
+                    item.GatewayV6 = gateway.Address.ToString();
+            }
+            response.Interfaces.Add(item);
+        }
+        return Task.FromResult(response);
+    }
+
+    /// <summary>This machine's operating system, processor count and memory, every five seconds until cancelled.</summary>
+    public override async Task GetSystemInfoStream(Empty request, IServerStreamWriter<GetSystemInfoStreamResponse> responseStream,
+        ServerCallContext context)
+    {
+        var token = context.CancellationToken;
+        try
+        {
+            while (!token.IsCancellationRequested)
+            {
+                var memory = GC.GetGCMemoryInfo();
+                await responseStream.WriteAsync(new GetSystemInfoStreamResponse
+                {
+                    TimestampUnixMs = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(),
+                    Os = new OperatingSystemInfo
+                    {
+                        OsName = RuntimeInformation.OSDescription,
+                        OsVersion = Environment.OSVersion.VersionString,
+                        Hostname = Environment.MachineName,
+                        Architecture = RuntimeInformation.OSArchitecture.ToString(),
+                        SystemUptimeSeconds = (ulong)(Environment.TickCount64 / 1000),
+                    },
+                    Cpu = new CpuInfo { LogicalCoreCount = (uint)Environment.ProcessorCount },
+                    Memory = new MemoryInfo { TotalBytes = (ulong)memory.TotalAvailableMemoryBytes },
+                }, token);
+                await Task.Delay(SystemInfoInterval, token);
+            }
+        }
+        catch (OperationCanceledException)
+        {
+        }
+    }
+}
