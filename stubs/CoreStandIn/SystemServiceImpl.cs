@@ -113,14 +113,14 @@ public sealed class SystemServiceImpl(CoreState state) : SystemService.SystemSer
             var item = new NetworkInterface
             {
                 InterfaceName = nic.Name,
-                RxBytes = (ulong)statistics.BytesReceived,
-                TxBytes = (ulong)statistics.BytesSent,
-                RxPackets = (ulong)(statistics.UnicastPacketsReceived + statistics.NonUnicastPacketsReceived),
-                TxPackets = (ulong)(statistics.UnicastPacketsSent + statistics.NonUnicastPacketsSent),
-                RxErrors = (ulong)statistics.IncomingPacketsWithErrors,
-                TxErrors = (ulong)statistics.OutgoingPacketsWithErrors,
-                RxDropped = (ulong)statistics.IncomingPacketsDiscarded,
-                TxDropped = (ulong)statistics.OutgoingPacketsDiscarded,
+                RxBytes = Counter(() => statistics.BytesReceived),
+                TxBytes = Counter(() => statistics.BytesSent),
+                RxPackets = Counter(() => statistics.UnicastPacketsReceived) + Counter(() => statistics.NonUnicastPacketsReceived),
+                TxPackets = Counter(() => statistics.UnicastPacketsSent) + Counter(() => statistics.NonUnicastPacketsSent),
+                RxErrors = Counter(() => statistics.IncomingPacketsWithErrors),
+                TxErrors = Counter(() => statistics.OutgoingPacketsWithErrors),
+                RxDropped = Counter(() => statistics.IncomingPacketsDiscarded),
+                TxDropped = Counter(() => statistics.OutgoingPacketsDiscarded),
                 StatsSampleTimeUnixNs = sampled,
                 MulticastCapable = nic.SupportsMulticast,
             };
@@ -143,6 +143,13 @@ public sealed class SystemServiceImpl(CoreState state) : SystemService.SystemSer
             response.Interfaces.Add(item);
         }
         return Task.FromResult(response);
+    }
+
+    /// <summary>A counter the platform doesn't keep reads as 0.</summary>
+    private static ulong Counter(Func<long> read)
+    {
+        try { return (ulong)Math.Max(read(), 0); }
+        catch (PlatformNotSupportedException) { return 0; }
     }
 
     /// <summary>This machine's operating system, processor count and memory, every five seconds until cancelled.</summary>
