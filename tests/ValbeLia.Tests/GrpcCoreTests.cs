@@ -2,6 +2,7 @@ extern alias CoreStandIn;
 
 using System.Net;
 using System.Net.Sockets;
+using Google.Protobuf.Reflection;
 using ValbeLia.Compatibility;
 using ValbeLia.Protos;
 using ValbeLia.WebServer.Services;
@@ -56,11 +57,39 @@ public class GrpcCoreTests
             .PushLicenseAsync(new PushLicenseRequest { LICENSEINFO = licence }, cancellationToken: ct);
         var held = await client.GetCoreLicenseInfo("lic-1", ct);
         Assert.Equal(licence.QUANTITIES, held.QUANTITIES);
-        Assert.Equal((("lic-1"), LicenseMode.Licensed), (held.LICENSEID, held.LICENSEMODE));
+        Assert.Equal(("lic-1", LicenseMode.Licensed), (held.LICENSEID, held.LICENSEMODE));
 
         var coreSchema = await ProtoSchema.FromServerReflectionAsync(client.Channel, ct);
         var findings = ProtoContract.Compare(ProtoSchema.FromAssembly(typeof(AudioEngineGrpcClient).Assembly), coreSchema);
         Assert.True(findings.Count == 0, ProtoContract.Format(findings));
+    }
+
+    // A core whose contract lacks a field the server reads and an RPC it calls is reported as
+    // breaking on both, and on nothing else.
+    [Fact]
+    public void ContractCheckReportsWhatTheCoreLacks()
+    {
+        var files = new List<FileDescriptorProto>();
+        var pending = new Stack<FileDescriptor>([SystemReflection.Descriptor]);
+        while (pending.TryPop(out var file))
+        {
+            if (files.Any(f => f.Name == file.Name)) continue;
+            files.Add(FileDescriptorProto.Parser.ParseFrom(file.SerializedData));
+            foreach (var dependency in file.Dependencies) pending.Push(dependency);
+        }
+        var core = files.Select(f => f.Clone()).ToList();
+        var system = core.Single(f => f.Name == "system.proto");
+        var serverInfo = system.MessageType.Single(m => m.Name == "ServerInfo");
+        serverInfo.Field.Remove(serverInfo.Field.Single(f => f.Name == "semver"));
+        var service = system.Service.Single(s => s.Name == "SystemService");
+        service.Method.Remove(service.Method.Single(m => m.Name == "GetHeartbeatStream"));
+
+        var findings = ProtoContract.Compare(ProtoSchema.FromFiles(files), ProtoSchema.FromFiles(core));
+
+        Assert.Equal(
+            [("audio_worker.ServerInfo.semver", ContractElement.Field), ("audio_worker.SystemService/GetHeartbeatStream", ContractElement.Method)],
+            findings.Select(f => (f.Path, f.Element)).Order());
+        Assert.All(findings, f => Assert.Equal((ContractSeverity.Breaking, ContractChange.MissingOnCore), (f.Severity, f.Change)));
     }
 
     private static int FreeLoopbackPort()
