@@ -37,7 +37,7 @@ public static class SchedulerPrepareRequestFactory
     public const int DefaultSampleRate = 48_000;
 
     /// <summary>
-    /// Participants carry no channel index of their own, so it is always zero for them.
+    /// Party lines carry no channel index of their own, so it is always zero for them.
     /// </summary>
     public static int EffectiveChannelIndex(Models.Enums.EntityType entityType, int channelIndex) =>
         entityType == Models.Enums.EntityType.PartyLine ? 0 : channelIndex;
