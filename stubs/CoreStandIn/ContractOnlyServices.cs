@@ -1,0 +1,52 @@
+// CoreStandIn: the services of the contract that the stand-in core serves without behaviour.
+// They are mapped so that reflection describes the whole contract; every call to them answers
+// Unimplemented, as a core without the feature would. See Program.cs.
+using ValbeLia.Protos;
+
+namespace CoreStandIn;
+
+public static class ContractOnlyServices
+{
+    public static void Map(IEndpointRouteBuilder app)
+    {
+        app.MapGrpcService<ArcherDeviceServiceContract>();
+        app.MapGrpcService<ArcherGpioServiceContract>();
+        app.MapGrpcService<ArcherAnalogServiceContract>();
+        app.MapGrpcService<ArcherNetworkServiceContract>();
+        app.MapGrpcService<ArcherFirmwareServiceContract>();
+        app.MapGrpcService<CertificateServiceContract>();
+        app.MapGrpcService<DiagnosticServiceContract>();
+        app.MapGrpcService<IntermeshConfigurationServiceContract>();
+        app.MapGrpcService<LinkTestServiceContract>();
+        app.MapGrpcService<PtpServiceContract>();
+        app.MapGrpcService<SchedulerServiceContract>();
+        app.MapGrpcService<SdpServiceContract>();
+        app.MapGrpcService<SpeechToTextServiceContract>();
+        app.MapGrpcService<SystemEventServiceContract>();
+        app.MapGrpcService<UpdateServiceContract>();
+        app.MapGrpcService<VideoDeviceServiceContract>();
+        app.MapGrpcService<VideoFileServiceContract>();
+        app.MapGrpcService<VideoRecordingServiceContract>();
+        app.MapGrpcService<VideoStreamServiceContract>();
+    }
+
+    private sealed class ArcherDeviceServiceContract : ArcherDeviceService.ArcherDeviceServiceBase;
+    private sealed class ArcherGpioServiceContract : ArcherGpioService.ArcherGpioServiceBase;
+    private sealed class ArcherAnalogServiceContract : ArcherAnalogService.ArcherAnalogServiceBase;
+    private sealed class ArcherNetworkServiceContract : ArcherNetworkService.ArcherNetworkServiceBase;
+    private sealed class ArcherFirmwareServiceContract : ArcherFirmwareService.ArcherFirmwareServiceBase;
+    private sealed class CertificateServiceContract : CertificateService.CertificateServiceBase;
+    private sealed class DiagnosticServiceContract : DiagnosticService.DiagnosticServiceBase;
+    private sealed class IntermeshConfigurationServiceContract : IntermeshConfigurationService.IntermeshConfigurationServiceBase;
+    private sealed class LinkTestServiceContract : LinkTestService.LinkTestServiceBase;
+    private sealed class PtpServiceContract : PtpService.PtpServiceBase;
+    private sealed class SchedulerServiceContract : SchedulerService.SchedulerServiceBase;
+    private sealed class SdpServiceContract : SdpService.SdpServiceBase;
+    private sealed class SpeechToTextServiceContract : SpeechToTextService.SpeechToTextServiceBase;
+    private sealed class SystemEventServiceContract : SystemEventService.SystemEventServiceBase;
+    private sealed class UpdateServiceContract : UpdateService.UpdateServiceBase;
+    private sealed class VideoDeviceServiceContract : VideoDeviceService.VideoDeviceServiceBase;
+    private sealed class VideoFileServiceContract : VideoFileService.VideoFileServiceBase;
+    private sealed class VideoRecordingServiceContract : VideoRecordingService.VideoRecordingServiceBase;
+    private sealed class VideoStreamServiceContract : VideoStreamService.VideoStreamServiceBase;
+}
