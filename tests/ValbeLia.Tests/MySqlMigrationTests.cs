@@ -1,11 +1,8 @@
-using Microsoft.AspNetCore.Identity;
 using Microsoft.EntityFrameworkCore;
-using Microsoft.EntityFrameworkCore.Metadata;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging.Abstractions;
 using MySqlConnector;
 using ValbeLia.Configuration;
-using ValbeLia.Models;
 
 namespace ValbeLia.Tests;
 
@@ -36,32 +33,11 @@ public class MySqlMigrationTests
         {
             context.Database.Migrate();
 
-            Assert.Empty(context.Database.GetPendingMigrations());
-            Assert.False(context.Database.HasPendingModelChanges());
-            var readOne = typeof(MySqlMigrationTests).GetMethod(nameof(ReadOne),
-                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!;
-            foreach (var entityType in context.Model.GetEntityTypes().Where(e => e.GetTableName() != null && !e.IsOwned()))
-            {
-                readOne.MakeGenericMethod(entityType.ClrType).Invoke(null, [context, entityType]);
-            }
-
-            var admin = context.AdminUser.Single(u => u.Kind == AdminUserKind.Local && u.UserName == "admin");
-            Assert.NotEqual(PasswordVerificationResult.Failed,
-                new PasswordHasher<AdminUserModel>().VerifyHashedPassword(admin, admin.PasswordHash!, "admin"));
-            var administrators = context.AdminGroup.Single(g => g.Name == "Administrators");
-            Assert.True(administrators.IsAdministrators);
-            Assert.True(context.AdminGroupMember.Any(m =>
-                m.AdminGroupId == administrators.Id && m.PrincipalKind == PrincipalKind.User && m.PrincipalId == admin.Id));
+            MigratedDatabase.AssertReachesModel(context);
         }
         finally
         {
             context.Database.EnsureDeleted();
         }
-    }
-
-    private static void ReadOne<T>(AppDbContext context, IEntityType entityType) where T : class
-    {
-        var set = entityType.HasSharedClrType ? context.Set<T>(entityType.Name) : context.Set<T>();
-        _ = set.AsNoTracking().Take(1).ToList();
     }
 }
