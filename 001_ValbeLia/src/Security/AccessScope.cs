@@ -2,7 +2,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
-using ValbeLia.Data.Context;
+using ValbeLia.Data;
 using ValbeLia.Models;
 using System.Security.Claims;
 

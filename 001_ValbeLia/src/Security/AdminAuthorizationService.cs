@@ -76,7 +76,7 @@ public sealed class AdminAuthorizationService
     public AccessLevels PartitionLevel(AdminPrincipal principal, long partitionId, string section)
     {
         if (principal is null) return AccessLevels.None;
-        if (IsAdministrator(principal)) return AccessLevels.Edit;
+        if (IsAdministrator(principal)) return AccessLevels.Write;
 
         var grants = GrantsOf(principal, _policy.PartitionGrants).Where(g => g.TargetId == partitionId).ToList();
         if (grants.Count == 0) {
@@ -98,7 +98,7 @@ public sealed class AdminAuthorizationService
     public AccessLevels InstanceLevel(AdminPrincipal principal, long instanceId, string section)
     {
         if (principal is null) return AccessLevels.None;
-        if (IsAdministrator(principal)) return AccessLevels.Edit;
+        if (IsAdministrator(principal)) return AccessLevels.Write;
 
         var level = AccessLevels.None;
         // Partition tags are not applied here; only the instance's own tags cap the result, after
@@ -142,7 +142,7 @@ public sealed class AdminAuthorizationService
     public AccessLevels ConfigurationLevel(AdminPrincipal principal, long configurationId, string section)
     {
         if (principal is null) return AccessLevels.None;
-        if (IsAdministrator(principal)) return AccessLevels.Edit;
+        if (IsAdministrator(principal)) return AccessLevels.Write;
 
         // A configuration without an entry falls into the default partition even while partitions
         // are shown, unlike an instance.
@@ -161,7 +161,7 @@ public sealed class AdminAuthorizationService
     public AccessLevels SectionLevelAnywhere(AdminPrincipal principal, string section)
     {
         if (principal is null) return AccessLevels.None;
-        if (IsAdministrator(principal)) return AccessLevels.Edit;
+        if (IsAdministrator(principal)) return AccessLevels.Write;
 
         var level = BaseLevel(principal, section);
         // No tags are applied, because no entity is known. The result can exceed the level on any
@@ -178,7 +178,7 @@ public sealed class AdminAuthorizationService
 
     /// <summary>Whether the tags on an entity reduce this principal to nothing.</summary>
     public bool TagDenied(AdminPrincipal principal, string entityType, string entityKey)
-        => Capped(principal, entityType, entityKey, AccessLevels.Edit) is AccessLevels.None;
+        => Capped(principal, entityType, entityKey, AccessLevels.Write) is AccessLevels.None;
 
     /// <summary> Reduces a level by the security tags on an entity. Administrators are
     /// not reduced. </summary>
@@ -195,14 +195,14 @@ public sealed class AdminAuthorizationService
             if (!_policy.SecurityTagRules.TryGetValue(tagId, out var rules)) continue;
             var mine = rules.Where(r => principal.Matches(r.Kind, r.PrincipalId)).ToList();
             // A matching deny rule ends the check at once, whatever the other tags give.
-            if (mine.Any(r => r.Effect is TagRuleEffect.OnDeny)) return AccessLevels.None;
+            if (mine.Any(r => r.Effect is TagRuleEffect.Deny)) return AccessLevels.None;
             // A tag that has any send rule caps everyone, not only the principals it names. The
             // cap is the highest level among the principal's own send rules, or None if it has
             // none. Example: send rules give View to group A and Edit to user B; a member of A
             // alone is capped at View.
-            var send = rules.Where(r => r.Effect is TagRuleEffect.OnSend).ToList();
+            var send = rules.Where(r => r.Effect is TagRuleEffect.Allow).ToList();
             if (send.Count > 0) {
-                var restricted = mine.Where(r => r.Effect is TagRuleEffect.OnSend).Select(r => r.Level).DefaultIfEmpty(AccessLevels.None).Max();
+                var restricted = mine.Where(r => r.Effect is TagRuleEffect.Allow).Select(r => r.Level).DefaultIfEmpty(AccessLevels.None).Max();
                 if (restricted < level) level = restricted;
                 if (level is AccessLevels.None) return level;
             }

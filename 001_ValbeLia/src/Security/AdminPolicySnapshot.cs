@@ -1,5 +1,5 @@
 using Microsoft.EntityFrameworkCore;
-using ValbeLia.Data.Context;
+using ValbeLia.Data;
 using ValbeLia.Models;
 using System.Security.Claims;
 

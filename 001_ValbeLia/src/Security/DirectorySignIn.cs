@@ -21,7 +21,7 @@ public static class AdminDirectorySignIn
         // password can succeed as an unauthenticated bind.
         if (string.IsNullOrWhiteSpace(username) || string.IsNullOrEmpty(password))
             return new DirectorySignInResult(false, "Enter a user name and password.", null, null, Array.Empty<string>());
-        if (server.Kind == DirectoryServerKind.AzureAd)
+        if (server.Kind == DirectoryServerKind.Entra)
             return new DirectorySignInResult(false, "This directory uses Microsoft Entra sign-in.", null, null, Array.Empty<string>());
 
         try {
@@ -88,7 +88,7 @@ public static class AdminDirectorySignIn
     {
         // Without a configured port, LDAPS uses 636; plain and StartTLS use 389.
         int port = server.Port > 0 ? server.Port
-            : server.Transport is DirectoryServerTransport.Tls ? 636 : 389;
+            : server.Transport is DirectoryServerTransport.Ldaps ? 636 : 389;
         var connection = new LdapConnection(new LdapDirectoryIdentifier(server.Host, port));
         connection.SessionOptions.ProtocolVersion = 3;
         // Referrals are not followed, so only this host answers the search.
@@ -98,7 +98,7 @@ public static class AdminDirectorySignIn
         connection.Timeout = TimeSpan.FromSeconds(10);
         // With a CA certificate configured, the server's chain must build to exactly that
         // certificate instead of the machine store.
-        if (server.Transport != DirectoryServerTransport.Plain && !string.IsNullOrWhiteSpace(server.CaCertificatePem)) {
+        if (server.Transport != DirectoryServerTransport.None && !string.IsNullOrWhiteSpace(server.CaCertificatePem)) {
             var ca = X509Certificate2.CreateFromPem(server.CaCertificatePem);
             connection.SessionOptions.VerifyServerCertificate = (_, certificate) =>
             {
@@ -111,7 +111,7 @@ public static class AdminDirectorySignIn
             };
         }
         // SecureSocketLayer must be set before the first operation, which is the bind.
-        if (server.Transport == DirectoryServerTransport.Tls)
+        if (server.Transport == DirectoryServerTransport.Ldaps)
             connection.SessionOptions.SecureSocketLayer = true;
         // The callback is already assigned, so StartTLS validates against the configured CA. The
         // secure channel is set up here, before SignIn binds.

@@ -28,7 +28,7 @@ public static class EntraAdminSignIn
 	/// <summary>Why this registration can't do admin sign-in yet, or null if it can.</summary>
 	public static string? Problem(DirectoryServerModel server)
 	{
-		if (server.Kind != DirectoryServerKind.MicrosoftEntraId)
+		if (server.Kind != DirectoryServerKind.Entra)
 		{
 			return "This directory is not a Microsoft Entra tenant.";
 		}

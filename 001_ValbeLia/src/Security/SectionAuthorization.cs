@@ -26,7 +26,7 @@ public static class SectionAuthorizationRegistration
                 .AddRequirements(new SectionRequirement(section, AccessLevels.Read)));
             builder.AddPolicy(section + "_Write", policy => policy
                 .RequireAuthenticatedUser()
-                .AddRequirements(new SectionRequirement(section, AccessLevels.ReadWrite)));
+                .AddRequirements(new SectionRequirement(section, AccessLevels.Write)));
         }
         builder.AddPolicy("Administrators", policy => policy
             .RequireRole("LocalAdministrator"));

@@ -27,7 +27,7 @@ public sealed class RequiresOperableCoreAttribute : ActionFilterAttribute
             return;
         }
 
-        var quameniaInstanceManager = context.HttpContext.RequestServices.GetService<QuameniaInstanceManager>();
+        var quameniaInstanceManager = context.HttpContext.RequestServices.GetService<AtherInstanceManager>();
         // If the manager is not registered, the request is let through.
         if (quameniaInstanceManager is not null && !quameniaInstanceManager.IsOperable(instanceId))
         {
