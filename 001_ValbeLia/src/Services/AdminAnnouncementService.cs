@@ -216,7 +216,7 @@ public sealed class AdminAnnouncementService : BackgroundService
         }
         _discovery!.Advertise(profile);
         // Sends the announcement twice for unsolicited delivery, as multicast can lose a packet.
-        _discovery.Announce(profile, 2);
+        for (var i = 0; i < 2; i++) _discovery.Announce(profile);
         _profile = profile;
         _current = announcement;
         _logger.LogInformation("Announcing this Admin on the network as '{Name}' ({Type}, port {Port})",

@@ -34,7 +34,7 @@ public sealed class PartitionService
                                  .ToListAsync(ct);
         var ids = partitions.Select(p => p.Id!.Value).ToList();
         var members = await db.PartitionInstance.AsNoTracking().Where(x => ids.Contains(x.PartitionId))
-                              .Select(x => new { x.PartitionId, x.QuameniaInstanceModelId })
+                              .Select(x => new { x.PartitionId, x.AtherInstanceModelId })
                               .ToListAsync(ct);
         // Only configurations of the listed partitions are fetched. ActiveConfigurationName
         // resolves only when that configuration is in one of them; otherwise it stays null.
@@ -56,7 +56,7 @@ public sealed class PartitionService
             ActiveConfigurationId = p.ActiveConfigurationId,
             ActiveConfigurationName = configurations.FirstOrDefault(c => c.Id == p.ActiveConfigurationId)?.Name,
             ActivatedAt           = p.ActivatedAt,
-            InstanceIds           = members.Where(m => m.PartitionId == p.Id).Select(m => m.QuameniaInstanceModelId).OrderBy(i => i).ToList(),
+            InstanceIds           = members.Where(m => m.PartitionId == p.Id).Select(m => m.AtherInstanceModelId).OrderBy(i => i).ToList(),
             ConfigurationCount    = configurations.Count(c => c.PartitionId == p.Id),
             EventCount            = events.FirstOrDefault(e => e.PartitionId == p.Id)?.Count ?? 0,
             CanWrite              = canWrite(p.Id!.Value),
@@ -140,35 +140,35 @@ public sealed class PartitionService
         var partition = await db.Partition.FirstOrDefaultAsync(p => p.Id == id, ct) ?? throw new PartitionException("Partition not found.");
 
         var wanted = instanceIds.Distinct().ToHashSet();
-        var known  = (await db.QuameniaInstance.AsNoTracking().Where(i => wanted.Contains(i.Id!.Value)).Select(i => i.Id!.Value).ToListAsync(ct)).ToHashSet();
+        var known  = (await db.AtherInstance.AsNoTracking().Where(i => wanted.Contains(i.Id!.Value)).Select(i => i.Id!.Value).ToListAsync(ct)).ToHashSet();
         // Any unknown id refuses the whole change, naming every unknown id.
         var unknown = wanted.Except(known).ToList();
         if (unknown.Count > 0)
             throw new PartitionException($"Unknown instance(s): {string.Join(", ", unknown)}.");
 
         var current = await db.PartitionInstance.Where(x => x.PartitionId == id).ToListAsync(ct);
-        var removed = current.Where(x => !wanted.Contains(x.QuameniaInstanceModelId)).ToList();
+        var removed = current.Where(x => !wanted.Contains(x.AtherInstanceModelId)).ToList();
         // Only ids not already present are added. Re-saving the same set changes nothing, and an
         // empty set removes every member.
-        var added   = wanted.Where(i => current.All(x => x.QuameniaInstanceModelId != i)).ToList();
+        var added   = wanted.Where(i => current.All(x => x.AtherInstanceModelId != i)).ToList();
 
         var blockers = new List<PartitionInstanceBlockerDto>();
         if (removed.Count > 0)
         {
-            var removedIds = removed.Select(r => r.QuameniaInstanceModelId).ToList();
+            var removedIds = removed.Select(r => r.AtherInstanceModelId).ToList();
             // Soft-deleted configurations are included, and only configurations of this partition
             // block a removal. Configurations elsewhere don't stop a core leaving here.
-            var links = await db.QuameniaInstanceAudioNetworkConfiguration.AsNoTracking().IgnoreQueryFilters()
+            var links = await db.AtherInstanceAudioNetworkConfiguration.AsNoTracking().IgnoreQueryFilters()
                                 .Join(db.AudioNetworkConfiguration.AsNoTracking().IgnoreQueryFilters(),
                                       j => (long?)j.AudioNetworkConfigurationModelId,
                                       c => c.Id,
                                       (j, c) => new { j, c })
-                                .Where(x => x.c.PartitionId == id && removedIds.Contains(x.j.QuameniaInstanceModelId))
-                                .Select(x => new { x.j.QuameniaInstanceModelId, x.c.Name })
+                                .Where(x => x.c.PartitionId == id && removedIds.Contains(x.j.AtherInstanceModelId))
+                                .Select(x => new { x.j.AtherInstanceModelId, x.c.Name })
                                 .ToListAsync(ct);
 
             // One blocker per core, listing each configuration name once, sorted.
-            foreach (var group in links.GroupBy(u => u.QuameniaInstanceModelId))
+            foreach (var group in links.GroupBy(u => u.AtherInstanceModelId))
             {
                 blockers.Add(new PartitionInstanceBlockerDto
                 {
@@ -181,7 +181,7 @@ public sealed class PartitionService
 
         // Every core of a failover group must be in the same partitions: a group that would end up partly in this
         // partition blocks the save for each of its members left outside.
-        var afterStay = current.Select(x => x.QuameniaInstanceModelId).Where(wanted.Contains).Concat(added).ToHashSet();
+        var afterStay = current.Select(x => x.AtherInstanceModelId).Where(wanted.Contains).Concat(added).ToHashSet();
         var clusters = await db.RedundancyCluster.AsNoTracking().ToListAsync(ct);
 
         foreach (var cluster in clusters)
@@ -219,7 +219,7 @@ public sealed class PartitionService
             {
                 Id                 = null,
                 PartitionId        = id,
-                QuameniaInstanceModelId = instanceId,
+                AtherInstanceModelId = instanceId,
             });
 
         await db.SaveChangesAsync(ct);
@@ -250,7 +250,7 @@ public sealed class PartitionService
     public async Task<List<OrphanInstanceDto>> OrphansAsync(CancellationToken ct = default)
     {
         // The core's own id must be set, and it must have no membership row anywhere.
-        return await db.QuameniaInstance.AsNoTracking().Where(i => i.Id != null && !db.PartitionInstance.Any(x => x.QuameniaInstanceModelId == i.Id))
+        return await db.AtherInstance.AsNoTracking().Where(i => i.Id != null && !db.PartitionInstance.Any(x => x.AtherInstanceModelId == i.Id))
                        .OrderBy(i => i.Name)
                        .Select(i => new OrphanInstanceDto { Id = i.Id!.Value, Name = i.Name })
                        .ToListAsync(ct);
@@ -270,7 +270,7 @@ public sealed class PartitionService
         var instances = await Partitions.InstancesOfAsync(db, configuration.PartitionId, ct);
 
         // Cores with no active configuration count as conflicts too.
-        var conflicts = await db.QuameniaInstance.AsNoTracking()
+        var conflicts = await db.AtherInstance.AsNoTracking()
                                 .Where(i => instances.Contains(i.Id!.Value)
                                          && (i.ActiveAudioNetworkConfiguration == null || i.ActiveAudioNetworkConfiguration.Id != configurationId))
                                 .Select(i => new ActivationConflictDto
@@ -290,7 +290,7 @@ public sealed class PartitionService
     /// Falls back to the id as text when the core has no row or name.
     /// </summary>
     private async Task<string> InstanceNameAsync(long id, CancellationToken ct)
-        => await db.QuameniaInstance.AsNoTracking().Where(i => i.Id == id).Select(i => i.Name).FirstOrDefaultAsync(ct) ?? id.ToString();
+        => await db.AtherInstance.AsNoTracking().Where(i => i.Id == id).Select(i => i.Name).FirstOrDefaultAsync(ct) ?? id.ToString();
 
     private async Task<string> ValidNameAsync(string? raw, long? self, CancellationToken ct)
     {

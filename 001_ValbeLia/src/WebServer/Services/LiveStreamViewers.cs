@@ -1,5 +1,4 @@
 using System.Collections.Concurrent;
-using ValbeLia.Protos.Models;
 using ValbeLia.Security;
 
 namespace ValbeLia.WebServer.Services;
@@ -44,7 +43,7 @@ public sealed class LiveStreamViewers
     /// Used to fetch the instance's gRPC client for start and stop, and raises ClientAdded, which
     /// restarts hosted streams.
     /// </summary>
-    private readonly QuameniaInstanceManager _quameniaInstanceManager;
+    private readonly AtherInstanceManager _quameniaInstanceManager;
     private readonly ILogger<LiveStreamViewers> _logger;
     /// <summary>
     /// One entry per instance and stream name. Entries are never removed, so a stream whose viewers
@@ -63,7 +62,7 @@ public sealed class LiveStreamViewers
     /// </summary>
     private readonly Dictionary<string, CancellationTokenSource> _pendingReleaseByClient = new();
 
-    public LiveStreamViewers(QuameniaInstanceManager quameniaInstanceManager, ILogger<LiveStreamViewers> logger)
+    public LiveStreamViewers(AtherInstanceManager quameniaInstanceManager, ILogger<LiveStreamViewers> logger)
     {
         _quameniaInstanceManager = quameniaInstanceManager;
         _logger = logger;
