@@ -29,40 +29,40 @@ public sealed class DisabledConfigurationItems
                 channels.Add((configurationId, type, (uint)sessionId));
         }
 
-        Add((await context.OutboundStream.Where(s => !s.Enabled).Select(s => new { s.QuameniaInstanceAudioNetworkConfigurationModelId, s.SessionId }).ToListAsync())
-            .Select(s => (s.QuameniaInstanceAudioNetworkConfigurationModelId, s.SessionId)), EntityType.OUTBOUND_STREAM);
+        Add((await context.OutboundStream.Where(s => !s.Enabled).Select(s => new { s.AtherInstanceAudioNetworkConfigurationModelId, s.SessionId }).ToListAsync())
+            .Select(s => (s.AtherInstanceAudioNetworkConfigurationModelId, s.SessionId)), EntityType.OutboundChannel);
         // Only primary inbound streams count; a disabled redundant copy does not flag the entity.
-        Add((await context.InboundStream.Where(s => !s.Enabled && s.RedundantOfInboundStreamId == null).Select(s => new { s.QuameniaInstanceAudioNetworkConfigurationModelId, s.SessionId }).ToListAsync())
-            .Select(s => (s.QuameniaInstanceAudioNetworkConfigurationModelId, s.SessionId)), EntityType.INBOUND_STREAM);
-        var duplexOwners = (await context.DuplexStream.Where(s => !s.Enabled).Select(s => new { s.QuameniaInstanceAudioNetworkConfigurationModelId, s.SessionId }).ToListAsync())
-            .Select(s => (s.QuameniaInstanceAudioNetworkConfigurationModelId, s.SessionId)).ToList();
+        Add((await context.InboundStream.Where(s => !s.Enabled && s.RedundantOfInboundStreamId == null).Select(s => new { s.AtherInstanceAudioNetworkConfigurationModelId, s.SessionId }).ToListAsync())
+            .Select(s => (s.AtherInstanceAudioNetworkConfigurationModelId, s.SessionId)), EntityType.InboundChannel);
+        var duplexOwners = (await context.DuplexStream.Where(s => !s.Enabled).Select(s => new { s.AtherInstanceAudioNetworkConfigurationModelId, s.SessionId }).ToListAsync())
+            .Select(s => (s.AtherInstanceAudioNetworkConfigurationModelId, s.SessionId)).ToList();
         // A disabled duplex stream disables both its inbound and outbound entities, which share
         // its session id.
-        Add(duplexOwners, EntityType.INBOUND_STREAM);
-        Add(duplexOwners, EntityType.OUTBOUND_STREAM);
-        Add((await context.InputDeviceAudioStream.Where(s => !s.Enabled).Select(s => new { s.QuameniaInstanceAudioNetworkConfigurationModelId, s.SessionId }).ToListAsync())
-            .Select(s => (s.QuameniaInstanceAudioNetworkConfigurationModelId, s.SessionId)), EntityType.INPUT_DEVICE);
-        Add((await context.OutputDeviceAudio.Where(s => !s.Enabled).Select(s => new { s.QuameniaInstanceAudioNetworkConfigurationModelId, s.SessionId }).ToListAsync())
-            .Select(s => (s.QuameniaInstanceAudioNetworkConfigurationModelId, s.SessionId)), EntityType.OUTPUT_DEVICE);
-        Add((await context.AudioFile.Where(s => !s.Enabled).Select(s => new { s.QuameniaInstanceAudioNetworkConfigurationModelId, s.SessionId }).ToListAsync())
-            .Select(s => (s.QuameniaInstanceAudioNetworkConfigurationModelId, (long)s.SessionId)), EntityType.AUDIO_FILE);
-        Add((await context.ToneChannel.Where(s => !s.Enabled).Select(s => new { s.QuameniaInstanceAudioNetworkConfigurationModelId, s.SessionId }).ToListAsync())
-            .Select(s => (s.QuameniaInstanceAudioNetworkConfigurationModelId, s.SessionId)), EntityType.TONE_CHANNEL);
-        Add((await context.SipAccount.Where(s => !s.Enabled).Select(s => new { s.QuameniaInstanceAudioNetworkConfigurationModelId, s.SessionId }).ToListAsync())
-            .Select(s => (s.QuameniaInstanceAudioNetworkConfigurationModelId, (long)s.SessionId)), EntityType.SIP_ENDPOINT);
+        Add(duplexOwners, EntityType.InboundChannel);
+        Add(duplexOwners, EntityType.OutboundChannel);
+        Add((await context.InputDeviceAudioStream.Where(s => !s.Enabled).Select(s => new { s.AtherInstanceAudioNetworkConfigurationModelId, s.SessionId }).ToListAsync())
+            .Select(s => (s.AtherInstanceAudioNetworkConfigurationModelId, s.SessionId)), EntityType.InputDevice);
+        Add((await context.OutputDeviceAudio.Where(s => !s.Enabled).Select(s => new { s.AtherInstanceAudioNetworkConfigurationModelId, s.SessionId }).ToListAsync())
+            .Select(s => (s.AtherInstanceAudioNetworkConfigurationModelId, s.SessionId)), EntityType.OutputDevice);
+        Add((await context.AudioFile.Where(s => !s.Enabled).Select(s => new { s.AtherInstanceAudioNetworkConfigurationModelId, s.SessionId }).ToListAsync())
+            .Select(s => (s.AtherInstanceAudioNetworkConfigurationModelId, (long)s.SessionId)), EntityType.AudioFileChannel);
+        Add((await context.ToneChannel.Where(s => !s.Enabled).Select(s => new { s.AtherInstanceAudioNetworkConfigurationModelId, s.SessionId }).ToListAsync())
+            .Select(s => (s.AtherInstanceAudioNetworkConfigurationModelId, s.SessionId)), EntityType.ToneChannel);
+        Add((await context.SipAccount.Where(s => !s.Enabled).Select(s => new { s.AtherInstanceAudioNetworkConfigurationModelId, s.SessionId }).ToListAsync())
+            .Select(s => (s.AtherInstanceAudioNetworkConfigurationModelId, (long)s.SessionId)), EntityType.SipChannel);
         var disabledModes = await context.PartyLine.Where(s => !s.Enabled && s.Id != null)
-            .Select(s => new { s.QuameniaInstanceAudioNetworkConfigurationModelId, s.IntrameshClusterModelId, s.Id }).ToListAsync();
-        Add(disabledModes.Where(s => s.QuameniaInstanceAudioNetworkConfigurationModelId.HasValue)
-            .Select(s => (s.QuameniaInstanceAudioNetworkConfigurationModelId!.Value, s.Id!.Value)), EntityType.CHANNEL);
-        // Party lines tied to a cluster, not an instance, are disabled everywhere: every CHANNEL
+            .Select(s => new { s.AtherInstanceAudioNetworkConfigurationModelId, s.IntrameshClusterModelId, s.Id }).ToListAsync();
+        Add(disabledModes.Where(s => s.AtherInstanceAudioNetworkConfigurationModelId.HasValue)
+            .Select(s => (s.AtherInstanceAudioNetworkConfigurationModelId!.Value, s.Id!.Value)), EntityType.PartyLine);
+        // Party lines tied to a cluster, not an instance, are disabled everywhere: every PartyLine
         // entity with the same session id is flagged, whatever configuration it belongs to.
         disabledGlobal = disabledModes.Where(s => s.IntrameshClusterModelId.HasValue).Select(s => (uint)s.Id!.Value).ToList();
         if (disabledGlobal.Count > 0)
         {
             // Skips the database round trip when no cluster-wide party line is disabled.
-            var globalEntities = await context.AudioEntity.Where(e => (int)e.EntityType == (int)EntityType.CHANNEL && disabledGlobal.Contains(e.SessionId))
-                .Select(e => new { QuameniaInstanceAudioNetworkConfigurationModelId = e.QuameniaInstanceAudioNetworkConfigurationModelId, e.SessionId }).ToListAsync();
-            Add(globalEntities.Select(e => (e.QuameniaInstanceAudioNetworkConfigurationModelId, (long)e.SessionId)), EntityType.CHANNEL);
+            var globalEntities = await context.AudioEntity.Where(e => (int)e.EntityType == (int)EntityType.PartyLine && disabledGlobal.Contains(e.SessionId))
+                .Select(e => new { AtherInstanceAudioNetworkConfigurationModelId = e.AtherInstanceAudioNetworkConfigurationModelId, e.SessionId }).ToListAsync();
+            Add(globalEntities.Select(e => (e.AtherInstanceAudioNetworkConfigurationModelId, (long)e.SessionId)), EntityType.PartyLine);
         }
         return new DisabledConfigurationItems(channels);
     }
@@ -71,7 +71,7 @@ public sealed class DisabledConfigurationItems
     /// A null entity is never owned. The object cast keeps any overloaded == out of the check.
     /// </summary>
     public bool Owns(AudioEntityModel entity) => (object)entity != null
-        && _channels.Contains((entity.QuameniaInstanceAudioNetworkConfigurationModelId, entity.EntityType, entity.SessionId));
+        && _channels.Contains((entity.AtherInstanceAudioNetworkConfigurationModelId, entity.EntityType, entity.SessionId));
 
     public static async Task<List<AudioEntityModel>> MarkAsync(AppDbContext context, List<AudioEntityModel> entities)
     {
