@@ -17,7 +17,7 @@ namespace ValbeLia
             long quameniaInstanceAudioNetworkConfigurationModelId,
             long recordingSessionId)
             => context.AudioEntity.CountAsync(ae =>
-                ae.QuameniaInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId &&
+                ae.AtherInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId &&
                 ae.SessionId == (uint)recordingSessionId &&
                 ae.EntityType == AudioEntityModel.AudioEntityType.Recording);
     }

@@ -9,7 +9,7 @@ namespace ValbeLia
     {
         /// <summary>
         /// Đếm canal ghi của 1 phiên Ghi âm (RecordingSession): các bản ghi
-        /// AudioEntity cùng QuameniaInstanceAudioNetworkConfigurationModelId,
+        /// AudioEntity cùng AtherInstanceAudioNetworkConfigurationModelId,
         /// SessionId = uint(RecordingSessionId) và EntityType = Revoring (12).
         /// </summary>
         public static Task<int> GetChannelCountAsync(
@@ -21,9 +21,9 @@ namespace ValbeLia
             // so 4294967297 compares as session 1. When nothing matches, the count is 0.
             return context.AudioEntity
                 .CountAsync(ae =>
-                    ae.QuameniaInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
+                    ae.AtherInstanceAudioNetworkConfigurationModelId == quameniaInstanceAudioNetworkConfigurationModelId
                     && ae.SessionId == (uint)recordingSessionId
-                    && ae.EntityType == EntityType.Revoring);
+                    && ae.EntityType == EntityType.AudioRecording);
         }
     }
 }

@@ -23,14 +23,14 @@ public static class AudioEntityOwnership
     /// </summary>
     public static readonly IReadOnlyDictionary<EntityType, AudioDirection> ChannelDirections = new Dictionary<EntityType, AudioDirection>
     {
-        [EntityType.InboundStream]  = AudioDirection.Input,
-        [EntityType.OutboundStream] = AudioDirection.Output,
-        [EntityType.InputDevice]    = AudioDirection.Input,
-        [EntityType.OutputDevice]   = AudioDirection.Output,
-        [EntityType.AudioFile]      = AudioDirection.Input,
-        [EntityType.ToneChannel]    = AudioDirection.Input,
-        [EntityType.AudioRecording] = AudioDirection.Output,
-        [EntityType.SipAccount]     = AudioDirection.Duplex,
+        [EntityType.InboundChannel]  = AudioDirection.Inbound,
+        [EntityType.OutboundChannel] = AudioDirection.Outbound,
+        [EntityType.InputDevice]    = AudioDirection.Inbound,
+        [EntityType.OutputDevice]   = AudioDirection.Outbound,
+        [EntityType.AudioFileChannel]      = AudioDirection.Inbound,
+        [EntityType.ToneChannel]    = AudioDirection.Inbound,
+        [EntityType.AudioRecording] = AudioDirection.Outbound,
+        [EntityType.SipChannel]     = AudioDirection.Duplex,
     };
 
     /// <summary>
@@ -67,69 +67,69 @@ public static class AudioEntityOwnership
         [
             .. (await context.InboundStream
                 .AsNoTracking()
-                .Where(s => s.RedundantOfInboundStreamId == null && (junctionId == null || s.QuameniaInstanceAudioNetworkConfigurationModelId == junctionId))
-                .Select(s => new { s.QuameniaInstanceAudioNetworkConfigurationModelId, s.SessionId, s.StreamName })
+                .Where(s => s.RedundantOfInboundStreamId == null && (junctionId == null || s.AtherInstanceAudioNetworkConfigurationModelId == junctionId))
+                .Select(s => new { s.AtherInstanceAudioNetworkConfigurationModelId, s.SessionId, s.StreamName })
                 .ToListAsync(ct))
-                .Select(s => new AudioEntityOwner(new AudioEntityOwnerKey(s.QuameniaInstanceAudioNetworkConfigurationModelId, EntityType.InboundStream, (uint)s.SessionId), s.StreamName, "InboundStreams_Write")),
+                .Select(s => new AudioEntityOwner(new AudioEntityOwnerKey(s.AtherInstanceAudioNetworkConfigurationModelId, EntityType.InboundChannel, (uint)s.SessionId), s.StreamName, "InboundStreams_Write")),
             .. (await context.OutboundStream
                 .AsNoTracking()
-                .Where(s => junctionId == null || s.QuameniaInstanceAudioNetworkConfigurationModelId == junctionId)
-                .Select(s => new { s.QuameniaInstanceAudioNetworkConfigurationModelId, s.SessionId, s.StreamName })
+                .Where(s => junctionId == null || s.AtherInstanceAudioNetworkConfigurationModelId == junctionId)
+                .Select(s => new { s.AtherInstanceAudioNetworkConfigurationModelId, s.SessionId, s.StreamName })
                 .ToListAsync(ct))
-                .Select(s => new AudioEntityOwner(new AudioEntityOwnerKey(s.QuameniaInstanceAudioNetworkConfigurationModelId, EntityType.OutboundStream, (uint)s.SessionId), s.StreamName, OutboundStreamsWrite)),
+                .Select(s => new AudioEntityOwner(new AudioEntityOwnerKey(s.AtherInstanceAudioNetworkConfigurationModelId, EntityType.OutboundChannel, (uint)s.SessionId), s.StreamName, OutboundStreamsWrite)),
             .. (await context.DuplexStream
                 .AsNoTracking()
-                .Where(s => junctionId == null || s.QuameniaInstanceAudioNetworkConfigurationModelId == junctionId)
-                .Select(s => new { s.QuameniaInstanceAudioNetworkConfigurationModelId, s.SessionId, s.StreamName })
+                .Where(s => junctionId == null || s.AtherInstanceAudioNetworkConfigurationModelId == junctionId)
+                .Select(s => new { s.AtherInstanceAudioNetworkConfigurationModelId, s.SessionId, s.StreamName })
                 .ToListAsync(ct))
                 .SelectMany(s => new[]
                 {
-                    new AudioEntityOwner(new AudioEntityOwnerKey(s.QuameniaInstanceAudioNetworkConfigurationModelId, EntityType.InboundStream, (uint)s.SessionId), s.StreamName, OutboundStreamsWrite),
-                    new AudioEntityOwner(new AudioEntityOwnerKey(s.QuameniaInstanceAudioNetworkConfigurationModelId, EntityType.OutboundStream, (uint)s.SessionId), s.StreamName, OutboundStreamsWrite),
+                    new AudioEntityOwner(new AudioEntityOwnerKey(s.AtherInstanceAudioNetworkConfigurationModelId, EntityType.InboundChannel, (uint)s.SessionId), s.StreamName, OutboundStreamsWrite),
+                    new AudioEntityOwner(new AudioEntityOwnerKey(s.AtherInstanceAudioNetworkConfigurationModelId, EntityType.OutboundChannel, (uint)s.SessionId), s.StreamName, OutboundStreamsWrite),
                 }),
             .. (await context.InputDeviceAudioStream
                 .AsNoTracking()
-                .Where(s => junctionId == null || s.QuameniaInstanceAudioNetworkConfigurationModelId == junctionId)
-                .Select(s => new { s.QuameniaInstanceAudioNetworkConfigurationModelId, s.SessionId, s.StreamName })
+                .Where(s => junctionId == null || s.AtherInstanceAudioNetworkConfigurationModelId == junctionId)
+                .Select(s => new { s.AtherInstanceAudioNetworkConfigurationModelId, s.SessionId, s.StreamName })
                 .ToListAsync(ct))
-                .Select(s => new AudioEntityOwner(new AudioEntityOwnerKey(s.QuameniaInstanceAudioNetworkConfigurationModelId, EntityType.InputDevice, (uint)s.SessionId), s.StreamName, InputDevicesWrite)),
+                .Select(s => new AudioEntityOwner(new AudioEntityOwnerKey(s.AtherInstanceAudioNetworkConfigurationModelId, EntityType.InputDevice, (uint)s.SessionId), s.StreamName, InputDevicesWrite)),
             .. (await context.OutputDeviceAudio
                 .AsNoTracking()
-                .Where(s => junctionId == null || s.QuameniaInstanceAudioNetworkConfigurationModelId == junctionId)
-                .Select(s => new { s.QuameniaInstanceAudioNetworkConfigurationModelId, s.SessionId, s.StreamName })
+                .Where(s => junctionId == null || s.AtherInstanceAudioNetworkConfigurationModelId == junctionId)
+                .Select(s => new { s.AtherInstanceAudioNetworkConfigurationModelId, s.SessionId, s.StreamName })
                 .ToListAsync(ct))
-                .Select(s => new AudioEntityOwner(new AudioEntityOwnerKey(s.QuameniaInstanceAudioNetworkConfigurationModelId, EntityType.OutputDevice, (uint)s.SessionId), s.StreamName, OutputDevicesWrite)),
+                .Select(s => new AudioEntityOwner(new AudioEntityOwnerKey(s.AtherInstanceAudioNetworkConfigurationModelId, EntityType.OutputDevice, (uint)s.SessionId), s.StreamName, OutputDevicesWrite)),
             .. (await context.AudioFile
                 .AsNoTracking()
-                .Where(s => junctionId == null || s.QuameniaInstanceAudioNetworkConfigurationModelId == junctionId)
-                .Select(s => new { s.QuameniaInstanceAudioNetworkConfigurationModelId, s.SessionId, s.StreamName })
+                .Where(s => junctionId == null || s.AtherInstanceAudioNetworkConfigurationModelId == junctionId)
+                .Select(s => new { s.AtherInstanceAudioNetworkConfigurationModelId, s.SessionId, s.StreamName })
                 .ToListAsync(ct))
-                .Select(s => new AudioEntityOwner(new AudioEntityOwnerKey(s.QuameniaInstanceAudioNetworkConfigurationModelId, EntityType.AudioFile, (uint)s.SessionId), s.StreamName, "AudioFiles_Write")),
+                .Select(s => new AudioEntityOwner(new AudioEntityOwnerKey(s.AtherInstanceAudioNetworkConfigurationModelId, EntityType.AudioFileChannel, (uint)s.SessionId), s.StreamName, "AudioFiles_Write")),
             .. (await context.ToneChannel
                 .AsNoTracking()
-                .Where(s => junctionId == null || s.QuameniaInstanceAudioNetworkConfigurationModelId == junctionId)
-                .Select(s => new { s.QuameniaInstanceAudioNetworkConfigurationModelId, s.SessionId, s.StreamName })
+                .Where(s => junctionId == null || s.AtherInstanceAudioNetworkConfigurationModelId == junctionId)
+                .Select(s => new { s.AtherInstanceAudioNetworkConfigurationModelId, s.SessionId, s.StreamName })
                 .ToListAsync(ct))
-                .Select(s => new AudioEntityOwner(new AudioEntityOwnerKey(s.QuameniaInstanceAudioNetworkConfigurationModelId, EntityType.ToneChannel, (uint)s.SessionId), s.StreamName, "ToneChannels_Write")),
+                .Select(s => new AudioEntityOwner(new AudioEntityOwnerKey(s.AtherInstanceAudioNetworkConfigurationModelId, EntityType.ToneChannel, (uint)s.SessionId), s.StreamName, "ToneChannels_Write")),
             .. (await context.AudioRecording
                 .AsNoTracking()
-                .Where(r => junctionId == null || r.QuameniaInstanceAudioNetworkConfigurationModelId == junctionId)
-                .Select(r => new { r.QuameniaInstanceAudioNetworkConfigurationModelId, r.RecordingId, r.RecordingName })
+                .Where(r => junctionId == null || r.AtherInstanceAudioNetworkConfigurationModelId == junctionId)
+                .Select(r => new { r.AtherInstanceAudioNetworkConfigurationModelId, r.RecordingId, r.RecordingName })
                 .ToListAsync(ct))
-                .Select(r => new AudioEntityOwner(new AudioEntityOwnerKey(r.QuameniaInstanceAudioNetworkConfigurationModelId, EntityType.AudioRecording, (uint)r.RecordingId), r.RecordingName, "AudioRecordings_Write")),
+                .Select(r => new AudioEntityOwner(new AudioEntityOwnerKey(r.AtherInstanceAudioNetworkConfigurationModelId, EntityType.AudioRecording, (uint)r.RecordingId), r.RecordingName, "AudioRecordings_Write")),
 
             // SIP accounts are named by their identity ("username@domain").
             .. (await context.SipAccount
                 .AsNoTracking()
-                .Where(a => junctionId == null || a.QuameniaInstanceAudioNetworkConfigurationModelId == junctionId)
+                .Where(a => junctionId == null || a.AtherInstanceAudioNetworkConfigurationModelId == junctionId)
                 .ToListAsync(ct))
-                .Select(a => new AudioEntityOwner(new AudioEntityOwnerKey(a.QuameniaInstanceAudioNetworkConfigurationModelId, EntityType.SipAccount, (uint)a.SessionId), SipName(a), "SipAccounts_Write")),
+                .Select(a => new AudioEntityOwner(new AudioEntityOwnerKey(a.AtherInstanceAudioNetworkConfigurationModelId, EntityType.SipChannel, (uint)a.SessionId), SipName(a), "SipAccounts_Write")),
             .. (await context.PanelConfiguration
                 .AsNoTracking()
-                .Where(p => junctionId == null || p.QuameniaInstanceAudioNetworkConfigurationModelId == junctionId)
-                .Select(p => new { p.Id, p.QuameniaInstanceAudioNetworkConfigurationModelId, p.PanelName })
+                .Where(p => junctionId == null || p.AtherInstanceAudioNetworkConfigurationModelId == junctionId)
+                .Select(p => new { p.Id, p.AtherInstanceAudioNetworkConfigurationModelId, p.PanelName })
                 .ToListAsync(ct))
-                .Select(p => new AudioEntityOwner(new AudioEntityOwnerKey(p.QuameniaInstanceAudioNetworkConfigurationModelId, EntityType.Panel, (uint)p.Id), p.PanelName, PanelConfigurationsWrite)),
+                .Select(p => new AudioEntityOwner(new AudioEntityOwnerKey(p.AtherInstanceAudioNetworkConfigurationModelId, EntityType.Panel, (uint)p.Id), p.PanelName, PanelConfigurationsWrite)),
         ];
 
         // A party line belongs either to a cluster or to a single junction.
@@ -139,7 +139,7 @@ public static class AudioEntityOwnership
             {
                 l.Id,
                 Label = l.Label,
-                QuameniaInstanceId = l.QuameniaInstanceAudioNetworkConfigurationModelId,
+                AtherInstanceId = l.AtherInstanceAudioNetworkConfigurationModelId,
                 ClusterId = l.IntrameshClusterModelId,
             })
             .ToListAsync(ct);
@@ -162,7 +162,7 @@ public static class AudioEntityOwnership
 
                 junctions = all;
             }
-            else if (row.QuameniaInstanceId is { } quameniaInstanceId)
+            else if (row.AtherInstanceId is { } quameniaInstanceId)
             {
                 junctions = [quameniaInstanceId];
             }
@@ -182,7 +182,7 @@ public static class AudioEntityOwnership
         }
 
         // An entity counts only where its junction still exists.
-        HashSet<long> live = (await context.QuameniaInstanceAudioNetworkConfiguration
+        HashSet<long> live = (await context.AtherInstanceAudioNetworkConfiguration
             .AsNoTracking()
             .Where(j => junctionId == null || j.Id == junctionId)
             .Select(j => j.Id!.Value)
@@ -218,7 +218,7 @@ public static class AudioEntityOwnership
         // apply here, unlike in RemoveForJunctionsAsync.
         List<AudioEntityModel> stored = await context.AudioEntity
             .AsNoTracking()
-            .Where(e => OwnedTypes.Contains(e.EntityType) && (junctionId == null || e.QuameniaInstanceAudioNetworkConfigurationModelId == junctionId))
+            .Where(e => OwnedTypes.Contains(e.EntityType) && (junctionId == null || e.AtherInstanceAudioNetworkConfigurationModelId == junctionId))
             .ToListAsync(ct);
 
         HashSet<AudioEntityOwnerKey> present = stored.Select(AudioEntityOwnerKey.Of).ToHashSet();
@@ -272,7 +272,7 @@ public static class AudioEntityOwnership
     public static AudioEntityModel SingleEntity(AudioEntityOwner owner) => new()
     {
         Label = owner.Name,
-        QuameniaInstanceAudioNetworkConfigurationModelId = owner.Key.JunctionId,
+        AtherInstanceAudioNetworkConfigurationModelId = owner.Key.JunctionId,
         EntityType = owner.Key.EntityType,
         SessionId = owner.Key.SessionId,
         ChannelIndex = 0,
@@ -283,7 +283,7 @@ public static class AudioEntityOwnership
     /// Returns a composable query that is not yet run, so callers can order it, test it or load it.
     /// </summary>
     public static IQueryable<AudioEntityModel> EntitiesOf(AppDbContext context, AudioEntityOwnerKey key) => context.AudioEntity.Where(e =>
-        e.QuameniaInstanceAudioNetworkConfigurationModelId == key.JunctionId &&
+        e.AtherInstanceAudioNetworkConfigurationModelId == key.JunctionId &&
         e.EntityType == key.EntityType &&
         e.SessionId == key.SessionId);
 
@@ -298,7 +298,7 @@ public static class AudioEntityOwnership
         // Query filters are ignored so that every row of these junctions is found.
         List<AudioEntityModel> rows = await context.AudioEntity
             .IgnoreQueryFilters()
-            .Where(e => ids.Contains(e.QuameniaInstanceAudioNetworkConfigurationModelId))
+            .Where(e => ids.Contains(e.AtherInstanceAudioNetworkConfigurationModelId))
             .ToListAsync(ct);
 
         context.RemoveAudioEntities(rows);
@@ -359,7 +359,7 @@ public static class AudioEntityOwnership
         // Changes are only tracked here, and the caller must save them.
         foreach (AudioEntityModel entity in channels)
         {
-            entity.QuameniaInstanceAudioNetworkConfigurationModelId = to.JunctionId;
+            entity.AtherInstanceAudioNetworkConfigurationModelId = to.JunctionId;
             entity.SessionId = to.SessionId;
         }
     }
@@ -418,7 +418,7 @@ public static class AudioEntityOwnership
             {
                 AudioEntityModel added = new()
                 {
-                    QuameniaInstanceAudioNetworkConfigurationModelId = key.JunctionId,
+                    AtherInstanceAudioNetworkConfigurationModelId = key.JunctionId,
                     EntityType = key.EntityType,
                     SessionId = key.SessionId,
                     ChannelIndex = (uint)index,

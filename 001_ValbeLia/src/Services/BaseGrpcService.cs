@@ -15,6 +15,9 @@ public abstract class BaseGrpcService
         _channel = channel;
     }
 
+    /// <summary>The deadline of a plain unary call: 30 seconds from now.</summary>
+    protected static DateTime Deadline => DateTime.UtcNow.AddSeconds(30);
+
     /// <summary>
     /// Writes the status code and detail to the console, then throws, so it never returns normally.
     /// </summary>

@@ -19,7 +19,7 @@ namespace ValbeLia.Services
         /// pieces of it in a fourth place.
         /// </summary>
         public static AudioEntityOwnerKey Of(AudioEntityModel entity) => new(
-            entity.QuameniaInstanceAudioNetworkConfigurationModelId,
+            entity.AtherInstanceAudioNetworkConfigurationModelId,
             entity.EntityType,
             entity.SessionId
         );

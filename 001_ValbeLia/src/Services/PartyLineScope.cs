@@ -6,7 +6,7 @@ namespace ValbeLia.Services;
 
 /// <summary>
 /// Resolves the junctions a party line spans: a single member junction
-/// (QuameniaInstanceAudioNetworkConfiguration) or, cluster-bound, every member
+/// (AtherInstanceAudioNetworkConfiguration) or, cluster-bound, every member
 /// of the intra-mesh cluster that owns that junction's configuration.
 /// </summary>
 public static class PartyLineScope
@@ -27,21 +27,21 @@ public static class PartyLineScope
     /// </summary>
     public static IQueryable<PartyLineModel> ForJunction(AppDbContext context, long junctionId)
         => context.PartyLine.Where(pl =>
-            pl.QuameniaInstanceAudioNetworkConfigurationModelId == junctionId ||
+            pl.AtherInstanceAudioNetworkConfigurationModelId == junctionId ||
             (pl.IntrameshClusterModelId != null &&
-             context.QuameniaInstanceAudioNetworkConfiguration.Any(j => j.Id == junctionId &&
+             context.AtherInstanceAudioNetworkConfiguration.Any(j => j.Id == junctionId &&
                  context.IntrameshClusterMember.Any(m => m.IntrameshClusterModelId == pl.IntrameshClusterModelId &&
-                                                         m.QuameniaInstanceModelId == j.QuameniaInstanceModelId &&
+                                                         m.AtherInstanceModelId == j.AtherInstanceModelId &&
                                                          m.Cluster!.AudioNetworkConfigurationModelId == j.AudioNetworkConfigurationModelId))));
 
     /// <summary>
     /// IQueryable&lt;long&gt; in LINQ-to-Entities-safe form.
     /// </summary>
     public static IQueryable<long> JunctionsOfCluster(AppDbContext context, long clusterId)
-        => context.QuameniaInstanceAudioNetworkConfiguration
+        => context.AtherInstanceAudioNetworkConfiguration
             .Where(j => j.Id != null &&
                         context.IntrameshClusterMember.Any(m => m.IntrameshClusterModelId == clusterId &&
-                                                                m.QuameniaInstanceModelId == j.QuameniaInstanceModelId &&
+                                                                m.AtherInstanceModelId == j.AtherInstanceModelId &&
                                                                 m.Cluster!.AudioNetworkConfigurationModelId == j.AudioNetworkConfigurationModelId))
             .Select(j => j.Id!.Value);
 
@@ -58,7 +58,7 @@ public static class PartyLineScope
         }
 
         // A line with neither a cluster nor a junction spans no junctions and gets an empty list.
-        return line.QuameniaInstanceAudioNetworkConfigurationModelId is long junctionId
+        return line.AtherInstanceAudioNetworkConfigurationModelId is long junctionId
             ? new List<long> { junctionId }
             : new List<long>();
     }
@@ -72,7 +72,7 @@ public static class PartyLineScope
             return await JunctionsOfCluster(context, clusterId).AnyAsync(id => id == junctionId, ct);
         }
 
-        return line.QuameniaInstanceAudioNetworkConfigurationModelId == junctionId;
+        return line.AtherInstanceAudioNetworkConfigurationModelId == junctionId;
     }
 
     /// <summary>
@@ -83,10 +83,10 @@ public static class PartyLineScope
     {
         // If the junction is in several clusters, the lowest cluster id wins. The cast to long?
         // makes "no cluster" come back as null rather than 0.
-        return await context.QuameniaInstanceAudioNetworkConfiguration
+        return await context.AtherInstanceAudioNetworkConfiguration
             .Where(j => j.Id == junctionId)
             .SelectMany(j => context.IntrameshClusterMember
-                .Where(m => m.QuameniaInstanceModelId == j.QuameniaInstanceModelId &&
+                .Where(m => m.AtherInstanceModelId == j.AtherInstanceModelId &&
                             m.Cluster!.AudioNetworkConfigurationModelId == j.AudioNetworkConfigurationModelId)
                 .Select(m => (long?)m.IntrameshClusterModelId))
             .OrderBy(id => id)
@@ -109,8 +109,8 @@ public static class PartyLineScope
                 .FirstOrDefaultAsync(ct);
         }
 
-        return await context.QuameniaInstanceAudioNetworkConfiguration
-            .Where(j => j.Id == line.QuameniaInstanceAudioNetworkConfigurationModelId)
+        return await context.AtherInstanceAudioNetworkConfiguration
+            .Where(j => j.Id == line.AtherInstanceAudioNetworkConfigurationModelId)
             .Select(j => j.AudioNetworkConfigurationModelId)
             .FirstOrDefaultAsync(ct);
     }
@@ -133,8 +133,8 @@ public static class PartyLineScope
         // type sharing the session id does not stop a new one being added.
         var existing = await context.AudioEntity
             .Where(e => e.EntityType == EntityType.PartyLine && e.SessionId == sessionId &&
-                        wanted.Contains(e.QuameniaInstanceAudioNetworkConfigurationModelId))
-            .Select(e => e.QuameniaInstanceAudioNetworkConfigurationModelId)
+                        wanted.Contains(e.AtherInstanceAudioNetworkConfigurationModelId))
+            .Select(e => e.AtherInstanceAudioNetworkConfigurationModelId)
             .ToListAsync(ct);
 
         foreach (long junctionId in wanted.Where(j => !existing.Contains(j)))
@@ -151,8 +151,8 @@ public static class PartyLineScope
         => new()
         {
             Label = line.Label,
-            QuameniaInstanceAudioNetworkConfigurationModelId = junctionId,
-            AudioDirection = AudioDirection.InputOutput,
+            AtherInstanceAudioNetworkConfigurationModelId = junctionId,
+            AudioDirection = AudioDirection.Duplex,
             EntityType = EntityType.PartyLine,
             SessionId = (uint)line.Id!.Value
         };

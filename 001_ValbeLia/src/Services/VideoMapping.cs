@@ -470,7 +470,7 @@ public static class VideoMapping
     {
         // Only Vaf streams carry video settings. Other kinds return with the packet layer
         // untouched.
-        if (model.Kind != PacketForwardingKind.Vaf)
+        if (model.Kind != Models.Enums.PacketForwardingKind.Vaf)
         {
             return;
         }

@@ -29,7 +29,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpGet("{id:long}")]
         public async Task<ActionResult<IEnumerable<AudioEntityModel>>> GetItemByParent(long id)
         {
-            if (_context.AudioEntity.Where(o => o.QuameniaInstanceAudioNetworkConfigurationModelId == id) is { } result)
+            if (_context.AudioEntity.Where(o => o.AtherInstanceAudioNetworkConfigurationModelId == id) is { } result)
             {
                 return await DisabledConfigurationItems.MarkAsync(_context, await result
                     .ToListAsync());

@@ -38,7 +38,7 @@ public class AudioEntityController : ControllerBase
     public async Task<ActionResult<IEnumerable<AudioEntityModel>>> GetItemByParent(long id)
     {
         var items = await _context.AudioEntity
-            .Where(o => o.QuameniaInstanceAudioNetworkConfigurationModelId == id)
+            .Where(o => o.AtherInstanceAudioNetworkConfigurationModelId == id)
             .ToListAsync();
         await DisabledConfigurationItems.MarkAsync(_context, items);
 
@@ -80,7 +80,7 @@ public class AudioEntityController : ControllerBase
             return BadRequest("A channel label can be at most 200 characters.");
         }
 
-        var key = new AudioEntityOwnerKey(request.QuameniaInstanceAudioNetworkConfigurationModelId, request.EntityType,
+        var key = new AudioEntityOwnerKey(request.AtherInstanceAudioNetworkConfigurationModelId, request.EntityType,
             (uint)request.SessionId);
         var owner = await AudioEntityOwnership.FindAsync(_context, key);
 

@@ -25,7 +25,7 @@ namespace ValbeLia.WebServer.Controllers
     public class AudioPlaybackController : ControllerBase
     {
         private AppDbContext _context;
-        private QuameniaInstanceManager _quameniaInstanceManager;
+        private AtherInstanceManager _atherInstanceManager;
         private CoreCapabilityRegistry _coreCapabilities;
         private ActiveCoreResolver _activeCores;
         private readonly ILogger<AudioPlaybackController> _logger;
@@ -41,12 +41,12 @@ namespace ValbeLia.WebServer.Controllers
 
         private const string NotLoaded = "The core has not loaded this audio file. Apply the configuration first.";
 
-        public AudioPlaybackController(AppDbContext context, QuameniaInstanceManager quameniaInstanceManager,
+        public AudioPlaybackController(AppDbContext context, AtherInstanceManager atherInstanceManager,
             CoreCapabilityRegistry coreCapabilities, ActiveCoreResolver activeCores,
             ILogger<AudioPlaybackController> logger)
         {
             _context = context;
-            _quameniaInstanceManager = quameniaInstanceManager;
+            _atherInstanceManager = atherInstanceManager;
             _coreCapabilities = coreCapabilities;
             _activeCores = activeCores;
             _logger = logger;
@@ -273,7 +273,7 @@ namespace ValbeLia.WebServer.Controllers
         private async Task<(AudioEngineGrpcClient? Client, ObjectResult? Failure)> Connected(long id, string rpc,
             bool followActive = false)
         {
-            if (!await _context.QuameniaInstance.AnyAsync(i => i.Id == id))
+            if (!await _context.AtherInstance.AnyAsync(i => i.Id == id))
             {
                 return (null, NotFound("This instance doesn't exist."));
             }
@@ -282,7 +282,7 @@ namespace ValbeLia.WebServer.Controllers
             // capability report and so on come from the core that CurrentActiveAsync returns for
             // it.
             var bridgeId = followActive ? await _activeCores.CurrentActiveAsync(id, HttpContext.RequestAborted) : id;
-            var client = _quameniaInstanceManager.GetClient(bridgeId);
+            var client = _atherInstanceManager.GetClient(bridgeId);
             if (client == null || !client.IsAlive)
             {
                 return (null, StatusCode(503, "The core is not connected."));

@@ -39,7 +39,7 @@ namespace ValbeLia.WebServer.Controllers
         public async Task<ActionResult<IEnumerable<AudioRecordingModel>>> GetItemsByParentId(long id)
         {
             var list = await _context.AudioRecording.AsNoTracking()
-                .Where(ar => ar.QuameniaInstanceAudioNetworkConfigurationModelId == id)
+                .Where(ar => ar.AtherInstanceAudioNetworkConfigurationModelId == id)
                 .ToListAsync();
             await ApplyComputedNumberOfChannelsAsync(list);
             return list;
@@ -115,7 +115,7 @@ namespace ValbeLia.WebServer.Controllers
             item.SplitDurationSeconds = incoming.SplitDurationSeconds;
             item.StartImmediately = incoming.StartImmediately;
             item.WriteTimeReference = incoming.WriteTimeReference;
-            item.QuameniaInstanceAudioNetworkConfigurationModelId = incoming.QuameniaInstanceAudioNetworkConfigurationModelId;
+            item.AtherInstanceAudioNetworkConfigurationModelId = incoming.AtherInstanceAudioNetworkConfigurationModelId;
 
             await ApplyComputedNumberOfChannelsAsync(item);
 
@@ -163,7 +163,7 @@ namespace ValbeLia.WebServer.Controllers
 
         private async Task ApplyComputedNumberOfChannelsAsync(AudioRecordingModel item)
         {
-            item.NumberOfChannels = await AudioRecordingChannelCounter.GetChannelCountAsync(_context, item.QuameniaInstanceAudioNetworkConfigurationModelId, item.RecordingId);
+            item.NumberOfChannels = await AudioRecordingChannelCounter.GetChannelCountAsync(_context, item.AtherInstanceAudioNetworkConfigurationModelId, item.RecordingId);
         }
 
         private async Task ApplyComputedNumberOfChannelsAsync(List<AudioRecordingModel> items)

@@ -35,7 +35,7 @@ namespace ValbeLia.WebServer.Controllers
             // Returns every recording under one network configuration, which may be an empty list.
             var recordings = await dbContext.AudioRecording
                 .AsNoTracking()
-                .Where(s => s.QuameniaInstanceAudioNetworkConfigurationModelId == id)
+                .Where(s => s.AtherInstanceAudioNetworkConfigurationModelId == id)
                 .ToListAsync();
             await ApplyComputedNumberOfChannelsAsync(recordings);
             return recordings;
@@ -122,7 +122,7 @@ namespace ValbeLia.WebServer.Controllers
             existing.SplitDurationSeconds = incoming.SplitDurationSeconds;
             existing.StartImmediately = incoming.StartImmediately;
             existing.WriteTimeReference = incoming.WriteTimeReference;
-            existing.QuameniaInstanceAudioNetworkConfigurationModelId = incoming.QuameniaInstanceAudioNetworkConfigurationModelId;
+            existing.AtherInstanceAudioNetworkConfigurationModelId = incoming.AtherInstanceAudioNetworkConfigurationModelId;
             // Recomputed from the new config id and RecordingId just copied in.
             await ApplyComputedNumberOfChannelsAsync(existing);
 
@@ -171,7 +171,7 @@ namespace ValbeLia.WebServer.Controllers
         private static AudioEntityOwnerKey ChannelsOf(AudioRecordingModel s)
         {
             return new AudioEntityOwnerKey(
-                s.QuameniaInstanceAudioNetworkConfigurationModelId,
+                s.AtherInstanceAudioNetworkConfigurationModelId,
                 ValbeLia.Models.Enums.EntityType.AudioRecording,
                 (uint)s.RecordingId);
         }
@@ -183,7 +183,7 @@ namespace ValbeLia.WebServer.Controllers
 
         private async Task ApplyComputedNumberOfChannelsAsync(AudioRecordingModel item)
         {
-            item.NumberOfChannels = await AudioRecordingChannelCounter.GetChannelCountAsync(dbContext, item.QuameniaInstanceAudioNetworkConfigurationModelId, item.RecordingId);
+            item.NumberOfChannels = await AudioRecordingChannelCounter.GetChannelCountAsync(dbContext, item.AtherInstanceAudioNetworkConfigurationModelId, item.RecordingId);
         }
 
         private async Task ApplyComputedNumberOfChannelsAsync(List<AudioRecordingModel> items)

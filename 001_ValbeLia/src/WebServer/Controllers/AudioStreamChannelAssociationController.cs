@@ -179,9 +179,9 @@ public class AudioStreamChannelAssociationController(AppDbContext context, ILogg
 
     private async Task<string?> CheckCrossCore(AudioEntityModel source, AudioEntityModel destination)
     {
-        if (source.QuameniaInstanceAudioNetworkConfigurationModelId == destination.QuameniaInstanceAudioNetworkConfigurationModelId) return null; // not Cross Core
+        if (source.AtherInstanceAudioNetworkConfigurationModelId == destination.AtherInstanceAudioNetworkConfigurationModelId) return null; // not Cross Core
 
-        var scope = await IntrameshScope.LoadAsync(_context, destination.QuameniaInstanceAudioNetworkConfigurationModelId);
+        var scope = await IntrameshScope.LoadAsync(_context, destination.AtherInstanceAudioNetworkConfigurationModelId);
         return scope.CanSaveRemoteSource(source, out var msg) ? null : source.Label + " can't be routed here: " + msg + ".";
     }
 }

@@ -24,7 +24,7 @@ public class DuplexStreamController : ControllerBase
     public async Task<ActionResult<IEnumerable<DuplexStreamModel>>> GetItemsByParent(long id)
     {
         return await _context.DuplexStream
-            .Where(d => d.QuameniaInstanceAudioNetworkConfigurationModelId == id)
+            .Where(d => d.AtherInstanceAudioNetworkConfigurationModelId == id)
             .ToListAsync();
     }
 
@@ -90,7 +90,7 @@ public class DuplexStreamController : ControllerBase
         if (stored.SessionId != item.SessionId)
         {
             // The shared audio channels follow the stream to its new id.
-            List<AudioEntityModel> channels = await Channels(stored.QuameniaInstanceAudioNetworkConfigurationModelId, stored.SessionId).ToListAsync();
+            List<AudioEntityModel> channels = await Channels(stored.AtherInstanceAudioNetworkConfigurationModelId, stored.SessionId).ToListAsync();
             foreach (AudioEntityModel channel in channels)
             {
                 channel.SessionId = (uint)item.SessionId;
@@ -115,7 +115,7 @@ public class DuplexStreamController : ControllerBase
         _context.DuplexStream.Remove(item);
         // Stream and its channels are removed in one SaveChanges, so neither is deleted without
         // the other.
-        _context.RemoveAudioEntities(Channels(item.QuameniaInstanceAudioNetworkConfigurationModelId, item.SessionId));
+        _context.RemoveAudioEntities(Channels(item.AtherInstanceAudioNetworkConfigurationModelId, item.SessionId));
         await _context.SaveChangesAsync();
 
         return NoContent();
@@ -129,7 +129,7 @@ public class DuplexStreamController : ControllerBase
     {
         return _context.AudioEntity
             .Where(ae =>
-                ae.QuameniaInstanceAudioNetworkConfigurationModelId == junctionId && ae.SessionId == (uint)sessionId &&
+                ae.AtherInstanceAudioNetworkConfigurationModelId == junctionId && ae.SessionId == (uint)sessionId &&
                 ((ae.EntityType == AudioEntityTypes.DuplexStreamInput && ae.AudioDirection == AudioEntityDirection.Input) ||
                  (ae.EntityType == AudioEntityTypes.DuplexStreamOutput && ae.AudioDirection == AudioEntityDirection.Output)));
     }
@@ -176,17 +176,17 @@ public class DuplexStreamController : ControllerBase
             return "Invalid SRT settings on the send side: " + sendError;
         }
 
-        long junction = item.QuameniaInstanceAudioNetworkConfigurationModelId;
+        long junction = item.AtherInstanceAudioNetworkConfigurationModelId;
         long session = item.SessionId;
 
         // A session id must be unique across duplex, inbound and outbound streams of one junction;
         // the duplex check skips the item itself so an edit can keep its own id.
         bool sessionTaken = await _context.DuplexStream.AnyAsync(d =>
-            d.QuameniaInstanceAudioNetworkConfigurationModelId == junction &&
+            d.AtherInstanceAudioNetworkConfigurationModelId == junction &&
             d.SessionId == session &&
             d.Id != item.Id) ||
-            await _context.InboundStream.AnyAsync(s => s.QuameniaInstanceAudioNetworkConfigurationModelId == junction && s.SessionId == session) ||
-            await _context.OutboundStream.AnyAsync(s => s.QuameniaInstanceAudioNetworkConfigurationModelId == junction && s.SessionId == session);
+            await _context.InboundStream.AnyAsync(s => s.AtherInstanceAudioNetworkConfigurationModelId == junction && s.SessionId == session) ||
+            await _context.OutboundStream.AnyAsync(s => s.AtherInstanceAudioNetworkConfigurationModelId == junction && s.SessionId == session);
 
         return sessionTaken
             ? $"Session id {session} is already used by another stream on this core."

@@ -24,7 +24,7 @@ public class DuplexStreamController : ControllerBase
     [HttpGet("{id:long}")]
     public async Task<ActionResult<IEnumerable<DuplexStreamModel>>> GetItemsByParent(long id)
     {
-        var items = await _dbcontext.DuplexStream.Where(d => d.QuameniaInstanceAudioNetworkConfigurationModelId == id).ToListAsync();
+        var items = await _dbcontext.DuplexStream.Where(d => d.AtherInstanceAudioNetworkConfigurationModelId == id).ToListAsync();
 
         return items;
     }
@@ -113,14 +113,14 @@ public class DuplexStreamController : ControllerBase
     /// follows a session id change.
     /// </summary>
     private static AudioEntityOwnerKey ChannelsOf(DuplexStreamModel stream, EntityType type) =>
-        new(stream.QuameniaInstanceAudioNetworkConfigurationModelId,
+        new(stream.AtherInstanceAudioNetworkConfigurationModelId,
             type,
             (uint)stream.SessionId);
 
     /// <summary>
     /// A duplex stream owns channels in both directions, so every change handles both types.
     /// </summary>
-    private static readonly EntityType[] ChannelTypes = [EntityType.Sap_Send, EntityType.Sap_Receive];
+    private static readonly EntityType[] ChannelTypes = [EntityType.OutboundChannel, EntityType.InboundChannel];
 
     /// <summary>Null when the model may be saved as is; otherwise the one sentence the user reads.</summary>
     private async Task<string?> Problem(DuplexStreamModel item)
@@ -167,21 +167,21 @@ public class DuplexStreamController : ControllerBase
         if (!StreamSecurityJsonHelper.IsValid(item.SendSecurityJson, out var sendSecurityProblem))
             return $"Send side: {sendSecurityProblem}";
 
-        var junction = item.QuameniaInstanceAudioNetworkConfigurationModelId;
+        var junction = item.AtherInstanceAudioNetworkConfigurationModelId;
         var session = item.SessionId;
         // Session ids are unique per parent across the duplex, inbound and outbound tables. The
         // stream's own row is excluded so an edit can keep its id. The queries short-circuit at
         // the first hit.
         var taken =
             await _dbcontext.DuplexStream.AnyAsync(d =>
-                d.QuameniaInstanceAudioNetworkConfigurationModelId == junction
+                d.AtherInstanceAudioNetworkConfigurationModelId == junction
                 && d.SessionId == session
                 && d.Id != item.Id)
             || await _dbcontext.InboundStream.AnyAsync(s =>
-                s.QuameniaInstanceAudioNetworkConfigurationModelId == junction
+                s.AtherInstanceAudioNetworkConfigurationModelId == junction
                 && s.SessionId == session)
             || await _dbcontext.OutboundStream.AnyAsync(s =>
-                s.QuameniaInstanceAudioNetworkConfigurationModelId == junction
+                s.AtherInstanceAudioNetworkConfigurationModelId == junction
                 && s.SessionId == session);
         return taken ? $"Session id {session} is already used by another stream on this core." : null;
     }

@@ -32,7 +32,7 @@ namespace ValbeLia.WebServer.Controllers
         {
             // Where never yields null, so an unknown parent returns an empty list rather than 404.
             var items = await AppDbContext.InboundStream
-                .Where(i => i.QuameniaInstanceAudioNetworkConfigurationModelId == id)
+                .Where(i => i.AtherInstanceAudioNetworkConfigurationModelId == id)
                 .ToListAsync();
             if (items is null)
             {

@@ -178,7 +178,7 @@ namespace ValbeLia.WebServer.Controllers
         /// </summary>
         private static AudioEntityOwnerKey? ChannelsOf(InboundStreamModel stream) =>
             stream.RedundantOfInboundStreamId == null
-                ? new(stream.AtherInstanceAudioNetworkConfigurationModelId, EntityType.InboundStream, (uint)stream.SessionId)
+                ? new(stream.AtherInstanceAudioNetworkConfigurationModelId, EntityType.InboundChannel, (uint)stream.SessionId)
                 : null;
 
         private bool InboundStreamsItemExists(long id)

@@ -35,7 +35,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpGet("{id:long}")]
         public async Task<ActionResult<IEnumerable<InputDeviceAudioStreamModel>>> GetItemByParent(long id) 
         {
-            var results = _context.InputDeviceAudioStream.Where(o => o.QuameniaInstanceAudioNetworkConfigurationModelId == id);
+            var results = _context.InputDeviceAudioStream.Where(o => o.AtherInstanceAudioNetworkConfigurationModelId == id);
             if (results == null)
             {
                 return NotFound();

@@ -37,7 +37,7 @@ namespace ValbeLia.WebServer.Controllers
         {
             // An id with no matching streams yields an empty list.
             var item = await _context.InputDeviceAudioStream
-                .Where(o => o.QuameniaInstanceAudioNetworkConfigurationModelId == id)
+                .Where(o => o.AtherInstanceAudioNetworkConfigurationModelId == id)
                 .ToListAsync();
 
             if (item is null)
@@ -84,11 +84,11 @@ namespace ValbeLia.WebServer.Controllers
 
             // Clashes count only within the same parent configuration, so one session ID may be
             // reused under another configuration.
-            var junction = item.QuameniaInstanceAudioNetworkConfigurationModelId;
+            var junction = item.AtherInstanceAudioNetworkConfigurationModelId;
             var session = item.DirectOutSessionId;
 
             var outboundUsesIt = await _context.OutboundStream.AnyAsync(
-                o => o.QuameniaInstanceAudioNetworkConfigurationModelId == junction
+                o => o.AtherInstanceAudioNetworkConfigurationModelId == junction
                      && o.SessionId == session);
 
             if (outboundUsesIt)
@@ -99,7 +99,7 @@ namespace ValbeLia.WebServer.Controllers
             // Excluding the item's own Id lets an update keep its current session ID. Only inputs
             // with direct out enabled count.
             var inputuIsUsed = await _context.InputDeviceAudioStream.AnyAsync(
-                i => i.QuameniaInstanceAudioNetworkConfigurationModelId == junction
+                i => i.AtherInstanceAudioNetworkConfigurationModelId == junction
                      && i.Id != item.Id
                      && i.DirectOutEnabled
                      && i.DirectOutSessionId == session);
@@ -216,8 +216,8 @@ namespace ValbeLia.WebServer.Controllers
         /// DirectOutSessionId. The cast wraps negatives, so -1 becomes 4294967295.
         /// </summary>
         private static AudioEntityOwnerKey ChannelsOf(InputDeviceAudioStreamModel s) =>
-            new(s.QuameniaInstanceAudioNetworkConfigurationModelId,
-                EntityType.InputDeviceAudioStream, (uint)s.SessionId);
+            new(s.AtherInstanceAudioNetworkConfigurationModelId,
+                EntityType.InputDevice, (uint)s.SessionId);
 
         private bool InputDeviceAudioStreamsItemExists(long id)
         {

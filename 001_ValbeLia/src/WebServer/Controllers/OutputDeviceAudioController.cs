@@ -165,7 +165,7 @@ namespace ValbeLia.WebServer.Controllers
             // device row.
             _context.RemoveAudioEntities(_context.AudioEntity
                 .Where(ae => ae.SessionId == (uint)OutputDeviceAudioItem.SessionId &&
-                             ae.AudioDirection == AudioDirection.Out &&
+                             ae.AudioDirection == AudioDirection.Outbound &&
                              ae.EntityType == EntityType.OutputDevice));
             await _context.SaveChangesAsync();
 

@@ -13,7 +13,7 @@ public class PacketForwardingController : ControllerBase
 {
     private readonly AppDbContext context;
 
-    public PacketForwardingController(AppDbContext context, QuameniaInstanceManager quameniaInstanceManager)
+    public PacketForwardingController(AppDbContext context, AtherInstanceManager atherInstanceManager)
     {
         this.context = context;
     }
@@ -33,7 +33,7 @@ public class PacketForwardingController : ControllerBase
     {
         return await context.PacketForwardingStream
             .Include(p => p.DestinationAddresses)
-            .Where(p => p.QuameniaInstanceAudioNetworkConfigurationModelId == configId)
+            .Where(p => p.AtherInstanceAudioNetworkConfigurationModelId == configId)
             .ToListAsync();
     }
 

@@ -13,7 +13,7 @@ namespace ValbeLia.WebServer.Controllers
 	{
 		private AppDbContext _context;
 
-		public PacketForwardingController(AppDbContext context, QuameniaInstanceManager quameniaInstanceManager)
+		public PacketForwardingController(AppDbContext context, AtherInstanceManager atherInstanceManager)
 		{
 			_context = context;
 		}
@@ -27,7 +27,7 @@ namespace ValbeLia.WebServer.Controllers
 		[HttpGet("{configId:long}")]
 		public async Task<ActionResult<IEnumerable<PacketForwardingStreamModel>>> GetItemsByConfigId(long configId) => await _context.PacketForwardingStream
 			.Include(p => p.DestinationAddresses)
-			.Where(p => p.QuameniaInstanceAudioNetworkConfigurationModelId == configId)
+			.Where(p => p.AtherInstanceAudioNetworkConfigurationModelId == configId)
 			.ToListAsync();
 
 		[Authorize(Policy = "PacketForwarding_Read")]

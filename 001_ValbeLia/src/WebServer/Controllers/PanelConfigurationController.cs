@@ -72,8 +72,8 @@ public class PanelConfigurationController : ControllerBase
         {
             Label = panelItem.PanelName,
             AtherInstanceAudioNetworkConfigurationModelId = panelItem.AtherInstanceAudioNetworkConfigurationModelId,
-            AudioDirection = AudioDirection.Output,
-            EntityType = EntityType.WVAA,
+            AudioDirection = AudioDirection.Outbound,
+            EntityType = EntityType.Panel,
             ChannelIndex = 0,
             SessionId = (uint)panelItem.Id,
         });
@@ -134,8 +134,8 @@ public class PanelConfigurationController : ControllerBase
         _context.PanelConfiguration.Remove(panelItem);
         // PanelConfigurationModel deletion does not cascade to ATs
         _context.RemoveAudioEntities(_context.AudioEntity.Where(ae =>
-            ae.SessionId == (uint)panelItem.Id && ae.AudioDirection == AudioDirection.Output &&
-            ae.EntityType == EntityType.WVAA));
+            ae.SessionId == (uint)panelItem.Id && ae.AudioDirection == AudioDirection.Outbound &&
+            ae.EntityType == EntityType.Panel));
         await _context.SaveChangesAsync();
 
         return NoContent();

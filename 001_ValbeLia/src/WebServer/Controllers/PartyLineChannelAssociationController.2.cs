@@ -162,13 +162,13 @@ public class PartyLineChannelAssociationController : ControllerBase
 
     private async Task<string?> CheckCrossCore(PartyLineModel line, PartyLineChannelAssociationModel item)
     {
-        var lineJunction = line.QuameniaInstanceAudioNetworkConfigurationModelId;
+        var lineJunction = line.AtherInstanceAudioNetworkConfigurationModelId;
         IntrameshScope? mesh = null;
         foreach (var entityId in new[] { item.TalkAudioEntityModelId, item.ListenAudioEntityModelId })
         {
             if (entityId == null) continue;
             var entity = await _context.AudioEntity.FindAsync(entityId.Value);
-            if (entity == null || entity.QuameniaInstanceAudioNetworkConfigurationModelId == lineJunction) continue;
+            if (entity == null || entity.AtherInstanceAudioNetworkConfigurationModelId == lineJunction) continue;
             mesh ??= await IntrameshScope.LoadAsync(_context, lineJunction);
             if (!mesh.CanSaveRemoteMember(line, entity, out var why))
                 return $"{entity.Label} can't join {line.Label}: {why}.";

@@ -90,7 +90,7 @@ namespace ValbeLia.WebServer.Controllers
             {
                 Label = partyLineItem.Label,
                 AtherInstanceAudioNetworkConfigurationModelId = partyLineItem.AtherInstanceAudioNetworkConfigurationModelId,
-                AudioDirection = Models.Enums.AudioDirection.Bidirectional,
+                AudioDirection = Models.Enums.AudioDirection.Duplex,
                 EntityType = Models.Enums.EntityType.PartyLine,
                 SessionId = (uint)partyLineItem.Id.Value
             });

@@ -208,7 +208,7 @@ namespace ValbeLia.WebServer.Controllers
                 // fresh one is drawn; the target's own processing structure stays.
                 uint sessionId = (uint)id;
                 _context.RemoveAudioEntities(_context.AudioEntity.Where(e =>
-                    e.EntityType == EntityType.ProcessingStructure &&
+                    e.EntityType == EntityType.PartyLine &&
                     e.SessionId == sessionId &&
                     e.AtherInstanceAudioNetworkConfigurationModelId != target));
                 await PartyLineScope.EnsureEntitiesAsync(_context, partyLineItem, new[] { target });
@@ -224,7 +224,7 @@ namespace ValbeLia.WebServer.Controllers
             // reach all of their labels together.
             uint lineSession = (uint)id;
             var structures = await _context.AudioEntity
-                .Where(e => e.EntityType == EntityType.ProcessingStructure && e.SessionId == lineSession)
+                .Where(e => e.EntityType == EntityType.PartyLine && e.SessionId == lineSession)
                 .ToListAsync();
             foreach (var structure in structures)
                 structure.Label = dto.Label;
@@ -266,7 +266,7 @@ namespace ValbeLia.WebServer.Controllers
 
             uint sessionId = (uint)id;
             _context.RemoveAudioEntities(_context.AudioEntity.Where(e =>
-                e.EntityType == EntityType.ProcessingStructure && e.SessionId == sessionId));
+                e.EntityType == EntityType.PartyLine && e.SessionId == sessionId));
             _context.PartyLine.Remove(item);
             await PartyLineTags.RemoveAsync(_context, id);
             await _context.SaveChangesAsync();

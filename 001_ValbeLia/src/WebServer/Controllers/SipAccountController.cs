@@ -137,7 +137,7 @@ namespace ValbeLia.WebServer.Controllers
             }
 
             _context.AudioEntity.RemoveRange(
-            _context.AudioEntity.Where(ae => ae.SessionId == item.SessionId && ae.EntityType == AtherAudioEntityType.SipAccount && ae.AtherInstanceAudioNetworkConfigurationModelId == item.AtherInstanceAudioNetworkConfigurationModelId));
+            _context.AudioEntity.Where(ae => ae.SessionId == item.SessionId && ae.EntityType == AtherAudioEntityType.SipChannel && ae.AtherInstanceAudioNetworkConfigurationModelId == item.AtherInstanceAudioNetworkConfigurationModelId));
 
             _context.SipCallChannelAssociation.RemoveRange(
                 _context.SipCallChannelAssociation.Where(sca => sca.SessionId == item.SessionId));

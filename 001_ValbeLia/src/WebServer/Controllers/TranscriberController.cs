@@ -22,7 +22,7 @@ namespace ValbeLia.WebServer.Controllers
 			return await db.Transcriber
 			               .AsNoTracking()
 			               .Include(t => t.Keywords)
-			               .Where(t => t.QuameniaInstanceAudioNetworkConfigurationModelId == id)
+			               .Where(t => t.AtherInstanceAudioNetworkConfigurationModelId == id)
 			               .OrderBy(t => t.SessionId)
 			               .ToListAsync();
 		}
@@ -52,7 +52,7 @@ namespace ValbeLia.WebServer.Controllers
 			// Only the session ids are loaded; the maximum is taken in memory so that an empty
 			// configuration gives 1 rather than a failed aggregate.
 			var used = await db.Transcriber
-			                   .Where(t => t.QuameniaInstanceAudioNetworkConfigurationModelId == id)
+			                   .Where(t => t.AtherInstanceAudioNetworkConfigurationModelId == id)
 			                   .Select(t => t.SessionId)
 			                   .ToListAsync();
 
@@ -78,7 +78,7 @@ namespace ValbeLia.WebServer.Controllers
 			// Id or Keywords sent by the client are not inserted.
 			var item = new TranscriberModel
 			           {
-				           QuameniaInstanceAudioNetworkConfigurationModelId = incoming.QuameniaInstanceAudioNetworkConfigurationModelId,
+				           AtherInstanceAudioNetworkConfigurationModelId = incoming.AtherInstanceAudioNetworkConfigurationModelId,
 				           SessionId                                     = incoming.SessionId,
 				           Name                                          = incoming.Name
 			           };
@@ -113,7 +113,7 @@ namespace ValbeLia.WebServer.Controllers
 
 			// Checked before Problem so that a move is reported as such and is never validated
 			// against the new configuration.
-			if (incoming.QuameniaInstanceAudioNetworkConfigurationModelId != existing.QuameniaInstanceAudioNetworkConfigurationModelId)
+			if (incoming.AtherInstanceAudioNetworkConfigurationModelId != existing.AtherInstanceAudioNetworkConfigurationModelId)
 			{
 				return BadRequest("A transcriber can't move to another configuration.");
 			}
@@ -167,8 +167,8 @@ namespace ValbeLia.WebServer.Controllers
 				return settingsProblem;
 			}
 
-			var configurationExists = await db.QuameniaInstanceAudioNetworkConfiguration
-			                                  .AnyAsync(j => j.Id == t.QuameniaInstanceAudioNetworkConfigurationModelId);
+			var configurationExists = await db.AtherInstanceAudioNetworkConfiguration
+			                                  .AnyAsync(j => j.Id == t.AtherInstanceAudioNetworkConfigurationModelId);
 
 			if (!configurationExists)
 			{
@@ -180,7 +180,7 @@ namespace ValbeLia.WebServer.Controllers
 			                                  .SingleOrDefaultAsync(e => e.Id == t.SourceAudioEntityModelId);
 
 			// A missing channel and a channel on another configuration give the same message.
-			if (source == null || source.QuameniaInstanceAudioNetworkConfigurationModelId != t.QuameniaInstanceAudioNetworkConfigurationModelId)
+			if (source == null || source.AtherInstanceAudioNetworkConfigurationModelId != t.AtherInstanceAudioNetworkConfigurationModelId)
 			{
 				return "The channel to transcribe must be on the same core and configuration.";
 			}
@@ -194,7 +194,7 @@ namespace ValbeLia.WebServer.Controllers
 			// Checking here does not stop two concurrent requests from taking the same session id;
 			// both can pass before either saves.
 			var sessionInUse = await db.Transcriber
-			                           .AnyAsync(o => o.QuameniaInstanceAudioNetworkConfigurationModelId == t.QuameniaInstanceAudioNetworkConfigurationModelId &&
+			                           .AnyAsync(o => o.AtherInstanceAudioNetworkConfigurationModelId == t.AtherInstanceAudioNetworkConfigurationModelId &&
 			                                          o.SessionId == t.SessionId && o.Id != id);
 
 			if (sessionInUse)

@@ -30,7 +30,7 @@ namespace ValbeLia.WebServer.Controllers
             // An unknown parent id gives an empty list, not 404.
             var localFilter = await gtl.VideoFile
                 .Include(v => v.DestinationAddresses)
-                .Where(v => v.QuameniaInstanceAudioNetworkConfigurationModelId == id)
+                .Where(v => v.AtherInstanceAudioNetworkConfigurationModelId == id)
                 .OrderBy(v => v.StreamName)
                 .ToListAsync();
             return localFilter;
@@ -206,8 +206,8 @@ namespace ValbeLia.WebServer.Controllers
 
             // Look at existing video files and check for session id conflicts
             var localConflict = await gtl.VideoFile.AnyAsync(v =>
-                v.QuameniaInstanceAudioNetworkConfigurationModelId
-                    == item.QuameniaInstanceAudioNetworkConfigurationModelId
+                v.AtherInstanceAudioNetworkConfigurationModelId
+                    == item.AtherInstanceAudioNetworkConfigurationModelId
                 && v.SessionId == item.SessionId && v.Id != item.Id);
             // The match is limited to the same core, and v.Id != item.Id keeps an update from
             // clashing with its own row.

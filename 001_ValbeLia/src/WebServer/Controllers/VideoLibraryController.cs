@@ -40,16 +40,16 @@ public class VideoLibraryController : ControllerBase
     private const string SeekUnsupported = "This core can't seek or loop video files while they play. Update the core to use these controls.";
 
     private readonly AppDbContext _context;
-    private readonly QuameniaInstanceManager _quameniaInstanceManager;
+    private readonly AtherInstanceManager _atherInstanceManager;
     private readonly ILogger<VideoLibraryController> _logger;
     private readonly CoreCapabilityRegistry _coreCapabilities;
     private readonly ActiveCoreResolver _activeCores;
 
     /// <inheritdoc />
-    public VideoLibraryController(AppDbContext context, QuameniaInstanceManager quameniaInstanceManager, CoreCapabilityRegistry coreCapabilities, ActiveCoreResolver activeCores, ILogger<VideoLibraryController> logger)
+    public VideoLibraryController(AppDbContext context, AtherInstanceManager atherInstanceManager, CoreCapabilityRegistry coreCapabilities, ActiveCoreResolver activeCores, ILogger<VideoLibraryController> logger)
     {
         _context = context;
-        _quameniaInstanceManager = quameniaInstanceManager;
+        _atherInstanceManager = atherInstanceManager;
         _coreCapabilities = coreCapabilities;
         _activeCores = activeCores;
         _logger = logger;
@@ -297,13 +297,13 @@ public class VideoLibraryController : ControllerBase
     {
         // Existence is checked for the requested id, even when the call is then routed to the
         // active instance.
-        if (!await _context.QuameniaInstance.AnyAsync(i => i.Id == id))
+        if (!await _context.AtherInstance.AnyAsync(i => i.Id == id))
             return (null, NotFound("This instance doesn't exist."));
 
         // When following, use the instance that is currently active for the requested one.
         var instanceId = followActive ? await _activeCores.CurrentActiveAsync(id, HttpContext.RequestAborted) : id;
         // This may be a different instance from id when following the active core.
-        var client = _quameniaInstanceManager.GetClient(instanceId);
+        var client = _atherInstanceManager.GetClient(instanceId);
         if (client == null || !client.IsAlive)
             return (null, StatusCode(503, "The core is not connected."));
 

@@ -22,7 +22,7 @@ namespace ValbeLia.WebServer.Controllers
         public async Task<ActionResult<IEnumerable<VideoRecordingModel>>> GetItemsByParent(long id)
         {
             return await gtm.VideoRecording
-                .Where(v => v.QuameniaInstanceAudioNetworkConfigurationModelId == id)
+                .Where(v => v.AtherInstanceAudioNetworkConfigurationModelId == id)
                 .OrderBy(v => v.RecordingName)
                 .ToListAsync();
         }
@@ -177,7 +177,7 @@ namespace ValbeLia.WebServer.Controllers
             // Excluding the item's own Id lets an update keep its session id without counting as a
             // duplicate.
             return await gtm.VideoRecording.AnyAsync(v =>
-                    v.QuameniaInstanceAudioNetworkConfigurationModelId == item.QuameniaInstanceAudioNetworkConfigurationModelId &&
+                    v.AtherInstanceAudioNetworkConfigurationModelId == item.AtherInstanceAudioNetworkConfigurationModelId &&
                     v.SessionId == item.SessionId && v.Id != item.Id)
                 ? $"Session id {item.SessionId} is already used by another video recording on this core."
                 : null;

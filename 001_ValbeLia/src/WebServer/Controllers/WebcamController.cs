@@ -18,13 +18,13 @@ namespace ValbeLia.WebServer.Controllers
         AppDbContext gtn = context;
 
         // GET: api/Webcam/GetItemsByParent/5
-        // Finds all of the WebcamModels where 5 == WebcamModel.QuameniaInstanceAudioNetworkConfigurationModelId
+        // Finds all of the WebcamModels where 5 == WebcamModel.AtherInstanceAudioNetworkConfigurationModelId
         [Authorize(Policy = "InboundStreams_Read")]
         [HttpGet("{id:long}")]
         public async Task<ActionResult<IEnumerable<WebcamModel>>> GetItemsByParent(long id)
         {
             return await gtn.Webcam
-                .Where(v => v.QuameniaInstanceAudioNetworkConfigurationModelId == id)
+                .Where(v => v.AtherInstanceAudioNetworkConfigurationModelId == id)
                 .OrderBy(v => v.Name)
                 .ToListAsync();
         }
@@ -147,9 +147,9 @@ namespace ValbeLia.WebServer.Controllers
 
             // Both the session id check and the camera check are limited to webcams on the same
             // core.
-            var junction = item.QuameniaInstanceAudioNetworkConfigurationModelId;
+            var junction = item.AtherInstanceAudioNetworkConfigurationModelId;
             if (await gtn.Webcam.AnyAsync(v =>
-                    v.QuameniaInstanceAudioNetworkConfigurationModelId == junction &&
+                    v.AtherInstanceAudioNetworkConfigurationModelId == junction &&
                     v.SessionId == item.SessionId && v.Id != item.Id))
                 return $"Session id {item.SessionId} is already used by another webcam on this core.";
 
@@ -157,7 +157,7 @@ namespace ValbeLia.WebServer.Controllers
             // Only other webcams that are enabled count.
             var inUse = await gtn.Webcam
                 .Where(v =>
-                    v.QuameniaInstanceAudioNetworkConfigurationModelId == junction &&
+                    v.AtherInstanceAudioNetworkConfigurationModelId == junction &&
                     v.Id != item.Id && v.Enabled)
                 .AnyAsync(v =>
                     item.DeviceId.Length > 0 ? v.DeviceId == item.DeviceId : v.DeviceName == item.DeviceName);

@@ -159,7 +159,7 @@ public static class AudioFileDtoExtensions
             Duration = dto.Duration,
             StartTime = dto.StartTime,
             ChannelCount = dto.ChannelCount,
-            QuameniaInstanceAudioNetworkConfigurationModelId = quameniaInstanceAudioNetworkConfigurationModelId
+            AtherInstanceAudioNetworkConfigurationModelId = quameniaInstanceAudioNetworkConfigurationModelId
         };
     }
 

@@ -182,7 +182,7 @@ public static class AudioRecordingDtoExtensions
             SplitDurationSeconds = dto.SplitDurationSeconds,
             StartImmediately = dto.StartImmediately,
             WriteTimeReference = dto.WriteTimeReference,
-            QuameniaInstanceAudioNetworkConfigurationModelId = quameniaInstanceAudioNetworkConfigurationModelId
+            AtherInstanceAudioNetworkConfigurationModelId = quameniaInstanceAudioNetworkConfigurationModelId
         };
     }
 

@@ -273,7 +273,7 @@ namespace ValbeLia.WebServer.DataTransferObjects
                 SendVideoCodec = dto.SendVideoCodec,
                 ReceiveVideoFormatJson = dto.ReceiveVideoFormatJson,
                 SendVideoFormatJson = dto.SendVideoFormatJson,
-                QuameniaInstanceAudioNetworkConfigurationModelId = quameniaInstanceAudioNetworkConfigurationModelId
+                AtherInstanceAudioNetworkConfigurationModelId = quameniaInstanceAudioNetworkConfigurationModelId
             };
             // Runs after the initializer. A null concealment DTO leaves the Plc columns at their
             // model defaults.
@@ -286,7 +286,7 @@ namespace ValbeLia.WebServer.DataTransferObjects
         /// </summary>
         public static PacketForwardingStreamModel ToModel(this PacketForwardingStreamDto dto)
         {
-            return dto.ToModel(dto.QuameniaInstanceAudioNetworkConfigurationModelId);
+            return dto.ToModel(dto.AtherInstanceAudioNetworkConfigurationModelId);
         }
 
         /// <summary>

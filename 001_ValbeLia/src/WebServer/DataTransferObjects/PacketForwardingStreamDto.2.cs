@@ -10,7 +10,7 @@ namespace ValbeLia.WebServer.DataTransferObjects;
 public class PacketForwardingStreamDto
 {
     public uint SessionId { get; set; }
-    public long QuameniaInstanceAudioNetworkConfigurationModelId { get; set; }
+    public long AtherInstanceAudioNetworkConfigurationModelId { get; set; }
     public string StreamName { get; set; } = string.Empty;
     public PacketForwardingKind Kind { get; set; } = PacketForwardingKind.Undefined;
     public RemoteAddressDto SourceAddress { get; set; } = new();

@@ -23,7 +23,7 @@ namespace ValbeLia.WebServer.DataTransferObjects
         /// </summary>
         public List<RemoteAddressDto> DestinationAddresses { get; set; } = new();
         public List<uint> IdBytes { get; set; } = new();
-        public long QuameniaInstanceAudioNetworkConfigurationModelId { get; set; }
+        public long AtherInstanceAudioNetworkConfigurationModelId { get; set; }
         public int JitterMilliseconds { get; set; }
         public bool UpdateMediaClockOnSend { get; set; }
 

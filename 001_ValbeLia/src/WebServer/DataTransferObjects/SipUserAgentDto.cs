@@ -93,7 +93,7 @@ namespace ValbeLia.WebServer.DataTransferObjects
                 Port = dto.Port,
                 TransportProtocol = Utilities.TransportProtocolToString(dto.TransportProtocol),
                 OutboundProxy = dto.OutboundProxy,
-                QuameniaInstanceAudioNetworkConfigurationModelId = quameniaInstanceAudioNetworkConfigurationModelId,
+                AtherInstanceAudioNetworkConfigurationModelId = quameniaInstanceAudioNetworkConfigurationModelId,
                 AutoAnswer = dto.AutoAnswer,
                 AllowList = dto.AllowList != null ? new List<string>(dto.AllowList) : new List<string>(),
                 StrictAllowList = dto.StrictAllowList,

@@ -53,7 +53,7 @@ namespace ValbeLia.WebServer.DataTransferObjects
         /// <summary>
         /// Model-DTO mapping needs this on the outgoing side.
         /// </summary>
-        public long QuameniaInstanceAudioNetworkConfigurationModelId { get; set; }
+        public long AtherInstanceAudioNetworkConfigurationModelId { get; set; }
     }
 
     /// <summary>
@@ -196,7 +196,7 @@ namespace ValbeLia.WebServer.DataTransferObjects
                 PacketTimeMicroseconds = dto.PacketTimeMicroseconds,
                 StreamName = dto.StreamName,
                 ChannelLabelsJson = JsonSerializer.Serialize(dto.ChannelLabels),
-                QuameniaInstanceAudioNetworkConfigurationModelId = configId,
+                AtherInstanceAudioNetworkConfigurationModelId = configId,
             };
         }
 
@@ -244,7 +244,7 @@ namespace ValbeLia.WebServer.DataTransferObjects
                 SessionVersion = dto.SessionVersion,
                 StreamName = dto.StreamName,
                 ChannelLabelsJson = JsonSerializer.Serialize(dto.ChannelLabels),
-                QuameniaInstanceAudioNetworkConfigurationModelId = configId,
+                AtherInstanceAudioNetworkConfigurationModelId = configId,
             };
         }
 
@@ -252,7 +252,7 @@ namespace ValbeLia.WebServer.DataTransferObjects
         /// Back-compat overload — reads the FK from the DTO itself.
         /// </summary>
         public static StreamRoutingOutgoingStreamModel ToModel(this StreamRoutingOutgoingStreamDto dto) =>
-            dto.ToModel(dto.QuameniaInstanceAudioNetworkConfigurationModelId);
+            dto.ToModel(dto.AtherInstanceAudioNetworkConfigurationModelId);
 
         /// <summary>
         /// Destinations may be null when the navigation was not loaded, and then come back as an
@@ -296,7 +296,7 @@ namespace ValbeLia.WebServer.DataTransferObjects
                 OutgoingStreamId = dto.OutgoingStreamId,
                 OutgoingChannelIndex = dto.OutgoingChannelIndex,
                 Gain = dto.Gain,
-                QuameniaInstanceAudioNetworkConfigurationModelId = configId,
+                AtherInstanceAudioNetworkConfigurationModelId = configId,
             };
         }
 

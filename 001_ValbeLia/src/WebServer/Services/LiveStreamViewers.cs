@@ -44,7 +44,7 @@ public sealed class LiveStreamViewers
     /// Used to fetch the instance's gRPC client for start and stop, and raises ClientAdded, which
     /// restarts hosted streams.
     /// </summary>
-    private readonly QuameniaInstanceManager _quameniaInstanceManager;
+    private readonly AtherInstanceManager _atherInstanceManager;
     private readonly ILogger<LiveStreamViewers> _logger;
     /// <summary>
     /// One entry per instance and stream name. Entries are never removed, so a stream whose viewers
@@ -63,13 +63,13 @@ public sealed class LiveStreamViewers
     /// </summary>
     private readonly Dictionary<string, CancellationTokenSource> _pendingReleaseByClient = new();
 
-    public LiveStreamViewers(QuameniaInstanceManager quameniaInstanceManager, ILogger<LiveStreamViewers> logger)
+    public LiveStreamViewers(AtherInstanceManager atherInstanceManager, ILogger<LiveStreamViewers> logger)
     {
-        _quameniaInstanceManager = quameniaInstanceManager;
+        _atherInstanceManager = atherInstanceManager;
         _logger = logger;
         // The returned task is not awaited. Restart failures are logged inside
         // RestartInstanceClientStreamsAsync.
-        _quameniaInstanceManager.ClientAdded += instanceId => RestartInstanceClientStreamsAsync(instanceId);
+        _atherInstanceManager.ClientAdded += instanceId => RestartInstanceClientStreamsAsync(instanceId);
     }
 
     /// <summary>
@@ -375,7 +375,7 @@ public sealed class LiveStreamViewers
 
     private Task WithClient(long instanceId, Action<AudioEngineGrpcClient> action)
     {
-        var client = _quameniaInstanceManager.GetClient(instanceId);
+        var client = _atherInstanceManager.GetClient(instanceId);
         if (client != null)
         {
             action(client);
