@@ -257,31 +257,37 @@ public sealed class PartitionService
     }
 
     /// <summary>
-    /// The cores of a configuration's partition that run a different configuration or none. Empty while the configuration
-    /// isn't active.
+    /// The cores of a configuration's partition that another enabled partition of theirs runs a different configuration
+    /// on, one row per core and partition. Empty while the configuration isn't active.
     /// </summary>
     public async Task<List<ActivationConflictDto>> ActivationConflictsAsync(long configurationId, CancellationToken ct = default)
     {
         var configuration = await db.AudioNetworkConfiguration.AsNoTracking().FirstOrDefaultAsync(c => c.Id == configurationId, ct);
         // A missing or inactive configuration gives an empty list rather than an error.
-        if (configuration is not { IsActive: true })
+        if (configuration is null || !(await ActiveConfigurations.IdsAsync(db, ct)).Contains(configurationId))
             return [];
 
         var instances = await Partitions.InstancesOfAsync(db, configuration.PartitionId, ct);
 
-        // Cores with no active configuration count as conflicts too.
-        var conflicts = await db.AtherInstance.AsNoTracking()
-                                .Where(i => instances.Contains(i.Id!.Value)
-                                         && (i.ActiveAudioNetworkConfiguration == null || i.ActiveAudioNetworkConfiguration.Id != configurationId))
-                                .Select(i => new ActivationConflictDto
-                                {
-                                    InstanceId             = i.Id!.Value,
-                                    InstanceName           = i.Name,
-                                    ActiveConfigurationId  = i.ActiveAudioNetworkConfiguration != null ? i.ActiveAudioNetworkConfiguration.Id : null,
-                                    PartitionId            = configuration.PartitionId,
-                                    PartitionName          = db.Partition.Where(p => p.Id == configuration.PartitionId).Select(p => p.Name).FirstOrDefault(),
-                                })
-                                .ToListAsync(ct);
+        // Each other enabled partition of one of these cores that has activated another configuration.
+        var conflicts = await (from member in db.PartitionInstance.AsNoTracking()
+                               join partition in db.Partition on member.PartitionId equals partition.Id
+                               join other in db.AudioNetworkConfiguration on partition.ActiveConfigurationId equals other.Id
+                               join instance in db.AtherInstance on member.AtherInstanceModelId equals instance.Id
+                               where instances.Contains(member.AtherInstanceModelId)
+                                     && partition.IsEnabled
+                                     && partition.Id != configuration.PartitionId
+                                     && other.Id != configurationId
+                               select new ActivationConflictDto
+                               {
+                                   InstanceId        = member.AtherInstanceModelId,
+                                   InstanceName      = instance.Name,
+                                   PartitionId       = partition.Id!.Value,
+                                   PartitionName     = partition.Name,
+                                   ConfigurationId   = other.Id!.Value,
+                                   ConfigurationName = other.Name,
+                               })
+                              .ToListAsync(ct);
 
         return conflicts.OrderBy(r => r.InstanceName).ThenBy(r => r.PartitionName).ToList();
     }
