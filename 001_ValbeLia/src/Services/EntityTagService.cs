@@ -1,5 +1,4 @@
 using Microsoft.EntityFrameworkCore;
-using ValbeLia.Extensions;
 using ValbeLia.Models;
 using ValbeLia.Models.Scheduler;
 using ValbeLia.Security;
@@ -170,7 +169,7 @@ public static class EntityTagService
                 var tag = tags.FirstOrDefault(t => t.NormalizedName == Normalize(name));
                 if (tag == null)
                 {
-                    tag = new TagModel { Name = name, NormalizedName = Normalize(name) };
+                    tag = new TagModel { Id = null, Name = name, NormalizedName = Normalize(name) };
                     context.Tag.Add(tag);
                     // Saved one at a time so the new tag has an Id before it is read below. If a
                     // later step throws, these tags stay created.
@@ -189,6 +188,7 @@ public static class EntityTagService
         foreach (var id in tagIds.Where(id => existing.All(x => x.Tag.Id != id)))
             context.EntityTag.Add(new EntityTagModel
             {
+                Id = null,
                 TagId = id, EntityType = type2, EntityKey = key
             });
 
@@ -303,6 +303,7 @@ public static class EntityTagService
 
         context.EntityTag.Add(new EntityTagModel
         {
+            Id = null,
             TagId = tag.Id!.Value, EntityType = type, EntityKey = key
         });
     }

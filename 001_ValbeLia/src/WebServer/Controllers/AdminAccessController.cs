@@ -90,9 +90,9 @@ public class AdminAccessController : ControllerBase
             {
                 return BadRequest("Choose the directory this user signs in with.");
             }
-            // an Active Directory user needs an Active Directory server, and any other directory
-            // user needs a server of another kind.
-            if ((dto.Kind == AdminUserKind.ActiveDirectory) != (directory.Kind == DirectoryServerKind.ActiveDirectory))
+            // an Entra user needs an Entra directory, and an LDAP user an Active Directory or LDAP
+            // server.
+            if ((dto.Kind == AdminUserKind.Entra) != (directory.Kind == DirectoryServerKind.Entra))
             {
                 return BadRequest("That directory is the wrong kind for this user.");
             }
@@ -113,6 +113,7 @@ public class AdminAccessController : ControllerBase
 
         var user = new AdminUserModel
         {
+            Id = null,
             Kind = dto.Kind,
             DirectoryServerId = dto.Kind == AdminUserKind.Local ? null : dto.DirectoryServerId,
             UserName = name,
@@ -242,7 +243,7 @@ public class AdminAccessController : ControllerBase
             IsAdministrators = g.IsAdministrators,
             // the Administrators group is everything, always — no point storing rows that say so
             Permissions = g.IsAdministrators
-                ? AuthorizationPolicies.Policies.ToDictionary(s => s, _ => AccessLevels.Manage)
+                ? AuthorizationPolicies.Policies.ToDictionary(s => s, _ => AccessLevels.Write)
                 : permissions.Where(p => p.AdminGroupId == g.Id).ToDictionary(p => p.Section, p => p.AccessLevel),
             MemberUserIds = members.Where(m => m.AdminGroupId == g.Id && m.PrincipalKind == PrincipalKind.User)
                 .Select(m => m.PrincipalId).ToList(),
@@ -263,7 +264,7 @@ public class AdminAccessController : ControllerBase
     {
         // the group is added with a placeholder name. ApplyGroupAsync sets the real name before
         // its first save, and the id only exists after that save.
-        var group = new AdminGroupModel { Name = string.Empty };
+        var group = new AdminGroupModel { Id = null, Name = string.Empty };
         _context.AdminGroup.Add(group);
 
         if (await ApplyGroupAsync(group, dto, ct) is { } problem)
@@ -386,7 +387,7 @@ public class AdminAccessController : ControllerBase
             g.PartitionId == dto.TargetId && g.PrincipalKind == dto.PrincipalKind && g.PrincipalId == dto.PrincipalId, ct);
         if (grant is null)
         {
-            grant = new PartitionGrantModel { PartitionId = dto.TargetId, PrincipalKind = dto.PrincipalKind, PrincipalId = dto.PrincipalId };
+            grant = new PartitionGrantModel { Id = null, PartitionId = dto.TargetId, PrincipalKind = dto.PrincipalKind, PrincipalId = dto.PrincipalId };
             _context.PartitionGrant.Add(grant);
         }
         grant.OverridePermissions = dto.OverridePermissions;
@@ -402,6 +403,7 @@ public class AdminAccessController : ControllerBase
             {
                 _context.PartitionGrantPermission.Add(new PartitionGrantPermissionModel
                 {
+                    Id = null,
                     PartitionGrantId = grant.Id!.Value,
                     Section = section,
                     AccessLevel = level
@@ -445,14 +447,14 @@ public class AdminAccessController : ControllerBase
     {
         var grants = await _context.InstanceGrant.AsNoTracking().ToListAsync(ct);
         var permissions = await _context.InstanceGrantPermission.AsNoTracking().ToListAsync(ct);
-        var names = await _context.QuameniaInstance.AsNoTracking().ToDictionaryAsync(i => i.Id!.Value, i => i.Name, ct);
+        var names = await _context.AtherInstance.AsNoTracking().ToDictionaryAsync(i => i.Id!.Value, i => i.Name, ct);
         var principals = await PrincipalNamesAsync(_context, ct);
 
         return grants.Select(g => new AccessGrantDto
         {
             Id = g.Id!.Value,
-            TargetId = g.QuameniaInstanceModelId,
-            TargetName = names.GetValueOrDefault(g.QuameniaInstanceModelId) ?? g.QuameniaInstanceModelId.ToString(),
+            TargetId = g.AtherInstanceModelId,
+            TargetName = names.GetValueOrDefault(g.AtherInstanceModelId) ?? g.AtherInstanceModelId.ToString(),
             PrincipalKind = g.PrincipalKind,
             PrincipalId = g.PrincipalId,
             PrincipalName = principals.GetValueOrDefault((g.PrincipalKind, g.PrincipalId)) ?? $"#{g.PrincipalId}",
@@ -468,7 +470,7 @@ public class AdminAccessController : ControllerBase
     [HttpPut]
     public async Task<ActionResult<AccessGrantDto>> SaveInstanceGrant([FromBody] AccessGrantSaveDto dto, CancellationToken ct)
     {
-        if (!await _context.QuameniaInstance.AnyAsync(i => i.Id == dto.TargetId, ct))
+        if (!await _context.AtherInstance.AnyAsync(i => i.Id == dto.TargetId, ct))
         {
             return BadRequest("That core doesn't exist.");
         }
@@ -479,10 +481,10 @@ public class AdminAccessController : ControllerBase
 
         // one record per core and principal; saving again updates it.
         var grant = await _context.InstanceGrant.FirstOrDefaultAsync(g =>
-            g.QuameniaInstanceModelId == dto.TargetId && g.PrincipalKind == dto.PrincipalKind && g.PrincipalId == dto.PrincipalId, ct);
+            g.AtherInstanceModelId == dto.TargetId && g.PrincipalKind == dto.PrincipalKind && g.PrincipalId == dto.PrincipalId, ct);
         if (grant is null)
         {
-            grant = new InstanceGrantModel { QuameniaInstanceModelId = dto.TargetId, PrincipalKind = dto.PrincipalKind, PrincipalId = dto.PrincipalId };
+            grant = new InstanceGrantModel { Id = null, AtherInstanceModelId = dto.TargetId, PrincipalKind = dto.PrincipalKind, PrincipalId = dto.PrincipalId };
             _context.InstanceGrant.Add(grant);
         }
         grant.OverridePermissions = dto.OverridePermissions;
@@ -497,6 +499,7 @@ public class AdminAccessController : ControllerBase
             {
                 _context.InstanceGrantPermission.Add(new InstanceGrantPermissionModel
                 {
+                    Id = null,
                     InstanceGrantId = grant.Id!.Value,
                     Section = section,
                     AccessLevel = level
@@ -589,7 +592,7 @@ public class AdminAccessController : ControllerBase
         {
             foreach (var (section, level) in ValidPermissions(dto.Permissions))
             {
-                _context.AdminGroupPermission.Add(new AdminGroupPermissionModel { AdminGroupId = id, Section = section, AccessLevel = level });
+                _context.AdminGroupPermission.Add(new AdminGroupPermissionModel { Id = null, AdminGroupId = id, Section = section, AccessLevel = level });
             }
         }
 
@@ -601,6 +604,7 @@ public class AdminAccessController : ControllerBase
         {
             _context.AdminGroupDirectoryMapping.Add(new AdminGroupDirectoryMappingModel
             {
+                Id = null,
                 AdminGroupId = id,
                 DirectoryServerId = mapping.DirectoryServerId,
                 ExternalGroup = mapping.ExternalGroup.Trim()
@@ -614,11 +618,11 @@ public class AdminAccessController : ControllerBase
         var keys = await _context.AdminApiKey.Where(k => dto.MemberApiKeyIds.Contains(k.Id!.Value)).Select(k => k.Id!.Value).ToListAsync(ct);
         foreach (var userId in users)
         {
-            _context.AdminGroupMember.Add(new AdminGroupMemberModel { AdminGroupId = id, PrincipalKind = PrincipalKind.User, PrincipalId = userId });
+            _context.AdminGroupMember.Add(new AdminGroupMemberModel { Id = null, AdminGroupId = id, PrincipalKind = PrincipalKind.User, PrincipalId = userId });
         }
         foreach (var keyId in keys)
         {
-            _context.AdminGroupMember.Add(new AdminGroupMemberModel { AdminGroupId = id, PrincipalKind = PrincipalKind.ApiKey, PrincipalId = keyId });
+            _context.AdminGroupMember.Add(new AdminGroupMemberModel { Id = null, AdminGroupId = id, PrincipalKind = PrincipalKind.ApiKey, PrincipalId = keyId });
         }
 
         await _context.SaveChangesAsync(ct);
@@ -640,7 +644,7 @@ public class AdminAccessController : ControllerBase
         _context.AdminGroupMember.RemoveRange(_context.AdminGroupMember.Where(m => m.PrincipalKind == kind && m.PrincipalId == principalId));
         foreach (var groupId in valid.Distinct())
         {
-            _context.AdminGroupMember.Add(new AdminGroupMemberModel { AdminGroupId = groupId, PrincipalKind = kind, PrincipalId = principalId });
+            _context.AdminGroupMember.Add(new AdminGroupMemberModel { Id = null, AdminGroupId = groupId, PrincipalKind = kind, PrincipalId = principalId });
         }
 
         await _context.SaveChangesAsync(ct);

@@ -111,6 +111,7 @@ namespace ValbeLia.WebServer.Controllers
             var (prefix, secret, token) = AdminApiKeys.Generate();
             var key = new AdminApiKeyModel
             {
+                Id = null,
                 Name = name,
                 Prefix = prefix,
                 Secret = secret,
@@ -129,6 +130,7 @@ namespace ValbeLia.WebServer.Controllers
             {
                 _db.AdminGroupMember.Add(new AdminGroupMemberModel
                 {
+                    Id = null,
                     AdminGroupId = groupId,
                     PrincipalKind = PrincipalKind.ApiKey,
                     PrincipalId = key.Id!.Value,
@@ -143,6 +145,7 @@ namespace ValbeLia.WebServer.Controllers
             {
                 _db.PartitionGrant.Add(new PartitionGrantModel
                 {
+                    Id = null,
                     PartitionId = partitionId,
                     PrincipalKind = PrincipalKind.ApiKey,
                     PrincipalId = key.Id!.Value,

@@ -119,7 +119,7 @@ public class AuthenticationController : ControllerBase
         {
             // Without a user, the permissions are read from the principal's policy claims.
             permissions = AuthorizationPolicies.Policies
-                .Select(policyName => (Policy: policyName, Access: User.FindAll(policyName).Select(c => Enum.TryParse<AccessLevels>(c.Value, out var a) ? a : AccessLevels.Disallowed).DefaultIfEmpty().Max()))
+                .Select(policyName => (Policy: policyName, Access: User.FindAll(policyName).Select(c => Enum.TryParse<AccessLevels>(c.Value, out var a) ? a : AccessLevels.None).DefaultIfEmpty().Max()))
                 .Where(x => x.Access > 0)
                 .ToDictionary(x => x.Policy, x => x.Access.ToString());
         }
@@ -338,12 +338,12 @@ public class AuthenticationController : ControllerBase
         // their grants. An account created by hand has none yet, so the first
         // encounter matches it by name and adopts the id.
         var user = await context.AdminUser
-            .FirstOrDefaultAsync(u => u.Kind == AdminUserKind.IdentityProvider && u.DirectoryServerId == server.Id && u.ExternalId == identity.ObjectId, ct)
+            .FirstOrDefaultAsync(u => u.Kind == AdminUserKind.Entra && u.DirectoryServerId == server.Id && u.ExternalId == identity.ObjectId, ct)
             ?? await context.AdminUser
-                .FirstOrDefaultAsync(u => u.Kind == AdminUserKind.IdentityProvider && u.DirectoryServerId == server.Id && u.ExternalId == null && u.UserName == identity.UserName, ct);
+                .FirstOrDefaultAsync(u => u.Kind == AdminUserKind.Entra && u.DirectoryServerId == server.Id && u.ExternalId == null && u.UserName == identity.UserName, ct);
 
         // Groups and app roles both match the same external-group grants a directory user's do.
-        var failure = await SignInDirectoryUser(user, AdminUserKind.IdentityProvider, server,
+        var failure = await SignInDirectoryUser(user, AdminUserKind.Entra, server,
             identity.UserName, identity.DisplayName, identity.ObjectId,
             identity.Groups.Concat(identity.Roles).ToList(), ct);
 
@@ -551,7 +551,7 @@ public class AuthenticationController : ControllerBase
 
         // A null display name from the provider keeps the stored one.
         user.DisplayName = displayName ?? user.DisplayName;
-        if (kind == AdminUserKind.IdentityProvider)
+        if (kind == AdminUserKind.Entra)
         {
             // Only identity-provider accounts keep the external id; for LDAP the user DN is passed
             // in but not stored.

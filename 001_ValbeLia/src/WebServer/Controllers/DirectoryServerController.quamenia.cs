@@ -2,7 +2,7 @@ using ValbeLia;
 using ValbeLia.Data;
 using ValbeLia.Models;
 using ValbeLia.Security;
-using ValbeLia.Workers;
+using ValbeLia.WebServer.DataTransferObjects;
 using Microsoft.AspNetCore.Mvc;
 using System.Security.Cryptography.X509Certificates;
 using Microsoft.EntityFrameworkCore;

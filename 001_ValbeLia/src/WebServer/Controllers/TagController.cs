@@ -78,7 +78,7 @@ namespace ValbeLia.WebServer.Controllers
                         // filtered here.
                         if (principal is null) return true;
                         var tagSecLevel = service.SectionLevelAnywhere(principal, SectionFor(type));
-                        return tagSecLevel >= Models.AccessLevels.Read;
+                        return tagSecLevel >= AccessLevels.Read;
                 }
             }, ct);
             return rows.Select(r => new TagSuggestionDto { Name = r.Item1, IsSecurity = r.Item2, Color = r.Item3 }).ToList();
@@ -107,7 +107,7 @@ namespace ValbeLia.WebServer.Controllers
             if (!scope.IsAdministrator)
             {
                 // Only the records the caller can see on their own.
-                AccessLevels section = scope.Principal is null ? AccessLevels.Manage : level;
+                AccessLevels section = scope.Principal is null ? AccessLevels.Write : level;
                 var visible = new List<string>();
                 // Each key is checked with its own lookup. Keys below Read are dropped silently
                 // rather than reported.
@@ -134,10 +134,10 @@ namespace ValbeLia.WebServer.Controllers
             {
                 AdminAuthorizationService service = await scope.ServiceAsync(ct);
                 AdminPrincipal? principal = scope.Principal;
-                AccessLevels section = principal is null ? AccessLevels.Manage : service.SectionLevelAnywhere(principal, SectionFor(entityType));
+                AccessLevels section = principal is null ? AccessLevels.Write : service.SectionLevelAnywhere(principal, SectionFor(entityType));
                 AccessLevels level = await scope.EntityLevelAsync(entityType, entityKey, section, ct);
                 // Replacing tags needs Manage on the record itself.
-                if (level < AccessLevels.Manage) return Forbid();
+                if (level < AccessLevels.Write) return Forbid();
             }
 
             // A TagException becomes a 400 response carrying its message.

@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
-using ValbeLia.Database;
 using ValbeLia.WebServer.Services;
 
 namespace ValbeLia.WebServer.Controllers;
