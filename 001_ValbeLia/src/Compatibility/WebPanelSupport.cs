@@ -33,7 +33,7 @@ public static class WebPanelSupport
     /// instance's Core is one that still owns them. A self-hosted instance's ports are
     /// its own process settings: they are edited there and must never be rewritten
     /// from here.</summary>
-    public static void ReadLegacyPanelSettings(WebPanelMode mode, Models.QuameniaInstanceModel instance, Protos.SystemSettings source)
+    public static void ReadLegacyPanelSettings(WebPanelMode mode, Models.AtherInstanceModel instance, Protos.SystemSettings source)
     {
         // A self-hosted core keeps its ports, so nothing is copied even if the settings carry
         // them.
