@@ -239,6 +239,7 @@ public class InstanceInventoryRefresher
             {
                 var created = new AtherInstanceNetworkInterfaceModel
                 {
+                    Id = null,
                     AtherInstanceModelId = instanceId,
                     InterfaceName = fetchedRow.Name,
                     IpAddress = fetchedRow.IpAddress,
@@ -433,6 +434,7 @@ public class InstanceInventoryRefresher
             kept,
             create: snapshot => new AtherInstanceInputAudioDeviceModel
             {
+                Id = null,
                 AtherInstanceModelId = instanceId,
                 DeviceId = snapshot.DeviceId,
                 Name = snapshot.Name
@@ -520,6 +522,7 @@ public class InstanceInventoryRefresher
             kept,
             create: snapshot => new AtherInstanceOutputAudioDeviceModel
             {
+                Id = null,
                 AtherInstanceModelId = instanceId,
                 DeviceId = snapshot.DeviceId,
                 Name = snapshot.Name
