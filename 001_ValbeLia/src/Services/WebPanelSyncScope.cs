@@ -117,7 +117,7 @@ public static class WebPanelSyncScope
                 continue;
             }
 
-            protoRole.PanelEncryption = roleModel.PanelEncryption;
+            protoRole.PanelEncryption = (PanelEncryption)roleModel.PanelEncryption;
         }
     }
 
@@ -188,16 +188,16 @@ public static class WebPanelSyncScope
                 continue;
             }
 
-            var rmk = new WebRoleRmk { Permission = roleModel.RmkPermission };
+            var rmk = new WebRoleRmk { Permission = (RoleRmkPermission)roleModel.RmkPermission };
 
             // Pick per permission exactly what that permission supports (#266): a list ignored under
             // the current permission must never widen it.
-            if (roleModel.RmkPermission == WebPanelRmkPermission.RmkWLines &&
+            if (roleModel.RmkPermission == WebPanelRmkPermission.PartyLines &&
                 linesByRole.TryGetValue(roleModel.Id, out var lineIds))
             {
                 // A role without a junction is not tied to any core, so the origin check below
                 // never removes one of its lines.
-                var junctionId = roleModel.QuameniaInstanceAudioNetworkConfigurationModelId;
+                var junctionId = roleModel.AtherInstanceAudioNetworkConfigurationModelId;
 
                 foreach (var lineId in lineIds)
                 {
@@ -223,7 +223,7 @@ public static class WebPanelSyncScope
                 }
             }
 
-            if (roleModel.RmkPermission == WebPanelRmkPermission.RmkWUserURLs &&
+            if (roleModel.RmkPermission == WebPanelRmkPermission.Users &&
                 usersByRole.TryGetValue(roleModel.Id, out var userRows))
             {
                 // Rows whose PanelUser is not loaded are skipped. The ordinal sort by username
@@ -254,10 +254,10 @@ public static class WebPanelSyncScope
     // The instances running `configurationId` — THIS instance's configuration, the one whose snapshot is
     // being sent: those whose active junction (see ActiveJunction) belongs to it, ordered by id. No
     // instance running it gives an empty list.
-    public static List<long> CoresRunning(IEnumerable<QuameniaInstanceAudioNetworkConfigurationModel> junctions, long configurationId)
+    public static List<long> CoresRunning(IEnumerable<AtherInstanceAudioNetworkConfigurationModel> junctions, long configurationId)
     {
         return junctions
-            .GroupBy(j => j.QuameniaInstanceModelId)
+            .GroupBy(j => j.AtherInstanceModelId)
             .Where(g =>
             {
                 var instance = ActiveJunction(g);
@@ -273,7 +273,7 @@ public static class WebPanelSyncScope
     // stamp, falling back to the lowest Id when none carries one. One instance can carry cables of several
     // configurations while they are switched between; exactly one of them is the one anyone is talking on.
     // Null when no cable of the instance is dispatched.
-    public static QuameniaInstanceAudioNetworkConfigurationModel? ActiveJunction(IEnumerable<QuameniaInstanceAudioNetworkConfigurationModel> junctionsOfInstance)
+    public static AtherInstanceAudioNetworkConfigurationModel? ActiveJunction(IEnumerable<AtherInstanceAudioNetworkConfigurationModel> junctionsOfInstance)
     {
         // Cables with a null Id are not dispatched and never count, so an instance holding only
         // such cables has no active junction.
@@ -315,7 +315,7 @@ public static class WebPanelSyncScope
         {
             // Ids are already the dispatched distinct roles, so several core-role rows share a
             // name: suffix the owning core's name to keep the panel's list readable.
-            string name = roleModel.QuameniaInstanceAudioNetworkConfigurationModelId is long id
+            string name = roleModel.AtherInstanceAudioNetworkConfigurationModelId is long id
                           && coreNameByJunction.TryGetValue(id, out var coreName)
                 ? $"{roleModel.Name} ({coreName})"
                 : roleModel.Name;
@@ -327,7 +327,7 @@ public static class WebPanelSyncScope
                 AllPartyLines = false
             };
 
-            var junctionId = roleModel.QuameniaInstanceAudioNetworkConfigurationModelId;
+            var junctionId = roleModel.AtherInstanceAudioNetworkConfigurationModelId;
 
             // Repeated pairing rows would otherwise send the same line twice.
             foreach (var lineId in (linesByRole.TryGetValue(roleModel.Id, out var ids)
@@ -466,7 +466,7 @@ public static class WebPanelSyncScope
                     Position = (uint)Math.Max(0, key.Position),
                     AllowCallSignal = key.AllowCallSignal,
                     Priority = (int)key.Priority + 1,
-                    TextMessaging = key.TextMessaging,
+                    TextMessaging = (KeyTextMessaging)key.TextMessaging,
                     Rmk = key.Rmk
                 };
 
@@ -476,7 +476,7 @@ public static class WebPanelSyncScope
                 {
                     // Talk→W user key (ROOM-4): the key drives a panel user's room. The ROOM-3 membership
                     // filter applies the same as to audio keys.
-                    if (target.Kind == WebPanelKeyTargetKind.PanelUser && visibleUsers is not null
+                    if (target.Kind == WebPanelKeyTargetKind.WebUser && visibleUsers is not null
                         && target.PanelUserId is { } userId && !visibleUsers.Contains(userId))
                     {
                         continue; // user not a member of this mesh core's instance
@@ -525,7 +525,7 @@ public static class WebPanelSyncScope
                 // fields cannot hold null.
                 return new WebKeyTarget { PartyLineId = wireId(lineId), Label = target.PartyLine?.Label ?? "" };
 
-            case WebPanelKeyTargetKind.PanelUser:
+            case WebPanelKeyTargetKind.WebUser:
                 if (target.PanelUser is not { } user)
                 {
                     return null;
@@ -549,7 +549,7 @@ public static class WebPanelSyncScope
                 // Mesh entities resolve to the core id of their junction, but only for intramesh
                 // (mesh) payloads — panel payloads keep core ids irrelevant and send 0.
                 var coreId = intramesh && meshCoreIdByJunction.TryGetValue(
-                                 entity.QuameniaInstanceAudioNetworkConfigurationModelId,
+                                 entity.AtherInstanceAudioNetworkConfigurationModelId,
                                  out var meshCoreId)
                     ? meshCoreId
                     : 0;
@@ -582,7 +582,7 @@ public static class WebPanelSyncScope
             .ToList();
 
         // A default membership naming a core-role wins over any other default membership (#116).
-        var chosen = defaults.FirstOrDefault(m => rolesById[m.WebPanelRoleId].QuameniaInstanceAudioNetworkConfigurationModelId.HasValue)
+        var chosen = defaults.FirstOrDefault(m => rolesById[m.WebPanelRoleId].AtherInstanceAudioNetworkConfigurationModelId.HasValue)
                      ?? defaults.FirstOrDefault();
 
         return chosen?.WebPanelRoleId;
@@ -600,7 +600,7 @@ public static class WebPanelSyncScope
 
         // Same tie rule as DefaultRole: a core-role membership first, then input order. The
         // IsDefault flag plays no part here.
-        var chosen = forced.FirstOrDefault(m => rolesById[m.WebPanelRoleId].QuameniaInstanceAudioNetworkConfigurationModelId.HasValue)
+        var chosen = forced.FirstOrDefault(m => rolesById[m.WebPanelRoleId].AtherInstanceAudioNetworkConfigurationModelId.HasValue)
                      ?? forced.FirstOrDefault();
 
         return chosen?.WebPanelRoleId;
