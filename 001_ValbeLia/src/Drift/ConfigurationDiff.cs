@@ -220,7 +220,7 @@ public static partial class ConfigurationDiff
 		}
 
 		if (admin == null && core != null) {
-			return new ConfigurationChange($"{section.Field}:{key}", section.Field, section.Title, Item, haveSnapshot && applied == null ? ConfigurationChangeKind.Added : ConfigurationChangeKind.NotFromSnapshot, comparer.Describe(core, false));
+			return new ConfigurationChange($"{section.Field}:{key}", section.Field, section.Title, Item, haveSnapshot && applied == null ? ConfigurationChangeKind.Added : ConfigurationChangeKind.AddedOnCore, comparer.Describe(core, false));
 		}
 
 		List<FieldChange> Fields = comparer.Diff(admin!, core!, "");

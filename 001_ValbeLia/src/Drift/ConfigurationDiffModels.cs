@@ -29,7 +29,7 @@ namespace ValbeLia.Drift
         string Item,
         ConfigurationChangeKind Kind,
         IReadOnlyList<FieldChange> Fields,
-        bool AlsoChangedOnCore);
+        bool AlsoChangedOnCore = false);
 
     /// <summary>
     /// Result of comparing two configuration inventories.

@@ -144,7 +144,7 @@ public static class ConfigurationSnapshotBuilder
                 Port = stream.RemoteAddressPort,
                 DestinationInterfaceAddress = stream.DestinationInterfaceAddress,
                 MulticastSenderIp = stream.MulticastSenderIp ?? string.Empty,
-                ClockReference = stream.ClockReference,
+                ClockReference = (Protos.ClockReference)stream.ClockReference,
                 TransportProtocol = Utilities.StringToTransportProtocol(stream.TransportProtocol ?? "Udp"),
                 TcpRole = Utilities.StringToTcpRole(stream.TcpRole)
             };
@@ -309,7 +309,7 @@ public static class ConfigurationSnapshotBuilder
                 Port = d.ReceivePort,
                 DestinationInterfaceAddress = d.ReceiveInterfaceAddress,
                 MulticastSenderIp = d.MulticastSenderIp ?? string.Empty,
-                ClockReference = d.ClockReference,
+                ClockReference = (Protos.ClockReference)d.ClockReference,
                 TransportProtocol = Utilities.StringToTransportProtocol(d.ReceiveTransportProtocol ?? "Udp"),
                 TcpRole = Utilities.StringToTcpRole(d.ReceiveTcpRole)
             };
@@ -402,10 +402,10 @@ public static class ConfigurationSnapshotBuilder
                 EntityType = destinationChannelProtoEntityType
             };
 
-            // A FileInput source always goes out with channel index 0, whatever index its entity
+            // An AudioFileChannel source always goes out with channel index 0, whatever index its entity
             // row holds.
             int sourceChannelOutputChannelIndex =
-                oca.SourceEntity.EntityType == Models.Enums.EntityType.FileInput
+                oca.SourceEntity.EntityType == Models.Enums.EntityType.AudioFileChannel
                 ? 0
                 : (int)oca.SourceEntity.ChannelIndex;
 
@@ -824,7 +824,7 @@ public static class ConfigurationSnapshotBuilder
                     TransportProtocol = Utilities.StringToTransportProtocol(p.TransportProtocol ?? "Udp"),
                     TcpRole = Utilities.StringToTcpRole(p.TcpRole),
                     MulticastSenderIp = p.MulticastSenderIp ?? string.Empty,
-                    ClockReference = p.ClockReference
+                    ClockReference = (Protos.ClockReference)p.ClockReference
                 },
 
                 JitterMilliseconds = p.JitterMilliseconds,

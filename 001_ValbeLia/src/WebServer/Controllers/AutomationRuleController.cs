@@ -36,7 +36,7 @@ public class AutomationRuleController : ControllerBase
         // Rules of one audio network configuration. An id that matches nothing gives an empty
         // list, not a 404.
         return await _context.AutomationRule
-            .Where(r => r.QuameniaInstanceAudioNetworkConfigurationModelId == id)
+            .Where(r => r.AtherInstanceAudioNetworkConfigurationModelId == id)
             .ToListAsync();
     }
 
@@ -71,7 +71,7 @@ public class AutomationRuleController : ControllerBase
         var entity = new AutomationRuleModel
         {
             Id = null,
-            QuameniaInstanceAudioNetworkConfigurationModelId = dto.QuameniaInstanceAudioNetworkConfigurationModelId,
+            AtherInstanceAudioNetworkConfigurationModelId = dto.AtherInstanceAudioNetworkConfigurationModelId,
             RuleDefinitionJson = dto.RuleDefinitionJson,
             Enabled = dto.Enabled ?? true,
         };
@@ -138,7 +138,7 @@ public class AutomationRuleController : ControllerBase
 /// </summary>
 public class AutomationRuleCreateDto
 {
-    public required long QuameniaInstanceAudioNetworkConfigurationModelId { get; set; }
+    public required long AtherInstanceAudioNetworkConfigurationModelId { get; set; }
     public required string RuleDefinitionJson { get; set; }
     public bool? Enabled { get; set; }
 }
