@@ -74,7 +74,7 @@ public sealed class BuiltInLicenseService(
         // Only the global row (no instance id) is considered, and the most recently updated one if
         // there are several.
         var master = await context.MasterLicense
-            .Where(m => m.QuameniaInstanceModelId == null)
+            .Where(m => m.AtherInstanceModelId == null)
             .OrderByDescending(m => m.UpdatedAt)
             .FirstOrDefaultAsync(cancellationToken);
         // A real license row is left untouched unless force is set.
@@ -91,7 +91,7 @@ public sealed class BuiltInLicenseService(
         master ??= new MasterLicenseModel
         {
             Id = null,
-            QuameniaInstanceModelId = null,
+            AtherInstanceModelId = null,
             NUMBER_OF_CONNECTIONS_MAX = embedded.OtherConnections,
             ALLOWED_BROWSER_CONNECTIONS_MAX = embedded.WebConnections,
             CreatedAt = DateTimeOffset.UtcNow,

@@ -4,6 +4,9 @@ using Microsoft.Extensions.Logging;
 
 namespace ValbeLia.Services.Licensing;
 
+/// <summary>Where the hardware id in use came from.</summary>
+public enum HardwareIdSource { Override, Pinned, SeededFromLastGood, SeededFromDevice }
+
 /// <summary>
 /// The installation's hardware identity and where it came from.
 /// </summary>

@@ -6,7 +6,7 @@ using Microsoft.Extensions.Options;
 using ValbeLia.Models;
 using ValbeLia.Protos;
 using LicenseServiceClient = ValbeLia.Protos.LicenseService.LicenseServiceClient;
-using static Utilities;
+using static ValbeLia.Utilities;
 
 namespace ValbeLia.Services.Licensing;
 

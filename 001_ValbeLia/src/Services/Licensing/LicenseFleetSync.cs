@@ -2,7 +2,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using ValbeLia.Data.Entities;
 using ValbeLia.Protos;
 
 namespace ValbeLia.Services.Licensing;
@@ -240,6 +239,9 @@ public sealed class LicenseResyncDebounce
     /// <summary>Records that this instance was just looked at, so the sweep's next pass leaves it alone.</summary>
     public void Record(long instanceId, DateTimeOffset now) => _last[instanceId] = now;
 }
+
+/// <summary>How one resync pass of an instance ended.</summary>
+public enum LicenseResyncStatus { InSync, Pushed, Skipped, NotAssigned, Failed }
 
 /// <summary>
 /// Describe treats every status other than Pushed as a failed attempt and quotes Detail in it.

@@ -163,7 +163,7 @@ public sealed partial class LicenseSpringLicensingProvider : ILicensingProvider
     }
 
     // Resolved once at initialization.
-    private void CacheVirtualizationState(IConfiguration cfg)
+    private void CacheVirtualizationState(LicenseSpring.Configuration cfg)
     {
         // VM state is read only when detection is enabled. With detection off, IsVirtualMachine
         // stays null ("unknown") rather than false.
@@ -1408,6 +1408,16 @@ public sealed partial class LicenseSpringLicensingProvider : ILicensingProvider
             return Array.Empty<LicenseFeatureInfo>();
         }
     }
+
+    private static LicenseFeatureInfo MapFeature(LicenseFeature feature) => new()
+    {
+        Code = feature.Code,
+        Name = feature.Name,
+        Type = MapFeatureType(feature.FeatureType),
+        IsExpired = SafeBool(feature.IsExpired),
+        ExpiresAt = SafeExpiry(() => feature.ExpiryDate),
+        MaxConsumption = feature.MaxConsumption
+    };
 
     /// <summary>
     /// A type this build does not know, or null, maps to Unknown instead of throwing.

@@ -1,5 +1,4 @@
 using Microsoft.Extensions.Options;
-using ValbeLia.Services.Licensing.LicenseSpring;
 
 namespace ValbeLia.Services.Licensing;
 

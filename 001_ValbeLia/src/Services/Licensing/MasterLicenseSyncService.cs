@@ -3,7 +3,6 @@ using Microsoft.Extensions.Options;
 using Microsoft.EntityFrameworkCore;
 using ValbeLia.Data;
 using ValbeLia.Models;
-using ValbeLia.Services.Licensing.LicenseSpring;
 
 namespace ValbeLia.Services.Licensing;
 

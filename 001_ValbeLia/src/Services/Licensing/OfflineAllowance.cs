@@ -13,7 +13,7 @@ public sealed record OfflineAllowance
     /// <summary>The allowance in force. Null when nothing caps offline use.</summary>
     public int? MaxOfflineDays { get; init; }
 
-    public OfflineAllowanceSource Source { get; init; } = OfflineAllowanceSource.None;
+    public OfflineAllowanceSource Source { get; init; } = OfflineAllowanceSource.Unlimited;
 
     /// <summary>
     /// Whole days of allowance still unused by the cached license. Null when the cap is

@@ -4,6 +4,20 @@ namespace ValbeLia.WebServer.DataTransferObjects;
 
 using LP = ValbeLia.Services.Licensing.PoolPressure;
 
+/// <summary>One licence pool of a configuration: the cluster it serves, its quantities and
+/// headroom, the plan per item and what each member core holds and uses.</summary>
+public class LicensePoolDto
+{
+    public long ClusterId { get; set; }
+    public string ClusterName { get; set; } = "";
+    public long ConfigurationId { get; set; }
+    public bool IsRunning { get; set; }
+    public Dictionary<string, int> Quantities { get; set; } = new();
+    public Dictionary<string, int> Headroom { get; set; } = new();
+    public List<LicensePoolItemDto> Items { get; set; } = new();
+    public List<LicensePoolMemberDto> Members { get; set; } = new();
+}
+
 /// <summary>The shared allocation view: per item, its pool, held, used, free, its pressure and its
 /// shortfall.</summary>
 public class LicensePoolItemDto

@@ -138,3 +138,49 @@ public class LicenseBudgetDto
     /// </summary>
     public bool Over => Cores.Any(c => c.Over);
 }
+
+/// <summary>A profile's allocation panel payload: the account license per item code,
+/// the core set and what remains unassigned —
+/// assigned totals are computed over the union of the profile's config sets.</summary>
+public class LicenseProfileAllocationsDto
+{
+    public long ProfileId { get; set; }
+    /// <summary>
+    /// Keyed per item code, the same as Assigned and Remaining. It starts empty, so an account
+    /// without licensed items sends {}.
+    /// </summary>
+    public IReadOnlyDictionary<string, int> Licensed { get; set; } = new Dictionary<string, int>();
+    /// <summary>Concrete code → total assigned across the profile's cores. Units,
+    /// units+embedded and units+pix amounts are all distinct concrete codes that
+    /// TOGETHER spend the account "units" allowance, so the real spend per base
+    /// item is the sum over Base(code) == item — summing only the bare "units"
+    /// code hides the page-PIX amounts and lets the allowance combo over-assign.</summary>
+    public IReadOnlyDictionary<string, int> Assigned { get; set; } = new Dictionary<string, int>();
+    public IReadOnlyDictionary<string, int> Remaining { get; set; } = new Dictionary<string, int>();
+    public List<LicenseProfileCoreAllocationDto> Cores { get; set; } = new();
+}
+
+/// <summary>Per-core outcome counts of a license push delivery attempt (profile switch
+/// or budget save). Failed/skipped cores keep their last license — the heartbeat
+/// mismatch correction re-delivers once reachable.</summary>
+public class LicensePushResultDto
+{
+    public int Attempted { get; set; }
+    public int Delivered { get; set; }
+    public int Failed { get; set; }
+    public int Skipped { get; set; }
+    public int Total { get; set; }
+
+    /// <summary>
+    /// Copies each count by name. A count added to LicensePushOutcome stays invisible to clients
+    /// until it is mapped here too.
+    /// </summary>
+    public static LicensePushResultDto From(LicensePushOutcome outcome) => new()
+    {
+        Attempted = outcome.Attempted,
+        Delivered = outcome.Delivered,
+        Failed = outcome.Failed,
+        Skipped = outcome.Skipped,
+        Total = outcome.Total
+    };
+}
