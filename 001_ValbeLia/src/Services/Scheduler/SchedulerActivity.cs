@@ -70,12 +70,12 @@ public static class SchedulerActivity
 		{
 			// Each Share call advances the version on its own, so a save that both publishes and
 			// withdraws raises it by two.
-			Share(context, schedulerEvent, SchedulerEventChangeType.FeedPublished, actor, $"{actor} published {Describe(published)}", seenHere);
+			Share(context, schedulerEvent, SchedulerEventChangeType.FeedAdded, actor, $"{actor} published {Describe(published)}", seenHere);
 		}
 
 		if (withdrawn.Count > 0)
 		{
-			Share(context, schedulerEvent, SchedulerEventChangeType.FeedWithdrawn, actor, $"{actor} withdrew {Describe(withdrawn)}", seenHere);
+			Share(context, schedulerEvent, SchedulerEventChangeType.FeedRemoved, actor, $"{actor} withdrew {Describe(withdrawn)}", seenHere);
 		}
 
 		return published.Count > 0 || withdrawn.Count > 0;

@@ -67,7 +67,7 @@ public static class SchedulerAdministration
 		long formerId = schedulerEvent.OriginSchedulerParticipantModelId;
 		schedulerEvent.OriginSchedulerParticipantModelId = participant.Id!.Value;
 
-		// The former administrator is marked declined, and the successor becomes
+		// The former administrator is marked rejected, and the successor becomes
 		// the remote origin.
 		List<SchedulerEventParticipantModel> junctions = await context.SchedulerEventParticipant
 			.Where(s => s.SchedulerEventModelId == schedulerEvent.Id!.Value && (s.SchedulerParticipantModelId == formerId || s.SchedulerParticipantModelId == participant.Id))
@@ -78,7 +78,7 @@ public static class SchedulerAdministration
 		// If the former administrator has no junction, there is nothing to mark declined.
 		if (formerAdministrator is not null)
 		{
-			formerAdministrator.InviteStatus = SchedulerParticipantInviteStatus.Declined;
+			formerAdministrator.InviteStatus = SchedulerParticipantInviteStatus.Rejected;
 			formerAdministrator.RespondedAtUtcMs = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 		}
 
@@ -86,7 +86,7 @@ public static class SchedulerAdministration
 
 		if (successorJunction is not null)
 		{
-			successorJunction.InviteStatus = SchedulerParticipantInviteStatus.Remote;
+			successorJunction.InviteStatus = SchedulerParticipantInviteStatus.Host;
 		}
 		else
 		{
@@ -97,7 +97,7 @@ public static class SchedulerAdministration
 				Id = null,
 				SchedulerEventModelId = schedulerEvent.Id!.Value,
 				SchedulerParticipantModelId = participant.Id!.Value,
-				InviteStatus = SchedulerParticipantInviteStatus.Remote
+				InviteStatus = SchedulerParticipantInviteStatus.Host
 			});
 		}
 

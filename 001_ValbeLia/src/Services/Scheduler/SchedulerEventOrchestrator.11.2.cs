@@ -12,7 +12,7 @@ public partial class SchedulerEventOrchestrator
 
 	/// <summary>
 	/// Cancels the event on every instance whose outbox row is not yet
-	/// cancelled. Resolves the gRPC client by QuameniaInstanceModelId and fires
+	/// cancelled. Resolves the gRPC client by AtherInstanceModelId and fires
 	/// CancelEvent on it.
 	/// </summary>
 	public async Task CascadeCancelAsync(SchedulerEventModel schedulerEvent, CancellationToken cancellationToken)
@@ -22,14 +22,14 @@ public partial class SchedulerEventOrchestrator
 			// Rows without an instance id have no client to call, so they are excluded here.
 			var pending = await _db.SchedulerEventCore
 				.Where(c => c.SchedulerEventModelId == schedulerEvent.Id!.Value
-					&& c.QuameniaInstanceModelId != null
+					&& c.AtherInstanceModelId != null
 					&& (int)c.PushState != (int)SchedulerCorePushState.Cancelled)
 				.ToListAsync(cancellationToken);
 
 			foreach (var outbox in pending)
 			{
 				var client = _quameniaInstanceManager
-					.GetClient(outbox.QuameniaInstanceModelId!.Value);
+					.GetClient(outbox.AtherInstanceModelId!.Value);
 
 				// An instance with no resolvable client is skipped without recording an error, so
 				// its row stays pending and is picked up by the next cascade.

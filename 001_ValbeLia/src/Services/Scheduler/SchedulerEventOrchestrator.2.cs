@@ -63,7 +63,7 @@ public partial class SchedulerEventOrchestrator {
         // instance. Grants of other owner types are ignored.
         var rows = await (from m in context.SchedulerSiteModule
                           join g in context.SchedulerSiteRoleGrant on m.Id equals g.SchedulerSiteModuleModelId
-                          where m.SchedulerEventModelId == eventId && m.QuameniaInstanceModelId == quameniaInstanceId
+                          where m.SchedulerEventModelId == eventId && m.AtherInstanceModelId == quameniaInstanceId
                              && g.OwnerType == SchedulerAssetOwnerType.PartyLine
                           select new { g.PartyLineKey, g.RoleId })
             .ToListAsync(cancellationToken);
@@ -90,7 +90,7 @@ public partial class SchedulerEventOrchestrator {
         PublicIpAddress = core.PublicIpAddress,
         PortBase = core.PortBase,
         PeerIndex = core.PeerIndex,
-        CoreVersion = core.QuameniaInstanceModelId is { } coreId ? SchedulerCoreVersions.OfLocalCore(quameniaInstanceManager, core.QuameniaInstanceModelId) : core.CoreVersion
+        CoreVersion = core.AtherInstanceModelId is { } coreId ? SchedulerCoreVersions.OfLocalCore(quameniaInstanceManager, core.AtherInstanceModelId) : core.CoreVersion
     };
 
     /// <summary>
@@ -99,7 +99,7 @@ public partial class SchedulerEventOrchestrator {
     private async Task<List<string>> LocalCoreVersions(SchedulerEventModel schedulerEvent, CancellationToken cancellationToken) {
         // Only cores bound to a local instance are read. Remote cores carry no instance id and are
         // left out.
-        var ids = await db.SchedulerEventCore.Where(c => c.SchedulerEventModelId == schedulerEvent.Id!.Value && c.QuameniaInstanceModelId != null).Select(c => c.QuameniaInstanceModelId).ToListAsync(cancellationToken);
+        var ids = await db.SchedulerEventCore.Where(c => c.SchedulerEventModelId == schedulerEvent.Id!.Value && c.AtherInstanceModelId != null).Select(c => c.AtherInstanceModelId).ToListAsync(cancellationToken);
         return SchedulerCoreVersions.Known(ids.Select(id => SchedulerCoreVersions.OfLocalCore(quameniaInstanceManager, id)));
     }
 
@@ -167,7 +167,7 @@ public partial class SchedulerEventOrchestrator {
     /// </summary>
     private static SchedulerParticipantInviteStatus? RosterStatus(SchedulerParticipantInviteStatus status) => status switch {
         SchedulerParticipantInviteStatus.Pending => SchedulerParticipantInviteStatus.Pending,
-        SchedulerParticipantInviteStatus.Declined or SchedulerParticipantInviteStatus.Error => SchedulerParticipantInviteStatus.Declined,
+        SchedulerParticipantInviteStatus.Rejected or SchedulerParticipantInviteStatus.Error => SchedulerParticipantInviteStatus.Rejected,
         SchedulerParticipantInviteStatus.Accepted => SchedulerParticipantInviteStatus.Accepted,
         _ => null
     };

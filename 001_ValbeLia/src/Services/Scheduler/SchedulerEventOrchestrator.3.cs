@@ -20,12 +20,12 @@ namespace ValbeLia.Services.Scheduler
     /// </summary>
     public partial class SchedulerEventOrchestrator
     {
-        private readonly SilverFishstickDbContext _db;
+        private readonly AppDbContext _db;
         private readonly SchedulerFederationClient _federation;
         private readonly ILogger<SchedulerEventOrchestrator> _logger;
 
         public SchedulerEventOrchestrator(
-            SilverFishstickDbContext db,
+            AppDbContext db,
             SchedulerFederationClient federation,
             ILogger<SchedulerEventOrchestrator> logger
         )

@@ -49,12 +49,12 @@ namespace ValbeLia.Services.Scheduler
             }
 
             var accepted = participant.InviteStatus == SchedulerParticipantInviteStatus.Accepted;
-            if (!accepted && participant.InviteStatus != SchedulerParticipantInviteStatus.Declined)
+            if (!accepted && participant.InviteStatus != SchedulerParticipantInviteStatus.Rejected)
                 return;
 
             var cores = accepted
                 ? await db.SchedulerEventCore
-                    .Where(c => c.SchedulerEventModelId == schedulerEvent.Id.Value && c.QuameniaInstanceModelId != null)
+                    .Where(c => c.SchedulerEventModelId == schedulerEvent.Id.Value && c.AtherInstanceModelId != null)
                     .OrderBy(c => c.Id)
                     .Select(c => new SchedulerFederationCoreDto
                     {

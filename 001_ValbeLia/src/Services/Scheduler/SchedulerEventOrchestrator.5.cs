@@ -24,7 +24,7 @@ public partial class SchedulerEventOrchestrator
     {
         SchedulerEventParticipantModel? localLink = await _db.SchedulerEventParticipant
             .FirstOrDefaultAsync(s => s.SchedulerEventModelId == schedulerEvent.Id!.Value && s.SchedulerParticipantModelId == localParticipant.Id!.Value, cancellationToken);
-        if (localLink == null || localLink.InviteStatus is SchedulerParticipantInviteStatus.Aborted or SchedulerParticipantInviteStatus.Declined)
+        if (localLink == null || localLink.InviteStatus is SchedulerParticipantInviteStatus.Aborted or SchedulerParticipantInviteStatus.Rejected)
             return;    // not a participant, or no longer taking part
 
         SchedulerParticipantModel? origin = await _db.SchedulerParticipant.FirstOrDefaultAsync(s => s.Id == schedulerEvent.OriginSchedulerParticipantModelId, cancellationToken);
@@ -66,7 +66,7 @@ public partial class SchedulerEventOrchestrator
         // them in the same order, and only cores with an instance are sent.
         List<SchedulerFederationCoreDto> cores = accepted
             ? (await _db.SchedulerEventCore
-                .Where(c => c.SchedulerEventModelId == schedulerEvent.Id!.Value && c.QuameniaInstanceModelId != null)
+                .Where(c => c.SchedulerEventModelId == schedulerEvent.Id!.Value && c.AtherInstanceModelId != null)
                 .OrderBy(c => c.Id)
                 .ToListAsync(cancellationToken)).Select(ToFederationCore).ToList()
             : new List<SchedulerFederationCoreDto>();
@@ -108,7 +108,7 @@ public partial class SchedulerEventOrchestrator
         {
             // Declined also stops all later calls at the top check. A withdrawal that is not
             // admitted skips this and is recorded only as a failure below.
-            localLink.InviteStatus = SchedulerParticipantInviteStatus.Declined;
+            localLink.InviteStatus = SchedulerParticipantInviteStatus.Rejected;
             localLink.AwaitingHostApproval = false;
             localLink.LastError = result2.Message;
             origin.LastSeenAtUtcMs = Now();

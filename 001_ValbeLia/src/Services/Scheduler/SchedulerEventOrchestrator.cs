@@ -22,7 +22,7 @@ namespace ValbeLia.Services.Scheduler
     {
         private AppDbContext context;
         private SchedulerFederationClient federation;
-        private QuameniaInstanceManager instanceManager;
+        private AtherInstanceManager instanceManager;
         private ILogger<SchedulerEventOrchestrator> logger;
         private readonly SchedulerRouting routing;
         private readonly SchedulerCoreConnections cores;
@@ -30,7 +30,7 @@ namespace ValbeLia.Services.Scheduler
         public SchedulerEventOrchestrator(
             AppDbContext context,
             SchedulerFederationClient federation,
-            QuameniaInstanceManager instanceManager,
+            AtherInstanceManager instanceManager,
             ActiveCoreResolver activeCores,
             ILogger<SchedulerEventOrchestrator> logger)
         {
@@ -221,7 +221,7 @@ namespace ValbeLia.Services.Scheduler
                 List<SchedulerEventCoreModel> allCores = await context.SchedulerEventCore
                     .Where(c => c.SchedulerEventModelId == schedulerEvent.Id.Value)
                     .ToListAsync(cancellationToken);
-                List<SchedulerEventCoreModel> mine = allCores.Where(c => c.QuameniaInstanceModelId != null).ToList();
+                List<SchedulerEventCoreModel> mine = allCores.Where(c => c.AtherInstanceModelId != null).ToList();
                 if (mine.Count == 0)
                 {
                     logger.LogDebug("Scheduler: event {Guid} has no cores at this participant to push to", schedulerEvent.EventGuid);
@@ -246,7 +246,7 @@ namespace ValbeLia.Services.Scheduler
                 // The core with the lowest Id keeps the quamenia-core. The others are marked and
                 // logged only when they are not already Failed, so the error is not repeated on
                 // every pass.
-                foreach (var instance in mine.GroupBy(c => c.QuameniaInstanceModelId.Value).Where(g => g.Count() > 1))
+                foreach (var instance in mine.GroupBy(c => c.AtherInstanceModelId.Value).Where(g => g.Count() > 1))
                 {
                     SchedulerEventCoreModel kept = instance.OrderBy(c => c.Id).First();
                     foreach (SchedulerEventCoreModel shared in instance.Where(c => c.Id != kept.Id))
@@ -291,14 +291,14 @@ namespace ValbeLia.Services.Scheduler
                             SchedulerAudioAddress.Of(core).BindAddress,
                             format,
                             resources,
-                            await PartyLineRolesOf(schedulerEvent.Id.Value, core.QuameniaInstanceModelId.Value, cancellationToken));
+                            await PartyLineRolesOf(schedulerEvent.Id.Value, core.AtherInstanceModelId.Value, cancellationToken));
 
                         logger.LogInformation(
                             "Scheduler: pushing event {Guid} to core {Core} as peer {PeerKey}, {PartyLines} party line(s), {Peers} peer core(s), {Resources} resource binding(s)",
                             schedulerEvent.EventGuid, core.DisplayName, core.PeerKey, partyLines.Count, meshCores.Count - 1, resources.Count);
 
                         SchedulerCoreCallResult result = await cores.CallAsync(
-                            core.QuameniaInstanceModelId.Value, client => client.PrepareEvent(request, cancellationToken), cancellationToken);
+                            core.AtherInstanceModelId.Value, client => client.PrepareEvent(request, cancellationToken), cancellationToken);
 
                         // Stamped on every attempt, whatever the outcome.
                         core.LastPushedAtUtcMs = Now();

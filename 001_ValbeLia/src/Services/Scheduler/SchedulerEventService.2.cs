@@ -349,9 +349,9 @@ namespace ValbeLia.Services.Scheduler
                 return await LeaveEvent(eventId, cancellationToken);
             }
 
-            // Only core rows that carry a QuameniaInstanceModelId are removed; the others stay.
+            // Only core rows that carry a AtherInstanceModelId are removed; the others stay.
             List<SchedulerEventCoreModel> remoteConfigurations = await _db.SchedulerEventCore
-                .Where(c => c.SchedulerEventModelId == eventId && c.QuameniaInstanceModelId != null)
+                .Where(c => c.SchedulerEventModelId == eventId && c.AtherInstanceModelId != null)
                 .ToListAsync(cancellationToken);
             _db.SchedulerEventCore.RemoveRange(remoteConfigurations);
 

@@ -165,7 +165,7 @@ public partial class SchedulerEventService
         {
             // Declining sets the status and the response time, just as if the participant had
             // declined the invite themselves.
-            eventParticipant.InviteStatus = SchedulerParticipantInviteStatus.Declined;
+            eventParticipant.InviteStatus = SchedulerParticipantInviteStatus.Rejected;
             eventParticipant.RespondedAtUtcMs = Now();
         }
         SchedulerActivity.Note(hji, schedulerEvent, SchedulerEventChangeType.Mismatch, name,
@@ -347,7 +347,7 @@ public partial class SchedulerEventService
     /// Whether a port base is still within this instance's port range and
     /// clear of every block held on it.
     /// </summary>
-    private async Task<bool> PortBaseStillFree(QuameniaInstanceModel instance, int portBase,
+    private async Task<bool> PortBaseStillFree(AtherInstanceModel instance, int portBase,
         int blockSize, SchedulerEventModel forEvent, CancellationToken cancellationToken)
     {
         if (!SchedulerPortMath.FitsInRange(portBase, blockSize, instance.SchedulerPortRangeStart,
@@ -363,7 +363,7 @@ public partial class SchedulerEventService
     /// A free block of the given size within the instance's port range,
     /// clear of every held block, or null when there isn't one.
     /// </summary>
-    private async Task<int?> AllocatePortBase(QuameniaInstanceModel instance, int blockSize,
+    private async Task<int?> AllocatePortBase(AtherInstanceModel instance, int blockSize,
         SchedulerEventModel forEvent, CancellationToken cancellationToken)
     {
         var held = await HeldPortBlocks(instance.Id!.Value, forEvent, cancellationToken);
@@ -378,7 +378,7 @@ public partial class SchedulerEventService
     /// gRPC address when peers can reach it, otherwise its declared audio
     /// interface address, otherwise nothing.
     /// </summary>
-    internal static string ResolveAudioAddress(QuameniaInstanceModel instance)
+    internal static string ResolveAudioAddress(AtherInstanceModel instance)
     {
         if (Uri.TryCreate(instance.GrpcUri, UriKind.Absolute, out var grpcUri))
         {

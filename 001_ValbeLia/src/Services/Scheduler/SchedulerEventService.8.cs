@@ -19,12 +19,12 @@ public partial class SchedulerEventService
         var portBlockSize = SchedulerPortMath.BlockSize(schedulerEvent.ReservedPortSlots);
         // Cores not yet placed on an instance hold no ports and are left out of the check.
         var cores = await _kernelSyncDb.SchedulerEventCore
-            .Where(c => c.SchedulerEventModelId == schedulerEvent.Id && c.QuameniaInstanceModelId != null)
+            .Where(c => c.SchedulerEventModelId == schedulerEvent.Id && c.AtherInstanceModelId != null)
             .ToListAsync(cancellationToken);
 
         foreach (var core in cores)
         {
-            var occupied = await HeldPortBlocks(core.QuameniaInstanceModelId!.Value, schedulerEvent, cancellationToken);
+            var occupied = await HeldPortBlocks(core.AtherInstanceModelId!.Value, schedulerEvent, cancellationToken);
             foreach (var heldBlock in occupied)
             {
                 if (SchedulerPortMath.BlocksOverlap(core.PortBase, portBlockSize, heldBlock.Item1.PortBase, heldBlock.Item1.Size))

@@ -36,7 +36,7 @@ public partial class SchedulerEventService
         }
         // An already declined or left participant counts as removed, so a repeat call succeeds
         // without touching cores or routing.
-        if (eventParticipant.InviteStatus is SchedulerParticipantInviteStatus.Declined or SchedulerParticipantInviteStatus.Left)
+        if (eventParticipant.InviteStatus is SchedulerParticipantInviteStatus.Rejected or SchedulerParticipantInviteStatus.Left)
         {
             return SchedulerEventResult.Ok(eventId);
         }
@@ -67,7 +67,7 @@ public partial class SchedulerEventService
         {
             eventModel.MeshFrozenAtUtcMs = null;
             var instanceCores = await hji.SchedulerEventCore
-                .Where(c => c.SchedulerEventModelId == eventId && c.QuameniaInstanceModelId != null && c.PushState == SchedulerCorePushState.Pushed)
+                .Where(c => c.SchedulerEventModelId == eventId && c.AtherInstanceModelId != null && c.PushState == SchedulerCorePushState.Pushed)
                 .ToListAsync(cancellationToken);
             foreach (var core in instanceCores)
             {

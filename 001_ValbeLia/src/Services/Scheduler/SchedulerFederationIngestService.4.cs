@@ -64,7 +64,7 @@ public partial class SchedulerFederationIngestService
         SchedulerEventParticipantModel? formerInvite = invites.FirstOrDefault(i => i.SchedulerParticipantModelId == formerId);
         if (formerInvite != null)
         {
-            formerInvite.InviteStatus = SchedulerParticipantInviteStatus.Declined;
+            formerInvite.InviteStatus = SchedulerParticipantInviteStatus.Rejected;
             formerInvite.RespondedAtUtcMs = Now();
         }
 
@@ -114,7 +114,7 @@ public partial class SchedulerFederationIngestService
         }
         // Rows for participants the handover no longer lists are declined rather than deleted.
         foreach (SchedulerEventParticipantModel invite in invites.Where(invite => !listed.Contains(invite.SchedulerParticipantModelId)))
-            invite.InviteStatus = SchedulerParticipantInviteStatus.Declined;
+            invite.InviteStatus = SchedulerParticipantInviteStatus.Rejected;
 
         // This save gives the invites added above their Ids, which the core step below reads
         // through owner.Id!.Value.

@@ -35,8 +35,8 @@ namespace ValbeLia.Services.Scheduler
 			// Only cores bound to an instance are compared; the rest are left out of both version
 			// lists.
 			var ours = (await _context.SchedulerEventCore
-				.Where(c => c.SchedulerEventModelId == schedulerEvent.Id!.Value && c.QuameniaInstanceModelId != null)
-				.Select(c => c.QuameniaInstanceModelId).ToListAsync(cancellationToken))
+				.Where(c => c.SchedulerEventModelId == schedulerEvent.Id!.Value && c.AtherInstanceModelId != null)
+				.Select(c => c.AtherInstanceModelId).ToListAsync(cancellationToken))
 				.Select(id => id!.ToString()).ToList();
 
 			if (!SchedulerCoreVersions.Differ(ours, theirs))
@@ -65,7 +65,7 @@ namespace ValbeLia.Services.Scheduler
 				return null;
 			}
 
-			if (sameQuestion && eventParticipant.InviteStatus == SchedulerParticipantInviteStatus.Declined)
+			if (sameQuestion && eventParticipant.InviteStatus == SchedulerParticipantInviteStatus.Rejected)
 			{
 				// A decline of this very mismatch stands.
 				return SchedulerFederationAckDto.Declined($"not admitted: {outcome}");
@@ -99,7 +99,7 @@ namespace ValbeLia.Services.Scheduler
 				&& !frozen;
 			eventParticipant.InviteStatus = awaitingApproval
 				? SchedulerParticipantInviteStatus.Pending
-				: SchedulerParticipantInviteStatus.Declined;
+				: SchedulerParticipantInviteStatus.Rejected;
 			eventParticipant.LastError = null;
 
 			// The response time is stamped only on a status change, so repeating a pending request
@@ -172,12 +172,12 @@ namespace ValbeLia.Services.Scheduler
 			var block = SchedulerPortMath.BlockSize(schedulerEvent.ReservedPortSlots);
 
 			var cores = await _context.SchedulerEventCore
-				.Where(c => c.SchedulerEventModelId == schedulerEvent.Id && c.QuameniaInstanceModelId != null)
+				.Where(c => c.SchedulerEventModelId == schedulerEvent.Id && c.AtherInstanceModelId != null)
 				.ToListAsync(cancellationToken);
 
 			foreach (var core in cores)
 			{
-				var held = await _eventService.HeldPortBlocks(core.QuameniaInstanceModelId!.Value, schedulerEvent, cancellationToken);
+				var held = await _eventService.HeldPortBlocks(core.AtherInstanceModelId!.Value, schedulerEvent, cancellationToken);
 				foreach (var (portBlock, holder) in held)
 				{
 					// The core's window runs from PortBase to PortBase + block - 1; with PortBase

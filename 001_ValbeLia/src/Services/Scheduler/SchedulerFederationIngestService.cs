@@ -23,14 +23,14 @@ public partial class SchedulerFederationIngestService
     private SchedulerWorkerSignal _signal;
     private SchedulerFederationClient _federation;
     private readonly SchedulerRouting routing;
-    private QuameniaInstanceManager _instanceManager;
+    private AtherInstanceManager _instanceManager;
 
     public SchedulerFederationIngestService(AppDbContext context,
         Microsoft.Extensions.Logging.ILogger<SchedulerFederationIngestService> logger,
         SchedulerEventService events = null,
         SchedulerWorkerSignal signal = null,
         SchedulerFederationClient federation = null,
-        QuameniaInstanceManager instanceManager = null)
+        AtherInstanceManager instanceManager = null)
     {
         _context = context;
         _logger = logger;
@@ -306,7 +306,7 @@ public partial class SchedulerFederationIngestService
 
         if (!response.Accepted)
         {
-            eventParticipant.InviteStatus = SchedulerParticipantInviteStatus.Declined;
+            eventParticipant.InviteStatus = SchedulerParticipantInviteStatus.Rejected;
             eventParticipant.RejectReason = Truncate(response.Reason, 256);
 
             // An earlier acceptance may have built cores and offered feeds;
@@ -320,10 +320,10 @@ public partial class SchedulerFederationIngestService
 
             // A withdrawal is news whether or not the feeds changed; a bare
             // repeat of a decline that removed nothing is not.
-            if (feedsRemoved || previousStatus != SchedulerParticipantInviteStatus.Declined)
+            if (feedsRemoved || previousStatus != SchedulerParticipantInviteStatus.Rejected)
                 RosterChanged(schedulerEvent);
 
-            if (previousStatus != SchedulerParticipantInviteStatus.Declined)
+            if (previousStatus != SchedulerParticipantInviteStatus.Rejected)
             {
                 eventParticipant.RespondedAtUtcMs = Now();
 
@@ -351,7 +351,7 @@ public partial class SchedulerFederationIngestService
             await _context.SaveChangesAsync(cancellationToken);
 
             if (feedsRemoved || contributedBefore.Length > 0
-                || previousStatus != SchedulerParticipantInviteStatus.Declined)
+                || previousStatus != SchedulerParticipantInviteStatus.Rejected)
                 _signal?.Nudge();
             return SchedulerFederationAckDto.Ok("decline recorded");
         }
@@ -432,7 +432,7 @@ public partial class SchedulerFederationIngestService
                     SchedulerEventModelId = schedulerEvent.Id!.Value,
                     SchedulerEventParticipantModelId = eventParticipant.Id!.Value,
                     SchedulerSiteModelId = null,
-                    QuameniaInstanceModelId = null,
+                    AtherInstanceModelId = null,
                     PeerKey = core.PeerKey,
                     DisplayName = core.DisplayName,
                     AudioIpAddress = core.AudioIpAddress,

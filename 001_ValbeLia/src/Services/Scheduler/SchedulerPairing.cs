@@ -36,10 +36,10 @@ public sealed class SchedulerPairing
 
 		var duplexes = await context.DuplexStream
 			.Where(d => ids.Contains(
-				d.QuameniaInstanceAudioNetworkConfigurationModelId))
+				d.AtherInstanceAudioNetworkConfigurationModelId))
 			.Select(d => new
 			{
-				d.QuameniaInstanceAudioNetworkConfigurationModelId,
+				d.AtherInstanceAudioNetworkConfigurationModelId,
 				d.SessionId
 			})
 			.ToListAsync(cancellationToken);
@@ -47,7 +47,7 @@ public sealed class SchedulerPairing
 		// Per instance, the set of sessions that are duplex; lookups are by instance, then
 		// session.
 		var duplexSessionsByAnc = duplexes
-			.GroupBy(d => d.QuameniaInstanceAudioNetworkConfigurationModelId)
+			.GroupBy(d => d.AtherInstanceAudioNetworkConfigurationModelId)
 			.ToDictionary(
 				g => g.Key,
 				g => g.Select(d => d.SessionId).ToHashSet());
@@ -58,11 +58,11 @@ public sealed class SchedulerPairing
 			.Where(a => a.TalkAudioEntityModelId != null
 				&& a.ListenAudioEntityModelId != null
 				&& ids.Contains(
-					a.PartyLine.QuameniaInstanceAudioNetworkConfigurationModelId))
+					a.PartyLine.AtherInstanceAudioNetworkConfigurationModelId!.Value))
 			.Select(a => new
 			{
 				Id = a.Id!.Value,
-				AncId = a.PartyLine.QuameniaInstanceAudioNetworkConfigurationModelId,
+				AncId = a.PartyLine.AtherInstanceAudioNetworkConfigurationModelId!.Value,
 				PartyLineLabel = a.PartyLine.Label,
 				TalkType = a.TalkAudioEntity!.EntityType,
 				TalkSession = a.TalkAudioEntity.SessionId,
@@ -93,7 +93,7 @@ public sealed class SchedulerPairing
 	public static IEnumerable<(EntityType EntityType, bool Inbound, bool Outbound)>
 		ExpandDuplex(EntityType entityType, bool inbound, bool outbound)
 	{
-		if (entityType != EntityType.XsairServer)
+		if (entityType != EntityType.DuplexStream)
 		{
 			yield return (entityType, inbound, outbound);
 			yield break;
@@ -102,12 +102,12 @@ public sealed class SchedulerPairing
 		// Inbound and outbound each yield at most one stream, so both false yields nothing.
 		if (inbound)
 		{
-			yield return (EntityType.XsairServerServerStream, true, false);
+			yield return (EntityType.InboundChannel, true, false);
 		}
 
 		if (outbound)
 		{
-			yield return (EntityType.XsairServerClientStream, false, true);
+			yield return (EntityType.OutboundChannel, false, true);
 		}
 	}
 
@@ -165,9 +165,9 @@ public sealed class SchedulerPairing
 
 		// A Server is keyed by its own session and channel, so it shares the duplex key with its
 		// two stream resources of the same session and channel.
-		if ((resource.EntityType == EntityType.XsairServerClientStream
-				|| resource.EntityType == EntityType.XsairServerServerStream
-				|| resource.EntityType == EntityType.XsairServer)
+		if ((resource.EntityType == EntityType.OutboundChannel
+				|| resource.EntityType == EntityType.InboundChannel
+				|| resource.EntityType == EntityType.DuplexStream)
 			&& IsDuplexSession(anc, resource.SessionId))
 		{
 			keys.Add(DuplexKey(resource.SessionId, resource.ChannelIndex));
@@ -208,13 +208,13 @@ public sealed class SchedulerPairing
 
 		// Only the two stream halves get a duplex partner here; a plain Server already stands for
 		// both halves, so it has no separate counterpart.
-		if (entityType is EntityType.XsairServerClientStream
-			or EntityType.XsairServerServerStream
+		if (entityType is EntityType.OutboundChannel
+			or EntityType.InboundChannel
 			&& IsDuplexSession(anc, sessionId))
 		{
-			var other = entityType == EntityType.XsairServerServerStream
-				? EntityType.XsairServerClientStream
-				: EntityType.XsairServerServerStream;
+			var other = entityType == EntityType.InboundChannel
+				? EntityType.OutboundChannel
+				: EntityType.InboundChannel;
 
 			result.Add(new SchedulerPartner(
 				other, sessionId, channelIndex,
@@ -266,12 +266,12 @@ public sealed class SchedulerPairing
 		long sessionId,
 		int channelIndex)
 	{
-		if (entityType == EntityType.XsairServer)
+		if (entityType == EntityType.DuplexStream)
 		{
 			yield return new Channel(
-				EntityType.XsairServerServerStream, sessionId, channelIndex);
+				EntityType.InboundChannel, sessionId, channelIndex);
 			yield return new Channel(
-				EntityType.XsairServerClientStream, sessionId, channelIndex);
+				EntityType.OutboundChannel, sessionId, channelIndex);
 
 			yield break;
 		}

@@ -64,7 +64,7 @@ public static class SchedulerResourceNames
     public static string Fallback(EntityType entityType, long sessionId, int channelIndex)
     {
         // Party lines leave out the channel. Other types give, for example, "duplex 42 - 1".
-        return entityType == EntityType.partyLine
+        return entityType == EntityType.PartyLine
             ? $"{entityType} {sessionId}"
             : $"{entityType} {sessionId} - {channelIndex}";
     }
@@ -87,7 +87,7 @@ public static class SchedulerResourceNames
     {
         // Party lines have one name per session, so every channel index maps to channel 0. That
         // way every channel of a party line finds the same configured label.
-        var normalizedChannelIndex = entityType == EntityType.partyLine ? 0L : channelIndex;
+        var normalizedChannelIndex = entityType == EntityType.PartyLine ? 0L : channelIndex;
 
         return $"{siteId}|{entityType}|{sessionId}|{normalizedChannelIndex}";
     }
@@ -103,11 +103,11 @@ public static class SchedulerResourceNames
             .ToList();
         var siteConfigurationIds = await context.SchedulerSite
             .Where(s => siteIds.Contains(s.Id!.Value)
-                && s.QuameniaInstanceAudioNetworkConfigurationModelId != null)
+                && s.AtherInstanceAudioNetworkConfigurationModelId != null)
             .Select(s => new
             {
                 SiteId = s.Id!.Value,
-                AncId = s.QuameniaInstanceAudioNetworkConfigurationModelId!.Value
+                AncId = s.AtherInstanceAudioNetworkConfigurationModelId!.Value
             })
             .ToListAsync(cancellationToken);
 
@@ -125,19 +125,19 @@ public static class SchedulerResourceNames
         // Audio entity session ids are matched as uint, so a negative or oversized SessionId is
         // converted and may match a different session.
         var sessionIds = resources
-            .Where(r => r.EntityType != EntityType.partyLine)
+            .Where(r => r.EntityType != EntityType.PartyLine)
             .Select(r => (uint)r.SessionId)
             .Distinct()
             .ToList();
         var audioEntities = sessionIds.Count == 0
             ? []
             : await context.AudioEntity
-                .Where(e => ancIds.Contains(e.QuameniaInstanceAudioNetworkConfigurationModelId)
+                .Where(e => ancIds.Contains(e.AtherInstanceAudioNetworkConfigurationModelId)
                     && sessionIds.Contains(e.SessionId))
                 .ToListAsync(cancellationToken);
         // For party lines, SessionId holds the party line's own Id, not an audio entity session.
         var partyLineIds = resources
-            .Where(r => r.EntityType == EntityType.partyLine)
+            .Where(r => r.EntityType == EntityType.PartyLine)
             .Select(r => r.SessionId)
             .Distinct()
             .ToList();
@@ -145,10 +145,10 @@ public static class SchedulerResourceNames
             ? []
             : await context.PartyLine
                 .Where(p => partyLineIds.Contains(p.Id!.Value)
-                    && ancIds.Contains(p.QuameniaInstanceAudioNetworkConfigurationModelId))
+                    && ancIds.Contains(p.AtherInstanceAudioNetworkConfigurationModelId!.Value))
                 .ToListAsync(cancellationToken);
         var duplexSessions = resources
-            .Where(r => r.EntityType == EntityType.duplex)
+            .Where(r => r.EntityType == EntityType.DuplexStream)
             .Select(r => r.SessionId)
             .Distinct()
             .ToList();
@@ -156,7 +156,7 @@ public static class SchedulerResourceNames
             ? []
             : await context.DuplexStream
                 .Where(d => duplexSessions.Contains(d.SessionId)
-                    && ancIds.Contains(d.QuameniaInstanceAudioNetworkConfigurationModelId))
+                    && ancIds.Contains(d.AtherInstanceAudioNetworkConfigurationModelId))
                 .ToListAsync(cancellationToken);
 
         // Keys include the site id, so two sites that share one configuration each get their own
@@ -165,28 +165,28 @@ public static class SchedulerResourceNames
         {
             // Duplex names are added before audio entities, so when both give a label for the same
             // key the duplex stream label wins; TryAdd keeps the first value.
-            foreach (var duplex in duplexStreams.Where(d => d.QuameniaInstanceAudioNetworkConfigurationModelId == ancId))
+            foreach (var duplex in duplexStreams.Where(d => d.AtherInstanceAudioNetworkConfigurationModelId == ancId))
             {
                 // A stream that reports zero or fewer channels still gets one label, under channel
                 // index 0.
                 for (var channelIndex = 0; channelIndex < Math.Max(1, duplex.NumberOfChannels); channelIndex++)
                 {
                     names.TryAdd(
-                        Key(siteId, EntityType.duplex, duplex.SessionId, channelIndex),
+                        Key(siteId, EntityType.DuplexStream, duplex.SessionId, channelIndex),
                         DuplexLabel(duplex, channelIndex));
                 }
             }
 
-            foreach (var entity in audioEntities.Where(e => e.QuameniaInstanceAudioNetworkConfigurationModelId == ancId))
+            foreach (var entity in audioEntities.Where(e => e.AtherInstanceAudioNetworkConfigurationModelId == ancId))
             {
                 names.TryAdd(
                     Key(siteId, entity.EntityType, entity.SessionId, entity.ChannelIndex),
                     entity.Label);
             }
 
-            foreach (var partyLine in partyLines.Where(p => p.QuameniaInstanceAudioNetworkConfigurationModelId == ancId))
+            foreach (var partyLine in partyLines.Where(p => p.AtherInstanceAudioNetworkConfigurationModelId == ancId))
             {
-                names.TryAdd(Key(siteId, EntityType.partyLine, partyLine.Id!.Value, 0), partyLine.Label);
+                names.TryAdd(Key(siteId, EntityType.PartyLine, partyLine.Id!.Value, 0), partyLine.Label);
             }
         }
 

@@ -463,14 +463,14 @@ public class SchedulerRouting(AppDbContext context)
 
 		// Cores with no instance cannot carry bindings and are left out entirely.
 		List<SchedulerEventCoreModel> cores = await db.SchedulerEventCore
-			.Where(c => c.SchedulerEventModelId == eventId && c.QuameniaInstanceModelId != null)
+			.Where(c => c.SchedulerEventModelId == eventId && c.AtherInstanceModelId != null)
 			.ToListAsync(cancellationToken);
 
 		//make sure every standalone feed has its hidden partyline before the bindings are read
 		if (await EnsureHiddenLines(eventId, cancellationToken)) changedCores.UnionWith(cores.Select(c => c.Id!.Value));
 
 		Dictionary<long, long?> siteInstances = await db.SchedulerSite
-			.ToDictionaryAsync(s => s.Id!.Value, s => s.QuameniaInstanceModelId, cancellationToken);
+			.ToDictionaryAsync(s => s.Id!.Value, s => s.AtherInstanceModelId, cancellationToken);
 
 		// Only resources that some feed or receive of this event refers to are loaded. Every key
 		// in wanted comes from this map, which the lookup at the pairing step relies on.
@@ -500,7 +500,7 @@ public class SchedulerRouting(AppDbContext context)
 				return null;
 
 			// A site whose instance carries no core of this event gets no bindings.
-			return cores.FirstOrDefault(c => c.QuameniaInstanceModelId == instanceId);
+			return cores.FirstOrDefault(c => c.AtherInstanceModelId == instanceId);
 		}
 
 		void WantTap(SchedulerEventCoreModel core, string partyLineKey, long resourceId, bool inbound, bool outbound, long? groupId)
@@ -551,7 +551,7 @@ public class SchedulerRouting(AppDbContext context)
 		}
 
 		Dictionary<long, long?> siteAncs = await db.SchedulerSite
-			.ToDictionaryAsync(s => s.Id!.Value, s => s.QuameniaInstanceAudioNetworkConfigurationModelId, cancellationToken);
+			.ToDictionaryAsync(s => s.Id!.Value, s => s.AtherInstanceAudioNetworkConfigurationModelId, cancellationToken);
 		// Pairing keys are loaded only for the network configurations of the sites these resources
 		// belong to.
 		SchedulerPairing pairing = await SchedulerPairing.LoadAsync(db,
@@ -614,8 +614,8 @@ public class SchedulerRouting(AppDbContext context)
 		{
 			// Only cores that are up to date are marked. A core already waiting on some other push
 			// state keeps it.
-			foreach (SchedulerEventCoreModel core in cores.Where(c => changedCores.Contains(c.Id!.Value) && c.PushState == SchedulerCorePushState.Current))
-				core.PushState = SchedulerCorePushState.ResendConfig;
+			foreach (SchedulerEventCoreModel core in cores.Where(c => changedCores.Contains(c.Id!.Value) && c.PushState == SchedulerCorePushState.Prepared))
+				core.PushState = SchedulerCorePushState.Pending;
 		}
 
 		await db.SaveChangesAsync(cancellationToken);

@@ -53,11 +53,11 @@ public partial class SchedulerSiteService
 
         var candidates = new List<SchedulerSiteResourceDto>();
 
-        if (site.QuameniaInstanceAudioNetworkConfigurationModelId is { } ancId)
+        if (site.AtherInstanceAudioNetworkConfigurationModelId is { } ancId)
         {
             var duplexStreams = await _ctx.DuplexStream
                 .Where(d =>
-                    d.QuameniaInstanceAudioNetworkConfigurationModelId == ancId)
+                    d.AtherInstanceAudioNetworkConfigurationModelId == ancId)
                 .OrderBy(d => d.StreamName)
                 .ToListAsync(cancellationToken);
 
@@ -90,7 +90,7 @@ public partial class SchedulerSiteService
             // once per channel.
             var siteEntities = await _ctx.AudioEntity
                 .Where(e =>
-                    e.QuameniaInstanceAudioNetworkConfigurationModelId == ancId &&
+                    e.AtherInstanceAudioNetworkConfigurationModelId == ancId &&
                     (e.EntityType == EntityType.DuplexOutput ||
                      e.EntityType == EntityType.DuplexInput ||
                      e.EntityType == EntityType.VirtualInput ||
@@ -132,7 +132,7 @@ public partial class SchedulerSiteService
             }
 
             var partyLines = await _ctx.PartyLine
-                .Where(p => p.QuameniaInstanceAudioNetworkConfigurationModelId == ancId)
+                .Where(p => p.AtherInstanceAudioNetworkConfigurationModelId == ancId)
                 .OrderBy(p => p.Label)
                 .ToListAsync(cancellationToken);
 
@@ -174,7 +174,7 @@ public partial class SchedulerSiteService
         // With no audio network configuration the pairing set is loaded for an empty scope.
         var set = await SchedulerPairing.LoadAsync(
             _ctx,
-            site.QuameniaInstanceAudioNetworkConfigurationModelId is { } scopeId
+            site.AtherInstanceAudioNetworkConfigurationModelId is { } scopeId
                 ? new[] { scopeId }
                 : Array.Empty<long>(),
             cancellationToken);
@@ -207,7 +207,7 @@ public partial class SchedulerSiteService
                         candidate.EntityType,
                         candidate.SessionId,
                         candidate.ChannelIndex,
-                        site.QuameniaInstanceAudioNetworkConfigurationModelId)
+                        site.AtherInstanceAudioNetworkConfigurationModelId)
                     .Select(p => new SchedulerResourcePartnerDto
                     {
                         Id = p.Id,
@@ -220,8 +220,8 @@ public partial class SchedulerSiteService
         return new SchedulerSiteResourcesDto
         {
             SiteId = siteId,
-            QuameniaInstanceAudioNetworkConfigurationModelId =
-                site.QuameniaInstanceAudioNetworkConfigurationModelId,
+            AtherInstanceAudioNetworkConfigurationModelId =
+                site.AtherInstanceAudioNetworkConfigurationModelId,
             Resources = candidates
         };
     }

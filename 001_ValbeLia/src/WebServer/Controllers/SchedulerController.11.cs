@@ -20,7 +20,7 @@ public partial class SchedulerController : ControllerBase
         [FromQuery] long id, [FromBody] SchedulerPortRangeDto dto, CancellationToken cancellationToken)
     {
         var core = await grl.SchedulerSite.FirstOrDefaultAsync(r => r.Id == id, cancellationToken);
-        if (core?.QuameniaInstanceModelId is not { } instanceId)
+        if (core?.AtherInstanceModelId is not { } instanceId)
             return NotFound();
 
         // The span is inclusive, so 1024-1055 is exactly 32 ports. A start above the end gives a
@@ -29,13 +29,13 @@ public partial class SchedulerController : ControllerBase
             || dto.SchedulerPortRangeEnd - dto.SchedulerPortRangeStart + 1 < 32)
             return BadRequest($"the scheduler port range must lie within 1024-65535 and span at least {32} ports, enough for one event");
 
-        var instance = await grl.QuameniaInstance.FirstOrDefaultAsync(i => i.Id == instanceId, cancellationToken);
+        var instance = await grl.AtherInstance.FirstOrDefaultAsync(i => i.Id == instanceId, cancellationToken);
         if (instance is null)
             return NotFound();
 
         // An event counts as unfinished unless it failed, was downloaded, or has already ended.
         var allocatedPorts = await grl.SchedulerEventCore
-            .Where(c => c.QuameniaInstanceModelId == instanceId)
+            .Where(c => c.AtherInstanceModelId == instanceId)
             .Join(grl.SchedulerEvent, c => c.SchedulerEventModelId, e => e.Id, (c, e) => new { Core = c, Event = e })
             .Where(x => x.Event.Status != SchedulerEventStatus.Failed && x.Event.Status != SchedulerEventStatus.Downloaded && x.Event.EndUtcMs > DateTimeOffset.UtcNow.ToUnixTimeMilliseconds())
             .Select(x => x.Core)

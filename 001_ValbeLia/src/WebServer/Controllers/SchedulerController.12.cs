@@ -69,8 +69,8 @@ public partial class SchedulerController : ControllerBase
 
         // Only cores linked to an instance are kept, so the cores list never holds null.
         var localCores = await _db.SchedulerEventCore
-            .Where(c => ids.Contains(c.SchedulerEventModelId) && c.QuameniaInstanceModelId != null)
-            .Select(c => new { c.SchedulerEventModelId, c.QuameniaInstanceModelId })
+            .Where(c => ids.Contains(c.SchedulerEventModelId) && c.AtherInstanceModelId != null)
+            .Select(c => new { c.SchedulerEventModelId, c.AtherInstanceModelId })
             .ToListAsync(cancellationToken);
 
         // A change counts as unread while ReadAtUtcMs is null. Events without unread changes fall
@@ -118,7 +118,7 @@ public partial class SchedulerController : ControllerBase
                 .ToList(),
             partyLineCounts.GetValueOrDefault(e.Id!.Value),
             localParticipantId,
-            localCores.Where(c => c.SchedulerEventModelId == e.Id).Select(c => c.QuameniaInstanceModelId).ToList(),
+            localCores.Where(c => c.SchedulerEventModelId == e.Id).Select(c => c.AtherInstanceModelId).ToList(),
             unreadCounts.GetValueOrDefault(e.Id!.Value),
             feeds.Where(f => f.SchedulerEventModelId == e.Id).Select(f => (long?)f.SchedulerGroupModelId).ToList(),
             receives.Where(r => r.SchedulerEventModelId == e.Id).Select(r => (long?)r.GroupId).ToList()

@@ -17,11 +17,11 @@ public partial class SchedulerController : ControllerBase
     private SchedulerEventService _events;
     private SchedulerSiteService _sites;
     private SchedulerFirewallService _firewall;
-    private QuameniaInstanceManager _instanceManager;
+    private AtherInstanceManager _instanceManager;
     private SchedulerFederationClient _federation;
 
     public SchedulerController(AppDbContext context, SchedulerEventService events, SchedulerSiteService sites, SchedulerFirewallService firewall,
-        QuameniaInstanceManager instanceManager, SchedulerFederationClient federation)
+        AtherInstanceManager instanceManager, SchedulerFederationClient federation)
     {
         _context = context;
         _events = events;
@@ -172,8 +172,8 @@ public partial class SchedulerController : ControllerBase
             SchedulerParticipantModelId = dto.SchedulerParticipantModelId,
             Name = dto.Name.Trim(),
             Code = dto.Code.Trim(),
-            QuameniaInstanceModelId = dto.QuameniaInstanceModelId,
-            QuameniaInstanceAudioNetworkConfigurationModelId = dto.QuameniaInstanceAudioNetworkConfigurationModelId
+            AtherInstanceModelId = dto.AtherInstanceModelId,
+            AtherInstanceAudioNetworkConfigurationModelId = dto.AtherInstanceAudioNetworkConfigurationModelId
         };
         string? settingsProblem = ApplySiteSettings(site, dto);
         if (settingsProblem != null)
@@ -204,8 +204,8 @@ public partial class SchedulerController : ControllerBase
         // in the body throws when trimmed. The owning participant is also left unchanged.
         site.Name = dto.Name.Trim();
         site.Code = dto.Code.Trim();
-        site.QuameniaInstanceModelId = dto.QuameniaInstanceModelId;
-        site.QuameniaInstanceAudioNetworkConfigurationModelId = dto.QuameniaInstanceAudioNetworkConfigurationModelId;
+        site.AtherInstanceModelId = dto.AtherInstanceModelId;
+        site.AtherInstanceAudioNetworkConfigurationModelId = dto.AtherInstanceAudioNetworkConfigurationModelId;
         string? settingsProblem = ApplySiteSettings(site, dto);
         if (settingsProblem != null)
             return BadRequest(settingsProblem);

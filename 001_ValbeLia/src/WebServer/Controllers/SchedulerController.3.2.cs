@@ -20,7 +20,7 @@ namespace ValbeLia.WebServer.Controllers
         /// the caller.
         /// </summary>
         private static async Task<bool> PushPortRangeToCore(
-            QuameniaInstanceModel instance,
+            AtherInstanceModel instance,
             CancellationToken cancellationToken)
         {
             try
@@ -98,12 +98,12 @@ namespace ValbeLia.WebServer.Controllers
         /// </summary>
         private async Task<string> ConfigurationProblem(SchedulerSiteDto dto, CancellationToken cancellationToken)
         {
-            if (dto.QuameniaInstanceAudioNetworkConfigurationModelId is not { } ancId) return null;
-            var anc = await eon.QuameniaInstanceAudioNetworkConfiguration.FirstOrDefaultAsync(a => a.Id == ancId, cancellationToken);
+            if (dto.AtherInstanceAudioNetworkConfigurationModelId is not { } ancId) return null;
+            var anc = await eon.AtherInstanceAudioNetworkConfiguration.FirstOrDefaultAsync(a => a.Id == ancId, cancellationToken);
             if (anc is null) return "no such audio network configuration";
             // A configuration may be used only by the core that owns it, so the site's core id
             // must match the configuration's owner.
-            if (anc.QuameniaInstanceModelId != dto.QuameniaInstanceModelId) return "that audio network configuration belongs to another quamenia-core";
+            if (anc.AtherInstanceModelId != dto.AtherInstanceModelId) return "that audio network configuration belongs to another quamenia-core";
             return null;
         }
     }

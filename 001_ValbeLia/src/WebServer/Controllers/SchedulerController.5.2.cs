@@ -38,11 +38,11 @@ namespace ValbeLia.WebServer.Controllers
         {
             using (GrpcCaller.AsAdmin())
             {
-                // Only cores assigned to an instance (QuameniaInstanceModelId set) are included.
+                // Only cores assigned to an instance (AtherInstanceModelId set) are included.
                 // The inner joins drop any binding whose resource or site row is gone.
                 var rows = await eon.SchedulerEventResourceBinding
                     .Join(eon.SchedulerEventCore, b => b.SchedulerEventCoreModelId, c => c.Id, (b, c) => new { Binding = b, Core = c })
-                    .Where(x => x.Core.SchedulerEventModelId == eventId && x.Core.QuameniaInstanceModelId != null)
+                    .Where(x => x.Core.SchedulerEventModelId == eventId && x.Core.AtherInstanceModelId != null)
                     .Join(eon.SchedulerSiteResource, x => x.Binding.SchedulerSiteResourceModelId, r => r.Id, (x, r) => new { x.Binding, x.Core, Resource = r })
                     .Join(eon.SchedulerSite, x => x.Resource.SchedulerSiteModelId, site => site.Id, (x, site) => new { x.Binding, x.Core, x.Resource, Site = site })
                     .ToListAsync(cancellationToken);

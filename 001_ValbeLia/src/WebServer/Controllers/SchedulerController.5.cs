@@ -129,7 +129,7 @@ public partial class SchedulerController : ControllerBase
 				HostCoreVersions = e.IsRemoteOrigin
 					? SchedulerCoreVersions.Split(e.HostCoreVersions)
 					: SchedulerCoreVersions.Known(localCores.Where(c => c.SchedulerEventModelId == id)
-						.Select(c => SchedulerCoreVersions.OfLocalCore(grp, c.QuameniaInstanceModelId))),
+						.Select(c => SchedulerCoreVersions.OfLocalCore(grp, c.AtherInstanceModelId))),
 				HostAdminVersion = adminVersions.GetValueOrDefault(e.OriginSchedulerParticipantModelId),
 				LocalAwaitingHostApproval = local?.AwaitingHostApproval ?? false,
 				AwaitingApprovalCount = e.IsRemoteOrigin ? 0 : eventParticipants.Count(s => s.SchedulerEventModelId == id && s.InviteStatus == SchedulerParticipantInviteStatus.PENDING_APPROVAL && !s.AdmittedDespiteMismatch),
@@ -180,15 +180,15 @@ public partial class SchedulerController : ControllerBase
 		=> cores.Select(c => new SchedulerEventCoreDto
 		{
 			PeerKey = c.PeerKey, DisplayName = c.DisplayName, AudioIpAddress = c.AudioIpAddress, PublicIpAddress = c.PublicIpAddress,
-			PortBase = c.PortBase, PeerIndex = c.PeerIndex, IsLocal = c.QuameniaInstanceModelId is not null,
+			PortBase = c.PortBase, PeerIndex = c.PeerIndex, IsLocal = c.AtherInstanceModelId is not null,
 			PushState = c.PushState,
 			LastError = c.LastError,
 			LastPushedAtUtcMs = c.LastPushedAtUtcMs,
 			// Local rows render the build version live; remote rows keep the
 			// persisted report.
-			CoreVersion = c.QuameniaInstanceModelId is not null
+			CoreVersion = c.AtherInstanceModelId is not null
 				? SchedulerCoreVersions.OfLocalCore(
-					grp, c.QuameniaInstanceModelId)
+					grp, c.AtherInstanceModelId)
 				: c.CoreVersion,
 		}).ToList();
 

@@ -31,7 +31,7 @@ namespace ValbeLia.WebServer.Controllers
                     b => b.SchedulerEventCoreModelId,
                     c => c.Id,
                     (b, c) => new { Binding = b, Core = c })
-                .Where(x => x.Core.SchedulerEventModelId == eventId && x.Core.QuameniaInstanceModelId != null)
+                .Where(x => x.Core.SchedulerEventModelId == eventId && x.Core.AtherInstanceModelId != null)
                 .Join(_db.SchedulerSiteResource,
                     x => x.Binding.SchedulerSiteResourceModelId,
                     r => r.Id,
@@ -66,7 +66,7 @@ namespace ValbeLia.WebServer.Controllers
                 // The instance id is non-null here because the query kept only cores that have
                 // one.
                 coreResults[idx] = await connections.QueryAsync(
-                    activeCores[idx].QuameniaInstanceModelId!.Value,
+                    activeCores[idx].AtherInstanceModelId!.Value,
                     new { Guid = eventGuid }, coreCallCts.Token);
             }
             var attachStates = new Dictionary<string, (string State, string Message)>();
