@@ -1,6 +1,5 @@
-using BradaVik.Models;
+using ValbeLia.Models;
 using ValbeLia.Protos;
-using static ValbeLia.Protos.QuameniaInstance;
 
 namespace ValbeLia.WebServer.DataTransferObjects;
 

@@ -185,6 +185,7 @@ namespace ValbeLia.WebServer.DataTransferObjects
         {
             return new StreamRoutingIncomingStreamModel
             {
+                Id = null,
                 StreamId = dto.StreamId,
                 SourceIpAddress = dto.SourceAddress.IpAddress,
                 SourcePort = dto.SourceAddress.Port,
@@ -236,6 +237,7 @@ namespace ValbeLia.WebServer.DataTransferObjects
         {
             return new StreamRoutingOutgoingStreamModel
             {
+                Id = null,
                 StreamId = dto.StreamId,
                 NumberOfChannels = dto.NumberOfChannels,
                 SampleRate = dto.SampleRate,
@@ -291,6 +293,7 @@ namespace ValbeLia.WebServer.DataTransferObjects
         {
             return new StreamChannelMappingModel
             {
+                Id = null,
                 IncomingStreamId = dto.IncomingStreamId,
                 IncomingChannelIndex = dto.IncomingChannelIndex,
                 OutgoingStreamId = dto.OutgoingStreamId,
