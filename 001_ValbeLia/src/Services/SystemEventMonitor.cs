@@ -5,6 +5,9 @@ using Microsoft.EntityFrameworkCore;
 using ValbeLia.Models;
 using ValbeLia.Models.Enums;
 using ValbeLia.Protos;
+using SystemEventSeverity = ValbeLia.Models.Enums.SystemEventSeverity;
+using SystemEventCategory = ValbeLia.Models.Enums.SystemEventCategory;
+using SystemEventKind = ValbeLia.Protos.SystemEventKind;
 using ValbeLia.WebServer.DataTransferObjects;
 using ValbeLia.WebServer.Models;
 using ValbeLia.WebServer.Services;
@@ -155,7 +158,7 @@ public sealed class SystemEventMonitor(
             .Select(instance => instance.Name)
             .FirstOrDefaultAsync(cancellationToken);
         var last = await context.SystemEvent
-            .Where(e => e.AtherInstanceModelId == instanceId && e.Kind != Models.Enums.SystemEventKind.Snapshot)
+            .Where(e => e.AtherInstanceModelId == instanceId && e.Kind != Models.Enums.SystemEventKind.Active)
             .OrderByDescending(e => e.Id)
             .Select(e => new { e.BootId })
             .FirstOrDefaultAsync(cancellationToken);
@@ -169,7 +172,7 @@ public sealed class SystemEventMonitor(
         // Snapshot rows are excluded because they copy an earlier Raised row and would make an old
         // boot look current.
         var sequence = await context.SystemEvent
-            .Where(e => e.AtherInstanceModelId == instanceId && e.BootId == last.BootId && e.Kind != Models.Enums.SystemEventKind.Snapshot)
+            .Where(e => e.AtherInstanceModelId == instanceId && e.BootId == last.BootId && e.Kind != Models.Enums.SystemEventKind.Active)
             .MaxAsync(e => (long?)e.Sequence, cancellationToken);
 
         return (last.BootId, sequence ?? 0, name);
@@ -390,7 +393,7 @@ public sealed class SystemEventMonitor(
 
     private async Task ApplySnapshot(long instanceId, string instanceName, List<SystemEvent> snapshot, CancellationToken cancellationToken)
     {
-        var models = snapshot.Select(message => message.ToModel(instanceId, Models.Enums.SystemEventKind.Snapshot)).ToList();
+        var models = snapshot.Select(message => message.ToModel(instanceId, Models.Enums.SystemEventKind.Active)).ToList();
 
         using (var scope = scopeFactory.CreateScope())
         {
@@ -405,7 +408,7 @@ public sealed class SystemEventMonitor(
                     e.AtherInstanceModelId == instanceId
                     && e.ConditionId == model.ConditionId
                     && e.RaisedAtUnixMs == model.RaisedAtUnixMs
-                    && (e.Kind == Models.Enums.SystemEventKind.Raised || e.Kind == Models.Enums.SystemEventKind.Snapshot), cancellationToken);
+                    && (e.Kind == Models.Enums.SystemEventKind.Raised || e.Kind == Models.Enums.SystemEventKind.Active), cancellationToken);
                 if (!exists)
                 {
                     model.ReceivedAtUnixMs = now;
@@ -455,7 +458,7 @@ public sealed class SystemEventMonitor(
         var context = scope.ServiceProvider.GetRequiredService<AppDbContext>();
 
         var stored = await context.SystemEvent
-            .Where(e => e.AtherInstanceModelId == instanceId && e.BootId == bootId && e.Kind != Models.Enums.SystemEventKind.Snapshot)
+            .Where(e => e.AtherInstanceModelId == instanceId && e.BootId == bootId && e.Kind != Models.Enums.SystemEventKind.Active)
             .Select(e => new { e.Sequence, e.Kind })
             .ToListAsync(cancellationToken);
         var existing = stored.Select(e => (e.Sequence, e.Kind)).ToHashSet();

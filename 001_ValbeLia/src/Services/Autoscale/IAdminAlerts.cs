@@ -3,6 +3,8 @@ using Microsoft.Extensions.Logging;
 using ValbeLia.Models;
 using ValbeLia.Models.Enums;
 using ValbeLia.Protos;
+using SystemEventSeverity = ValbeLia.Models.Enums.SystemEventSeverity;
+using SystemEventCategory = ValbeLia.Models.Enums.SystemEventCategory;
 using ValbeLia.Services.Licensing;
 using ValbeLia.Services.Notifications;
 using ValbeLia.WebServer.DataTransferObjects;

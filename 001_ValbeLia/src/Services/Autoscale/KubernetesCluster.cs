@@ -1,3 +1,5 @@
+using k8s;
+
 namespace ValbeLia.Services.Autoscale;
 
 /// <summary>
@@ -86,13 +88,13 @@ public sealed class KubernetesCluster : IKubernetesCluster
     /// <summary>Exposes a single core through its own service; returns the LoadBalancer address once it exists.</summary>
     public async Task<string?> EnsureCoreServiceAsync(string ns, string podName, int port, ValbeLia.Models.CoreExposure exposure, CancellationToken ct)
     {
-        if (exposure == ValbeLia.Models.CoreExposure.PodIp)
+        if (exposure == ValbeLia.Models.CoreExposure.HostNetwork)
         {
-            // PodIp exposure needs no service, so nothing is created and there is no address.
+            // HostNetwork exposure needs no service, so nothing is created and there is no address.
             return null;
         }
 
-        // Any exposure other than PodIp or LoadBalancer gets a NodePort service.
+        // Any exposure other than HostNetwork or LoadBalancer gets a NodePort service.
         var type = exposure == ValbeLia.Models.CoreExposure.LoadBalancer ? "LoadBalancer" : "NodePort";
         k8s.Models.V1Service? existing = null;
         try

@@ -17,7 +17,7 @@ public sealed class SystemEventAlerts : IAdminAlerts
 
     public Task RaiseAsync(string conditionId, SystemEventSeverity severity, string title, string detail, CancellationToken ct)
     {
-        return _monitor.RaiseAdminCondition(conditionId, severity, SystemEventCategory.Autoscaling, title, detail, ct);
+        return _monitor.RaiseAdminCondition(conditionId, severity, SystemEventCategory.Autoscale, title, detail, ct);
     }
 
     public Task ClearAsync(string conditionId, CancellationToken ct)
@@ -30,6 +30,6 @@ public sealed class SystemEventAlerts : IAdminAlerts
     /// </summary>
     public Task EventAsync(SystemEventSeverity severity, string title, string detail, CancellationToken ct)
     {
-        return _monitor.RecordAdminEvent(severity, SystemEventCategory.Autoscaling, title, detail, ct);
+        return _monitor.RecordAdminEvent(severity, SystemEventCategory.Autoscale, title, detail, ct);
     }
 }

@@ -6,7 +6,6 @@ using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using ValbeLia.Models;
 using ValbeLia.Models.Enums;
-using ValbeLia.Services.Monitoring;
 using ValbeLia.Protos;
 using ValbeLia.Security;
 

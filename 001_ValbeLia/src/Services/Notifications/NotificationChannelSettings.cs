@@ -86,7 +86,7 @@ public sealed class NotificationChannelSettings
     public static NotificationChannelKind KindOf(NotificationProvider provider) => provider switch
     {
         NotificationProvider.Twilio or NotificationProvider.Vonage => NotificationChannelKind.Sms,
-        NotificationProvider.AwsSns or NotificationProvider.AwsSes => NotificationChannelKind.Sms,
+        NotificationProvider.AwsSns or NotificationProvider.AwsEndUserMessaging => NotificationChannelKind.Sms,
         NotificationProvider.Smtp or NotificationProvider.MicrosoftGraph => NotificationChannelKind.Email,
         NotificationProvider.Webhook => NotificationChannelKind.Webhook,
         _ => throw new ArgumentOutOfRangeException(nameof(provider), provider, null),
@@ -112,7 +112,7 @@ public sealed class NotificationChannelSettings
                 if (!hasSecret) problems.Add("Secret");
                 break;
             case NotificationProvider.AwsSns:
-            case NotificationProvider.AwsSes:
+            case NotificationProvider.AwsEndUserMessaging:
                 Need(Region, "Region");
                 // A secret is needed only when an explicit access key is set; with no key ID, no
                 // secret is required.

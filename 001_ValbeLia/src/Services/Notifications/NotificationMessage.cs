@@ -103,7 +103,7 @@ public sealed record NotificationMessage
         Category = SystemEventCategory.System,
         Title = "Test notification from BradaVik",
         Detail = "If you can read this, this channel is set up correctly.",
-        Kind = SystemEventKind.occurred,
+        Kind = SystemEventKind.Event,
         Timestamp = now,
         Link = LinkFor(adminPublicUrl, null),
         IsSynthetic = true,
@@ -122,7 +122,7 @@ public sealed record NotificationMessage
             ? "1 further alert was not sent"
             : $"{suppressed} further alerts were not sent",
         Detail = "Alerts were held back by the notification rate limit. See the Events page in Admin.",
-        Kind = SystemEventKind.occurred,
+        Kind = SystemEventKind.Event,
         Timestamp = now,
         Link = LinkFor(adminPublicUrl, null),
         IsSynthetic = true,
@@ -149,12 +149,12 @@ public sealed record NotificationMessage
     /// The severity word an SMS or a subject line leads with. A clear gets its own
     /// word rather than repeating the severity.
     /// </summary>
-    public string Tag => Kind == SystemEventKind.cleared
+    public string Tag => Kind == SystemEventKind.Cleared
         ? "CLEARED"
         : Severity switch
         {
             SystemEventSeverity.Warning => "WARNING",
-            SystemEventSeverity.Error => "ALARM",
+            SystemEventSeverity.Alarm => "ALARM",
             _ => "INFO",
         };
 
@@ -270,12 +270,12 @@ public sealed record NotificationMessage
     {
         // A clear is green whatever its severity, matching Tag, which also ranks Kind above
         // Severity.
-        var color = Kind == SystemEventKind.cleared
+        var color = Kind == SystemEventKind.Cleared
             ? "#1a7f37"
             : Severity switch
             {
                 SystemEventSeverity.Warning => "#b26a00",
-                SystemEventSeverity.Error => "#c62828",
+                SystemEventSeverity.Alarm => "#c62828",
                 _ => "#1f5fbf",
             };
 

@@ -52,7 +52,7 @@ public sealed class NotificationRateLimiter
         // Only a real raise with a condition is deduplicated; clears, synthetics and events
         // without a condition always pass through to the ceilings.
         if (!message.IsSynthetic
-            && message.Kind == SystemEventKind.raised
+            && message.Kind == SystemEventKind.Raised
             && message.ConditionId is not null)
         {
             var key = (recipientId, message.SourceId, message.ConditionId);
@@ -96,7 +96,7 @@ public sealed class NotificationRateLimiter
         // Charged only after both ceilings pass, so a refused send costs nothing.
         Record(channelId, recipientId, now);
         if (!message.IsSynthetic
-            && message.Kind == SystemEventKind.raised
+            && message.Kind == SystemEventKind.Raised
             && message.ConditionId is not null)
         {
             // The dedup clock starts at the last send, not the last attempt, so a rate-limited

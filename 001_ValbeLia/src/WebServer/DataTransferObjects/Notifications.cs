@@ -56,7 +56,7 @@ public class NotificationRecipientDto
     /// Severity travels as its name; recipients default to WARNING and above.
     /// </summary>
     [JsonConverter(typeof(JsonStringEnumConverter))]
-    public SystemEventSeverity MinSeverity { get; set; } = SystemEventSeverity.WARNING;
+    public SystemEventSeverity MinSeverity { get; set; } = SystemEventSeverity.Warning;
     /// <summary>
     /// Categories carry no string converter here, so they serialize as numbers unlike MinSeverity.
     /// </summary>
@@ -71,7 +71,7 @@ public class SaveNotificationRecipientDto
     public required string Name { get; set; }
     public string Address { get; set; } = "";
     [JsonConverter(typeof(JsonStringEnumConverter))]
-    public SystemEventSeverity MinSeverity { get; set; } = SystemEventSeverity.WARNING;
+    public SystemEventSeverity MinSeverity { get; set; } = SystemEventSeverity.Warning;
     public List<SystemEventCategory> Categories { get; set; } = [];
     public bool Enabled { get; set; } = true;
     public bool NotifyOnClear { get; set; }
@@ -100,4 +100,43 @@ public class NotificationDeliveryPageDto
 {
     public int Total { get; set; }
     public List<NotificationDeliveryDto> Items { get; set; } = [];
+}
+
+/// <summary>
+/// A channel as the UI lists it: its non-secret settings, whether a secret is stored (never the
+/// secret itself), what it still lacks, and its recipients. Written from NotificationsController.
+/// </summary>
+public class NotificationChannelDto
+{
+    public long Id { get; set; }
+    public string Name { get; set; } = "";
+    [JsonConverter(typeof(JsonStringEnumConverter))]
+    public NotificationChannelKind Kind { get; set; }
+    [JsonConverter(typeof(JsonStringEnumConverter))]
+    public NotificationProvider Provider { get; set; }
+    public bool Enabled { get; set; }
+    public NotificationChannelSettings Settings { get; set; } = new();
+    public bool HasSecret { get; set; }
+    public List<string> Problems { get; set; } = [];
+    public List<NotificationRecipientDto> Recipients { get; set; } = [];
+}
+
+/// <summary>One attempted delivery from the delivery log. Written from NotificationsController.</summary>
+public class NotificationDeliveryDto
+{
+    public long Id { get; set; }
+    public long TimestampUnixMs { get; set; }
+    public long? ChannelId { get; set; }
+    public string ChannelName { get; set; } = "";
+    [JsonConverter(typeof(JsonStringEnumConverter))]
+    public NotificationProvider Provider { get; set; }
+    public string Recipient { get; set; } = "";
+    public string? ConditionId { get; set; }
+    public string Title { get; set; } = "";
+    [JsonConverter(typeof(JsonStringEnumConverter))]
+    public SystemEventSeverity Severity { get; set; }
+    [JsonConverter(typeof(JsonStringEnumConverter))]
+    public NotificationDeliveryStatus Status { get; set; }
+    public string? ProviderMessageId { get; set; }
+    public string? Error { get; set; }
 }

@@ -89,7 +89,7 @@ namespace ValbeLia.WebServer.DataTransferObjects
         public static SystemEventDto ToDto(this SystemEventModel model, string? instanceName = null) => new()
         {
             Id = model.Id,
-            QuameniaInstanceId = model.QuameniaInstanceModelId ?? 0,
+            QuameniaInstanceId = model.AtherInstanceModelId ?? 0,
             QuameniaInstanceName = instanceName,
             BootId = model.BootId,
             Sequence = model.Sequence,
@@ -103,6 +103,29 @@ namespace ValbeLia.WebServer.DataTransferObjects
             RaisedAtUnixMs = model.RaisedAtUnixMs,
             EntityType = model.EntityType,
             SessionId = model.SessionId,
+        };
+
+        /// <summary>
+        /// A core's event as a row to store. The kind is the message's own unless the caller gives
+        /// another (snapshot rows); text is cut to the column lengths, and an empty condition id
+        /// (proto3's unset string) is stored as null.
+        /// </summary>
+        public static SystemEventModel ToModel(this ValbeLia.Protos.SystemEvent message, long instanceId, SystemEventKind? kind = null) => new()
+        {
+            Id = null,
+            AtherInstanceModelId = instanceId,
+            BootId = Truncate(message.BootId, 64),
+            Sequence = (long)message.Sequence,
+            Kind = kind ?? (SystemEventKind)message.Kind,
+            Severity = (SystemEventSeverity)message.Severity,
+            Category = (SystemEventCategory)message.Category,
+            ConditionId = string.IsNullOrEmpty(message.ConditionId) ? null : Truncate(message.ConditionId, 200),
+            Title = Truncate(message.Title, 500),
+            Detail = string.IsNullOrEmpty(message.Detail) ? null : Truncate(message.Detail, 2000),
+            TimestampUnixMs = message.TimestampUnixMs,
+            RaisedAtUnixMs = message.RaisedAtUnixMs,
+            EntityType = (EntityType)message.EntityType,
+            SessionId = message.SessionId,
         };
 
         private static string Truncate(string value, int maxLength) =>
