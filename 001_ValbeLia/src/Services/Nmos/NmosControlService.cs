@@ -78,9 +78,9 @@ public class NmosControlService
     {
         NmosNodeDirectory.KnownNode node = await _directory.ResolveAsync(baseUrl, cancellationToken);
         string root = await NodeRootAsync(node, cancellationToken);
-        // Self is a singleton without an id. Other kinds map to their plural collection, for
+        // The node itself (self) is a singleton without an id. Other kinds map to their plural collection, for
         // example Device gives "devices/{id}".
-        string path = kind == NmosResourceKind.Self ? "self" : kind.ToString().ToLowerInvariant() + "s/" + Uri.EscapeDataString(id ?? "");
+        string path = kind == NmosResourceKind.Node ? "self" : kind.ToString().ToLowerInvariant() + "s/" + Uri.EscapeDataString(id ?? "");
         string json = await _directory.GetStringAsync(node, root + "/" + path, cancellationToken);
         return NmosJson.Pretty(json);
     }

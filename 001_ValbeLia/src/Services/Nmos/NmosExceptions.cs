@@ -4,10 +4,10 @@ namespace ValbeLia.Services.Nmos;
 public class NmosUnknownNodeException(string baseUrl) : Exception($"NMOS node {baseUrl} is not known. Refresh the node list and try again.");
 
 /// <summary>A node endpoint returned a non-success HTTP status.</summary>
-public class NmosHttpException : Exception
+public class NmosHttpException(int status, string message) : Exception(message)
 {
     /// <summary>
     /// Holds the HTTP status code the node endpoint returned.
     /// </summary>
-    public int Status { get; }
+    public int Status { get; } = status;
 }
