@@ -13,7 +13,7 @@ using ValbeLia.Versioning;
 
 namespace ValbeLia.Startup;
 
-public static class DatabaseInitialization
+public static partial class DatabaseInitialization
 {
     /// <summary>
     /// Each step has its own try/catch, so one failing step never blocks the steps after it. If
@@ -99,7 +99,7 @@ public static class DatabaseInitialization
                     dbContext.MasterLicense.Add(new MasterLicenseModel
                     {
                         Id = null,
-                        QuameniaInstanceModelId = null,
+                        AtherInstanceModelId = null,
                         LICENSE_ID = "DEMO",
                         NUMBER_OF_CONNECTIONS_MAX = licensing.DemoMaxConnections,
                         ALLOWED_BROWSER_CONNECTIONS_MAX = licensing.DemoMaxBrowserConnections,
@@ -132,13 +132,13 @@ public static class DatabaseInitialization
 
             try
             {
-                var coreVersions = scope.ServiceProvider.GetRequiredService<QuameniaInstanceManager>();
+                var coreVersions = scope.ServiceProvider.GetRequiredService<AtherInstanceManager>();
 
                 var currentAdminVersion = AdminVersion.Current.ToString();
 
                 // Overrides granted under another Admin version are cleared in the database. Only
                 // the ones matching the current Admin version are loaded into the manager.
-                var acknowledged = dbContext.QuameniaInstance
+                var acknowledged = dbContext.AtherInstance
                     .Where(instance => instance.AcknowledgedAdminVersion != null)
                     .ToList();
 

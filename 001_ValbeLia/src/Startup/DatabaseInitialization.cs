@@ -2,7 +2,7 @@ using System;
 
 namespace ValbeLia.Startup;
 
-public static class DatabaseInitialization
+public static partial class DatabaseInitialization
 {
     // The database server may still be coming up when this host starts, so a failed
     // connection attempt is retried a few times with a growing delay.

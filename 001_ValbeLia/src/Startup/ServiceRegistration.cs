@@ -269,7 +269,7 @@ public static class ServiceRegistration
             options.Cookie.IsEssential = true;
         });
 
-        builder.Services.AddSingleton<QuameniaInstanceManager>();
+        builder.Services.AddSingleton<AtherInstanceManager>();
         builder.Services.AddSingleton<CoreCapabilityRegistry>();
         builder.Services.AddSingleton<SpeechModelTransferTracker>();
 

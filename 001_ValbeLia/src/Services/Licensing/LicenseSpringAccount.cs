@@ -33,6 +33,9 @@ public static class LicenseSpringAccount
 
     public const string Live = "live";
 
+    /// <summary>The live account is the release account; every other one is dev.</summary>
+    public static bool IsReleaseAccount(string account) => For(account).Account == Live;
+
     /// <summary>
     /// The assembly metadata is read once, on first use, and cached for the life of the process.
     /// </summary>
