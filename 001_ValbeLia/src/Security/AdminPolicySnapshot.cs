@@ -15,10 +15,10 @@ namespace ValbeLia.Security
         {
             if (user?.Identity?.IsAuthenticated != true) return null;
 
-            var userId = long.TryParse(user.FindFirst("ather:user")?.Value, out var u) ? u : (long?)null;
-            var apiKeyId = long.TryParse(user.FindFirst("ather:apikey")?.Value, out var k) ? k : (long?)null;
+            var userId = long.TryParse(user.FindFirst("quamenia:user")?.Value, out var u) ? u : (long?)null;
+            var apiKeyId = long.TryParse(user.FindFirst("quamenia:apikey")?.Value, out var k) ? k : (long?)null;
 
-            var groups = user.FindAll("ather:group")
+            var groups = user.FindAll("quamenia:group")
                 .Select(c => long.TryParse(c.Value, out var g) ? g : (long?)null)
                 .Where(g => g is not null)
                 .Select(g => g!.Value)

@@ -22,7 +22,7 @@ namespace ValbeLia.WebServer.Controllers
         /// <summary>
         /// The known partners, optionally refreshed first.
         /// </summary>
-        [Authorize(Policy = "QuameniaInstances_Read")]
+        [Authorize(Policy = "AtherInstances_Read")]
         [HttpGet]
         public async Task<List<KnownAdminDto>> GetAdmins([FromQuery] bool refresh, CancellationToken cancellationToken)
         {

@@ -22,13 +22,13 @@ public class AdminIdentityController : ControllerBase
     /// reconciles no instances.
     /// </summary>
     private readonly CoreControllerService? coreController;
-    private readonly QuameniaInstanceManager? instances;
+    private readonly AtherInstanceManager? instances;
     private const string SettingsRead = "SystemSettings_Read";
     private const string SettingsWrite = "SystemSettings_Write";
 
     public AdminIdentityController(AdminIdentityService identity,
         CoreControllerService? coreController = null,
-        QuameniaInstanceManager? instances = null)
+        AtherInstanceManager? instances = null)
     {
         identityService = identity;
         this.coreController = coreController;

@@ -137,7 +137,7 @@ namespace ValbeLia.WebServer.Controllers
             var server = await _context.DirectoryServer.AsNoTracking().FirstOrDefaultAsync(s => s.Id == id, ct);
             if (server == null) return NotFound();
 
-            if (server.Kind == DirectoryServerKind.EntraId)
+            if (server.Kind == DirectoryServerKind.Entra)
                 return BadRequest("Microsoft Entra is tested by signing in with it.");
 
             var result = AdminDirectorySignIn.SignIn(server, dto.Username, dto.Password);
@@ -163,9 +163,9 @@ namespace ValbeLia.WebServer.Controllers
         private async Task<string?> FeatureBlocked(DirectoryServerKind kind, CancellationToken ct)
         {
             // Active Directory and LDAP are both gated by the "ldap" feature.
-            var feature = kind == DirectoryServerKind.EntraId ? "entra" : "ldap";
+            var feature = kind == DirectoryServerKind.Entra ? "entra" : "ldap";
             var shown = await FeatureVisibility.IsShownAsync(_context, feature, ct);
-            return shown ? null : $"Turn on {(kind == DirectoryServerKind.EntraId ? "Microsoft Entra" : "LDAP")} in Settings > What's shown first.";
+            return shown ? null : $"Turn on {(kind == DirectoryServerKind.Entra ? "Microsoft Entra" : "LDAP")} in Settings > What's shown first.";
         }
 
         private async Task SyncIfPanel(DirectoryServerModel server)
@@ -204,7 +204,7 @@ namespace ValbeLia.WebServer.Controllers
             ClientId = s.ClientId,
             HasClientSecret = !string.IsNullOrEmpty(s.ClientSecret),
             AuthorityHost = s.AuthorityHost,
-            AdminRedirectUri = s.Kind == DirectoryServerKind.EntraId && Request?.Host.HasValue == true ? $"{Request.Scheme}://{Request.Host}/api/Authentication/EntraCallback" : null,
+            AdminRedirectUri = s.Kind == DirectoryServerKind.Entra && Request?.Host.HasValue == true ? $"{Request.Scheme}://{Request.Host}/api/Authentication/EntraCallback" : null,
         };
 
         private static void Apply(DirectoryServerModel server, DirectoryServerDto dto)
@@ -216,7 +216,7 @@ namespace ValbeLia.WebServer.Controllers
             server.UseForPanelUsers = dto.UseForPanelUsers;
             server.SessionHours = dto.SessionHours;
 
-            if (dto.Kind == DirectoryServerKind.EntraId)
+            if (dto.Kind == DirectoryServerKind.Entra)
             {
                 // Blank turns a whitespace-only value into null, so sending a blank secret clears
                 // the stored one.
@@ -262,7 +262,7 @@ namespace ValbeLia.WebServer.Controllers
             // Allowed range is 1 to 168 hours, at most one week.
             if (dto.SessionHours is < 1 or > 168) return "Sessions must last between 1 and 168 hours.";
 
-            if (dto.Kind == DirectoryServerKind.EntraId)
+            if (dto.Kind == DirectoryServerKind.Entra)
             {
                 var tenant = dto.TenantId?.Trim() ?? string.Empty;
                 var client = dto.ClientId?.Trim() ?? string.Empty;
@@ -297,7 +297,7 @@ namespace ValbeLia.WebServer.Controllers
                 return "Enter the Active Directory domain, for example corp.example.com.";
 
             // Plain LDAP transport is refused whenever panel users sign in through this directory.
-            if (dto.UseForPanelUsers && dto.Transport == DirectoryServerTransport.Ldap)
+            if (dto.UseForPanelUsers && dto.Transport == DirectoryServerTransport.None)
                 return "Panels only sign in over LDAPS or StartTLS. Choose one, or use this directory for BradaVik only.";
 
             // Both templates are optional. When one is given, it must contain "{user}", matched

@@ -36,7 +36,7 @@ public class OnboardingController : ControllerBase
 	{
 		// With no configuration row, onboarding reads as required and not skipped.
 		var configuration = await _context.SystemConfiguration.AsNoTracking().FirstOrDefaultAsync();
-		var instanceCount = await _context.QuameniaInstance.CountAsync();
+		var instanceCount = await _context.AtherInstance.CountAsync();
 
 		var completed = configuration?.OnboardingCompletedAt != null;
 		var status = new OnboardingStatusDto
@@ -78,7 +78,7 @@ public class OnboardingController : ControllerBase
 	private async Task<bool> DefaultPasswordInUse()
 	{
 		var admin = await _context.AdminUser.AsNoTracking()
-			.FirstOrDefaultAsync(u => u.Kind == AdminUserModel.AccountKind.Local && u.UserName == DefaultAdminUser);
+			.FirstOrDefaultAsync(u => u.Kind == AdminUserKind.Local && u.UserName == DefaultAdminUser);
 		// With no local 'admin' account, or one without a password hash, the default password is
 		// reported as not in use.
 		if (admin?.PasswordHash == null)

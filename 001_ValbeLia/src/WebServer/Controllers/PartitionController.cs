@@ -28,7 +28,7 @@ namespace ValbeLia.WebServer.Controllers
         /// Section name checked by CanWritePartitionAsync. It matches the prefix of the Write and
         /// Read policies used below.
         /// </summary>
-        private const string Section = "QuameniaInstances";
+        private const string Section = "AtherInstances";
 
         public PartitionController(AppDbContext context, PartitionService partitions)
         {
@@ -50,7 +50,7 @@ namespace ValbeLia.WebServer.Controllers
             return Ok(rows);
         }
 
-        [Authorize(Policy = "QuameniaInstances_Write")]
+        [Authorize(Policy = "AtherInstances_Write")]
         [HttpPost]
         [ProducesResponseType(409)]
         public async Task<ActionResult<PartitionDto>> PostItem([FromBody] PartitionSaveDto dto, CancellationToken ct)
@@ -62,7 +62,7 @@ namespace ValbeLia.WebServer.Controllers
             return await Run(async () => { var p = await _partitions.CreateAsync(dto, ct); return await One(p.Id!.Value, ct); });
         }
 
-        [Authorize(Policy = "QuameniaInstances_Write")]
+        [Authorize(Policy = "AtherInstances_Write")]
         [HttpPut("{id:long}")]
         [ProducesResponseType(409)]
         public async Task<ActionResult<PartitionDto>> PutItem(long id, [FromBody] PartitionSaveDto dto, CancellationToken ct)
@@ -72,7 +72,7 @@ namespace ValbeLia.WebServer.Controllers
         }
 
         // Replace the partition's membership.
-        [Authorize(Policy = "QuameniaInstances_Write")]
+        [Authorize(Policy = "AtherInstances_Write")]
         [HttpPut("{id:long}")]
         [ProducesResponseType(409)]
         public async Task<ActionResult<PartitionDto>> SetInstances(long id, [FromBody] PartitionInstancesDto dto, CancellationToken ct)
@@ -82,7 +82,7 @@ namespace ValbeLia.WebServer.Controllers
         }
 
         // Administrator only: moves a single instance into the partition.
-        [Authorize(Policy = "QuameniaInstances_Write")]
+        [Authorize(Policy = "AtherInstances_Write")]
         [HttpPost("{id:long}/{instanceId:long}")]
         [ProducesResponseType(409)]
         public async Task<ActionResult<PartitionDto>> AssignInstance(long id, long instanceId, CancellationToken ct)
@@ -91,7 +91,7 @@ namespace ValbeLia.WebServer.Controllers
             return await Run(async () => { await _partitions.AssignAsync(id, instanceId, ct); return await One(id, ct); });
         }
 
-        [Authorize(Policy = "QuameniaInstances_Write")]
+        [Authorize(Policy = "AtherInstances_Write")]
         [HttpDelete("{id:long}")]
         [ProducesResponseType(409)]
         public async Task<IActionResult> DeleteItem(long id, CancellationToken ct)
@@ -103,7 +103,7 @@ namespace ValbeLia.WebServer.Controllers
         }
 
         // Instances that belong to no partition; only administrators get a non-empty list.
-        [Authorize(Policy = "QuameniaInstances_Read")]
+        [Authorize(Policy = "AtherInstances_Read")]
         [HttpGet]
         public async Task<ActionResult<List<OrphanInstanceDto>>> GetOrphans(CancellationToken ct)
         {

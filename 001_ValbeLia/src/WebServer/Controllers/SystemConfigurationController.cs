@@ -12,6 +12,7 @@ using Microsoft.Extensions.Logging;
 using ValbeLia.Models;
 using ValbeLia.Services;
 using ValbeLia.Services.Networking;
+using ValbeLia.WebServer.DataTransferObjects;
 
 namespace ValbeLia.WebServer.Controllers
 {
