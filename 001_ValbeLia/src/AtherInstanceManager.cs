@@ -423,7 +423,7 @@ namespace ValbeLia
             {
                 // IsOperable reads only the concurrent maps, never _statusLock, so calling it
                 // while holding that lock cannot deadlock.
-                return _grpcClients.Values.Where(c => IsOperable(c.AtherInstanceId)).ToList();
+                return _grpcClients.Values.Where(c => IsOperable(c.QuameniaInstanceId)).ToList();
             }
         }
     }

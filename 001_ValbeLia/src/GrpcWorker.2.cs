@@ -37,7 +37,7 @@ public partial class GrpcWorker : IHostedService, IDisposable
         {
             try
             {
-                var client = _quameniaInstanceManager.GetClient(instanceId);
+                var client = _atherInstanceManager.GetClient(instanceId);
                 // The wait for a missing client reuses the current delay but does not double it.
                 if (client == null)
                 {
@@ -127,7 +127,7 @@ public partial class GrpcWorker : IHostedService, IDisposable
             AsyncServerStreamingCall<StreamAllPartyLineMembersResponse>? call = null;
             try
             {
-                var client = _quameniaInstanceManager.GetClient(instanceId);
+                var client = _atherInstanceManager.GetClient(instanceId);
                 if (client == null)
                 {
                     // Session is gone. Wait for a new session to be created before retrying.
@@ -321,7 +321,7 @@ public partial class GrpcWorker : IHostedService, IDisposable
             AsyncServerStreamingCall<IncomingCallNotification>? call = null;
             try
             {
-                var client = _quameniaInstanceManager.GetClient(instanceId);
+                var client = _atherInstanceManager.GetClient(instanceId);
                 if (client == null)
                 {
                     // Session is gone. Wait for a new session to be created before retrying.
@@ -510,7 +510,7 @@ public partial class GrpcWorker : IHostedService, IDisposable
             AsyncServerStreamingCall<DtmfEvent>? call = null;
             try
             {
-                var client = _quameniaInstanceManager.GetClient(instanceId);
+                var client = _atherInstanceManager.GetClient(instanceId);
                 if (client == null)
                 {
                     await Task.Delay(TimeSpan.FromSeconds(retryDelay), cancellationToken);
@@ -637,7 +637,7 @@ public partial class GrpcWorker : IHostedService, IDisposable
         {
             // Iterate the operable set (clients in the configured active list), not GetClients(),
             // which still returns clients for cached instances kept alive consciously for tunnels.
-            foreach (var client in _quameniaInstanceManager.GetOperableClients())
+            foreach (var client in _atherInstanceManager.GetOperableClients())
             {
                 if (token.IsCancellationRequested)
                     break;
@@ -768,7 +768,7 @@ public partial class GrpcWorker : IHostedService, IDisposable
 
         // SetHostEnvironment returning false means the classification did not change. Nothing is
         // logged or broadcast, which keeps repeated snapshots quiet.
-        if (!_quameniaInstanceManager.SetHostEnvironment(instanceId, hostEnvironment))
+        if (!_atherInstanceManager.SetHostEnvironment(instanceId, hostEnvironment))
             return;
 
         // Only these three states are logged as warnings. Every changed state, including those not

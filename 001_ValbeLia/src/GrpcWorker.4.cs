@@ -21,7 +21,7 @@ public partial class GrpcWorker : IHostedService, IDisposable
                 switch (change.CrudOperation)
                 {
                     case CrudOperation.Create:
-                        if (change.QuameniaInstance?.Id == null)
+                        if (change.AtherInstance?.Id == null)
                         {
                             _logger.LogError("Cannot create GRPC client for Quamenia instance with null Id");
                             // Inside a switch within a foreach, continue moves straight to the
@@ -29,38 +29,38 @@ public partial class GrpcWorker : IHostedService, IDisposable
                             continue;
                         }
 
-                        var instanceIdCreate = change.QuameniaInstance.Id.Value;
+                        var instanceIdCreate = change.AtherInstance.Id.Value;
                         // Trust details for the URI are recorded before the client that uses them
                         // is created.
-                        Security.CoreTrust.Set(instanceIdCreate, change.QuameniaInstance.GrpcUri, null, false, null);
+                        Security.CoreTrust.Set(instanceIdCreate, change.AtherInstance.GrpcUri, null, false, null);
                         // The id is narrowed to int for the client; ids outside the int range
                         // would wrap.
-                        var newClientCreate = new AudioEngineGrpcClient((int)change.QuameniaInstance.Id.Value, change.QuameniaInstance.GrpcUri, _websockets);
-                        _quameniaInstanceManager.AddClient(instanceIdCreate, newClientCreate);
+                        var newClientCreate = new AudioEngineGrpcClient((int)change.AtherInstance.Id.Value, change.AtherInstance.GrpcUri, _websockets);
+                        _atherInstanceManager.AddClient(instanceIdCreate, newClientCreate);
 
                         // Create cancellation token for this instance
                         var cts = new CancellationTokenSource();
                         _cancellationTokenSources[instanceIdCreate] = cts;
 
                         // Start heartbeat monitoring
-                        var task = MaintainHeartbeatStream(change.QuameniaInstance, cts);
+                        var task = MaintainHeartbeatStream(change.AtherInstance, cts);
                         _heartbeatTasks[instanceIdCreate] = task;
 
-                        _logger.LogInformation("Created and started monitoring GRPC client for instance {InstanceId}", change.QuameniaInstance.Id);
+                        _logger.LogInformation("Created and started monitoring GRPC client for instance {InstanceId}", change.AtherInstance.Id);
                         break;
 
                     case CrudOperation.Update:
-                        if (change.QuameniaInstance?.Id == null)
+                        if (change.AtherInstance?.Id == null)
                         {
                             _logger.LogError("Cannot update GRPC client for Quamenia instance with null Id");
                             continue;
                         }
 
-                        var instanceIdUpdate = change.QuameniaInstance.Id.Value;
-                        var existingClient = _quameniaInstanceManager.GetClient(instanceIdUpdate);
+                        var instanceIdUpdate = change.AtherInstance.Id.Value;
+                        var existingClient = _atherInstanceManager.GetClient(instanceIdUpdate);
 
                         // Check if URI changed
-                        if (existingClient != null && existingClient.ServiceEndpoint != change.QuameniaInstance.GrpcUri)
+                        if (existingClient != null && existingClient.ServiceEndpoint != change.AtherInstance.GrpcUri)
                         {
                             // Cancel existing heartbeat task
                             if (_cancellationTokenSources.TryRemove(instanceIdUpdate, out var oldCts))
@@ -77,15 +77,15 @@ public partial class GrpcWorker : IHostedService, IDisposable
                             }
 
                             // Create new client with updated URI
-                            _quameniaInstanceManager.ReleaseInventoryRefresh(instanceIdUpdate);
-                            var newClientUpdate = new AudioEngineGrpcClient((int)change.QuameniaInstance.Id.Value, change.QuameniaInstance.GrpcUri, _websockets);
-                            _quameniaInstanceManager.AddClient(instanceIdUpdate, newClientUpdate);
+                            _atherInstanceManager.ReleaseInventoryRefresh(instanceIdUpdate);
+                            var newClientUpdate = new AudioEngineGrpcClient((int)change.AtherInstance.Id.Value, change.AtherInstance.GrpcUri, _websockets);
+                            _atherInstanceManager.AddClient(instanceIdUpdate, newClientUpdate);
 
                             // Create new cancellation token and start new heartbeat
                             var newCts = new CancellationTokenSource();
                             _cancellationTokenSources[instanceIdUpdate] = newCts;
 
-                            var newTask = MaintainHeartbeatStream(change.QuameniaInstance, newCts);
+                            var newTask = MaintainHeartbeatStream(change.AtherInstance, newCts);
                             _heartbeatTasks[instanceIdUpdate] = newTask;
 
                             _logger.LogInformation("Updated GRPC client for instance {InstanceId} with new URI", instanceIdUpdate);
@@ -93,13 +93,13 @@ public partial class GrpcWorker : IHostedService, IDisposable
                         break;
 
                     case CrudOperation.Destroy:
-                        if (change.QuameniaInstance?.Id == null)
+                        if (change.AtherInstance?.Id == null)
                         {
                             _logger.LogError("Cannot destroy GRPC client for Quamenia instance with null Id");
                             continue;
                         }
 
-                        var instanceIdDestroy = change.QuameniaInstance.Id.Value;
+                        var instanceIdDestroy = change.AtherInstance.Id.Value;
 
                         // Cancel heartbeat monitoring
                         if (_cancellationTokenSources.TryRemove(instanceIdDestroy, out var ctsDestroy))
@@ -116,22 +116,22 @@ public partial class GrpcWorker : IHostedService, IDisposable
                         }
 
                         // Remove client
-                        _quameniaInstanceManager.RemoveClient(instanceIdDestroy);
+                        _atherInstanceManager.RemoveClient(instanceIdDestroy);
                         Security.CoreTrust.Remove(instanceIdDestroy);
-                        _quameniaInstanceManager.RemoveAssessment(instanceIdDestroy);
+                        _atherInstanceManager.RemoveAssessment(instanceIdDestroy);
                         _coreCapabilities.Remove(instanceIdDestroy);
-                        _quameniaInstanceManager.RemoveStartTime(instanceIdDestroy);
-                        _quameniaInstanceManager.RemoveHostEnvironment(instanceIdDestroy);
-                        _quameniaInstanceManager.ReleaseInventoryRefresh(instanceIdDestroy);
+                        _atherInstanceManager.RemoveStartTime(instanceIdDestroy);
+                        _atherInstanceManager.RemoveHostEnvironment(instanceIdDestroy);
+                        _atherInstanceManager.ReleaseInventoryRefresh(instanceIdDestroy);
                         _inventoryRefreshTasks.TryRemove(instanceIdDestroy, out _);
                         _inventoryRefresher.Forget(instanceIdDestroy);
                         // The global PTP model is rebuilt only when this instance actually had a
                         // PTP status recorded.
-                        if (_quameniaInstanceManager.RemovePtpStatus(instanceIdDestroy))
+                        if (_atherInstanceManager.RemovePtpStatus(instanceIdDestroy))
                             RefreshGlobalPtpModel();
 
                         // Passing null for both values clears any override held for this instance.
-                        _quameniaInstanceManager.SetOverride(instanceIdDestroy, null, null);
+                        _atherInstanceManager.SetOverride(instanceIdDestroy, null, null);
 
                         _logger.LogInformation("Destroyed GRPC client for instance {InstanceId}", instanceIdDestroy);
                         break;
@@ -141,7 +141,7 @@ public partial class GrpcWorker : IHostedService, IDisposable
             {
                 // A failing change is only logged; the loop keeps reading later changes.
                 _logger.LogError(ex, "Error processing configuration change for instance {InstanceId}",
-                    change.QuameniaInstance?.Id);
+                    change.AtherInstance?.Id);
             }
         }
     }

@@ -99,11 +99,11 @@ public sealed class CoreAccessMonitor
             return null;
 
         var controller = Controller(status, identity);
-        var mode = status.Mode;
-        // Access counts as denied if credentials were refused, authentication is enforced, or
+        var mode = (GrpcAuthMode)status.Mode;
+        // Access counts as denied if credentials were refused, authentication is required, or
         // another administrator controls the core; a core with no controller does not deny by
         // itself.
-        var denied = credentialsRefused || mode == GrpcAuthMode.Enforced || (controller != null && !controller.IsThisAdmin);
+        var denied = credentialsRefused || mode == GrpcAuthMode.Required || (controller != null && !controller.IsThisAdmin);
         if (!denied)
             return null;
 

@@ -47,7 +47,7 @@ public sealed class CoreCertificateService
     {
         // Core calls run with admin rights for the whole method, and the scope ends when the
         // method returns.
-        using var _ = Security.GrpcCaller.AsAdmin();
+        using var asAdmin = Security.GrpcCaller.AsAdmin();
 
         using var scope = _scopeFactory.CreateScope();
         var db = scope.ServiceProvider.GetRequiredService<AppDbContext>();
@@ -84,7 +84,7 @@ public sealed class CoreCertificateService
                 response = await client.GenerateCertificates(
                     "", dnsNames.Distinct(), ipAddresses.Distinct(),
                     (uint)Math.Max(0, validityDays), false, cancellationToken,
-                    installInSameCa: true);
+                    restartIfNeeded: true);
                 caPem = response.CaCertificatePem;
             }
             else
@@ -152,7 +152,7 @@ public sealed class CoreCertificateService
                     response = await client.InstallCertificates(
                         pair.CertificatePem, pair.PrivateKeyPem,
                         ca.CertificatePem, cancellationToken,
-                        installInSameCa: true);
+                        restartIfNeeded: true);
                 }
                 else
                 {
@@ -185,7 +185,7 @@ public sealed class CoreCertificateService
                     // signed certificate.
                     response = await client.InstallCertificates(
                         signed.CertificatePem, "", ca.CertificatePem,
-                        cancellationToken, installInSameCa: true);
+                        cancellationToken, restartIfNeeded: true);
                 }
                 caPem = ca.CertificatePem;
             }

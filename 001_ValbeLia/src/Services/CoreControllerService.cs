@@ -10,6 +10,16 @@ using ValbeLia.Services.PanelUsers;
 namespace ValbeLia.Services;
 
 /// <summary>
+/// What happened when Admin tried to make itself an instance's controller.
+/// </summary>
+public sealed record ControllerClaimResult(ControllerClaimOutcome Outcome, string? Error = null)
+{
+    /// <summary>Whether the core now records this Admin, or already did.</summary>
+    public bool Success => Outcome is ControllerClaimOutcome.Recorded
+        or ControllerClaimOutcome.Unchanged or ControllerClaimOutcome.Cleared;
+}
+
+/// <summary>
 /// Records which Ather Admin controls a core, against the core's SetController RPC,
 /// and clears that record again.
 ///

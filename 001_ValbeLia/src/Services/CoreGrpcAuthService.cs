@@ -2,6 +2,7 @@ using Microsoft.EntityFrameworkCore;
 using ValbeLia.Models;
 using ValbeLia.Models.Enums;
 using ValbeLia.Protos;
+using GrpcAuthMode = ValbeLia.Models.Enums.GrpcAuthMode;
 using ValbeLia.Security;
 using ValbeLia.WebServer.DataTransferObjects;
 
@@ -18,7 +19,7 @@ namespace ValbeLia.Services;
 public sealed class CoreGrpcAuthService
 {
     private readonly IServiceScopeFactory _scopeFactory;
-    private readonly QuameniaInstanceManager _quameniaInstanceManager;
+    private readonly AtherInstanceManager _quameniaInstanceManager;
     private readonly AdminIdentityService _adminIdentity;
     private readonly CoreControllerService _coreController;
     private readonly GrpcCredentialProvisioner _credentialProvisioner;
@@ -26,7 +27,7 @@ public sealed class CoreGrpcAuthService
 
     public CoreGrpcAuthService(
         IServiceScopeFactory scopeFactory,
-        QuameniaInstanceManager quameniaInstanceManager,
+        AtherInstanceManager quameniaInstanceManager,
         AdminIdentityService adminIdentity,
         CoreControllerService coreController,
         GrpcCredentialProvisioner credentialProvisioner,
@@ -69,7 +70,7 @@ public sealed class CoreGrpcAuthService
 
         // Throws before any key is created on the core, so a missing row leaves the core
         // untouched.
-        QuameniaInstanceModel instance = await context.QuameniaInstance.FirstOrDefaultAsync(i => i.Id == instanceId, cancellationToken)
+        AtherInstanceModel instance = await context.AtherInstance.FirstOrDefaultAsync(i => i.Id == instanceId, cancellationToken)
             ?? throw new InvalidOperationException("The instance doesn't exist.");
 
         AudioEngineGrpcClient client = _quameniaInstanceManager.GetClient(instanceId)
@@ -128,7 +129,7 @@ public sealed class CoreGrpcAuthService
         string? keyId;
         using (var scope = _scopeFactory.CreateScope())
         {
-            keyId = await scope.ServiceProvider.GetRequiredService<AppDbContext>().QuameniaInstance
+            keyId = await scope.ServiceProvider.GetRequiredService<AppDbContext>().AtherInstance
                 .AsNoTracking().Where(i => i.Id == instanceId).Select(i => i.GrpcApiKeyId).FirstOrDefaultAsync(cancellationToken);
         }
 
@@ -157,7 +158,7 @@ public sealed class CoreGrpcAuthService
             ?? throw new InvalidOperationException("The instance isn't connected.");
 
         // The core is changed first, so a refusal leaves nothing recorded locally.
-        SetAuthModeResponse modeResponse = await client.SetAuthMode(mode, cancellationToken);
+        SetAuthModeResponse modeResponse = await client.SetAuthMode((ValbeLia.Protos.GrpcAuthMode)mode, cancellationToken);
         if (modeResponse.Status != AudioActionStatus.Success)
         {
             return new CoreGrpcAuthResult(false,
@@ -182,8 +183,8 @@ public sealed class CoreGrpcAuthService
         }
 
         string? notice = null;
-        // In Disabled mode no credential keys are created and no claim is made.
-        if (mode != GrpcAuthMode.Disabled)
+        // In Off mode no credential keys are created and no claim is made.
+        if (mode != GrpcAuthMode.Off)
         {
             GrpcCredentialProvisioner.SyncResult sync = await _credentialProvisioner.SyncInstanceAsync(instanceId, cancellationToken);
             if (sync.Failed > 0)

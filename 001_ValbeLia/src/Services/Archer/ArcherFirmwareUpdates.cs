@@ -38,12 +38,12 @@ public sealed class ArcherFirmwareUpdates
     private static readonly TimeSpan RestartTimeout = TimeSpan.FromMinutes(20);
 
     private readonly ReleaseCatalog _catalog;
-    private readonly QuameniaInstanceManager _instances;
+    private readonly AtherInstanceManager _instances;
     private readonly ILogger<ArcherFirmwareUpdates> _logger;
     private readonly ConcurrentDictionary<long, ArcherFirmwareProgress> _progress = new();
 
     public ArcherFirmwareUpdates(
-        ReleaseCatalog catalog, QuameniaInstanceManager instances, ILogger<ArcherFirmwareUpdates> logger)
+        ReleaseCatalog catalog, AtherInstanceManager instances, ILogger<ArcherFirmwareUpdates> logger)
     {
         _catalog = catalog;
         _instances = instances;

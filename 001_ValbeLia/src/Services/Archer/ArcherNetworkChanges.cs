@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
-using ValbeLia.Channels;
+using ValbeLia.ChannelModels;
 using ValbeLia.ChannelModels;
 using ValbeLia.Data;
 using ValbeLia.Protos;
@@ -55,8 +55,8 @@ public sealed class ArcherNetworkChanges
     private static readonly TimeSpan ConfirmMargin = TimeSpan.FromSeconds(15);
 
     private readonly IServiceScopeFactory _scopeFactory;
-    private readonly QuameniaInstanceManager _instances;
-    private readonly ChannelWriter<QuameniaInstanceControllerToGrpcWorker> _workers;
+    private readonly AtherInstanceManager _instances;
+    private readonly ChannelWriter<AtherInstanceControllerToGrpcWorker> _workers;
     private readonly ILogger<ArcherNetworkChanges> _logger;
     /// <summary>
     /// One entry per unit. A new start overwrites the previous finished record.
@@ -65,8 +65,8 @@ public sealed class ArcherNetworkChanges
 
     public ArcherNetworkChanges(
         IServiceScopeFactory scopeFactory,
-        QuameniaInstanceManager instances,
-        ChannelWriter<QuameniaInstanceControllerToGrpcWorker> workers,
+        AtherInstanceManager instances,
+        ChannelWriter<AtherInstanceControllerToGrpcWorker> workers,
         ILogger<ArcherNetworkChanges> logger)
     {
         _scopeFactory = scopeFactory;
@@ -104,7 +104,7 @@ public sealed class ArcherNetworkChanges
 
         using var scope = _scopeFactory.CreateScope();
         var context = scope.ServiceProvider.GetRequiredService<AppDbContext>();
-        var instance = await context.QuameniaInstance.AsNoTracking()
+        var instance = await context.AtherInstance.AsNoTracking()
             .FirstOrDefaultAsync(i => i.Id == instanceId, cancellationToken);
         if (instance is null) return "The unit is not in Admin.";
 
@@ -327,7 +327,7 @@ public sealed class ArcherNetworkChanges
         // A candidate is only the unit if it proves it with the same trust settings Admin holds for
         // the unit at its old address.
         var context = scope.ServiceProvider.GetRequiredService<AppDbContext>();
-        var instance = await context.QuameniaInstance.AsNoTracking()
+        var instance = await context.AtherInstance.AsNoTracking()
             .FirstOrDefaultAsync(i => i.GrpcUri == oldUri);
         if (instance is null) return null;
 
@@ -380,7 +380,7 @@ public sealed class ArcherNetworkChanges
         using var scope = _scopeFactory.CreateScope();
         var context = scope.ServiceProvider.GetRequiredService<AppDbContext>();
         // Tracked, unlike the other lookups, because it is saved below.
-        var instance = await context.QuameniaInstance.FirstOrDefaultAsync(i => i.Id == instanceId);
+        var instance = await context.AtherInstance.FirstOrDefaultAsync(i => i.Id == instanceId);
         // A move to the address already stored does nothing, so moving back after a failed follow
         // is harmless.
         if (instance is null || instance.GrpcUri == grpcUri) return;
@@ -392,10 +392,10 @@ public sealed class ArcherNetworkChanges
         // reconnect finds them.
         CoreTrust.Set(instanceId, instance.GrpcUri, instance.TlsCaCertificatePem, instance.GrpcTlsActive, instance.GrpcApiKey);
 
-        await _workers.WriteAsync(new QuameniaInstanceControllerToGrpcWorker
+        await _workers.WriteAsync(new AtherInstanceControllerToGrpcWorker
         {
             CrudOperation = CrudOperation.Update,
-            QuameniaInstance = instance
+            AtherInstance = instance
         });
 
         _logger.LogWarning("Archer instance {InstanceId} now reached at {GrpcUri}", instanceId, grpcUri);

@@ -3,9 +3,9 @@ using ValbeLia.Protos;
 namespace ValbeLia.Services.LinkTest;
 
 /// <summary>
-/// Starting is the default value; Done, Failed and Cancelled are the end states.
+/// Starting is the default value; Completed, Partial, Failed and Cancelled are the end states.
 /// </summary>
-public enum LinkTestState { Starting, Running, Reporting, Done, Failed, Cancelled }
+public enum LinkTestState { Starting, Running, Reporting, Completed, Partial, Failed, Cancelled }
 
 /// <summary>
 /// One side of a link test, disposed asynchronously when the test ends.

@@ -2,6 +2,7 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using ValbeLia.Models.Enums;
 using ValbeLia.Protos;
+using CertificateSource = ValbeLia.Protos.CertificateSource;
 using ValbeLia.Security;
 using ValbeLia.WebServer.DataTransferObjects;
 
@@ -126,7 +127,7 @@ public static class CertificateDtoExtensions
     /// <summary>
     /// Fills in the admin-side trust fields for the core the status came from.
     /// </summary>
-    public static void AddAdminTrust(this CoreCertificateStatusDto dto, Models.AtherInstanceModel instance)
+    public static void AddAdminTrust(this CoreCertificateStatusDto dto, ValbeLia.Models.AtherInstanceModel instance)
     {
         // A stored CA that fails to load must not break the status response; it shows as an empty
         // trusted list instead.
@@ -146,7 +147,7 @@ public static class CertificateDtoExtensions
     }
     
     public static CertificateActionResultDto ToResultDto(this CertificateActionResponse response,
-        Models.AtherInstanceModel instance)
+        ValbeLia.Models.AtherInstanceModel instance)
     {
         // The status may be missing from the response; admin trust is added only when it is
         // present.

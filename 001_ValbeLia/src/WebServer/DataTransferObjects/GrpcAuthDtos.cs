@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ValbeLia.Models.Enums;
 using ValbeLia.Protos;
+using GrpcAuthMode = ValbeLia.Models.Enums.GrpcAuthMode;
 
 namespace ValbeLia.WebServer.DataTransferObjects;
 
@@ -266,10 +267,10 @@ public static class GrpcAuthDtoExtensions
     {
         return new GrpcAuthPrincipalDto
         {
-            Kind              = principal.Kind,
+            Kind              = (GrpcAuthPrincipalKind)principal.Kind,
             Id                = principal.Id,
             Name              = principal.Name,
-            Role              = principal.Role,
+            Role              = (GrpcAuthRole)principal.Role,
             CertificateSerial = principal.CertificateSerial,
             Uri               = principal.Uri
         };
@@ -300,7 +301,7 @@ public static class GrpcAuthDtoExtensions
             Method   = stream.Method,
             Service  = dot < 0 ? service : service[(dot + 1)..],
             Call     = slash < 0 ? path : path[(slash + 1)..],
-            Type     = stream.Type,
+            Type     = (GrpcStreamType)stream.Type,
             Peer     = stream.Peer,
             Caller   = stream.Caller?.ToDto(),
             Transport = stream.Transport,
@@ -333,7 +334,7 @@ public static class GrpcAuthDtoExtensions
         {
             Id            = info.Id,
             Name          = info.Name,
-            Role          = info.Role,
+            Role          = (GrpcAuthRole)info.Role,
             CreatedUnixMs = info.CreatedUnixMs,
             ExpiresUnixMs = info.ExpiresUnixMs,
             LastUsedUnixMs = info.LastUsedUnixMs,
@@ -348,7 +349,7 @@ public static class GrpcAuthDtoExtensions
         {
             Reachable       = true,
             Supported       = true,
-            Mode            = status.Mode,
+            Mode            = (GrpcAuthMode)status.Mode,
             CoreId		  = status.CoreId,
             Tls             = status.Tls,
             LocalSocketPath = status.LocalSocketPath,
@@ -361,9 +362,9 @@ public static class GrpcAuthDtoExtensions
         dto.BadCredentialCount = status.BadCredentialCount;
         dto.ClientCertificates = status.ClientCertificates;
         dto.CoreUri = status.CoreUri;
-        // Each Permission is turned into GrpcPermission by implicit conversion, one for one in the
+        // Each Permission is turned into the GrpcPermission of the same number, one for one in the
         // same order.
-        dto.CallerPermissions = status.CallerPermissions.Select<Permission, GrpcPermission>(p => p).ToList();
+        dto.CallerPermissions = status.CallerPermissions.Select(p => (GrpcPermission)p).ToList();
         // A controller with no AdminId, or no controller at all, is treated as none set, so
         // Controller stays null rather than holding an empty entry.
         dto.Controller = string.IsNullOrEmpty(status.Controller?.AdminId) ? null : status.Controller.ToDto();
@@ -402,4 +403,24 @@ public static class GrpcAuthDtoExtensions
             RevokedUnixMs = certificate.RevokedUnixMs
         };
     }
+}
+
+public class StreamPartnerDto {
+    public string Fingerprint { get; set; } = "";
+    public string Subject { get; set; } = "";
+    public string NotAfter { get; set; } = "";
+    public string Pem { get; set; } = "";
+}
+
+public class SetStreamPartnersDto {
+    public List<string> CertificatePems { get; set; } = new();
+}
+
+/// <summary>
+/// Partners starts as an empty list, so it is never null even when no partners are set.
+/// </summary>
+public class StreamPartnersResultDto {
+    public bool Success { get; set; }
+    public string? Error { get; set; }
+    public List<StreamPartnerDto> Partners { get; set; } = new();
 }

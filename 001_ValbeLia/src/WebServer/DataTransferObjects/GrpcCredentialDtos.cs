@@ -183,3 +183,21 @@ public static class GrpcSecurityDtoExtensions
             Error = result.Error
         };
 }
+
+public class PairingCodeRequestDto {
+    public string Endpoint { get; set; } = "";
+}
+
+public class PairingCodeTextDto {
+    public string Code { get; set; } = "";
+}
+
+public class PairingCodeDto {
+    public string Code { get; set; } = "";
+    public string PairingId { get; set; } = "";
+    public string Endpoint { get; set; } = "";
+}
+
+public class StreamKeyDto {
+    public string Key { get; set; } = "";
+}

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ValbeLia.Models.Enums;
 using ValbeLia.Protos;
+using AudioDirection = ValbeLia.Models.Enums.AudioDirection;
 
 namespace ValbeLia.WebServer.DataTransferObjects
 {
