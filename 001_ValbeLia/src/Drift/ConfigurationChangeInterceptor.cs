@@ -75,7 +75,7 @@ public sealed class ConfigurationChangeInterceptor : SaveChangesInterceptor
     // Foreign key columns by which the junction between instances and their audio
     // network configurations is recognised.
     private static readonly string[] JunctionColumns =
-        ["QuameniaInstanceAudioNetworkConfigurationModelId", "InstanceAudioNetworkConfigurationModelId"];
+        ["AtherInstanceAudioNetworkConfigurationModelId", "InstanceAudioNetworkConfigurationModelId"];
 
     /// <summary>
     /// Every entity type whose rows hold configuration: the watched roots, the junction
@@ -86,7 +86,7 @@ public sealed class ConfigurationChangeInterceptor : SaveChangesInterceptor
     {
         var roots = new[]
         {
-            typeof(QuameniaInstanceAudioNetworkConfigurationModel),
+            typeof(AtherInstanceAudioNetworkConfigurationModel),
             typeof(AudioNetworkConfigurationModel)
         };
 

@@ -5,25 +5,25 @@ namespace ValbeLia.Services
 {
     public sealed partial class ConfigurationValidationService
     {
-        private async Task ValidateMulticastAsync(IReadOnlyList<Core> cores, IReadOnlyCollection<long> junctionIds, ValidationReport report, CancellationToken ct)
+        private async Task CheckMulticastAsync(Report report, IReadOnlyList<Core> cores, IReadOnlyCollection<long> junctionIds, CancellationToken ct)
         {
             List<long> instanceIds = cores.Select(c => c.InstanceId).ToList();
 
             // Instances absent from the database are absent from this dictionary. Every lookup
             // below uses TryGetValue or GetValueOrDefault for that reason.
-            var instances = await _context.QuameniaInstance.AsNoTracking()
+            var instances = await _context.AtherInstance.AsNoTracking()
                 .Where(i => instanceIds.Contains(i.Id!.Value))
                 .Select(i => new { Id = i.Id!.Value, i.CloudPlatform, i.AudioInterfaceAddress, i.PtpInterfaceAddress, i.SdpAddress, i.IgnoreMasterClock })
                 .ToDictionaryAsync(i => i.Id, ct);
 
-            var interfaceRows = await _context.QuameniaInstanceNetworkInterface.AsNoTracking()
-                .Where(i => instanceIds.Contains(i.QuameniaInstanceModelId))
-                .Select(i => new { i.QuameniaInstanceModelId, i.InterfaceName, i.IpAddress, i.MulticastCapable })
+            var interfaceRows = await _context.AtherInstanceNetworkInterface.AsNoTracking()
+                .Where(i => instanceIds.Contains(i.AtherInstanceModelId))
+                .Select(i => new { i.AtherInstanceModelId, i.InterfaceName, i.IpAddress, i.MulticastCapable })
                 .ToListAsync(ct);
             // A blank interface name becomes null, and so does an IP address that doesn't parse.
             // The interface is still kept, so its multicast flag counts.
             Dictionary<long, List<KnownInterface>> interfaces = interfaceRows
-                .GroupBy(i => i.QuameniaInstanceModelId)
+                .GroupBy(i => i.AtherInstanceModelId)
                 .ToDictionary(g => g.Key, g => g.Select(i => new KnownInterface(
                     string.IsNullOrWhiteSpace(i.InterfaceName) ? null : i.InterfaceName,
                     IPAddress.TryParse(i.IpAddress, out IPAddress? ip) ? ip : null,
@@ -43,32 +43,32 @@ namespace ValbeLia.Services
             }
 
             // Destinations are read one query per stream kind.
-            IQueryable<ValbeLia.Models.OutboundStreamModel> outboundQuery = _context.OutboundStream.AsNoTracking().Where(s => junctionIds.Contains(s.QuameniaInstanceAudioNetworkConfigurationModelId) && s.Enabled);
+            IQueryable<ValbeLia.Models.OutboundStreamModel> outboundQuery = _context.OutboundStream.AsNoTracking().Where(s => junctionIds.Contains(s.AtherInstanceAudioNetworkConfigurationModelId) && s.Enabled);
             foreach (var stream in await outboundQuery.Select(s => new
                      {
-                         s.QuameniaInstanceAudioNetworkConfigurationModelId,
+                         s.AtherInstanceAudioNetworkConfigurationModelId,
                          s.StreamName,
                          Destinations = s.DestinationAddresses!.Select(d => new { d.IpAddress, d.InterfaceAddress }).ToList()
                      }).ToListAsync(ct))
             {
                 foreach (var destination in stream.Destinations)
-                    AddUse(stream.QuameniaInstanceAudioNetworkConfigurationModelId, "Outbound stream " + stream.StreamName, destination.IpAddress!, destination.InterfaceAddress!);
+                    AddUse(stream.AtherInstanceAudioNetworkConfigurationModelId, "Outbound stream " + stream.StreamName, destination.IpAddress!, destination.InterfaceAddress!);
             }
 
-            IQueryable<ValbeLia.Models.InboundStreamModel> inboundQuery = _context.InboundStream.AsNoTracking().Where(s => junctionIds.Contains(s.QuameniaInstanceAudioNetworkConfigurationModelId) && s.Enabled);
+            IQueryable<ValbeLia.Models.InboundStreamModel> inboundQuery = _context.InboundStream.AsNoTracking().Where(s => junctionIds.Contains(s.AtherInstanceAudioNetworkConfigurationModelId) && s.Enabled);
             foreach (var stream in await inboundQuery.Select(s => new
                      {
-                         s.QuameniaInstanceAudioNetworkConfigurationModelId,
+                         s.AtherInstanceAudioNetworkConfigurationModelId,
                          s.StreamName,
                          s.RemoteAddress,
                          s.DestinationInterfaceAddress
                      }).ToListAsync(ct))
-                AddUse(stream.QuameniaInstanceAudioNetworkConfigurationModelId, "Inbound stream " + stream.StreamName, stream.RemoteAddress!, stream.DestinationInterfaceAddress!);
+                AddUse(stream.AtherInstanceAudioNetworkConfigurationModelId, "Inbound stream " + stream.StreamName, stream.RemoteAddress!, stream.DestinationInterfaceAddress!);
 
-            IQueryable<ValbeLia.Models.DuplexStreamModel> duplexQuery = _context.DuplexStream.AsNoTracking().Where(s => junctionIds.Contains(s.QuameniaInstanceAudioNetworkConfigurationModelId) && s.Enabled);
+            IQueryable<ValbeLia.Models.DuplexStreamModel> duplexQuery = _context.DuplexStream.AsNoTracking().Where(s => junctionIds.Contains(s.AtherInstanceAudioNetworkConfigurationModelId) && s.Enabled);
             foreach (var stream in await duplexQuery.Select(s => new
                      {
-                         s.QuameniaInstanceAudioNetworkConfigurationModelId,
+                         s.AtherInstanceAudioNetworkConfigurationModelId,
                          s.StreamName,
                          s.ReceiveAddress,
                          s.ReceiveInterfaceAddress,
@@ -78,50 +78,50 @@ namespace ValbeLia.Services
             {
                 // Receive and send are recorded under the same item, so both of their addresses
                 // end up in one stream's warnings.
-                AddUse(stream.QuameniaInstanceAudioNetworkConfigurationModelId, "Duplex stream " + stream.StreamName, stream.ReceiveAddress!, stream.ReceiveInterfaceAddress!);
-                AddUse(stream.QuameniaInstanceAudioNetworkConfigurationModelId, "Duplex stream " + stream.StreamName, stream.SendAddress!, stream.SendInterfaceAddress!);
+                AddUse(stream.AtherInstanceAudioNetworkConfigurationModelId, "Duplex stream " + stream.StreamName, stream.ReceiveAddress!, stream.ReceiveInterfaceAddress!);
+                AddUse(stream.AtherInstanceAudioNetworkConfigurationModelId, "Duplex stream " + stream.StreamName, stream.SendAddress!, stream.SendInterfaceAddress!);
             }
 
-            IQueryable<ValbeLia.Models.VideoInboundStreamModel> videoInboundQuery = _context.VideoInboundStream.AsNoTracking().Where(s => junctionIds.Contains(s.QuameniaInstanceAudioNetworkConfigurationModelId) && s.Enabled);
+            IQueryable<ValbeLia.Models.VideoInboundStreamModel> videoInboundQuery = _context.VideoInboundStream.AsNoTracking().Where(s => junctionIds.Contains(s.AtherInstanceAudioNetworkConfigurationModelId) && s.Enabled);
             foreach (var stream in await videoInboundQuery.Select(s => new
                      {
-                         s.QuameniaInstanceAudioNetworkConfigurationModelId,
+                         s.AtherInstanceAudioNetworkConfigurationModelId,
                          s.StreamName,
                          s.RemoteAddress,
                          s.DestinationInterfaceAddress
                      }).ToListAsync(ct))
-                AddUse(stream.QuameniaInstanceAudioNetworkConfigurationModelId, "Video inbound stream " + stream.StreamName, stream.RemoteAddress!, stream.DestinationInterfaceAddress!);
+                AddUse(stream.AtherInstanceAudioNetworkConfigurationModelId, "Video inbound stream " + stream.StreamName, stream.RemoteAddress!, stream.DestinationInterfaceAddress!);
 
-            IQueryable<ValbeLia.Models.VideoOutboundStreamModel> videoOutboundQuery = _context.VideoOutboundStream.AsNoTracking().Where(s => junctionIds.Contains(s.QuameniaInstanceAudioNetworkConfigurationModelId) && s.Enabled);
+            IQueryable<ValbeLia.Models.VideoOutboundStreamModel> videoOutboundQuery = _context.VideoOutboundStream.AsNoTracking().Where(s => junctionIds.Contains(s.AtherInstanceAudioNetworkConfigurationModelId) && s.Enabled);
             foreach (var stream in await videoOutboundQuery.Select(s => new
                      {
-                         s.QuameniaInstanceAudioNetworkConfigurationModelId,
+                         s.AtherInstanceAudioNetworkConfigurationModelId,
                          s.StreamName,
                          Destinations = s.DestinationAddresses!.Select(d => new { d.IpAddress, d.InterfaceAddress }).ToList()
                      }).ToListAsync(ct))
             {
                 foreach (var destination in stream.Destinations)
-                    AddUse(stream.QuameniaInstanceAudioNetworkConfigurationModelId, "Video outbound stream " + stream.StreamName, destination.IpAddress!, destination.InterfaceAddress!);
+                    AddUse(stream.AtherInstanceAudioNetworkConfigurationModelId, "Video outbound stream " + stream.StreamName, destination.IpAddress!, destination.InterfaceAddress!);
             }
 
-            IQueryable<ValbeLia.Models.VideoFileModel> videoFileQuery = _context.VideoFile.AsNoTracking().Where(s => junctionIds.Contains(s.QuameniaInstanceAudioNetworkConfigurationModelId) && s.Enabled);
+            IQueryable<ValbeLia.Models.VideoFileModel> videoFileQuery = _context.VideoFile.AsNoTracking().Where(s => junctionIds.Contains(s.AtherInstanceAudioNetworkConfigurationModelId) && s.Enabled);
             foreach (var stream in await videoFileQuery.Select(s => new
                      {
-                         s.QuameniaInstanceAudioNetworkConfigurationModelId,
+                         s.AtherInstanceAudioNetworkConfigurationModelId,
                          s.StreamName,
                          Destinations = s.DestinationAddresses!.Select(d => new { d.IpAddress, d.InterfaceAddress }).ToList()
                      }).ToListAsync(ct))
             {
                 foreach (var destination in stream.Destinations)
-                    AddUse(stream.QuameniaInstanceAudioNetworkConfigurationModelId, "Video file " + stream.StreamName, destination.IpAddress!, destination.InterfaceAddress!);
+                    AddUse(stream.AtherInstanceAudioNetworkConfigurationModelId, "Video file " + stream.StreamName, destination.IpAddress!, destination.InterfaceAddress!);
             }
 
             // A packet forwarding stream has its source outside the loop and its destinations
             // one per row, so its source must be checked as well as each destination.
-            IQueryable<ValbeLia.Models.PacketForwardingStreamModel> packetForwardingQuery = _context.PacketForwardingStream.AsNoTracking().Where(s => junctionIds.Contains(s.QuameniaInstanceAudioNetworkConfigurationModelId) && s.Enabled);
+            IQueryable<ValbeLia.Models.PacketForwardingStreamModel> packetForwardingQuery = _context.PacketForwardingStream.AsNoTracking().Where(s => junctionIds.Contains(s.AtherInstanceAudioNetworkConfigurationModelId) && s.Enabled);
             foreach (var stream in await packetForwardingQuery.Select(s => new
                      {
-                         s.QuameniaInstanceAudioNetworkConfigurationModelId,
+                         s.AtherInstanceAudioNetworkConfigurationModelId,
                          s.StreamName,
                          s.SourceIpAddress,
                          s.DestinationInterfaceAddress,
@@ -130,45 +130,45 @@ namespace ValbeLia.Services
             {
                 // The source is paired with the stream-level destination interface, not with any
                 // one destination's interface.
-                AddUse(stream.QuameniaInstanceAudioNetworkConfigurationModelId, "Packet forwarding " + stream.StreamName, stream.SourceIpAddress!, stream.DestinationInterfaceAddress!);
+                AddUse(stream.AtherInstanceAudioNetworkConfigurationModelId, "Packet forwarding " + stream.StreamName, stream.SourceIpAddress!, stream.DestinationInterfaceAddress!);
                 foreach (var destination in stream.Destinations)
-                    AddUse(stream.QuameniaInstanceAudioNetworkConfigurationModelId, "Packet forwarding " + stream.StreamName, destination.IpAddress!, destination.DestinationInterfaceAddress!);
+                    AddUse(stream.AtherInstanceAudioNetworkConfigurationModelId, "Packet forwarding " + stream.StreamName, destination.IpAddress!, destination.DestinationInterfaceAddress!);
             }
 
-            IQueryable<ValbeLia.Models.StreamRoutingIncomingStreamModel> routingIncomingQuery = _context.StreamRoutingIncomingStream.AsNoTracking().Where(s => junctionIds.Contains(s.QuameniaInstanceAudioNetworkConfigurationModelId) && s.Enabled);
+            IQueryable<ValbeLia.Models.StreamRoutingIncomingStreamModel> routingIncomingQuery = _context.StreamRoutingIncomingStream.AsNoTracking().Where(s => junctionIds.Contains(s.AtherInstanceAudioNetworkConfigurationModelId) && s.Enabled);
             foreach (var stream in await routingIncomingQuery.Select(s => new
                      {
-                         s.QuameniaInstanceAudioNetworkConfigurationModelId,
+                         s.AtherInstanceAudioNetworkConfigurationModelId,
                          s.StreamName,
                          s.SourceIpAddress,
                          s.DestinationInterfaceAddress
                      }).ToListAsync(ct))
-                AddUse(stream.QuameniaInstanceAudioNetworkConfigurationModelId, "Stream routing incoming stream " + stream.StreamName, stream.SourceIpAddress!, stream.DestinationInterfaceAddress!);
+                AddUse(stream.AtherInstanceAudioNetworkConfigurationModelId, "Stream routing incoming stream " + stream.StreamName, stream.SourceIpAddress!, stream.DestinationInterfaceAddress!);
 
-            IQueryable<ValbeLia.Models.StreamRoutingOutgoingStreamModel> routingOutgoingQuery = _context.StreamRoutingOutgoingStream.AsNoTracking().Where(s => junctionIds.Contains(s.QuameniaInstanceAudioNetworkConfigurationModelId) && s.Enabled);
+            IQueryable<ValbeLia.Models.StreamRoutingOutgoingStreamModel> routingOutgoingQuery = _context.StreamRoutingOutgoingStream.AsNoTracking().Where(s => junctionIds.Contains(s.AtherInstanceAudioNetworkConfigurationModelId) && s.Enabled);
             foreach (var stream in await routingOutgoingQuery.Select(s => new
                      {
-                         s.QuameniaInstanceAudioNetworkConfigurationModelId,
+                         s.AtherInstanceAudioNetworkConfigurationModelId,
                          s.StreamName,
                          Destinations = s.DestinationAddresses!.Select(d => new { d.IpAddress, d.DestinationInterfaceAddress }).ToList()
                      }).ToListAsync(ct))
             {
                 foreach (var destination in stream.Destinations)
-                    AddUse(stream.QuameniaInstanceAudioNetworkConfigurationModelId, "Stream routing outgoing stream " + stream.StreamName, destination.IpAddress!, destination.DestinationInterfaceAddress!);
+                    AddUse(stream.AtherInstanceAudioNetworkConfigurationModelId, "Stream routing outgoing stream " + stream.StreamName, destination.IpAddress!, destination.DestinationInterfaceAddress!);
             }
 
             // Direct out is only checked when both the stream and its direct out are enabled.
-            IQueryable<ValbeLia.Models.InputDeviceAudioStreamModel> inputDeviceQuery = _context.InputDeviceAudioStream.AsNoTracking().Where(s => junctionIds.Contains(s.QuameniaInstanceAudioNetworkConfigurationModelId) && s.Enabled && s.DirectOutEnabled);
+            IQueryable<ValbeLia.Models.InputDeviceAudioStreamModel> inputDeviceQuery = _context.InputDeviceAudioStream.AsNoTracking().Where(s => junctionIds.Contains(s.AtherInstanceAudioNetworkConfigurationModelId) && s.Enabled && s.DirectOutEnabled);
             foreach (var stream in await inputDeviceQuery.Select(s => new
                      {
-                         s.QuameniaInstanceAudioNetworkConfigurationModelId,
+                         s.AtherInstanceAudioNetworkConfigurationModelId,
                          s.StreamName,
                          s.DirectOutDestinationsJson
                      }).ToListAsync(ct))
             {
                 // The destinations come from the stored JSON rather than from related rows.
                 foreach (ValbeLia.Models.DirectOutDestination destination in ValbeLia.Models.DirectOutDestination.Parse(stream.DirectOutDestinationsJson))
-                    AddUse(stream.QuameniaInstanceAudioNetworkConfigurationModelId, "Direct out of " + stream.StreamName, destination.IpAddress!, destination.InterfaceAddress!);
+                    AddUse(stream.AtherInstanceAudioNetworkConfigurationModelId, "Direct out of " + stream.StreamName, destination.IpAddress!, destination.InterfaceAddress!);
             }
 
             foreach (Core core in cores)
@@ -219,12 +219,12 @@ namespace ValbeLia.Services
             }
 
             // Without an observer, the join check and its session query are skipped entirely.
-            if (_multicastObserver == null)
+            if (_observations == null)
                 return;
 
             var sessions = await _context.InboundStream.AsNoTracking()
-                .Where(s => junctionIds.Contains(s.QuameniaInstanceAudioNetworkConfigurationModelId) && s.Enabled)
-                .Select(s => new { s.QuameniaInstanceAudioNetworkConfigurationModelId, s.SessionId, s.StreamName })
+                .Where(s => junctionIds.Contains(s.AtherInstanceAudioNetworkConfigurationModelId) && s.Enabled)
+                .Select(s => new { s.AtherInstanceAudioNetworkConfigurationModelId, s.SessionId, s.StreamName })
                 .ToListAsync(ct);
 
             (Core Core, IReadOnlyList<MulticastObservation> Groups)[] observations = await Task.WhenAll(cores.Select(core => ObserveMulticastAsync(core, ct)));
@@ -237,7 +237,7 @@ namespace ValbeLia.Services
                     // If two enabled inbound streams on the junction share a session id, the first
                     // one's name is used. Groups matching no inbound stream are skipped, so join
                     // failures are only reported for inbound streams.
-                    string? stream = sessions.FirstOrDefault(s => s.QuameniaInstanceAudioNetworkConfigurationModelId == core.JunctionId && s.SessionId == observation.SessionId)?.StreamName;
+                    string? stream = sessions.FirstOrDefault(s => s.AtherInstanceAudioNetworkConfigurationModelId == core.JunctionId && s.SessionId == observation.SessionId)?.StreamName;
                     if (stream == null) continue;
 
                     string item = "Inbound stream " + stream;

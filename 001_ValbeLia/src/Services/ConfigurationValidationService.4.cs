@@ -27,22 +27,22 @@ public sealed partial class ConfigurationValidationService
         {
             // Instance ids of the cores that belong to an Intramesh cluster of this configuration
             // in their own right.
-            System.Collections.Generic.List<long> meshed = await _db.IntrameshClusterMember.AsNoTracking()
+            System.Collections.Generic.List<long> meshed = await _context.IntrameshClusterMember.AsNoTracking()
                 .Where(m => m.Cluster.AudioNetworkConfigurationModelId == configurationId)
-                .Select(m => m.QuameniaInstanceModelId)
+                .Select(m => m.AtherInstanceModelId)
                 .ToListAsync(ct);
 
             // Which cores carry items of their own in this configuration.
-            System.Collections.Generic.List<long> media = await _db.AudioEntity.AsNoTracking()
-                .Where(e => cores.Select(c => c.JunctionId).Contains(e.QuameniaInstanceAudioNetworkConfigurationModelId))
-                .Select(e => e.QuameniaInstanceAudioNetworkConfigurationModelId)
+            System.Collections.Generic.List<long> media = await _context.AudioEntity.AsNoTracking()
+                .Where(e => cores.Select(c => c.JunctionId).Contains(e.AtherInstanceAudioNetworkConfigurationModelId))
+                .Select(e => e.AtherInstanceAudioNetworkConfigurationModelId)
                 .Distinct()
                 .ToListAsync(ct);
 
             // Clusters whose id isn't in this set get only the licence error; every later check is
             // skipped for them.
             System.Collections.Generic.HashSet<long> licensed = await RedundancyClusterService
-                .LicensedClusterIdsAsync(_db, configurationId, ct);
+                .LicensedClusterIdsAsync(_context, configurationId, ct);
 
             foreach (RedundancyClusterModel cluster in clusters)
             {
@@ -202,7 +202,7 @@ public sealed partial class ConfigurationValidationService
             }
 
         System.Collections.Generic.List<long> ids = members.Select(m => m.InstanceId).ToList();
-        var by = await _db.QuameniaInstance.AsNoTracking()
+        var by = await _context.AtherInstance.AsNoTracking()
             .Where(i => ids.Contains(i.Id!.Value))
             .Select(i => new
             {

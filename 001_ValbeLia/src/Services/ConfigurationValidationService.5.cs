@@ -1,8 +1,5 @@
 using System.Net;
 
-using BradaVik.Models;
-using BradaVik.Models.Network;
-
 using Microsoft.EntityFrameworkCore;
 
 using ValbeLia.Data;
@@ -14,22 +11,22 @@ namespace ValbeLia.Services;
 
 public sealed partial class ConfigurationValidationService
 {
-    public async Task ValidateAsync(Report report,
-                                    List<NetworkClusterEntity> clusters,
-                                    List<NetworkInterfaceEntity> addresses,
+    private async Task CheckStreamsAsync(Report report,
+                                    IReadOnlyList<Core> cores,
                                     IReadOnlyCollection<long> junctionIds,
-                                    Dictionary<long, Core> cores,
+                                    IReadOnlyList<RedundancyClusterModel> clusters,
+                                    IReadOnlyDictionary<long, List<Address>> addresses,
                                     CancellationToken ct)
     {
-        // Every id in junctionIds must be a key in cores, since a missing junction throws
-        // KeyNotFoundException here.
-        Core Core(long junctionId) => cores[junctionId];
+        // Every id in junctionIds must be the junction of a core in cores, since a missing junction
+        // throws InvalidOperationException here.
+        Core Core(long junctionId) => cores.First(c => c.JunctionId == junctionId);
 
-        var sends = await context.OutboundStream.AsNoTracking()
-            .Where(s => junctionIds.Contains(s.QuameniaInstanceAudioNetworkConfigurationModelId) && s.Enabled)
+        var sends = await _context.OutboundStream.AsNoTracking()
+            .Where(s => junctionIds.Contains(s.AtherInstanceAudioNetworkConfigurationModelId) && s.Enabled)
             .Select(s => new
             {
-                s.QuameniaInstanceAudioNetworkConfigurationModelId,
+                s.AtherInstanceAudioNetworkConfigurationModelId,
                 s.StreamName,
                 s.SessionId,
                 Destinations = s.DestinationAddresses.Select(d => new
@@ -42,11 +39,11 @@ public sealed partial class ConfigurationValidationService
             })
             .ToListAsync(ct);
 
-        var receives = await context.InboundStream.AsNoTracking()
-            .Where(s => junctionIds.Contains(s.QuameniaInstanceAudioNetworkConfigurationModelId) && s.Enabled)
+        var receives = await _context.InboundStream.AsNoTracking()
+            .Where(s => junctionIds.Contains(s.AtherInstanceAudioNetworkConfigurationModelId) && s.Enabled)
             .Select(s => new
             {
-                s.QuameniaInstanceAudioNetworkConfigurationModelId,
+                s.AtherInstanceAudioNetworkConfigurationModelId,
                 s.StreamName,
                 s.SessionId,
                 s.RemoteAddress,
@@ -59,13 +56,13 @@ public sealed partial class ConfigurationValidationService
 
         // Only whether a channel exists for a junction, type and session is used, so the rows are
         // grouped down to distinct keys and the channel count is dropped.
-        var channels = await context.AudioEntity.AsNoTracking()
-            .Where(e => junctionIds.Contains(e.QuameniaInstanceAudioNetworkConfigurationModelId)
+        var channels = await _context.AudioEntity.AsNoTracking()
+            .Where(e => junctionIds.Contains(e.AtherInstanceAudioNetworkConfigurationModelId)
                      && (e.EntityType == EntityType.OutboundChannel || e.EntityType == EntityType.InboundChannel))
-            .GroupBy(e => new { e.QuameniaInstanceAudioNetworkConfigurationModelId, e.EntityType, e.SessionId })
+            .GroupBy(e => new { e.AtherInstanceAudioNetworkConfigurationModelId, e.EntityType, e.SessionId })
             .Select(g => new
             {
-                g.Key.QuameniaInstanceAudioNetworkConfigurationModelId,
+                g.Key.AtherInstanceAudioNetworkConfigurationModelId,
                 g.Key.EntityType,
                 g.Key.SessionId
             })
@@ -73,10 +70,10 @@ public sealed partial class ConfigurationValidationService
 
         foreach (var stream in sends)
         {
-            Core core = Core(stream.QuameniaInstanceAudioNetworkConfigurationModelId);
+            Core core = Core(stream.AtherInstanceAudioNetworkConfigurationModelId);
             string who = "Outbound stream " + stream.StreamName;
 
-            if (!channels.Any(c => c.QuameniaInstanceAudioNetworkConfigurationModelId == core.JunctionId &&
+            if (!channels.Any(c => c.AtherInstanceAudioNetworkConfigurationModelId == core.JunctionId &&
                                    c.EntityType == EntityType.OutboundChannel &&
                                    c.SessionId == stream.SessionId))
             {
@@ -112,15 +109,15 @@ public sealed partial class ConfigurationValidationService
 
         foreach (var collision in sends.SelectMany(s => s.Destinations.Select(d => new
                  {
-                     s.QuameniaInstanceAudioNetworkConfigurationModelId,
+                     s.AtherInstanceAudioNetworkConfigurationModelId,
                      s.StreamName,
                      d.IpAddress,
                      d.Port,
                  }))
-                 .GroupBy(x => (x.QuameniaInstanceAudioNetworkConfigurationModelId, x.IpAddress, x.Port))
+                 .GroupBy(x => (x.AtherInstanceAudioNetworkConfigurationModelId, x.IpAddress, x.Port))
                  .Where(g => g.Select(x => x.StreamName).Distinct().Count() > 1))
         {
-            Core core = Core(collision.Key.QuameniaInstanceAudioNetworkConfigurationModelId);
+            Core core = Core(collision.Key.AtherInstanceAudioNetworkConfigurationModelId);
 
             report.Warning(core,
                            null,
@@ -130,10 +127,10 @@ public sealed partial class ConfigurationValidationService
 
         foreach (var stream in receives)
         {
-            Core core = Core(stream.QuameniaInstanceAudioNetworkConfigurationModelId);
+            Core core = Core(stream.AtherInstanceAudioNetworkConfigurationModelId);
             string who = "Inbound stream " + stream.StreamName;
 
-            if (!channels.Any(c => c.QuameniaInstanceAudioNetworkConfigurationModelId == core.JunctionId &&
+            if (!channels.Any(c => c.AtherInstanceAudioNetworkConfigurationModelId == core.JunctionId &&
                                    c.EntityType == EntityType.InboundChannel &&
                                    c.SessionId == stream.SessionId))
             {
@@ -173,7 +170,7 @@ public sealed partial class ConfigurationValidationService
                                                       StringComparison.OrdinalIgnoreCase))
                     .Select(s => new
                     {
-                        Junction = s.QuameniaInstanceAudioNetworkConfigurationModelId,
+                        Junction = s.AtherInstanceAudioNetworkConfigurationModelId,
                         Who = s.StreamName,
                         s.RemoteAddress,
                         s.RemoteAddressPort,

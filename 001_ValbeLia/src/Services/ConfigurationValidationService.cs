@@ -21,7 +21,7 @@ namespace ValbeLia.Services
     public sealed partial class ConfigurationValidationService
     {
         private AppDbContext _context;
-        private QuameniaInstanceManager _instances;
+        private AtherInstanceManager _instances;
         private LicenseProfileService _profiles;
         private CoreCapabilityRegistry? _capabilities;
         private IMulticastObservationSource? _observations;
@@ -30,7 +30,7 @@ namespace ValbeLia.Services
         public const string SecurityReplicationPath = "audio_worker.IntermeshConfigurationService/FetchSecurityBundle";
 
         public ConfigurationValidationService(AppDbContext context,
-            QuameniaInstanceManager instances,
+            AtherInstanceManager instances,
             LicenseProfileService profiles,
             CoreCapabilityRegistry? capabilities = null,
             IMulticastObservationSource? observations = null)
@@ -83,6 +83,72 @@ namespace ValbeLia.Services
             }
 
             public Core Core { get; init; }
+            public string Item { get; init; }
+            public string Address { get; init; }
+            public string? Interface { get; init; }
+        }
+
+        private sealed record KnownInterface(string? Name, System.Net.IPAddress? Ip, bool? MulticastCapable)
+        {
+            /// <summary>
+            /// Falls back to the IP text, then "?" when both are null, so Label is never null.
+            /// </summary>
+            public string Label => Name ?? Ip?.ToString() ?? "?";
+        }
+
+        private async Task<(Core Core, IReadOnlyList<MulticastObservation> Groups)> ObserveMulticastAsync(Core core, CancellationToken ct)
+        {
+            return (core, await _observations!.ObserveAsync(core.InstanceId, ct));
+        }
+
+        public async Task<IReadOnlyList<ConfigurationProblem>> ValidateAsync(long configurationId, CancellationToken ct = default)
+        {
+            Report report = new();
+            var cores = await _context.AtherInstanceAudioNetworkConfiguration
+                .AsNoTracking()
+                .Where(j => j.AudioNetworkConfigurationModelId == configurationId)
+                .Select(j => new Core(j.AtherInstanceModelId, j.Id!.Value, j.AtherInstance!.Name))
+                .ToListAsync(ct);
+            // With no cores, the other checks are skipped and this single warning, which has no core,
+            // is the whole result.
+            if (cores.Count == 0)
+            {
+                report.Warning(null, null, "The configuration has no cores, so there is nothing to apply.");
+                return report.Problems;
+            }
+            List<long> instanceIds = cores.Select(c => c.InstanceId).ToList();
+            List<long> junctionIds = cores.Select(c => c.JunctionId).ToList();
+            List<AtherInstanceNetworkInterfaceModel> interfaces = await _context.AtherInstanceNetworkInterface
+                .AsNoTracking()
+                .Where(i => instanceIds.Contains(i.AtherInstanceModelId))
+                .ToListAsync(ct);
+            // Interfaces whose address does not parse are dropped. An instance with no parseable
+            // address therefore has no key here, so later lookups must not assume one.
+            var addressesByInstance = interfaces
+                .Select(i => (i.AtherInstanceModelId, Address: IPAddress.TryParse(i.IpAddress, out IPAddress? ip)
+                    ? new Address(ip, i.PrefixLength, i.Gateway, i.InterfaceName)
+                    : null))
+                .Where(x => x.Address is not null)
+                .GroupBy(x => x.AtherInstanceModelId)
+                .ToDictionary(g => g.Key, g => g.Select(x => x.Address!).ToList());
+            List<RedundancyClusterModel> clusters = await _context.RedundancyCluster
+                .AsNoTracking()
+                .Where(c => c.AudioNetworkConfigurationModelId == configurationId)
+                .ToListAsync(ct);
+            CheckCores(report, cores);
+            await CheckPanelUsersAsync(report, configurationId, cores, ct);
+            await CheckLicensesAsync(report, configurationId, cores, ct);
+            CheckAddresses(report, cores, addressesByInstance);
+            await CheckRedundancyAsync(report, configurationId, cores, clusters, addressesByInstance, ct);
+            await CheckStreamsAsync(report, cores, junctionIds, clusters, addressesByInstance, ct);
+            await CheckMulticastAsync(report, cores, junctionIds, ct);
+            // OrderBy is stable, so findings with equal severity and core keep the order in which the
+            // checks above added them. Reordering those calls changes the output. Findings with no
+            // core sort as an empty name, ahead of named ones.
+            return report.Problems
+                .OrderBy(p => p.Severity)
+                .ThenBy(p => p.Core ?? string.Empty, StringComparer.OrdinalIgnoreCase)
+                .ToList();
         }
 
         private void CheckCores(Report report, IReadOnlyList<Core> cores)

@@ -173,9 +173,9 @@ public sealed class CoreMulticastObservationSource : IMulticastObservationSource
     /// </summary>
     public static readonly TimeSpan Timeout = TimeSpan.FromSeconds(3);
 
-    private readonly QuameniaInstanceManager _instances;
+    private readonly AtherInstanceManager _instances;
 
-    public CoreMulticastObservationSource(QuameniaInstanceManager instances)
+    public CoreMulticastObservationSource(AtherInstanceManager instances)
     {
         _instances = instances;
     }

@@ -1,5 +1,3 @@
-using ValbeLia.Models.Database;
-
 namespace ValbeLia.WebServer.DataTransferObjects
 {
     /// <summary>
