@@ -5,7 +5,7 @@ namespace ValbeLia.Services;
 /// </summary>
 public enum ConfigurationActivationKind
 {
-    Loaded,
+    Success,
     NotFound,
     Refused,
     Forbidden,

@@ -271,7 +271,7 @@ public class ConfigurationActivationService
                 response.Message = $"Failed to load configuration to any instances{blockedSuffix}";
         }
 
-        return new ConfigurationActivationResult(ConfigurationActivationKind.Loaded, response.Message, response);
+        return new ConfigurationActivationResult(ConfigurationActivationKind.Success, response.Message, response);
     }
 
     /// <summary>Turns capacity check result into json serializable dto.</summary>

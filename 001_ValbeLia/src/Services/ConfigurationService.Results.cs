@@ -8,5 +8,5 @@ using ValbeLia.WebServer.DataTransferObjects;
 /// </summary>
 public sealed record ConfigurationActivationResult(
     ConfigurationActivationKind Kind,
-    string Message,
+    string? Message = null,
     LoadConfigurationResponseDto? Response = null);

@@ -24,13 +24,13 @@ namespace ValbeLia.WebServer.Controllers
         {
             // Not found is checked before the request body is looked at, so a missing
             // configuration always gives 404, even when disabling.
-            var config = await gna.AudioNetworkConfiguration.FindAsync(id);
+            var config = await _context.AudioNetworkConfiguration.FindAsync(id);
             if (config is null)
                 return NotFound();
 
             // A role with no member junction is global. Turning off is refused while any remains,
             // and nothing has been removed yet at this point.
-            if (!dto.Enabled && await gna.WebPanelRole
+            if (!dto.Enabled && await _context.WebPanelRole
                 .AnyAsync(r => r.AudioNetworkConfigurationModelId == id && r.AtherInstanceAudioNetworkConfigurationModelId == null))
             {
                 return Conflict("This configuration has global panel roles. Delete them, or move their users to per-core roles, before turning Intramesh off.");
@@ -38,36 +38,36 @@ namespace ValbeLia.WebServer.Controllers
 
             // A panel user tied to a cluster counts as global here, whatever its role.
             if (!dto.Enabled &&
-                await gna.ConfigurationPanelUser.AnyAsync(u => u.AudioNetworkConfigurationModelId == id && u.IntrameshClusterModelId != null))
+                await _context.ConfigurationPanelUser.AnyAsync(u => u.AudioNetworkConfigurationModelId == id && u.IntrameshClusterModelId != null))
             {
                 return Conflict("This configuration has global panel users. Make them local to one core, or remove them, before turning Intramesh off.");
             }
 
             // All three refusals happen before any change, so a refused request leaves the
             // clusters untouched.
-            var existing = await gna.IntrameshCluster.Where(c => c.AudioNetworkConfigurationModelId == id).ToListAsync();
+            var existing = await _context.IntrameshCluster.Where(c => c.AudioNetworkConfigurationModelId == id).ToListAsync();
 
             if (!dto.Enabled)
             {
                 // Clusters read from the database always carry an Id, so the null-forgiving Value
                 // is expected to hold here.
-                var lineLabels = await IntrameshClusterService.GlobalLineLabelsAsync(gna, existing.Select(c => c.Id!.Value));
+                var lineLabels = await IntrameshClusterService.GlobalLineLabelsAsync(_context, existing.Select(c => c.Id!.Value));
                 if (lineLabels.Count > 0)
                     return Conflict($"This configuration has global party lines ({string.Join(", ", lineLabels)}). Delete them, or make them local to one core, before turning Intramesh off.");
 
-                gna.IntrameshCluster.RemoveRange(existing);
-                await gna.SaveChangesAsync();
+                _context.IntrameshCluster.RemoveRange(existing);
+                await _context.SaveChangesAsync();
                 // This runs after SaveChangesAsync, so the cluster removal is already stored when
                 // the flag is synced.
-                await IntrameshClusterService.SyncFlagAsync(gna, id);
+                await IntrameshClusterService.SyncFlagAsync(_context, id);
                 return NoContent();
             }
 
             // Passive redundant partners are never cluster members, so they are left out of the new cluster.
             if (existing.Count == 0)
             {
-                var passive = await RedundancyClusterService.PassiveMembersAsync(gna, id);
-                var allMemberIds = await gna.AtherInstanceAudioNetworkConfiguration
+                var passive = await RedundancyClusterService.PassiveMembersAsync(_context, id);
+                var allMemberIds = await _context.AtherInstanceAudioNetworkConfiguration
                     .Where(j => j.AudioNetworkConfigurationModelId == id)
                     .Select(j => j.AtherInstanceModelId)
                     .Distinct()
@@ -76,7 +76,7 @@ namespace ValbeLia.WebServer.Controllers
                 var membersAfter = allMemberIds.Where(c => !passive.Contains(c)).ToList();
                 try
                 {
-                    await gng.SaveAsync(id, null, "Mesh", membersAfter);
+                    await _clusters.SaveAsync(id, null, "Mesh", membersAfter);
                 }
                 catch (IntrameshClusterException ex)
                 {
@@ -97,31 +97,31 @@ namespace ValbeLia.WebServer.Controllers
         [HttpDelete("{id:long}")]
         public async Task<IActionResult> DeleteItem(long id)
         {
-            var audioNetworkConfigurationItem = await gna.AudioNetworkConfiguration
+            var audioNetworkConfigurationItem = await _context.AudioNetworkConfiguration
                 .FindAsync(id);
 
             if (audioNetworkConfigurationItem is null)
                 return NotFound();
 
             // Global lines go first, before the rows they depend on are removed.
-            await IntrameshClusterService.DeleteGlobalLinesAsync(gna, id);
+            await IntrameshClusterService.DeleteGlobalLinesAsync(_context, id);
 
             // The junction ids are passed as an unexecuted query, so they are read from the
             // database when the helper runs.
-            await AudioEntityOwnership.RemoveForJunctionsAsync(gna, gna.AtherInstanceAudioNetworkConfiguration
+            await AudioEntityOwnership.RemoveForJunctionsAsync(_context, _context.AtherInstanceAudioNetworkConfiguration
                 .Where(j => j.AudioNetworkConfigurationModelId == id)
                 .Select(j => j.Id!.Value));
 
             // All panel users of the configuration go, global or not. Only global roles are
             // removed, and roles tied to a junction stay.
-            gna.ConfigurationPanelUser.RemoveRange(gna.ConfigurationPanelUser
+            _context.ConfigurationPanelUser.RemoveRange(_context.ConfigurationPanelUser
                 .Where(u => u.AudioNetworkConfigurationModelId == id));
-            gna.WebPanelRole.RemoveRange(gna.WebPanelRole
+            _context.WebPanelRole.RemoveRange(_context.WebPanelRole
                 .Where(r => r.AudioNetworkConfigurationModelId == id && r.AtherInstanceAudioNetworkConfigurationModelId == null));
 
-            gna.AudioNetworkConfiguration.Remove(audioNetworkConfigurationItem);
+            _context.AudioNetworkConfiguration.Remove(audioNetworkConfigurationItem);
             // The removals queued above are written in this single save.
-            await gna.SaveChangesAsync();
+            await _context.SaveChangesAsync();
 
             return NoContent();
         }
@@ -134,17 +134,17 @@ namespace ValbeLia.WebServer.Controllers
         [HttpPost("{id:long}/duplicate")]
         public async Task<ActionResult<AudioNetworkConfigurationModel>> DuplicateItem(long id)
         {
-            var sourceConfig = await gna.AudioNetworkConfiguration.FindAsync(id);
+            var sourceConfig = await _context.AudioNetworkConfiguration.FindAsync(id);
             if (sourceConfig is null)
                 return NotFound("Audio Network Configuration not found");
 
             // The copy is wrapped in one transaction, so a failure part way through leaves no
             // partial configuration behind.
-            await using var transaction = await gna.Database.BeginTransactionAsync();
+            await using var transaction = await _context.Database.BeginTransactionAsync();
             try
             {
                 var newConfig = await CopyConfigurationAsync(
-                    gna, sourceConfig, $"{sourceConfig.Name} (Copy)", sourceConfig.LicenseProfileModelId);
+                    _context, sourceConfig, $"{sourceConfig.Name} (Copy)", sourceConfig.LicenseProfileModelId);
 
                 await transaction.CommitAsync();
 
@@ -155,7 +155,7 @@ namespace ValbeLia.WebServer.Controllers
                 // The failure is rolled back, logged and rethrown, so the caller still sees the
                 // original exception.
                 await transaction.RollbackAsync();
-                gnb.LogError(ex, "Failed to duplicate Audio Network Configuration {Id}", id);
+                _logger.LogError(ex, "Failed to duplicate Audio Network Configuration {Id}", id);
                 throw;
             }
         }
@@ -260,8 +260,8 @@ namespace ValbeLia.WebServer.Controllers
         [HttpPost("{audioNetworkConfigId:long}/load")]
         public async Task<ActionResult<LoadConfigurationResponseDto>> LoadConfiguration(long audioNetworkConfigId)
         {
-            var result = await gnj.ActivateAsync(audioNetworkConfigId,
-                partitionId => this.Access(gna).CanWritePartitionAsync(partitionId, "AudioNetworkConfigurations"));
+            var result = await _activation.ActivateAsync(audioNetworkConfigId,
+                partitionId => this.Access(_context).CanWritePartitionAsync(partitionId, "AudioNetworkConfigurations"));
 
             switch (result.Kind)
             {

@@ -25,15 +25,15 @@ namespace ValbeLia.WebServer.Controllers
         [HttpPost("{audioNetworkConfigId:long}/{quameniaInstanceId:long}/load")]
         public async Task<ActionResult<LoadConfigurationResponseDto>> LoadConfigurationForInstance(long audioNetworkConfigId, long quameniaInstanceId)
         {
-            var audioNetworkConfigurationModel = await gna.AudioNetworkConfiguration.FindAsync(audioNetworkConfigId);
+            var audioNetworkConfigurationModel = await _context.AudioNetworkConfiguration.FindAsync(audioNetworkConfigId);
             if (audioNetworkConfigurationModel == null)
             {
                 return NotFound("Audio Network Configuration not found");
             }
 
-            var association = await gna.QuameniaInstanceAudioNetworkConfiguration
-                .Where(junction => junction.AudioNetworkConfigurationModelId == audioNetworkConfigId && junction.QuameniaInstanceModelId == quameniaInstanceId)
-                .Include(junction => junction.QuameniaInstance)
+            var association = await _context.AtherInstanceAudioNetworkConfiguration
+                .Where(junction => junction.AudioNetworkConfigurationModelId == audioNetworkConfigId && junction.AtherInstanceModelId == quameniaInstanceId)
+                .Include(junction => junction.AtherInstance)
                 .FirstOrDefaultAsync();
 
             // Not associated means 404 even if both the configuration and the instance exist.
@@ -42,15 +42,15 @@ namespace ValbeLia.WebServer.Controllers
                 return NotFound("This QuameniaInstance is not associated with this Audio Network Configuration");
             }
 
-            var configured = association.QuameniaInstance;
+            var configured = association.AtherInstance;
 
             // A redundant standby mirrors its cluster active core's configuration, so it isn't loaded directly.
             // Loading it here could choose to refuse or could load a different configuration than the cluster is actually running,
             // so point the user at the cluster's active core from the Redundancy page instead.
-            var passiveMembers = await RedundancyClusterService.PassiveMembersAsync(gna, audioNetworkConfigId);
+            var passiveMembers = await RedundancyClusterService.PassiveMembersAsync(_context, audioNetworkConfigId);
             // Keyed by the requested member's id, with the id of the core actually running its
             // cluster as the value. A member of a cluster that hasn't been activated has no entry.
-            var currentActives = await gnh.CurrentActivesAsync(audioNetworkConfigId);
+            var currentActives = await _redundancy.CurrentActivesAsync(audioNetworkConfigId);
             // Only a passive member that isn't currently acting as its cluster's active core is
             // turned away. After a failover, a former standby appears in currentActives and
             // continues to the load below.
@@ -77,18 +77,18 @@ namespace ValbeLia.WebServer.Controllers
             // applying this configuration to a mirroring standby would restart it and disturb the running cluster.
             // If this instance isn't a member in an activated cluster, it loads as it always has.
             var instance = currentActives.TryGetValue(quameniaInstanceId, out var currentActive)
-                ? await gna.QuameniaInstance.FirstAsync(i => i.Id == currentActive)
+                ? await _context.AtherInstance.FirstAsync(i => i.Id == currentActive)
                 : configured;
             // This check is configuration-wide, not per instance, so it returns 409 Conflict
             // instead of an OK body with an instance status.
-            var refusal = await gnf.RefuseLoadReasonAsync(audioNetworkConfigId, true);
+            var refusal = await _profiles.RefuseLoadReasonAsync(audioNetworkConfigId, true);
             if (refusal != null)
             {
                 return Conflict(refusal);
             }
 
             // the license budget doesn't fit
-            var overBudget = (await gnf.BudgetAsync(audioNetworkConfigId)).Where(c => c.InstanceId == quameniaInstanceId && c.Over).ToList();
+            var overBudget = (await _profiles.BudgetAsync(audioNetworkConfigId)).Where(c => c.InstanceId == quameniaInstanceId && c.Over).ToList();
             // Only this instance's budget line can block. Other instances being over budget
             // doesn't stop this load.
             if (overBudget.Count > 0)
@@ -98,8 +98,8 @@ namespace ValbeLia.WebServer.Controllers
 
             // Recheck any disconnected or disabled instances so their online state is up to date before we decide to load.
             // This way, if an instance came online in between CheckInstanceStatuses cycles, we can still attempt to load it now rather than refusing because Admin's view is stale.
-            await gnd.RecheckDisconnectedInstances();
-            var disconnectedStatuses = gnc.GetStatuses().ToDictionary(s => s.Key, s => s.Value);
+            await _grpcWorker.RecheckDisconnectedInstances();
+            var disconnectedStatuses = _atherInstanceManager.GetStatuses().ToDictionary(s => s.Key, s => s.Value);
             // The lookup uses the resolved instance's id. An instance missing from the status map
             // counts as offline, the same as one reported false.
             var isOnline = disconnectedStatuses.TryGetValue(instance.Id.Value, out var online) && online;
@@ -131,13 +131,13 @@ namespace ValbeLia.WebServer.Controllers
             }
 
             // Check if the core is disabled due to core–Admin version mismatch (knowing what fields the core supports because of its version)
-            if (!gnc.IsOperable(instance.Id.Value))
+            if (!_atherInstanceManager.IsOperable(instance.Id.Value))
             {
                 // Prefer the assessment's own reason. The fixed text is used only when no
                 // assessment or reason is available.
-                instanceStatus.ErrorMessage = gnc.GetAssessment(instance.Id.Value)?.Reason ?? "Core is disabled due to a version mismatch with Admin.";
+                instanceStatus.ErrorMessage = _atherInstanceManager.GetAssessment(instance.Id.Value)?.Reason ?? "Core is disabled due to a version mismatch with Admin.";
                 instanceStatus.FailureReason = LoadFailureReason.VersionMismatch;
-                gnb.LogWarning("Refused to load configuration for instance {InstanceName} ({InstanceId}) due to the core being disabled (version mismatch)", instance.Name, instance.Id);
+                _logger.LogWarning("Refused to load configuration for instance {InstanceName} ({InstanceId}) due to the core being disabled (version mismatch)", instance.Name, instance.Id);
 
                 return Ok(new LoadConfigurationResponseDto
                 {
@@ -149,7 +149,7 @@ namespace ValbeLia.WebServer.Controllers
             }
 
             // Check license capacity before attempting to load the configuration, so we can give a more specific error message if that's why it's refused.
-            var blockedByLicense = await gnj.IsBlockedByLicenseCapacityAsync(instance, association.Id.Value, instanceStatus);
+            var blockedByLicense = await _activation.IsBlockedByLicenseCapacityAsync(instance, association.Id.Value, instanceStatus);
             if (blockedByLicense)
             {
                 return Ok(new LoadConfigurationResponseDto
@@ -169,7 +169,7 @@ namespace ValbeLia.WebServer.Controllers
             {
                 // The junction id comes from the requested member's association, even when the
                 // instance passed in is the redirected active core.
-                var load = await AudioEngineGrpcClient.LoadConfigurationDetailed(gna, association.Id.Value, gne, instance);
+                var load = await AudioEngineGrpcClient.LoadConfigurationDetailed(_context, association.Id.Value, _websockets, instance);
                 var outcome = load.Outcome;
                 var loadSuccessful = outcome == LoadConfigurationOutcome.Success;
                 instanceStatus.LoadSuccessful = loadSuccessful;
@@ -181,7 +181,7 @@ namespace ValbeLia.WebServer.Controllers
                 if (loadSuccessful)
                 {
                     message = "Configuration loaded successfully";
-                    gnb.LogInformation("Successfully loaded configuration for instance {InstanceName} ({InstanceId})", instance.Name, instance.Id);
+                    _logger.LogInformation("Successfully loaded configuration for instance {InstanceName} ({InstanceId})", instance.Name, instance.Id);
                 }
                 else if (outcome == LoadConfigurationOutcome.Unlicensed)
                 {
@@ -191,7 +191,7 @@ namespace ValbeLia.WebServer.Controllers
                         "Its licensed capacity may differ from what Admin has on record" +
                         " so re-push the license to this instance and try again.";
                     instanceStatus.ErrorMessage = message;
-                    gnb.LogWarning("Core rejected configuration (unlicensed) for instance {InstanceName} ({InstanceId})", instance.Name, instance.Id);
+                    _logger.LogWarning("Core rejected configuration (unlicensed) for instance {InstanceName} ({InstanceId})", instance.Name, instance.Id);
                 }
                 else
                 {
@@ -200,7 +200,7 @@ namespace ValbeLia.WebServer.Controllers
                     message = ConfigurationActivationService.RefusalMessage(load.Problems);
                     instanceStatus.ErrorMessage = message;
                     instanceStatus.FailureReason = LoadFailureReason.LoadFailed;
-                    gnb.LogWarning("Failed to load configuration for instance {InstanceName} ({InstanceId}): {Problems}", instance.Name, instance.Id, message);
+                    _logger.LogWarning("Failed to load configuration for instance {InstanceName} ({InstanceId}): {Problems}", instance.Name, instance.Id, message);
                 }
 
                 return Ok(new LoadConfigurationResponseDto
@@ -209,7 +209,7 @@ namespace ValbeLia.WebServer.Controllers
                     Message = message,
                     InstanceStatuses = new List<InstanceLoadStatus> { instanceStatus },
                     PartialLoad = false,
-                    Validation = (await gni.ValidateAsync(audioNetworkConfigId))
+                    Validation = (await _validation.ValidateAsync(audioNetworkConfigId))
                         .Where(p => p.InstanceId == null || p.InstanceId == quameniaInstanceId)
                         .Select(ConfigurationProblemDto.From).ToList()
                 });
@@ -220,7 +220,7 @@ namespace ValbeLia.WebServer.Controllers
                 // and in the top-level message.
                 instanceStatus.ErrorMessage = "Error loading configuration: " + ex.Message;
                 instanceStatus.FailureReason = LoadFailureReason.LoadFailed;
-                gnb.LogError(ex, "Error loading configuration for instance {InstanceName} ({InstanceId})", instance.Name, instance.Id);
+                _logger.LogError(ex, "Error loading configuration for instance {InstanceName} ({InstanceId})", instance.Name, instance.Id);
 
                 // Validation is left unset on this path because ValidateAsync is only reached
                 // after a load call returns.
@@ -236,7 +236,7 @@ namespace ValbeLia.WebServer.Controllers
 
         private bool AudioNetworkConfigurationItemExists(long id)
         {
-            return gna.AudioNetworkConfiguration.Any(e => e.Id == id);
+            return _context.AudioNetworkConfiguration.Any(e => e.Id == id);
         }
     }
 }

@@ -19,8 +19,8 @@ namespace ValbeLia.WebServer.Controllers
         public async Task<ActionResult<IEnumerable<AudioNetworkConfigurationModel>>> GetAll()
         {
             // Only setups in partitions the caller may see are returned.
-            var visible = await this.Access(gna).VisiblePartitionIdsAsync();
-            return await gna.AudioNetworkConfiguration
+            var visible = await this.Access(_context).VisiblePartitionIdsAsync();
+            return await _context.AudioNetworkConfiguration
                             .Where(c => visible.Contains(c.PartitionId))
                             .ToListAsync();
         }
