@@ -15,7 +15,7 @@ public sealed class FailoverStatusSource : IFailoverStatusSource
     /// <summary>How long a node's status stays valid; long enough to span one recovery pass.</summary>
     public static readonly TimeSpan CacheFor = TimeSpan.FromSeconds(3);
 
-    private readonly QuameniaInstanceManager _instances;
+    private readonly AtherInstanceManager _instances;
     private readonly TimeProvider _time;
     private readonly ILogger<FailoverStatusSource> _logger;
     /// <summary>
@@ -24,7 +24,7 @@ public sealed class FailoverStatusSource : IFailoverStatusSource
     /// </summary>
     private readonly ConcurrentDictionary<long, (DateTimeOffset At, GetFailoverStatusResponse Status)> _cache = new();
 
-    public FailoverStatusSource(QuameniaInstanceManager instances, TimeProvider time,
+    public FailoverStatusSource(AtherInstanceManager instances, TimeProvider time,
                                 ILogger<FailoverStatusSource> logger)
     {
         _instances = instances;

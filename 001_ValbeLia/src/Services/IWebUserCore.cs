@@ -16,32 +16,32 @@ public interface IWebUserCore
     /// <summary>
     /// Users are keyed by the userId string.
     /// </summary>
-    Task<(WebUserActionStatus Status, string Message)> CreateUser(string userId,
+    Task<(WebUserActionStatus Status, string Error)> CreateUser(string userId,
         CancellationToken cancellationToken);
 
-    Task<(WebUserActionStatus Status, string Message)> DeleteUser(string userId,
+    Task<(WebUserActionStatus Status, string Error)> DeleteUser(string userId,
         CancellationToken cancellationToken);
 
-    Task<(WebUserActionStatus Status, string Message)> ResetUser(string userId,
+    Task<(WebUserActionStatus Status, string Error)> ResetUser(string userId,
         CancellationToken cancellationToken);
 
     /// <summary>
     /// DesiredWebUser carries the user's wanted state.
     /// </summary>
-    Task<(WebUserActionStatus Status, string Message)> UpdateUser(DesiredWebUser user,
+    Task<(WebUserActionStatus Status, string Error)> UpdateUser(DesiredWebUser user,
         CancellationToken cancellationToken);
 
-    Task<(WebUserActionStatus Status, string Message)> SetRoles(IReadOnlyList<WebRole> roles,
+    Task<(WebUserActionStatus Status, string Error)> SetRoles(IReadOnlyList<WebRole> roles,
         CancellationToken cancellationToken);
 
     /// <summary>
     /// Roles are removed by uint id, while SetRoles takes whole WebRole objects.
     /// </summary>
-    Task<(WebUserActionStatus Status, string Message)> RemoveRoles(IReadOnlyList<uint> roleIds,
+    Task<(WebUserActionStatus Status, string Error)> RemoveRoles(IReadOnlyList<uint> roleIds,
         CancellationToken cancellationToken);
 
     Task<DirectoryConfig> GetDirectoryConfig(CancellationToken cancellationToken);
 
-    Task<(WebUserActionStatus Status, string Message)> SetDirectoryConfig(DirectoryConfig config,
+    Task<(WebUserActionStatus Status, string Error)> SetDirectoryConfig(DirectoryConfig config,
         CancellationToken cancellationToken);
 }

@@ -25,10 +25,10 @@ public sealed class IntrameshScope
     // The entity kinds that can be Intramesh-global at all.
     public static readonly IReadOnlySet<EntityType> ShareableKinds = new HashSet<EntityType>
     {
-        EntityType.GlobalToneChannel,
-        EntityType.InboundStream,
-        EntityType.InputDeviceAudioStream,
-        EntityType.AudioFile
+        EntityType.ToneChannel,
+        EntityType.InboundChannel,
+        EntityType.InputDevice,
+        EntityType.AudioFileChannel
     };
 
     /// <summary>
@@ -128,7 +128,7 @@ public sealed class IntrameshScope
         // SessionId is cast so the key matches the uint in the Shared tuple that TryRemoteSource
         // looks up.
         foreach (var g in tone)
-            shared.Add((g.AtherInstanceAudioNetworkConfigurationModelId, EntityType.GlobalToneChannel, (uint)g.SessionId));
+            shared.Add((g.AtherInstanceAudioNetworkConfigurationModelId, EntityType.ToneChannel, (uint)g.SessionId));
 
         // Only the stream root, not its redundant duplicates.
         var streams = await context.InboundStream
@@ -138,19 +138,19 @@ public sealed class IntrameshScope
         // Redundant duplicates are never added, so a source that is one of them fails the Shared
         // check.
         foreach (var s in streams)
-            shared.Add((s.AtherInstanceAudioNetworkConfigurationModelId, EntityType.InboundStream, (uint)s.SessionId));
+            shared.Add((s.AtherInstanceAudioNetworkConfigurationModelId, EntityType.InboundChannel, (uint)s.SessionId));
 
         var devices = await context.InputDeviceAudioStream
             .Where(x => x.IntrameshGlobal && junctionIds.Contains(x.AtherInstanceAudioNetworkConfigurationModelId))
             .ToListAsync();
         foreach (var d in devices)
-            shared.Add((d.AtherInstanceAudioNetworkConfigurationModelId, EntityType.InputDeviceAudioStream, (uint)d.SessionId));
+            shared.Add((d.AtherInstanceAudioNetworkConfigurationModelId, EntityType.InputDevice, (uint)d.SessionId));
 
         var files = await context.AudioFile
             .Where(x => x.IntrameshGlobal && junctionIds.Contains(x.AtherInstanceAudioNetworkConfigurationModelId))
             .ToListAsync();
         foreach (var f in files)
-            shared.Add((f.AtherInstanceAudioNetworkConfigurationModelId, EntityType.AudioFile, f.SessionId));
+            shared.Add((f.AtherInstanceAudioNetworkConfigurationModelId, EntityType.AudioFileChannel, f.SessionId));
 
         return shared;
     }

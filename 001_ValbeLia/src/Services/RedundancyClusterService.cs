@@ -10,11 +10,11 @@ namespace ValbeLia.Services;
 /// The redundancy clusters of a configuration - an active core, a standby and a witness - and the
 /// failover groups Apply sets up for them on the cores.
 /// </summary>
-public sealed class RedundancyClusterService(AppDbContext context, QuameniaInstanceManager instances,
+public sealed class RedundancyClusterService(AppDbContext context, AtherInstanceManager instances,
     ILogger<RedundancyClusterService> logger)
 {
     private readonly AppDbContext _context = context;
-    private readonly QuameniaInstanceManager _instances = instances;
+    private readonly AtherInstanceManager _instances = instances;
     private readonly ILogger<RedundancyClusterService> _logger = logger;
 
     /// <summary>

@@ -20,3 +20,11 @@ public sealed record InstanceRedundancyRole(
     string ClusterName,
     long PrimaryInstanceId,
     string PrimaryName);
+
+/// <summary>What an instance is in its redundancy cluster: the active one, the standby, or a witness.</summary>
+public enum RedundancyRole
+{
+    Active,
+    Standby,
+    Witness
+}

@@ -117,7 +117,7 @@ public static class WebPanelCoreReconciler
                 directorySupported = false;
                 // A core without directory support only counts as an error when something actually
                 // needs it. A disabled config with only native logins passes quietly.
-                if (directory.Enabled || directory.Entra is { Enabled: true } || users.Any(u => u.AuthSource != WebUserAuthSource.Native))
+                if (directory.Enabled || directory.Entra is { Enabled: true } || users.Any(u => u.AuthSource != WebUserAuthSource.Local))
                 {
                     errors.Add("Directory sign-in: this core doesn't support it. Update the core.");
                 }
@@ -136,7 +136,7 @@ public static class WebPanelCoreReconciler
         // directory logins are skipped, since the core could not take them.
         foreach (var user in users)
         {
-            if (!directorySupported && user.AuthSource != WebUserAuthSource.Native)
+            if (!directorySupported && user.AuthSource != WebUserAuthSource.Local)
             {
                 continue;
             }
@@ -162,7 +162,7 @@ public static class WebPanelCoreReconciler
 
                 have = new WebUser { UserId = user.UserId };
             }
-            else if (user.Reset && user.AuthSource == WebUserAuthSource.Native)
+            else if (user.Reset && user.AuthSource == WebUserAuthSource.Local)
             {
                 var (status, error) = await core.ResetUser(user.UserId, cancellationToken);
                 if (status == WebUserActionStatus.Success)
@@ -225,9 +225,7 @@ public static class WebPanelCoreReconciler
         a.HasKeys == b.HasKeys &&
         a.Pages.Equals(b.Pages) &&
         a.Keys.Equals(b.Keys) &&
-        a.PartyLineIds.OrderBy(x => x).SequenceEqual(b.PartyLineIds.OrderBy(x => x)) &&
-        a.ScopedPartyLines.Select(s => (s.CoreId, s.PartyLineId)).OrderBy(x => x).SequenceEqual(
-            b.ScopedPartyLines.Select(s => (s.CoreId, s.PartyLineId)).OrderBy(x => x));
+        a.PartyLineIds.OrderBy(x => x).SequenceEqual(b.PartyLineIds.OrderBy(x => x));
 
     /// <summary>Whether a core's login already matches what the panel wants.</summary>
     public static bool SameUser(WebUser have, DesiredWebUser want) =>

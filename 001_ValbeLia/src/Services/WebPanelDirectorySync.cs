@@ -14,7 +14,7 @@ public static class WebPanelDirectorySync
         server is not null
         && server.Enabled
         && server.UseForPanelUsers
-        && server.Kind != DirectoryServerKind.EntraId
+        && server.Kind != DirectoryServerKind.Entra
         && server.Transport != DirectoryServerTransport.None
         && !string.IsNullOrWhiteSpace(server.Host)
         && !string.IsNullOrWhiteSpace(server.BaseDn);
@@ -26,7 +26,7 @@ public static class WebPanelDirectorySync
         server is not null
         && server.Enabled
         && server.UseForPanelUsers
-        && server.Kind == DirectoryServerKind.EntraId
+        && server.Kind == DirectoryServerKind.Entra
         && !string.IsNullOrWhiteSpace(server.TenantId)
         && !string.IsNullOrWhiteSpace(server.ClientId);
 
@@ -51,7 +51,7 @@ public static class WebPanelDirectorySync
         List<WebPanelDirectoryGroupModel> allGroups = [.. groups];
 
         List<DirectoryGroupRoles> ldapGroups = [.. Mappings(allGroups.Where(g => g.Source == WebPanelDirectoryGroupSource.Ldap), toWireId)];
-        List<DirectoryGroupRoles> entraGroups = [.. Mappings(allGroups.Where(g => g.Source == WebPanelDirectoryGroupSource.EntraId), toWireId)];
+        List<DirectoryGroupRoles> entraGroups = [.. Mappings(allGroups.Where(g => g.Source == WebPanelDirectoryGroupSource.Entra), toWireId)];
 
         DirectoryServerModel? ldapServer = ldap.FirstOrDefault();
         if (ldapServer is not null)

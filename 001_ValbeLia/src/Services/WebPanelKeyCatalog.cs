@@ -27,12 +27,12 @@ public class WebPanelKeyCatalog
     /// The channel-backed entity types assignable as keys.
     /// </summary>
     private static readonly EntityType[] SelectableEntityTypes =
-        [EntityType.StreamInput, EntityType.StreamOutput,
-         EntityType.AudioInputDevice, EntityType.AudioOutputDevice,
-         EntityType.AudioFile, EntityType.AudioTone, EntityType.SipChannel,
-         EntityType.WebRtcChannel, EntityType.StreamRouting,
-         EntityType.AudioPacketForwarding, EntityType.Recording,
-         EntityType.AudioStream];
+        [EntityType.InboundChannel, EntityType.OutboundChannel,
+         EntityType.InputDevice, EntityType.OutputDevice,
+         EntityType.AudioFileChannel, EntityType.ToneChannel, EntityType.SipChannel,
+         EntityType.WebRtcChannel, EntityType.StreamRoutingChannel,
+         EntityType.PacketForwardingChannel, EntityType.AudioRecording,
+         EntityType.DuplexStream];
 
     /// <summary>
     /// The three composite tokens come first, then the channel types in SelectableEntityTypes
@@ -57,18 +57,18 @@ public class WebPanelKeyCatalog
     /// </summary>
     public static string GroupName(EntityType type) => type switch
     {
-        EntityType.StreamInput => "Inbound stream channels",
-        EntityType.StreamOutput => "Outbound stream channels",
-        EntityType.AudioInputDevice => "Input devices",
-        EntityType.AudioOutputDevice => "Output devices",
-        EntityType.AudioFile => "Audio files",
-        EntityType.AudioTone => "Tones",
+        EntityType.InboundChannel => "Inbound stream channels",
+        EntityType.OutboundChannel => "Outbound stream channels",
+        EntityType.InputDevice => "Input devices",
+        EntityType.OutputDevice => "Output devices",
+        EntityType.AudioFileChannel => "Audio files",
+        EntityType.ToneChannel => "Tones",
         EntityType.SipChannel => "SIP channels",
         EntityType.WebRtcChannel => "WebRTC channels",
-        EntityType.StreamRouting => "Stream routing channels",
-        EntityType.AudioPacketForwarding => "Packet forwarding channels",
-        EntityType.Recording => "Recordings",
-        EntityType.AudioStream => "Audio channels",
+        EntityType.StreamRoutingChannel => "Stream routing channels",
+        EntityType.PacketForwardingChannel => "Packet forwarding channels",
+        EntityType.AudioRecording => "Recordings",
+        EntityType.DuplexStream => "Audio channels",
         _ => type.ToString(),
     };
 
@@ -78,10 +78,10 @@ public class WebPanelKeyCatalog
     /// </summary>
     private static string SuggestedTag(EntityType type) => type switch
     {
-        EntityType.AudioTone => "TONE",
-        EntityType.AudioFile => "WAV",
+        EntityType.ToneChannel => "TONE",
+        EntityType.AudioFileChannel => "WAV",
         EntityType.SipChannel => "SIP",
-        EntityType.AudioInputDevice or EntityType.AudioOutputDevice => "DEVICE",
+        EntityType.InputDevice or EntityType.OutputDevice => "DEVICE",
         _ => "STREAM",
     };
 
@@ -262,7 +262,7 @@ public class WebPanelKeyCatalog
                 .Select(u => new WebPanelKeyTargetOptionDto
                 {
                     OptionKey = $"user:{u.Id}",
-                    Kind = WebPanelKeyTargetKind.PanelUser,
+                    Kind = WebPanelKeyTargetKind.WebUser,
                     Label = string.IsNullOrWhiteSpace(u.DisplayName) || u.DisplayName == u.Username
                         ? u.Username
                         : $"{u.DisplayName} ({u.Username})",
@@ -314,9 +314,9 @@ public class WebPanelKeyCatalog
                 // The talk side of a duplex channel is its StreamOutput entity, and the listen
                 // side is its StreamInput entity.
                 var talk = parts.FirstOrDefault(e =>
-                    e.ChannelIndex == channel && e.EntityType == EntityType.StreamOutput);
+                    e.ChannelIndex == channel && e.EntityType == EntityType.OutboundChannel);
                 var listen = parts.FirstOrDefault(e =>
-                    e.ChannelIndex == channel && e.EntityType == EntityType.StreamInput);
+                    e.ChannelIndex == channel && e.EntityType == EntityType.InboundChannel);
                 // A channel index with neither side yields no option. One with a single side
                 // yields an option with the other reference null.
                 if (talk is null && listen is null) continue;
@@ -344,8 +344,8 @@ public class WebPanelKeyCatalog
                 continue;
             // Input gives a listen side, Output a talk side, and Bidirectional gives both. Any
             // other direction yields no option.
-            var listenEnd = e.AudioDirection is AudioDirection.Input or AudioDirection.Bidirectional;
-            var talkEnd = e.AudioDirection is AudioDirection.Output or AudioDirection.Bidirectional;
+            var listenEnd = e.AudioDirection is AudioDirection.Inbound or AudioDirection.Duplex;
+            var talkEnd = e.AudioDirection is AudioDirection.Outbound or AudioDirection.Duplex;
             if (!talkEnd && !listenEnd) continue;
             options.Add(new WebPanelKeyTargetOptionDto
             {
@@ -389,9 +389,9 @@ public class WebPanelKeyCatalog
         var refId = target.Kind switch
         {
             WebPanelKeyTargetKind.PartyLine => target.PartyLineModelId,
-            WebPanelKeyTargetKind.PanelUser => target.PanelUserId is { } user
+            WebPanelKeyTargetKind.WebUser => target.PanelUserId is { } user
                 ? (long?)(options.FirstOrDefault(o =>
-                    o.Kind == WebPanelKeyTargetKind.PanelUser &&
+                    o.Kind == WebPanelKeyTargetKind.WebUser &&
                     o.PanelUserId == user)?.TalkRefId ?? 0)
                 : null,
             _ => target.AudioEntityModelId,
@@ -426,7 +426,7 @@ public class WebPanelKeyCatalog
     private static string FallbackLabel(WebPanelRoleKeyTargetModel target) => target.Kind switch
     {
         WebPanelKeyTargetKind.PartyLine => target.PartyLine?.Label ?? "Party line",
-        WebPanelKeyTargetKind.PanelUser => target.PanelUser?.Username ?? "User",
+        WebPanelKeyTargetKind.WebUser => target.PanelUser?.Username ?? "User",
         _ => target.AudioEntity?.Label ?? "Channel",
     };
 

@@ -47,7 +47,7 @@ public static class PanelUserSnapshot
         if (logical is null)
             return new PanelRoleScope(null, null, false, []);
 
-        var configurationId = await context.QuameniaInstanceAudioNetworkConfiguration
+        var configurationId = await context.AtherInstanceAudioNetworkConfiguration
             .AsNoTracking()
             .Where(j => j.Id == logical)
             .Select(j => j.AudioNetworkConfigurationModelId)
@@ -194,7 +194,7 @@ public static class PanelUserSnapshot
             ? new Dictionary<long, long?>()
             : await PartyLineScope.ForJunction(context, junctionId.Value).AsNoTracking()
                 .ToDictionaryAsync(pl => pl.Id!.Value,
-                    pl => pl.QuameniaInstanceAudioNetworkConfigurationModelId, token);
+                    pl => pl.AtherInstanceAudioNetworkConfigurationModelId, token);
         var instancePartyLineIdSet = partyLineInstance.Keys.ToHashSet();
         // Only party lines belonging to this junction are kept, each listed once per role.
         var partyLinesByRole = rolePartyLines
@@ -211,14 +211,14 @@ public static class PanelUserSnapshot
         if (scope.Intramesh)
         {
             // These are all junction entries sharing this configuration, not only this one.
-            var usersOnJunction = await context.QuameniaInstanceAudioNetworkConfiguration
+            var usersOnJunction = await context.AtherInstanceAudioNetworkConfiguration
                 .AsNoTracking()
                 .Where(j => j.AudioNetworkConfigurationModelId == configurationId && j.Id != null)
                 .Select(j => new
                 {
                     Id = j.Id!.Value,
-                    j.QuameniaInstance.Name,
-                    j.QuameniaInstance.MeshCoreId
+                    j.AtherInstance.Name,
+                    j.AtherInstance.MeshCoreId
                 })
                 .ToListAsync(token);
             // Only entries with a positive MeshCoreId get a mesh slot.

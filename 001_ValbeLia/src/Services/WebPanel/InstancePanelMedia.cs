@@ -32,7 +32,7 @@ namespace ValbeLia.Services.WebPanel
             long instanceId,
             CancellationToken ct = default)
         {
-            var name = await context.QuameniaInstance
+            var name = await context.AtherInstance
                 .AsNoTracking()
                 .Where(i => i.Id == instanceId)
                 .Select(i => i.Name)
@@ -52,7 +52,7 @@ namespace ValbeLia.Services.WebPanel
             // profiles.
             var row = await context.InstanceWebPanel
                 .AsNoTracking()
-                .FirstOrDefaultAsync(w => w.QuameniaInstanceModelId == source, ct);
+                .FirstOrDefaultAsync(w => w.AtherInstanceModelId == source, ct);
             return ToDto(instanceId, name, row);
         }
 
@@ -63,14 +63,14 @@ namespace ValbeLia.Services.WebPanel
         {
             // Junctions without an Id are dropped because the core and cluster lookups below need
             // one.
-            var junctions = await context.QuameniaInstanceAudioNetworkConfiguration
+            var junctions = await context.AtherInstanceAudioNetworkConfiguration
                 .AsNoTracking()
                 .Where(j => j.AudioNetworkConfigurationModelId == configurationId && j.Id != null)
                 .Select(j => new
                 {
                     Id = j.Id!.Value,
-                    j.QuameniaInstanceModelId,
-                    Name = j.QuameniaInstance.Name
+                    j.AtherInstanceModelId,
+                    Name = j.AtherInstance.Name
                 })
                 .ToListAsync(ct);
 
@@ -83,13 +83,13 @@ namespace ValbeLia.Services.WebPanel
                 // The core is resolved from the listed junction itself, not from the instance's
                 // running junction as SourceInstanceAsync does, and falls back to the junction's
                 // own instance.
-                var source = core?.ActiveInstanceId ?? j.QuameniaInstanceModelId;
+                var source = core?.ActiveInstanceId ?? j.AtherInstanceModelId;
 
                 var row = await context.InstanceWebPanel
                     .AsNoTracking()
-                    .FirstOrDefaultAsync(w => w.QuameniaInstanceModelId == source, ct);
+                    .FirstOrDefaultAsync(w => w.AtherInstanceModelId == source, ct);
 
-                var dto = ToDto(j.QuameniaInstanceModelId, j.Name ?? "", row);
+                var dto = ToDto(j.AtherInstanceModelId, j.Name ?? "", row);
                 dto.JunctionId = j.Id;
                 // The cluster the junction belongs to.
                 dto.ClusterId = await PartyLineScope.ClusterOfJunctionAsync(context, j.Id, ct);
@@ -158,17 +158,17 @@ namespace ValbeLia.Services.WebPanel
             // The active instance of the core is used, else the junction's own instance, so the
             // host receives the profiles the panel lists for this junction.
             var instanceId = core?.ActiveInstanceId
-                ?? await context.QuameniaInstanceAudioNetworkConfiguration
+                ?? await context.AtherInstanceAudioNetworkConfiguration
                     .AsNoTracking()
                     .Where(j => j.Id == junctionId)
-                    .Select(j => j.QuameniaInstanceModelId)
+                    .Select(j => j.AtherInstanceModelId)
                     .FirstOrDefaultAsync(ct);
 
             // The row the remote panel owns for this junction's instance -- the same
             // row the panel shows.
             var panel = await context.InstanceWebPanel
                 .AsNoTracking()
-                .FirstOrDefaultAsync(w => w.QuameniaInstanceModelId == instanceId, ct);
+                .FirstOrDefaultAsync(w => w.AtherInstanceModelId == instanceId, ct);
 
             // A profile is assigned only when stored, so a null result keeps whatever the request
             // already carries, and audio and video are decided independently.

@@ -24,7 +24,7 @@ public static class WebPanelIssues
         // This comes before the Disabled return because a pending order is known only locally and
         // is worth showing even while the panel is off.
         if (profile?.PendingOrderUrl != null)
-            Add("letsEncryptPending", WebPanelIssueLevel.Info, hostname: profile.PendingHostname);
+            Add("letsEncryptPending", WebPanelIssueLevel.Notice, hostname: profile.PendingHostname);
 
         if (status == null || status.State == WebPanelStateDto.Disabled)
             return issues;
@@ -87,7 +87,7 @@ public static class WebPanelIssues
             if (details != null)
             {
                 // cert is non-null here because details was read from it.
-                if (details.SelfSigned || cert!.Source == Models.Enums.CertificateSource.SelfSigned)
+                if (details.SelfSigned || cert!.Source == Models.Enums.CertificateSource.Generated)
                     Add("untrusted", WebPanelIssueLevel.Warning);
 
                 // An empty hostname was already reported above, so only a named host is matched
@@ -99,12 +99,12 @@ public static class WebPanelIssues
             if (!string.IsNullOrEmpty(hostname) && settings != null &&
                 !Advertises(settings.WebRtcAdvertisedAddresses, hostname))
             {
-                Add("notAdvertised", WebPanelIssueLevel.Info, hostname: hostname);
+                Add("notAdvertised", WebPanelIssueLevel.Notice, hostname: hostname);
             }
         }
 
         if (status.RestartRequired.Count > 0)
-            Add("restartRequired", WebPanelIssueLevel.Info, detail: string.Join(", ", status.RestartRequired));
+            Add("restartRequired", WebPanelIssueLevel.Notice, detail: string.Join(", ", status.RestartRequired));
 
         return issues;
 

@@ -32,7 +32,7 @@ public class CoreCertificateStatusDto
 {
     public bool Reachable { get; set; }
     public string? Error { get; set; }
-    public CertificateSource Source { get; set; }
+    public ValbeLia.Protos.CertificateSource Source { get; set; }
     public string? CertificateFile { get; set; }
     public string? PrivateKeyFile { get; set; }
     public string? CaCertFile { get; set; }
@@ -126,7 +126,7 @@ public static class CertificateDtoExtensions
     /// <summary>
     /// Fills in the admin-side trust fields for the core the status came from.
     /// </summary>
-    public static void AddAdminTrust(this CoreCertificateStatusDto dto, Models.AtherInstanceModel instance)
+    public static void AddAdminTrust(this CoreCertificateStatusDto dto, ValbeLia.Models.AtherInstanceModel instance)
     {
         // A stored CA that fails to load must not break the status response; it shows as an empty
         // trusted list instead.
@@ -146,7 +146,7 @@ public static class CertificateDtoExtensions
     }
     
     public static CertificateActionResultDto ToResultDto(this CertificateActionResponse response,
-        Models.AtherInstanceModel instance)
+        ValbeLia.Models.AtherInstanceModel instance)
     {
         // The status may be missing from the response; admin trust is added only when it is
         // present.

@@ -1,3 +1,5 @@
+using ValbeLia.Models.Enums;
+
 namespace ValbeLia.WebServer.DataTransferObjects;
 
 /// <summary>
@@ -26,6 +28,24 @@ public class IntrameshClustersDto
     public List<IntrameshClusterCoreDto> Cores { get; set; } = [];
 
     public List<IntrameshClusterDto> Clusters { get; set; } = [];
+}
+
+/// <summary>
+/// One intramesh cluster of a configuration: its member cores (and the redundancy clusters they stand for),
+/// its audio encryption, whether every member is licensed for it, and how many global party lines, panel users
+/// and roles it carries.
+/// </summary>
+public class IntrameshClusterDto
+{
+    public long Id { get; set; }
+    public string Name { get; set; } = string.Empty;
+    public List<long> InstanceIds { get; set; } = [];
+    public List<long> RedundancyClusterIds { get; set; } = [];
+    public IntrameshAudioEncryption AudioEncryption { get; set; }
+    public bool EncryptionAvailable { get; set; }
+    public int GlobalPartyLineCount { get; set; }
+    public int GlobalPanelUserCount { get; set; }
+    public int GlobalRoleCount { get; set; }
 }
 
 /// <summary>

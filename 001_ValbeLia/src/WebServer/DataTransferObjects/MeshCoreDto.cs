@@ -1,5 +1,4 @@
 using ValbeLia.Protos;
-using ValbeLia.Services.Client;
 
 namespace ValbeLia.WebServer.DataTransferObjects
 {

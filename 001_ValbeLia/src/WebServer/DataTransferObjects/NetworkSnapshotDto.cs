@@ -21,13 +21,13 @@ public class NetworkInterfaceSnapshotDto
     public ulong RxPackets { get; set; }
     public ulong TxPackets { get; set; }
 
-    public uint RxErrors { get; set; }
-    public uint TxErrors { get; set; }
-    public uint RxDropped { get; set; }
-    public uint TxDropped { get; set; }
+    public ulong RxErrors { get; set; }
+    public ulong TxErrors { get; set; }
+    public ulong RxDropped { get; set; }
+    public ulong TxDropped { get; set; }
 
     /// <summary>Unix time of the device's sample, in nanoseconds.</summary>
-    public long? StatsSampleTimeUnixNs { get; set; }
+    public ulong? StatsSampleTimeUnixNs { get; set; }
 }
 
 public static class NetworkInterfaceSnapshotDtoExtensions

@@ -90,7 +90,7 @@ public static class WebPanelDtoExtensions
         Certificate           = s.Certificate == null ? null : new WebPanelCertificateStatusDto
         {
             Origin            = (WebPanelCertificateOriginDto)s.Certificate.Origin,
-            Source            = s.Certificate.Source,
+            Source            = (ValbeLia.Models.Enums.CertificateSource)s.Certificate.Source,
             CertificateFile   = string.IsNullOrEmpty(s.Certificate.CertificateFile) ? null : s.Certificate.CertificateFile,
             Certificate       = s.Certificate.Certificate?.ToDto(),
             HasOwnCertificate = s.Certificate.HasOwnCertificate,
