@@ -53,7 +53,7 @@ namespace ValbeLia.WebServer.DataTransferObjects
         /// <summary>
         /// Model-DTO mapping needs this on the outgoing side.
         /// </summary>
-        public long QuameniaInstanceAudioNetworkConfigurationModelId { get; set; }
+        public long AtherInstanceAudioNetworkConfigurationModelId { get; set; }
     }
 
     /// <summary>
@@ -185,6 +185,7 @@ namespace ValbeLia.WebServer.DataTransferObjects
         {
             return new StreamRoutingIncomingStreamModel
             {
+                Id = null,
                 StreamId = dto.StreamId,
                 SourceIpAddress = dto.SourceAddress.IpAddress,
                 SourcePort = dto.SourceAddress.Port,
@@ -196,7 +197,7 @@ namespace ValbeLia.WebServer.DataTransferObjects
                 PacketTimeMicroseconds = dto.PacketTimeMicroseconds,
                 StreamName = dto.StreamName,
                 ChannelLabelsJson = JsonSerializer.Serialize(dto.ChannelLabels),
-                QuameniaInstanceAudioNetworkConfigurationModelId = configId,
+                AtherInstanceAudioNetworkConfigurationModelId = configId,
             };
         }
 
@@ -236,6 +237,7 @@ namespace ValbeLia.WebServer.DataTransferObjects
         {
             return new StreamRoutingOutgoingStreamModel
             {
+                Id = null,
                 StreamId = dto.StreamId,
                 NumberOfChannels = dto.NumberOfChannels,
                 SampleRate = dto.SampleRate,
@@ -244,7 +246,7 @@ namespace ValbeLia.WebServer.DataTransferObjects
                 SessionVersion = dto.SessionVersion,
                 StreamName = dto.StreamName,
                 ChannelLabelsJson = JsonSerializer.Serialize(dto.ChannelLabels),
-                QuameniaInstanceAudioNetworkConfigurationModelId = configId,
+                AtherInstanceAudioNetworkConfigurationModelId = configId,
             };
         }
 
@@ -252,7 +254,7 @@ namespace ValbeLia.WebServer.DataTransferObjects
         /// Back-compat overload — reads the FK from the DTO itself.
         /// </summary>
         public static StreamRoutingOutgoingStreamModel ToModel(this StreamRoutingOutgoingStreamDto dto) =>
-            dto.ToModel(dto.QuameniaInstanceAudioNetworkConfigurationModelId);
+            dto.ToModel(dto.AtherInstanceAudioNetworkConfigurationModelId);
 
         /// <summary>
         /// Destinations may be null when the navigation was not loaded, and then come back as an
@@ -291,12 +293,13 @@ namespace ValbeLia.WebServer.DataTransferObjects
         {
             return new StreamChannelMappingModel
             {
+                Id = null,
                 IncomingStreamId = dto.IncomingStreamId,
                 IncomingChannelIndex = dto.IncomingChannelIndex,
                 OutgoingStreamId = dto.OutgoingStreamId,
                 OutgoingChannelIndex = dto.OutgoingChannelIndex,
                 Gain = dto.Gain,
-                QuameniaInstanceAudioNetworkConfigurationModelId = configId,
+                AtherInstanceAudioNetworkConfigurationModelId = configId,
             };
         }
 
