@@ -6,6 +6,8 @@ using Microsoft.Extensions.DependencyInjection;
 using ValbeLia.Models.Enums;
 using ValbeLia.Protos;
 using ValbeLia.WebServer.DataTransferObjects;
+using SystemEventSeverity = ValbeLia.Models.Enums.SystemEventSeverity;
+using SystemEventCategory = ValbeLia.Models.Enums.SystemEventCategory;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Security.Claims;
 
@@ -181,8 +183,8 @@ public static class RemoteMicKillCommand
             ? ""
             : $"; unreachable: {string.Join(", ", result.UnreachableCores)}";
         await monitor.RecordAdminEvent(
-            SystemEventSeverity.WARNING,
-            SystemEventCategory.AUDIO,
+            SystemEventSeverity.Warning,
+            SystemEventCategory.Intermesh,
             $"Remote mic kill of {target.Description} via {coreName}",
             $"By {operatorName}: {result.KilledUsers} user(s), {result.KilledKeys} key(s){unreachable}",
             ct);

@@ -470,7 +470,7 @@ public class ConfigurationPanelUserController : ControllerBase
                         var user = l.PanelUser!;
                         // The setup state and reset code are exposed only for password users.
                         // Others always get false and null.
-                        var tag = user.AuthSource == WebPanelUserAuthSource.Password;
+                        var tag = user.AuthSource == WebPanelUserAuthSource.Local;
                         return new ConfigurationPanelUserDto
                         {
                             Id = l.Id,

@@ -23,7 +23,7 @@ namespace ValbeLia.WebServer.Controllers;
 public class MeshController : ControllerBase
 {
     private readonly AppDbContext _context;
-    private readonly QuameniaInstanceManager _instances;
+    private readonly AtherInstanceManager _instances;
     private readonly CoreCapabilityRegistry _capabilities;
     private readonly ILogger<MeshController> _logger;
 
@@ -35,7 +35,7 @@ public class MeshController : ControllerBase
 
     public MeshController(
         AppDbContext context,
-        QuameniaInstanceManager instances,
+        AtherInstanceManager instances,
         CoreCapabilityRegistry capabilities,
         ILogger<MeshController> logger)
     {

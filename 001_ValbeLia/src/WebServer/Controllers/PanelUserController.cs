@@ -56,7 +56,7 @@ namespace ValbeLia.WebServer.Controllers
 
             // Only Password users start in setup with a reset code. Directory and Entra users sign
             // in elsewhere, so they get neither.
-            var local = dto.AuthSource == WebPanelUserAuthSource.Password;
+            var local = dto.AuthSource == WebPanelUserAuthSource.Local;
             var user = new PanelUserModel
             {
                 Id = Guid.NewGuid(),
@@ -127,7 +127,7 @@ namespace ValbeLia.WebServer.Controllers
             {
                 user.AuthSource = dto.AuthSource;
 
-                if (dto.AuthSource == WebPanelUserAuthSource.Password)
+                if (dto.AuthSource == WebPanelUserAuthSource.Local)
                 {
                     // Move to Password and the user sets a password themselves on next sign-in.
                     user.PasswordHash = null;
@@ -145,7 +145,7 @@ namespace ValbeLia.WebServer.Controllers
 
             // Only Password users can allow an empty password. For Directory and Entra the flag is
             // always forced to false, whatever the request sends.
-            user.AllowEmptyPassword = user.AuthSource == WebPanelUserAuthSource.Password &&
+            user.AllowEmptyPassword = user.AuthSource == WebPanelUserAuthSource.Local &&
                                       dto.AllowEmptyPassword;
 
             // A local user who must have a password needs one before they can sign in, so
@@ -191,7 +191,7 @@ namespace ValbeLia.WebServer.Controllers
             if (user is null)
                 return NotFound("Panel user not found");
 
-            if (user.AuthSource != WebPanelUserAuthSource.Password)
+            if (user.AuthSource != WebPanelUserAuthSource.Local)
                 return BadRequest("This user signs in with their directory or Microsoft account. " +
                                   "Set the password there.");
 
@@ -214,7 +214,7 @@ namespace ValbeLia.WebServer.Controllers
             if (user is null)
                 return NotFound("Panel user not found");
 
-            if (user.AuthSource != WebPanelUserAuthSource.Password)
+            if (user.AuthSource != WebPanelUserAuthSource.Local)
                 return BadRequest("This user signs in with their directory or Microsoft account. " +
                                   "Reset the password there.");
 
@@ -355,11 +355,11 @@ namespace ValbeLia.WebServer.Controllers
                 Tags = WebPanelKeyTags.Parse(u.Tags),
                 AuthSource = u.AuthSource,
                 AllowEmptyPassword = u.AllowEmptyPassword,
-                NeedsSetup = u.AuthSource == WebPanelUserAuthSource.Password && u.NeedsSetup,
-                ResetCode = u.AuthSource == WebPanelUserAuthSource.Password && u.NeedsSetup
+                NeedsSetup = u.AuthSource == WebPanelUserAuthSource.Local && u.NeedsSetup,
+                ResetCode = u.AuthSource == WebPanelUserAuthSource.Local && u.NeedsSetup
                     ? u.ResetCode
                     : null,
-                HasPassword = u.AuthSource == WebPanelUserAuthSource.Password &&
+                HasPassword = u.AuthSource == WebPanelUserAuthSource.Local &&
                               PanelPasswordHasher.HasPassword(u),
                 CreatedAt = u.CreatedAt,
                 LastLoginAt = u.LastLoginAt,

@@ -101,3 +101,17 @@ namespace ValbeLia.WebServer.DataTransferObjects
         public long InstanceId { get; set; }
     }
 }
+
+namespace ValbeLia.WebServer.DataTransferObjects
+{
+    /// <summary>
+    /// What a failover action (set/remove a group, switch the active core) came to: the core's status,
+    /// its error (null when blank) and any warnings.
+    /// </summary>
+    public class MeshActionResultDto
+    {
+        public AudioActionStatus Status { get; set; }
+        public string? Error { get; set; }
+        public List<string> Warnings { get; set; } = new();
+    }
+}
