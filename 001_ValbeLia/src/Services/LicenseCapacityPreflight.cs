@@ -3,6 +3,8 @@ using ValbeLia.Models;
 using ValbeLia.Models.Enums;
 using ValbeLia.Protos;
 using ValbeLia.Services.Licensing;
+using AudioDirection = ValbeLia.Models.Enums.AudioDirection;
+using PacketForwardingKind = ValbeLia.Models.Enums.PacketForwardingKind;
 
 namespace ValbeLia.Services;
 
@@ -108,19 +110,19 @@ public static class LicenseCapacityPreflight
             .Select(p => new { p.Kind, p.NumberOfChannels })
             .ToListAsync(cancellationToken);
 
-        // Channel counts below 1 count as 1 for duplex, recording and audio or PLC forwarding.
+        // Channel counts below 1 count as 1 for duplex, recording and audio forwarding.
         // Video-over-IP and data forwarding count streams, not channels: two enabled video streams
         // add 2 whatever their channel numbers.
         return LicenseItems.Clean(new Dictionary<string, int>
         {
-            ["interface_channels"] = inboundSessions.Sum(id => ChannelsOf(id, AudioDirection.Input)) +
-                                     outboundSessions.Sum(id => ChannelsOf(id, AudioDirection.Output)) +
+            ["interface_channels"] = inboundSessions.Sum(id => ChannelsOf(id, AudioDirection.Inbound)) +
+                                     outboundSessions.Sum(id => ChannelsOf(id, AudioDirection.Outbound)) +
                                      duplexChannels.Sum(c => Math.Max(1, c)),
             ["recording_channels"] = recordingChannels.Sum(c => Math.Max(1, c)),
             ["audio_pf_channels"] = pfStreams
-                .Where(p => p.Kind is PacketForwardingKind.Audio or PacketForwardingKind.Plc)
+                .Where(p => p.Kind == PacketForwardingKind.Audio)
                 .Sum(p => Math.Max(1, p.NumberOfChannels)),
-            ["video_pf_streams"] = pfStreams.Count(p => p.Kind == PacketForwardingKind.VideoOverIp),
+            ["video_pf_streams"] = pfStreams.Count(p => p.Kind == PacketForwardingKind.Video),
             ["data_pf_streams"] = pfStreams.Count(p => p.Kind == PacketForwardingKind.Data)
         });
     }

@@ -27,7 +27,11 @@ public enum LicensingStatus
 
     Error,
 
-    Lost
+    Lost,
+
+    Suspended,
+
+    RevokedNonRenewable
 }
 
 public enum LicenseFeatureType

@@ -106,7 +106,7 @@ public sealed partial class LicenseAllocationService
     /// after each batch; the result counts attempted, delivered, failed and skipped pushes.
     /// </summary>
     public async Task<LicensePushOutcome> PushAssignmentsAsync(MasterLicenseModel master, List<AssignedLicenseModel> assigned,
-        DateTimeOffset? expiryOverride, CancellationToken ct, IProgress<LicensePushProgress>? progress = null)
+        DateTimeOffset? expiryOverride = null, CancellationToken ct = default, IProgress<LicensePushProgress>? progress = null)
     {
         // Computed once so every instance in the run is stamped with the same expiry text.
         string timestamp = ExpiryText(master, expiryOverride);

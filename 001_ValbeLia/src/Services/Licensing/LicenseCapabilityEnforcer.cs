@@ -146,7 +146,7 @@ public sealed class LicenseCapabilityEnforcer
                 var outcome = await AudioEngineGrpcClient.LoadConfiguration(this._context, junction, this._websockets);
                 // A rejected load is only logged: the database change is already saved and the
                 // count is still returned.
-                if (outcome is not LoadConfigurationOutcome.Applied)
+                if (outcome is not LoadConfigurationOutcome.Success)
                 {
                     this._logger.LogWarning(
                         "Pushed the re-enabled configuration {Junction} to AtherInstance {Id}, but the core answered {Outcome}.",

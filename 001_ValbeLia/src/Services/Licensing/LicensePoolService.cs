@@ -5,6 +5,8 @@ using Microsoft.Extensions.Logging;
 using ValbeLia.Models;
 using ValbeLia.Models.Enums;
 using ValbeLia.Protos;
+using SystemEventCategory = ValbeLia.Models.Enums.SystemEventCategory;
+using SystemEventSeverity = ValbeLia.Models.Enums.SystemEventSeverity;
 
 namespace ValbeLia.Services.Licensing
 {
@@ -48,7 +50,7 @@ namespace ValbeLia.Services.Licensing
                 .ToListAsync(ct);
             // A cluster whose Members collection is null is treated as having no members.
             return found.Select(p => new PoolRow(p, p.Cluster,
-                    (p.Cluster.Members ?? new List<IntrameshClusterMemberModel>()).Select(m => m.QuameniaInstanceModelId).ToList()))
+                    (p.Cluster.Members ?? new List<IntrameshClusterMemberModel>()).Select(m => m.AtherInstanceModelId).ToList()))
                 .ToList();
         }
 
@@ -141,7 +143,7 @@ namespace ValbeLia.Services.Licensing
                 .Where(a => a.LicenseProfileModelId == profileId).ToListAsync(ct);
             // Each core has at most one allocation row per profile. A duplicate would make
             // ToDictionary throw.
-            return rows.ToDictionary(a => a.QuameniaInstanceModelId,
+            return rows.ToDictionary(a => a.AtherInstanceModelId,
                 a => LicenseItems.Parse(a.QUANTITIES) ?? new Dictionary<string, int>());
         }
 
@@ -176,7 +178,7 @@ namespace ValbeLia.Services.Licensing
                     .Select(p => ((IReadOnlyDictionary<string, int>)(LicenseItems.Parse(p.Pool.QUANTITIES)
                         ?? new Dictionary<string, int>()), p.Members))
                     .Append(((IReadOnlyDictionary<string, int>)clean,
-                        (IReadOnlyList<long>)(cluster.Members?.Select(m => m.QuameniaInstanceModelId).ToList() ?? new List<long>())));
+                        (IReadOnlyList<long>)(cluster.Members?.Select(m => m.AtherInstanceModelId).ToList() ?? new List<long>())));
             // A core's allocation counts only for the items its pools do not cover. So a saved
             // pool can free room that the core's earlier allocation used.
             IReadOnlyDictionary<string, int> committed = Committed(
@@ -215,7 +217,7 @@ namespace ValbeLia.Services.Licensing
             if (_monitor != null) await _monitor.ClearAdminConditionsExcept($"{ConditionPrefix}{clusterId}/", new HashSet<string>(), ct);
         }
 
-        async Task<IReadOnlyDictionary<string, PoolItemUse>?> UsageAsync(QuameniaInstanceModel instance, CancellationToken ct)
+        async Task<IReadOnlyDictionary<string, PoolItemUse>?> UsageAsync(AtherInstanceModel instance, CancellationToken ct)
         {
             GetLicenseUsageResponse? read = await _probe.GetUsageAsync(instance, ct);
             // Items the service does not know are dropped. The refused count becomes the number
@@ -228,13 +230,13 @@ namespace ValbeLia.Services.Licensing
         async Task<(PoolPlan plan, List<PoolMember> members)> PlanAsync(PoolRow row,
             IReadOnlyDictionary<long, IReadOnlyDictionary<string, int>> allocations, bool probeCores, CancellationToken ct)
         {
-            List<QuameniaInstanceModel> fetched = await _context.QuameniaInstance.AsNoTracking()
+            List<AtherInstanceModel> fetched = await _context.AtherInstance.AsNoTracking()
                 .Where(i => i.Id != null && row.Members.Contains(i.Id.Value))
                 .ToListAsync(ct);
             List<PoolMember> members = new();
             // Cores are planned in id order, so the plan does not depend on database row order.
             // Member ids with no instance row are silently missing from the plan.
-            foreach (QuameniaInstanceModel instance in fetched.OrderBy(i => i.Id))
+            foreach (AtherInstanceModel instance in fetched.OrderBy(i => i.Id))
             {
                 // With probing off, or when a probe returns nothing, a member's usage is null. The
                 // status then reports that core as unprobed.
@@ -297,7 +299,7 @@ namespace ValbeLia.Services.Licensing
                 return new ReserveOutcome(false, "intramesh_cores", (cluster.Members?.Count ?? 0) + 1, 0);
             long configurationId = cluster.AudioNetworkConfigurationModelId;
             long profileId = await ProfileOfConfigurationAsync(_context, configurationId, ct);
-            PoolRow row = new(pool, cluster, cluster.Members?.Select(m => m.QuameniaInstanceModelId).ToList() ?? new List<long>());
+            PoolRow row = new(pool, cluster, cluster.Members?.Select(m => m.AtherInstanceModelId).ToList() ?? new List<long>());
             (PoolPlan plan, var members) = await PlanAsync(row, await AllocationsAsync(_context, profileId, ct), true, ct);
             return LicensePoolPlanner.TryReserve(LicenseItems.Parse(pool.QUANTITIES)
                     ?? new Dictionary<string, int>(), plan, members.Count, template);
@@ -339,14 +341,14 @@ namespace ValbeLia.Services.Licensing
                     IReadOnlyDictionary<string, int> targets = plan.Targets[instanceId];
                     // The tracked allocation rows are edited in place, so the one SaveChangesAsync
                     // below stores every change. Cores with no row yet get a new one.
-                    LicenseProfileAllocationModel? allocationRow = allocationRows.FirstOrDefault(a => a.QuameniaInstanceModelId == instanceId);
+                    LicenseProfileAllocationModel? allocationRow = allocationRows.FirstOrDefault(a => a.AtherInstanceModelId == instanceId);
                     string stored = LicenseItems.Serialize(LicenseItems.CleanAllocation(targets));
                     if (allocationRow == null)
                         _context.LicenseProfileAllocation.Add(new LicenseProfileAllocationModel
                         {
                             Id = null,
                             LicenseProfileModelId = profile.Id.Value,
-                            QuameniaInstanceModelId = instanceId,
+                            AtherInstanceModelId = instanceId,
                             QUANTITIES = stored
                         });
                     else
@@ -385,8 +387,8 @@ namespace ValbeLia.Services.Licensing
             // An empty set skips the query and the push entirely.
             if (instances.Count == 0) return LicensePushOutcome.Empty;
             List<AssignedLicenseModel> scoped = await _context.AssignedLicense
-                .Where(a => a.MasterLicenseModelId == master.Id && a.QuameniaInstanceModelId != null
-                    && instances.Contains(a.QuameniaInstanceModelId.Value)).ToListAsync(ct);
+                .Where(a => a.MasterLicenseModelId == master.Id && a.AtherInstanceModelId != null
+                    && instances.Contains(a.AtherInstanceModelId.Value)).ToListAsync(ct);
             return await _allocation.PushAssignmentsAsync(master, scoped, ct: ct);
         }
 
@@ -395,13 +397,13 @@ namespace ValbeLia.Services.Licensing
             if (_monitor == null) return;
             // Only items under pressure get a condition. Each id is recorded in raised so the
             // clearing step after the loop keeps it.
-            foreach (PoolItemStatus status in plan.Items.Where(s => s.Pressure != PoolPressure.None))
+            foreach (PoolItemStatus status in plan.Items.Where(s => s.Pressure != PoolPressure.Ok))
             {
                 string id = ConditionId(cluster.Id!.Value, status.Item);
                 raised.Add(id);
                 string label = LicenseItems.Label(status.Item);
                 (string detail, SystemEventSeverity severity) = status.Pressure == PoolPressure.Exhausted
-                    ? ($"Licence pool \"{cluster.Name}\" has run out of " + label, SystemEventSeverity.Error)
+                    ? ($"Licence pool \"{cluster.Name}\" has run out of " + label, SystemEventSeverity.Alarm)
                     : ($"Licence pool \"{cluster.Name}\" is running low on " + label, SystemEventSeverity.Warning);
                 // For intramesh cores, the core count shown is allocated plus shortfall. Example:
                 // 3 allocated with a shortfall of 1 reads "for 4 core(s)".

@@ -44,7 +44,7 @@ public sealed class LicenseProfileService(
 
             if (profile is null)
             {
-                profile = new LicenseProfileModel { Name = DefaultProfileName, IsActive = true, ActivatedAt = DateTimeOffset.UtcNow };
+                profile = new LicenseProfileModel { Id = null, Name = DefaultProfileName, IsActive = true, ActivatedAt = DateTimeOffset.UtcNow };
                 context.LicenseProfile.Add(profile);
                 // The profile is saved first so that profile.Id is set before the allocations
                 // below reference it.
@@ -66,6 +66,7 @@ public sealed class LicenseProfileService(
                         var assignment = group.OrderByDescending(x => x.CreatedAt).First();
                         context.LicenseProfileAllocation.Add(new LicenseProfileAllocationModel
                         {
+                            Id = null,
                             LicenseProfileModelId = profile.Id!.Value,
                             AtherInstanceModelId = group.Key,
                             QUANTITIES = LicenseItems.Serialize(LicenseItems.Of(master, assignment)),
@@ -163,6 +164,7 @@ public sealed class LicenseProfileService(
             if (assignment is null)
                 context.AssignedLicense.Add(new AssignedLicenseModel
                 {
+                    Id = null,
                     LICENSE_ID = master.LICENSE_ID ?? string.Empty,
                     NUMBER_OF_CONNECTIONS = 0,
                     ALLOWED_BROWSER_CONNECTIONS = 0,
@@ -258,6 +260,7 @@ public sealed class LicenseProfileService(
             if (row is null)
                 context.LicenseProfileAllocation.Add(new LicenseProfileAllocationModel
                 {
+                    Id = null,
                     LicenseProfileModelId = profileId, AtherInstanceModelId = instanceId, QUANTITIES = serialized,
                 });
             else
@@ -298,7 +301,7 @@ public sealed class LicenseProfileService(
         // a missing source profile or a failed copy, disposal without a commit rolls the new
         // profile back too.
         await using var transaction = await context.Database.BeginTransactionAsync(ct);
-        var profile = new LicenseProfileModel { Name = name };
+        var profile = new LicenseProfileModel { Id = null, Name = name };
         context.LicenseProfile.Add(profile);
         // Saving here assigns profile.Id, which the copied allocations and configurations need.
         await context.SaveChangesAsync(ct);
@@ -314,6 +317,7 @@ public sealed class LicenseProfileService(
             foreach (var allocation in allocations)
                 context.LicenseProfileAllocation.Add(new LicenseProfileAllocationModel
                 {
+                    Id = null,
                     LicenseProfileModelId = profile.Id!.Value,
                     AtherInstanceModelId = allocation.AtherInstanceModelId,
                     QUANTITIES = allocation.QUANTITIES,

@@ -133,7 +133,7 @@ public sealed class LicensePropagationService
             // Only assignments tied to an instance are pushed; those with no instance are left out
             // of the count.
             var assigned = await context.AssignedLicense
-                .Where(a => a.MasterLicenseModelId == master.Id && a.QuameniaInstanceModelId != null)
+                .Where(a => a.MasterLicenseModelId == master.Id && a.AtherInstanceModelId != null)
                 .ToListAsync(ct);
 
             _store.Begin(reason, assigned.Count, DateTimeOffset.UtcNow);
@@ -186,7 +186,7 @@ public sealed class LicensePropagationService
     /// </summary>
     private static Task<MasterLicenseModel?> LoadMasterAsync(AppDbContext context, CancellationToken ct) =>
         context.MasterLicense
-            .Where(m => m.QuameniaInstanceModelId == null)
+            .Where(m => m.AtherInstanceModelId == null)
             .OrderByDescending(m => m.UpdatedAt)
             .FirstOrDefaultAsync(ct);
 }

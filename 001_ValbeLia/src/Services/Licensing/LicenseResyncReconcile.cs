@@ -28,7 +28,7 @@ public sealed partial class LicenseResyncService
         if (core is null)
             return new LicenseResyncOutcome(LicenseResyncStatus.Failed, "the instance is not connected");
 
-        var decision = LicenseResyncDecision.Decide(core.LICENSE_MODE, LicenseItems.FromProto(core), LicenseItems.Of(master, assignment), expectExpired);
+        var decision = LicenseResyncDecision.Decide(core.LICENSEMODE, LicenseItems.FromProto(core), LicenseItems.Of(master, assignment), expectExpired);
         if (!decision.Push)
         {
             await ClearConditionAsync(instanceId, ct);

@@ -22,7 +22,7 @@ public sealed class LicenseSigningKey : IDisposable
     /// Takes ownership of the key, which Dispose releases. It also takes ownership of previous,
     /// which is disposed before the constructor returns.
     /// </summary>
-    public LicenseSigningKey(ECDsa key, LicenseSigningKeySource source, long createdUnixMs, ECDsa? previous)
+    public LicenseSigningKey(ECDsa key, LicenseSigningKeySource source, long createdUnixMs, ECDsa? previous = null)
     {
         Key = key;
         Source = source;

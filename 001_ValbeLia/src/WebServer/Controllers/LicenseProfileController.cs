@@ -190,7 +190,7 @@ namespace ValbeLia.WebServer.Controllers
             {
                 ProfileId = id,
                 ProfileName = profile.Name,
-                Stopping = states.Where(s => LicenseProfileService.ShouldClear(s)).Select(s => new LicenseProfileCoreStateDto { InstanceId = s.InstanceId, Name = s.Name, RunningConfigurationName = s.RunningConfigurationName }).ToList(),
+                Stopping = states.Where(s => LicenseProfileService.ShouldClear(s, null)).Select(s => new LicenseProfileCoreStateDto { InstanceId = s.InstanceId, Name = s.Name, RunningConfigurationName = s.RunningConfigurationName }).ToList(),
                 Offline = states.Where(s => !s.Online).Select(s => s.Name).ToList(),
                 InFailover = states.Where(s => s.Online && s.InFailoverGroup).Select(s => s.Name).ToList()
             });

@@ -31,7 +31,7 @@ namespace ValbeLia.WebServer.Controllers
         private readonly IOptions<LicensingOptions> _licensingOptions;
         private readonly LicenseKeyStore _licenseKeyStore;
         private readonly LastGoodLicenseStore _lastGoodLicense;
-        private readonly QuameniaInstanceManager _quameniaInstanceManager;
+        private readonly AtherInstanceManager _quameniaInstanceManager;
         private readonly LicenseAllocationService _licenseAllocation;
         private readonly AirGapSelectionStore _airGapSelection;
         private readonly MasterLicenseSyncService _masterSync;
@@ -47,7 +47,7 @@ namespace ValbeLia.WebServer.Controllers
         /// </summary>
         private const long MaxPolicyFileBytes = 256 * 1024;
 
-        public LicensingController(AppDbContext context, ILogger<LicensingController> logger, ILicensingProvider licensing, LicensingRuntimeStateStore licensingStateStore, IOptions<LicenseSpringOptions> licenseSpringOptions, IOptions<LicensingOptions> licensingOptions, LicenseKeyStore licenseKeyStore, LastGoodLicenseStore lastGoodLicense, QuameniaInstanceManager quameniaInstanceManager, LicenseAllocationService licenseAllocation, AirGapSelectionStore airGapSelection, MasterLicenseSyncService masterSync, LicensePropagationService propagation, BuiltInLicenseService builtInLicense)
+        public LicensingController(AppDbContext context, ILogger<LicensingController> logger, ILicensingProvider licensing, LicensingRuntimeStateStore licensingStateStore, IOptions<LicenseSpringOptions> licenseSpringOptions, IOptions<LicensingOptions> licensingOptions, LicenseKeyStore licenseKeyStore, LastGoodLicenseStore lastGoodLicense, AtherInstanceManager quameniaInstanceManager, LicenseAllocationService licenseAllocation, AirGapSelectionStore airGapSelection, MasterLicenseSyncService masterSync, LicensePropagationService propagation, BuiltInLicenseService builtInLicense)
         {
             _db = context;
             _logger = logger;
@@ -82,7 +82,7 @@ namespace ValbeLia.WebServer.Controllers
 
             try
             {
-                var master = await _builtInLicense.ApplyAsync(_db, forRemoval: true, cancellationToken);
+                var master = await _builtInLicense.ApplyAsync(_db, force: true, cancellationToken);
                 if (master != null)
                 {
                     _logger.LogInformation(
@@ -128,7 +128,7 @@ namespace ValbeLia.WebServer.Controllers
         public async Task<ActionResult<MasterLicenseModel>> GetMaster([FromQuery] long? quameniaInstanceId = null)
         {
             var master = await _db.MasterLicense
-                .Where(m => m.QuameniaInstanceModelId == quameniaInstanceId)
+                .Where(m => m.AtherInstanceModelId == quameniaInstanceId)
                 .OrderByDescending(m => m.UpdatedAt)
                 .FirstOrDefaultAsync();
 
@@ -258,7 +258,7 @@ namespace ValbeLia.WebServer.Controllers
                 parsed.UpdatedAt = DateTimeOffset.UtcNow;
                 _db.MasterLicense.Add(parsed);
                 await _db.SaveChangesAsync();
-                return CreatedAtAction(nameof(GetMaster), new { quameniaInstanceId = parsed.QuameniaInstanceModelId }, parsed);
+                return CreatedAtAction(nameof(GetMaster), new { quameniaInstanceId = parsed.AtherInstanceModelId }, parsed);
             }
             else
             {
@@ -325,7 +325,7 @@ namespace ValbeLia.WebServer.Controllers
             // net out to zero rather than count twice.
             var otherAssignments = await _db.AssignedLicense
                 .Where(a => a.MasterLicenseModelId == dto.MasterLicenseId &&
-                            (!dto.QuameniaInstanceModelId.HasValue || a.QuameniaInstanceModelId != dto.QuameniaInstanceModelId))
+                            (!dto.AtherInstanceModelId.HasValue || a.AtherInstanceModelId != dto.AtherInstanceModelId))
                 .ToListAsync();
 
             var overage = LicenseItems.Over(
@@ -340,10 +340,10 @@ namespace ValbeLia.WebServer.Controllers
 
             // Find existing assign by InstanceId
             AssignedLicenseModel? existing = null;
-            if (dto.QuameniaInstanceModelId.HasValue)
+            if (dto.AtherInstanceModelId.HasValue)
             {
                 existing = await _db.AssignedLicense
-                    .FirstOrDefaultAsync(a => a.QuameniaInstanceModelId == dto.QuameniaInstanceModelId && a.MasterLicenseModelId == dto.MasterLicenseId);
+                    .FirstOrDefaultAsync(a => a.AtherInstanceModelId == dto.AtherInstanceModelId && a.MasterLicenseModelId == dto.MasterLicenseId);
             }
 
             var quantities = LicenseItems.Serialize(requested);
@@ -368,7 +368,7 @@ namespace ValbeLia.WebServer.Controllers
                     QUANTITIES = quantities,
                     LICENSE_BLOB = dto.LICENSE_BLOB,
                     MasterLicenseModelId = dto.MasterLicenseId,
-                    QuameniaInstanceModelId = dto.QuameniaInstanceModelId
+                    AtherInstanceModelId = dto.AtherInstanceModelId
                 };
                 _db.AssignedLicense.Add(assigned);
             }
@@ -377,19 +377,19 @@ namespace ValbeLia.WebServer.Controllers
 
             // Pin the freshly saved allocation into the device's active profile, so the per-device
             // view reads back the same numbers that were assigned.
-            if (dto.QuameniaInstanceModelId.HasValue)
+            if (dto.AtherInstanceModelId.HasValue)
             {
-                var targetInstance = dto.QuameniaInstanceModelId.Value;
+                var targetInstance = dto.AtherInstanceModelId.Value;
                 var activeProfile = await LicenseProfileService.EnsureDefaultAsync(_db);
                 var profileRow = await _db.LicenseProfileAllocation.FirstOrDefaultAsync(a =>
-                    a.LicenseProfileModelId == activeProfile.Id && a.QuameniaInstanceModelId == targetInstance);
+                    a.LicenseProfileModelId == activeProfile.Id && a.AtherInstanceModelId == targetInstance);
                 if (profileRow == null)
                 {
                     _db.LicenseProfileAllocation.Add(new LicenseProfileAllocationModel
                     {
                         Id = null,
                         LicenseProfileModelId = activeProfile.Id!.Value,
-                        QuameniaInstanceModelId = targetInstance,
+                        AtherInstanceModelId = targetInstance,
                         QUANTITIES = quantities
                     });
                 }
@@ -404,17 +404,17 @@ namespace ValbeLia.WebServer.Controllers
 
             // Push the capacity to the instance over gRPC when it is reachable. The row is saved
             // above whatever the push does.
-            if (dto.QuameniaInstanceModelId.HasValue)
+            if (dto.AtherInstanceModelId.HasValue)
             {
-                var instance = await _db.QuameniaInstance.FindAsync(dto.QuameniaInstanceModelId.Value);
+                var instance = await _db.AtherInstance.FindAsync(dto.AtherInstanceModelId.Value);
                 if (instance != null)
                 {
                     result.PushAttempted = true;
-                    if (!_quameniaInstanceManager.IsOperable(dto.QuameniaInstanceModelId.Value))
+                    if (!_quameniaInstanceManager.IsOperable(dto.AtherInstanceModelId.Value))
                     {
-                        var block = _quameniaInstanceManager.GetAssessment(dto.QuameniaInstanceModelId.Value)?.Reason
+                        var block = _quameniaInstanceManager.GetAssessment(dto.AtherInstanceModelId.Value)?.Reason
                                     ?? "core is disabled due to a version mismatch with Admin";
-                        _logger.LogWarning("Skipped license push to QuameniaInstance {Id}: core disabled (version mismatch)", dto.QuameniaInstanceModelId.Value);
+                        _logger.LogWarning("Skipped license push to QuameniaInstance {Id}: core disabled (version mismatch)", dto.AtherInstanceModelId.Value);
                         result.PushAttempted = false;
                         result.Warning = "License assigned but not pushed — " + block;
                         return Ok(result);
@@ -424,7 +424,7 @@ namespace ValbeLia.WebServer.Controllers
                         var address = instance.GrpcUri;
                         if (string.IsNullOrWhiteSpace(address))
                         {
-                            _logger.LogError("QuameniaInstance {Id} has no gRPC URI configured so cannot push license", dto.QuameniaInstanceModelId.Value);
+                            _logger.LogError("QuameniaInstance {Id} has no gRPC URI configured so cannot push license", dto.AtherInstanceModelId.Value);
                             result.PushSucceeded = false;
                             result.PushError = "This instance has no gRPC URI configured, so the license could not be pushed. Set the instance's gRPC address, then push again.";
                             return StatusCode(502, result);
@@ -467,7 +467,7 @@ namespace ValbeLia.WebServer.Controllers
                                 var detail = string.Join(", ", mismatch.Select(k =>
                                     $"{LicenseItems.Label(k)} {LicenseItems.Get(reported, k)} (expected {LicenseItems.Get(requested, k)})"));
                                 _logger.LogError("License read-back mismatch for QuameniaInstance {Id}: {Detail}",
-                                    dto.QuameniaInstanceModelId.Value, detail);
+                                    dto.AtherInstanceModelId.Value, detail);
                                 result.PushSucceeded = false;
                                 result.PushError = "The license was sent but the core did not apply it. It reports "
                                     + detail + ". The assignment is saved in Admin but the core is out of sync "
@@ -478,18 +478,18 @@ namespace ValbeLia.WebServer.Controllers
                         catch (Exception ex)
                         {
                             _logger.LogWarning(ex, "License pushed to QuameniaInstance {Id} but Admin could not read it back to confirm",
-                                dto.QuameniaInstanceModelId.Value);
+                                dto.AtherInstanceModelId.Value);
                             result.Warning = "License pushed, but Admin could not read it back to confirm the instance applied it.";
                         }
 
                         // The push succeeded, so the instance now holds this capacity itself; release
                         // Admin's own hold on it.
                         var enforcer = HttpContext.RequestServices.GetRequiredService<LicenseCapabilityEnforcer>();
-                        await enforcer.ReleaseAsync(dto.QuameniaInstanceModelId.Value, HttpContext.RequestAborted);
+                        await enforcer.ReleaseAsync(dto.AtherInstanceModelId.Value, HttpContext.RequestAborted);
                     }
                     catch (Exception ex)
                     {
-                        _logger.LogError(ex, "Failed to push license to QuameniaInstance {Id}", dto.QuameniaInstanceModelId.Value);
+                        _logger.LogError(ex, "Failed to push license to QuameniaInstance {Id}", dto.AtherInstanceModelId.Value);
                         result.PushSucceeded = false;
                         result.PushError = "Failed to push the license to the target instance. " +
                             "The assignment is saved in Admin but the core has not received it so push again once the instance is reachable.";
@@ -508,12 +508,12 @@ namespace ValbeLia.WebServer.Controllers
         [HttpGet]
         public async Task<ActionResult<List<InstanceLicenseDto>>> GetInstancesForLicensing()
         {
-            var instances = await _db.QuameniaInstance
+            var instances = await _db.AtherInstance
                 .Select(a => new { a.Id, a.Name, a.GrpcUri })
                 .ToListAsync();
 
             var assigned = (await _db.AssignedLicense
-                    .Where(al => al.QuameniaInstanceModelId != null)
+                    .Where(al => al.AtherInstanceModelId != null)
                     .ToListAsync())
                 .OrderByDescending(al => al.CreatedAt)
                 .ToList();
@@ -524,7 +524,7 @@ namespace ValbeLia.WebServer.Controllers
                 Name = a.Name,
                 GrpcUri = a.GrpcUri,
                 AssignedLicenses = assigned
-                    .Where(al => al.QuameniaInstanceModelId == a.Id)
+                    .Where(al => al.AtherInstanceModelId == a.Id)
                     .Select(al => new AssignedLicenseDto
                     {
                         Id = al.Id,
@@ -548,7 +548,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpGet]
         public async Task<ActionResult<List<InstanceLicenseModeDto>>> GetInstanceLicenseModes(CancellationToken cancellationToken = default)
         {
-            var instances = await _db.QuameniaInstance
+            var instances = await _db.AtherInstance
                 .Select(a => new { a.Id, a.Name })
                 .ToListAsync();
 
@@ -556,7 +556,7 @@ namespace ValbeLia.WebServer.Controllers
 
             var tasks = instances.Select(async instance =>
             {
-                var assignment = assigned.FirstOrDefault(al => al.QuameniaInstanceModelId == instance.Id);
+                var assignment = assigned.FirstOrDefault(al => al.AtherInstanceModelId == instance.Id);
                 var dto = new InstanceLicenseModeDto
                 {
                     InstanceId = instance.Id,
@@ -573,8 +573,8 @@ namespace ValbeLia.WebServer.Controllers
                     dto.Reachable = true;
                     dto.Mode = info.LICENSEMODE switch
                     {
-                        LicenseModel.Licensed => "licensed",
-                        LicenseModel.Expired => "expired",
+                        LicenseMode.Licensed => "licensed",
+                        LicenseMode.Expired => "expired",
                         _ => "demo"   // DEMO and any unrecognised value
                     };
                     dto.Quantities = LicenseItems.FromProto(info);
@@ -625,7 +625,7 @@ namespace ValbeLia.WebServer.Controllers
             }
 
             var master = await _db.MasterLicense
-                .Where(m => m.QuameniaInstanceModelId == null)
+                .Where(m => m.AtherInstanceModelId == null)
                 .OrderByDescending(m => m.UpdatedAt)
                 .FirstOrDefaultAsync(ct);
 
@@ -659,7 +659,7 @@ namespace ValbeLia.WebServer.Controllers
             }
 
             return await _db.AssignedLicense
-                .Where(a => a.MasterLicenseModelId == masterId && a.QuameniaInstanceModelId != null)
+                .Where(a => a.MasterLicenseModelId == masterId && a.AtherInstanceModelId != null)
                 .ToListAsync(ct);
         }
 
