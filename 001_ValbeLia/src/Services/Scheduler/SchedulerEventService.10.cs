@@ -126,7 +126,7 @@ public class SchedulerEventService
             Description = dto.Description,
             OwnerName = dto.OwnerName,
             Tags = JoinTags(dto.Tags),
-            Status = SchedulerEventStatus.Scheduled,
+            Status = SchedulerEventStatus.Planned,
             StartUtcMs = startUtcMs,
             EndUtcMs = endUtcMs,
             IsOngoing = dto.IsOngoing,
@@ -343,7 +343,7 @@ public class SchedulerEventService
             eventParticipant.RespondedAtUtcMs = Now();
             eventParticipant.RejectReason = null;
             eventParticipant.LastError = null;
-            AddChange(schedulerEvent, SchedulerEventChangeType.ParticipantAccepted,
+            AddChange(schedulerEvent, SchedulerEventChangeType.ParticipantJoined,
                 note: $"accepted with {siteIds.Count} site(s) and {feeds.Count} feed(s)");
             await _context.SaveChangesAsync(cancellationToken);
             if (transaction != null)
@@ -371,7 +371,7 @@ public class SchedulerEventService
         {
             return SchedulerEventResult.Fail("this participant was not invited to that event");
         }
-        if (eventParticipant.InviteStatus != SchedulerParticipantInviteStatus.Pending)
+        if (eventParticipant.InviteStatus != SchedulerParticipantInviteStatus.Invited)
         {
             return SchedulerEventResult.Fail("this invitation has already been answered");
         }
@@ -498,13 +498,13 @@ public class SchedulerEventService
         {
             return SchedulerEventResult.Fail("that participant was not invited to this event");
         }
-        if (eventParticipant.InviteStatus is not (SchedulerParticipantInviteStatus.Pending or SchedulerParticipantInviteStatus.OnHold))
+        if (eventParticipant.InviteStatus is not (SchedulerParticipantInviteStatus.Invited or SchedulerParticipantInviteStatus.AwaitingApproval))
         {
             return SchedulerEventResult.Fail("that participant has already answered");
         }
-        // An OnHold invitation is put back to Pending; a Pending one is left Pending but its error
+        // An AwaitingApproval invitation is put back to Invited; an Invited one is left Invited but its error
         // is cleared so the worker tries it again.
-        eventParticipant.InviteStatus = SchedulerParticipantInviteStatus.Pending;
+        eventParticipant.InviteStatus = SchedulerParticipantInviteStatus.Invited;
         eventParticipant.LastError = null;
         await _context.SaveChangesAsync(cancellationToken);
         _signal?.Nudge();
@@ -534,9 +534,9 @@ public class SchedulerEventService
             eventParticipant.CanInviteOthers = invite.CanInviteOthers;
             // Only a participant the host had taken out is invited again; one that rejected keeps
             // its answer, though its permissions still change.
-            if (eventParticipant.InviteStatus == SchedulerParticipantInviteStatus.Cancelled)
+            if (eventParticipant.InviteStatus == SchedulerParticipantInviteStatus.Removed)
             {
-                eventParticipant.InviteStatus = SchedulerParticipantInviteStatus.Pending;
+                eventParticipant.InviteStatus = SchedulerParticipantInviteStatus.Invited;
                 eventParticipant.CancelDeliveredAtUtcMs = null;
                 eventParticipant.RejectReason = null;
                 eventParticipant.LastError = null;
@@ -548,7 +548,7 @@ public class SchedulerEventService
         {
             SchedulerEventModelId = schedulerEvent.Id!.Value,
             SchedulerParticipantModelId = peer.Id!.Value,
-            InviteStatus = SchedulerParticipantInviteStatus.Pending,
+            InviteStatus = SchedulerParticipantInviteStatus.Invited,
             CanPublishNonPartyLineAudio = invite.CanPublishNonPartyLineAudio,
             CanInviteOthers = invite.CanInviteOthers
         });
@@ -676,7 +676,7 @@ public class SchedulerEventService
         {
             return SchedulerEventResult.Fail("the host cannot remove itself; cancel the event instead");
         }
-        if (eventParticipant.InviteStatus is SchedulerParticipantInviteStatus.Rejected or SchedulerParticipantInviteStatus.Cancelled)
+        if (eventParticipant.InviteStatus is SchedulerParticipantInviteStatus.Rejected or SchedulerParticipantInviteStatus.Removed)
         {
             // A participant that already rejected or was already taken out is left as it is, and
             // the call still succeeds.
@@ -687,7 +687,7 @@ public class SchedulerEventService
             .Where(c => c.SchedulerEventParticipantModelId == eventParticipant.Id!.Value)
             .ToListAsync(cancellationToken);
         _context.SchedulerEventCore.RemoveRange(removedCores);
-        eventParticipant.InviteStatus = SchedulerParticipantInviteStatus.Cancelled;
+        eventParticipant.InviteStatus = SchedulerParticipantInviteStatus.Removed;
         eventParticipant.RejectReason = string.IsNullOrWhiteSpace(reason)
             ? null
             : reason.Trim()[..Math.Min(256, reason.Trim().Length)];
@@ -707,7 +707,7 @@ public class SchedulerEventService
             schedulerEvent.MeshFrozenAtUtcMs = null;
             var settled = await _context.SchedulerEventCore
                 .Where(c => c.SchedulerEventModelId == eventId && c.AtherInstanceModelId != null
-                    && c.PushState == SchedulerCorePushState.Valid)
+                    && c.PushState == SchedulerCorePushState.Prepared)
                 .ToListAsync(cancellationToken);
             foreach (var core in settled)
             {
@@ -716,7 +716,7 @@ public class SchedulerEventService
         }
 
         var removedReason = eventParticipant.RejectReason;
-        AddChange(schedulerEvent, SchedulerEventChangeType.ViewChanged,
+        AddChange(schedulerEvent, SchedulerEventChangeType.ParticipantRemoved,
             note: $"{eventParticipant.Participant?.Name ?? "a participant"} was removed from the event{(removedReason != null ? ": " + removedReason : "")}");
         await _context.SaveChangesAsync(cancellationToken);
         _signal?.Nudge();
@@ -862,7 +862,7 @@ public class SchedulerEventService
             return SchedulerEventResult.Ok(eventId);
         }
         line.ShowInPanel = show;
-        AddChange(schedulerEvent, SchedulerEventChangeType.ViewChanged,
+        AddChange(schedulerEvent, SchedulerEventChangeType.Reassigned,
             note: $"feed {line.Label} {(show ? "shown on" : "taken off")} our browser panels");
         // RepushPanelView's save also writes the flag and the change record.
         await RepushPanelView(eventId, cancellationToken);
@@ -876,7 +876,7 @@ public class SchedulerEventService
         // anyway.
         var unsettled = await _context.SchedulerEventCore
             .Where(c => c.SchedulerEventModelId == eventId && c.AtherInstanceModelId != null
-                && c.PushState == SchedulerCorePushState.Valid)
+                && c.PushState == SchedulerCorePushState.Prepared)
             .ToListAsync(cancellationToken);
         foreach (var core in unsettled)
         {
@@ -925,9 +925,9 @@ public class SchedulerEventService
         // Leaving after the publisher has cancelled resolves that cancellation.
         if (schedulerEvent.HostCancelledAtUtcMs != null)
         {
-            schedulerEvent.HostCancelResolution = SchedulerHostCancelResolution.Cancelled;
+            schedulerEvent.HostCancelResolution = SchedulerHostCancelResolution.Left;
         }
-        AddChange(schedulerEvent, SchedulerEventChangeType.EventCancelled,
+        AddChange(schedulerEvent, SchedulerEventChangeType.Cancelled,
             note: schedulerEvent.HostCancelledAtUtcMs != null ? "left after the publisher cancelled it" : "left by this participant");
         await _context.SaveChangesAsync(cancellationToken);
         _signal?.Nudge();
@@ -953,8 +953,8 @@ public class SchedulerEventService
         {
             return SchedulerEventResult.Fail("this event is over");
         }
-        schedulerEvent.HostCancelResolution = SchedulerHostCancelResolution.Kept;
-        AddChange(schedulerEvent, SchedulerEventChangeType.ParticipantAccepted, note: "kept running here after the publisher cancelled it");
+        schedulerEvent.HostCancelResolution = SchedulerHostCancelResolution.Stayed;
+        AddChange(schedulerEvent, SchedulerEventChangeType.ParticipantJoined, note: "kept running here after the publisher cancelled it");
         await _context.SaveChangesAsync(cancellationToken);
         return SchedulerEventResult.Ok(eventId);
     }
@@ -1021,14 +1021,14 @@ public class SchedulerEventService
 
         // Only an ongoing event that gets a later end becomes Extended; shortening it leaves its
         // status alone.
-        if (started && schedulerEvent.Status == SchedulerEventStatus.Ongoing && extended)
+        if (started && schedulerEvent.Status == SchedulerEventStatus.Active && extended)
         {
             schedulerEvent.Status = SchedulerEventStatus.Extended;
         }
 
         schedulerEvent.ScheduleVersion++;
         // A move that also makes the end later is recorded as an extension.
-        AddChange(schedulerEvent, extended ? SchedulerEventChangeType.EventExtended : SchedulerEventChangeType.EventRescheduled);
+        AddChange(schedulerEvent, extended ? SchedulerEventChangeType.Extended : SchedulerEventChangeType.Rescheduled);
         await _context.SaveChangesAsync(cancellationToken);
         _signal?.Nudge();
         return SchedulerEventResult.Ok(eventId);
@@ -1053,7 +1053,7 @@ public class SchedulerEventService
         }
 
         schedulerEvent.Status = SchedulerEventStatus.Cancelled;
-        AddChange(schedulerEvent, SchedulerEventChangeType.EventCancelled, note: reason);
+        AddChange(schedulerEvent, SchedulerEventChangeType.Cancelled, note: reason);
         await _context.SaveChangesAsync(cancellationToken);
         _signal?.Nudge();
         return SchedulerEventResult.Ok(eventId);

@@ -1,6 +1,5 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
-using ValbeLia.Services.Audio;
 using ValbeLia.Models.Enums;
 using ValbeLia.Models.Scheduler;
 using ValbeLia.WebServer.DataTransferObjects.Scheduler;
@@ -160,7 +159,7 @@ public class SchedulerFederationIngestService
 				Name = invite.Name,
 				Description = invite.Description,
 				OwnerName = invite.OwnerName,
-				Status = SchedulerEventStatus.Invited,
+				Status = SchedulerEventStatus.Planned,
 				StartUtcMs = invite.StartUtcMs,
 				EndUtcMs = invite.EndUtcMs,
 				Timezone = invite.Timezone,
@@ -307,7 +306,7 @@ public class SchedulerFederationIngestService
 			if (previous != SchedulerParticipantInviteStatus.Rejected)
 			{
 				eventParticipant.RespondedAtUtcMs = Now();
-				AddChange(schedulerEvent, SchedulerEventChangeType.ParticipantChanged, peerParticipant.Name,
+				AddChange(schedulerEvent, SchedulerEventChangeType.InviteAnswered, peerParticipant.Name,
 					string.IsNullOrWhiteSpace(eventParticipant.RejectReason)
 						? $"{peerParticipant.Name} rejected"
 						: $"{peerParticipant.Name} rejected: {eventParticipant.RejectReason}");
@@ -349,7 +348,7 @@ public class SchedulerFederationIngestService
 		}
 
 		eventParticipant.InviteStatus = tooLate
-			? SchedulerParticipantInviteStatus.DeclinedTooLate
+			? SchedulerParticipantInviteStatus.AcceptedTooLate
 			: SchedulerParticipantInviteStatus.Accepted;
 		// v1.8 (adversarial review finding #1): an Accepted participant keeps no push error.
 		// http.ts shows LastError on Accepted rows, so a stale "not reachable..." left by an
@@ -414,7 +413,7 @@ public class SchedulerFederationIngestService
 		}
 
 		if (previous != eventParticipant.InviteStatus)
-			AddChange(schedulerEvent, SchedulerEventChangeType.ParticipantChanged, peerParticipant.Name,
+			AddChange(schedulerEvent, SchedulerEventChangeType.InviteAnswered, peerParticipant.Name,
 				tooLate
 					? $"{peerParticipant.Name} accepted after the event was over"
 					: $"{peerParticipant.Name} accepted with {response.Cores.Count} core(s)");
@@ -546,7 +545,7 @@ public class SchedulerFederationIngestService
 		await ApplyRoster(schedulerEvent, localParticipant, mesh.Participants, cancellationToken);
 
 		if (meshChanged)
-			foreach (var core in pushedCores.Where(c => c.PushState == SchedulerCorePushState.Pushed))
+			foreach (var core in pushedCores.Where(c => c.PushState == SchedulerCorePushState.Prepared))
 				core.PushState = SchedulerCorePushState.Pending;
 
 		await context.SaveChangesAsync(cancellationToken);
@@ -609,7 +608,7 @@ public class SchedulerFederationIngestService
 		}
 
 		AddChange(schedulerEvent, oldStartUtcMs == schedule.StartUtcMs
-				? SchedulerEventChangeType.Restated : SchedulerEventChangeType.Moved,
+				? SchedulerEventChangeType.EndTimeChanged : SchedulerEventChangeType.Rescheduled,
 			schedule.OriginParticipant.Name, "window restated by the publisher");
 		await NotePortClash(schedulerEvent, cancellationToken);
 		await context.SaveChangesAsync(cancellationToken);
@@ -726,7 +725,7 @@ public class SchedulerFederationIngestService
 			schedulerEvent.Status = SchedulerEventStatus.Cancelled;
 			schedulerEvent.HostCancelledAtUtcMs = Now();
 			schedulerEvent.HostCancelReason = reason;
-			schedulerEvent.HostCancelResolution = SchedulerHostCancelResolution.Removed;
+			schedulerEvent.HostCancelResolution = SchedulerHostCancelResolution.Left;
 			AddChange(schedulerEvent, SchedulerEventChangeType.Cancelled, cancel.OriginParticipant.Name,
 				$"removed from the event by the host: {reason}");
 			await context.SaveChangesAsync(cancellationToken);
@@ -818,9 +817,9 @@ public class SchedulerFederationIngestService
 			foreach (var other in held)
 				if (SchedulerPortMath.BlocksOverlap(own.PortBase, blockSize, other.Block.PortBase, other.Block.Size))
 				{
-					own.LastError = $"its new window puts this core's ports {own.PortBase}-{own.PortBase + blockSize - 1} up against '{other.Op}'";
+					own.LastError = $"its new window puts this core's ports {own.PortBase}-{own.PortBase + blockSize - 1} up against '{other.ForEvent}'";
 					logger.LogWarning("Scheduler: event {Guid} was moved by its publisher onto ports core {Core} is already using for '{Other}'",
-						schedulerEvent.EventGuid, own.DisplayName, other.Op);
+						schedulerEvent.EventGuid, own.DisplayName, other.ForEvent);
 					break;
 				}
 		}
@@ -1030,7 +1029,7 @@ public class SchedulerFederationIngestService
 		foreach (var core in context.SchedulerEventCore
 			.Where(c => c.SchedulerEventModelId == schedulerEvent.Id!.Value
 				&& c.AtherInstanceModelId != null
-				&& c.PushState == SchedulerCorePushState.Pushed))
+				&& c.PushState == SchedulerCorePushState.Prepared))
 			core.PushState = SchedulerCorePushState.Pending;
 		logger.LogInformation("Scheduler: event {Guid} participants changed ({Reason}), the mesh will be distributed again and local cores re-pushed",
 			schedulerEvent.EventGuid, reason);

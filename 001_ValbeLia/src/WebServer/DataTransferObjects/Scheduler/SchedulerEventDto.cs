@@ -75,6 +75,13 @@ namespace ValbeLia.WebServer.DataTransferObjects.Scheduler
         /// <inheritdoc cref="SchedulerInviteInputDto" path="/param[@name='CanPublishNonPartyLineAudio']"/>
         [Required]
         public bool CanPublishNonPartyLineAudio { get; set; }
+
+        /// <summary>
+        /// The recipient's hub lists this site's administrators as invite
+        /// targets.
+        /// </summary>
+        [Required]
+        public bool CanInviteOthers { get; set; }
     }
 
     /// <summary>

@@ -95,6 +95,9 @@ namespace ValbeLia.WebServer.DataTransferObjects.Scheduler
         /// </summary>
         public int? ReservedPortSlots { get; set; }
         public bool CanPublishNonPartyLineAudio { get; set; }
+
+        /// <summary>This invited participant's operator's cap on inviting others.</summary>
+        public bool CanInviteOthers { get; set; }
         public bool IsLocked { get; set; }
         public string? StreamCodec { get; set; }
         public int? StreamSampleRate { get; set; }
