@@ -259,7 +259,7 @@ namespace ValbeLia.WebServer.DataTransferObjects
                 MediaTransport = AvbSettingsJsonHelper.IsAvb(dto.SourceAddress.MediaTransport) ? "Avb" : null,
                 AvbSettingsJson = AvbSettingsJsonHelper.IsAvb(dto.SourceAddress.MediaTransport) ? dto.SourceAddress.AvbSettingsJson : null,
                 MulticastSenderIp = string.IsNullOrWhiteSpace(dto.SourceAddress.MulticastSenderIp) ? null : dto.SourceAddress.MulticastSenderIp.Trim(),
-                ClockReference = dto.SourceAddress.ClockReference,
+                ClockReference = (ValbeLia.Models.Enums.ClockReference)dto.SourceAddress.ClockReference,
                 JitterMilliseconds = dto.JitterMilliseconds,
                 IdBytesJson = JsonSerializer.Serialize(dto.IdBytes),
                 StreamName = dto.StreamName,
@@ -267,13 +267,13 @@ namespace ValbeLia.WebServer.DataTransferObjects
                 SampleRate = dto.SampleRate,
                 PacketTimeMicroseconds = dto.PacketTimeMicroseconds,
                 Enabled = dto.Enabled ?? true,
-                Kind = dto.Kind == PacketForwardingStreamKind.Unset ? PacketForwardingStreamKind.Audio : dto.Kind,
+                Kind = dto.Kind == PacketForwardingStreamKind.Unknown ? PacketForwardingStreamKind.Audio : dto.Kind,
                 NumberOfChannels = Math.Max(0, dto.NumberOfChannels),
                 ReceiveVideoCodec = dto.ReceiveVideoCodec,
                 SendVideoCodec = dto.SendVideoCodec,
                 ReceiveVideoFormatJson = dto.ReceiveVideoFormatJson,
                 SendVideoFormatJson = dto.SendVideoFormatJson,
-                QuameniaInstanceAudioNetworkConfigurationModelId = quameniaInstanceAudioNetworkConfigurationModelId
+                AtherInstanceAudioNetworkConfigurationModelId = quameniaInstanceAudioNetworkConfigurationModelId
             };
             // Runs after the initializer. A null concealment DTO leaves the Plc columns at their
             // model defaults.
@@ -286,7 +286,7 @@ namespace ValbeLia.WebServer.DataTransferObjects
         /// </summary>
         public static PacketForwardingStreamModel ToModel(this PacketForwardingStreamDto dto)
         {
-            return dto.ToModel(dto.QuameniaInstanceAudioNetworkConfigurationModelId);
+            return dto.ToModel(dto.AtherInstanceAudioNetworkConfigurationModelId);
         }
 
         /// <summary>
@@ -309,7 +309,7 @@ namespace ValbeLia.WebServer.DataTransferObjects
                     SrtSettingsJson = model.SrtSettingsJson,
                     SecurityJson = model.SecurityJson,
                     MulticastSenderIp = model.MulticastSenderIp ?? string.Empty,
-                    ClockReference = model.ClockReference,
+                    ClockReference = (Protos.ClockReference)model.ClockReference,
                     MediaTransport = model.MediaTransport ?? "Aes67",
                     AvbSettingsJson = model.AvbSettingsJson
                 },
