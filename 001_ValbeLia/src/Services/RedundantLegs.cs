@@ -47,7 +47,7 @@ public static class RedundantLegs
         if (!item.RedundantOfInboundStreamId.HasValue)
         {
             var conflict = await context.InboundStream.AsNoTracking()
-                .Where(s => s.QuameniaInstanceAudioNetworkConfigurationModelId == item.QuameniaInstanceAudioNetworkConfigurationModelId
+                .Where(s => s.AtherInstanceAudioNetworkConfigurationModelId == item.AtherInstanceAudioNetworkConfigurationModelId
                          && s.SessionId == item.SessionId
                          && s.RedundantOfInboundStreamId == null
                          && s.Id != item.Id)
@@ -73,7 +73,7 @@ public static class RedundantLegs
         if (primary == null)
             return "The stream this redundant leg belongs to was not found.";
 
-        if (primary.QuameniaInstanceAudioNetworkConfigurationModelId != item.QuameniaInstanceAudioNetworkConfigurationModelId)
+        if (primary.AtherInstanceAudioNetworkConfigurationModelId != item.AtherInstanceAudioNetworkConfigurationModelId)
             return "A redundant leg must be on the same core as its primary stream, and " + primary.StreamName + " is on another core.";
 
         // With the next check, this keeps redundancy one level deep, with no leg of a leg.

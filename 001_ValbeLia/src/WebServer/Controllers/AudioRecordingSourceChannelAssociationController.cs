@@ -54,7 +54,7 @@ namespace ValbeLia.WebServer.Controllers
             {
                 return BadRequest("Source audio entity not found");
             }
-            if (sourceEntity.EntityType == Models.Enums.EntityType.AudioRecording)
+            if (sourceEntity.EntityType == ValbeLia.Models.Enums.EntityType.AudioRecording)
             {
                 return BadRequest("Recording output channels cannot be used as sources.");
             }
@@ -95,7 +95,7 @@ namespace ValbeLia.WebServer.Controllers
             {
                 return BadRequest("Source audio entity not found");
             }
-            if (sourceEntity.EntityType == Models.Enums.EntityType.AudioRecording)
+            if (sourceEntity.EntityType == ValbeLia.Models.Enums.EntityType.AudioRecording)
             {
                 return BadRequest("Recording output channels cannot be used as sources.");
             }

@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
 using Serilog;
-using ValbeLia.Annotations;
 using ValbeLia.Models;
 using ValbeLia.Services;
 

@@ -92,7 +92,7 @@ namespace ValbeLia.WebServer.Controllers
 
             string? avbProblem;
             if (AvbSettingsJsonHelper.IsAvb(inboundStreamItem.MediaTransport) &&
-                !AvbSettingsJsonHelper.IsValid(inboundStreamItem.AvbSettingsJson, requireStreamIndex: true, out avbProblem))
+                !AvbSettingsJsonHelper.IsValid(inboundStreamItem.AvbSettingsJson, requireStreamId: true, out avbProblem))
             {
                 return BadRequest(avbProblem);
             }

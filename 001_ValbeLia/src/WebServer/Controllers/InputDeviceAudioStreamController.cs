@@ -1,7 +1,6 @@
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
-using ValbeLia.Api.Topology;
 using ValbeLia.Models;
 using ValbeLia.Models.Enums;
 using ValbeLia.Services;
