@@ -89,7 +89,7 @@ public class AudioFileController(AppDbContext context, AtherInstanceManager athe
         _context.RemoveAudioEntities(
             _context.AudioEntity.Where(
                 ae => ae.SessionId == (uint)audioFileItem.SessionId &&
-                ae.EntityType == AudioEntityModelEntityType.AudioFileChannel));
+                ae.EntityType == ValbeLia.Models.Enums.EntityType.AudioFileChannel));
         await _context.SaveChangesAsync();
         return NoContent();
     }

@@ -270,7 +270,7 @@ namespace ValbeLia.WebServer.Controllers
         }
 
         private static ValbeLia.Services.AudioEntityOwnerKey ChannelsOf(OutboundStreamModel s) =>
-            new ValbeLia.Services.AudioEntityOwnerKey(s.AtherInstanceAudioNetworkConfigurationModelId, Models.Enums.EntityType.OutboundChannel, (uint)s.SessionId);
+            new ValbeLia.Services.AudioEntityOwnerKey(s.AtherInstanceAudioNetworkConfigurationModelId, ValbeLia.Models.Enums.EntityType.OutboundChannel, (uint)s.SessionId);
 
         private bool OutboundStreamsItemExists(long id)
         {

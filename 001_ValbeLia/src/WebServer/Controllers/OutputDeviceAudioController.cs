@@ -165,8 +165,8 @@ namespace ValbeLia.WebServer.Controllers
             // device row.
             _context.RemoveAudioEntities(_context.AudioEntity
                 .Where(ae => ae.SessionId == (uint)OutputDeviceAudioItem.SessionId &&
-                             ae.AudioDirection == AudioDirection.Outbound &&
-                             ae.EntityType == EntityType.OutputDevice));
+                             ae.AudioDirection == ValbeLia.Models.Enums.AudioDirection.Outbound &&
+                             ae.EntityType == ValbeLia.Models.Enums.EntityType.OutputDevice));
             await _context.SaveChangesAsync();
 
             return NoContent();

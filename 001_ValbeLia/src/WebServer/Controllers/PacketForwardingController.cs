@@ -65,8 +65,8 @@ namespace ValbeLia.WebServer.Controllers
 			var videoProblem = VideoProblem(model);
 			if (videoProblem is not null) return BadRequest(videoProblem);
 			model.ProvisionedAt = Utilities.ProvisionedAtNow();
-			(model.Enabled, model.DisabledByLicense) = Services.Licensing.LicenseCapabilityEnforcer.OnSave(
-				model.Enabled, alreadyDisabledByLicense: false);
+			(model.Enabled, model.DisabledByLicense) = ValbeLia.Services.Licensing.LicenseCapabilityEnforcer.OnSave(
+				model.Enabled, wasDisabledByLicense: false);
 			_context.PacketForwardingStream.Add(model);
 			await _context.SaveChangesAsync();
 			if (dto.DestinationAddresses is not null && dto.DestinationAddresses.Count > 0 && model.Id.HasValue)
@@ -75,6 +75,7 @@ namespace ValbeLia.WebServer.Controllers
 				{
 					_context.PacketForwardingDestinationAddress.Add(new PacketForwardingDestinationAddressModel
 					{
+						Id = null,
 						PacketForwardingStreamModelId = model.Id.Value,
 						IpAddress = destination.IpAddress,
 						Port = destination.Port,
@@ -114,7 +115,7 @@ namespace ValbeLia.WebServer.Controllers
 				.Select(i => new { i.ProvisionedAt, i.DisabledByLicense })
 				.FirstOrDefaultAsync();
 			item.ProvisionedAt = existing?.ProvisionedAt ?? 0;
-			(item.Enabled, item.DisabledByLicense) = Services.Licensing.LicenseCapabilityEnforcer.OnSave(
+			(item.Enabled, item.DisabledByLicense) = ValbeLia.Services.Licensing.LicenseCapabilityEnforcer.OnSave(
 				item.Enabled, existing?.DisabledByLicense ?? false);
 			_context.Entry(item).State = EntityState.Modified;
 			try
@@ -217,11 +218,11 @@ namespace ValbeLia.WebServer.Controllers
 			if (model.Kind != PacketForwardingKind.Video) return null;
 			var receivedCodec = model.ReceiveVideoCodec;
 			var sentCodec = model.SendVideoCodec;
-			if (!string.IsNullOrEmpty(receivedCodec) && !Services.VideoMapping.IsKnownCodec(receivedCodec))
+			if (!string.IsNullOrEmpty(receivedCodec) && !ValbeLia.Services.VideoMapping.IsKnownCodec(receivedCodec))
 			{
 				return "Choose the codec this stream arrives in.";
 			}
-			if (!string.IsNullOrEmpty(sentCodec) && !Services.VideoMapping.IsKnownCodec(sentCodec))
+			if (!string.IsNullOrEmpty(sentCodec) && !ValbeLia.Services.VideoMapping.IsKnownCodec(sentCodec))
 			{
 				return "Choose the codec to send.";
 			}
@@ -231,10 +232,10 @@ namespace ValbeLia.WebServer.Controllers
 			}
 			var transcode = !string.IsNullOrEmpty(receivedCodec) && !string.IsNullOrEmpty(sentCodec)
 				&& !string.Equals(receivedCodec, sentCodec, StringComparison.OrdinalIgnoreCase);
-			var receivedProblem = Services.VideoMapping.FormatProblem(
+			var receivedProblem = ValbeLia.Services.VideoMapping.FormatProblem(
 				model.ReceiveVideoFormatJson, transcode && string.Equals(receivedCodec, "Raw", StringComparison.OrdinalIgnoreCase));
 			if (receivedProblem is not null) return "Received format: " + receivedProblem;
-			var sentProblem = Services.VideoMapping.FormatProblem(model.SendVideoFormatJson, alphaAllowed: false);
+			var sentProblem = ValbeLia.Services.VideoMapping.FormatProblem(model.SendVideoFormatJson, alphaAllowed: false);
 			if (sentProblem is not null) return "Sent format: " + sentProblem;
 			return null;
 		}

@@ -10,12 +10,8 @@ using Microsoft.EntityFrameworkCore;
 
 using ValbeLia.Data;
 using ValbeLia.Models;
-using ValbeLia.GlobalModels;
 using ValbeLia.Services;
 using ValbeLia.Services.Licensing;
-using ValbeLia.Utilities;
-using ValbeLia.Helpers;
-using SilverFishstick.Utilities;
 
 namespace ValbeLia.WebServer.Controllers
 {
@@ -137,7 +133,7 @@ namespace ValbeLia.WebServer.Controllers
             }
 
             _context.AudioEntity.RemoveRange(
-            _context.AudioEntity.Where(ae => ae.SessionId == item.SessionId && ae.EntityType == AtherAudioEntityType.SipChannel && ae.AtherInstanceAudioNetworkConfigurationModelId == item.AtherInstanceAudioNetworkConfigurationModelId));
+            _context.AudioEntity.Where(ae => ae.SessionId == item.SessionId && ae.EntityType == ValbeLia.Models.Enums.EntityType.SipChannel && ae.AtherInstanceAudioNetworkConfigurationModelId == item.AtherInstanceAudioNetworkConfigurationModelId));
 
             _context.SipCallChannelAssociation.RemoveRange(
                 _context.SipCallChannelAssociation.Where(sca => sca.SessionId == item.SessionId));

@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
 using ValbeLia.Models;
-using ValbeLia.Shared;
 using System.Collections.Generic;
 
 namespace ValbeLia.WebServer.Controllers
@@ -34,7 +33,7 @@ namespace ValbeLia.WebServer.Controllers
             return items;
         }
 
-        [Authorize(Policy = nameof(PermissionEnum.ToneChannels_Read))]
+        [Authorize(Policy = nameof(AppPermission.ToneChannels_Read))]
         [HttpGet("{id:long}")]
         public async Task<ActionResult<ToneChannelModel>> GetItem(long id)
         {
@@ -48,7 +47,7 @@ namespace ValbeLia.WebServer.Controllers
             return item;
         }
 
-        [Authorize(Policy = nameof(PermissionEnum.ToneChannels_Write))]
+        [Authorize(Policy = nameof(AppPermission.ToneChannels_Write))]
         [HttpPost]
         public async Task<ActionResult<ToneChannelModel>> PostItem([FromBody] ToneChannelModel toneChannelItem)
         {
@@ -58,7 +57,7 @@ namespace ValbeLia.WebServer.Controllers
             return CreatedAtAction(nameof(PostItem), new { id = toneChannelItem.Id }, toneChannelItem);
         }
 
-        [Authorize(Policy = nameof(PermissionEnum.ToneChannels_Write))]
+        [Authorize(Policy = nameof(AppPermission.ToneChannels_Write))]
         [HttpPut("{id}")]
         public async Task<IActionResult> PutItem(long id, [FromBody] ToneChannelModel toneChannelItem)
         {
@@ -89,7 +88,7 @@ namespace ValbeLia.WebServer.Controllers
             return NoContent();
         }
 
-        [Authorize(Policy = nameof(PermissionEnum.ToneChannels_Write))]
+        [Authorize(Policy = nameof(AppPermission.ToneChannels_Write))]
         [HttpDelete("{id:long}")]
         public async Task<IActionResult> DeleteItem(long id)
         {
@@ -102,7 +101,7 @@ namespace ValbeLia.WebServer.Controllers
             _context.ToneChannel.Remove(toneChannelItem);
             //remove audio entity
             //removeAudioEntity for tone channel
-            _context.RemoveAudioEntities(_context.AudioEntity.Where(ae => ae.SessionId == (uint)toneChannelItem.SessionId && ae.EntityType == EntityType.ToneChannel));
+            _context.RemoveAudioEntities(_context.AudioEntity.Where(ae => ae.SessionId == (uint)toneChannelItem.SessionId && ae.EntityType == ValbeLia.Models.Enums.EntityType.ToneChannel));
             await _context.SaveChangesAsync();
 
             return NoContent();

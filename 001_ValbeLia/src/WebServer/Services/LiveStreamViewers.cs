@@ -1,5 +1,4 @@
 using System.Collections.Concurrent;
-using ValbeLia.Protos.Models;
 using ValbeLia.Security;
 
 namespace ValbeLia.WebServer.Services;
