@@ -81,9 +81,9 @@ public sealed class CoreProvisioner(
     /// </summary>
     public static string? PublicUrl(AutoscalePolicyModel policy, int ordinal, string? externalAddress, string? hostAddress)
     {
-        // PublicHost wins whenever it is set. Without it, a Shared core uses the external address
+        // PublicHost wins whenever it is set. Without it, a LoadBalancer core uses the external address
         // and any other exposure uses the node's host address.
-        var address = policy.Exposure == CoreExposure.Shared && string.IsNullOrWhiteSpace(policy.PublicHost)
+        var address = policy.Exposure == CoreExposure.LoadBalancer && string.IsNullOrWhiteSpace(policy.PublicHost)
             ? externalAddress
             : string.IsNullOrWhiteSpace(policy.PublicHost)
                 ? hostAddress
@@ -145,7 +145,7 @@ public sealed class CoreProvisioner(
             await _alerts.RaiseAsync(noIntrameshAvailable
                     ? NoIntrameshCondition(clusterId)
                     : NoLicenceCondition(clusterId),
-                SystemEventSeverity.Error, title, hint, ct);
+                SystemEventSeverity.Alarm, title, hint, ct);
             await FinishAsync(operation, ScaleStep.Failed, title, ct);
             return new ProvisionOutcome(false, null, null, null, title);
         }
@@ -176,7 +176,7 @@ public sealed class CoreProvisioner(
         var pod = PodName(policy, ordinal);
         operation.Ordinal = ordinal;
         operation.PodName = pod;
-        await StepAsync(operation, ScaleStep.CreatingPod, ct);
+        await StepAsync(operation, ScaleStep.Scaling, ct);
 
         string? external;
         try
@@ -218,7 +218,7 @@ public sealed class CoreProvisioner(
         long instanceId;
         try
         {
-            await StepAsync(operation, ScaleStep.WaitingForRegistration, ct);
+            await StepAsync(operation, ScaleStep.Registering, ct);
             // Registration must finish first because licensing and joining both need the instance
             // id it returns.
             instanceId = await _onboarding.RegisterAsync(pod, GrpcUri(policy, pod), configurationId, RegisterTimeout, ct);
@@ -244,7 +244,7 @@ public sealed class CoreProvisioner(
 
         // The external address is assigned shortly after the service is created.
         // Poll briefly; if none arrives the new core is left without a public URL.
-        if (policy.Exposure == CoreExposure.Shared && external is null && string.IsNullOrWhiteSpace(policy.PublicHost))
+        if (policy.Exposure == CoreExposure.LoadBalancer && external is null && string.IsNullOrWhiteSpace(policy.PublicHost))
         {
             var until = DateTimeOffset.UtcNow + TimeSpan.FromMinutes(2);
             while (external is null && DateTimeOffset.UtcNow < until)
@@ -259,7 +259,7 @@ public sealed class CoreProvisioner(
         var url = PublicUrl(policy, ordinal, external, status.HostIp);
         // A failure here only logs a warning. The core is already joined, so provisioning still
         // counts as successful.
-        if (policy.Exposure == CoreExposure.Shared && external is not null)
+        if (policy.Exposure == CoreExposure.LoadBalancer && external is not null)
         {
             // The core started without knowing its address, so its own blank
             // registration said "not reachable". It has the address now; tell it.
@@ -274,7 +274,7 @@ public sealed class CoreProvisioner(
         await _alerts.ClearAsync(FailedCondition(clusterId), ct);
         var message = $"Added {pod} to \"{clusterName}\"" +
             (url is null ? "" : $". New users go to {url}");
-        await _alerts.EventAsync(SystemEventSeverity.Information, message, $"Because {reason}.", ct);
+        await _alerts.EventAsync(SystemEventSeverity.Info, message, $"Because {reason}.", ct);
         await FinishAsync(operation, ScaleStep.Done, null, ct);
         _logger.LogInformation("Autoscaling: {Message}", message);
 
@@ -316,7 +316,7 @@ public sealed class CoreProvisioner(
         var title = $"Unable to provision a new instance for \"{clusterName}\"";
 
         await _alerts.RaiseAsync(FailedCondition(operation.IntrameshClusterModelId),
-            SystemEventSeverity.Error, title, error, ct);
+            SystemEventSeverity.Alarm, title, error, ct);
         await FinishAsync(operation, ScaleStep.Failed, error, ct);
         _logger.LogWarning("Autoscaling: {Error}", error);
         // Whatever instance and pod were reached are returned so the caller can see how far the
@@ -331,6 +331,7 @@ public sealed class CoreProvisioner(
 
         var operation = new ScaleOperationModel
         {
+            Id = null,
             IntrameshClusterModelId = clusterId,
             Step = ScaleStep.Reserving,
             Reason = Truncate(reason, 500)

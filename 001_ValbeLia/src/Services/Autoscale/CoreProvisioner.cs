@@ -148,7 +148,7 @@ public sealed class CoreProvisioner
                 : $"A new core starts with {reserved.Needed} {shortLabel} and the pool has {reserved.Available} free. " + "Its cores are overloaded (" + reason + "). Add licences to the pool or lower the new core's share.";
             await _alerts.RaiseAsync(intrameshShort
                 ? NoIntrameshCondition(clusterId) : NoLicenceCondition(clusterId),
-                SystemEventSeverity.Alarm, title, detail, ct);
+                SystemEventSeverity.Error, title, detail, ct);
             await FinishAsync(op, ScaleStep.Failed, title, ct);
             return new ProvisionOutcome(false, null, null, null, title);
         }
@@ -308,7 +308,7 @@ public sealed class CoreProvisioner
     private async Task<ProvisionOutcome> FailAsync(ScaleOperationModel op, string clusterName, string error, CancellationToken ct)
     {
         var title = "Unable to provision a new instance for \"" + clusterName + "\"";
-        await _alerts.RaiseAsync(FailedCondition(op.IntrameshClusterModelId), SystemEventSeverity.Alarm, title, error, ct);
+        await _alerts.RaiseAsync(FailedCondition(op.IntrameshClusterModelId), SystemEventSeverity.Error, title, error, ct);
         await FinishAsync(op, ScaleStep.Failed, error, ct);
         _logger.LogWarning("Autoscaling: {Error}", error);
         // The pod name is always set here. The instance id is set only if registration got that

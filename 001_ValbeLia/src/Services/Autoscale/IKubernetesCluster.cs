@@ -33,9 +33,3 @@ public interface IKubernetesCluster
     /// </summary>
     Task<bool> HoldLeaseAsync(string ns, string lease, string holder, TimeSpan duration, CancellationToken ct);
 }
-
-/// <param name="Exists">There is a pod with this name, whatever state it's in</param>
-/// <param name="Ready">It is Running and every container is ready</param>
-/// <param name="PodIp">Its address on the cluster network</param>
-/// <param name="HostIp">The node it's running on</param>
-public sealed record CorePodStatus(bool Exists, bool Ready, string? PodIp, string? HostIp, string? Phase);
