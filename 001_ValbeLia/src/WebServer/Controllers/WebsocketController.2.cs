@@ -83,9 +83,9 @@ public class WebsocketController : ControllerBase
         }
 
         var client = _atherInstanceManager.GetClient(id);
-        // HttpPort is nullable, so a missing row and a row without a port both read as null here.
+        // The port is read as nullable, so a missing row reads as null here.
         var httpPort = await _context.AtherInstance.Where(instance => instance.Id == id)
-            .Select(instance => instance.HttpPort).FirstOrDefaultAsync();
+            .Select(instance => (int?)instance.HttpPort).FirstOrDefaultAsync();
         // Both a live client and a stored port are required; the socket is never accepted
         // otherwise, so the 404 can still be sent.
         if (client is null || httpPort is null)
