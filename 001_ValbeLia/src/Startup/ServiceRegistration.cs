@@ -188,12 +188,12 @@ public static class ServiceRegistration
         builder.Services.AddSingleton<QuameniaInstanceMdnsScanService>();
 
         // Channel from the instance controller to the gRPC worker: one writer, one reader.
-        builder.Services.AddSingleton(Channel.CreateUnbounded<QuameniaInstanceControllerToGrpcWorker>(
+        builder.Services.AddSingleton(Channel.CreateUnbounded<AtherInstanceControllerToGrpcWorker>(
             new UnboundedChannelOptions { SingleWriter = true, SingleReader = true }));
-        builder.Services.AddSingleton<ChannelReader<QuameniaInstanceControllerToGrpcWorker>>(svc =>
-            svc.GetRequiredService<Channel<QuameniaInstanceControllerToGrpcWorker>>().Reader);
-        builder.Services.AddSingleton<ChannelWriter<QuameniaInstanceControllerToGrpcWorker>>(svc =>
-            svc.GetRequiredService<Channel<QuameniaInstanceControllerToGrpcWorker>>().Writer);
+        builder.Services.AddSingleton<ChannelReader<AtherInstanceControllerToGrpcWorker>>(svc =>
+            svc.GetRequiredService<Channel<AtherInstanceControllerToGrpcWorker>>().Reader);
+        builder.Services.AddSingleton<ChannelWriter<AtherInstanceControllerToGrpcWorker>>(svc =>
+            svc.GetRequiredService<Channel<AtherInstanceControllerToGrpcWorker>>().Writer);
 
         builder.Services.AddEndpointsApiExplorer();
         builder.Services.AddSwaggerGen();
