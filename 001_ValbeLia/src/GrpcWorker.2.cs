@@ -8,9 +8,7 @@ using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using ValbeLia.Data;
 using ValbeLia.Protos;
-using ValbeLia.ServerSideEvents;
 using ValbeLia.Services;
-using ValbeLia.Utilities;
 using ValbeLia.WebServer.DataTransferObjects;
 using ValbeLia.WebServer.Models;
 using ValbeLia.WebServer.Services;
@@ -648,10 +646,10 @@ public partial class GrpcWorker : IHostedService, IDisposable
                     result.Attempted++;
                     try
                     {
-                        // SyncWebPanelUsersToInstance further checks DbContext Local state for
+                        // SyncWebPanelUsers further checks DbContext Local state for
                         // precise additions/removals/changes since the last sync. It returns false
                         // when there was something to push but the core could not be confirmed.
-                        var synced = await SyncWebPanelUsersToInstance(client, client.QuameniaInstanceId, token);
+                        var synced = await SyncWebPanelUsers(client, client.QuameniaInstanceId, token);
                         // A false result counts as a failure just like an exception, so the
                         // instance is named in the error log below.
                         if (!synced)

@@ -4,7 +4,6 @@ using Google.Protobuf;
 using Grpc.Net.Client;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
-using ValbeLia.Access;
 using ValbeLia.ChannelModels;
 using ValbeLia.Models;
 using ValbeLia.Models.Enums;
@@ -15,16 +14,13 @@ using System.Collections.Concurrent;
 using System.Security.Cryptography;
 using System.Text.Json;
 using Microsoft.EntityFrameworkCore;
-using ValbeLia.Utils;
 using ValbeLia.Versioning;
 using Microsoft.AspNetCore.Http;
-using ValbeLia.WebServer.Authentication;
 using ValbeLia.WebServer.DataTransferObjects;
 using ValbeLia.Compatibility;
 using Grpc.Net.Client.Web;
 using System.Text.Json.Serialization;
 using Grpc.Core;
-using ValbeLia.Models.RFsend;
 
 namespace ValbeLia
 {

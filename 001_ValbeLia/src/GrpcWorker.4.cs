@@ -14,7 +14,7 @@ public partial class GrpcWorker : IHostedService, IDisposable
     {
         // Changes are handled one at a time in arrival order, so a Destroy for an instance always
         // runs after any earlier Create or Update for it has finished.
-        await foreach (var change in _quameniaInstanceControllerToGrpcWorker.ReadAllAsync(cancellationToken))
+        await foreach (var change in _atherInstanceControllerToGrpcWorker.ReadAllAsync(cancellationToken))
         {
             try
             {
@@ -174,9 +174,9 @@ public partial class GrpcWorker : IHostedService, IDisposable
             : null;
         GrpcAccessRegistry.SetMode(instanceId, mode);
 
-        // Keys are synced only for bearer-based modes; a null or non-bearer mode stops here after
+        // Keys are synced only for the modes that take keys; a null or Off mode stops here after
         // the mode is recorded.
-        if (mode is not (Models.Enums.GrpcAuthMode.BearerOnly or Models.Enums.GrpcAuthMode.PinnedAndBearer))
+        if (mode is not (Models.Enums.GrpcAuthMode.Permissive or Models.Enums.GrpcAuthMode.Required))
         {
             return;
         }

@@ -17,7 +17,7 @@ public partial class GrpcWorker : IHostedService, IDisposable
     /// to its core, then stores what the core reports back. Returns false when reconciliation
     /// reports errors or anything throws.
     /// </summary>
-    private async Task<bool> SyncWebPanelUsers(AtherAdmin.AtherAdminClient client, long instanceId, CancellationToken token)
+    private async Task<bool> SyncWebPanelUsers(AudioEngineGrpcClient client, long instanceId, CancellationToken token)
     {
         try
         {

@@ -434,7 +434,7 @@ public partial class GrpcWorker : IHostedService, IDisposable
                     continue;
                 }
 
-                call = client.ListenForSipStatus();
+                call = client.ListenForSipStatus(0);
                 lock (_sipStatusLiveLock)
                 {
                     // A call left from an earlier pass is disposed before being replaced, so at

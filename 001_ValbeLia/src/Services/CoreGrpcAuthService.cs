@@ -79,7 +79,7 @@ public sealed class CoreGrpcAuthService
         // The key is named for the machine that keeps it, so the core's listing says
         // which one it was handed to.
         AdminIdentitySnapshot identity = await _adminIdentity.GetAsync(cancellationToken);
-        CreateApiKeyResponse created = await client.CreateApiKey(identity.KeyName, AuthRole.Admin, cancellationToken: cancellationToken);
+        CreateApiKeyResponse created = await client.CreateApiKey(identity.KeyName, AuthRole.Admin, 0, cancellationToken: cancellationToken);
         // On failure the stored key is left as it was and stays the one in use.
         if (created.Status != AudioActionStatus.Success || string.IsNullOrEmpty(created.ApiKey))
         {
@@ -116,7 +116,7 @@ public sealed class CoreGrpcAuthService
         }
 
         // Runs only after the new key is stored and the connection points at it.
-        await _coreController.ClaimAsync(instanceId, cancellationToken: cancellationToken);
+        await _coreController.ClaimAsync(instanceId, force: false, cancellationToken: cancellationToken);
 
         return new CoreGrpcAuthResult(true, null);
     }
@@ -194,7 +194,7 @@ public sealed class CoreGrpcAuthService
                 notice = $"The mode changed, but {sync.Failed} credential key(s) couldn't be created on the core. See Certificates > Access.";
             }
 
-            await _coreController.ClaimAsync(instanceId, cancellationToken: cancellationToken);
+            await _coreController.ClaimAsync(instanceId, force: false, cancellationToken: cancellationToken);
         }
 
         return new CoreGrpcAuthResult(true, notice);

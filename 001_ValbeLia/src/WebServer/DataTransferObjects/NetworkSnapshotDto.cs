@@ -43,11 +43,11 @@ public static class NetworkInterfaceSnapshotDtoExtensions
         TxBytes = n.TxBytes,
         RxPackets = n.RxPackets,
         TxPackets = n.TxPackets,
-        RxErrors = n.RxErrors,
-        TxErrors = n.TxErrors,
-        RxDropped = n.RxDropped,
-        TxDropped = n.TxDropped,
-        StatsSampleTimeUnixNs = n.StatsSampleTimeUnixNs,
+        RxErrors = (uint)n.RxErrors,
+        TxErrors = (uint)n.TxErrors,
+        RxDropped = (uint)n.RxDropped,
+        TxDropped = (uint)n.TxDropped,
+        StatsSampleTimeUnixNs = (long)n.StatsSampleTimeUnixNs,
     };
 
     public static List<NetworkInterfaceSnapshotDto> ToSnapshotDtoList(
