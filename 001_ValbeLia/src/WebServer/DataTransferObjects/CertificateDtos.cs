@@ -33,7 +33,7 @@ public class CoreCertificateStatusDto
 {
     public bool Reachable { get; set; }
     public string? Error { get; set; }
-    public CertificateSource Source { get; set; }
+    public ValbeLia.Protos.CertificateSource Source { get; set; }
     public string? CertificateFile { get; set; }
     public string? PrivateKeyFile { get; set; }
     public string? CaCertFile { get; set; }
