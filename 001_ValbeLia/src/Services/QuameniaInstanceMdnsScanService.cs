@@ -135,7 +135,7 @@ public class QuameniaInstanceMdnsScanService
                 // The list is stored before broadcasting, so a failed broadcast still updates
                 // GetLastDiscovered. An empty result replaces the previous list.
                 _lastDiscovered = dtos;
-                await _websockets.BroadcastMessage(WebSocketChannel.QuameniaInstancesMdns, dtos);
+                await _websockets.BroadcastMessage(WebSocketChannel.AtherInstancesMdns, dtos);
             }
             catch (OperationCanceledException)
             {

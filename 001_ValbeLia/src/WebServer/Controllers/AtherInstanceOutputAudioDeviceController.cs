@@ -140,7 +140,7 @@ namespace ValbeLia.WebServer.Controllers
             try
             {
                 using var channel = Utilities.CreateGrpcChannel(atherInstance.GrpcUri);
-                var devices = await _inventoryRefresher.RefreshOutputAudioDevicesAsync(_context, atherInstanceId, channel, persistSelectedSensorDefaults: false, HttpContext.RequestAborted);
+                var devices = await _inventoryRefresher.RefreshOutputAudioDevicesAsync(_context, atherInstanceId, channel, preserveOnEmpty: false, HttpContext.RequestAborted);
                 return Ok(devices);
             }
             catch (Exception ex)

@@ -3,6 +3,7 @@ using System.Text;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
+using ValbeLia.Models;
 using ValbeLia.Models.Enums;
 using ValbeLia.Protos;
 using ValbeLia.Security;

@@ -424,3 +424,20 @@ public class StreamPartnersResultDto {
     public string? Error { get; set; }
     public List<StreamPartnerDto> Partners { get; set; } = new();
 }
+
+/// <summary>
+/// One API key a core holds for someone: Admin's own key or a credential's, shown masked.
+/// </summary>
+public class CoreApiKeyDto
+{
+    public string  Id                { get; set; } = "";
+    public long    InstanceId        { get; set; }
+    public string  InstanceName      { get; set; } = "";
+    public string  Owner             { get; set; } = "";
+    public string  Role              { get; set; } = "";
+    public string  Source            { get; set; } = "";
+    public string? KeyId             { get; set; }
+    public string  MaskedKey         { get; set; } = "";
+    public long?   ProvisionedUnixMs { get; set; }
+    public string? LastError         { get; set; }
+}

@@ -221,7 +221,7 @@ public static class LinkTestMapping
 {
     /// <summary>The plan the supervisor runs: resolved endpoints plus the settings
     /// the request carried. A run always gets a fresh <c>test_id</c> from here.</summary>
-    public static LinkTestPlan ToPlan(LinkTestStartDto dto)
+    public static LinkTestPlan ToPlan(this LinkTestStartDto dto)
     {
         // Guid "N" format is 32 hex digits with no hyphens. Every call creates a new id, so
         // starting the same request twice gives two separate runs.
@@ -318,7 +318,7 @@ public static class LinkTestMapping
     /// The report itself must not be null; only its Recommendation is checked. The repeated fields
     /// are copied into new lists by ToList, so the DTO does not share them with the report.
     /// </summary>
-    public static LinkTestReportDto ToDto(LinkTestReport report) =>
+    public static LinkTestReportDto ToDto(this LinkTestReport report) =>
         new()
         {
             TestId = report.TestId,
@@ -382,7 +382,7 @@ public static class LinkTestMapping
                 }
         };
 
-    public static LinkTestSessionDto ToDto(LinkTestSession session) =>
+    public static LinkTestSessionDto ToDto(this LinkTestSession session) =>
         // Snapshot the session exactly once under its lock; reading public
         // properties piece by piece raced the supervisor and could serve a
         // torn state/report pair.
