@@ -17,6 +17,20 @@ namespace ValbeLia
     public partial class AudioEngineGrpcClient
     {
         /// <summary>
+        /// Loads junction <paramref name="junctionId"/>'s configuration onto its own instance and
+        /// gives only the outcome.
+        /// </summary>
+        public static async Task<LoadConfigurationOutcome> LoadConfiguration(AppDbContext context, long junctionId,
+            WebsocketsService websockets)
+        {
+            var instance = await context.AtherInstanceAudioNetworkConfiguration
+                .Where(j => j.Id == junctionId)
+                .Select(j => j.AtherInstance!)
+                .FirstAsync();
+            return (await LoadConfigurationDetailed(context, junctionId, websockets, instance)).Outcome;
+        }
+
+        /// <summary>
         /// Builds the configuration of junction <paramref name="junctionId"/> (one instance in one
         /// audio network configuration) and loads it onto <paramref name="target"/>, which is that
         /// instance or, after a failover, the core that runs its part now. The load goes through

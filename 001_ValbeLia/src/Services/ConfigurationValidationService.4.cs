@@ -89,7 +89,7 @@ public sealed partial class ConfigurationValidationService
                 // The virtual IP is optional: a blank value skips every check below.
                 if (!string.IsNullOrWhiteSpace(cluster.VirtualIp))
                 {
-                    if (!TryParseVip(cluster.VirtualIp, out System.Net.IPAddress? vip, out int vipPrefix))
+                    if (!TryParseVip(cluster.VirtualIp, out System.Net.IPAddress? vip, out int? vipPrefix))
                     {
                         report.Error(active, item,
                             $"The virtual IP {cluster.VirtualIp} isn't an address/prefix like 10.0.0.50/24.");
@@ -109,7 +109,7 @@ public sealed partial class ConfigurationValidationService
                     foreach (Core member in cores.Where(member =>
                         member.InstanceId == active.InstanceId || member.InstanceId == standby.InstanceId))
                         if (addresses.TryGetValue(member.InstanceId, out List<Address>? memberAddresses)
-                            && memberAddresses.Any(a => a.Ip == vip.ToString()))
+                            && memberAddresses.Any(a => a.Ip.Equals(vip)))
                             report.Error(member, item,
                                 $"The virtual IP {vip} is already {member.Name}'s own address. It must be a "
                                 + "spare address that only keepalived assigns.");
@@ -127,12 +127,10 @@ public sealed partial class ConfigurationValidationService
                             continue;
                         }
 
-                        // Only addresses of kind IpClass count as ports for the subnet match.
-                        List<Address> ports = [.. list.Where(a => a.Kind == IpClass)];
+                        List<Address> ports = [.. list];
 
-                        // Managed addresses are left out, so the match rests only on the other
-                        // ports.
-                        List<Address> candidates = [.. ports.Where(a => !a.Managed)];
+                        // Addresses without a prefix are left out, as their subnet is unknown.
+                        List<Address> candidates = [.. ports.Where(a => a.Prefix != null)];
 
                         if (candidates.Count == 0)
                         {
@@ -142,7 +140,7 @@ public sealed partial class ConfigurationValidationService
                             continue;
                         }
 
-                        if (!candidates.Any(a => InSubnet(vip, vipPrefix, a.Ip)))
+                        if (!candidates.Any(a => InSubnet(a.Ip, a.Prefix!.Value, vip.ToString())))
                         {
                             IEnumerable<string> portSubnets = candidates
                                 .Select(c => $"{c.Ip}/{c.Prefix}");

@@ -8,7 +8,6 @@ using ValbeLia.Models.Enums;
 using ValbeLia.Security;
 using ValbeLia.Services;
 using ValbeLia.WebServer.DataTransferObjects;
-using ValbeLia.WebServer.Infrastructure;
 
 namespace ValbeLia.WebServer.Controllers
 {

@@ -5,7 +5,7 @@ using ValbeLia.Models;
 using ValbeLia.Services;
 using ValbeLia.WebServer.DataTransferObjects;
 using ValbeLia.WebServer.Services;
-using Makaretu.Dns.Multicast.New;
+using Makaretu.Dns;
 using ValbeLia.Services.Licensing;
 using System.Net.NetworkInformation;
 using System.Net.WebSockets;

@@ -5,7 +5,6 @@ using Microsoft.EntityFrameworkCore.ChangeTracking;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using ValbeLia.Models;
-using ValbeLia.WebServer.Json;
 using MySqlConnector;
 using ValbeLia.Services;
 using System.Collections.Generic;
@@ -21,7 +20,7 @@ namespace ValbeLia.WebServer.Controllers
         /// SaveChangesAsync writes on its own unless the context already has a transaction open, so
         /// an exception part way leaves the rows saved so far.
         /// </summary>
-        private static async Task<AudioNetworkConfigurationModel> CopyConfigurationToTargetChassis(AppDbContext context, AudioNetworkConfigurationModel sourceConfig, string name, long profileId)
+        public static async Task<AudioNetworkConfigurationModel> CopyConfigurationAsync(AppDbContext context, AudioNetworkConfigurationModel sourceConfig, string name, long? profileId)
         {
             // Despite the name, this is the source configuration's id. The junction query and both
             // cluster copies read from it. sourceConfig.Id must be set, or Value throws.

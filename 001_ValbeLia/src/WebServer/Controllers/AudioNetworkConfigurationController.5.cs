@@ -9,7 +9,7 @@ using System.Collections.Generic;
 using System.Text.Json;
 using System.Linq;
 using System.Threading.Tasks;
-using BradaVik;
+using ValbeLia;
 
 namespace ValbeLia.WebServer.Controllers
 {
