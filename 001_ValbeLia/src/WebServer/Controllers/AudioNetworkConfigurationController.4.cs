@@ -865,7 +865,7 @@ namespace ValbeLia.WebServer.Controllers
 
             // Needs the intramesh map, the entity map covering every junction, and all new
             // junction ids.
-            await CopyGlobalPartyLinesAsync(context, intrameshMap, profileMap, newJunctionIds);
+            await CloneLinesIntoAsync(context, newJunctionIds, intrameshMap, profileMap);
 
             return newConfig;
         }

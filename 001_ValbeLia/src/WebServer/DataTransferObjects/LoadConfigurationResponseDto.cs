@@ -30,6 +30,11 @@ namespace ValbeLia.WebServer.DataTransferObjects
         /// Verification notes drawn from the configuration's `intermeshes` section.
         /// </summary>
         public List<string> MeshNotes { get; set; } = new();
+
+        /// <summary>
+        /// The problems the validation found in the configuration before the load.
+        /// </summary>
+        public List<ConfigurationProblemDto> Validation { get; set; } = new();
     }
 
     /// <summary>
@@ -76,47 +81,10 @@ namespace ValbeLia.WebServer.DataTransferObjects
         /// License capacity check detail; null when no capacity check rejected the load.
         /// </summary>
         public LicenseCapacityDetail? LicenseCapacity { get; set; }
-    }
-
-    /// <summary>
-    /// Reasons why an instance might fail to receive configuration
-    /// </summary>
-    public enum LoadFailureReason
-    {
-        /// <summary>
-        /// No failure - load was successful or not attempted
-        /// </summary>
-        None,
 
         /// <summary>
-        /// Instance is offline or unreachable
+        /// What the snapshot left out and what the core reported on the load.
         /// </summary>
-        Offline,
-
-        /// <summary>
-        /// Cannot connect to instance API
-        /// </summary>
-        ConnectionFailed,
-
-        /// <summary>
-        /// Instance rejected the configuration (validation failed)
-        /// </summary>
-        ValidationFailed,
-
-        /// <summary>
-        /// License capacity check failed.
-        /// See <see cref="InstanceLoadStatus.LicenseCapacity"/> for the computed detail.
-        /// </summary>
-        CapacityExceeded,
-
-        /// <summary>
-        /// Configuration data was incomplete or invalid
-        /// </summary>
-        InvalidConfiguration,
-
-        /// <summary>
-        /// General failure during load process
-        /// </summary>
-        LoadFailed
+        public List<string> Problems { get; set; } = new();
     }
 }

@@ -10,5 +10,6 @@ public enum LoadFailureReason
     VersionMismatch,
     InsufficientLicenseCapacity,
     LoadFailed,
-    LicenseMismatch
+    LicenseMismatch,
+    Mirrors
 }
