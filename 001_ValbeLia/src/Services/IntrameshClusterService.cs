@@ -62,9 +62,10 @@ public sealed class IntrameshClusterService
 
             IntrameshClusterModel cluster = new()
             {
+                Id = null,
                 AudioNetworkConfigurationModelId = configurationId,
                 Name = DefaultClusterName,
-                AudioEncryption = IntrameshAudioEncryption.ClusterKey,
+                AudioEncryption = IntrameshAudioEncryption.None,
             };
             context.IntrameshCluster.Add(cluster);
             // The cluster must be saved here so the member rows can take its generated Id.
@@ -73,6 +74,7 @@ public sealed class IntrameshClusterService
             foreach (long instanceId in instanceIds)
                 context.IntrameshClusterMember.Add(new IntrameshClusterMemberModel
                 {
+                    Id = null,
                     IntrameshClusterModelId = cluster.Id!.Value,
                     AtherInstanceModelId = instanceId,
                 });
@@ -122,6 +124,7 @@ public sealed class IntrameshClusterService
         {
             IntrameshClusterModel copy = new()
             {
+                Id = null,
                 AudioNetworkConfigurationModelId = toConfigurationId,
                 Name = cluster.Name,
                 AudioEncryption = cluster.AudioEncryption,
@@ -135,6 +138,7 @@ public sealed class IntrameshClusterService
             {
                 context.IntrameshClusterMember.Add(new IntrameshClusterMemberModel
                 {
+                    Id = null,
                     IntrameshClusterModelId = copy.Id!.Value,
                     AtherInstanceModelId = member.AtherInstanceModelId,
                     RedundancyClusterModelId = member.RedundancyClusterModelId is { } redundancyId
@@ -425,7 +429,7 @@ public sealed class IntrameshClusterService
             // LeaveGlobalLinesAsync uses the same cast so both match the same entities.
             uint sessionId = (uint)line.Id!.Value;
             context.RemoveAudioEntities(context.AudioEntity.Where(e =>
-                e.EntityType == EntityType.PartyLineTalk && e.SessionId == sessionId));
+                e.EntityType == Models.Enums.EntityType.PartyLine && e.SessionId == sessionId));
             await PartyLineTags.RemoveAsync(context, line.Id!.Value);
         }
         context.PartyLine.RemoveRange(lines);
@@ -493,7 +497,7 @@ public sealed class IntrameshClusterService
                 .ToListAsync(ct));
         context.RemoveAudioEntities(context.AudioEntity.Where(e =>
             e.AtherInstanceAudioNetworkConfigurationModelId == junctionId
-            && e.EntityType == EntityType.PartyLineTalk
+            && e.EntityType == Models.Enums.EntityType.PartyLine
             && sessionIds.Contains(e.SessionId)));
     }
 
@@ -640,7 +644,7 @@ public sealed class IntrameshClusterService
             : null;
         // The requested encryption wins, then the stored one, then ClusterKey. A new cluster with
         // no choice therefore never fails here.
-        if ((audioEncryption ?? current ?? IntrameshAudioEncryption.ClusterKey) == IntrameshAudioEncryption.MlKem && noEncryption.Count > 0)
+        if ((audioEncryption ?? current ?? IntrameshAudioEncryption.None) == IntrameshAudioEncryption.Mlkem && noEncryption.Count > 0)
         {
             string names = await NamesAsync(noEncryption, ct);
             throw new IntrameshClusterException($"ML-KEM needs Encryption on every core in the cluster, and {names} not allocated it in this configuration's licensing profile.");
@@ -678,6 +682,7 @@ public sealed class IntrameshClusterService
             foreach (long added in joining)
                 _context.IntrameshClusterMember.Add(new IntrameshClusterMemberModel
                 {
+                    Id = null,
                     IntrameshClusterModelId = id,
                     AtherInstanceModelId = added,
                     RedundancyClusterModelId = members[added],
@@ -687,9 +692,10 @@ public sealed class IntrameshClusterService
         {
             cluster = new IntrameshClusterModel
             {
+                Id = null,
                 AudioNetworkConfigurationModelId = configurationId,
                 Name = name,
-                AudioEncryption = audioEncryption ?? (noEncryption.Count == 0 ? IntrameshAudioEncryption.MlKem : IntrameshAudioEncryption.ClusterKey),
+                AudioEncryption = audioEncryption ?? (noEncryption.Count == 0 ? IntrameshAudioEncryption.Mlkem : IntrameshAudioEncryption.None),
             };
             _context.IntrameshCluster.Add(cluster);
             // Saved early so the member rows can take the new cluster's Id.
@@ -698,6 +704,7 @@ public sealed class IntrameshClusterService
             foreach ((long instance, long? pair) in members)
                 _context.IntrameshClusterMember.Add(new IntrameshClusterMemberModel
                 {
+                    Id = null,
                     IntrameshClusterModelId = cluster.Id!.Value,
                     AtherInstanceModelId = instance,
                     RedundancyClusterModelId = pair,
@@ -827,9 +834,9 @@ public sealed class IntrameshClusterService
         List<string> notes,
         CancellationToken ct)
     {
-        MeshAudioEncryption wanted = cluster.AudioEncryption == IntrameshAudioEncryption.MlKem
+        MeshAudioEncryption wanted = cluster.AudioEncryption == IntrameshAudioEncryption.Mlkem
             ? MeshAudioEncryption.Mlkem
-            : MeshAudioEncryption.ClusterKey;
+            : MeshAudioEncryption.None;
 
         foreach (IntrameshCoreIdentity core in identities)
         {

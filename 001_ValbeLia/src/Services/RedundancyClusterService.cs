@@ -118,7 +118,7 @@ public sealed class RedundancyClusterService(AppDbContext context, AtherInstance
         // Non-positive ids and repeats are dropped. Distinct keeps each id at its first position,
         // which fixes the order of the result.
         List<long> ids = [.. instanceIds.Where(id => id > 0).Distinct()];
-        var cores = await context.QuameniaInstance.AsNoTracking()
+        var cores = await context.AtherInstance.AsNoTracking()
             .Where(i => ids.Contains(i.Id!.Value))
             .Select(i => new
             {
@@ -169,7 +169,7 @@ public sealed class RedundancyClusterService(AppDbContext context, AtherInstance
         // witness. MembersOf guarantees the three ids differ for a saved cluster.
         RedundancyRole role = cluster.ActiveInstanceId == instanceId ? RedundancyRole.Active
             : cluster.StandbyInstanceId == instanceId ? RedundancyRole.Standby : RedundancyRole.Witness;
-        string? primaryName = await context.QuameniaInstance.AsNoTracking()
+        string? primaryName = await context.AtherInstance.AsNoTracking()
             .Where(i => i.Id == cluster.ActiveInstanceId)
             .Select(i => i.Name).FirstOrDefaultAsync(ct);
         // A primary without a usable name is shown as "#" plus its id, for example "#42".
@@ -188,7 +188,7 @@ public sealed class RedundancyClusterService(AppDbContext context, AtherInstance
         // An instance outside any licensed cluster, or one that leads its own, inherits nothing.
         if (role is null || role.Role == RedundancyRole.Active)
             return null;
-        var access = await context.QuameniaInstance.AsNoTracking()
+        var access = await context.AtherInstance.AsNoTracking()
             .Where(i => i.Id == role.PrimaryInstanceId)
             .Select(i => new { i.GrpcApiKey, i.TlsCaCertificatePem })
             .FirstOrDefaultAsync(ct);
@@ -349,20 +349,20 @@ public sealed class RedundancyClusterService(AppDbContext context, AtherInstance
         if (virtualIp is not null && !IsAddressWithPrefix(virtualIp))
             throw new RedundancyClusterException("Enter the virtual IP as address/prefix, like 10.0.0.50/24.");
 
-        var junctions = await _context.QuameniaInstanceAudioNetworkConfiguration
+        var junctions = await _context.AtherInstanceAudioNetworkConfiguration
             .Where(j => j.AudioNetworkConfigurationModelId == configurationId && j.Id != null)
-            .Select(j => new { j.QuameniaInstanceModelId, Id = j.Id!.Value, j.QuameniaInstance.Name })
+            .Select(j => new { j.AtherInstanceModelId, Id = j.Id!.Value, j.AtherInstance.Name })
             .ToListAsync(ct);
         // Every core must have a junction in this configuration. The First lookup further down
         // relies on this.
-        if (new[] { active, standby, witness }.Any(i => junctions.All(j => j.QuameniaInstanceModelId != i)))
+        if (new[] { active, standby, witness }.Any(i => junctions.All(j => j.AtherInstanceModelId != i)))
             throw new RedundancyClusterException("All three cores must be in this configuration.");
 
         List<(long Instance, long Partition)> memberships = (await _context.PartitionInstance.AsNoTracking()
-                .Where(x => x.QuameniaInstanceModelId == active || x.QuameniaInstanceModelId == standby || x.QuameniaInstanceModelId == witness)
-                .Select(x => new { x.QuameniaInstanceModelId, x.PartitionId })
+                .Where(x => x.AtherInstanceModelId == active || x.AtherInstanceModelId == standby || x.AtherInstanceModelId == witness)
+                .Select(x => new { x.AtherInstanceModelId, x.PartitionId })
                 .ToListAsync(ct))
-            .Select(x => (x.QuameniaInstanceModelId, x.PartitionId)).ToList();
+            .Select(x => (x.AtherInstanceModelId, x.PartitionId)).ToList();
         // The partition ids are sorted into one string for comparison. A core in partitions 3 and
         // 1 gives "1,3", and a core in none gives an empty string, which the other two must then
         // match.
@@ -380,13 +380,13 @@ public sealed class RedundancyClusterService(AppDbContext context, AtherInstance
         List<long> clashing = new[] { active, standby, witness }.Where(clash.Contains).ToList();
         if (clashing.Count > 0)
             throw new RedundancyClusterException(
-                $"{string.Join(", ", junctions.Where(j => clashing.Contains(j.QuameniaInstanceModelId)).Select(j => j.Name))} already in another redundancy cluster.");
+                $"{string.Join(", ", junctions.Where(j => clashing.Contains(j.AtherInstanceModelId)).Select(j => j.Name))} already in another redundancy cluster.");
 
         // The active core brings the whole redundancy cluster into the Intramesh cluster; the
         // standby and the witness aren't members on their own.
         var meshedMembers = await _context.IntrameshClusterMember
             .Where(m => m.Cluster.AudioNetworkConfigurationModelId == configurationId
-                && (m.QuameniaInstanceModelId == standby || m.QuameniaInstanceModelId == witness))
+                && (m.AtherInstanceModelId == standby || m.AtherInstanceModelId == witness))
             .AnyAsync(ct);
         if (meshedMembers)
             throw new RedundancyClusterException("The standby and the witness can't be Intramesh members on their own. " +
@@ -397,9 +397,9 @@ public sealed class RedundancyClusterService(AppDbContext context, AtherInstance
         {
             // Always finds a junction, because the membership check above guarantees one for each
             // of the three cores.
-            var junction = junctions.First(j => j.QuameniaInstanceModelId == passive);
+            var junction = junctions.First(j => j.AtherInstanceModelId == passive);
             var hasEntities = await _context.AudioEntity.AnyAsync(e =>
-                e.QuameniaInstanceAudioNetworkConfigurationModelId == junction.Id, ct);
+                e.AtherInstanceAudioNetworkConfigurationModelId == junction.Id, ct);
             if (hasEntities)
                 throw new RedundancyClusterException($"{junction.Name} has items in this configuration. The standby and the witness only mirror the active core, so remove them first.");
         }
@@ -418,6 +418,7 @@ public sealed class RedundancyClusterService(AppDbContext context, AtherInstance
               ?? throw new RedundancyClusterException("Redundancy cluster not found.")
             : new RedundancyClusterModel
             {
+                Id = null,
                 AudioNetworkConfigurationModelId = configurationId,
                 Name = name,
                 ActiveInstanceId = active,
@@ -457,7 +458,7 @@ public sealed class RedundancyClusterService(AppDbContext context, AtherInstance
         // active core. That covers the case where the active core was swapped.
         List<IntrameshClusterMemberModel> leftover = await context.IntrameshClusterMember
             .Where(m => m.Cluster.AudioNetworkConfigurationModelId == configurationId
-                && (m.RedundancyClusterModelId == cluster.Id || m.QuameniaInstanceModelId == cluster.ActiveInstanceId))
+                && (m.RedundancyClusterModelId == cluster.Id || m.AtherInstanceModelId == cluster.ActiveInstanceId))
             .ToListAsync(ct);
         foreach (IntrameshClusterMemberModel member in leftover)
         {
@@ -465,15 +466,15 @@ public sealed class RedundancyClusterService(AppDbContext context, AtherInstance
             // Intramesh cluster. The list holds the tracked entities and reflects moves already
             // made, so only the first such member per Intramesh cluster moves; later ones find the
             // active core there and stay.
-            if (member.QuameniaInstanceModelId != cluster.ActiveInstanceId
+            if (member.AtherInstanceModelId != cluster.ActiveInstanceId
                 && !leftover.Any(other => other.IntrameshClusterModelId == member.IntrameshClusterModelId
-                    && other.QuameniaInstanceModelId == cluster.ActiveInstanceId))
+                    && other.AtherInstanceModelId == cluster.ActiveInstanceId))
             {
-                member.QuameniaInstanceModelId = cluster.ActiveInstanceId;
+                member.AtherInstanceModelId = cluster.ActiveInstanceId;
             }
             // Only the active core's membership keeps the link. Any member that couldn't move is
             // unlinked instead.
-            member.RedundancyClusterModelId = member.QuameniaInstanceModelId == cluster.ActiveInstanceId
+            member.RedundancyClusterModelId = member.AtherInstanceModelId == cluster.ActiveInstanceId
                 ? cluster.Id : null;
         }
         await context.SaveChangesAsync(ct);
@@ -594,10 +595,10 @@ public sealed class RedundancyClusterService(AppDbContext context, AtherInstance
     public async Task<IReadOnlyList<string>> ApplyAsync(long configurationId, CancellationToken ct = default)
     {
         List<string> applied = [];
-        var names = await _context.QuameniaInstanceAudioNetworkConfiguration.AsNoTracking()
+        var names = await _context.AtherInstanceAudioNetworkConfiguration.AsNoTracking()
             .Where(j => j.AudioNetworkConfigurationModelId == configurationId)
-            .Select(j => new { j.QuameniaInstanceModelId, j.QuameniaInstance.Name })
-            .ToDictionaryAsync(j => j.QuameniaInstanceModelId, j => j.Name, ct);
+            .Select(j => new { j.AtherInstanceModelId, j.AtherInstance.Name })
+            .ToDictionaryAsync(j => j.AtherInstanceModelId, j => j.Name, ct);
         List<RedundancyClusterModel> clusters = await _context.RedundancyCluster.AsNoTracking()
             .Where(c => c.AudioNetworkConfigurationModelId == configurationId).ToListAsync(ct);
         // Raft ids of the active cores whose groups were set up or kept. The removal pass at the

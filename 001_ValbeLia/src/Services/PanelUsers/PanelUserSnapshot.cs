@@ -50,7 +50,7 @@ public static class PanelUserSnapshot
         var configurationId = await context.AtherInstanceAudioNetworkConfiguration
             .AsNoTracking()
             .Where(j => j.Id == logical)
-            .Select(j => j.AudioNetworkConfigurationModelId)
+            .Select(j => (long?)j.AudioNetworkConfigurationModelId)
             .FirstOrDefaultAsync(token);
         if (configurationId is null)
             return new PanelRoleScope(null, null, false, []);

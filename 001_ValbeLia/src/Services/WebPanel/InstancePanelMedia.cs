@@ -139,8 +139,8 @@ namespace ValbeLia.Services.WebPanel
                 return new[] { instanceId };
             }
             var core = await LogicalCore.OfJunctionAsync(context, junction.Id.Value, ct);
-            // A core whose InstanceIds is null also yields the instance alone.
-            return core?.InstanceIds ?? new[] { instanceId };
+            // A core whose Instances is null also yields the instance alone.
+            return core?.Instances ?? new[] { instanceId };
         }
 
         /// <summary>

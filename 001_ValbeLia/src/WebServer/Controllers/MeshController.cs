@@ -52,12 +52,12 @@ public class MeshController : ControllerBase
     {
         // Only junction rows with an id are taken, because that id is the key items are counted
         // under.
-        List<Core> cores = (await _context.QuameniaInstanceAudioNetworkConfiguration
+        List<Core> cores = (await _context.AtherInstanceAudioNetworkConfiguration
             .Where(j => j.AudioNetworkConfigurationModelId == configId && j.Id != null)
-            .Select(j => new { j.QuameniaInstanceModelId, Name = j.QuameniaInstance!.Name, Junction = j.Id!.Value })
+            .Select(j => new { j.AtherInstanceModelId, Name = j.AtherInstance!.Name, Junction = j.Id!.Value })
             .OrderBy(j => j.Name)
             .ToListAsync(cancellationToken))
-            .Select(j => new Core(j.QuameniaInstanceModelId, j.Name, j.Junction))
+            .Select(j => new Core(j.AtherInstanceModelId, j.Name, j.Junction))
             .ToList();
 
         return cores;
@@ -237,8 +237,8 @@ public class MeshController : ControllerBase
         // A junction with no items has no group here. GetValueOrDefault reads it as 0, which is
         // how an empty core shows up.
         Dictionary<long, int> items = await _context.AudioEntity
-            .Where(e => junctions.Contains(e.QuameniaInstanceAudioNetworkConfigurationModelId))
-            .GroupBy(e => e.QuameniaInstanceAudioNetworkConfigurationModelId)
+            .Where(e => junctions.Contains(e.AtherInstanceAudioNetworkConfigurationModelId))
+            .GroupBy(e => e.AtherInstanceAudioNetworkConfigurationModelId)
             .Select(g => new { Junction = g.Key, Count = g.Count() })
             .ToDictionaryAsync(x => x.Junction, x => x.Count, cancellationToken);
 
@@ -246,7 +246,7 @@ public class MeshController : ControllerBase
         // takes itself.
         MeshCoreReading[] readings = await Task.WhenAll(cores.Select(c => Read(c, items.GetValueOrDefault(c.JunctionId), cancellationToken)));
 
-        return Services.MeshStatusBuilder.Build(readings);
+        return ValbeLia.Services.MeshStatusBuilder.Build(readings);
     }
 
     [Authorize(Policy = "AudioNetworkConfigurations_Write")]
@@ -279,7 +279,7 @@ public class MeshController : ControllerBase
         // A standby only mirrors its primary, so it must hold no items of its
         // own. The check is at the standby's junction, the same number the
         // status counts from.
-        bool hasItems = await _context.AudioEntity.AnyAsync(e => e.QuameniaInstanceAudioNetworkConfigurationModelId == standby.JunctionId, cancellationToken);
+        bool hasItems = await _context.AudioEntity.AnyAsync(e => e.AtherInstanceAudioNetworkConfigurationModelId == standby.JunctionId, cancellationToken);
         if (hasItems) return Conflict($"{standby.Name} has items in this configuration. A standby only mirrors its primary, so remove them first.");
 
         // Through the primary, with both cores' Raft numbers.

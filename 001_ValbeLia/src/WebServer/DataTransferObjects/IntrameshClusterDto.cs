@@ -17,6 +17,17 @@ public class IntrameshClusterCoreDto
 
     /// <summary>The cluster this core already belongs to, if any.</summary>
     public long? ClusterId { get; set; }
+
+    /// <summary>Whether this core's licence allocation carries Encryption (ML-KEM).</summary>
+    public bool EncryptionLicensed { get; set; }
+
+    /// <summary>The redundancy cluster this core is in, if any, and its role there (Active, Standby, Witness).</summary>
+    public long? RedundancyClusterId { get; set; }
+    public string? RedundancyClusterName { get; set; }
+    public string? RedundancyRole { get; set; }
+
+    /// <summary>Only a redundancy active, or a core in no redundancy cluster, can be picked.</summary>
+    public bool Selectable { get; set; }
 }
 
 public class IntrameshClustersDto
@@ -28,6 +39,19 @@ public class IntrameshClustersDto
     public List<IntrameshClusterCoreDto> Cores { get; set; } = [];
 
     public List<IntrameshClusterDto> Clusters { get; set; } = [];
+
+    public List<IntrameshRedundancyMemberDto> RedundancyClusters { get; set; } = [];
+}
+
+/// <summary>A redundancy cluster of the configuration, with the intramesh cluster its active core is in.</summary>
+public class IntrameshRedundancyMemberDto
+{
+    public long Id { get; set; }
+    public string Name { get; set; } = string.Empty;
+    public long ActiveInstanceId { get; set; }
+    public long StandbyInstanceId { get; set; }
+    public long WitnessInstanceId { get; set; }
+    public long? ClusterId { get; set; }
 }
 
 /// <summary>
@@ -58,6 +82,8 @@ public class SaveIntrameshClusterDto
     /// </summary>
     public string Name { get; set; }
     public List<long> InstanceIds { get; set; }
+    public List<long>? RedundancyClusterIds { get; set; }
+    public IntrameshAudioEncryption? AudioEncryption { get; set; }
 }
 
 /// <summary>
