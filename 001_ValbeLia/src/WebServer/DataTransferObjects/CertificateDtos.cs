@@ -2,6 +2,7 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using ValbeLia.Models.Enums;
 using ValbeLia.Protos;
+using CertificateSource = ValbeLia.Protos.CertificateSource;
 using ValbeLia.Security;
 using ValbeLia.WebServer.DataTransferObjects;
 
