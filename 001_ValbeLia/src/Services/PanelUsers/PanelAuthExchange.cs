@@ -7,6 +7,7 @@ using System.Text.Json.Nodes;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
+using ValbeLia.Models.Enums;
 using ValbeLia.Services.Licensing;
 
 namespace ValbeLia.Services.PanelUsers;
@@ -271,7 +272,7 @@ public sealed class PanelAuthExchange
 
         // The query's comparison follows the database, which may ignore case. This ordinal check
         // requires the exact name.
-        if (user is null || user.Username != request.Username || user.AuthSource != PanelUserAuthSource.Direct
+        if (user is null || user.Username != request.Username || user.AuthSource != WebPanelUserAuthSource.Local
             || !await AssignedToCoreAsync(context, user.Id, core.InstanceId, cancellationToken))
         {
             // One message covers unknown user, wrong auth source and unassigned core, so the
@@ -398,7 +399,7 @@ public sealed class PanelAuthExchange
     {
         if (await CoreJunctionAsync(context, instanceId, cancellationToken) is not { } core)
             return false;
-        return await PanelUserScope.ForJunction(context, core.JunctionId)
+        return await PanelUserScope.ForJunction(context, core.ResolvedJunctionId)
             .AnyAsync(l => l.PanelUserId == userId, cancellationToken);
     }
 
