@@ -1,5 +1,10 @@
+using System.Security.Cryptography;
+using Microsoft.Data.Sqlite;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging.Abstractions;
 using Microsoft.Extensions.Options;
+using ValbeLia.Protos;
 using ValbeLia.Services;
 using ValbeLia.Services.Licensing;
 
@@ -140,5 +145,46 @@ public class LicensingTests
         Assert.True(mismatched.CapacityMismatch);
         Assert.False(mismatched.IsInsufficient);
         Assert.True(mismatched.MayNeedResync);
+    }
+
+    // The signing key is made on first use and kept on the identity row; after a rotation the new
+    // key is endorsed by the one it replaced, and a licence sealed with it verifies against the key
+    // the container names, as the core checks it.
+    [Fact]
+    public async Task RotatedSigningKeyIsEndorsedByThePreviousOneAndSealsVerifiably()
+    {
+        // The key sits in a secret column, protected as the program's start sets it up.
+        SecretColumns.Cipher ??= new ValbeLia.Security.DataProtectionSecretCipher(Directory.CreateTempSubdirectory().FullName);
+        using var connection = new SqliteConnection("Data Source=:memory:");
+        connection.Open();
+        var services = new ServiceCollection()
+            .AddLogging()
+            .AddDbContext<AppDbContext>(o => o.UseSqlite(connection))
+            .BuildServiceProvider();
+        using (var scope = services.CreateScope())
+            scope.ServiceProvider.GetRequiredService<AppDbContext>().Database.EnsureCreated();
+        var scopes = services.GetRequiredService<IServiceScopeFactory>();
+        var signer = new LicenseSigner(scopes,
+            new AdminIdentityService(scopes, () => "hardware", NullLogger<AdminIdentityService>.Instance),
+            Options.Create(new LicensingOptions()), TimeProvider.System, NullLogger<LicenseSigner>.Instance);
+
+        var first = await signer.GetAsync(default);
+        var firstSpki = first.Spki;
+        var rotated = await signer.RotateAsync(default);
+        var sealedLicense = SignedLicense.Parser.ParseFrom(
+            LicenseSigner.Seal(rotated, new LicenseInfo { LICENSEID = "L1" }, "core-1", 1, "admin"));
+
+        Assert.Equal(LicenseSigner.KeyIdOf(firstSpki), rotated.PreviousKeyId);
+        Assert.True(Verify(firstSpki, LicenseSigner.EndorsementContext, rotated.Spki, rotated.Endorsement!));
+        Assert.True(Verify(sealedLicense.SignerPublicKey.ToByteArray(), LicenseSigner.LicenseContext,
+            sealedLicense.Payload.ToByteArray(), sealedLicense.Signature.ToByteArray()));
+    }
+
+    private static bool Verify(byte[] spki, string context, byte[] message, byte[] signature)
+    {
+        using var key = ECDsa.Create();
+        key.ImportSubjectPublicKeyInfo(spki, out _);
+        byte[] data = [.. System.Text.Encoding.ASCII.GetBytes(context), 0, .. message];
+        return key.VerifyData(data, signature, HashAlgorithmName.SHA256, DSASignatureFormat.Rfc3279DerSequence);
     }
 }
