@@ -17,7 +17,7 @@ namespace ValbeLia.Services.Scheduler;
 // Everything that changes a scheduled event goes through here: creating it, inviting participants,
 // accepting or rejecting, routing, rescheduling and ending it. The worker is nudged after each change
 // so it can carry the change to the other participants.
-public class SchedulerEventService
+public partial class SchedulerEventService
 {
     // How far ahead an open-ended event is scheduled.
     public static readonly TimeSpan OngoingHorizon = TimeSpan.FromDays(7);
@@ -1327,5 +1327,421 @@ public class SchedulerEventService
             AtUtcMs = Now(),
             Note = note
         });
+    }
+
+    /// <summary>
+    /// Renames an event, changes its description, or both. The event admin
+    /// changes it here; anyone else's change is relayed to the administrator.
+    /// </summary>
+    public async Task<SchedulerEventResult> Rename(long eventId, string name, string? description,
+        string? actor, CancellationToken cancellationToken)
+    {
+        var schedulerEvent = await _context.SchedulerEvent
+            .FirstOrDefaultAsync(e => e.Id == eventId, cancellationToken);
+        if (schedulerEvent is null) return SchedulerEventResult.Fail("no such event");
+
+        if (schedulerEvent.Status is SchedulerEventStatus.Cancelled or SchedulerEventStatus.Completed
+            || Now() >= schedulerEvent.EndUtcMs)
+        {
+            return SchedulerEventResult.Fail("this event is over");
+        }
+
+        // A null name is treated as empty, so it fails the name check below.
+        var trimmed = (name ?? string.Empty).Trim();
+        if (trimmed.Length == 0) return SchedulerEventResult.Fail("the event needs a name");
+        if (trimmed.Length > 200) return SchedulerEventResult.Fail("the event's name can be at most 200 characters");
+
+        // A blank description is stored as null, and any other description is trimmed.
+        var describedAs = string.IsNullOrWhiteSpace(description) ? null : description!.Trim();
+        if (describedAs is not null && describedAs.Length > 1000)
+            return SchedulerEventResult.Fail("the event's description can be at most 1000 characters");
+
+        var renamed = trimmed != schedulerEvent.Name;
+        // The stored description is normalised the same way as the new one, so a stored blank and
+        // a new null count as unchanged.
+        var redescribed = describedAs != (string.IsNullOrWhiteSpace(schedulerEvent.Description) ? null : schedulerEvent.Description!.Trim());
+        // A request that changes nothing succeeds before any admin or permission check, and
+        // records no activity.
+        if (!renamed && !redescribed) return SchedulerEventResult.Ok(eventId);
+
+        // Anyone else's edit is only relayed, and nothing is changed or saved on this instance.
+        if (!SchedulerAdministration.IsAdministrator(schedulerEvent))
+        {
+            var forbidden = await EditProblem(schedulerEvent, "rename it", cancellationToken);
+            if (forbidden is not null) return SchedulerEventResult.Fail(forbidden);
+
+            var local = await _context.SchedulerParticipant
+                .FirstOrDefaultAsync(participant => participant.IsLocal, cancellationToken);
+            return await RelayToAdministrator(schedulerEvent, local, new SchedulerFederationRequestChangeDto
+            {
+                EventGuid = schedulerEvent.EventGuid,
+                RequestingParticipant = SchedulerFederationClient.Describe(local),
+                Kind = SchedulerFederationChangeKind.Rename,
+                Name = trimmed,
+                Description = describedAs
+            }, cancellationToken);
+        }
+
+        // Captured before the overwrite so the activity message can show the old name.
+        var previous = schedulerEvent.Name;
+        schedulerEvent.Name = trimmed;
+        schedulerEvent.Description = describedAs;
+
+        // A relayed rename is said for the one who asked.
+        var musician = actor ?? await LocalName(cancellationToken);
+        // Only a change made by the local admin is counted; a relayed change, which has an actor,
+        // is shared but not counted.
+        SchedulerActivity.Share(_context, schedulerEvent, SchedulerEventChangeType.Renamed, musician,
+            renamed
+                ? $"{musician} renamed the event from \"{previous}\" to \"{trimmed}\""
+                : $"{musician} changed the event's description",
+            seenHere: actor is null, changeGuid: null);
+
+        await _context.SaveChangesAsync(cancellationToken);
+        // The nudge comes only after a successful save, and it is skipped when _signal is null.
+        _signal?.Nudge();
+        return SchedulerEventResult.Ok(eventId);
+    }
+
+    /// <summary>
+    /// This overload records the party line as the local participant's own action.
+    /// </summary>
+    public Task<SchedulerEventResult> CreatePartyLine(long eventId, string label, string page,
+        CancellationToken cancellationToken = default) =>
+        AddPartyLine(eventId, label, page, actor: null, cancellationToken);
+
+    /// <summary>
+    /// Lets the event admin answer what they were asked when a participant
+    /// turned up holding different Quamenia Core versions.
+    /// </summary>
+    public Task<SchedulerEventResult> AdmitParticipant(long eventId, long participantId,
+        CancellationToken cancellationToken = default) =>
+        DecideOnParticipant(eventId, participantId, admit: true, cancellationToken);
+
+    /// <summary>
+    /// Declines a participant who was waiting to be admitted, with the same
+    /// effect as answering the question themselves by declining.
+    /// </summary>
+    public Task<SchedulerEventResult> DeclineParticipant(long eventId, long participantId,
+        CancellationToken cancellationToken = default) =>
+        DecideOnParticipant(eventId, participantId, admit: false, cancellationToken);
+
+    /// <summary>
+    /// Stores the event admin's answer about a participant held for its core versions.
+    /// </summary>
+    private async Task<SchedulerEventResult> DecideOnParticipant(
+        long eventId, long participantId, bool admit, CancellationToken cancellationToken)
+    {
+        var schedulerEvent = await _context.SchedulerEvent
+            .FirstOrDefaultAsync(e => e.Id == eventId, cancellationToken);
+        if (schedulerEvent is null) return SchedulerEventResult.Fail("no such event");
+        // Admin rights are checked before whether the event is over, so a non-admin always gets
+        // this message.
+        if (!SchedulerAdministration.IsAdministrator(schedulerEvent))
+            return SchedulerEventResult.Fail("only the event admin can admit or decline a participant");
+
+        if (schedulerEvent.Status is SchedulerEventStatus.Cancelled or SchedulerEventStatus.Completed
+            || Now() >= schedulerEvent.EndUtcMs)
+        {
+            return SchedulerEventResult.Fail("this event is over");
+        }
+
+        var eventParticipant = await _context.SchedulerEventParticipant
+            .Include(s => s.Participant)
+            .FirstOrDefaultAsync(
+                s => s.SchedulerEventModelId == eventId && s.SchedulerParticipantModelId == participantId,
+                cancellationToken);
+        if (eventParticipant is null) return SchedulerEventResult.Fail("that participant is not in this event");
+        // Admitting leaves the status at AwaitingApproval and only sets AdmittedDespiteMismatch, so the flag
+        // is what stops the same participant being admitted twice.
+        if (eventParticipant.InviteStatus != SchedulerParticipantInviteStatus.AwaitingApproval
+            || eventParticipant.AdmittedDespiteMismatch)
+        {
+            return SchedulerEventResult.Fail("that participant is not waiting to be admitted");
+        }
+
+        // Not once it has started: a participant admitted now would be in a mesh
+        // that had already been built without them.
+        if (schedulerEvent.MeshFrozenAtUtcMs is not null || Now() >= schedulerEvent.StartUtcMs)
+            return SchedulerEventResult.Fail(
+                "the event has started, so it no longer admits a participant held out for its core versions");
+
+        var name = await LocalName(cancellationToken);
+        var who = eventParticipant.Participant?.Name ?? "a participant";
+        // Versions are stored comma-separated, so "1.2,1.3" is shown as "1.2, 1.3"; a null value
+        // gives an empty list.
+        var versions = (eventParticipant.MismatchedCoreVersions ?? "").Replace(",", ", ");
+
+        if (admit)
+        {
+            eventParticipant.AdmittedDespiteMismatch = true;
+        }
+        else
+        {
+            // Declining sets the status and the response time, just as if the participant had
+            // declined the invite themselves.
+            eventParticipant.InviteStatus = SchedulerParticipantInviteStatus.Rejected;
+            eventParticipant.RespondedAtUtcMs = Now();
+        }
+        SchedulerActivity.Note(_context, schedulerEvent, SchedulerEventChangeType.InviteAnswered, name,
+            admit
+                ? $"{name} admitted {who} despite its cores running Quamenia Core {versions}"
+                : $"{name} declined {who}, whose cores run Quamenia Core {versions}");
+
+        await _context.SaveChangesAsync(cancellationToken);
+        _signal?.Nudge();
+        return SchedulerEventResult.Ok(eventId);
+    }
+
+    /// <summary>
+    /// Sets how the event handles participants whose Quamenia Core versions
+    /// differ; only the event admin can change it.
+    /// </summary>
+    public async Task<SchedulerEventResult> SetMismatchedCorePolicy(
+        long eventId, SchedulerMismatchedCorePolicy policy, CancellationToken cancellationToken = default)
+    {
+        // Rejects integers cast to the enum that name no member, before the database is touched.
+        if (!Enum.IsDefined(policy)) return SchedulerEventResult.Fail("unknown policy");
+
+        var schedulerEvent = await _context.SchedulerEvent
+            .FirstOrDefaultAsync(e => e.Id == eventId, cancellationToken);
+        if (schedulerEvent is null) return SchedulerEventResult.Fail("no such event");
+        if (!SchedulerAdministration.IsAdministrator(schedulerEvent))
+            return SchedulerEventResult.Fail("only the event admin can change how mismatched core versions are handled");
+        // Unlike Rename, this check looks only at the status, so a past end time alone does not
+        // block the change.
+        if (schedulerEvent.Status is SchedulerEventStatus.Cancelled or SchedulerEventStatus.Completed)
+            return SchedulerEventResult.Fail("this event is over");
+        if (schedulerEvent.MismatchedCorePolicy == policy) return SchedulerEventResult.Ok(eventId);
+
+        schedulerEvent.MismatchedCorePolicy = policy;
+        SchedulerFederationIngestService.RosterChanged(schedulerEvent);
+        var name = await LocalName(cancellationToken);
+        SchedulerActivity.Note(_context, schedulerEvent, SchedulerEventChangeType.LockChanged, name,
+            name + " set participants with other core versions to: " + policy switch
+            {
+                SchedulerMismatchedCorePolicy.Admit => "admit automatically",
+                SchedulerMismatchedCorePolicy.Decline => "decline automatically",
+                _ => "ask"
+            });
+        await _context.SaveChangesAsync(cancellationToken);
+        _signal?.Nudge();
+        return SchedulerEventResult.Ok(eventId);
+    }
+
+    /// <summary>
+    /// Locks or unlocks the event; only the event admin can, and not once
+    /// the event is over.
+    /// </summary>
+    public async Task<SchedulerEventResult> SetLock(long eventId, bool locked,
+        CancellationToken cancellationToken = default)
+    {
+        var schedulerEvent = await _context.SchedulerEvent
+            .FirstOrDefaultAsync(e => e.Id == eventId, cancellationToken);
+        if (schedulerEvent is null) return SchedulerEventResult.Fail("no such event");
+        if (!SchedulerAdministration.IsAdministrator(schedulerEvent))
+            return SchedulerEventResult.Fail("only the event admin can lock or unlock the event");
+        if (schedulerEvent.Status is SchedulerEventStatus.Cancelled or SchedulerEventStatus.Completed)
+            return SchedulerEventResult.Fail("this event is over");
+
+        // A lock state that is already set succeeds without writing an activity entry.
+        if (schedulerEvent.IsLocked == locked) return SchedulerEventResult.Ok(eventId);
+
+        schedulerEvent.IsLocked = locked;
+        var name = await LocalName(cancellationToken);
+        SchedulerActivity.Share(_context, schedulerEvent, SchedulerEventChangeType.LockChanged, name,
+            locked
+                ? name + " locked the event: only the event admin can edit it"
+                : name + " unlocked the event: every participant can edit it",
+            seenHere: true, changeGuid: null);
+        await _context.SaveChangesAsync(cancellationToken);
+        _signal?.Nudge();
+        return SchedulerEventResult.Ok(eventId);
+    }
+
+
+    /// <summary>
+    /// The name of this instance's own participant, for the activity trail.
+    /// </summary>
+    private async Task<string> LocalName(CancellationToken cancellationToken)
+    {
+        var local = await _context.SchedulerParticipant
+            .FirstOrDefaultAsync(p => p.IsLocal, cancellationToken);
+        // The fallback keeps activity messages readable when there is no local participant row.
+        return local?.Name ?? "this participant";
+    }
+
+    /// <summary>
+    /// The ordinal sort makes the signature independent of row order. For example, rows (b, 2) and
+    /// (a, 1) give "a:1,b:2". Duplicate rows are kept, and no rows give "".
+    /// </summary>
+    internal static string RowsSignature(IEnumerable<(string Participant, long GuestId)> rows) =>
+        string.Join(",", rows.Select(r => $"{r.Participant}:{r.GuestId}")
+            .OrderBy(r => r, StringComparer.Ordinal));
+
+    /// <summary>
+    /// The one rule for what an organisation may change about an event: every
+    /// organisation may do it while the administrator leaves the event unlocked,
+    /// and once it locks, only its own administrator may. The two things a guest
+    /// could have locked out, the lock button and the remove button, both come back
+    /// to this.
+    /// </summary>
+    private async Task<string?> EditProblem(SchedulerEventModel schedulerEvent, string what, CancellationToken cancellationToken)
+    {
+        // A missing local entry passes a null status to CanEdit.
+        SchedulerEventParticipantModel? localEventParticipant = await LocalEventParticipant(schedulerEvent.Id!.Value, cancellationToken);
+        if (SchedulerAdministration.CanEdit(schedulerEvent, localEventParticipant?.InviteStatus))
+        {
+            return null;
+        }
+
+        // When editing is refused, the message depends on whether the lock caused it.
+        return schedulerEvent.IsLocked
+            ? "the event admin has locked this event, so only it can " + what
+            : "accept the invitation before you " + what;
+    }
+
+    /// <summary>
+    /// Sends one change to the organisation that administrates the event. If it has
+    /// moved, the answer carries who is administrating now, and the question is asked
+    /// again at that address, so a change made against a host that has left does not
+    /// simply fail.
+    /// </summary>
+    private async Task<SchedulerEventResult> RelayToAdministrator(SchedulerEventModel schedulerEvent, SchedulerParticipantModel localParticipant, SchedulerFederationRequestChangeDto request, CancellationToken cancellationToken)
+    {
+        if (_federation == null)
+        {
+            return SchedulerEventResult.Fail("this admin cannot reach the event admin right now");
+        }
+
+        SchedulerParticipantModel? administrator = await _context.SchedulerParticipant.FirstOrDefaultAsync(p => p.Id == schedulerEvent.OriginSchedulerParticipantModelId, cancellationToken);
+        // This also fails when the origin participant is missing altogether.
+        if (string.IsNullOrWhiteSpace(administrator?.BaseUrl))
+        {
+            return SchedulerEventResult.Fail("the event admin has no address to reach it on");
+        }
+
+        SchedulerFederationCallResult result = await _federation.SendRequestChange(administrator.BaseUrl, request, cancellationToken);
+        // The new admin is retried only once, and only if Adopt accepts it. The adoption is
+        // saved before the retry, so it persists even when the second request fails.
+        if (!result.Success && result.CurrentAdministrator != null && await SchedulerAdministration.Adopt(_context, schedulerEvent, result.CurrentAdministrator, cancellationToken))
+        {
+            await _context.SaveChangesAsync(cancellationToken);
+            _logger.LogInformation("Scheduler: event {Guid} has a new admin, {Admin}; asking it instead", schedulerEvent.EventGuid, result.CurrentAdministrator.Name);
+            result = await _federation.SendRequestChange(result.CurrentAdministrator.BaseUrl, request, cancellationToken);
+        }
+
+        if (result.Success)
+        {
+            return SchedulerEventResult.Ok(schedulerEvent.Id);
+        }
+
+        // The "could not be reached" prefix is added only when the call never got an answer.
+        // Otherwise the admin's own message is passed on unchanged.
+        return SchedulerEventResult.Fail(result.Unreachable
+            ? "the event admin could not be reached: " + result.Message
+            : result.Message);
+    }
+
+    /// <summary>
+    /// Adds a partyline to an event on its next free port slot. An instance that does not administer
+    /// the event relays the request to the administrator, whose instance decides it.
+    /// </summary>
+    public async Task<SchedulerEventResult> AddPartyLine(
+        long eventId,
+        string? label,
+        string? page,
+        string? actor,
+        CancellationToken cancellationToken)
+    {
+        var schedulerEvent = await _context.SchedulerEvent
+            .FirstOrDefaultAsync(e => e.Id == eventId, cancellationToken);
+        if (schedulerEvent == null)
+        {
+            return SchedulerEventResult.Fail("no such event");
+        }
+
+        // The end time is checked as well, so an event still marked scheduled is refused once it
+        // has ended.
+        if (schedulerEvent.Status is SchedulerEventStatus.Completed or SchedulerEventStatus.Cancelled
+            || Now() >= schedulerEvent.EndUtcMs)
+        {
+            return SchedulerEventResult.Fail("this event is over");
+        }
+
+        // The page is trimmed before the branch, so a relayed request carries the same value the
+        // administrator would store.
+        var partyLinePage = string.IsNullOrWhiteSpace(page) ? null : page.Trim();
+
+        if (!SchedulerAdministration.IsAdministrator(schedulerEvent))
+        {
+            var localEventParticipant = await LocalEventParticipant(eventId, cancellationToken);
+            // A missing local participant counts as not accepted.
+            if (localEventParticipant?.InviteStatus != SchedulerParticipantInviteStatus.Accepted)
+            {
+                return SchedulerEventResult.Fail("accept the invitation before you add partylines");
+            }
+
+            var localParticipant = await _context.SchedulerParticipant
+                .FirstOrDefaultAsync(participant => participant.IsLocal, cancellationToken);
+
+            return await RelayToAdministrator(schedulerEvent, localParticipant, new SchedulerFederationRequestChangeDto
+            {
+                EventGuid = schedulerEvent.EventGuid,
+                RequestingParticipant = SchedulerFederationClient.Describe(localParticipant),
+                Kind = SchedulerFederationChangeKind.PartyLine,
+                PartyLineLabel = label?.Trim(),
+                PartyLinePage = partyLinePage
+            }, cancellationToken);
+        }
+
+        var partyLines = await _context.SchedulerEventPartyLine
+            .Where(p => p.SchedulerEventModelId == eventId)
+            .ToListAsync(cancellationToken);
+        var visiblePartyLines = partyLines.Where(p => !p.Hidden).ToList();
+
+        var freeSlot = await _routing.FreePartyLineSlot(schedulerEvent, cancellationToken);
+        if (freeSlot is not { } portSlot)
+        {
+            return SchedulerEventResult.Fail($"the event has used all {schedulerEvent.ReservedPortSlots} of its port slots");
+        }
+
+        var takenKeys = partyLines.Select(p => p.PartyLineKey).ToHashSet(StringComparer.Ordinal);
+        // Numbering starts at the count of visible partylines, but hidden ones still hold their
+        // keys, so those are skipped too. With two visible lines and pl-0 to pl-2 taken, the new
+        // key is pl-3.
+        var keyIndex = visiblePartyLines.Count;
+        while (takenKeys.Contains($"pl-{keyIndex}"))
+        {
+            keyIndex++;
+        }
+
+        // The default label numbers from the visible lines only, so two visible lines give "Net
+        // 3". The length limit applies after trimming.
+        var partyLineLabel = string.IsNullOrWhiteSpace(label) ? $"Net {visiblePartyLines.Count + 1}" : label.Trim();
+        if (partyLineLabel.Length > 200)
+        {
+            return SchedulerEventResult.Fail("a partyline's label can be at most 200 characters");
+        }
+
+        // OrderIndex goes one past the highest visible index rather than the count, so the new
+        // line sorts last even when indexes have gaps.
+        _context.SchedulerEventPartyLine.Add(new SchedulerEventPartyLineModel
+        {
+            SchedulerEventModelId = eventId,
+            PartyLineKey = $"pl-{keyIndex}",
+            Label = partyLineLabel,
+            Page = partyLinePage,
+            OrderIndex = visiblePartyLines.Count == 0 ? 0 : visiblePartyLines.Max(p => p.OrderIndex) + 1,
+            PortSlot = portSlot
+        });
+
+        var actorName = actor ?? await LocalName(cancellationToken);
+        SchedulerActivity.Share(_context, schedulerEvent, SchedulerEventChangeType.PartyLineCreated, actorName,
+            $"{actorName} created partyline {partyLineLabel}", actor == null, null);
+
+        await RepushPanelView(eventId, cancellationToken);
+
+        return SchedulerEventResult.Ok(eventId);
     }
 }

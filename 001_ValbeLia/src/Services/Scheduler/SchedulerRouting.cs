@@ -727,6 +727,14 @@ public class SchedulerRouting(AppDbContext context)
 			.Select(f => f.PortSlot!.Value)];
 	}
 
+	/// <summary>
+	/// The lowest port slot of the event that no visible party line and no standalone feed holds.
+	/// </summary>
+	public async Task<int?> FreePartyLineSlot(SchedulerEventModel schedulerEvent, CancellationToken cancellationToken) =>
+		TakeFreeSlot(await SlotsInUse(schedulerEvent.Id!.Value,
+			await db.SchedulerEventFeed.Where(f => f.SchedulerEventModelId == schedulerEvent.Id).ToListAsync(cancellationToken),
+			cancellationToken), schedulerEvent.ReservedPortSlots);
+
 	private static int? TakeFreeSlot(HashSet<int> slotsInUse, int reservedSlots)
 	{
 		//the lowest free slot below the reservation
