@@ -39,7 +39,7 @@ namespace ValbeLia.Services.Updates
     {
         private readonly ConcurrentDictionary<long, CoreUpdateProgress> _progress = new();
         private readonly ReleaseCatalog _catalog;
-        private readonly QuameniaInstanceManager _instances;
+        private readonly AtherInstanceManager _instances;
         private readonly ILogger<CoreUpdateOrchestrator> _logger;
 
         /// <summary>
@@ -54,7 +54,7 @@ namespace ValbeLia.Services.Updates
         public const string ManualDownloadUrl = "https://downloads.example/downloads.php";
 
         public CoreUpdateOrchestrator(ReleaseCatalog catalog,
-                                      QuameniaInstanceManager instances,
+                                      AtherInstanceManager instances,
                                       ILogger<CoreUpdateOrchestrator> logger)
         {
             _catalog = catalog;
