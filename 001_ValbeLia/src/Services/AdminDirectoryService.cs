@@ -193,7 +193,7 @@ public sealed class AdminDirectoryService : BackgroundService
                 .Where(f => f.Length > 0)
                 .ToList() ?? new List<string>(),
             CaPrefixes: caFromTxt,
-            BaseUrl: baseUrl,
+            Address: baseUrl,
             Version: public_?.Version ?? (properties.TryGetValue("v", out var version) ? version : null),
             LastSeen: DateTimeOffset.UtcNow);
     }
