@@ -93,8 +93,8 @@ public class AdminIdentityController : ControllerBase
             request.Contact,
             request.AnnounceOnNetwork), cancellationToken);
         // Reconciling runs only after a successful update, which is signalled by a non-null
-        // Identity.
-        if (result.Identity != null && coreController != null && instances != null)
+        // Snapshot.
+        if (result.Snapshot != null && coreController != null && instances != null)
         {
             // Only entries whose status value is true are reconciled.
             var active = instances.GetStatuses().Where(s => s.Value);
@@ -106,11 +106,11 @@ public class AdminIdentityController : ControllerBase
                 catch (Exception ex) when (ex is not OperationCanceledException) { }
             }
         }
-        return result.Identity != null
+        return result.Snapshot != null
             ? new AdminIdentityActionResultDto
             {
                 Success = true,
-                Identity = ToSettings(result.Identity)
+                Identity = ToSettings(result.Snapshot)
             }
             : new AdminIdentityActionResultDto
             {
