@@ -31,6 +31,9 @@ public sealed class CoreState
     /// <summary>The last licence pushed, or null before the first push.</summary>
     public PushLicenseRequest? License { get; set; }
 
+    /// <summary>The API keys created through AuthService.</summary>
+    public List<ApiKeyInfo> ApiKeys { get; } = new();
+
     /// <summary>
     /// Copies every field of <paramref name="from"/> into the field of the same name and type in
     /// <paramref name="to"/>. The running configuration is kept as a FullConfigurationRequest and

@@ -1,0 +1,128 @@
+extern alias CoreStandIn;
+
+using System.Net;
+using System.Net.Sockets;
+using Microsoft.Data.Sqlite;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
+using ValbeLia.Compatibility;
+using ValbeLia.Models;
+using ValbeLia.Services;
+using ValbeLia.Versioning;
+using ValbeLia.WebServer.Services;
+
+namespace ValbeLia.Tests;
+
+public class FleetTests
+{
+    // The capability check reads what the stand-in core serves through reflection; a core where
+    // nothing listens gives a report without reflection that claims no support.
+    [Fact]
+    public async Task CapabilityCheckReadsWhatTheCoreServes()
+    {
+        var port = FreeLoopbackPort();
+        await using var core = CoreStandIn::CoreStandIn.StandInCore.Build(port);
+        await core.StartAsync();
+        var registry = new CoreCapabilityRegistry(NullLogger<CoreCapabilityRegistry>.Instance);
+        using var client = new AudioEngineGrpcClient(1, $"http://127.0.0.1:{port}", new WebsocketsService());
+
+        var report = await registry.RefreshAsync(1, client.Channel, CancellationToken.None);
+
+        Assert.True(report.ReflectionAvailable, report.Error);
+        Assert.True(report.Supports("audio_worker.SystemService/GetHeartbeatStream"));
+        Assert.False(report.Supports("audio_worker.SystemService/NoSuchRpc"));
+        Assert.Empty(report.Unsupported);
+        Assert.Same(report, registry.Get(1));
+
+        using var nowhere = new AudioEngineGrpcClient(2, $"http://127.0.0.1:{FreeLoopbackPort()}", new WebsocketsService());
+        var offline = await registry.RefreshAsync(2, nowhere.Channel, CancellationToken.None);
+        Assert.False(offline.ReflectionAvailable);
+        Assert.NotNull(offline.Error);
+        Assert.False(offline.Supports("audio_worker.SystemService/GetHeartbeatStream"));
+    }
+
+    // Only an exact release match is compatible; an incompatible core is administered only while
+    // the operator's override names its reported version.
+    [Fact]
+    public void IncompatibleCoreIsOperableOnlyUnderItsReviewedOverride()
+    {
+        var admin = new Version(1, 4, 2, 0);
+        Assert.Equal(VersionCompatibility.Compatible, CoreVersionEvaluator.Evaluate(admin, true, "4.2.0", true).Compatibility);
+        var behind = CoreVersionEvaluator.Evaluate(admin, true, "4.1.9", true);
+        Assert.Equal((VersionCompatibility.Incompatible, VersionDrift.CoreBehind), (behind.Compatibility, behind.Drift));
+        Assert.Equal(VersionCompatibility.Incompatible, CoreVersionEvaluator.Evaluate(admin, false, null, true).Compatibility);
+
+        var manager = new AtherInstanceManager(NullLogger<AtherInstanceManager>.Instance);
+        manager.SetAssessment(7, behind);
+        Assert.False(manager.IsOperable(7));
+        manager.SetOverride(7, "4.1.9", AdminVersion.Current.ToString());
+        Assert.True(manager.IsOperable(7));
+        manager.SetAssessment(7, CoreVersionEvaluator.Evaluate(admin, true, "4.1.8", true));
+        Assert.False(manager.IsOperable(7));
+    }
+
+    // An allowed grant gets a key created on the core and stored; once the grant is withdrawn the
+    // key is revoked on the core and forgotten here. An offline core is reported unreachable.
+    [Fact]
+    public async Task SyncCreatesAndRevokesCredentialKeysOnTheCore()
+    {
+        var port = FreeLoopbackPort();
+        await using var core = CoreStandIn::CoreStandIn.StandInCore.Build(port);
+        await core.StartAsync();
+        // API keys are stored encrypted, as the program does with its data folder's key ring.
+        SecretColumns.Cipher ??= new Security.DataProtectionSecretCipher(Directory.CreateTempSubdirectory().FullName);
+        using var connection = new SqliteConnection("Data Source=:memory:;Foreign Keys=False");
+        connection.Open();
+        var services = new ServiceCollection().AddLogging()
+            .AddDbContext<AppDbContext>(o => o.UseSqlite(connection))
+            .BuildServiceProvider();
+        long credentialId;
+        using (var scope = services.CreateScope())
+        {
+            var context = scope.ServiceProvider.GetRequiredService<AppDbContext>();
+            context.Database.EnsureCreated();
+            var credential = new GrpcCredentialModel { OwnerName = "operator" };
+            context.GrpcCredential.Add(credential);
+            await context.SaveChangesAsync();
+            credentialId = credential.Id!.Value;
+            context.GrpcCredentialAccess.Add(new GrpcCredentialAccessModel { GrpcCredentialModelId = credentialId, AtherInstanceModelId = 1 });
+            await context.SaveChangesAsync();
+        }
+        var manager = new AtherInstanceManager(NullLogger<AtherInstanceManager>.Instance);
+        var client = new AudioEngineGrpcClient(1, $"http://127.0.0.1:{port}", new WebsocketsService());
+        manager.AddClient(1, client);
+        var provisioner = new GrpcCredentialProvisioner(services.GetRequiredService<IServiceScopeFactory>(), manager,
+            NullLogger<GrpcCredentialProvisioner>.Instance);
+
+        Assert.False((await provisioner.SyncInstanceAsync(1)).Reachable);
+        client.SetAlive(true);
+
+        var created = await provisioner.SyncInstanceAsync(1);
+        Assert.Equal((true, 1, 0, 0), (created.Reachable, created.Provisioned, created.Revoked, created.Failed));
+        var onCore = Assert.Single(await client.ListApiKeys());
+        using (var scope = services.CreateScope())
+        {
+            var context = scope.ServiceProvider.GetRequiredService<AppDbContext>();
+            var access = await context.GrpcCredentialAccess.SingleAsync();
+            Assert.Equal(onCore.Id, access.ApiKeyId);
+            Assert.NotNull(access.ApiKey);
+            access.Allowed = false;
+            await context.SaveChangesAsync();
+        }
+
+        var revoked = await provisioner.SyncInstanceAsync(1);
+        Assert.Equal((1, 0), (revoked.Revoked, revoked.Failed));
+        Assert.Empty(await client.ListApiKeys());
+        manager.ClearClients();
+    }
+
+    private static int FreeLoopbackPort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+}
