@@ -6,6 +6,8 @@ using Microsoft.EntityFrameworkCore;
 using ValbeLia.Models;
 using ValbeLia.Models.Enums;
 using ValbeLia.Protos;
+using SystemEventSeverity = ValbeLia.Models.Enums.SystemEventSeverity;
+using SystemEventCategory = ValbeLia.Models.Enums.SystemEventCategory;
 using ValbeLia.Security;
 using ValbeLia.Services;
 using ValbeLia.WebServer.DataTransferObjects;
@@ -131,7 +133,7 @@ namespace ValbeLia.WebServer.Controllers
                 InstanceId = r.AtherInstanceModelId,
                 InstanceName = names.GetValueOrDefault(r.AtherInstanceModelId)
                     ?? r.AtherInstanceModelId.ToString(),
-                Owner = r.OwnerKind == GrpcCredentialOwnerKind.User
+                Owner = r.OwnerKind == GrpcCredentialOwnerKind.AdminUser
                     ? r.OwnerName : r.OwnerName + " (group)",
                 Role = r.Role.ToString(),
                 Source = r.RevokedUnixMs.HasValue ? "Revoked credential" : "Credential",
@@ -522,7 +524,7 @@ namespace ValbeLia.WebServer.Controllers
             // The name is escaped into the URI. For example, group "Ops Team" gives
             // "urn:ather:group:Ops%20Team".
             var name = request.OwnerName.Trim();
-            var what = request.OwnerKind == GrpcCredentialOwnerKind.User ? "user" : "group";
+            var what = request.OwnerKind == GrpcCredentialOwnerKind.AdminUser ? "user" : "group";
             var issued = CertificateIssuer.IssueClient(ca.CertificatePem, ca.PrivateKeyPem,
                 name, "urn:ather:" + what + ":" + Uri.EscapeDataString(name),
                 request.ValidityDays);
@@ -731,17 +733,17 @@ namespace ValbeLia.WebServer.Controllers
             if(name.Length == 0)
                 return "Choose the Admin user or AD group the credential is for.";
 
-            if(role is GrpcAuthRole.Unspecified or GrpcAuthRole.Unauthenticated)
+            if(role is GrpcAuthRole.Unspecified)
                 return "Choose a role: viewer, operator, engineer or admin.";
 
             // The owner must exist as an Admin user or group, compared by the database's own
             // matching rules.
-            var exists = kind == GrpcCredentialOwnerKind.User
+            var exists = kind == GrpcCredentialOwnerKind.AdminUser
                 ? await context.AdminUser.AnyAsync(l => l.UserName == name, cancellationToken)
                 : await context.AdminGroup.AnyAsync(g => g.Name == name, cancellationToken);
 
             return exists ? null
-                : (kind == GrpcCredentialOwnerKind.User
+                : (kind == GrpcCredentialOwnerKind.AdminUser
                     ? "There's no Admin user called " + name + "."
                     : "There's no Admin group called " + name + ".");
         }
@@ -796,7 +798,7 @@ namespace ValbeLia.WebServer.Controllers
                 OwnerKind = c.OwnerKind,
                 OwnerName = c.OwnerName,
                 // Whether anyone currently has this name
-                OwnerExists = c.OwnerKind == GrpcCredentialOwnerKind.User
+                OwnerExists = c.OwnerKind == GrpcCredentialOwnerKind.AdminUser
                     ? users.Contains(c.OwnerName) : groups.Contains(c.OwnerName),
                 Role = c.Role,
                 Source = c.Source,
