@@ -267,7 +267,7 @@ public static class NetworkReportBuilder
 
             return new FirewallPartyDto
             {
-                Kind = address is null ? FirewallPartyKind.AnyDevice : FirewallPartyKind.Address,
+                Kind = address is null ? FirewallPartyKind.Anyone : FirewallPartyKind.Address,
                 Address = address
             };
         }

@@ -61,7 +61,9 @@ public enum NetworkEndpointKind
 {
     Core,
     Multicast,
-    External
+    External,
+    // A listener's accepted peer: whoever connects, not known until then.
+    Free
 }
 
 /// <summary>
