@@ -53,8 +53,10 @@ public sealed class WebPanelService
     /// creates a scope for each call.
     /// </summary>
     public WebPanelService(IServiceScopeFactory scopeFactory, AtherInstanceManager atherInstanceManager,
-        ILogger<WebPanelService> logger)
+        ILogger<WebPanelService> logger, IConfiguration configuration)
     {
+        // The certificate authority's directory is a setting (WebPanel:AcmeDirectory); unset means Let's Encrypt.
+        DirectoryOverride = configuration["WebPanel:AcmeDirectory"] is { Length: > 0 } directory ? new Uri(directory) : null!;
         this.scopeFactory = scopeFactory;
         this.atherInstanceManager = atherInstanceManager;
         this.logger = logger;
