@@ -1054,4 +1054,191 @@ public class SchedulerFederationIngestService
 	/// </summary>
 	internal static string? NormaliseBaseUrl(string? baseUrl)
 		=> baseUrl?.Trim().TrimEnd('/').ToLowerInvariant();
+
+    /// <summary>
+    /// Takes in a change a participant of an event hosted here asks for.
+    /// Only a participant <i>that accepted the event</i> may ask, a locked event takes nothing but
+    /// a party line request, and the rest is carried out by <see cref="SchedulerEventService"/>
+    /// exactly as an administrator's own request goes through it.
+    /// </summary>
+    public async Task<SchedulerFederationAckDto> ApplyRequestChange(
+        SchedulerFederationRequestChangeDto request, CancellationToken cancellationToken = default)
+    {
+        var (schedulerEvent, requester, refusal) = await this.HostedEventParticipant(
+            request.EventGuid, request.RequestingParticipant, cancellationToken);
+
+        if (refusal is not null)
+            return SchedulerFederationAckDto.Refused(refusal);
+
+        if (requester!.InviteStatus != SchedulerParticipantInviteStatus.Accepted)
+            return SchedulerFederationAckDto.Refused("only a participant that accepted can change the event");
+
+        // A locked event still takes a party line request; anything else is refused.
+        if (request.Kind != SchedulerFederationChangeKind.PartyLine && schedulerEvent!.IsLocked)
+            return SchedulerFederationAckDto.Refused(
+                "the event admin has locked this event, so only it can change that");
+
+        if (this.events is null)
+            return SchedulerFederationAckDto.Refused("this admin cannot change events right now");
+
+        // The requester's name as recorded here, else the name it gave.
+        var participant = await this.context.SchedulerParticipant
+            .FirstOrDefaultAsync(p => p.Id == requester.SchedulerParticipantModelId, cancellationToken);
+
+        string actor = participant?.Name ?? request.RequestingParticipant.Name;
+
+        var result = request.Kind switch
+        {
+            SchedulerFederationChangeKind.Rename => await this.events.Rename(
+                schedulerEvent!.Id!.Value, request.Name ?? schedulerEvent.Name, request.Description,
+                actor, cancellationToken),
+
+            SchedulerFederationChangeKind.EndTime when request.EndUtcMs is { } end =>
+                await this.events.Reschedule(
+                    schedulerEvent!.Id!.Value, schedulerEvent.StartUtcMs, end, cancellationToken),
+
+            // The base URL to invite, allowed to publish audio outside the party lines.
+            SchedulerFederationChangeKind.Invite when !string.IsNullOrWhiteSpace(request.TargetBaseUrl) =>
+                await this.events.InviteParticipant(
+                    schedulerEvent!.Id!.Value,
+                    new SchedulerInviteInputDto
+                    {
+                        BaseUrl = request.TargetBaseUrl,
+                        CanPublishNonPartyLineAudio = true
+                    },
+                    cancellationToken),
+
+            SchedulerFederationChangeKind.PartyLine =>
+                await this.events.AddPartyLine(
+                    schedulerEvent!.Id!.Value, request.PartyLineLabel, request.PartyLinePage,
+                    actor, cancellationToken),
+
+            _ => SchedulerEventResult.Fail("the request is missing what to change")
+        };
+
+        if (!result.Success)
+            return SchedulerFederationAckDto.Refused(result.Message);
+
+        this.logger.LogInformation(
+            "Scheduler: event {Guid}: applied a {Kind} change asked for by {Participant}",
+            schedulerEvent!.EventGuid, request.Kind, actor);
+
+        return SchedulerFederationAckDto.Ok("change applied");
+    }
+
+    /// <summary>
+    /// Takes in that the event's administrator has changed.
+    /// </summary>
+    public async Task<SchedulerFederationAckDto> ApplyAdministratorChanged(
+        SchedulerFederationAdministratorChangedDto changed, CancellationToken cancellationToken = default)
+    {
+        var schedulerEvent = await this.context.SchedulerEvent
+            .FirstOrDefaultAsync(e => e.EventGuid == changed.EventGuid, cancellationToken);
+
+        if (schedulerEvent is null)
+            return SchedulerFederationAckDto.Ok("no such event");
+
+        var local = await this.GetLocalParticipant(cancellationToken);
+
+        if (!schedulerEvent.IsRemoteOrigin)
+            return SchedulerAdministration.Normalize(local?.BaseUrl)
+                == SchedulerAdministration.Normalize(changed.NewAdministrator.BaseUrl)
+                    ? SchedulerFederationAckDto.Ok("already the event admin")
+                    : SchedulerFederationAckDto.Refused("this participant is the event admin");
+
+        // Unless the new administrator is already the one on record, only the administrator this
+        // event knows may name a successor.
+        var origin = await this.context.SchedulerParticipant
+            .FirstOrDefaultAsync(p => p.Id == schedulerEvent.OriginSchedulerParticipantModelId, cancellationToken);
+
+        if (SchedulerAdministration.Normalize(origin?.BaseUrl)
+            != SchedulerAdministration.Normalize(changed.NewAdministrator.BaseUrl))
+        {
+            var refusal = await this.NotFromAdministrator(schedulerEvent, changed.FormerAdministrator,
+                cancellationToken);
+
+            if (refusal is not null)
+                return refusal;
+
+            await this.ResolvePeerParticipant(changed.NewAdministrator, cancellationToken);
+
+            await this.context.SaveChangesAsync(cancellationToken);
+
+            if (!await SchedulerAdministration.Adopt(
+                    this.context, schedulerEvent, changed.NewAdministrator, cancellationToken))
+                return SchedulerFederationAckDto.Refused("the new event admin is not a participant here");
+
+            this.logger.LogInformation(
+                "Scheduler: event {Guid}: {Former} handed the event to {New}", schedulerEvent.EventGuid,
+                changed.FormerAdministrator.Name, changed.NewAdministrator.Name);
+        }
+
+        // What the administrator did on the way over, kept in this participant's own timeline.
+        if (changed.Change is not null)
+            await SchedulerActivity.Ingest(
+                this.context, schedulerEvent, new[] { changed.Change }, local?.Name, cancellationToken);
+
+        await this.context.SaveChangesAsync(cancellationToken);
+
+        this.signal?.Nudge();
+
+        return SchedulerFederationAckDto.Ok("new event admin recorded");
+    }
+
+    /// <summary>
+    /// When the event was handed over, a redirect to the administrator this participant has on
+    /// record; null otherwise.
+    /// </summary>
+    private async Task<SchedulerFederationAckDto?> RedirectIfHandedOver(
+        SchedulerEventModel schedulerEvent, CancellationToken cancellationToken)
+    {
+        if (schedulerEvent.HandedOverToSchedulerParticipantModelId is null)
+            return null;
+
+        var administrator = await this.context.SchedulerParticipant
+            .FirstOrDefaultAsync(p => p.Id == schedulerEvent.OriginSchedulerParticipantModelId, cancellationToken);
+
+        return administrator is null
+            ? null
+            : SchedulerFederationAckDto.Redirect(SchedulerFederationClient.Describe(administrator));
+    }
+
+    /// <summary>
+    /// A refusal for a message that does not come from who this event's administrator is; null when
+    /// it does, or when this participant has no record of who the administrator is.
+    /// </summary>
+    private async Task<SchedulerFederationAckDto?> NotFromAdministrator(
+        SchedulerEventModel schedulerEvent, SchedulerFederationParticipantDto sender,
+        CancellationToken cancellationToken)
+    {
+        var administrator = await this.context.SchedulerParticipant
+            .FirstOrDefaultAsync(p => p.Id == schedulerEvent.OriginSchedulerParticipantModelId, cancellationToken);
+
+        // With no administrator address on record, the sender is taken at its word.
+        if (administrator?.BaseUrl is null
+            || SchedulerAdministration.Normalize(administrator.BaseUrl)
+            == SchedulerAdministration.Normalize(sender.BaseUrl))
+            return null;
+
+        return new SchedulerFederationAckDto
+        {
+            Accepted = false,
+            Message = $"this participant knows {administrator.Name} as the event admin, not {sender.Name}",
+            CurrentAdministrator = SchedulerFederationClient.Describe(administrator)
+        };
+    }
+
+    /// <summary>
+    /// Marks this event's pushed local cores to be pushed again.
+    /// </summary>
+    private void RepushLocalCores(SchedulerEventModel schedulerEvent)
+    {
+        foreach (var core in this.context.SchedulerEventCore.Where(c =>
+                     c.SchedulerEventModelId == schedulerEvent.Id!.Value
+                     && c.AtherInstanceModelId != null
+                     && c.PushState == SchedulerCorePushState.Prepared))
+        {
+            core.PushState = SchedulerCorePushState.Pending;
+        }
+    }
 }
