@@ -17,4 +17,20 @@ public static class ActiveConfigurations
             .Select(p => p.ActiveConfigurationId!.Value)
             .Distinct()
             .ToListAsync(cancellationToken);
+
+    /// <summary>Whether the configuration is active in an enabled partition.</summary>
+    public static Task<bool> IsActiveAsync(AppDbContext context, long configurationId, CancellationToken cancellationToken = default) =>
+        context.Partition.AsNoTracking()
+            .AnyAsync(p => p.IsEnabled && p.ActiveConfigurationId == configurationId, cancellationToken);
+
+    /// <summary>The active configuration of each partition that has one, enabled or not, newest first.</summary>
+    public static Task<List<PartitionActiveConfiguration>> ByPartitionAsync(AppDbContext context, CancellationToken cancellationToken = default) =>
+        context.Partition.AsNoTracking()
+            .Where(p => p.ActiveConfigurationId != null)
+            .OrderByDescending(p => p.ActivatedAt)
+            .Select(p => new PartitionActiveConfiguration(p.Id!.Value, p.Name, p.IsEnabled, p.ActiveConfigurationId!.Value, p.ActivatedAt))
+            .ToListAsync(cancellationToken);
 }
+
+/// <summary>A partition and the configuration active in it.</summary>
+public sealed record PartitionActiveConfiguration(long PartitionId, string PartitionName, bool PartitionEnabled, long ConfigurationId, DateTimeOffset? ActivatedAt);

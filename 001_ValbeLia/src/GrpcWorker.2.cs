@@ -8,9 +8,7 @@ using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using ValbeLia.Data;
 using ValbeLia.Protos;
-using ValbeLia.ServerSideEvents;
 using ValbeLia.Services;
-using ValbeLia.Utilities;
 using ValbeLia.WebServer.DataTransferObjects;
 using ValbeLia.WebServer.Models;
 using ValbeLia.WebServer.Services;
@@ -37,7 +35,7 @@ public partial class GrpcWorker : IHostedService, IDisposable
         {
             try
             {
-                var client = _quameniaInstanceManager.GetClient(instanceId);
+                var client = _atherInstanceManager.GetClient(instanceId);
                 // The wait for a missing client reuses the current delay but does not double it.
                 if (client == null)
                 {
@@ -127,7 +125,7 @@ public partial class GrpcWorker : IHostedService, IDisposable
             AsyncServerStreamingCall<StreamAllPartyLineMembersResponse>? call = null;
             try
             {
-                var client = _quameniaInstanceManager.GetClient(instanceId);
+                var client = _atherInstanceManager.GetClient(instanceId);
                 if (client == null)
                 {
                     // Session is gone. Wait for a new session to be created before retrying.
@@ -321,7 +319,7 @@ public partial class GrpcWorker : IHostedService, IDisposable
             AsyncServerStreamingCall<IncomingCallNotification>? call = null;
             try
             {
-                var client = _quameniaInstanceManager.GetClient(instanceId);
+                var client = _atherInstanceManager.GetClient(instanceId);
                 if (client == null)
                 {
                     // Session is gone. Wait for a new session to be created before retrying.
@@ -510,7 +508,7 @@ public partial class GrpcWorker : IHostedService, IDisposable
             AsyncServerStreamingCall<DtmfEvent>? call = null;
             try
             {
-                var client = _quameniaInstanceManager.GetClient(instanceId);
+                var client = _atherInstanceManager.GetClient(instanceId);
                 if (client == null)
                 {
                     await Task.Delay(TimeSpan.FromSeconds(retryDelay), cancellationToken);
@@ -637,7 +635,7 @@ public partial class GrpcWorker : IHostedService, IDisposable
         {
             // Iterate the operable set (clients in the configured active list), not GetClients(),
             // which still returns clients for cached instances kept alive consciously for tunnels.
-            foreach (var client in _quameniaInstanceManager.GetOperableClients())
+            foreach (var client in _atherInstanceManager.GetOperableClients())
             {
                 if (token.IsCancellationRequested)
                     break;
@@ -648,10 +646,10 @@ public partial class GrpcWorker : IHostedService, IDisposable
                     result.Attempted++;
                     try
                     {
-                        // SyncWebPanelUsersToInstance further checks DbContext Local state for
+                        // SyncWebPanelUsers further checks DbContext Local state for
                         // precise additions/removals/changes since the last sync. It returns false
                         // when there was something to push but the core could not be confirmed.
-                        var synced = await SyncWebPanelUsersToInstance(client, client.QuameniaInstanceId, token);
+                        var synced = await SyncWebPanelUsers(client, client.QuameniaInstanceId, token);
                         // A false result counts as a failure just like an exception, so the
                         // instance is named in the error log below.
                         if (!synced)
@@ -768,7 +766,7 @@ public partial class GrpcWorker : IHostedService, IDisposable
 
         // SetHostEnvironment returning false means the classification did not change. Nothing is
         // logged or broadcast, which keeps repeated snapshots quiet.
-        if (!_quameniaInstanceManager.SetHostEnvironment(instanceId, hostEnvironment))
+        if (!_atherInstanceManager.SetHostEnvironment(instanceId, hostEnvironment))
             return;
 
         // Only these three states are logged as warnings. Every changed state, including those not

@@ -9,7 +9,7 @@ using System.Collections.Generic;
 using System.Text.Json;
 using System.Linq;
 using System.Threading.Tasks;
-using BradaVik;
+using ValbeLia;
 
 namespace ValbeLia.WebServer.Controllers
 {
@@ -19,8 +19,8 @@ namespace ValbeLia.WebServer.Controllers
         public async Task<ActionResult<IEnumerable<AudioNetworkConfigurationModel>>> GetAll()
         {
             // Only setups in partitions the caller may see are returned.
-            var visible = await this.Access(gna).VisiblePartitionIdsAsync();
-            return await gna.AudioNetworkConfiguration
+            var visible = await this.Access(_context).VisiblePartitionIdsAsync();
+            return await _context.AudioNetworkConfiguration
                             .Where(c => visible.Contains(c.PartitionId))
                             .ToListAsync();
         }
