@@ -14,7 +14,7 @@ public static class SchedulerCoreVersions
 	{
 		// Only three components are kept, so a fourth one reported by one side and not by the
 		// other does not count as a difference.
-		System.Version? parsed = AtherVersion.ParseRelease(version);
+		System.Version? parsed = QuameniaVersion.ParseRelease(version);
 
 		return parsed is null ? null : $"{parsed.Major}.{parsed.Minor}.{parsed.Build}";
 	}
@@ -30,7 +30,7 @@ public static class SchedulerCoreVersions
 			.Select(Normalize)
 			.OfType<string>()
 			.Distinct(StringComparer.Ordinal)
-			.OrderBy(v => AtherVersion.Parse(v))
+			.OrderBy(v => QuameniaVersion.Parse(v))
 			.ToList();
 	}
 
