@@ -302,7 +302,7 @@ public sealed class ToneChannelServiceImpl(CoreState state) : ToneChannelService
     }
 }
 
-public sealed class AudioFileServiceImpl(CoreState state) : AudioFileService.AudioFileServiceBase
+public sealed partial class AudioFileServiceImpl(CoreState state, MediaState media) : AudioFileService.AudioFileServiceBase
 {
     public override Task<AddAudioFilesResponse> AddAudioFiles(AddAudioFilesRequest request, ServerCallContext context)
     {
@@ -325,7 +325,7 @@ public sealed class AudioFileServiceImpl(CoreState state) : AudioFileService.Aud
     }
 }
 
-public sealed class AudioRecordingServiceImpl(CoreState state) : AudioRecordingService.AudioRecordingServiceBase
+public sealed partial class AudioRecordingServiceImpl(CoreState state, MediaState media) : AudioRecordingService.AudioRecordingServiceBase
 {
     public override Task<AddAudioRecordingResponse> AddAudioRecording(AddAudioRecordingRequest request, ServerCallContext context)
     {

@@ -24,9 +24,6 @@ public static class ContractOnlyServices
         app.MapGrpcService<SpeechToTextServiceContract>();
         app.MapGrpcService<SystemEventServiceContract>();
         app.MapGrpcService<UpdateServiceContract>();
-        app.MapGrpcService<VideoDeviceServiceContract>();
-        app.MapGrpcService<VideoFileServiceContract>();
-        app.MapGrpcService<VideoRecordingServiceContract>();
         app.MapGrpcService<VideoStreamServiceContract>();
     }
 
@@ -45,8 +42,5 @@ public static class ContractOnlyServices
     private sealed class SpeechToTextServiceContract : SpeechToTextService.SpeechToTextServiceBase;
     private sealed class SystemEventServiceContract : SystemEventService.SystemEventServiceBase;
     private sealed class UpdateServiceContract : UpdateService.UpdateServiceBase;
-    private sealed class VideoDeviceServiceContract : VideoDeviceService.VideoDeviceServiceBase;
-    private sealed class VideoFileServiceContract : VideoFileService.VideoFileServiceBase;
-    private sealed class VideoRecordingServiceContract : VideoRecordingService.VideoRecordingServiceBase;
     private sealed class VideoStreamServiceContract : VideoStreamService.VideoStreamServiceBase;
 }

@@ -20,6 +20,7 @@ public static class StandInCore
         builder.Services.AddGrpc();
         builder.Services.AddGrpcReflection();
         builder.Services.AddSingleton<CoreState>();
+        builder.Services.AddSingleton<MediaState>();
 
         var app = builder.Build();
         app.MapGrpcService<SystemServiceImpl>();
@@ -41,6 +42,9 @@ public static class StandInCore
         app.MapGrpcService<ChannelServiceImpl>();
         app.MapGrpcService<DuplexStreamServiceImpl>();
         app.MapGrpcService<WebUserServiceImpl>();
+        app.MapGrpcService<VideoDeviceServiceImpl>();
+        app.MapGrpcService<VideoFileServiceImpl>();
+        app.MapGrpcService<VideoRecordingServiceImpl>();
         ContractOnlyServices.Map(app);
         app.MapGrpcReflectionService();
         return app;
