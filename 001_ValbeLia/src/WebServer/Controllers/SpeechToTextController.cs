@@ -206,7 +206,7 @@ public class SpeechToTextController(
 
             // The cast is reached only after the check above, so MeshCoreId is known to be
             // positive here.
-            request.Mesh = new MeshModelSource { CoreId = (uint)donor.MeshCoreId!.Value, ModelId = dto.FromModelId! };
+            request.Mesh = new MeshModelSource { CoreId = (int)donor.MeshCoreId!.Value, ModelId = dto.FromModelId! };
             modelId = dto.FromModelId!;
             source = "core:" + donor.Name;
         }
@@ -377,7 +377,7 @@ public class SpeechToTextController(
                 id, User.Identity?.Name, reply.Status);
             return new CoreActionResultDto
             {
-                Status = reply.Status == AudioActionStatus.Success ? SystemActionStatus.Success : SystemActionStatus.Failed,
+                Status = reply.Status == AudioActionStatus.Success ? SystemActionStatus.Success : SystemActionStatus.Fail,
                 Error = string.IsNullOrEmpty(reply.Error) ? null : reply.Error
             };
         });
@@ -465,14 +465,14 @@ public class SpeechToTextController(
         {
             // The browser left.
         }
-        catch (RpcException ex) when (ex.StatusCode == StatusCode.Cancelled && cancellationToken.IsCancellationRequested)
+        catch (RpcException ex) when (ex.StatusCode == Grpc.Core.StatusCode.Cancelled && cancellationToken.IsCancellationRequested)
         {
             // The browser left; the core reporting that is expected.
         }
         catch (RpcException ex)
         {
             logger.LogWarning(ex, "Transcript stream from instance {InstanceId} ended", id);
-            var message = ex.StatusCode == StatusCode.PermissionDenied
+            var message = ex.StatusCode == Grpc.Core.StatusCode.PermissionDenied
                 ? "The core needs a key with configure rights to stream transcripts."
                 : $"The core ended the transcript stream ({ex.StatusCode}: {ex.Status.Detail}).";
             // The headers have already been sent, so the status code can no longer change and the
@@ -551,14 +551,14 @@ public class SpeechToTextController(
         {
             // The browser left.
         }
-        catch (RpcException ex) when (ex.StatusCode == StatusCode.Cancelled && cancellationToken.IsCancellationRequested)
+        catch (RpcException ex) when (ex.StatusCode == Grpc.Core.StatusCode.Cancelled && cancellationToken.IsCancellationRequested)
         {
             // The browser left; the core reporting that is expected.
         }
         catch (RpcException ex)
         {
             logger.LogWarning(ex, "Party line transcript stream from instance {InstanceId} ended", id);
-            var message = ex.StatusCode == StatusCode.PermissionDenied
+            var message = ex.StatusCode == Grpc.Core.StatusCode.PermissionDenied
                 ? "The core needs a key with configure rights to stream transcripts."
                 : $"The core ended the transcript stream ({ex.StatusCode}: {ex.Status.Detail}).";
             // Headers are already sent, so the error goes out as an event and not as a status
@@ -652,7 +652,7 @@ public class SpeechToTextController(
         // rejected.
         if (dto.Engine is not (SpeechEngine.SherpaOnnx or SpeechEngine.Whisper or SpeechEngine.KeywordsOnly))
             return "Choose the engine this model is for.";
-        if (dto.Kind == SpeechModelKind.Unspecified) return "Choose what the model does.";
+        if (dto.Kind == SpeechModelKind.Unknown) return "Choose what the model does.";
         if (dto.DisplayName?.Length > 200) return "The display name is too long.";
         // A model needs 1 to 64 files.
         if (dto.Files.Count == 0) return "A model needs at least one file.";
@@ -740,11 +740,11 @@ public class SpeechToTextController(
         // the core's status and detail in the message.
         return ex.StatusCode switch
         {
-            StatusCode.Unimplemented => Conflict(Unsupported),
-            StatusCode.Unauthenticated => StatusCode(StatusCodes.Status403Forbidden, "The core refused Admin's credentials."),
-            StatusCode.PermissionDenied => StatusCode(StatusCodes.Status403Forbidden,
+            Grpc.Core.StatusCode.Unimplemented => Conflict(Unsupported),
+            Grpc.Core.StatusCode.Unauthenticated => StatusCode(StatusCodes.Status403Forbidden, "The core refused Admin's credentials."),
+            Grpc.Core.StatusCode.PermissionDenied => StatusCode(StatusCodes.Status403Forbidden,
                 "Admin's key on this core doesn't have the rights for this."),
-            StatusCode.DeadlineExceeded => StatusCode(StatusCodes.Status504GatewayTimeout, "The core didn't answer in time."),
+            Grpc.Core.StatusCode.DeadlineExceeded => StatusCode(StatusCodes.Status504GatewayTimeout, "The core didn't answer in time."),
             _ => StatusCode(StatusCodes.Status502BadGateway, $"The core returned an error ({ex.StatusCode}: {ex.Status.Detail}).")
         };
     }
