@@ -468,9 +468,9 @@ public static class VideoMapping
     /// that already has its packet layer filled in. Leaves a packet stream alone.</summary>
     public static void ApplyForwarding(PacketForwardingStream proto, PacketForwardingStreamModel model)
     {
-        // Only Vaf streams carry video settings. Other kinds return with the packet layer
+        // Only video streams carry video settings. Other kinds return with the packet layer
         // untouched.
-        if (model.Kind != Models.Enums.PacketForwardingKind.Vaf)
+        if (model.Kind != Models.Enums.PacketForwardingKind.Video)
         {
             return;
         }

@@ -133,7 +133,7 @@ namespace ValbeLia.WebServer.Controllers
             if (!VideoMapping.IsKnownCodec(item.Codec))
                 return "Choose VC-2, H.264, H.265 or ST 2110-20.";
 
-            if (VideoMapping.SourceKindToProto(item.SourceKind) == ProtoVideoSourceKind.VideoSourceKindNone)
+            if (VideoMapping.SourceKindToProto(item.SourceKind) == ValbeLia.Protos.VideoSourceKind.VideoSourceUnknown)
                 return "Choose where the video comes from.";
 
             if (item.SourceSessionId <= 0)
