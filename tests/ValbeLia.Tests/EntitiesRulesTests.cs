@@ -110,4 +110,28 @@ public class EntitiesRulesTests : IDisposable
         Assert.Empty(await PartyLineScope.ForJunction(_context, 3).ToListAsync());
         Assert.Equal([1L], await PartyLineScope.JunctionsOfAsync(_context, meshLine));
     }
+    [Fact]
+    public void APartyLineTranscribesOnTheCoreOnlyWithARealModelAndNormalisedSettings()
+    {
+        var dto = new PartyLineTranscriptionDto
+        {
+            Enabled = true, ModelId = " ../escape ", Language = "en", SaveToDisk = true,
+            FileFormats = [2, 1, 2], Hotwords = [" cue ", "go"],
+        };
+        Assert.Equal("Choose a real-time speech model for the party line.", PartyLineTranscriptionMapping.Problem(dto));
+
+        dto.ModelId = "streaming-en.v1";
+        Assert.Null(PartyLineTranscriptionMapping.Problem(dto));
+        var line = new PartyLineModel { Label = "Line" };
+        PartyLineTranscriptionMapping.Apply(dto, line);
+
+        var proto = PartyLineTranscriptionMapping.ToProto(line)!;
+        Assert.Equal("streaming-en.v1", proto.ModelId);
+        Assert.Equal(2, proto.Formats.Count);
+        Assert.True(proto.Formats[0] < proto.Formats[1]);
+        Assert.Equal(["cue", "go"], proto.Hotwords);
+
+        line.TranscriptionEnabled = false;
+        Assert.Null(PartyLineTranscriptionMapping.ToProto(line));
+    }
 }
