@@ -2,6 +2,7 @@ using ValbeLia.Models;
 using ValbeLia.Models.Enums;
 using ValbeLia.Services.Notifications;
 using ValbeLia.Services.Updates;
+using ValbeLia.WebServer.Services;
 
 namespace ValbeLia.Tests;
 
@@ -58,4 +59,27 @@ public class OpsRulesTests
     [InlineData("garbage", "0.0.1", -1)]
     public void Release_versions_order_numerically_with_pre_releases_first(string a, string b, int sign)
         => Assert.Equal(sign, Math.Sign(ReleaseVersions.Compare(a, b)));
+
+    [Theory]
+    [InlineData("https://::5010", 5010)]
+    [InlineData("http://[::]:80", 80)]
+    [InlineData("https://localhost", 443)]
+    public void Kestrel_urls_give_their_port(string url, int port)
+        => Assert.Equal(port, KestrelSettingsFile.ParseUrl(url)?.Item3);
+
+    [Fact]
+    public async Task A_bad_endpoint_url_is_refused_with_its_code_and_the_file_is_left_alone()
+    {
+        var folder = Directory.CreateTempSubdirectory().FullName;
+        var path = Path.Join(folder, "appsettings.json");
+        await File.WriteAllTextAsync(path, "{\"Kestrel\":{\"Endpoints\":{\"Http\":{\"Url\":\"http://::5010\"}}}}");
+        var file = new KestrelSettingsFile(path, Path.Join(folder, "certificates"), folder);
+
+        var model = await file.LoadAsync();
+        model.Endpoints[0].Url = "http//nowhere";
+        var refused = await Assert.ThrowsAsync<KestrelSettingsException>(() => file.SaveAsync(model));
+
+        Assert.Equal(KestrelSettingsError.InvalidUrl, refused.Code);
+        Assert.Equal("http://::5010", (await file.LoadAsync()).Endpoints.Single().Url);
+    }
 }
