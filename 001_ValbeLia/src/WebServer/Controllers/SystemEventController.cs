@@ -53,9 +53,9 @@ namespace ValbeLia.WebServer.Controllers
             // instanceId 0 selects events with no instance, which are shown as "Admin"; a null
             // instanceId applies no instance filter.
             if (instanceId == 0)
-                query = query.Where(e => e.QuameniaInstanceModelId == null);
+                query = query.Where(e => e.AtherInstanceModelId == null);
             else if (instanceId.HasValue)
-                query = query.Where(e => e.QuameniaInstanceModelId == instanceId);
+                query = query.Where(e => e.AtherInstanceModelId == instanceId);
 
             if (minSeverity.HasValue)
                 query = query.Where(e => (int)e.Severity >= (int)minSeverity);
@@ -96,7 +96,7 @@ namespace ValbeLia.WebServer.Controllers
             var names = await InstanceNames(cancellationToken);
             return new SystemEventPageDto
             {
-                Items = pageEvents.Select(e => e.ToDto(e.QuameniaInstanceModelId is long id ? names.GetValueOrDefault(id) : "Admin")).ToList(),
+                Items = pageEvents.Select(e => e.ToDto(e.AtherInstanceModelId is long id ? names.GetValueOrDefault(id) : "Admin")).ToList(),
                 Total = total
             };
         }
@@ -127,7 +127,7 @@ namespace ValbeLia.WebServer.Controllers
         {
             // Rows with a null Id are skipped, so the map only contains keys that can match an
             // event.
-            return await _dbContext.QuameniaInstance
+            return await _dbContext.AtherInstance
                 .Where(instance => instance.Id != null)
                 .ToDictionaryAsync(instance => instance.Id!.Value, instance => instance.Name, cancellationToken);
         }
