@@ -115,6 +115,23 @@ public class LicensingTests
         Assert.Equal(PoolPressure.Exhausted, channels.Pressure);
     }
 
+    // A core is re-pushed its licence when its mode or its per-core quantities differ from what
+    // Admin assigned, and left alone when they match.
+    [Fact]
+    public void ResyncPushesOnlyWhenTheCoreDiffersFromTheAssignment()
+    {
+        var assigned = new Dictionary<string, int> { [LicenseItems.InterfaceChannels] = 16 };
+
+        var demoCore = LicenseResyncDecision.Decide(LicenseMode.Demo, null, assigned, expectExpired: false);
+        var heldCore = LicenseResyncDecision.Decide(LicenseMode.Licensed, assigned, assigned, expectExpired: false);
+        var overAllocated = LicenseResyncDecision.Decide(LicenseMode.Licensed, assigned, assigned, expectExpired: true);
+
+        Assert.True(demoCore.Push);
+        Assert.Equal([LicenseItems.InterfaceChannels], demoCore.DifferingItems);
+        Assert.False(heldCore.Push);
+        Assert.True(overAllocated.Push);
+    }
+
     // The capacity check refuses a load that needs more than the licence holds, and tells a core
     // that disagrees with Admin's record apart from one that is short.
     [Fact]
