@@ -72,7 +72,7 @@ public sealed class ArcherFirmwareUpdates
         return signed.Document.Releases
             .Select(r => (Version: r.Version, Pkg: FirmwarePackage(r)))
             .Where(r => r.Pkg is not null)
-            .OrderByDescending(r => r.Version, ReleaseVersions.Comparer)
+            .OrderByDescending(r => r.Version, Comparer<string>.Create(ReleaseVersions.Compare))
             .Select(r => (r.Version, r.Pkg!)).ToList();
     }
 
@@ -324,9 +324,9 @@ public sealed class ArcherFirmwareUpdates
                 return;
             }
 
-            // Same slot and version but not Normal, for example still Installed, keeps polling
+            // Same slot and version but not Idle, for example still Installed, keeps polling
             // until the deadline.
-            if (status.State == FirmwareState.Normal)
+            if (status.State == FirmwareState.Idle)
             {
                 // Back on the old slot and not updating: this image did not boot and
                 // the unit fell back. It is safe, it said so, and it is not a success.
