@@ -53,7 +53,7 @@ public sealed class DeploymentBootstrap : BackgroundService
     static readonly TimeSpan ReconnectTimeout = TimeSpan.FromMinutes(2);
 
     private readonly IServiceScopeFactory _scopeFactory;
-    private readonly QuameniaInstanceManager _instances;
+    private readonly AtherInstanceManager _instances;
     private readonly ICoreOnboarding _onboarding;
     private readonly CoreCertificateService _coreCertificates;
     private readonly CoreGrpcAuthService _grpcAuth;
@@ -68,7 +68,7 @@ public sealed class DeploymentBootstrap : BackgroundService
 
     private string MarkerPath => Path.Join(_basePath, "deployment-bootstrap.json");
 
-    public DeploymentBootstrap(IServiceScopeFactory scopeFactory, QuameniaInstanceManager instances,
+    public DeploymentBootstrap(IServiceScopeFactory scopeFactory, AtherInstanceManager instances,
         ICoreOnboarding onboarding, CoreCertificateService coreCertificates, CoreGrpcAuthService grpcAuth,
         GrpcCredentialProvisioner credentialProvisioner, AdminIdentityService adminIdentity,
         DatabaseRuntimeState databaseState, IWebHostEnvironment environment, ILogger<DeploymentBootstrap> logger)
