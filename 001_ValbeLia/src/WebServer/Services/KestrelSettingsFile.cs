@@ -31,7 +31,7 @@ public sealed partial class KestrelSettingsFile(string appSettingsPath, string c
     /// Scheme, host and port of a Kestrel URL ("https://::5010", "http://[::]:80", "http://*:5010",
     /// "https://localhost"), or null when it is not one.
     /// </summary>
-    public static (string, string, int)? ParseUrl(string? url)
+    public static (string Scheme, string Host, int Port)? ParseUrl(string? url)
     {
         if (string.IsNullOrWhiteSpace(url)) return null;
         var parts = url.Trim().Split("://", 2);
