@@ -35,6 +35,7 @@ using ValbeLia.Services.Scheduler;
 using ValbeLia.Services.Turn;
 using ValbeLia.Services.Updates;
 using ValbeLia.Services.WebPanel;
+using ValbeLia.WebServer;
 using ValbeLia.WebServer.Filters;
 using ValbeLia.WebServer.Services;
 
