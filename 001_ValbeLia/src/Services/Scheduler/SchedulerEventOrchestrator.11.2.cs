@@ -20,7 +20,7 @@ public partial class SchedulerEventOrchestrator
 		using (GrpcCaller.AsAdmin())
 		{
 			// Rows without an instance id have no client to call, so they are excluded here.
-			var pending = await _db.SchedulerEventCore
+			var pending = await context.SchedulerEventCore
 				.Where(c => c.SchedulerEventModelId == schedulerEvent.Id!.Value
 					&& c.AtherInstanceModelId != null
 					&& (int)c.PushState != (int)SchedulerCorePushState.Cancelled)
@@ -28,7 +28,7 @@ public partial class SchedulerEventOrchestrator
 
 			foreach (var outbox in pending)
 			{
-				var client = _quameniaInstanceManager
+				var client = instanceManager
 					.GetClient(outbox.AtherInstanceModelId!.Value);
 
 				// An instance with no resolvable client is skipped without recording an error, so
@@ -52,25 +52,8 @@ public partial class SchedulerEventOrchestrator
 
 			// One save after the loop keeps every instance's outcome in a single batch; if the
 			// save throws, none of the updated push states or errors from this call are stored.
-			await _db.SaveChangesAsync(cancellationToken);
+			await context.SaveChangesAsync(cancellationToken);
 		}
 	}
 
-}
-
-public sealed class SchedulerEventResult
-{
-	[Required]
-	public bool Success { get; init; }
-
-	[Required]
-	public string Message { get; init; } = string.Empty;
-
-	public long? EventId { get; init; }
-
-	public static SchedulerEventResult Ok(long? eventId = null)
-		=> new() { Success = true, EventId = eventId };
-
-	public static SchedulerEventResult Fail(string message)
-		=> new() { Success = false, Message = message };
 }

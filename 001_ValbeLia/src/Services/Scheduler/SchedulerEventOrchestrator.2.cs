@@ -73,9 +73,9 @@ public partial class SchedulerEventOrchestrator {
     }
 
     private Task<IReadOnlyDictionary<string, IReadOnlyList<long>>> PartyLineRolesOf(long eventId, long quameniaInstanceId, CancellationToken cancellationToken)
-        => PartyLineRolesOf(db, eventId, quameniaInstanceId, cancellationToken);
+        => PartyLineRolesOf(context, eventId, quameniaInstanceId, cancellationToken);
 
-    private Task<IReadOnlyList<SchedulerResourceBindingDefinition>> ResourceBindingsOf(long eventCoreId, CancellationToken cancellationToken) => ResourceBindingsOf(db, eventCoreId, cancellationToken);
+    private Task<IReadOnlyList<SchedulerResourceBindingDefinition>> ResourceBindingsOf(long eventCoreId, CancellationToken cancellationToken) => ResourceBindingsOf(context, eventCoreId, cancellationToken);
 
     private static SchedulerFederationParticipantDto Describe(SchedulerParticipantModel participant) => SchedulerFederationClient.Describe(participant);
 
@@ -90,7 +90,7 @@ public partial class SchedulerEventOrchestrator {
         PublicIpAddress = core.PublicIpAddress,
         PortBase = core.PortBase,
         PeerIndex = core.PeerIndex,
-        CoreVersion = core.AtherInstanceModelId is { } coreId ? SchedulerCoreVersions.OfLocalCore(quameniaInstanceManager, core.AtherInstanceModelId) : core.CoreVersion
+        CoreVersion = core.AtherInstanceModelId is { } coreId ? SchedulerCoreVersions.OfLocalCore(instanceManager, core.AtherInstanceModelId) : core.CoreVersion
     };
 
     /// <summary>
@@ -99,8 +99,8 @@ public partial class SchedulerEventOrchestrator {
     private async Task<List<string>> LocalCoreVersions(SchedulerEventModel schedulerEvent, CancellationToken cancellationToken) {
         // Only cores bound to a local instance are read. Remote cores carry no instance id and are
         // left out.
-        var ids = await db.SchedulerEventCore.Where(c => c.SchedulerEventModelId == schedulerEvent.Id!.Value && c.AtherInstanceModelId != null).Select(c => c.AtherInstanceModelId).ToListAsync(cancellationToken);
-        return SchedulerCoreVersions.Known(ids.Select(id => SchedulerCoreVersions.OfLocalCore(quameniaInstanceManager, id)));
+        var ids = await context.SchedulerEventCore.Where(c => c.SchedulerEventModelId == schedulerEvent.Id!.Value && c.AtherInstanceModelId != null).Select(c => c.AtherInstanceModelId).ToListAsync(cancellationToken);
+        return SchedulerCoreVersions.Known(ids.Select(id => SchedulerCoreVersions.OfLocalCore(instanceManager, id)));
     }
 
     /// <summary>
@@ -110,7 +110,7 @@ public partial class SchedulerEventOrchestrator {
     private async Task ExpireUndecidedRequests(SchedulerEventModel schedulerEvent, CancellationToken cancellationToken) {
         // Participant is loaded so the notice can name the site. Rows admitted despite a version
         // mismatch stay Undecided and are never expired here.
-        var stale = await db.SchedulerEventParticipant.Include(s => s.Participant)
+        var stale = await context.SchedulerEventParticipant.Include(s => s.Participant)
             .Where(s => s.SchedulerEventModelId == schedulerEvent.Id!.Value && s.InviteStatus == SchedulerParticipantInviteStatus.Undecided && !s.AdmittedDespiteMismatch)
             .ToListAsync(cancellationToken);
         // Nothing is saved here. The status changes persist only when the caller saves the
@@ -120,7 +120,7 @@ public partial class SchedulerEventOrchestrator {
             // The response time is stamped as the expiry moment, so an expired row looks answered
             // at the start.
             row.RespondedAtUtcMs = Now();
-            SchedulerActivity.Notify(db, schedulerEvent, SchedulerEventChangeType.ParticipantInviteExpired, row.Participant?.Name, $"{row.Participant?.Name} was not admitted: the event started before anyone decided on its core versions.");
+            SchedulerActivity.Notify(context, schedulerEvent, SchedulerEventChangeType.ParticipantInviteExpired, row.Participant?.Name, $"{row.Participant?.Name} was not admitted: the event started before anyone decided on its core versions.");
         }
     }
 
@@ -142,8 +142,8 @@ public partial class SchedulerEventOrchestrator {
     /// </summary>
     private async Task<List<SchedulerFederationRosterEntryDto>> Roster(SchedulerEventModel schedulerEvent, CancellationToken cancellationToken) {
         // Local sites and sites lacking a base URL or access token can never appear in the roster.
-        var rows = await (from s in db.SchedulerEventParticipant
-                          join participant in db.SchedulerParticipant on s.SchedulerParticipantModelId equals participant.Id
+        var rows = await (from s in context.SchedulerEventParticipant
+                          join participant in context.SchedulerParticipant on s.SchedulerParticipantModelId equals participant.Id
                           where s.SchedulerEventModelId == schedulerEvent.Id!.Value && !participant.IsLocal
                               && participant.BaseUrl != null && participant.AccessToken != null
                           select new { s.InviteStatus, s.InviteOrder, Participant = participant }).ToListAsync(cancellationToken);
@@ -177,9 +177,29 @@ public partial class SchedulerEventOrchestrator {
     /// so the globals/routes broadcast and the version/link checks consider every peer of the mesh, not just those that have one.
     /// </summary>
     private async Task<List<SchedulerParticipantModel>> AcceptedPeerParticipants(SchedulerEventModel schedulerEvent, CancellationToken cancellationToken) =>
-        await db.SchedulerEventParticipant
+        await context.SchedulerEventParticipant
             .Where(s => s.SchedulerEventModelId == schedulerEvent.Id!.Value && s.InviteStatus == SchedulerParticipantInviteStatus.Accepted)
-            .Join(db.SchedulerParticipant, s => s.SchedulerParticipantModelId, participant => participant.Id, (s, participant) => participant)
+            .Join(context.SchedulerParticipant, s => s.SchedulerParticipantModelId, participant => participant.Id, (s, participant) => participant)
             .Where(participant => !participant.IsLocal && participant.BaseUrl != null)
             .ToListAsync(cancellationToken);
+
+    /// <summary>
+    /// Only adds the change to the context; it is written when the caller saves.
+    /// schedulerEvent.Id must already have a value.
+    /// </summary>
+    private void AddChange(
+        SchedulerEventModel schedulerEvent,
+        SchedulerEventChangeType type,
+        string userName,
+        string note)
+    {
+        context.SchedulerEventChange.Add(new SchedulerEventChangeModel
+        {
+            SchedulerEventModelId = schedulerEvent.Id.Value,
+            ChangeType = type,
+            UserName = userName,
+            AtUtcMs = Now(),
+            Note = note
+        });
+    }
 }

@@ -21,13 +21,13 @@ namespace ValbeLia.Services.Scheduler
         /// </summary>
         private async Task RespondToOrigin(SchedulerEventModel schedulerEvent, SchedulerParticipantModel localParticipant, CancellationToken cancellationToken)
         {
-            var participant = await db.SchedulerEventParticipant.FirstOrDefaultAsync(
+            var participant = await context.SchedulerEventParticipant.FirstOrDefaultAsync(
                 s => s.SchedulerEventModelId == schedulerEvent.Id.Value
                     && s.SchedulerParticipantModelId == localParticipant.Id.Value, cancellationToken);
             if (participant == null || participant.InviteStatus == SchedulerParticipantInviteStatus.Expired)
                 return;
 
-            var origin = await db.SchedulerParticipant.FirstOrDefaultAsync(
+            var origin = await context.SchedulerParticipant.FirstOrDefaultAsync(
                 s => s.Id == schedulerEvent.OriginSchedulerParticipantModelId, cancellationToken);
             if (origin == null || string.IsNullOrWhiteSpace(origin.BaseUrl))
                 return;
@@ -36,14 +36,14 @@ namespace ValbeLia.Services.Scheduler
             {
                 if (participant.Acknowledged && !participant.AcknowledgeDelivered)
                 {
-                    var acknowledged = await federationClient.SendAcknowledge(origin.BaseUrl, new SchedulerFederationAcknowledgeDto
+                    var acknowledged = await federation.SendAcknowledge(origin.BaseUrl, new SchedulerFederationAcknowledgeDto
                     {
                         EventGuid = schedulerEvent.EventGuid,
                         Participant = Describe(localParticipant),
                     }, cancellationToken);
                     participant.AcknowledgeDelivered = !acknowledged.Unreachable;
                     participant.LastError = acknowledged.Success ? null : acknowledged.Message;
-                    await db.SaveChangesAsync(cancellationToken);
+                    await context.SaveChangesAsync(cancellationToken);
                 }
                 return;
             }
@@ -53,7 +53,7 @@ namespace ValbeLia.Services.Scheduler
                 return;
 
             var cores = accepted
-                ? await db.SchedulerEventCore
+                ? await context.SchedulerEventCore
                     .Where(c => c.SchedulerEventModelId == schedulerEvent.Id.Value && c.AtherInstanceModelId != null)
                     .OrderBy(c => c.Id)
                     .Select(c => new SchedulerFederationCoreDto
@@ -81,7 +81,7 @@ namespace ValbeLia.Services.Scheduler
                 : new List<SchedulerFederationFeedDto>();
             response.Reason = accepted ? null : participant.RejectReason;
 
-            var result = await federationClient.SendResponse(origin.BaseUrl, response, cancellationToken);
+            var result = await federation.SendResponse(origin.BaseUrl, response, cancellationToken);
 
             // The other instance had already finished with the event by the time the answer got there.
             if (result.TooLate)
@@ -94,7 +94,7 @@ namespace ValbeLia.Services.Scheduler
                 logger.LogWarning(
                     "Scheduler: event {Guid} was over at {Participant} before this participant's acceptance arrived, so it is not taking part: {Message}",
                     schedulerEvent.EventGuid, origin.Name, result.Message);
-                await db.SaveChangesAsync(cancellationToken);
+                await context.SaveChangesAsync(cancellationToken);
                 return;
             }
 
@@ -107,7 +107,7 @@ namespace ValbeLia.Services.Scheduler
             {
                 participant.LastError = result.Message;
             }
-            await db.SaveChangesAsync(cancellationToken);
+            await context.SaveChangesAsync(cancellationToken);
         }
 
         #endregion

@@ -1,6 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
-using ValbeLia.DataContexts.Mysql;
+using ValbeLia.Models.Enums;
 using ValbeLia.Models.Scheduler;
 using ValbeLia.WebServer.DataTransferObjects.Scheduler;
 
@@ -10,11 +10,11 @@ public partial class SchedulerEventOrchestrator
 {
     public async Task CancelSentEvent(SchedulerEventModel schedulerEvent, SchedulerParticipantModel localParticipant, CancellationToken cancellationToken)
     {
-        var unacknowledged = await _dbContext.SchedulerEventParticipant
+        var unacknowledged = await context.SchedulerEventParticipant
             .Where(s => s.SchedulerEventModelId == schedulerEvent.Id.Value
                         && s.CancelDeliveredAtUtcMs == null
-                        && (s.InviteStatus == SchedulerInviteStatus.Invited || s.InviteStatus == SchedulerInviteStatus.Accepted || s.InviteStatus == SchedulerInviteStatus.Declined || s.InviteStatus == SchedulerInviteStatus.Proposed))
-            .Join(_dbContext.SchedulerParticipant, s => s.SchedulerParticipantModelId, participant => participant.Id, (s, participant) => new { EventParticipant = s, Participant = participant })
+                        && (s.InviteStatus == SchedulerParticipantInviteStatus.Invited || s.InviteStatus == SchedulerParticipantInviteStatus.Accepted || s.InviteStatus == SchedulerParticipantInviteStatus.Rejected || s.InviteStatus == SchedulerParticipantInviteStatus.Proposed))
+            .Join(context.SchedulerParticipant, s => s.SchedulerParticipantModelId, participant => participant.Id, (s, participant) => new { EventParticipant = s, Participant = participant })
             .Where(x => !x.Participant.IsLocal && x.Participant.BaseUrl != null)
             .ToListAsync(cancellationToken);
 
@@ -23,7 +23,7 @@ public partial class SchedulerEventOrchestrator
             return;
 
         // Latest cancellation change wins; with none recorded, Reason is sent as null.
-        string? cancellationNote = await _dbContext.SchedulerEventChange
+        string? cancellationNote = await context.SchedulerEventChange
             .Where(c => c.SchedulerEventModelId == schedulerEvent.Id.Value && c.ChangeType == SchedulerEventChangeType.Cancelled)
             .OrderByDescending(c => c.AtUtcMs)
             .Select(c => c.Note)
@@ -40,14 +40,14 @@ public partial class SchedulerEventOrchestrator
         foreach (var item in unacknowledged)
         {
             // The query only returns participants with a non-null BaseUrl.
-            SchedulerFederationCallResult result = await _federationClient.SendCancel(item.Participant.BaseUrl!, cancel, cancellationToken);
+            SchedulerFederationCallResult result = await federation.SendCancel(item.Participant.BaseUrl!, cancel, cancellationToken);
 
             // Unreachable targets and replies from NotHeardOfUs keep CancelDeliveredAtUtcMs null,
             // so the query above selects them again on a later run.
             if (result.Unreachable || NotHeardOfUs(result, localParticipant))
             {
                 item.EventParticipant.LastError = $"cancellation not delivered yet: {result.Message}";
-                _logger.LogWarning("Scheduler: cancellation of event {Guid} did not reach {Participant}, will retry: {Error}", schedulerEvent.EventGuid, item.Participant.Name, result.Message);
+                logger.LogWarning("Scheduler: cancellation of event {Guid} did not reach {Participant}, will retry: {Error}", schedulerEvent.EventGuid, item.Participant.Name, result.Message);
                 continue;
             }
 
@@ -58,11 +58,11 @@ public partial class SchedulerEventOrchestrator
             if (result.Success)
                 item.Participant.LastSeenAtUtcMs = Now();
 
-            _logger.LogInformation("Scheduler: cancellation of event {Guid} delivered to {Participant}", schedulerEvent.EventGuid, item.Participant.Name);
+            logger.LogInformation("Scheduler: cancellation of event {Guid} delivered to {Participant}", schedulerEvent.EventGuid, item.Participant.Name);
         }
 
         // Saved once after the loop, so an exception before this point stores no delivery marks
         // and those participants are sent the cancellation again.
-        await _dbContext.SaveChangesAsync(cancellationToken);
+        await context.SaveChangesAsync(cancellationToken);
     }
 }

@@ -16,7 +16,7 @@ public partial class SchedulerEventOrchestrator
         var eventParticipant = await context.SchedulerEventParticipant
             .Where(s => s.SchedulerEventModelId == schedulerEvent.Id!.Value &&
                         (s.InviteStatus == SchedulerParticipantInviteStatus.Accepted ||
-                         s.InviteStatus == SchedulerParticipantInviteStatus.Failed))
+                         s.InviteStatus == SchedulerParticipantInviteStatus.Unreachable))
             .ToListAsync(cancellationToken);
 
         // Nothing to re-send, so the party-line, feed and roster lookups below are skipped.
@@ -49,7 +49,7 @@ public partial class SchedulerEventOrchestrator
 
             // A failed send is recorded on the row rather than thrown, so one unreachable peer
             // does not stop the remaining peers from being tried.
-            var result = await engine.SendInvite(participant.BaseUrl, BuildInvite(eventParticipantModel), cancellationToken);
+            var result = await federation.SendInvite(participant.BaseUrl, BuildInvite(eventParticipantModel), cancellationToken);
 
             if (result.Success)
             {
@@ -61,7 +61,7 @@ public partial class SchedulerEventOrchestrator
             }
             else
             {
-                eventParticipantModel.InviteStatus = SchedulerParticipantInviteStatus.Failed;
+                eventParticipantModel.InviteStatus = SchedulerParticipantInviteStatus.Unreachable;
                 eventParticipantModel.LastError = result.Message;
             }
         }

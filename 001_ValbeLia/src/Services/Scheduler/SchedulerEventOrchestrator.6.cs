@@ -4,6 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
 using ValbeLia.Data;
+using ValbeLia.Models.Enums;
 using ValbeLia.Models.Scheduler;
 using ValbeLia.WebServer.DataTransferObjects.Scheduler;
 
@@ -25,12 +26,12 @@ public partial class SchedulerEventOrchestrator
     CancellationToken cancellationToken)
   {
     // Loads tracked entities, so the field changes below are stored by the save at the end.
-    var participants = await _db.SchedulerEventParticipant
+    var participants = await context.SchedulerEventParticipant
       .Where(s => s.SchedulerEventModelId == schedulerEvent.Id.Value
-        && s.InviteStatus == SchedulerInviteStatus.Removed
+        && s.InviteStatus == SchedulerParticipantInviteStatus.Removed
         && s.CancelDeliveredAtUtcMs == null)
       .Join(
-        _db.SchedulerParticipant,
+        context.SchedulerParticipant,
         s => s.SchedulerParticipantModelId,
         participant => participant.Id,
         (s, participant) => new { EventParticipant = s, Participant = participant })
@@ -39,7 +40,7 @@ public partial class SchedulerEventOrchestrator
 
     foreach (var target in participants)
     {
-      var result = await _federationClient.SendCancel(
+      var result = await federation.SendCancel(
         target.Participant.BaseUrl,
         new SchedulerFederationCancelDto
         {
@@ -71,7 +72,7 @@ public partial class SchedulerEventOrchestrator
     {
       // One save after all sends: if a send throws or is cancelled, no outcome from this pass is
       // saved here, so notices already delivered may be sent again.
-      await _db.SaveChangesAsync(cancellationToken);
+      await context.SaveChangesAsync(cancellationToken);
     }
   }
 }

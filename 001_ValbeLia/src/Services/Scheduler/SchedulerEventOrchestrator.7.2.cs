@@ -1,4 +1,5 @@
 using Microsoft.EntityFrameworkCore;
+using ValbeLia.Models.Enums;
 using ValbeLia.Models.Scheduler;
 using ValbeLia.WebServer.DataTransferObjects.Scheduler;
 
@@ -25,7 +26,7 @@ public partial class SchedulerEventOrchestrator
         // current one are selected; a node already on the current version never matches.
         var eventParticipants = await context.SchedulerEventParticipant
             .Where(s => s.SchedulerEventModelId == schedulerEvent.Id!.Value &&
-                        s.InviteStatus == EventParticipantStatus.Accepted &&
+                        s.InviteStatus == SchedulerParticipantInviteStatus.Accepted &&
                         s.DeliveredScheduleVersion < schedulerEvent.ScheduleVersion)
             .Join(context.SchedulerParticipant, s => s.SchedulerParticipantModelId, participant => participant.Id,
                 (s, participant) => new { EventParticipant = s, Participant = participant })
@@ -48,7 +49,7 @@ public partial class SchedulerEventOrchestrator
 
         foreach (var row in eventParticipants)
         {
-            SchedulerFederationCallResult result = await peerClient.SendSchedule(row.Participant.BaseUrl!, schedule,
+            SchedulerFederationCallResult result = await federation.SendSchedule(row.Participant.BaseUrl!, schedule,
                 cancellationToken);
 
             // An unreachable node keeps its old delivered version, so the version filter above

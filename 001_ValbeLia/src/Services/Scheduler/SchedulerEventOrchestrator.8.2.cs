@@ -3,7 +3,6 @@ using Microsoft.Extensions.Logging;
 using ValbeLia.Models.Enums;
 using ValbeLia.Models.Scheduler;
 using ValbeLia.WebServer.DataTransferObjects.Scheduler;
-using ValbeLia.WebServer.Servers.LicenseDependent;
 namespace ValbeLia.Services.Scheduler
 {
     public partial class SchedulerEventOrchestrator
@@ -82,9 +81,9 @@ namespace ValbeLia.Services.Scheduler
             // listed by name.
             logger.LogInformation("Scheduler: event {Guid} mesh distributed with {Cores} core(s) across {In} participant(s); {Out} participant(s) not taking part ({Statuses}){Live}", schedulerEvent.EventGuid,
                 cores.Count,
-                participants.Count(s => s.InviteStatus is SchedulerParticipantInviteStatus.ParticipationAccepted or SchedulerParticipantInviteStatus.Organiser),
-                participants.Count(s => s.InviteStatus is not (SchedulerParticipantInviteStatus.ParticipationAccepted or SchedulerParticipantInviteStatus.Organiser)),
-                string.Join(", ", participants.Where(s => s.InviteStatus is not (SchedulerParticipantInviteStatus.ParticipationAccepted or SchedulerParticipantInviteStatus.Organiser)).Select(s => s.InviteStatus.ToString())),
+                participants.Count(s => s.InviteStatus is SchedulerParticipantInviteStatus.Accepted or SchedulerParticipantInviteStatus.Host),
+                participants.Count(s => s.InviteStatus is not (SchedulerParticipantInviteStatus.Accepted or SchedulerParticipantInviteStatus.Host)),
+                string.Join(", ", participants.Where(s => s.InviteStatus is not (SchedulerParticipantInviteStatus.Accepted or SchedulerParticipantInviteStatus.Host)).Select(s => s.InviteStatus.ToString())),
                 now >= schedulerEvent.StartUtcMs ? ", while it runs, so every core changes in place" : "");
 
             var peers = await AcceptedPeerParticipants(schedulerEvent, cancellationToken);

@@ -1,13 +1,10 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
-using ValbeLia.Controls;
 using ValbeLia.Data;
-using ValbeLia.Helper;
 using ValbeLia.Models;
 using ValbeLia.Models.Enums;
 using ValbeLia.Models.Scheduler;
-using ValbeLia.Models.UserPreferenceModels;
 using ValbeLia.Protos;
 using ValbeLia.Security;
 using System.Text.Json;
@@ -44,9 +41,9 @@ public partial class SchedulerEventOrchestrator
         using var caller = GrpcCaller.AsAdmin();
         // Only pushed cores whose pushed version is below the event's version are selected; cores
         // without an instance are skipped because their id is dereferenced below.
-        var eventCores = await _context.SchedulerEventCore.Where(c => c.SchedulerEventModelId == schedulerEvent.Id!.Value
+        var eventCores = await context.SchedulerEventCore.Where(c => c.SchedulerEventModelId == schedulerEvent.Id!.Value
                 && c.AtherInstanceModelId != null
-                && c.PushState == SchedulerCorePushState.Pushed
+                && c.PushState == SchedulerCorePushState.Prepared
                 && c.PushedScheduleVersion < schedulerEvent.ScheduleVersion)
             .ToListAsync(cancellationToken);
         if (eventCores.Count == 0) return;
@@ -54,7 +51,7 @@ public partial class SchedulerEventOrchestrator
         var durationSeconds = (schedulerEvent.EndUtcMs - schedulerEvent.StartUtcMs) / 1000L;
         foreach (var core in eventCores)
         {
-            var client = _instanceManager.GetClient(core.AtherInstanceModelId!.Value);
+            var client = instanceManager.GetClient(core.AtherInstanceModelId!.Value);
             if (client == null)
             {
                 core.LastError = "no connection to this core to give it the new window";
@@ -65,13 +62,13 @@ public partial class SchedulerEventOrchestrator
             {
                 core.PushedScheduleVersion = schedulerEvent.ScheduleVersion;
                 core.LastError = null;
-                _logger.LogInformation("Scheduler: event {Guid} window moved on core {Core}", schedulerEvent.EventGuid, core.DisplayName);
+                logger.LogInformation("Scheduler: event {Guid} window moved on core {Core}", schedulerEvent.EventGuid, core.DisplayName);
             }
             else if (result.Status.GetValueOrDefault() == EventActionStatus.UnknownEvent)
             {
                 // Clearing the push state drops the core from the Pushed filter, so the event gets
                 // prepared again rather than extended.
-                core.PushState = SchedulerCorePushState.None;
+                core.PushState = SchedulerCorePushState.Pending;
                 core.LastError = "the core no longer held the event, so it is being prepared again";
             }
             else if (result.Unreachable)
@@ -86,12 +83,12 @@ public partial class SchedulerEventOrchestrator
                 // same window; only a later schedule version selects it again.
                 core.PushedScheduleVersion = schedulerEvent.ScheduleVersion;
                 core.LastError = "the core refused the new window: " + result.Message;
-                _logger.LogError("Scheduler: core {Core} refused the new window of event {Guid}: {Error}",
+                logger.LogError("Scheduler: core {Core} refused the new window of event {Guid}: {Error}",
                     core.DisplayName, schedulerEvent.EventGuid, result.Message);
             }
             // Saving after each core keeps results already recorded if a later call throws or is
             // cancelled.
-            _ = await _context.SaveChangesAsync(cancellationToken);
+            _ = await context.SaveChangesAsync(cancellationToken);
         }
     }
 }

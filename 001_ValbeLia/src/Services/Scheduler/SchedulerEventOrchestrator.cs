@@ -42,9 +42,6 @@ namespace ValbeLia.Services.Scheduler
             cores = new SchedulerCoreConnections(this.instanceManager, activeCores);
         }
 
-        // how long before an event's start its mesh is distributed and its cores are pushed
-        public static readonly TimeSpan PushLead;
-
         /// <summary>
         /// One pass: advance every event that has neither ended nor been archived.
         /// </summary>
@@ -63,7 +60,7 @@ namespace ValbeLia.Services.Scheduler
             long now = Now();
 
             List<SchedulerEventModel> events = await context.SchedulerEvent
-                .Where(e => e.Status != SchedulerEventStatus.Ended && e.Status != SchedulerEventStatus.Archived)
+                .Where(e => e.Status != SchedulerEventStatus.Completed && e.Status != SchedulerEventStatus.Archived)
                 .ToListAsync(cancellationToken);
 
             foreach (SchedulerEventModel schedulerEvent in events)
@@ -99,18 +96,18 @@ namespace ValbeLia.Services.Scheduler
                     bool weRepublishedIt = schedulerEvent.IsRemoteOrigin;
                     if (!weRepublishedIt)
                     {
-                        await DeliverCancellation(schedulerEvent, localParticipant, cancellationToken);
+                        await CancelSentEvent(schedulerEvent, localParticipant, cancellationToken);
                     }
                     else if (schedulerEvent.HostCancelledAtUtcMs == null)
                     {
                         // A republished event is answered only while its host has not cancelled
                         // it.
-                        await DeliverOwnAnswer(schedulerEvent, localParticipant, cancellationToken);
+                        await RespondToOrigin(schedulerEvent, localParticipant, cancellationToken);
                     }
                 }
 
                 // this host's cores are told of the cancellation whether or not the event has ended
-                await TellCoresToCancel(schedulerEvent, cancellationToken);
+                await CascadeCancelAsync(schedulerEvent, cancellationToken);
 
                 return;
             }
@@ -119,8 +116,8 @@ namespace ValbeLia.Services.Scheduler
             // into Ended here. Once the window is over, nothing more is delivered or pushed.
             if (now >= schedulerEvent.EndUtcMs)
             {
-                schedulerEvent.Status = SchedulerEventStatus.Ended;
-                SchedulerActivity.Note(context, schedulerEvent, SchedulerEventChangeType.Ended, null, "window elapsed");
+                schedulerEvent.Status = SchedulerEventStatus.Completed;
+                SchedulerActivity.Note(context, schedulerEvent, SchedulerEventChangeType.Completed, null, "window elapsed");
                 await context.SaveChangesAsync(cancellationToken);
                 return;
             }
@@ -129,26 +126,26 @@ namespace ValbeLia.Services.Scheduler
 
             if (weArePublisher)
             {
-                await DeliverPendingInvites(schedulerEvent, localParticipant, cancellationToken);
+                await FanOutAsync(schedulerEvent, localParticipant, cancellationToken);
 
-                await DeliverRemovals(schedulerEvent, localParticipant, cancellationToken);
+                await DeliverPendingRemovalsAsync(schedulerEvent, localParticipant, cancellationToken);
             }
             else if (schedulerEvent.HostCancelledAtUtcMs == null)
             {
-                await DeliverOwnAnswer(schedulerEvent, localParticipant, cancellationToken);
+                await RespondToOrigin(schedulerEvent, localParticipant, cancellationToken);
             }
 
             // Runs every pass for every open event, whether or not it is due, and before the
             // schedule goes to the other participants.
-            await PushScheduleToLocalCores(schedulerEvent, cancellationToken);
+            await RescheduleAsync(schedulerEvent, cancellationToken);
 
             if (weArePublisher)
             {
-                await DeliverSchedule(schedulerEvent, localParticipant, cancellationToken);
+                await PushRosterAsync(schedulerEvent, localParticipant, cancellationToken);
             }
 
-            // The event is due once now reaches its start minus PushLead. With a 600 000 ms lead
-            // and a start of 1 000 000 ms, pushing begins at 400 000 ms. Before that, only
+            // The event is due once now reaches its start minus PushLead. With a 120 000 ms lead
+            // and a start of 1 000 000 ms, pushing begins at 880 000 ms. Before that, only
             // invites, removals, answers and the schedule go out.
             bool deatExtra = now >= schedulerEvent.StartUtcMs - (long)PushLead.TotalMilliseconds;
             if (!deatExtra)
@@ -160,9 +157,9 @@ namespace ValbeLia.Services.Scheduler
             {
                 if (weArePublisher)
                 {
-                    // When DistributeMesh returns false, nothing is pushed to this host's cores on
+                    // When FreezeAndDistributeAsync returns false, nothing is pushed to this host's cores on
                     // this pass.
-                    if (!await DistributeMesh(schedulerEvent, localParticipant, now, cancellationToken))
+                    if (!await FreezeAndDistributeAsync(schedulerEvent, localParticipant, now, cancellationToken))
                     {
                         return;
                     }
@@ -179,9 +176,9 @@ namespace ValbeLia.Services.Scheduler
 
             // Only a Waiting event becomes Running, and only once its start has passed. Pushes
             // between the lead and the start leave it Waiting.
-            if (schedulerEvent.Status == SchedulerEventStatus.Waiting && now >= schedulerEvent.StartUtcMs)
+            if (schedulerEvent.Status == SchedulerEventStatus.Planned && now >= schedulerEvent.StartUtcMs)
             {
-                schedulerEvent.Status = SchedulerEventStatus.Running;
+                schedulerEvent.Status = SchedulerEventStatus.Active;
 
                 await context.SaveChangesAsync(cancellationToken);
             }
