@@ -72,7 +72,7 @@ public sealed class ArcherController : ControllerBase
         if (instance is null)
             return (null, NotFound());
 
-        if (instance.InstanceType != InstanceType.Archer)
+        if (instance.InstanceType != InstanceType.Archer8x8)
             return (null, Conflict("This instance is not marked as an Archer 8x8."));
 
         return (instance, null);
@@ -689,7 +689,7 @@ public sealed class ArcherController : ControllerBase
         // This selects by the stored instance type alone. No tracking is needed because nothing is
         // saved. With no Archer instances the reply is an empty list.
         var ids = await _db.AtherInstance.AsNoTracking()
-            .Where(i => i.InstanceType == InstanceType.Archer && i.Id != null)
+            .Where(i => i.InstanceType == InstanceType.Archer8x8 && i.Id != null)
             .Select(i => i.Id!.Value)
             .ToListAsync(cancellationToken);
 

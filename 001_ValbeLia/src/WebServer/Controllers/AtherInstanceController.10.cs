@@ -28,9 +28,9 @@ namespace ValbeLia.WebServer.Controllers
         [HttpGet]
         public async Task<ActionResult<IEnumerable<AtherInstanceModel>>> GetAtherInstances()
         {
-            var scope = this.Access(Model);
+            var scope = this.Access(_context);
             var visible = await scope.VisibleInstanceIdsAsync();
-            var instances = await Model.AtherInstance
+            var instances = await _context.AtherInstance
                 .Where(instance => visible.Contains(instance.Id!.Value))
                 .Include(instance => instance.AudioNetworkConfigurations)
                     .ThenInclude(junction => junction.AudioNetworkConfiguration)
@@ -49,7 +49,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpPost("{id}")]
         public async Task<ActionResult<CreateGrpcApiKeyResultDto>> CreateApiKey(long id, CreateGrpcApiKeyDto request, CancellationToken cancellationToken)
         {
-            var instance = await Model.AtherInstance.AsNoTracking().FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
+            var instance = await _context.AtherInstance.AsNoTracking().FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
             var client = grpcClientCache.GetClient(id);
             if (instance is null || client is null)
             {
@@ -73,14 +73,14 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                logger.LogError(ex, "CreateApiKey failed for instance {Id}", id);
+                _logger.LogError(ex, "CreateApiKey failed for instance {Id}", id);
                 return StatusCode(502, "Could not reach the instance");
             }
 
             var created = response.Status == AudioActionStatus.Success && !string.IsNullOrEmpty(response.ApiKey);
             if (created)
             {
-                logger.LogInformation("Created gRPC API key {KeyId} ({Name}) on instance {Id}", response.Info?.Id, name, id);
+                _logger.LogInformation("Created gRPC API key {KeyId} ({Name}) on instance {Id}", response.Info?.Id, name, id);
             }
 
             return new CreateGrpcApiKeyResultDto

@@ -31,7 +31,7 @@ namespace ValbeLia.WebServer.Controllers
             if (result.Status is null)
                 return new DTOs.CoreProbeDto { Reached = false, Error = result.Error };
 
-            var admins = await adminDataService.GetAsync(cancellationToken);
+            var admins = await _adminIdentity.GetAsync(cancellationToken);
             var probe = new DTOs.CoreProbeDto
             {
                 Reached = true,
@@ -43,7 +43,7 @@ namespace ValbeLia.WebServer.Controllers
                 TrustedCas = CoreAccessMonitor.TrustedCas(result.Status, admins),
             };
             // The controller and the trusted CAs are matched against the CAs held here.
-            var ownership = adminCaCache.Cached();
+            var ownership = _adminDirectory.Cached();
             // The controller is enriched before it is passed to Annotate along with the trusted
             // CAs.
             CaOwnership.Enrich(probe.Controller, ownership);
@@ -56,8 +56,8 @@ namespace ValbeLia.WebServer.Controllers
         [Route("/api/AtherInstance/CoreControllers")]
         public async Task<ActionResult<List<DTOs.GrpcApiKeyInfoDto>>> GetCoreControllers(long id, CancellationToken cancellationToken)
         {
-            var instance = await dbservice.AtherInstance.AsNoTracking().FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
-            var service = grpcCache.GetClient(id);
+            var instance = await _context.AtherInstance.AsNoTracking().FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
+            var service = _atherInstanceManager.GetClient(id);
             // An instance that exists but has no cached client is also answered with 404.
             if (instance is null || service is null)
                 return NotFound();
@@ -65,8 +65,8 @@ namespace ValbeLia.WebServer.Controllers
             try
             {
                 var keys = await service.ListApiKeys(cancellationToken);
-                var credentialAccess = from access in dbservice.GrpcCredentialAccess.AsNoTracking()
-                                       join credential in dbservice.GrpcCredential.AsNoTracking() on access.GrpcCredentialModelId equals credential.Id
+                var credentialAccess = from access in _context.GrpcCredentialAccess.AsNoTracking()
+                                       join credential in _context.GrpcCredential.AsNoTracking() on access.GrpcCredentialModelId equals credential.Id
                                        where access.AtherInstanceModelId == id && access.ApiKeyId != null
                                        select new { access.ApiKeyId, credential.OwnerName };
                 // Built as a dictionary keyed by API key id, so two access rows with the same key
@@ -85,7 +85,7 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                logger.LogError(ex, "ListApiKeys failed for instance {Id}", id);
+                _logger.LogError(ex, "ListApiKeys failed for instance {Id}", id);
                 return StatusCode(StatusCodes.Status502BadGateway, "Could not reach the instance");
             }
         }
@@ -93,7 +93,7 @@ namespace ValbeLia.WebServer.Controllers
         // Hands the stored connection details of the instance with the given id to the core trust, so the core can be reached with them.
         private async Task RestoreCoreTrustAsync(long id)
         {
-            var link = await dbservice.AtherInstance.AsNoTracking()
+            var link = await _context.AtherInstance.AsNoTracking()
                 .Where(i => i.Id == id)
                 .Select(i => new { i.GrpcUri, i.TlsCaCertificatePem, i.GrpcTlsActive, i.GrpcApiKey })
                 .FirstOrDefaultAsync();

@@ -37,7 +37,8 @@ namespace ValbeLia.WebServer.Controllers
         AdminIdentityService adminIdentity,
         CoreControllerService coreController,
         CoreAccessMonitor coreAccess,
-        AdminDirectoryService adminDirectory) : ControllerBase
+        AdminDirectoryService adminDirectory,
+        ActiveCoreResolver activeCores) : ControllerBase
     {
         private readonly AppDbContext _context = context;
         private readonly ChannelWriter<AtherInstanceControllerToGrpcWorker> _instanceControllerToGrpcWorker = InstanceControllerToGrpcWorker;
@@ -52,6 +53,7 @@ namespace ValbeLia.WebServer.Controllers
         private readonly CoreControllerService _coreController = coreController;
         private readonly CoreAccessMonitor _coreAccess = coreAccess;
         private readonly AdminDirectoryService _adminDirectory = adminDirectory;
+        private readonly ActiveCoreResolver _activeCores = activeCores;
 
         private const string PartyLineMembersStream = "party-line-members";
         private const string NetworkInterfacesStream = "network-interfaces";

@@ -36,7 +36,7 @@ namespace ValbeLia.WebServer.Controllers
         [GrpcAsAdmin]
         public async Task<ActionResult<CoreCertificateStatusDto>> GetCertificates(long id, CancellationToken cancellationToken)
         {
-            var instance = await dbContext.AtherInstance.AsNoTracking()
+            var instance = await _context.AtherInstance.AsNoTracking()
                 .FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
             if (instance is null) return NotFound();
 
@@ -55,8 +55,8 @@ namespace ValbeLia.WebServer.Controllers
         public async Task<ActionResult<CertificateActionResultDto>> GenerateCertificates(
             long id, [FromBody] GenerateCertificatesDto request, CancellationToken cancellationToken)
         {
-            var instance = await dbContext.AtherInstance.FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
-            var client = instanceManager.GetClient(id);
+            var instance = await _context.AtherInstance.FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
+            var client = _atherInstanceManager.GetClient(id);
             if (instance is null || client is null) return NotFound();
 
             // The SANs are sent split into DNS names and IP addresses. The host of GrpcUri is always added,
@@ -83,7 +83,7 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                logger.LogError(ex, "GenerateCertificates failed for instance {Id}", id);
+                _logger.LogError(ex, "GenerateCertificates failed for instance {Id}", id);
                 return StatusCode(StatusCodes.Status502BadGateway, "Could not reach the instance");
             }
 
@@ -101,7 +101,7 @@ namespace ValbeLia.WebServer.Controllers
                 if (instance.GrpcTlsActive) instance.GrpcUri = CoreTrust.WithHttps(instance.GrpcUri);
                 // The database is saved before CoreTrust is updated, so the in-memory trust never
                 // runs ahead of what is persisted.
-                await dbContext.SaveChangesAsync(cancellationToken);
+                await _context.SaveChangesAsync(cancellationToken);
                 // Nothing is adopted unless the call succeeded and returned a CA; otherwise the
                 // stored trust is left as it was.
                 CoreTrust.Set(id, instance.GrpcUri, instance.TlsCaCertificatePem, instance.GrpcTlsActive, instance.GrpcApiKey);
@@ -121,8 +121,8 @@ namespace ValbeLia.WebServer.Controllers
         public async Task<ActionResult<CertificateActionResultDto>> InstallCertificates(
             long id, [FromBody] InstallCertificatesDto request, CancellationToken cancellationToken)
         {
-            var instance = await dbContext.AtherInstance.FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
-            var client = instanceManager.GetClient(id);
+            var instance = await _context.AtherInstance.FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
+            var client = _atherInstanceManager.GetClient(id);
             if (instance is null || client is null) return NotFound();
 
             // Refuse a chain that doesn't link to the CA bundle Admin means to trust it under.
@@ -153,7 +153,7 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                logger.LogError("InstallCertificates failed for instance {Id}: {Error}", id, ex.Message);
+                _logger.LogError("InstallCertificates failed for instance {Id}: {Error}", id, ex.Message);
                 return StatusCode(StatusCodes.Status502BadGateway, "Could not reach the instance");
             }
 
@@ -164,7 +164,7 @@ namespace ValbeLia.WebServer.Controllers
                 var leafPem = request.CertificateChainPem;
                 // Every known CA is loaded and the first issuer match wins; a CA whose PEM won't
                 // parse counts as no match.
-                var authorities = await dbContext.CertificateAuthority.AsNoTracking().ToListAsync(cancellationToken);
+                var authorities = await _context.CertificateAuthority.AsNoTracking().ToListAsync(cancellationToken);
                 instance.CertificateAuthorityId = authorities
                     .FirstOrDefault(ca => IssuedBySafe(leafPem, ca.CertificatePem))?.Id;
 
@@ -172,7 +172,7 @@ namespace ValbeLia.WebServer.Controllers
                 instance.TlsCaCertificatePem = trustPem;
                 instance.GrpcTlsActive = response.CertificateStatus?.GrpcTls ?? instance.GrpcTlsActive;
                 if (instance.GrpcTlsActive) instance.GrpcUri = CoreTrust.WithHttps(instance.GrpcUri);
-                await dbContext.SaveChangesAsync(cancellationToken);
+                await _context.SaveChangesAsync(cancellationToken);
                 CoreTrust.Set(id, instance.GrpcUri, instance.TlsCaCertificatePem, instance.GrpcTlsActive, instance.GrpcApiKey);
             }
 
@@ -194,7 +194,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpPost("{id:long}")]
         public async Task<IActionResult> ForgetCoreTrust(long id, CancellationToken cancellationToken)
         {
-            var instance = await dbContext.AtherInstance
+            var instance = await _context.AtherInstance
                 .FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
             if (instance is null) return NotFound();
 
@@ -203,7 +203,7 @@ namespace ValbeLia.WebServer.Controllers
             instance.CertificateAuthorityId = null;
             instance.TlsCaCertificatePem = null;
             instance.GrpcTlsActive = false;
-            await dbContext.SaveChangesAsync(cancellationToken);
+            await _context.SaveChangesAsync(cancellationToken);
             // The API key is kept; only the trust and the TLS flag are reset.
             CoreTrust.Set(id, instance.GrpcUri, null, false, instance.GrpcApiKey);
 
@@ -214,7 +214,7 @@ namespace ValbeLia.WebServer.Controllers
         {
             CoreCertificateStatusDto status;
             // Id is assumed set because the instance was loaded from the database.
-            var client = instanceManager.GetClient(instance.Id!.Value);
+            var client = _atherInstanceManager.GetClient(instance.Id!.Value);
             try
             {
                 // A missing client is reported as unreachable rather than as an error, so the
@@ -275,7 +275,7 @@ namespace ValbeLia.WebServer.Controllers
         [GrpcAsAdmin]
         public async Task<ActionResult<CoreAuthStatusDto>> GetGrpcAuth(long id, CancellationToken cancellationToken)
         {
-            var instance = await dbContext.AtherInstance.AsNoTracking()
+            var instance = await _context.AtherInstance.AsNoTracking()
                 .FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
             if (instance is null) return NotFound();
 
@@ -291,8 +291,8 @@ namespace ValbeLia.WebServer.Controllers
         [GrpcAsAdmin]
         public async Task<ActionResult<GrpcAuthActionResultDto>> EnrollGrpcApiKey(long id, CancellationToken cancellationToken)
         {
-            var instance = await dbContext.AtherInstance.FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
-            var client = instanceManager.GetClient(id);
+            var instance = await _context.AtherInstance.FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
+            var client = _atherInstanceManager.GetClient(id);
             if (instance is null || client is null) return NotFound();
 
             CreateApiKeyResponse created;
@@ -306,12 +306,12 @@ namespace ValbeLia.WebServer.Controllers
             {
                 // An RpcException means the core answered, so it is returned as an unsuccessful
                 // result; any other exception is treated as unreachable and gives 502.
-                logger.LogError("CreateApiKey failed for instance {Id}: {Status} {Detail}", id, ex.StatusCode, ex.Status.Detail);
+                _logger.LogError("CreateApiKey failed for instance {Id}: {Status} {Detail}", id, ex.StatusCode, ex.Status.Detail);
                 return Ok(new GrpcAuthActionResultDto { Success = false, Error = GrpcAuthError(ex) });
             }
             catch (Exception ex)
             {
-                logger.LogError(ex, "CreateApiKey failed for instance {Id}", id);
+                _logger.LogError(ex, "CreateApiKey failed for instance {Id}", id);
                 return StatusCode(StatusCodes.Status502BadGateway, "Could not reach the instance");
             }
 
@@ -329,9 +329,9 @@ namespace ValbeLia.WebServer.Controllers
             var previousKeyId = instance.GrpcApiKeyId;
             instance.GrpcApiKey = created.ApiKey;
             instance.GrpcApiKeyId = created.Info?.Id;
-            await dbContext.SaveChangesAsync(cancellationToken);
+            await _context.SaveChangesAsync(cancellationToken);
             CoreTrust.Set(id, instance.GrpcUri, instance.TlsCaCertificatePem, instance.GrpcTlsActive, instance.GrpcApiKey);
-            logger.LogInformation("Enrolled gRPC API key {KeyId} for Admin on instance {Id}", instance.GrpcApiKeyId, id);
+            _logger.LogInformation("Enrolled gRPC API key {KeyId} for Admin on instance {Id}", instance.GrpcApiKeyId, id);
 
             // The previous key is revoked only once the new one is stored.
             if (!string.IsNullOrEmpty(previousKeyId) && previousKeyId != instance.GrpcApiKeyId)
@@ -342,7 +342,7 @@ namespace ValbeLia.WebServer.Controllers
                 }
                 catch (Exception ex)
                 {
-                    logger.LogWarning(ex, "Could not revoke Admin's previous gRPC API key {KeyId} on instance {Id}", previousKeyId, id);
+                    _logger.LogWarning(ex, "Could not revoke Admin's previous gRPC API key {KeyId} on instance {Id}", previousKeyId, id);
                 }
             }
 

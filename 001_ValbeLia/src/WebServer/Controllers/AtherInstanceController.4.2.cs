@@ -27,7 +27,7 @@ namespace ValbeLia.WebServer.Controllers
         [AllowDisabledCore]
         public async Task<IActionResult> EnableDespiteVersionMismatch(long id)
         {
-            var instance = await ejm.AtherInstance.FindAsync(id);
+            var instance = await _context.AtherInstance.FindAsync(id);
             if (instance is null)
             {
                 return NotFound();
@@ -36,7 +36,7 @@ namespace ValbeLia.WebServer.Controllers
             // A missing assessment also counts as "not disabled", so a core that has not reported
             // a version yet gets the same 409 as a compatible one. Only an assessment of
             // Incompatible lets the override through.
-            var assessment = ejp.GetAssessment(id);
+            var assessment = _atherInstanceManager.GetAssessment(id);
             if (assessment == null || assessment.Compatibility != VersionCompatibility.Incompatible)
             {
                 return Conflict(new
@@ -55,12 +55,12 @@ namespace ValbeLia.WebServer.Controllers
             // later reports a different version is no longer covered by this acknowledgment.
             instance.AcknowledgedCoreVersion = assessment.ReportedCoreVersion;
             instance.AcknowledgedAdminVersion = adminVersion;
-            await ejm.SaveChangesAsync();
+            await _context.SaveChangesAsync();
 
             // Lift the gate at once.
-            ejp.SetOverride(id, assessment.ReportedCoreVersion, adminVersion);
+            _atherInstanceManager.SetOverride(id, assessment.ReportedCoreVersion, adminVersion);
 
-            ejo.LogWarning(
+            _logger.LogWarning(
                 "Operator enabled core {InstanceId} despite version mismatch (core {Core}, admin {Admin}).",
                 id, assessment.ReportedCoreVersion, adminVersion);
 
@@ -73,7 +73,7 @@ namespace ValbeLia.WebServer.Controllers
         [AllowDisabledCore]
         public async Task<IActionResult> ClearVersionMismatchOverride(long id)
         {
-            var instance = await ejm.AtherInstance.FindAsync(id);
+            var instance = await _context.AtherInstance.FindAsync(id);
             if (instance is null)
             {
                 return NotFound();
@@ -86,12 +86,12 @@ namespace ValbeLia.WebServer.Controllers
             {
                 instance.AcknowledgedCoreVersion = null;
                 instance.AcknowledgedAdminVersion = null;
-                await ejm.SaveChangesAsync();
+                await _context.SaveChangesAsync();
             }
 
             // This runs even when the record held no acknowledgment, so an in-memory override left
             // without a stored pair is also removed.
-            ejp.SetOverride(id, null, null);
+            _atherInstanceManager.SetOverride(id, null, null);
 
             return NoContent();
         }
@@ -100,7 +100,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpPost]
         public async Task<IActionResult> ReinitializeInstance(long id)
         {
-            var AtherInstanceItem = await ejm.AtherInstance.FindAsync(id);
+            var AtherInstanceItem = await _context.AtherInstance.FindAsync(id);
             if (AtherInstanceItem is null)
             {
                 return NotFound();
@@ -127,7 +127,7 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                ejo.LogError(ex, "Could not stop everything on instance {InstanceId}", id);
+                _logger.LogError(ex, "Could not stop everything on instance {InstanceId}", id);
 
                 return StatusCode(502, "Could not reach the instance");
             }
@@ -139,7 +139,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpPost]
         public async Task<IActionResult> LoadConfiguration(long id)
         {
-            var AtherInstanceItem = await ejm.AtherInstance.FindAsync(id);
+            var AtherInstanceItem = await _context.AtherInstance.FindAsync(id);
             if (AtherInstanceItem is null)
             {
                 return NotFound();
@@ -176,7 +176,7 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                ejo.LogError(ex, "Could not execute the system settings");
+                _logger.LogError(ex, "Could not execute the system settings");
             }
 
             return NoContent();
@@ -214,7 +214,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpPost]
         public async Task<ActionResult<AtherInstanceModel>> RetrieveConfiguration(long id)
         {
-            var AtherInstanceItem = await ejm.AtherInstance.FindAsync(id);
+            var AtherInstanceItem = await _context.AtherInstance.FindAsync(id);
             if (AtherInstanceItem is null)
             {
                 return NotFound();
@@ -265,13 +265,13 @@ namespace ValbeLia.WebServer.Controllers
 
                 // The save happens only after every field has been mapped. A failure during
                 // mapping leaves the stored record unchanged.
-                await ejm.SaveChangesAsync();
+                await _context.SaveChangesAsync();
 
                 return Ok(AtherInstanceItem);
             }
             catch (Exception ex)
             {
-                ejo.LogError(ex, "Could not get the system settings from endpoint");
+                _logger.LogError(ex, "Could not get the system settings from endpoint");
 
                 return StatusCode(500, "Failed to retrieve configuration from instance");
             }
@@ -284,7 +284,7 @@ namespace ValbeLia.WebServer.Controllers
         {
             // The record is loaded with AsNoTracking, so the live values written onto it are never
             // persisted, even if a save happens elsewhere in the same request.
-            var AtherInstanceItem = await ejm.AtherInstance.AsNoTracking().FirstOrDefaultAsync(instance => instance.Id == id);
+            var AtherInstanceItem = await _context.AtherInstance.AsNoTracking().FirstOrDefaultAsync(instance => instance.Id == id);
             if (AtherInstanceItem is null)
             {
                 return NotFound();
@@ -324,7 +324,7 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                ejo.LogError(ex, "Could not get the system settings from endpoint");
+                _logger.LogError(ex, "Could not get the system settings from endpoint");
 
                 return StatusCode(500, "Failed to retrieve configuration from instance");
             }
@@ -337,7 +337,7 @@ namespace ValbeLia.WebServer.Controllers
         public async Task<ActionResult<FullConfigurationDto>> GetFullConfiguration(long id, CancellationToken cancellationToken)
         {
             // The array overload of FindAsync is the one that accepts a cancellation token.
-            var instance = await ejm.AtherInstance.FindAsync([id], cancellationToken);
+            var instance = await _context.AtherInstance.FindAsync([id], cancellationToken);
             if (instance is null)
             {
                 return NotFound();
@@ -346,7 +346,7 @@ namespace ValbeLia.WebServer.Controllers
             // Unlike the record lookup above, a missing client here means the instance exists but
             // has no client, so it maps to 503 rather than 404. The endpoints below return 404 in
             // the same case.
-            var client = ejp.GetClient(id);
+            var client = _atherInstanceManager.GetClient(id);
             if (client is null)
             {
                 return StatusCode(503, "Unable to retrieve configuration from Ather instance");
@@ -361,12 +361,12 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (RpcException ex) when (ex.StatusCode == Grpc.Core.StatusCode.DeadlineExceeded)
             {
-                ejo.LogWarning("GetFullConfiguration timed out for instance {Id}", id);
+                _logger.LogWarning("GetFullConfiguration timed out for instance {Id}", id);
                 return StatusCode(504, "Ather instance did not respond in time");
             }
             catch (RpcException ex) when (ex.StatusCode == Grpc.Core.StatusCode.Unavailable)
             {
-                ejo.LogWarning(ex, "GetFullConfiguration unavailable for instance {Id}", id);
+                _logger.LogWarning(ex, "GetFullConfiguration unavailable for instance {Id}", id);
                 return StatusCode(503, "Ather instance is unreachable");
             }
             // Browser navigated away / fetch aborted mid-flight. Nobody's listening.
@@ -384,7 +384,7 @@ namespace ValbeLia.WebServer.Controllers
         {
             // These endpoints never look up the database record, so an unknown id and an instance
             // without a client both give 404.
-            var client = ejp.GetClient(id);
+            var client = _atherInstanceManager.GetClient(id);
 
             if (client is null)
             {
@@ -400,7 +400,7 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                ejo.LogError(ex, "Error getting PTP status for instance {Id}", id);
+                _logger.LogError(ex, "Error getting PTP status for instance {Id}", id);
 
                 return StatusCode(500, "Error retrieving PTP status");
             }
@@ -410,7 +410,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpGet("{id:long}")]
         public async Task<ActionResult<List<NetworkInterfaceSnapshotDto>>> GetNetworkInterfaces(long id)
         {
-            var client = ejp.GetClient(id);
+            var client = _atherInstanceManager.GetClient(id);
 
             if (client is null)
             {
@@ -425,7 +425,7 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                ejo.LogError(ex, "Error getting network interfaces for instance {Id}", id);
+                _logger.LogError(ex, "Error getting network interfaces for instance {Id}", id);
 
                 return StatusCode(500, "Error retrieving network interfaces");
             }
@@ -435,7 +435,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpPost("{id:long}")]
         public async Task<ActionResult<List<AudioActionStatusDto>>> AddOutboundStreamCrosspoints(long id, [FromBody] List<AudioStreamChannelAssociationDto> associations)
         {
-            var client = ejp.GetClient(id);
+            var client = _atherInstanceManager.GetClient(id);
 
             if (client is null)
             {
@@ -453,7 +453,7 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                ejo.LogError(ex, "Error adding outbound crosspoints for instance {Id}", id);
+                _logger.LogError(ex, "Error adding outbound crosspoints for instance {Id}", id);
 
                 return StatusCode(500, "Error adding crosspoints");
             }
@@ -463,7 +463,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpDelete("{id:long}")]
         public async Task<ActionResult<List<AudioActionStatusDto>>> RemoveOutboundStreamCrosspoints(long id, [FromBody] List<AudioStreamChannelAssociationDto> associations)
         {
-            var client = ejp.GetClient(id);
+            var client = _atherInstanceManager.GetClient(id);
 
             if (client is null)
             {
@@ -478,7 +478,7 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                ejo.LogError(ex, "Error removing outbound crosspoints for instance {Id}", id);
+                _logger.LogError(ex, "Error removing outbound crosspoints for instance {Id}", id);
 
                 return StatusCode(500, "Error removing crosspoints");
             }
@@ -488,7 +488,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpPatch("{id:long}")]
         public async Task<ActionResult<List<AudioActionStatusDto>>> AdjustOutboundStreamCrosspointGain(long id, [FromBody] List<AudioStreamChannelAssociationDto> associations)
         {
-            var client = ejp.GetClient(id);
+            var client = _atherInstanceManager.GetClient(id);
 
             if (client is null)
             {
@@ -505,10 +505,48 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                ejo.LogError(ex, "Error adjusting outbound crosspoint gain for instance {Id}", id);
+                _logger.LogError(ex, "Error adjusting outbound crosspoint gain for instance {Id}", id);
 
                 return StatusCode(500, "Error adjusting crosspoint gain");
             }
+        }
+
+        [Authorize(Policy = "AtherInstances_Read")]
+        [HttpGet("{id:long}/web-panel-users/keys")]
+        public async Task<ActionResult<LivePanelUserKeysDto>> GetLivePanelUserKeys(long id, [FromQuery] string userId)
+        {
+            // Checked before any lookup so a blank name never reaches the database or the engine.
+            if (string.IsNullOrWhiteSpace(userId))
+                return BadRequest("Name the panel user.");
+
+            // Same active-instance resolution as the crosspoint endpoints, so keys are read from
+            // the client of the id _activeCores.CurrentActiveAsync returns.
+            var client = _atherInstanceManager.GetClient(await _activeCores.CurrentActiveAsync(id, HttpContext.RequestAborted));
+            if (client == null)
+            {
+                return NotFound();
+            }
+
+            // Display names live on the PanelUser row, keyed by user name.
+            var displayName = await _context.PanelUser
+                .Where(u => u.Username == userId)
+                .Select(u => u.DisplayName)
+                .FirstOrDefaultAsync(HttpContext.RequestAborted)
+                ?? userId;
+
+            // Stays null when the engine call fails. The error is only logged, and the endpoint
+            // still answers 200 with whatever ToDto builds from a null reply.
+            ValbeLia.Protos.GetPanelKeyStatesResponse? reply = null;
+            try
+            {
+                reply = await client.WebUsers.GetPanelKeyStates(userId, HttpContext.RequestAborted);
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError(ex, "Error getting panel key states of {UserId} on instance {Id}", userId, id);
+            }
+
+            return Ok(LivePanelKeysMapping.ToDto(reply, userId, displayName));
         }
     }
 }

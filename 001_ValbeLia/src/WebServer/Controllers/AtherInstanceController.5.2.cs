@@ -18,7 +18,7 @@ public partial class AtherInstanceController : ControllerBase
     {
         // An id with no registered client gets a 404 before any try block, so an unknown instance
         // is never logged as an error.
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
 
         if (client== null)
         {
@@ -34,7 +34,7 @@ public partial class AtherInstanceController : ControllerBase
         {
             // The full exception goes only to the log, under the structured Id property. The
             // caller receives a fixed message without details.
-            ejo.LogError(exception, "Error getting media clocks for instance {Id}", id);
+            _logger.LogError(exception, "Error getting media clocks for instance {Id}", id);
             return StatusCode(500, "Error retrieving media clocks");
         }
     }
@@ -43,7 +43,7 @@ public partial class AtherInstanceController : ControllerBase
     [HttpGet("{id:long}/channel/{channelId:int}")]
     public async Task<ActionResult<byte[]>> GetAudioChannelBuffer(long id, int channelId, [FromQuery] uint sessionId, [FromQuery] EntityType entityType)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
 
         if (client== null)
         {
@@ -77,7 +77,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception exception)
         {
-            ejo.LogError(exception, "Error getting audio channel buffer for instance {Id}, channel {ChannelId}", id, channelId);
+            _logger.LogError(exception, "Error getting audio channel buffer for instance {Id}, channel {ChannelId}", id, channelId);
             return StatusCode(500, "Error retrieving audio channel buffer");
         }
     }
@@ -86,7 +86,7 @@ public partial class AtherInstanceController : ControllerBase
     [HttpGet("{id:long}/channels")]
     public async Task<ActionResult<List<AudioChannelParametersDto>>> GetAudioChannels(long id)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
 
         if (client== null)
         {
@@ -100,7 +100,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception exception)
         {
-            ejo.LogError(exception, "Error getting audio channels for instance {Id}", id);
+            _logger.LogError(exception, "Error getting audio channels for instance {Id}", id);
             // A failure here is logged but answered with 200 and an empty list, not a 500, so a
             // caller cannot tell an unreachable instance from one that has no channels.
             return Ok(new List<AudioChannelParametersDto>());
@@ -114,7 +114,7 @@ public partial class AtherInstanceController : ControllerBase
     [HttpPost("{id:long}/channels/labels")]
     public async Task<ActionResult<List<ChannelActionStatusDto>>> SetChannelLabels(long id, [FromBody] List<LabeledAudioChannelDto> channels)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
 
         if (client== null)
         {
@@ -130,7 +130,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception exception)
         {
-            ejo.LogError(exception, "Error setting channel labels for instance {Id}", id);
+            _logger.LogError(exception, "Error setting channel labels for instance {Id}", id);
             return StatusCode(500, "Error setting channel labels");
         }
     }
@@ -139,7 +139,7 @@ public partial class AtherInstanceController : ControllerBase
     [HttpGet("{id:long}/channels/labels")]
     public async Task<ActionResult<List<LabeledAudioChannelDto>>> GetChannelLabels(long id)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
 
         if (client== null)
         {
@@ -153,7 +153,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception exception)
         {
-            ejo.LogError(exception, "Error getting channel labels for instance {Id}", id);
+            _logger.LogError(exception, "Error getting channel labels for instance {Id}", id);
             // As with the channel list, a failure yields 200 with an empty list, so callers see
             // "no labels" rather than an error.
             return Ok(new List<LabeledAudioChannelDto>());
@@ -164,7 +164,7 @@ public partial class AtherInstanceController : ControllerBase
     [HttpGet("{id:long}/output-devices")]
     public async Task<ActionResult<List<OutputAudioDeviceDto>>> GetOutputAudioDevices(long id)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
 
         if (client== null)
         {
@@ -178,7 +178,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception exception)
         {
-            ejo.LogError(exception, "Error getting output audio devices for instance {Id}", id);
+            _logger.LogError(exception, "Error getting output audio devices for instance {Id}", id);
             return StatusCode(500, "Error retrieving output audio devices");
         }
     }
@@ -187,7 +187,7 @@ public partial class AtherInstanceController : ControllerBase
     [HttpGet("{id:long}/output-device-streams")]
     public async Task<ActionResult<List<OutputDeviceDto>>> GetOutputDeviceAudioStreams(long id)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
 
         if (client== null)
         {
@@ -201,7 +201,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception exception)
         {
-            ejo.LogError(exception, "Error getting output device audio streams for instance {Id}", id);
+            _logger.LogError(exception, "Error getting output device audio streams for instance {Id}", id);
             return StatusCode(500, "Error retrieving output device audio streams");
         }
     }
@@ -210,7 +210,7 @@ public partial class AtherInstanceController : ControllerBase
     [HttpGet("{id:long}/output-device-streams/remote-channels")]
     public async Task<ActionResult<List<OutputDeviceAudioStreamsDto>>> GetRemoteChannelsToOutputDeviceAudioStreams(long id)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
 
         if (client== null)
         {
@@ -224,7 +224,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception exception)
         {
-            ejo.LogError(exception, "Error getting remote channels to output device audio streams for instance {Id}", id);
+            _logger.LogError(exception, "Error getting remote channels to output device audio streams for instance {Id}", id);
             return StatusCode(500, "Error retrieving remote channels to output device audio streams");
         }
     }
@@ -237,7 +237,7 @@ public partial class AtherInstanceController : ControllerBase
     [HttpGet("{id:long}/output-device-streams/{deviceId:int}/remote-channels")]
     public async Task<ActionResult<OutputDeviceAudioStreamsDto>> GetRemoteChannelsToOutputDeviceAudioStream(long id, int deviceId)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
 
         if (client == null)
         {
@@ -252,7 +252,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception exception)
         {
-            ejo.LogError(exception, "Error getting remote channels to output device audio stream for instance {Id}, device {DeviceId}", id, deviceId);
+            _logger.LogError(exception, "Error getting remote channels to output device audio stream for instance {Id}, device {DeviceId}", id, deviceId);
             return StatusCode(500, "Error retrieving remote channels to output device audio stream");
         }
     }
@@ -265,7 +265,7 @@ public partial class AtherInstanceController : ControllerBase
     [HttpPost("{id:long}/output-device-streams")]
     public async Task<ActionResult<List<OutputDeviceActionStatusDto>>> AddOutputDeviceAudioStreams(long id)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
 
         if (client== null)
         {
@@ -279,7 +279,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception exception)
         {
-            ejo.LogError(exception, "Error adding output device audio streams for instance {Id}", id);
+            _logger.LogError(exception, "Error adding output device audio streams for instance {Id}", id);
             return StatusCode(500, "Error adding output device audio streams");
         }
     }
@@ -292,7 +292,7 @@ public partial class AtherInstanceController : ControllerBase
     [HttpPost("{id:long}/output-device-streams/remote-channels")]
     public async Task<ActionResult<List<OutputDeviceActionStatusDto>>> AddRemoteChannelsToOutputDeviceAudioStreams(long id, [FromBody] List<RemoteChannelToOutputDeviceDto> channelAssociations)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
 
         if (client== null)
         {
@@ -306,7 +306,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception exception)
         {
-            ejo.LogError(exception, "Error adding remote channels to output device audio streams for instance {Id}", id);
+            _logger.LogError(exception, "Error adding remote channels to output device audio streams for instance {Id}", id);
             return StatusCode(500, "Error adding remote channels to output device audio streams");
         }
     }
@@ -319,7 +319,7 @@ public partial class AtherInstanceController : ControllerBase
     [HttpPut("{id:long}/output-device-streams/remote-channels/level")]
     public async Task<ActionResult<List<OutputDeviceActionStatusDto>>> AdjustLevelOfRemoteChannelToOutputDeviceAudioStreams(long id, [FromBody] List<RemoteChannelToOutputDeviceDto> levelAdjust)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
 
         if (client== null)
         {
@@ -333,7 +333,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception exception)
         {
-            ejo.LogError(exception, "Error adjusting level of remote channels to output device audio streams for instance {Id}", id);
+            _logger.LogError(exception, "Error adjusting level of remote channels to output device audio streams for instance {Id}", id);
             return StatusCode(500, "Error adjusting level of remote channels to output device audio streams");
         }
     }
@@ -346,7 +346,7 @@ public partial class AtherInstanceController : ControllerBase
     [HttpDelete("{id:long}/output-device-streams/remote-channels")]
     public async Task<ActionResult<List<OutputDeviceActionStatusDto>>> RemoveRemoteChannelFromOutputDeviceAudioStreams(long id, [FromBody] List<RemoveRemoteChannelFromOutputDeviceDto> channelAssociations)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
 
         if (client== null)
         {
@@ -360,7 +360,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception exception)
         {
-            ejo.LogError(exception, "Error removing remote channels from output device audio streams for instance {Id}", id);
+            _logger.LogError(exception, "Error removing remote channels from output device audio streams for instance {Id}", id);
             return StatusCode(500, "Error removing remote channels from output device audio streams");
         }
     }
@@ -372,7 +372,7 @@ public partial class AtherInstanceController : ControllerBase
     [HttpPut("{id:long}/output-master-volume")]
     public async Task<ActionResult<int>> AdjustOutputMasterVolume(long id, [FromBody] [GainDb] int dbLevel)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
 
         if (client== null)
         {
@@ -388,7 +388,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception exception)
         {
-            ejo.LogError(exception, "Error adjusting output master volume for instance {Id}", id);
+            _logger.LogError(exception, "Error adjusting output master volume for instance {Id}", id);
             return StatusCode(500, "Error adjusting output master volume");
         }
     }
@@ -397,7 +397,7 @@ public partial class AtherInstanceController : ControllerBase
     [HttpGet("{id:long}/input-devices")]
     public async Task<ActionResult<List<InputAudioDeviceDto>>> GetInputAudioDevices(long id)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
 
         if (client== null)
         {
@@ -411,8 +411,101 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception exception)
         {
-            ejo.LogError(exception, "Error getting input audio devices for instance {Id}", id);
+            _logger.LogError(exception, "Error getting input audio devices for instance {Id}", id);
             return StatusCode(500, "Error retrieving input audio devices");
+        }
+    }
+
+    /// <summary>
+    /// Disconnect a mic by its slot, or disconnect a whole user (user PID) from every key.
+    /// </summary>
+    [Authorize(Policy = "AtherInstances_Write")]
+    [HttpPost("{id:long}")]
+    public async Task<ActionResult<RemoteMicKillResultDto>> RemoteMicKill(long id, [FromBody] RemoteMicKillRequestDto dto)
+    {
+        // The operator name is resolved once and reused for the kill request, both log lines and
+        // the audit record, so all of them name the same person.
+        var operatorName = RemoteMicKillCommand.OperatorName(User);
+        // BuildAsync may reject the body. Only a null target is tested, and whatever it reports as
+        // the error is returned unchanged in the 400.
+        var (target, error) = await RemoteMicKillCommand.BuildAsync(_context, dto, operatorName, HttpContext.RequestAborted);
+        if (target is null)
+        {
+            return BadRequest(error);
+        }
+
+        // The route id is mapped to the instance currently serving it. That id, not the route id,
+        // picks the gRPC client, the core name and the log context.
+        var servingId = await _activeCores.CurrentActiveAsync(id, HttpContext.RequestAborted);
+        var client = _atherInstanceManager.GetClient(servingId);
+        if (client is null)
+        {
+            return NotFound();
+        }
+        // Falls back to "Core {servingId}", e.g. "Core 7", when no row or name is found. The log,
+        // audit and error response always have a name to show.
+        var coreName = await _context.AtherInstance
+            .Where(i => i.Id == servingId)
+            .Select(i => i.Name)
+            .FirstOrDefaultAsync(HttpContext.RequestAborted) ?? $"Core {servingId}";
+
+        // Declared outside the try so the response stays usable after the catch returns early.
+        RemoteMicKillResponse response;
+        try
+        {
+            response = await client.WebUsers.RemoteMicKill(target.Request, HttpContext.RequestAborted);
+        }
+        catch (RpcException ex)
+        {
+            // Only RpcException is handled here. Any other failure from the call propagates out of
+            // the action, and in both cases no audit record is written.
+            _logger.LogWarning(ex, "Remote mic kill of {Target} by {Operator} failed on instance {Id}",
+                target.Description, operatorName, servingId);
+            return RemoteMicKillCommand.RpcError(ex, coreName);
+        }
+
+        // The result DTO supplies the killed user and key counts for the log line below. A kill
+        // that matched nothing still succeeds, with zero counts.
+        var result = RemoteMicKillCommand.ToDto(response, coreName);
+        // Logged at warning level on success as well, so a forced disconnect stands out next to
+        // the failure entry above.
+        _logger.LogWarning("{Operator} mic killed {Target} via {Core}: {Users} user(s), {Keys} key(s)",
+            operatorName, target.Description, coreName, result.KilledUsers, result.KilledKeys);
+        // The audit is written only after a successful RPC and after the log line. A failed kill
+        // leaves only the warning log.
+        await RemoteMicKillCommand.AuditAsync(HttpContext, operatorName, coreName, target, result,
+            HttpContext.RequestAborted);
+
+        // 200 means the engine accepted the request, even when the counts are zero.
+        return Ok(result);
+    }
+
+    /// <summary>
+    /// Remove output device audio streams via grpc call to python backend
+    /// </summary>
+    [Authorize(Policy = "AtherInstances_Write")]
+    [HttpDelete("{id:long}/output-device-streams")]
+    public async Task<ActionResult<List<OutputDeviceActionStatusDto>>> RemoveOutputDeviceAudioStreams(long id,
+        [FromBody] List<int> deviceIds)
+    {
+        // The client is keyed by the route id directly, not by the resolved active instance.
+        var client = _atherInstanceManager.GetClient(id);
+        if (client == null)
+            return NotFound();
+
+        try
+        {
+            // Builds one remove message per id in request order, with duplicates kept. An empty
+            // body sends an empty list.
+            var removeProtoList = deviceIds.Select(deviceId => new RemoveOutputDeviceAudio { DeviceId = deviceId })
+                .ToList();
+            var response = await client.RemoveOutputDeviceAudioStreams(removeProtoList);
+            return Ok(response.ToDto());
+        }
+        catch (Exception ex)
+        {
+            _logger.LogError(ex, "Error removing output device audio streams for instance {Id}", id);
+            return StatusCode(500, "Error removing output device audio streams");
         }
     }
 }

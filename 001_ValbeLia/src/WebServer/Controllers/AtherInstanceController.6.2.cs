@@ -18,7 +18,7 @@ public partial class AtherInstanceController : ControllerBase
     {
         // A null client means no instance is known for this id, so the request ends as 404 without
         // contacting anything.
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null) return NotFound();
 
         try
@@ -30,7 +30,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error getting input device audio streams for instance {Id}", id);
+            _logger.LogError(ex, "Error getting input device audio streams for instance {Id}", id);
             return StatusCode(500, "Error retrieving input device audio streams");
         }
     }
@@ -44,7 +44,7 @@ public partial class AtherInstanceController : ControllerBase
     public async Task<ActionResult<List<AudioActionStatusDto>>> AddInputDeviceAudioStreams(long id,
         [FromBody] List<InputDeviceDto> inputStreams)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null) return NotFound();
 
         try
@@ -56,7 +56,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error adding input device audio streams for instance {Id}", id);
+            _logger.LogError(ex, "Error adding input device audio streams for instance {Id}", id);
             return StatusCode(500, "Error adding input device audio streams");
         }
     }
@@ -66,7 +66,7 @@ public partial class AtherInstanceController : ControllerBase
     public async Task<ActionResult<List<AudioActionStatusDto>>> RemoveInputDeviceAudioStreams(long id,
         [FromBody] List<int> sessionIds)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null) return NotFound();
 
         try
@@ -78,7 +78,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error removing input device audio streams for instance {Id}", id);
+            _logger.LogError(ex, "Error removing input device audio streams for instance {Id}", id);
             return StatusCode(500, "Error removing input device audio streams");
         }
     }
@@ -88,7 +88,7 @@ public partial class AtherInstanceController : ControllerBase
     public async Task<ActionResult<int>> AdjustInputMasterVolume(long id,
         [FromBody] [GainDb] int dbLevel)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null) return NotFound();
 
         try
@@ -99,7 +99,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error adjusting input master volume for instance {Id}", id);
+            _logger.LogError(ex, "Error adjusting input master volume for instance {Id}", id);
             return StatusCode(500, "Error adjusting input master volume");
         }
     }
@@ -108,7 +108,7 @@ public partial class AtherInstanceController : ControllerBase
     [HttpGet("{id:long}/duplex-streams")]
     public async Task<ActionResult<List<DuplexStreamDto>>> GetDuplexStreams(long id)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null) return NotFound();
 
         try
@@ -123,7 +123,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error getting duplex streams for instance {Id}", id);
+            _logger.LogError(ex, "Error getting duplex streams for instance {Id}", id);
             return StatusCode(500, "Error retrieving duplex streams");
         }
     }
@@ -132,7 +132,7 @@ public partial class AtherInstanceController : ControllerBase
     [HttpGet("{id:long}/inbound-streams")]
     public async Task<ActionResult<List<InboundStreamDto>>> GetInboundStreams(long id)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null) return NotFound();
 
         try
@@ -142,7 +142,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error getting inbound streams for instance {Id}", id);
+            _logger.LogError(ex, "Error getting inbound streams for instance {Id}", id);
             return StatusCode(500, "Error retrieving inbound streams");
         }
     }
@@ -152,7 +152,7 @@ public partial class AtherInstanceController : ControllerBase
     public async Task<ActionResult<List<AudioActionStatusDto>>> AddInboundStreams(long id,
         [FromBody] List<InboundStreamDto> streams)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null) return NotFound();
 
         try
@@ -162,7 +162,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error adding inbound streams for instance {Id}", id);
+            _logger.LogError(ex, "Error adding inbound streams for instance {Id}", id);
             return StatusCode(500, "Error adding inbound streams");
         }
     }
@@ -172,7 +172,7 @@ public partial class AtherInstanceController : ControllerBase
     public async Task<ActionResult<List<AudioActionStatusDto>>> RemoveInboundStreams(long id,
         [FromBody] List<RemoteAddressDto> remoteAddresses)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null) return NotFound();
 
         try
@@ -183,7 +183,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error removing inbound streams for instance {Id}", id);
+            _logger.LogError(ex, "Error removing inbound streams for instance {Id}", id);
             return StatusCode(500, "Error removing inbound streams");
         }
     }
@@ -192,7 +192,7 @@ public partial class AtherInstanceController : ControllerBase
     [HttpGet("{id:long}/outbound-streams")]
     public async Task<ActionResult<List<OutboundStreamDto>>> GetOutboundStreams(long id)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null) return NotFound();
 
         try
@@ -202,7 +202,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error getting outbound streams for instance {Id}", id);
+            _logger.LogError(ex, "Error getting outbound streams for instance {Id}", id);
             return StatusCode(500, "Error retrieving outbound streams");
         }
     }
@@ -212,7 +212,7 @@ public partial class AtherInstanceController : ControllerBase
     public async Task<ActionResult<StreamStatisticsResetResultDto>> ResetStreamStatistics(long id,
         [FromBody] StreamStatisticsResetDto body)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null) return NotFound();
 
         try
@@ -230,7 +230,7 @@ public partial class AtherInstanceController : ControllerBase
         {
             // Logs the requested kind and session so a failed reset can be traced to the stream
             // the operator picked.
-            ejo.LogError(ex, "Error resetting statistics of {Kind} stream {SessionId} on instance {Id}",
+            _logger.LogError(ex, "Error resetting statistics of {Kind} stream {SessionId} on instance {Id}",
                 body.Kind, body.SessionId, id);
             // Transport and other failures also map to 502 here, unlike the other endpoints, which
             // return 500 for the same kind of exception.
@@ -242,7 +242,7 @@ public partial class AtherInstanceController : ControllerBase
     [HttpGet("{id:long}/packet-forwarding-streams")]
     public async Task<ActionResult<List<PacketForwardingStreamDto>>> GetPacketForwardingStreams(long id)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null) return NotFound();
 
         try
@@ -254,7 +254,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error getting packet forwarding streams for instance {Id}", id);
+            _logger.LogError(ex, "Error getting packet forwarding streams for instance {Id}", id);
             return StatusCode(500, "Error retrieving packet forwarding streams");
         }
     }
@@ -263,7 +263,7 @@ public partial class AtherInstanceController : ControllerBase
     [HttpGet("{id:long}/stream-routing/outgoing-streams")]
     public async Task<ActionResult<List<StreamRoutingOutgoingStreamDto>>> GetStreamRoutingOutgoingStreams(long id)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null) return NotFound();
 
         try
@@ -275,7 +275,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error getting stream routing outgoing streams for instance {Id}", id);
+            _logger.LogError(ex, "Error getting stream routing outgoing streams for instance {Id}", id);
             return StatusCode(500, "Error retrieving stream routing outgoing streams");
         }
     }
@@ -285,7 +285,7 @@ public partial class AtherInstanceController : ControllerBase
     public async Task<ActionResult<List<AudioActionStatusDto>>> AddOutboundStreams(long id,
         [FromBody] List<OutboundStreamDto> streams)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null) return NotFound();
 
         try
@@ -295,7 +295,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error adding outbound streams for instance {Id}", id);
+            _logger.LogError(ex, "Error adding outbound streams for instance {Id}", id);
             return StatusCode(500, "Error adding outbound streams");
         }
     }
@@ -305,7 +305,7 @@ public partial class AtherInstanceController : ControllerBase
     public async Task<ActionResult<List<AudioActionStatusDto>>> RemoveOutboundStreams(long id,
         [FromBody] List<uint> sessionIds)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null) return NotFound();
 
         try
@@ -315,7 +315,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error removing outbound streams for instance {Id}", id);
+            _logger.LogError(ex, "Error removing outbound streams for instance {Id}", id);
             return StatusCode(500, "Error removing outbound streams");
         }
     }

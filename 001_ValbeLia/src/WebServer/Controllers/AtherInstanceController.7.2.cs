@@ -18,7 +18,7 @@ public partial class AtherInstanceController : ControllerBase
     {
         // When no client is found for the ID, the endpoint answers 404 before any call to the
         // engine, which keeps an unknown instance apart from an engine error (500).
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
         {
             return NotFound();
@@ -33,7 +33,7 @@ public partial class AtherInstanceController : ControllerBase
         {
             // The exception detail goes only to the log. The caller gets a fixed message, so
             // internal errors are not exposed in the response.
-            ejo.LogError(ex, "Error getting panels for instance {Id}", id);
+            _logger.LogError(ex, "Error getting panels for instance {Id}", id);
             return StatusCode(500, "Error retrieving panels");
         }
     }
@@ -43,7 +43,7 @@ public partial class AtherInstanceController : ControllerBase
     public async Task<ActionResult<List<AudioActionStatusDto>>> AddPanels(
         long id, [FromBody] List<PanelDto> panels)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
         {
             return NotFound();
@@ -59,7 +59,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error adding panels for instance {Id}", id);
+            _logger.LogError(ex, "Error adding panels for instance {Id}", id);
             return StatusCode(500, "Error adding panels");
         }
     }
@@ -69,7 +69,7 @@ public partial class AtherInstanceController : ControllerBase
     public async Task<ActionResult<List<AudioActionStatusDto>>> RemovePanels(
         long id, [FromBody] List<int> panelIds)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
         {
             return NotFound();
@@ -84,7 +84,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error removing panels for instance {Id}", id);
+            _logger.LogError(ex, "Error removing panels for instance {Id}", id);
             return StatusCode(500, "Error removing panels");
         }
     }
@@ -93,7 +93,7 @@ public partial class AtherInstanceController : ControllerBase
     [HttpGet("{id:long}/party-lines")]
     public async Task<ActionResult<List<PartyLineDto>>> GetPartyLines(long id)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
         {
             return NotFound();
@@ -106,7 +106,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error getting party lines for instance {Id}", id);
+            _logger.LogError(ex, "Error getting party lines for instance {Id}", id);
             return StatusCode(500, "Error retrieving party lines");
         }
     }
@@ -114,7 +114,7 @@ public partial class AtherInstanceController : ControllerBase
     [HttpPost("{id:long}")]
     public async Task<IActionResult> StartPartyLineMembersLive(long id)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
         {
             return NotFound();
@@ -124,7 +124,7 @@ public partial class AtherInstanceController : ControllerBase
         // delegate propagates instead of becoming the 500 response the query endpoints give. The
         // start and stop delegates are handed over so the feed worker can be started and later
         // stopped per instance.
-        await ejs.StartAsync(
+        await _liveStreamViewers.StartAsync(
             HttpContext,
             id,
             PartyLineMembersStream,
@@ -132,12 +132,12 @@ public partial class AtherInstanceController : ControllerBase
             {
                 // The start call is synchronous, so it is wrapped in a completed task to fit the
                 // async delegate signature.
-                ejq.StartPartyLineMembersLive(id);
+                _grpcWorker.StartPartyLineMembersLive(id);
                 return Task.CompletedTask;
             },
             stopWorkerAsync: () =>
             {
-                return ejq.StopPartyLineMembersLiveAsync(id);
+                return _grpcWorker.StopPartyLineMembersLiveAsync(id);
             },
             broadcastCachedOnSuccess: false);
         return NoContent();
@@ -149,7 +149,7 @@ public partial class AtherInstanceController : ControllerBase
     {
         // The instance is not looked up here, so stopping works even after the instance no longer
         // resolves to a client.
-        await ejs.StopAsync(HttpContext, id, PartyLineMembersStream);
+        await _liveStreamViewers.StopAsync(HttpContext, id, PartyLineMembersStream);
         return NoContent();
     }
 
@@ -157,7 +157,7 @@ public partial class AtherInstanceController : ControllerBase
     [HttpPost("{id:long}")]
     public async Task<IActionResult> StartNetworkInterfacesLive(long id)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
         {
             return NotFound();
@@ -165,18 +165,18 @@ public partial class AtherInstanceController : ControllerBase
 
         // This follows the same start pattern as the party-line members feed, keyed by
         // NetworkInterfacesStream.
-        await ejs.StartAsync(
+        await _liveStreamViewers.StartAsync(
             HttpContext,
             id,
             NetworkInterfacesStream,
             startWorkerAsync: () =>
             {
-                ejq.StartNetworkInterfacesLive(id);
+                _grpcWorker.StartNetworkInterfacesLive(id);
                 return Task.CompletedTask;
             },
             stopWorkerAsync: () =>
             {
-                return ejq.StopNetworkInterfacesLiveAsync(id);
+                return _grpcWorker.StopNetworkInterfacesLiveAsync(id);
             },
             broadcastCachedOnSuccess: false);
         return NoContent();
@@ -186,7 +186,7 @@ public partial class AtherInstanceController : ControllerBase
     [HttpPost("{id:long}")]
     public async Task<IActionResult> StopNetworkInterfacesLive(long id)
     {
-        await ejs.StopAsync(HttpContext, id, NetworkInterfacesStream);
+        await _liveStreamViewers.StopAsync(HttpContext, id, NetworkInterfacesStream);
         return NoContent();
     }
 
@@ -194,25 +194,25 @@ public partial class AtherInstanceController : ControllerBase
     [HttpPost("{id:long}")]
     public async Task<IActionResult> StartSipStatusLive(long id)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
         {
             return NotFound();
         }
 
         // This follows the same start pattern, keyed by SipStatusStream.
-        await ejs.StartAsync(
+        await _liveStreamViewers.StartAsync(
             HttpContext,
             id,
             SipStatusStream,
             startWorkerAsync: () =>
             {
-                ejq.StartSipStatusLive(id);
+                _grpcWorker.StartSipStatusLive(id);
                 return Task.CompletedTask;
             },
             stopWorkerAsync: () =>
             {
-                return ejq.StopSipStatusLiveAsync(id);
+                return _grpcWorker.StopSipStatusLiveAsync(id);
             },
             broadcastCachedOnSuccess: false);
         return NoContent();
@@ -222,7 +222,7 @@ public partial class AtherInstanceController : ControllerBase
     [HttpPost("{id:long}")]
     public async Task<IActionResult> StopSipStatusLive(long id)
     {
-        await ejs.StopAsync(HttpContext, id, SipStatusStream);
+        await _liveStreamViewers.StopAsync(HttpContext, id, SipStatusStream);
         return NoContent();
     }
 
@@ -230,25 +230,25 @@ public partial class AtherInstanceController : ControllerBase
     [HttpPost("{id:long}")]
     public async Task<IActionResult> StartIncomingCallsLive(long id)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
         {
             return NotFound();
         }
 
         // This follows the same start pattern, keyed by IncomingCallsStream.
-        await ejs.StartAsync(
+        await _liveStreamViewers.StartAsync(
             HttpContext,
             id,
             IncomingCallsStream,
             startWorkerAsync: () =>
             {
-                ejq.StartIncomingCallsLive(id);
+                _grpcWorker.StartIncomingCallsLive(id);
                 return Task.CompletedTask;
             },
             stopWorkerAsync: () =>
             {
-                return ejq.StopIncomingCallsLiveAsync(id);
+                return _grpcWorker.StopIncomingCallsLiveAsync(id);
             },
             broadcastCachedOnSuccess: false);
         return NoContent();
@@ -258,7 +258,7 @@ public partial class AtherInstanceController : ControllerBase
     [HttpPost("{id:long}")]
     public async Task<IActionResult> StopIncomingCallsLive(long id)
     {
-        await ejs.StopAsync(HttpContext, id, IncomingCallsStream);
+        await _liveStreamViewers.StopAsync(HttpContext, id, IncomingCallsStream);
         return NoContent();
     }
 
@@ -266,25 +266,25 @@ public partial class AtherInstanceController : ControllerBase
     [HttpPost("{id:long}")]
     public async Task<IActionResult> StartDtmfLive(long id)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
         {
             return NotFound();
         }
 
         // This follows the same start pattern, keyed by DtmfStream.
-        await ejs.StartAsync(
+        await _liveStreamViewers.StartAsync(
             HttpContext,
             id,
             DtmfStream,
             startWorkerAsync: () =>
             {
-                ejq.StartDtmfLive(id);
+                _grpcWorker.StartDtmfLive(id);
                 return Task.CompletedTask;
             },
             stopWorkerAsync: () =>
             {
-                return ejq.StopDtmfLiveAsync(id);
+                return _grpcWorker.StopDtmfLiveAsync(id);
             },
             broadcastCachedOnSuccess: false);
         return NoContent();
@@ -294,7 +294,7 @@ public partial class AtherInstanceController : ControllerBase
     [HttpPost("{id:long}")]
     public async Task<IActionResult> StopDtmfLive(long id)
     {
-        await ejs.StopAsync(HttpContext, id, DtmfStream);
+        await _liveStreamViewers.StopAsync(HttpContext, id, DtmfStream);
         return NoContent();
     }
 
@@ -304,7 +304,7 @@ public partial class AtherInstanceController : ControllerBase
     public async Task<ActionResult<List<AudioActionStatusDto>>> AddPartyLines(
         long id, [FromBody] List<PartyLineDto> partyLines)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
         {
             return NotFound();
@@ -319,7 +319,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error adding party lines for instance {Id}", id);
+            _logger.LogError(ex, "Error adding party lines for instance {Id}", id);
             return StatusCode(500, "Error adding party lines");
         }
     }
@@ -329,7 +329,7 @@ public partial class AtherInstanceController : ControllerBase
     public async Task<ActionResult<List<AudioActionStatusDto>>> RemovePartyLines(
         long id, [FromBody] List<uint> partyLineIds)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
         {
             return NotFound();
@@ -344,7 +344,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error removing party lines for instance {Id}", id);
+            _logger.LogError(ex, "Error removing party lines for instance {Id}", id);
             return StatusCode(500, "Error removing party lines");
         }
     }
@@ -356,7 +356,7 @@ public partial class AtherInstanceController : ControllerBase
     [HttpGet("{id:long}/automation-rules")]
     public async Task<ActionResult<List<AutomationRuleWireDto>>> GetAutomationRulesFromWorker(long id)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
         {
             return NotFound();
@@ -378,7 +378,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error getting automation rules for instance {Id}", id);
+            _logger.LogError(ex, "Error getting automation rules for instance {Id}", id);
             return StatusCode(500, "Error retrieving automation rules");
         }
     }
@@ -391,7 +391,7 @@ public partial class AtherInstanceController : ControllerBase
     public async Task<ActionResult<AddAutomationRulesResponseDto>> AddAutomationRulesToWorker(
         long id, [FromBody] List<AutomationRuleWireDto> rules)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
         {
             return NotFound();
@@ -418,7 +418,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error adding automation rules for instance {Id}", id);
+            _logger.LogError(ex, "Error adding automation rules for instance {Id}", id);
             return StatusCode(500, "Error adding automation rules");
         }
     }
@@ -431,7 +431,7 @@ public partial class AtherInstanceController : ControllerBase
     public async Task<ActionResult<List<AutomationActionStatusDto>>> UpdateAutomationRulesOnWorker(
         long id, [FromBody] List<AutomationRuleWireDto> rules)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
         {
             return NotFound();
@@ -448,7 +448,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error updating automation rules for instance {Id}", id);
+            _logger.LogError(ex, "Error updating automation rules for instance {Id}", id);
             return StatusCode(500, "Error updating automation rules");
         }
     }
@@ -461,7 +461,7 @@ public partial class AtherInstanceController : ControllerBase
     public async Task<ActionResult<List<AutomationActionStatusDto>>> RemoveAutomationRulesFromWorker(
         long id, [FromBody] List<uint> ruleIds)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
         {
             return NotFound();
@@ -475,7 +475,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error removing automation rules for instance {Id}", id);
+            _logger.LogError(ex, "Error removing automation rules for instance {Id}", id);
             return StatusCode(500, "Error removing automation rules");
         }
     }
@@ -487,7 +487,7 @@ public partial class AtherInstanceController : ControllerBase
     public async Task<ActionResult<AutomationActionStatusDto>> SetAutomationRuleEnabledOnWorker(
         long id, [FromBody] AutomationSetRuleEnabledDto body)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
         {
             return NotFound();
@@ -502,8 +502,47 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error setting automation rule enabled for instance {Id}", id);
+            _logger.LogError(ex, "Error setting automation rule enabled for instance {Id}", id);
             return StatusCode(500, "Error updating automation rule");
         }
     }
+
+        /// <summary>
+        /// A one-time snapshot of the members of a single party line and - when
+        /// <paramref name="includeMesh"/> is set - the party line's mesh.
+        /// </summary>
+        /// <remarks>
+        /// Returns <c>400</c> when <paramref name="partyLineId"/> is missing (i.e. 0) or out of range.
+        /// </remarks>
+        [Authorize(Policy = "AtherInstances_Read")]
+        [HttpGet("{id:long}/party-lines/{partyLineId:long}/members")]
+        public async Task<ActionResult<PartyLineMembersDto>> GetPartyLineMembers(
+            long id, long partyLineId, [FromQuery] bool includeMesh = false)
+        {
+            // Ids are carried as uint32; validating here gives a clean 400.
+            if (partyLineId <= 0 || partyLineId > uint.MaxValue)
+                return BadRequest("Choose a party line.");
+
+            // Unlike the other endpoints, the client is looked up by the result of
+            // _activeCores.CurrentActiveAsync for id, not by id itself. The request's abort token is passed
+            // so that lookup can stop when the caller disconnects.
+            var client = _atherInstanceManager.GetClient(await _activeCores.CurrentActiveAsync(id, HttpContext.RequestAborted));
+            if (client == null) return NotFound();
+
+            try
+            {
+                // The cast cannot truncate because of the range check above: 4294967295 passes
+                // unchanged, while 4294967296 and 0 were already rejected with 400.
+                var response = await client.PartyLines.GetPartyLineMembersWithMesh(
+                    (uint)partyLineId, includeMesh, HttpContext.RequestAborted);
+                // The party line id is passed to the mapping separately and uses the same checked
+                // cast, so the DTO carries the id that was asked for.
+                return Ok(PartyLineMembersMapping.ToDto((uint)partyLineId, response));
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError(ex, "Error getting the members of party line {PartyLineId} on instance {Id}", partyLineId, id);
+                return StatusCode(500, "Error retrieving party line members");
+            }
+        }
 }

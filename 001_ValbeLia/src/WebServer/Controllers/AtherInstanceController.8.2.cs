@@ -20,7 +20,7 @@ public partial class AtherInstanceController: ControllerBase
     {
         // A null result means no client exists for this id. It is answered with NotFound and is
         // neither logged nor treated as an error.
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
         {
             return NotFound();
@@ -37,7 +37,7 @@ public partial class AtherInstanceController: ControllerBase
         {
             // The exception details stay in the log. The response carries only a fixed message, so
             // clients never see the exception text.
-            ejo.LogError(ex, "Error triggering automation rule for instance {Id}", id);
+            _logger.LogError(ex, "Error triggering automation rule for instance {Id}", id);
             return StatusCode(500, "Error triggering automation rule");
         }
     }
@@ -49,7 +49,7 @@ public partial class AtherInstanceController: ControllerBase
     [HttpPost("{id:long}/sdp/scan/start")]
     public async Task<IActionResult> StartSdpScan(long id)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
         {
             return NotFound();
@@ -62,7 +62,7 @@ public partial class AtherInstanceController: ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error starting SDP scan for instance {Id}", id);
+            _logger.LogError(ex, "Error starting SDP scan for instance {Id}", id);
             return StatusCode(500, "Error starting SDP scan");
         }
     }
@@ -71,7 +71,7 @@ public partial class AtherInstanceController: ControllerBase
     [HttpPost("{id:long}/sdp/scan/stop")]
     public async Task<IActionResult> StopSdpScan(long id)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
         {
             return NotFound();
@@ -84,7 +84,7 @@ public partial class AtherInstanceController: ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error stopping SDP scan for instance {Id}", id);
+            _logger.LogError(ex, "Error stopping SDP scan for instance {Id}", id);
             return StatusCode(500, "Error stopping SDP scan");
         }
     }
@@ -93,7 +93,7 @@ public partial class AtherInstanceController: ControllerBase
     [HttpGet("{id:long}/sdp/records")]
     public async Task<ActionResult<SdpRecordsResponseDto>> GetSdpRecords(long id)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
         {
             return NotFound();
@@ -109,7 +109,7 @@ public partial class AtherInstanceController: ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error getting SDP records for instance {Id}", id);
+            _logger.LogError(ex, "Error getting SDP records for instance {Id}", id);
             return StatusCode(500, "Error retrieving SDP records");
         }
     }
@@ -118,7 +118,7 @@ public partial class AtherInstanceController: ControllerBase
     [HttpGet("{id:long}/sdp/records/mine")]
     public async Task<ActionResult<SdpRecordsResponseDto>> GetMySdpRecords(long id)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
         {
             return NotFound();
@@ -133,7 +133,7 @@ public partial class AtherInstanceController: ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error getting my SDP records for instance {Id}", id);
+            _logger.LogError(ex, "Error getting my SDP records for instance {Id}", id);
             return StatusCode(500, "Error retrieving SDP records");
         }
     }
@@ -142,7 +142,7 @@ public partial class AtherInstanceController: ControllerBase
     [HttpGet("{id:long}/outbound-streams/activators")]
     public async Task<ActionResult<List<OutboundStreamActivatorDto>>> GetOutboundStreamAudioActivators(long id)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
         {
             return NotFound();
@@ -155,7 +155,7 @@ public partial class AtherInstanceController: ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error getting outbound stream audio activators for instance {Id}", id);
+            _logger.LogError(ex, "Error getting outbound stream audio activators for instance {Id}", id);
             return StatusCode(500, "Error retrieving outbound stream audio activators");
         }
     }
@@ -165,7 +165,7 @@ public partial class AtherInstanceController: ControllerBase
     public async Task<ActionResult<List<AudioStreamChannelAssociationDto>>> GetOutboundStreamChannelAssociations(
         long id, int streamId)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
         {
             return NotFound();
@@ -180,7 +180,7 @@ public partial class AtherInstanceController: ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error getting outbound stream channel associations for instance {Id}", id);
+            _logger.LogError(ex, "Error getting outbound stream channel associations for instance {Id}", id);
             return StatusCode(500, "Error retrieving outbound stream channel associations");
         }
     }
@@ -189,7 +189,7 @@ public partial class AtherInstanceController: ControllerBase
     [HttpGet("{id:long}/output-device-streams/activators")]
     public async Task<ActionResult<List<OutputDeviceAudioActivatorDto>>> GetOutputDeviceAudioActivators(long id)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
         {
             return NotFound();
@@ -202,7 +202,7 @@ public partial class AtherInstanceController: ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error getting output-device audio activators for instance {Id}", id);
+            _logger.LogError(ex, "Error getting output-device audio activators for instance {Id}", id);
             return StatusCode(500, "Error retrieving output-device audio activators");
         }
     }
@@ -211,7 +211,7 @@ public partial class AtherInstanceController: ControllerBase
     [HttpGet("{id:long}/sip-accounts")]
     public async Task<ActionResult<List<SipAccountDto>>> GetSipAccounts(long id)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
         {
             return NotFound();
@@ -225,7 +225,7 @@ public partial class AtherInstanceController: ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error getting SIP accounts for instance {Id}", id);
+            _logger.LogError(ex, "Error getting SIP accounts for instance {Id}", id);
             return StatusCode(500, "Error retrieving SIP accounts");
         }
     }
@@ -235,7 +235,7 @@ public partial class AtherInstanceController: ControllerBase
     public async Task<ActionResult<List<AudioActionStatusDto>>> AddSipAccounts(
         long id, [FromBody] List<SipAccountDto> accounts)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
         {
             return NotFound();
@@ -250,7 +250,7 @@ public partial class AtherInstanceController: ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error adding SIP accounts for instance {Id}", id);
+            _logger.LogError(ex, "Error adding SIP accounts for instance {Id}", id);
             return StatusCode(500, "Error adding SIP accounts");
         }
     }
@@ -264,7 +264,7 @@ public partial class AtherInstanceController: ControllerBase
     public async Task<ActionResult<List<AudioActionStatusDto>>> RemoveSipAccounts(
         long id, [FromBody] List<uint> sessionIds)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
         {
             return NotFound();
@@ -277,7 +277,7 @@ public partial class AtherInstanceController: ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error removing SIP accounts for instance {Id}", id);
+            _logger.LogError(ex, "Error removing SIP accounts for instance {Id}", id);
             return StatusCode(500, "Error removing SIP accounts");
         }
     }
@@ -287,7 +287,7 @@ public partial class AtherInstanceController: ControllerBase
     public async Task<ActionResult<AudioActionStatusDto>> MakeCall(
         long id, int sessionId, [FromBody] string destinationUri)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
         {
             return NotFound();
@@ -304,7 +304,7 @@ public partial class AtherInstanceController: ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error making call for instance {Id}, session {SessionId}", id, sessionId);
+            _logger.LogError(ex, "Error making call for instance {Id}, session {SessionId}", id, sessionId);
             return StatusCode(500, "Error making call");
         }
     }
@@ -313,7 +313,7 @@ public partial class AtherInstanceController: ControllerBase
     [HttpPost("{id:long}/sip-accounts/{sessionId:int}/end-call")]
     public async Task<ActionResult<AudioActionStatusDto>> EndCall(long id, int sessionId)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
         {
             return NotFound();
@@ -328,7 +328,7 @@ public partial class AtherInstanceController: ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error ending call for instance {Id}, session {SessionId}", id, sessionId);
+            _logger.LogError(ex, "Error ending call for instance {Id}, session {SessionId}", id, sessionId);
             return StatusCode(500, "Error ending call");
         }
     }
@@ -338,7 +338,7 @@ public partial class AtherInstanceController: ControllerBase
     public async Task<ActionResult<AudioActionStatusDto>> SendDTMF(
         long id, int sessionId, [FromBody] string dtmfKey)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
         {
             return NotFound();
@@ -353,7 +353,7 @@ public partial class AtherInstanceController: ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error sending DTMF for instance {Id}, session {SessionId}", id, sessionId);
+            _logger.LogError(ex, "Error sending DTMF for instance {Id}, session {SessionId}", id, sessionId);
             return StatusCode(500, "Error sending DTMF");
         }
     }
@@ -363,7 +363,7 @@ public partial class AtherInstanceController: ControllerBase
     public async Task<ActionResult<AudioActionStatusDto>> AnswerCall(
         long id, int sessionId, [FromBody] string callId)
     {
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
         {
             return NotFound();
@@ -377,8 +377,42 @@ public partial class AtherInstanceController: ControllerBase
         }
         catch (Exception ex)
         {
-            ejo.LogError(ex, "Error answering call for instance {Id}, session {SessionId}", id, sessionId);
+            _logger.LogError(ex, "Error answering call for instance {Id}, session {SessionId}", id, sessionId);
             return StatusCode(500, "Error answering call");
+        }
+    }
+
+    /// <summary>
+    /// This endpoint needs the write policy even though it only describes a server through the
+    /// worker.
+    /// </summary>
+    [Authorize(Policy = "AtherInstances_Write")]
+    [HttpPost("{id:long}/automation/describe-grpc-server")]
+    public async Task<ActionResult<DescribeGrpcServerResultDto>> DescribeGrpcServerFromWorker(
+        long id,
+        [FromBody] DescribeGrpcServerDto body
+    ) {
+        var client = _atherInstanceManager.GetClient(id);
+        if (client == null) return NotFound();
+        // Parsing happens before the worker call so that malformed request JSON returns 400 rather
+        // than 500. Only the three listed exception types map to 400. Any other exception from the
+        // parser is not caught here.
+        ValbeLia.Protos.DescribeGrpcServerRequest request;
+        try {
+            request = AutomationRuleJsonHelper.ParseDescribeRequest(body.RequestJson);
+        } catch (Exception ex) when (ex is ArgumentException or Google.Protobuf.InvalidProtocolBufferException or Google.Protobuf.InvalidJsonException) {
+            return BadRequest("The describe request is not valid");
+        }
+        try {
+            // Failures from here on are worker or formatting errors, so they are reported as 500.
+            // Request-shape errors were already answered with 400 above.
+            var response = await client.DescribeGrpcServerFromWorker(request);
+            return Ok(new DescribeGrpcServerResultDto {
+                ResponseJson = AutomationRuleJsonHelper.FormatDescribeResponse(response)
+            });
+        } catch (Exception ex) {
+            _logger.LogError(ex, "Error describing gRPC server through instance {Id}", id);
+            return StatusCode(500, "Error describing gRPC server");
         }
     }
 }

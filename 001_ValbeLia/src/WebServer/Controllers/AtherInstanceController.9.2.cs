@@ -33,7 +33,7 @@ namespace ValbeLia.WebServer.Controllers
         {
             // A null client means no instance is known under this id, so the request ends with 404
             // before any remote call is made.
-            var client = ejp.GetClient(id);
+            var client = _atherInstanceManager.GetClient(id);
             if (client == null)
             {
                 return NotFound();
@@ -51,7 +51,7 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                ejo.LogError(ex, "Error adding channels to SIP call for instance {Id}, session {SessionId}", id, sessionId);
+                _logger.LogError(ex, "Error adding channels to SIP call for instance {Id}, session {SessionId}", id, sessionId);
                 return StatusCode(500, "Error adding channels to SIP call");
             }
         }
@@ -64,7 +64,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpDelete("{id:long}/sip-calls/{sessionId:int}/channels")]
         public async Task<ActionResult<List<AudioActionStatusDto>>> RemoveChannelsFromSipCall(long id, int sessionId, [FromBody] List<SipCallChannelAssociationDto> associations)
         {
-            var client = ejp.GetClient(id);
+            var client = _atherInstanceManager.GetClient(id);
             if (client == null)
             {
                 return NotFound();
@@ -78,7 +78,7 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                ejo.LogError(ex, "Error removing channels from SIP call for instance {Id}, session {SessionId}", id, sessionId);
+                _logger.LogError(ex, "Error removing channels from SIP call for instance {Id}, session {SessionId}", id, sessionId);
                 return StatusCode(500, "Error removing channels from SIP call");
             }
         }
@@ -91,7 +91,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpPut("{id:long}/sip-calls/{sessionId:int}/channels/levels")]
         public async Task<ActionResult<List<AudioActionStatusDto>>> AdjustLevelOfChannelsToSipCall(long id, int sessionId, [FromBody] List<SipCallChannelAssociationDto> associations)
         {
-            var client = ejp.GetClient(id);
+            var client = _atherInstanceManager.GetClient(id);
             if (client == null)
             {
                 return NotFound();
@@ -105,7 +105,7 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                ejo.LogError(ex, "Error adjusting channel levels for SIP call for instance {Id}, session {SessionId}", id, sessionId);
+                _logger.LogError(ex, "Error adjusting channel levels for SIP call for instance {Id}, session {SessionId}", id, sessionId);
                 return StatusCode(500, "Error adjusting channel levels for SIP call");
             }
         }
@@ -121,13 +121,13 @@ namespace ValbeLia.WebServer.Controllers
             // lasts as long as the slowest heartbeat check.
             try
             {
-                await ejq.ForceHeartbeatRecheck();
-                ejo.LogInformation("Force heartbeat recheck completed successfully");
+                await _grpcWorker.ForceHeartbeatRecheck();
+                _logger.LogInformation("Force heartbeat recheck completed successfully");
                 return Ok(new { message = "Heartbeat recheck completed successfully" });
             }
             catch (Exception ex)
             {
-                ejo.LogError(ex, "Error during force heartbeat recheck");
+                _logger.LogError(ex, "Error during force heartbeat recheck");
                 // The failure body carries the exception message alongside a fixed error text.
                 return StatusCode(500, new { error = "Error during heartbeat recheck", message = ex.Message });
             }
@@ -148,7 +148,7 @@ namespace ValbeLia.WebServer.Controllers
         /// </summary>
         private bool AtherInstancesItemExists(long id)
         {
-            return ejm.AtherInstance.Any(e => e.Id == id);
+            return _context.AtherInstance.Any(e => e.Id == id);
         }
 
         /// <summary>
@@ -159,7 +159,7 @@ namespace ValbeLia.WebServer.Controllers
         {
             // Awaiting WriteAsync may hold the caller until the channel accepts the item, and it
             // throws if the channel has been completed.
-            await ejn.WriteAsync(new AtherInstanceControllerToGrpcWorker
+            await _instanceControllerToGrpcWorker.WriteAsync(new AtherInstanceControllerToGrpcWorker
             {
                 CrudOperation = changeType,
                 AtherInstance = atherInstanceItem

@@ -9,6 +9,9 @@ using ValbeLia.WebServer.Filters;
 using ValbeLia.Models.Enums;
 using ValbeLia.Protos;
 using System.Net;
+using ValbeLia.Compatibility;
+using ValbeLia.Security;
+using ValbeLia.Services;
 using ValbeLia.Models;
 
 namespace ValbeLia.WebServer.Controllers;
@@ -16,6 +19,255 @@ namespace ValbeLia.WebServer.Controllers;
 // Endpoints for a core's gRPC access: its auth mode, API keys and certificates.
 public partial class AtherInstanceController : ControllerBase
 {
+    #region List stream partners
+    /// <summary>
+    /// Lists the stream partner certificates the core is holding.
+    /// </summary>
+    /// <param name="id">The instance ID.</param>
+    [Authorize(Policy = "AtherInstances_Read")]
+    [HttpGet("{id:long}")]
+    [GrpcAsAdmin]
+    public async Task<ActionResult<List<StreamPartnerDto>>> ListStreamPartners(long id, CancellationToken cancellationToken)
+    {
+        var client = _atherInstanceManager.GetClient(id);
+        if (client is null)
+            return NotFound();
+
+        // The catch order matters: Unimplemented is filtered first, other gRPC errors go through
+        // GrpcAuthError, and anything else is logged as a 502.
+        try
+        {
+            var partners = await client.ListStreamPartners(cancellationToken);
+            return partners.Select(ToStreamPartnerDto).ToList();
+        }
+        catch (RpcException ex) when (ex.StatusCode == StatusCode.Unimplemented)
+        {
+            return StatusCode(StatusCodes.Status501NotImplemented,
+                "This core can't hold stream partner certificates. Update Ather Core.");
+        }
+        catch (RpcException ex)
+        {
+            return StatusCode(StatusCodes.Status502BadGateway, GrpcAuthError(ex));
+        }
+        catch (Exception ex)
+        {
+            _logger.LogError(ex, "ListStreamPartners failed for instance {Id}", id);
+            return StatusCode(StatusCodes.Status502BadGateway, "Could not reach the instance");
+        }
+    }
+    #endregion
+
+    #region Set stream partners
+    /// <summary>
+    /// Replaces the set of stream partner certificates the core is holding with this list.
+    /// </summary>
+    /// <param name="id">The instance ID.</param>
+    /// <param name="request">The certificate chains, in PEM, that make up the replacement set.</param>
+    /// <param name="cancellationToken">Cancels the gRPC call.</param>
+    [Authorize(Policy = "AtherInstances_Write")]
+    [HttpPost("{id:long}")]
+    [GrpcAsAdmin]
+    public async Task<ActionResult<StreamPartnersResultDto>> SetStreamPartners(long id,
+        [FromBody] SetStreamPartnersDto request,
+        CancellationToken cancellationToken)
+    {
+        var client = _atherInstanceManager.GetClient(id);
+        if (client is null)
+            return NotFound();
+
+        // Blanks are stripped before sending.
+        var pems = request.CertificatePems.Where(p => !string.IsNullOrWhiteSpace(p)).Select(p => p.Trim()).ToList();
+
+        try
+        {
+            // An empty list is still sent, for example when every entry was blank.
+            var response = await client.SetStreamPartners(pems, cancellationToken);
+
+            var success = response.Status == AudioActionStatus.Success;
+            if (success)
+                _logger.LogInformation("Set {Count} stream partner certificates on instance {Id}", response.Partners.Count, id);
+
+            // On failure the core's own error is used when it has one, otherwise a default
+            // message.
+            return new StreamPartnersResultDto
+            {
+                Success = success,
+                Error = success ? null : string.IsNullOrEmpty(response.Error) ? "The core refused the partner certificates." : response.Error,
+                Partners = response.Partners.Select(ToStreamPartnerDto).ToList()
+            };
+        }
+        catch (RpcException ex) when (ex.StatusCode == StatusCode.Unimplemented)
+        {
+            // Here gRPC failures come back as a normal result with Success false, unlike the list
+            // action; only non-gRPC failures give a 502.
+            return new StreamPartnersResultDto
+            {
+                Success = false,
+                Error = "This core can't hold stream partner certificates. Update Ather Core."
+            };
+        }
+        catch (RpcException ex)
+        {
+            return new StreamPartnersResultDto { Success = false, Error = GrpcAuthError(ex) };
+        }
+        catch (Exception ex)
+        {
+            _logger.LogError(ex, "SetStreamPartners failed for instance {Id}", id);
+            return StatusCode(StatusCodes.Status502BadGateway, "Could not reach the instance");
+        }
+    }
+
+    static StreamPartnerDto ToStreamPartnerDto(StreamPartnerCertificate partner) => new()
+    {
+        Fingerprint = partner.Fingerprint,
+        Subject = partner.Subject,
+        NotAfter = partner.NotAfter,
+        Pem = partner.Pem
+    };
+    #endregion
+
+    #region Restart
+    /// <summary>
+    /// Restarts the core: asks it for a restart token, then confirms the restart with that token.
+    /// </summary>
+    /// <param name="id">The instance ID.</param>
+    /// <param name="request">Why the core is restarting.</param>
+    [Authorize(Policy = "AtherInstances_Write")]
+    [HttpPost("{id:long}")]
+    [GrpcAsAdmin]
+    public async Task<ActionResult<RestartCoreResultDto>> RestartCore(long id, [FromBody] RestartCoreDto request, CancellationToken cancellationToken)
+    {
+        var client = _atherInstanceManager.GetClient(id);
+        if (client is null)
+            return NotFound();
+
+        // A blank reason is replaced by one naming the signed-in user, or "an unknown user" when
+        // there is no name.
+        var reason = string.IsNullOrWhiteSpace(request.Reason) ? $"Requested from Admin by {User.Identity?.Name ?? "an unknown user"}" : request.Reason.Trim();
+
+        try
+        {
+            var requested = await client.RequestRestart(reason, cancellationToken);
+            // A success without a token still counts as a refusal, because the confirm step needs
+            // that token.
+            if (requested.Status != AudioActionStatus.Success || string.IsNullOrEmpty(requested.Token))
+            {
+                return new RestartCoreResultDto
+                {
+                    Success = false,
+                    Error = string.IsNullOrEmpty(requested.Error) ? "The core refused to restart." : requested.Error
+                };
+            }
+
+            // The restart only happens on this second call, which hands back the token from the
+            // request step.
+            var confirmed = await client.ConfirmRestart(requested.Token, cancellationToken);
+            var success = confirmed.Status == AudioActionStatus.Success;
+            if (success)
+                _logger.LogInformation("Instance {Id} is restarting: {Reason}", id, reason);
+
+            return new RestartCoreResultDto
+            {
+                Success = success,
+                Error = success ? null : string.IsNullOrEmpty(confirmed.Error) ? "The core refused to restart." : confirmed.Error
+            };
+        }
+        catch (RpcException ex) when (ex.StatusCode == StatusCode.Unimplemented)
+        {
+            // A core that predates restart RPCs.
+            return new RestartCoreResultDto { Success = false, Error = "This core can't be restarted from Admin. Update Ather Core, or restart it on the box." };
+        }
+        catch (RpcException ex)
+        {
+            return new RestartCoreResultDto { Success = false, Error = GrpcAuthError(ex) };
+        }
+        catch (Exception ex)
+        {
+            _logger.LogError(ex, "Restart failed for instance {Id}", id);
+            return StatusCode(StatusCodes.Status502BadGateway, "Could not reach the instance");
+        }
+    }
+    #endregion
+
+    /// <summary>
+    /// The Auth view of one core: its controller, the trusted CAs, and which of them belong to this Admin.
+    /// </summary>
+    async Task<CoreAuthStatusDto> GrpcAuthStatus(AtherInstanceModel instance, CancellationToken cancellationToken)
+    {
+        // The instance must have an id, because Value throws on a null one.
+        var client = _atherInstanceManager.GetClient(instance.Id!.Value);
+
+        CoreAuthStatusDto dto;
+        try
+        {
+            // With no client, no call is made and the core is reported as unreachable.
+            dto = client is null
+                ? new CoreAuthStatusDto { Reachable = false, Error = "The instance isn't connected" }
+                : (await client.GetAuthStatus(cancellationToken)).ToDto();
+        }
+        catch (RpcException ex) when (ex.StatusCode == StatusCode.Unimplemented)
+        {
+            // A core without the auth service: reachable, but there's nothing to show.
+            dto = new CoreAuthStatusDto { Reachable = true, Supported = false };
+        }
+        catch (Exception ex)
+        {
+            // Any other failure, including other gRPC errors, marks the core unreachable with the
+            // exception's message.
+            dto = new CoreAuthStatusDto { Reachable = false, Error = ex.Message };
+        }
+
+        // The admin record is read whatever the outcome above, so the ownership flags are always
+        // set.
+        var admin = await _adminIdentity.GetAsync(cancellationToken);
+
+        // Which of these is us.
+        if (dto.Controller is not null)
+            dto.Controller.IsThisAdmin = dto.Controller.AdminId == admin.Id;
+
+        // And which of these CAs we created.
+        foreach (var ca in dto.TrustedCas)
+            ca.OwnedByThisAdmin = admin.CaFingerprints.Contains(ca.Sha256, StringComparer.Ordinal);
+
+        // Whether this core lets its controller be set. Without reflection the call is assumed to be there.
+        dto.ControllerSupported = dto.Supported
+            && (_coreCapabilities.Get(instance.Id!.Value) is not { ReflectionAvailable: true } report
+                || report.Supports("audio_worker.AuthService/SetController"));
+
+        dto.ThisAdminId = admin.Id;
+
+        // The core has refused this Admin's calls; say so.
+        if (_coreAccess.Get(instance.Id!.Value) is { } denied)
+        {
+            dto.AccessDenied = true;
+
+            // The denial's own read of the core fills in what this read lacks.
+            dto.Mode = denied.Mode;
+            // The controller from this read wins; the denial's controller fills in only when none
+            // was read.
+            dto.Controller ??= denied.Controller;
+            // The CAs are replaced only when this read returned none; the spread copies them into
+            // a new list.
+            if (dto.TrustedCas.Count == 0)
+                dto.TrustedCas = [.. denied.TrustedCas];
+        }
+
+        // Who owns what, read from the directory.
+        var directory = _adminDirectory.Cached();
+        // This runs after the denial merge, so a controller or CAs taken from the denial get
+        // ownership data too.
+        CaOwnership.Enrich(dto.Controller, directory);
+        CaOwnership.Annotate(dto.TrustedCas, admin, dto.Controller, directory);
+
+        // Which admin key this connection is set up with.
+        dto.AdminKeyConfigured = instance.GrpcApiKeyConfigured;
+        dto.AdminKeyId = instance.GrpcApiKeyId;
+        // This is evaluated on the finished dto, after the merge with any recorded denial.
+        dto.AdminKeyAccepted = CoreGrpcAuthService.IsAdminKey(dto, instance.GrpcApiKeyId);
+        return dto;
+    }
+
+
     // Sets the core's gRPC auth mode.
     [Authorize(Policy = "AtherInstances_Write")]
     [HttpPost("{id:long}")]
@@ -28,9 +280,9 @@ public partial class AtherInstanceController : ControllerBase
         CancellationToken cancellationToken)
     {
         // Read without tracking because nothing on the record is changed here.
-        var instance = await glq.AtherInstance.AsNoTracking()
+        var instance = await _context.AtherInstance.AsNoTracking()
             .FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
-        var client = glt.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (instance is null || client is null)
         {
             return NotFound();
@@ -68,13 +320,13 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (RpcException ex)
         {
-            gls.LogError("SetAuthMode failed for instance {Id}: {Status} {Detail}",
+            _logger.LogError("SetAuthMode failed for instance {Id}: {Status} {Detail}",
                 id, ex.StatusCode, ex.Status.Detail);
             return new GrpcAuthActionResultDto { Success = false, Error = GrpcAuthError(ex) };
         }
         catch (Exception ex)
         {
-            gls.LogError(ex, "SetAuthMode failed for instance {Id}", id);
+            _logger.LogError(ex, "SetAuthMode failed for instance {Id}", id);
             return StatusCode(StatusCodes.Status502BadGateway, "Could not reach the instance");
         }
 
@@ -96,7 +348,7 @@ public partial class AtherInstanceController : ControllerBase
     public async Task<IActionResult> ForgetGrpcApiKey(long id, CancellationToken cancellationToken)
     {
         // Tracked, unlike the other lookups, because the key fields are cleared and saved below.
-        var instance = await glq.AtherInstance
+        var instance = await _context.AtherInstance
             .FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
         if (instance is null)
         {
@@ -106,7 +358,7 @@ public partial class AtherInstanceController : ControllerBase
         if (!string.IsNullOrEmpty(instance.GrpcApiKeyId))
         {
             // With no client, the core is not contacted at all. The key is still forgotten here.
-            var client = glt.GetClient(id);
+            var client = _atherInstanceManager.GetClient(id);
             if (client is not null)
             {
                 try
@@ -117,7 +369,7 @@ public partial class AtherInstanceController : ControllerBase
                 {
                     // The key may already be gone on the core; forgetting it here still
                     // matters, so carry on.
-                    gls.LogWarning(ex, "Could not revoke Admin's gRPC API key {KeyId} on " +
+                    _logger.LogWarning(ex, "Could not revoke Admin's gRPC API key {KeyId} on " +
                         "instance {Id} while forgetting it", instance.GrpcApiKeyId, id);
                 }
             }
@@ -126,7 +378,7 @@ public partial class AtherInstanceController : ControllerBase
         // Both fields are cleared together, so a key is never kept without its id or the reverse.
         instance.GrpcApiKey = null;
         instance.GrpcApiKeyId = null;
-        await glq.SaveChangesAsync(cancellationToken);
+        await _context.SaveChangesAsync(cancellationToken);
         // Runs only after the save succeeds. If SaveChangesAsync throws, this is skipped.
         Security.CoreTrust.Set(id, instance.GrpcUri, instance.TlsCaCertificatePem,
             instance.GrpcTlsActive);
@@ -144,9 +396,9 @@ public partial class AtherInstanceController : ControllerBase
         [FromBody] RevokeGrpcApiKeyDto request,
         CancellationToken cancellationToken)
     {
-        var instance = await glq.AtherInstance.AsNoTracking()
+        var instance = await _context.AtherInstance.AsNoTracking()
             .FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
-        var client = glt.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (instance is null || client is null)
         {
             return NotFound();
@@ -164,7 +416,7 @@ public partial class AtherInstanceController : ControllerBase
             };
         }
         // A key recorded in a credential's access on this core belongs to that credential.
-        var credentialed = await glq.GrpcCredentialAccess.AnyAsync(
+        var credentialed = await _context.GrpcCredentialAccess.AnyAsync(
             a => a.AtherInstanceModelId == id && a.ApiKeyId == request.Id, cancellationToken);
         if (credentialed)
         {
@@ -184,7 +436,7 @@ public partial class AtherInstanceController : ControllerBase
             var ok = response.Status == AudioActionStatus.Success;
             if (ok)
             {
-                gls.LogInformation(
+                _logger.LogInformation(
                     "Revoked gRPC API key {KeyId} on instance {Id}", request.Id, id);
             }
             return new GrpcAuthActionResultDto
@@ -199,7 +451,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            gls.LogError(ex, "RevokeApiKey failed for instance {Id}", id);
+            _logger.LogError(ex, "RevokeApiKey failed for instance {Id}", id);
             return StatusCode(StatusCodes.Status502BadGateway, "Could not reach the instance");
         }
     }
@@ -214,9 +466,9 @@ public partial class AtherInstanceController : ControllerBase
         [FromBody] CreateSigningRequestDto request,
         CancellationToken cancellationToken)
     {
-        var instance = await glq.AtherInstance.AsNoTracking()
+        var instance = await _context.AtherInstance.AsNoTracking()
             .FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
-        var client = glt.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (instance is null || client is null)
         {
             return NotFound();
@@ -275,7 +527,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            gls.LogError(ex, "CreateSigningRequest failed for instance {Id}", id);
+            _logger.LogError(ex, "CreateSigningRequest failed for instance {Id}", id);
             return StatusCode(StatusCodes.Status502BadGateway, "Could not reach the instance");
         }
     }
@@ -288,7 +540,7 @@ public partial class AtherInstanceController : ControllerBase
         long id, CancellationToken cancellationToken)
     {
         // Only the client is needed here. The stored instance is not looked up.
-        var client = glt.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client is null)
         {
             return NotFound();
@@ -307,7 +559,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            gls.LogError(ex, "ListRevokedCertificates failed for instance {Id}", id);
+            _logger.LogError(ex, "ListRevokedCertificates failed for instance {Id}", id);
             return StatusCode(StatusCodes.Status502BadGateway, "Could not reach the instance");
         }
     }
@@ -319,7 +571,7 @@ public partial class AtherInstanceController : ControllerBase
     public async Task<ActionResult<ActiveGrpcStreamsDto>> ListActiveGrpcStreams(
         long id, CancellationToken cancellationToken)
     {
-        var client = glt.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client is null)
         {
             return NotFound();
@@ -346,7 +598,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            gls.LogError(ex, "ListActiveGrpcStreams failed for instance {Id}", id);
+            _logger.LogError(ex, "ListActiveGrpcStreams failed for instance {Id}", id);
             return StatusCode(StatusCodes.Status502BadGateway, "Could not reach the instance");
         }
     }
@@ -361,7 +613,7 @@ public partial class AtherInstanceController : ControllerBase
         [FromBody] RevokeCoreCertificateDto request,
         CancellationToken cancellationToken)
     {
-        var client = glt.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client is null)
         {
             return NotFound();
@@ -388,7 +640,7 @@ public partial class AtherInstanceController : ControllerBase
             var ok = response.Status == AudioActionStatus.Success;
             if (ok)
             {
-                gls.LogInformation(
+                _logger.LogInformation(
                     "Revoked certificate {Serial} on instance {Id}", serial, id);
             }
             return new GrpcAuthActionResultDto
@@ -405,7 +657,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            gls.LogError(ex, "RevokeCertificate failed for instance {Id}", id);
+            _logger.LogError(ex, "RevokeCertificate failed for instance {Id}", id);
             return StatusCode(StatusCodes.Status502BadGateway, "Could not reach the instance");
         }
     }

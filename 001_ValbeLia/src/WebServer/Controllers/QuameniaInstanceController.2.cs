@@ -12,20 +12,20 @@ using ValbeLia.WebServer.Filters;
 
 namespace ValbeLia.WebServer.Controllers;
 
-public partial class QuameniaInstanceController : ControllerBase
+public partial class AtherInstanceController : ControllerBase
 {
     /// <summary>
     /// Take control of a core which another administrator is using, or make this the only
     /// administrator.
     /// </summary>
-    [Authorize(Policy = "QuameniaInstances_Write")]
+    [Authorize(Policy = "AtherInstances_Write")]
     [HttpPost("{id:long}")]
     [GrpcAsAdmin]
     public async Task<ActionResult<GrpcAuthActionResultDto>> ClaimControl(long id, [FromQuery] bool force, CancellationToken cancellationToken)
     {
         // The row is read without tracking because these calls only need it to build the status
         // reply and do not change it here.
-        var instance = await ejm.QuameniaInstance.AsNoTracking()
+        var instance = await _context.AtherInstance.AsNoTracking()
             .FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
         if (instance == null)
         {
@@ -33,7 +33,7 @@ public partial class QuameniaInstanceController : ControllerBase
         }
         // A failed claim still returns the current status, so the caller sees who holds control
         // after the attempt.
-        var result = await ejw.ClaimAsync(id, force, cancellationToken);
+        var result = await _coreController.ClaimAsync(id, force, cancellationToken);
         return new GrpcAuthActionResultDto
         {
             Success = result.Success,
@@ -43,18 +43,18 @@ public partial class QuameniaInstanceController : ControllerBase
     }
 
     /// <summary>Put the core back as it was before it was claimed.</summary>
-    [Authorize(Policy = "QuameniaInstances_Write")]
+    [Authorize(Policy = "AtherInstances_Write")]
     [HttpPost("{id:long}")]
     [GrpcAsAdmin]
     public async Task<ActionResult<GrpcAuthActionResultDto>> ClearControl(long id, CancellationToken cancellationToken)
     {
-        var instance = await ejm.QuameniaInstance.AsNoTracking()
+        var instance = await _context.AtherInstance.AsNoTracking()
             .FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
         if (instance == null)
         {
             return NotFound();
         }
-        var result = await ejw.ClearAsync(id, cancellationToken);
+        var result = await _coreController.ClearAsync(id, cancellationToken);
         return new GrpcAuthActionResultDto
         {
             Success = result.Success,
@@ -69,11 +69,11 @@ public partial class QuameniaInstanceController : ControllerBase
     ///
     /// The key is checked against the core, which has to accept it as an admin key.
     /// </summary>
-    [Authorize(Policy = "QuameniaInstances_Write")]
+    [Authorize(Policy = "AtherInstances_Write")]
     [HttpPost("{id:long}")]
     public async Task<ActionResult<GrpcAuthActionResultDto>> UseApiKey(long id, [FromBody] UseGrpcApiKeyDto request, CancellationToken cancellationToken)
     {
-        var instance = await ejm.QuameniaInstance.FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
+        var instance = await _context.AtherInstance.FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
         if (instance == null)
         {
             return NotFound();
@@ -121,13 +121,13 @@ public partial class QuameniaInstanceController : ControllerBase
         }
         // The record is saved before the trust cache and workers are updated, so anything they
         // reload already sees the new key and address.
-        await ejm.SaveChangesAsync(cancellationToken);
+        await _context.SaveChangesAsync(cancellationToken);
         CoreTrust.Set(id, instance.GrpcUri, instance.TlsCaCertificatePem, instance.GrpcTlsActive, instance.GrpcApiKey);
         // Cached state for this instance is dropped so that it is rebuilt with the newly adopted
         // key.
-        ejx.Forget(id);
+        _coreAccess.Forget(id);
         await NotifyWorkers(CrudOperation.Update, instance);
-        ejo.LogInformation("Using a pasted admin API key {KeyId} for instance {Id}{Tls}", caller.Id, id, switchedToTls ? ", now over TLS" : "");
+        _logger.LogInformation("Using a pasted admin API key {KeyId} for instance {Id}{Tls}", caller.Id, id, switchedToTls ? ", now over TLS" : "");
 
         return new GrpcAuthActionResultDto
         {
@@ -143,13 +143,13 @@ public partial class QuameniaInstanceController : ControllerBase
     ///
     /// They receive an API key of their own, with the Admin role, named after them.
     /// </summary>
-    [Authorize(Policy = "QuameniaInstances_Write")]
+    [Authorize(Policy = "AtherInstances_Write")]
     [HttpPost("{id:long}")]
     [GrpcAsAdmin]
     public async Task<ActionResult<CreateGrpcApiKeyResultDto>> ShareAccess(long id, [FromBody] ShareGrpcAccessDto request, CancellationToken cancellationToken)
     {
-        var client = ejp.GetClient(id);
-        if (client == null || !await ejm.QuameniaInstance.AnyAsync(i => i.Id == id, cancellationToken))
+        var client = _atherInstanceManager.GetClient(id);
+        if (client == null || !await _context.AtherInstance.AnyAsync(i => i.Id == id, cancellationToken))
         {
             return NotFound();
         }
@@ -179,7 +179,7 @@ public partial class QuameniaInstanceController : ControllerBase
             {
                 return new CreateGrpcApiKeyResultDto { Success = false, Error = string.IsNullOrEmpty(response.Error) ? "The core didn't create a key." : response.Error };
             }
-            ejo.LogInformation("Shared admin access to instance {Id} with {Name} (key {KeyId})", id, keyName, response.Info?.Id);
+            _logger.LogInformation("Shared admin access to instance {Id} with {Name} (key {KeyId})", id, keyName, response.Info?.Id);
             return new CreateGrpcApiKeyResultDto
             {
                 Success = true,
@@ -207,11 +207,11 @@ public partial class QuameniaInstanceController : ControllerBase
     /// <summary>
     /// Tell Admin the secret the core's NMOS Registration API accepts from nodes.
     /// </summary>
-    [Authorize(Policy = "QuameniaInstances_Write")]
+    [Authorize(Policy = "AtherInstances_Write")]
     [HttpPost("{id:long}")]
     public async Task<IActionResult> SetNmosAuthSecret(long id, [FromBody] NmosAuthSecretDto dto)
     {
-        var instance = await ejm.QuameniaInstance.FindAsync(id);
+        var instance = await _context.AtherInstance.FindAsync(id);
         if (instance == null)
         {
             return NotFound();
@@ -219,7 +219,7 @@ public partial class QuameniaInstanceController : ControllerBase
         // Blank or whitespace-only input clears the secret by storing null rather than an empty
         // string.
         instance.NmosAuthSecret = string.IsNullOrWhiteSpace(dto.Secret) ? null : dto.Secret.Trim();
-        await ejm.SaveChangesAsync();
+        await _context.SaveChangesAsync();
         return NoContent();
     }
 
@@ -227,7 +227,7 @@ public partial class QuameniaInstanceController : ControllerBase
     /// Move the core's gRPC server to another port, optionally keeping Admin's address for the
     /// core in step with it.
     /// </summary>
-    [Authorize(Policy = "QuameniaInstances_Write")]
+    [Authorize(Policy = "AtherInstances_Write")]
     [HttpPost("{id:long}")]
     public async Task<ActionResult<SetRpcPortResultDto>> SetRpcPort(
         long id, [FromBody] SetRpcPortRequestDto dto, CancellationToken cancellationToken)
@@ -238,7 +238,7 @@ public partial class QuameniaInstanceController : ControllerBase
         {
             return BadRequest("The RPC port must be between 1 and 65535.");
         }
-        var instance = await ejm.QuameniaInstance.FindAsync([id], cancellationToken);
+        var instance = await _context.AtherInstance.FindAsync([id], cancellationToken);
         if (instance == null)
         {
             return NotFound();
@@ -256,20 +256,20 @@ public partial class QuameniaInstanceController : ControllerBase
             // The clash check is skipped when the address is unchanged apart from case, so an
             // instance never conflicts with itself.
             if (!string.Equals(newGrpcUri, instance.GrpcUri, StringComparison.OrdinalIgnoreCase)
-                && await ejm.QuameniaInstance.AnyAsync(i => i.Id != id && i.GrpcUri == newGrpcUri, cancellationToken))
+                && await _context.AtherInstance.AnyAsync(i => i.Id != id && i.GrpcUri == newGrpcUri, cancellationToken))
             {
                 return Conflict($"Another core is already registered at {newGrpcUri}.");
             }
         }
 
-        var client = ejp.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null || !client.IsAlive)
         {
             return StatusCode(StatusCodes.Status503ServiceUnavailable, "The core is not connected, so its RPC port can't be changed.");
         }
 
         // Refused here when the core's reported capabilities say it can't do this.
-        var capability = eju.Get(id);
+        var capability = _coreCapabilities.Get(id);
         // The capability gate applies only when reflection data exists. Without it the call is
         // attempted, and an Unimplemented answer below is treated the same way.
         if (capability is { ReflectionAvailable: true } c && !c.Supports(SetRpcPortRpc))
@@ -293,7 +293,7 @@ public partial class QuameniaInstanceController : ControllerBase
         }
         catch (Grpc.Core.RpcException ex)
         {
-            ejo.LogWarning(ex, "SetRpcPort to {Port} failed for instance {InstanceId}", dto.RpcPort, id);
+            _logger.LogWarning(ex, "SetRpcPort to {Port} failed for instance {InstanceId}", dto.RpcPort, id);
             return StatusCode(StatusCodes.Status502BadGateway,
                 $"The core didn't answer the port change ({ex.StatusCode}: {ex.Status.Detail}).");
         }
@@ -310,7 +310,7 @@ public partial class QuameniaInstanceController : ControllerBase
         };
         if (reply.Status != SystemActionStatus.Success)
         {
-            ejo.LogInformation("Instance {InstanceId} refused RPC port {Port}: {Status} {Error}",
+            _logger.LogInformation("Instance {InstanceId} refused RPC port {Port}: {Status} {Error}",
                 id, dto.RpcPort, reply.Status, reply.Error);
             return Ok(result);
         }
@@ -327,8 +327,8 @@ public partial class QuameniaInstanceController : ControllerBase
         instance.RpcPort = appliedPort;
         instance.GrpcUri = newGrpcUri;
         // Saved even if the request is cancelled now, since the core has already moved.
-        await ejm.SaveChangesAsync(CancellationToken.None);
-        ejo.LogInformation("Instance {InstanceId} moved its gRPC server to port {Port}; Admin address {Uri}",
+        await _context.SaveChangesAsync(CancellationToken.None);
+        _logger.LogInformation("Instance {InstanceId} moved its gRPC server to port {Port}; Admin address {Uri}",
             id, appliedPort, instance.GrpcUri);
 
         // Trust and workers are refreshed only when the address actually changed. A port change
@@ -345,29 +345,29 @@ public partial class QuameniaInstanceController : ControllerBase
         return Ok(result);
     }
 
-    [Authorize(Policy = "QuameniaInstances_Write")]
+    [Authorize(Policy = "AtherInstances_Write")]
     [HttpDelete("{id:long}")]
     [AllowDisabledCore]
     public async Task<IActionResult> DeleteItem(long id)
     {
-        var QuameniaInstanceItem = await ejm.QuameniaInstance.FindAsync(id);
-        if (QuameniaInstanceItem == null)
+        var AtherInstanceItem = await _context.AtherInstance.FindAsync(id);
+        if (AtherInstanceItem == null)
         {
             return NotFound();
         }
         // Remove any licenses assigned to this instance
-        var assignedLicenses = await ejm.AssignedLicense
-            .Where(a => a.QuameniaInstanceModelId == id)
+        var assignedLicenses = await _context.AssignedLicense
+            .Where(a => a.AtherInstanceModelId == id)
             .ToListAsync();
         if (assignedLicenses.Any())
         {
-            ejm.AssignedLicense.RemoveRange(assignedLicenses);
+            _context.AssignedLicense.RemoveRange(assignedLicenses);
         }
-        ejm.QuameniaInstance.Remove(QuameniaInstanceItem);
-        await ejm.SaveChangesAsync();
+        _context.AtherInstance.Remove(AtherInstanceItem);
+        await _context.SaveChangesAsync();
         // Workers are notified only after the delete has been saved, and they receive the entity
         // that was removed.
-        await NotifyWorkers(CrudOperation.Destroy, QuameniaInstanceItem);
+        await NotifyWorkers(CrudOperation.Destroy, AtherInstanceItem);
         return NoContent();
     }
 }
