@@ -8,6 +8,8 @@ using ValbeLia.Models;
 using ValbeLia.Models.Enums;
 using ValbeLia.Protos;
 using ValbeLia.Security;
+using SystemEventSeverity = ValbeLia.Models.Enums.SystemEventSeverity;
+using SystemEventCategory = ValbeLia.Models.Enums.SystemEventCategory;
 
 namespace ValbeLia.Services.Networking;
 
@@ -297,7 +299,7 @@ public sealed class NetworkSettingsService : IHostedService
             {
                 return;
             }
-            await monitor.RecordAdminEvent(SystemEventSeverity.Warning, SystemEventCategory.Network,
+            await monitor.RecordAdminEvent(SystemEventSeverity.Warning, SystemEventCategory.Host,
                 update.Ipv6Enabled ? "IPv6 enabled" : "IPv6 disabled",
                 $"Address family preference {update.AddressFamilyPreference}. Changed by {user ?? "unknown"}.",
                 cancellationToken);
@@ -314,7 +316,7 @@ public sealed class NetworkSettingsService : IHostedService
         // Pushes run concurrently. PushToInstanceAsync turns every failure except cancellation
         // into a result, so one bad core never stops the others. Cancellation propagates through
         // WhenAll.
-        await Task.WhenAll(clients.Select(client => PushToInstanceAsync(client, client.AtherInstanceId, cancellationToken)));
+        await Task.WhenAll(clients.Select(client => PushToInstanceAsync(client, client.QuameniaInstanceId, cancellationToken)));
     }
 
     public async Task PushToInstanceAsync(AudioEngineGrpcClient client, long instanceId, CancellationToken cancellationToken)
@@ -325,8 +327,8 @@ public sealed class NetworkSettingsService : IHostedService
             Ipv6Enabled = policy.Ipv6Enabled,
             AddressFamilyPreference = policy.Preference switch
             {
-                Models.Enums.AddressFamilyPreference.Ipv4 => Protos.AddressFamilyPreference.Ipv4,
-                Models.Enums.AddressFamilyPreference.Ipv6 => Protos.AddressFamilyPreference.Ipv6,
+                Models.Enums.AddressFamilyPreference.PreferIpv4 => Protos.AddressFamilyPreference.Ipv4,
+                Models.Enums.AddressFamilyPreference.PreferIpv6 => Protos.AddressFamilyPreference.Ipv6,
                 _ => Protos.AddressFamilyPreference.Auto
             }
         };
@@ -335,7 +337,7 @@ public sealed class NetworkSettingsService : IHostedService
         try
         {
             using var call = GrpcCaller.AsAdmin();
-            var response = await client.SetNetworkSettings(request, cancellationToken);
+            var response = await new Protos.SystemService.SystemServiceClient(client.Channel).SetNetworkSettingsAsync(new SetNetworkSettingsRequest { Settings = request }, null, DateTime.UtcNow.AddSeconds(10), cancellationToken);
             // Success with RestartRequired is recorded as RestartRequired, not Applied. A failure
             // with an empty error records the status name instead.
             result = response.Status == SystemActionStatus.Success
@@ -400,8 +402,8 @@ public sealed class NetworkSettingsService : IHostedService
             if (NetworkPolicy.Current.Ipv6Enabled
                 && result.State is CoreNetworkState.Unsupported or CoreNetworkState.Failed)
             {
-                await monitor.RaiseAdminCondition(MismatchCondition(instanceId), SystemEventSeverity.Error,
-                    SystemEventCategory.Network, "A core doesn't have IPv6 enabled",
+                await monitor.RaiseAdminCondition(MismatchCondition(instanceId), SystemEventSeverity.Alarm,
+                    SystemEventCategory.Host, "A core doesn't have IPv6 enabled",
                     $"Instance {instanceId}: {result.Error ?? result.State.ToString()}. Cores in one mesh should all use the same IPv6 setting.",
                     cancellationToken);
             }

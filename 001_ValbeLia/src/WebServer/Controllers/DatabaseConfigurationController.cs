@@ -69,7 +69,7 @@ public class DatabaseConfigurationController : ControllerBase
             MigrationFailed = _runtimeState.MigrationFailed,
             MigrationError = _runtimeState.MigrationError,
             EncryptionSupported = DpapiSecretProtector.IsSupported,
-            SetupComplete = File.Exists(_setupMarkerPath)
+            SetupComplete = System.IO.File.Exists(_setupMarkerPath)
         };
 
         // Only a stored connection is echoed back, and only after redaction, so the response never
@@ -271,9 +271,9 @@ public class DatabaseConfigurationController : ControllerBase
     private async Task WriteProviderToAppSettingsAsync(DatabaseProvider provider, string? mySqlServerVersion)
     {
         JsonObject root;
-        if (File.Exists(_appSettingsPath))
+        if (System.IO.File.Exists(_appSettingsPath))
         {
-            string json = await File.ReadAllTextAsync(_appSettingsPath);
+            string json = await System.IO.File.ReadAllTextAsync(_appSettingsPath);
             // Comments and trailing commas are accepted so that hand-edited settings files still
             // parse; a JSON null root becomes an empty object.
             root = JsonNode.Parse(json, null, new JsonDocumentOptions
@@ -324,8 +324,8 @@ public class DatabaseConfigurationController : ControllerBase
         string tempPath = _appSettingsPath + ".tmp";
         try
         {
-            await File.WriteAllTextAsync(tempPath, output);
-            File.Move(tempPath, _appSettingsPath, true);
+            await System.IO.File.WriteAllTextAsync(tempPath, output);
+            System.IO.File.Move(tempPath, _appSettingsPath, true);
         }
         catch
         {
@@ -343,9 +343,9 @@ public class DatabaseConfigurationController : ControllerBase
     {
         try
         {
-            if (File.Exists(path))
+            if (System.IO.File.Exists(path))
             {
-                File.Delete(path);
+                System.IO.File.Delete(path);
             }
         }
         catch (Exception ex)
@@ -364,7 +364,7 @@ public class DatabaseConfigurationController : ControllerBase
         {
             // The marker holds the UTC time in round-trip "O" format; only its existence is
             // checked when the configuration is read.
-            File.WriteAllText(_setupMarkerPath, DateTime.UtcNow.ToString("O"));
+            System.IO.File.WriteAllText(_setupMarkerPath, DateTime.UtcNow.ToString("O"));
             TryDelete(_setupPendingPath);
         }
         catch (Exception ex)

@@ -474,10 +474,10 @@ public partial class NotificationsController : ControllerBase
         recipient.Address = kind == NotificationChannelKind.Webhook ? "" : dto.Address.Trim();
         recipient.MinSeverity = dto.MinSeverity;
 
-        // The All category is dropped and duplicates are removed. An empty result is stored as
+        // The Unspecified category is dropped and duplicates are removed. An empty result is stored as
         // null, so null here means no category filter was saved.
         List<ValbeLia.Models.Enums.SystemEventCategory> categories = (dto.Categories ?? [])
-            .Where(c => c != ValbeLia.Models.Enums.SystemEventCategory.All)
+            .Where(c => c != ValbeLia.Models.Enums.SystemEventCategory.Unspecified)
             .Distinct()
             .ToList();
 

@@ -92,7 +92,7 @@ public sealed class TurnServerController : ControllerBase
         // The event is recorded only after the save succeeded and only when Enabled changed, so
         // saves that touch only ports or addresses leave no event.
         if (wasEnabled != settings.Enabled)
-            await this.events.RecordAdminEvent(SystemEventSeverity.Important, SystemEventCategory.AdminAction,
+            await this.events.RecordAdminEvent(SystemEventSeverity.Info, SystemEventCategory.Configuration,
                 settings.Enabled ? "TURN server turned on" : "TURN server turned off",
                 "Changed by " + (this.User.Identity?.Name ?? "unknown") + ".", cancellationToken);
         this.logger.LogInformation("TURN server settings saved by {User}", this.User.Identity?.Name ?? "unknown");
@@ -120,7 +120,7 @@ public sealed class TurnServerController : ControllerBase
         settings.AuthSecret = TurnServerHost.NewSecret();
         settings.AuthSecretCreatedUnixMs = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
         await this.context.SaveChangesAsync(cancellationToken);
-        await this.events.RecordAdminEvent(SystemEventSeverity.Important, SystemEventCategory.AdminAction,
+        await this.events.RecordAdminEvent(SystemEventSeverity.Info, SystemEventCategory.Configuration,
             "TURN server secret replaced",
             "Changed by " + (this.User.Identity?.Name ?? "unknown") + ". Relayed connections log in again.", cancellationToken);
 
