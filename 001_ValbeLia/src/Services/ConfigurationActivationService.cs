@@ -52,7 +52,7 @@ public class ConfigurationActivationService
 
         // A refusal returns before validation runs, so a refused configuration gets no validation
         // results.
-        var refused = await _profiles.RefuseLoadReasonAsync(audioNetworkConfigId);
+        var refused = await _profiles.RefuseLoadReasonAsync(audioNetworkConfigId, perCore: false);
         if (refused != null)
             return new ConfigurationActivationResult(ConfigurationActivationKind.Refused, refused);
 
