@@ -1,7 +1,5 @@
 extern alias CoreStandIn;
 
-using System.Net;
-using System.Net.Sockets;
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
@@ -21,7 +19,7 @@ public class FleetTests
     [Fact]
     public async Task CapabilityCheckReadsWhatTheCoreServes()
     {
-        var port = FreeLoopbackPort();
+        var port = GrpcCoreTests.FreeLoopbackPort();
         await using var core = CoreStandIn::CoreStandIn.StandInCore.Build(port);
         await core.StartAsync();
         var registry = new CoreCapabilityRegistry(NullLogger<CoreCapabilityRegistry>.Instance);
@@ -35,7 +33,7 @@ public class FleetTests
         Assert.Empty(report.Unsupported);
         Assert.Same(report, registry.Get(1));
 
-        using var nowhere = new AudioEngineGrpcClient(2, $"http://127.0.0.1:{FreeLoopbackPort()}", new WebsocketsService());
+        using var nowhere = new AudioEngineGrpcClient(2, $"http://127.0.0.1:{GrpcCoreTests.FreeLoopbackPort()}", new WebsocketsService());
         var offline = await registry.RefreshAsync(2, nowhere.Channel, CancellationToken.None);
         Assert.False(offline.ReflectionAvailable);
         Assert.NotNull(offline.Error);
@@ -67,7 +65,7 @@ public class FleetTests
     [Fact]
     public async Task SyncCreatesAndRevokesCredentialKeysOnTheCore()
     {
-        var port = FreeLoopbackPort();
+        var port = GrpcCoreTests.FreeLoopbackPort();
         await using var core = CoreStandIn::CoreStandIn.StandInCore.Build(port);
         await core.StartAsync();
         // API keys are stored encrypted, as the program does with its data folder's key ring.
@@ -115,14 +113,5 @@ public class FleetTests
         Assert.Equal((1, 0), (revoked.Revoked, revoked.Failed));
         Assert.Empty(await client.ListApiKeys());
         manager.ClearClients();
-    }
-
-    private static int FreeLoopbackPort()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
     }
 }

@@ -92,7 +92,7 @@ public class GrpcCoreTests
         Assert.All(findings, f => Assert.Equal((ContractSeverity.Breaking, ContractChange.MissingOnCore), (f.Severity, f.Change)));
     }
 
-    private static int FreeLoopbackPort()
+    internal static int FreeLoopbackPort()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
