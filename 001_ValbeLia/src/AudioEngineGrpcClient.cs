@@ -1253,6 +1253,12 @@ namespace ValbeLia
         public Task<List<RevokedCertificate>> ListRevokedCertificates(System.Threading.CancellationToken cancellationToken = default)
             => _authService.ListRevokedCertificates(cancellationToken);
 
+        public Task<SetStreamPartnersResponse> SetStreamPartners(IEnumerable<string> certificatePems, System.Threading.CancellationToken cancellationToken = default)
+            => _authService.SetStreamPartners(certificatePems, cancellationToken);
+
+        public Task<List<StreamPartnerCertificate>> ListStreamPartners(System.Threading.CancellationToken cancellationToken = default)
+            => _authService.ListStreamPartners(cancellationToken);
+
         public Task<ListActiveRpcStreamsResponse> ListActiveRpcStreams(System.Threading.CancellationToken cancellationToken = default)
             => _authService.ListActiveRpcStreams(cancellationToken);
         public Task<RequestRestartResponse> RequestRestart(string reason, System.Threading.CancellationToken cancellationToken = default)
@@ -1287,6 +1293,9 @@ namespace ValbeLia
 
         public Task<AutomationActionStatus> TriggerAutomationRuleOnWorker(uint ruleId)
             => _automationRulesGrpcService.TriggerAutomationRule(ruleId);
+
+        public Task<DescribeGrpcServerResponse> DescribeGrpcServerFromWorker(DescribeGrpcServerRequest request)
+            => _automationRulesGrpcService.DescribeGrpcServer(request);
 
         // --- SDP record methods ---
 

@@ -176,6 +176,36 @@ namespace ValbeLia.Services
         }
 
         /// <summary>
+        /// Replaces the stream partner certificates the core holds with the given PEM chains.
+        /// </summary>
+        public async Task<SetStreamPartnersResponse> SetStreamPartners(IEnumerable<string> certificatePems, CancellationToken cancellationToken = default)
+        {
+            try
+            {
+                return await _client.SetStreamPartnersAsync(new SetStreamPartnersRequest { CertificatePems = { certificatePems } }, cancellationToken: cancellationToken);
+            }
+            catch (Grpc.Core.RpcException ex)
+            {
+                HandleRpcException(ex);
+                throw;
+            }
+        }
+
+        public async Task<List<StreamPartnerCertificate>> ListStreamPartners(CancellationToken cancellationToken = default)
+        {
+            try
+            {
+                var response = await _client.ListStreamPartnersAsync(new Google.Protobuf.WellKnownTypes.Empty(), cancellationToken: cancellationToken);
+                return response.Partners.ToList();
+            }
+            catch (Grpc.Core.RpcException ex)
+            {
+                HandleRpcException(ex);
+                throw;
+            }
+        }
+
+        /// <summary>
         /// Lists the RPC streams that are active on the service.
         /// </summary>
         public async Task<ListActiveRpcStreamsResponse> ListActiveRpcStreams(CancellationToken cancellationToken = default)

@@ -91,6 +91,14 @@ public class WebUserService : BaseGrpcService
             new TestDirectorySignInRequest { UserId = userId, Password = password },
             deadline: Deadline, cancellationToken: cancellationToken).ResponseAsync);
 
+    public Task<GetPanelKeyStatesResponse> GetPanelKeyStates(string webUserId, CancellationToken cancellationToken = default) =>
+        Call(() => _client.GetPanelKeyStatesAsync(new GetPanelKeyStatesRequest { WebUserId = webUserId },
+            deadline: Deadline, cancellationToken: cancellationToken).ResponseAsync);
+
+    public Task<RemoteMicKillResponse> RemoteMicKill(RemoteMicKillRequest request, CancellationToken cancellationToken = default) =>
+        Call(() => _client.RemoteMicKillAsync(request, deadline: Deadline,
+            cancellationToken: cancellationToken).ResponseAsync);
+
     /// <summary>
     /// Every remote failure passes through HandleRpcException first and is then rethrown with
     /// `throw;`, which keeps the original stack. The caller sees the same RpcException unless the

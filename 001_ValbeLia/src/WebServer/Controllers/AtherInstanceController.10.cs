@@ -50,14 +50,14 @@ namespace ValbeLia.WebServer.Controllers
         public async Task<ActionResult<CreateGrpcApiKeyResultDto>> CreateApiKey(long id, CreateGrpcApiKeyDto request, CancellationToken cancellationToken)
         {
             var instance = await _context.AtherInstance.AsNoTracking().FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
-            var client = grpcClientCache.GetClient(id);
+            var client = _atherInstanceManager.GetClient(id);
             if (instance is null || client is null)
             {
                 return NotFound();
             }
 
             var name = request.Name.Trim();
-            if (name.Length == 0 || request.Role == GrpcAuthRole.Unknown || request.LifetimeSeconds < 0)
+            if (name.Length == 0 || request.Role == GrpcAuthRole.Unspecified || request.LifetimeSeconds < 0)
             {
                 return new CreateGrpcApiKeyResultDto { Success = false, Error = "Give the key a name, a role and a lifetime of 0 or more seconds." };
             }
@@ -65,7 +65,7 @@ namespace ValbeLia.WebServer.Controllers
             CreateApiKeyResponse response;
             try
             {
-                response = await client.CreateApiKey(name, request.Role, request.LifetimeSeconds, cancellationToken);
+                response = await client.CreateApiKey(name, (AuthRole)request.Role, request.LifetimeSeconds, cancellationToken);
             }
             catch (RpcException ex)
             {

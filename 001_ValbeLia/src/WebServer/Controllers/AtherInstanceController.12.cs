@@ -25,7 +25,7 @@ namespace ValbeLia.WebServer.Controllers
         public async Task<ActionResult<DTOs.CoreProbeDto>> CoreProbe(string uri, CancellationToken cancellationToken)
         {
             // A missing uri is passed on as an empty string rather than null.
-            var result = await Security.CoreProbe.ProbeAsync(uri ?? "", cancellationToken: cancellationToken);
+            var result = await Security.CoreProbe.ProbeAsync(uri ?? "", null, null, Security.CoreProbe.DefaultTimeout, cancellationToken);
 
             // Not reachable is a fact worth reporting, not a fault to raise: this is asked precisely to hear it.
             if (result.Status is null)
@@ -37,7 +37,7 @@ namespace ValbeLia.WebServer.Controllers
                 Reached = true,
                 Tls = result.Tls,
                 Verified = result.Verified,
-                Mode = result.Status.Mode,
+                Mode = (ValbeLia.Models.Enums.GrpcAuthMode)result.Status.Mode,
                 CoreId = result.Status.CoreId,
                 Controller = CoreAccessMonitor.Controller(result.Status, admins),
                 TrustedCas = CoreAccessMonitor.TrustedCas(result.Status, admins),
@@ -75,7 +75,7 @@ namespace ValbeLia.WebServer.Controllers
                 var credentialKeys = await credentialAccess.ToDictionaryAsync(k => k.ApiKeyId!, k => k.OwnerName, cancellationToken);
                 // Every key the instance reports is returned, and a key with no stored credential
                 // gets a null owner.
-                return keys.Select(key => new DTOs.GrpcApiKeyInfoDto(key, credentialKeys.GetValueOrDefault(key.KeyId))).ToList();
+                return keys.Select(key => { var dto = key.ToDto(instance.GrpcApiKeyId); dto.CredentialOwner = credentialKeys.GetValueOrDefault(key.Id); return dto; }).ToList();
             }
             catch (RpcException rpc)
             {

@@ -30,7 +30,7 @@ namespace ValbeLia.WebServer.Controllers
         ILogger<AtherInstanceController> logger,
         AtherInstanceManager atherInstanceManager,
         GrpcWorker grpcWorker,
-        ValbeLia.Services.AtherInstanceMdnsScanService mdnsScanService,
+        ValbeLia.Services.QuameniaInstanceMdnsScanService mdnsScanService,
         LiveStreamViewers liveStreamViewers,
         GrpcCredentialProvisioner credentialProvisioner,
         ValbeLia.Compatibility.CoreCapabilityRegistry coreCapabilities,
@@ -45,7 +45,7 @@ namespace ValbeLia.WebServer.Controllers
         private readonly ILogger<AtherInstanceController> _logger = logger;
         private readonly AtherInstanceManager _atherInstanceManager = atherInstanceManager;
         private readonly GrpcWorker _grpcWorker = grpcWorker;
-        private readonly ValbeLia.Services.AtherInstanceMdnsScanService _mdnsScanService = mdnsScanService;
+        private readonly ValbeLia.Services.QuameniaInstanceMdnsScanService _mdnsScanService = mdnsScanService;
         private readonly LiveStreamViewers _liveStreamViewers = liveStreamViewers;
         private readonly GrpcCredentialProvisioner _credentialProvisioner = credentialProvisioner;
         private readonly ValbeLia.Compatibility.CoreCapabilityRegistry _coreCapabilities = coreCapabilities;
@@ -118,7 +118,7 @@ namespace ValbeLia.WebServer.Controllers
 
         [Authorize(Policy = "AtherInstances_Read")]
         [HttpGet]
-        public ActionResult<IEnumerable<AtherInstanceMdnsDto>> GetMdnsDiscoveredInstances()
+        public ActionResult<IEnumerable<ValbeLia.WebServer.Models.QuameniaInstanceMdnsDto>> GetMdnsDiscoveredInstances()
         {
             // The results are materialised into a list here, so the response does not enumerate
             // the scan service's collection later.
@@ -239,7 +239,7 @@ namespace ValbeLia.WebServer.Controllers
                 await _context.SaveChangesAsync();
                 // The save may have changed what the instance should trust (its mesh
                 // role now differs) — apply that without needing a full reconnect.
-                await RefreshCoreTrust(id);
+                await RestoreCoreTrustAsync(id);
                 await NotifyWorkers(CrudOperation.Update, AtherInstanceItem);
             }
             catch (DbUpdateConcurrencyException)

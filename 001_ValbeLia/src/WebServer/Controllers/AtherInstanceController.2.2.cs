@@ -348,7 +348,7 @@ namespace ValbeLia.WebServer.Controllers
 
             // The claim only runs when the loaded model has an id.
             if (instance.Id is long instanceId)
-                await coreControllerService.ClaimAsync(instanceId, false, cancellationToken);
+                await _coreController.ClaimAsync(instanceId, false, cancellationToken);
 
             // The status is read again to confirm the core accepts the new key; creation alone
             // does not set Success.

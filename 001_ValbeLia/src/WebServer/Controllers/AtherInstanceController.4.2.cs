@@ -12,7 +12,6 @@ using ValbeLia.Models;
 using ValbeLia.Protos;
 using ValbeLia.Versioning;
 using ValbeLia.WebServer.DataTransferObjects;
-using ValbeLia.WebServer.Extensions;
 using ValbeLia.WebServer.Filters;
 
 namespace ValbeLia.WebServer.Controllers
@@ -252,9 +251,9 @@ namespace ValbeLia.WebServer.Controllers
                 ApplyCorePersistence(AtherInstanceItem, systemSettings);
                 ReadSchedulerPortRange(systemSettings, AtherInstanceItem);
 
-                // Here applyAdminOwned is true, so admin-owned playout fields are overwritten from
-                // the core and saved. GetRemoteConfiguration passes false for the same step.
-                ApplyCorePlayoutSettings(AtherInstanceItem, systemSettings, applyAdminOwned: true);
+                // Here keepConfiguredPlayoutDelay is false, so admin-owned playout fields are overwritten from
+                // the core and saved. GetRemoteConfiguration passes true for the same step.
+                ApplyCorePlayoutSettings(AtherInstanceItem, systemSettings, keepConfiguredPlayoutDelay: false);
 
                 // Only record a secret when the core returns one; an empty value keeps
                 // the stored secret.
@@ -315,10 +314,10 @@ namespace ValbeLia.WebServer.Controllers
                 ApplyCorePersistence(AtherInstanceItem, systemSettings);
                 ReadSchedulerPortRange(systemSettings, AtherInstanceItem);
 
-                // Passing false leaves the admin-owned playout fields as stored, so the view mixes
+                // Passing true leaves the admin-owned playout fields as stored, so the view mixes
                 // live core values with the admin's own values for those fields. The secret is not
                 // copied here either.
-                ApplyCorePlayoutSettings(AtherInstanceItem, systemSettings, applyAdminOwned: false);
+                ApplyCorePlayoutSettings(AtherInstanceItem, systemSettings, keepConfiguredPlayoutDelay: true);
 
                 return Ok(AtherInstanceItem);
             }

@@ -3,6 +3,11 @@ using Microsoft.AspNetCore.Mvc;
 using ValbeLia.Models;
 using ValbeLia.Models.Enums;
 using ValbeLia.WebServer.DataTransferObjects;
+using Grpc.Core;
+using Microsoft.EntityFrameworkCore;
+using ValbeLia.Protos;
+using ValbeLia.Services.PanelUsers;
+using EntityType = ValbeLia.Models.Enums.EntityType;
 
 namespace ValbeLia.WebServer.Controllers;
 

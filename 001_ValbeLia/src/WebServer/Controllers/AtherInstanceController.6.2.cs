@@ -5,7 +5,6 @@ using ValbeLia.WebServer.DataTransferObjects;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.EntityFrameworkCore;
 using ValbeLia.Models;
-using ValbeLia.WebServer.Core;
 using ValbeLia.WebServer.Filters;
 
 namespace ValbeLia.WebServer.Controllers;

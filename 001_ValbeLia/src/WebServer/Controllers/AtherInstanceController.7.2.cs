@@ -128,18 +128,17 @@ public partial class AtherInstanceController : ControllerBase
             HttpContext,
             id,
             PartyLineMembersStream,
-            startWorkerAsync: () =>
+            start: () =>
             {
                 // The start call is synchronous, so it is wrapped in a completed task to fit the
                 // async delegate signature.
                 _grpcWorker.StartPartyLineMembersLive(id);
                 return Task.CompletedTask;
             },
-            stopWorkerAsync: () =>
+            stop: () =>
             {
                 return _grpcWorker.StopPartyLineMembersLiveAsync(id);
-            },
-            broadcastCachedOnSuccess: false);
+            });
         return NoContent();
     }
 
@@ -169,16 +168,15 @@ public partial class AtherInstanceController : ControllerBase
             HttpContext,
             id,
             NetworkInterfacesStream,
-            startWorkerAsync: () =>
+            start: () =>
             {
                 _grpcWorker.StartNetworkInterfacesLive(id);
                 return Task.CompletedTask;
             },
-            stopWorkerAsync: () =>
+            stop: () =>
             {
                 return _grpcWorker.StopNetworkInterfacesLiveAsync(id);
-            },
-            broadcastCachedOnSuccess: false);
+            });
         return NoContent();
     }
 
@@ -205,16 +203,15 @@ public partial class AtherInstanceController : ControllerBase
             HttpContext,
             id,
             SipStatusStream,
-            startWorkerAsync: () =>
+            start: () =>
             {
                 _grpcWorker.StartSipStatusLive(id);
                 return Task.CompletedTask;
             },
-            stopWorkerAsync: () =>
+            stop: () =>
             {
                 return _grpcWorker.StopSipStatusLiveAsync(id);
-            },
-            broadcastCachedOnSuccess: false);
+            });
         return NoContent();
     }
 
@@ -241,16 +238,15 @@ public partial class AtherInstanceController : ControllerBase
             HttpContext,
             id,
             IncomingCallsStream,
-            startWorkerAsync: () =>
+            start: () =>
             {
                 _grpcWorker.StartIncomingCallsLive(id);
                 return Task.CompletedTask;
             },
-            stopWorkerAsync: () =>
+            stop: () =>
             {
                 return _grpcWorker.StopIncomingCallsLiveAsync(id);
-            },
-            broadcastCachedOnSuccess: false);
+            });
         return NoContent();
     }
 
@@ -277,16 +273,15 @@ public partial class AtherInstanceController : ControllerBase
             HttpContext,
             id,
             DtmfStream,
-            startWorkerAsync: () =>
+            start: () =>
             {
                 _grpcWorker.StartDtmfLive(id);
                 return Task.CompletedTask;
             },
-            stopWorkerAsync: () =>
+            stop: () =>
             {
                 return _grpcWorker.StopDtmfLiveAsync(id);
-            },
-            broadcastCachedOnSuccess: false);
+            });
         return NoContent();
     }
 

@@ -9,7 +9,6 @@ using Microsoft.EntityFrameworkCore;
 using ValbeLia.Models;
 using ValbeLia.Data;
 using ValbeLia.Services;
-using ValbeLia.Workers;
 using System.Threading.Channels;
 using ValbeLia.ChannelModels;
 using ValbeLia.Models.Enums;
@@ -19,7 +18,6 @@ using Microsoft.AspNetCore.Authentication.Cookies;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using ValbeLia.Protos;
-using ValbeLia.WebServer.Authentication;
 using ValbeLia.WebServer.DataTransferObjects;
 using ValbeLia.WebServer.Filters;
 

@@ -40,7 +40,7 @@ public partial class AtherInstanceController : ControllerBase
             var partners = await client.ListStreamPartners(cancellationToken);
             return partners.Select(ToStreamPartnerDto).ToList();
         }
-        catch (RpcException ex) when (ex.StatusCode == StatusCode.Unimplemented)
+        catch (RpcException ex) when (ex.StatusCode == Grpc.Core.StatusCode.Unimplemented)
         {
             return StatusCode(StatusCodes.Status501NotImplemented,
                 "This core can't hold stream partner certificates. Update Ather Core.");
@@ -96,7 +96,7 @@ public partial class AtherInstanceController : ControllerBase
                 Partners = response.Partners.Select(ToStreamPartnerDto).ToList()
             };
         }
-        catch (RpcException ex) when (ex.StatusCode == StatusCode.Unimplemented)
+        catch (RpcException ex) when (ex.StatusCode == Grpc.Core.StatusCode.Unimplemented)
         {
             // Here gRPC failures come back as a normal result with Success false, unlike the list
             // action; only non-gRPC failures give a 502.
@@ -172,7 +172,7 @@ public partial class AtherInstanceController : ControllerBase
                 Error = success ? null : string.IsNullOrEmpty(confirmed.Error) ? "The core refused to restart." : confirmed.Error
             };
         }
-        catch (RpcException ex) when (ex.StatusCode == StatusCode.Unimplemented)
+        catch (RpcException ex) when (ex.StatusCode == Grpc.Core.StatusCode.Unimplemented)
         {
             // A core that predates restart RPCs.
             return new RestartCoreResultDto { Success = false, Error = "This core can't be restarted from Admin. Update Ather Core, or restart it on the box." };
@@ -205,7 +205,7 @@ public partial class AtherInstanceController : ControllerBase
                 ? new CoreAuthStatusDto { Reachable = false, Error = "The instance isn't connected" }
                 : (await client.GetAuthStatus(cancellationToken)).ToDto();
         }
-        catch (RpcException ex) when (ex.StatusCode == StatusCode.Unimplemented)
+        catch (RpcException ex) when (ex.StatusCode == Grpc.Core.StatusCode.Unimplemented)
         {
             // A core without the auth service: reachable, but there's nothing to show.
             dto = new CoreAuthStatusDto { Reachable = true, Supported = false };
@@ -276,7 +276,7 @@ public partial class AtherInstanceController : ControllerBase
     public async Task<ActionResult<GrpcAuthActionResultDto>> SetGrpcAuthMode(
         long id,
         [FromBody] SetGrpcAuthModeDto request,
-        [FromServices] Services.CoreGrpcAuthService grpcAuth,
+        [FromServices] ValbeLia.Services.CoreGrpcAuthService grpcAuth,
         CancellationToken cancellationToken)
     {
         // Read without tracking because nothing on the record is changed here.
@@ -290,7 +290,7 @@ public partial class AtherInstanceController : ControllerBase
 
         // Requiring keys without Admin's own key being accepted would lose Admin its
         // access to the core.
-        if (request.Mode != GrpcAuthMode.Off)
+        if (request.Mode != ValbeLia.Models.Enums.GrpcAuthMode.Off)
         {
             // The check runs only when turning keys on. Switching to Off is never blocked, since
             // that cannot shut Admin out.
@@ -309,7 +309,7 @@ public partial class AtherInstanceController : ControllerBase
             }
         }
 
-        Services.CoreGrpcAuthResult result;
+        ValbeLia.Services.CoreGrpcAuthResult result;
         try
         {
             // An RpcException means the core answered with a gRPC status, which is reported in the
@@ -381,7 +381,7 @@ public partial class AtherInstanceController : ControllerBase
         await _context.SaveChangesAsync(cancellationToken);
         // Runs only after the save succeeds. If SaveChangesAsync throws, this is skipped.
         Security.CoreTrust.Set(id, instance.GrpcUri, instance.TlsCaCertificatePem,
-            instance.GrpcTlsActive);
+            instance.GrpcTlsActive, null);
         return NoContent();
     }
 
@@ -485,7 +485,7 @@ public partial class AtherInstanceController : ControllerBase
         {
             // If GrpcUri is not an absolute URI, no host is added and only the names the operator
             // gave are requested.
-            var host = Services.Networking.HostAddress.CertificateHost(coreUri);
+            var host = ValbeLia.Services.Networking.HostAddress.CertificateHost(coreUri);
             (IPAddress.TryParse(host, out _) ? ips : dnsNames).Add(host);
         }
 

@@ -89,7 +89,7 @@ public partial class AtherInstanceController : ControllerBase
         }
 
         // Asked of the core rather than composed from the key's own characters.
-        var probeResult = await CoreProbe.ProbeAsync(instance.GrpcUri, instance.TlsCaCertificatePem, key, CoreProbe.DefaultTimeout, cancellationToken);
+        var probeResult = await Security.CoreProbe.ProbeAsync(instance.GrpcUri, instance.TlsCaCertificatePem, key, Security.CoreProbe.DefaultTimeout, cancellationToken);
         if (probeResult.Status == null)
         {
             return new GrpcAuthActionResultDto { Success = false, Error = probeResult.Error ?? "Admin couldn't reach the core." };
@@ -172,7 +172,7 @@ public partial class AtherInstanceController : ControllerBase
         var keyName = string.IsNullOrEmpty(adminId) ? $"admin {adminName}" : $"admin:{adminId} {adminName}";
         try
         {
-            var response = await client.CreateApiKey(keyName, AuthRole.Admin, cancellationToken: cancellationToken);
+            var response = await client.CreateApiKey(keyName, AuthRole.Admin, 0, cancellationToken: cancellationToken);
             // A Success status with an empty key is still treated as failure, since there would be
             // nothing to hand over.
             if (response.Status != AudioActionStatus.Success || string.IsNullOrEmpty(response.ApiKey))
@@ -184,7 +184,7 @@ public partial class AtherInstanceController : ControllerBase
             {
                 Success = true,
                 ApiKey = response.ApiKey,
-                Info = response.Info?.ToDto()
+                Info = response.Info?.ToDto(null)
             };
         }
         catch (Grpc.Core.RpcException ex)
@@ -335,7 +335,7 @@ public partial class AtherInstanceController : ControllerBase
         // that leaves the stored address as it was needs no reconnection.
         if (grpcUriChanged)
         {
-            await RefreshCoreTrust(id);
+            await RestoreCoreTrustAsync(id);
             await NotifyWorkers(CrudOperation.Update, instance);
         }
 

@@ -1,5 +1,6 @@
 using ValbeLia.Models.Enums;
 using ValbeLia.Protos;
+using EntityType = ValbeLia.Models.Enums.EntityType;
 
 namespace ValbeLia.WebServer.DataTransferObjects;
 

@@ -5,7 +5,7 @@ namespace ValbeLia.WebServer.DataTransferObjects
         /// <summary>
         /// Carries the stored instance model itself, not a reduced copy.
         /// </summary>
-        public required Models.AtherInstanceModel Instance { get; set; }
+        public required ValbeLia.Models.AtherInstanceModel Instance { get; set; }
         /// <summary>
         /// True when settings were read back from the instance while it was being created.
         /// </summary>
