@@ -172,6 +172,7 @@ namespace ValbeLia
             StopLogStream();
             StopAutomationEventsStream();
             StopSdpRecordsStream();
+            StopGpioStream();
 
             // This is the last step, because every service field and every running call depend on
             // this channel.

@@ -55,5 +55,7 @@ public enum WebSocketChannel
 
     InstanceSystemEvents,
 
-    ConfigurationDrift
+    ConfigurationDrift,
+
+    ArcherGpio
 }

@@ -17,4 +17,5 @@ public enum SystemEventCategory
     Configuration = 9,
     Intermesh = 10,
     Autoscale = 11, // Core autoscaling (scale-up/scale-down) faults.
+    Security = 12,
 }
