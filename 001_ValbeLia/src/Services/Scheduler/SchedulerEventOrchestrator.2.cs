@@ -29,12 +29,14 @@ public partial class SchedulerEventOrchestrator {
     /// invite to without needing its own ports.
     /// </summary>
     public static async Task<IReadOnlyList<SchedulerResourceBindingDefinition>> ResourceBindingsOf(AppDbContext context, long eventCoreId, CancellationToken cancellationToken) {
-        // Direction maps to both flags by exclusion: Channel gives outbound only, Return gives
-        // inbound only, and any other direction gives both.
-        var rows = await (from b in context.SchedulerEventResourceBinding
+        // Each binding carries its own direction flags and exclusion keys; its label is the
+        // resource's name.
+        var bound = await (from b in context.SchedulerEventResourceBinding
                           join r in context.SchedulerSiteResource on b.SchedulerSiteResourceModelId equals r.Id
                           where b.SchedulerEventCoreModelId == eventCoreId
-                          select new { b.PartyLineKey, Label = b.Label, r.EntityType, r.SessionId, r.ChannelIndex, Inbound = b.Direction != SchedulerHostPortDirection.Channel, Outbound = b.Direction != SchedulerHostPortDirection.Return, r.ExclusionKeys }).ToListAsync(cancellationToken);
+                          select new { b.PartyLineKey, Resource = r, b.Inbound, b.Outbound, b.ExclusionKeys }).ToListAsync(cancellationToken);
+        var names = await SchedulerResourceNames.Of(context, bound.Select(x => x.Resource), cancellationToken);
+        var rows = bound.Select(x => new { x.PartyLineKey, Label = names[x.Resource.Id!.Value], x.Resource.EntityType, x.Resource.SessionId, x.Resource.ChannelIndex, x.Inbound, x.Outbound, x.ExclusionKeys }).ToList();
         // Several bindings of one party line to the same resource collapse into one entry. Its
         // labels are the distinct labels joined by ", ", its direction flags are OR'ed across the
         // rows, and its exclusion keys are the union of every row's keys, passed through the
@@ -52,28 +54,8 @@ public partial class SchedulerEventOrchestrator {
         }).ToList();
     }
 
-    /// <summary>
-    /// The party-line roles a local core is operating in, from its own site's role grants: the persisted party-line key IS the
-    /// room key the core logs (a Studio key is the literal "Studio"), and a site building carries the grants of its whole federation,
-    /// so peers'/geo parties are included and resolve on the core by meeting folder. Static and DB-taking so a geo site reads its own.
-    /// </summary>
-    public static async Task<IReadOnlyDictionary<string, IReadOnlyList<long>>> PartyLineRolesOf(
-        AppDbContext context, long eventId, long quameniaInstanceId, CancellationToken cancellationToken) {
-        // Only party-line grants count, and only on this event's modules owned by the given
-        // instance. Grants of other owner types are ignored.
-        var rows = await (from m in context.SchedulerSiteModule
-                          join g in context.SchedulerSiteRoleGrant on m.Id equals g.SchedulerSiteModuleModelId
-                          where m.SchedulerEventModelId == eventId && m.AtherInstanceModelId == quameniaInstanceId
-                             && g.OwnerType == SchedulerAssetOwnerType.PartyLine
-                          select new { g.PartyLineKey, g.RoleId })
-            .ToListAsync(cancellationToken);
-        // A party line with no grant is absent from the dictionary rather than mapped to an empty
-        // list. Role ids are not de-duplicated.
-        return rows.GroupBy(x => x.PartyLineKey).ToDictionary(g => g.Key, g => (IReadOnlyList<long>)g.Select(x => x.RoleId).ToList());
-    }
-
     private Task<IReadOnlyDictionary<string, IReadOnlyList<long>>> PartyLineRolesOf(long eventId, long quameniaInstanceId, CancellationToken cancellationToken)
-        => PartyLineRolesOf(context, eventId, quameniaInstanceId, cancellationToken);
+        => GetRolesByPartyLineKeyAsync(eventId, quameniaInstanceId, context, cancellationToken);
 
     private Task<IReadOnlyList<SchedulerResourceBindingDefinition>> ResourceBindingsOf(long eventCoreId, CancellationToken cancellationToken) => ResourceBindingsOf(context, eventCoreId, cancellationToken);
 
@@ -104,27 +86,6 @@ public partial class SchedulerEventOrchestrator {
     }
 
     /// <summary>
-    /// Retires invites nobody decided on by the start, which otherwise stay Undecided forever. They go to Expired — not
-    /// Declined — because Declined is the irrevocable "don't ask again".
-    /// </summary>
-    private async Task ExpireUndecidedRequests(SchedulerEventModel schedulerEvent, CancellationToken cancellationToken) {
-        // Participant is loaded so the notice can name the site. Rows admitted despite a version
-        // mismatch stay Undecided and are never expired here.
-        var stale = await context.SchedulerEventParticipant.Include(s => s.Participant)
-            .Where(s => s.SchedulerEventModelId == schedulerEvent.Id!.Value && s.InviteStatus == SchedulerParticipantInviteStatus.Undecided && !s.AdmittedDespiteMismatch)
-            .ToListAsync(cancellationToken);
-        // Nothing is saved here. The status changes persist only when the caller saves the
-        // context.
-        foreach (var row in stale) {
-            row.InviteStatus = SchedulerParticipantInviteStatus.Expired;
-            // The response time is stamped as the expiry moment, so an expired row looks answered
-            // at the start.
-            row.RespondedAtUtcMs = Now();
-            SchedulerActivity.Notify(context, schedulerEvent, SchedulerEventChangeType.ParticipantInviteExpired, row.Participant?.Name, $"{row.Participant?.Name} was not admitted: the event started before anyone decided on its core versions.");
-        }
-    }
-
-    /// <summary>
     /// Unlike the federation form, this carries no core version.
     /// </summary>
     private static SchedulerMeshCore ToMeshCore(SchedulerEventCoreModel core) => new() {
@@ -141,15 +102,15 @@ public partial class SchedulerEventOrchestrator {
     /// itself. Sites whose status has no roster counterpart are left out; the rest are ordered by invite order.
     /// </summary>
     private async Task<List<SchedulerFederationRosterEntryDto>> Roster(SchedulerEventModel schedulerEvent, CancellationToken cancellationToken) {
-        // Local sites and sites lacking a base URL or access token can never appear in the roster.
+        // Local sites and sites lacking a base URL can never appear in the roster.
         var rows = await (from s in context.SchedulerEventParticipant
                           join participant in context.SchedulerParticipant on s.SchedulerParticipantModelId equals participant.Id
                           where s.SchedulerEventModelId == schedulerEvent.Id!.Value && !participant.IsLocal
-                              && participant.BaseUrl != null && participant.AccessToken != null
+                              && participant.BaseUrl != null
                           select new { s.InviteStatus, s.InviteOrder, Participant = participant }).ToListAsync(cancellationToken);
         // A base URL of only whitespace passes the null check above, so it is dropped here. Only
-        // Pending, Accepted, Declined and Error survive the status filter, with Error shown as
-        // Declined. Undecided and Expired rows are left out. Participant id breaks ties in invite
+        // Invited, Accepted, Rejected and Unreachable survive the status filter, with Unreachable
+        // shown as Rejected. The other statuses are left out. Participant id breaks ties in invite
         // order, so sites sharing an order always list the same way.
         return rows
             .Where(x => !string.IsNullOrWhiteSpace(x.Participant.BaseUrl))
@@ -162,12 +123,12 @@ public partial class SchedulerEventOrchestrator {
     }
 
     /// <summary>
-    /// Maps a per-site participant invite status to the roster status everyone else sees. Errors are reported as declined;
+    /// Maps a per-site participant invite status to the roster status everyone else sees. Unreachable ones are reported as rejected;
     /// statuses without a roster counterpart map to null.
     /// </summary>
     private static SchedulerParticipantInviteStatus? RosterStatus(SchedulerParticipantInviteStatus status) => status switch {
-        SchedulerParticipantInviteStatus.Pending => SchedulerParticipantInviteStatus.Pending,
-        SchedulerParticipantInviteStatus.Rejected or SchedulerParticipantInviteStatus.Error => SchedulerParticipantInviteStatus.Rejected,
+        SchedulerParticipantInviteStatus.Invited => SchedulerParticipantInviteStatus.Invited,
+        SchedulerParticipantInviteStatus.Rejected or SchedulerParticipantInviteStatus.Unreachable => SchedulerParticipantInviteStatus.Rejected,
         SchedulerParticipantInviteStatus.Accepted => SchedulerParticipantInviteStatus.Accepted,
         _ => null
     };

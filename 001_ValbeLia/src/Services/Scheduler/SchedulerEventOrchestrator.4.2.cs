@@ -24,7 +24,7 @@ namespace ValbeLia.Services.Scheduler
             var participant = await context.SchedulerEventParticipant.FirstOrDefaultAsync(
                 s => s.SchedulerEventModelId == schedulerEvent.Id.Value
                     && s.SchedulerParticipantModelId == localParticipant.Id.Value, cancellationToken);
-            if (participant == null || participant.InviteStatus == SchedulerParticipantInviteStatus.Expired)
+            if (participant == null || participant.InviteStatus == SchedulerParticipantInviteStatus.AcceptedTooLate)
                 return;
 
             var origin = await context.SchedulerParticipant.FirstOrDefaultAsync(
@@ -32,7 +32,7 @@ namespace ValbeLia.Services.Scheduler
             if (origin == null || string.IsNullOrWhiteSpace(origin.BaseUrl))
                 return;
 
-            if (participant.InviteStatus == SchedulerParticipantInviteStatus.Pending)
+            if (participant.InviteStatus == SchedulerParticipantInviteStatus.Invited)
             {
                 if (participant.Acknowledged && !participant.AcknowledgeDelivered)
                 {
@@ -76,7 +76,7 @@ namespace ValbeLia.Services.Scheduler
             };
             response.Feeds = accepted
                 ? (await routing.FederatedFeeds(schedulerEvent.Id.Value, cancellationToken))
-                    .Where(f => !SchedulerFeed.IsHeard(schedulerEvent.Security, f.Level))
+                    .Where(f => SchedulerRouting.IsSameAdmin(f.Publisher.BaseUrl, localParticipant.BaseUrl))
                     .ToList()
                 : new List<SchedulerFederationFeedDto>();
             response.Reason = accepted ? null : participant.RejectReason;
@@ -86,10 +86,10 @@ namespace ValbeLia.Services.Scheduler
             // The other instance had already finished with the event by the time the answer got there.
             if (result.TooLate)
             {
-                participant.InviteStatus = SchedulerParticipantInviteStatus.Expired;
+                participant.InviteStatus = SchedulerParticipantInviteStatus.AcceptedTooLate;
                 participant.LastError = result.Message;
                 origin.LastSeenAtUtcMs = Now();
-                AddChange(schedulerEvent, SchedulerEventChangeType.ParticipantUpdated, null,
+                AddChange(schedulerEvent, SchedulerEventChangeType.InviteAnswered, null,
                     "accepted here, but " + origin.Name + " had already ended the event");
                 logger.LogWarning(
                     "Scheduler: event {Guid} was over at {Participant} before this participant's acceptance arrived, so it is not taking part: {Message}",

@@ -13,7 +13,7 @@ public partial class SchedulerEventOrchestrator
         var unacknowledged = await context.SchedulerEventParticipant
             .Where(s => s.SchedulerEventModelId == schedulerEvent.Id.Value
                         && s.CancelDeliveredAtUtcMs == null
-                        && (s.InviteStatus == SchedulerParticipantInviteStatus.Invited || s.InviteStatus == SchedulerParticipantInviteStatus.Accepted || s.InviteStatus == SchedulerParticipantInviteStatus.Rejected || s.InviteStatus == SchedulerParticipantInviteStatus.Proposed))
+                        && (s.InviteStatus == SchedulerParticipantInviteStatus.Invited || s.InviteStatus == SchedulerParticipantInviteStatus.Accepted || s.InviteStatus == SchedulerParticipantInviteStatus.Rejected || s.InviteStatus == SchedulerParticipantInviteStatus.AwaitingApproval))
             .Join(context.SchedulerParticipant, s => s.SchedulerParticipantModelId, participant => participant.Id, (s, participant) => new { EventParticipant = s, Participant = participant })
             .Where(x => !x.Participant.IsLocal && x.Participant.BaseUrl != null)
             .ToListAsync(cancellationToken);
@@ -63,6 +63,48 @@ public partial class SchedulerEventOrchestrator
 
         // Saved once after the loop, so an exception before this point stores no delivery marks
         // and those participants are sent the cancellation again.
+        await context.SaveChangesAsync(cancellationToken);
+    }
+
+    /// <summary>
+    /// Tells every remote participant not yet told that this participant handed the event to
+    /// another administrator. An unreachable one keeps a null stamp and is told on a later pass.
+    /// </summary>
+    private async Task DeliverAdministratorChanged(SchedulerEventModel schedulerEvent, SchedulerParticipantModel localParticipant, CancellationToken cancellationToken)
+    {
+        SchedulerParticipantModel? newAdministrator = await context.SchedulerParticipant
+            .FirstOrDefaultAsync(p => p.Id == schedulerEvent.HandedOverToSchedulerParticipantModelId, cancellationToken);
+        if (newAdministrator == null)
+            return;
+
+        var untold = await context.SchedulerEventParticipant
+            .Where(s => s.SchedulerEventModelId == schedulerEvent.Id.Value && s.AdministratorChangeDeliveredAtUtcMs == null)
+            .Join(context.SchedulerParticipant, s => s.SchedulerParticipantModelId, participant => participant.Id, (s, participant) => new { EventParticipant = s, Participant = participant })
+            .Where(x => !x.Participant.IsLocal && x.Participant.BaseUrl != null && x.Participant.Id != newAdministrator.Id)
+            .ToListAsync(cancellationToken);
+        if (untold.Count == 0)
+            return;
+
+        SchedulerEventChangeModel? change = await context.SchedulerEventChange
+            .Where(c => c.SchedulerEventModelId == schedulerEvent.Id.Value && c.ChangeType == SchedulerEventChangeType.AdministratorChanged)
+            .OrderByDescending(c => c.AtUtcMs)
+            .FirstOrDefaultAsync(cancellationToken);
+
+        var dto = new SchedulerFederationAdministratorChangedDto
+        {
+            EventGuid = schedulerEvent.EventGuid,
+            FormerAdministrator = Describe(localParticipant),
+            NewAdministrator = Describe(newAdministrator),
+            Change = change == null ? null : SchedulerActivity.ToDto(change)
+        };
+
+        foreach (var item in untold)
+        {
+            SchedulerFederationCallResult outcome = await federation.SendAdministratorChanged(item.Participant.BaseUrl!, dto, cancellationToken);
+            item.EventParticipant.AdministratorChangeDeliveredAtUtcMs = outcome.Unreachable ? null : Now();
+            item.EventParticipant.LastError = outcome.Unreachable ? $"told of the new event admin when it reports in: {outcome.Message}" : outcome.Message;
+        }
+
         await context.SaveChangesAsync(cancellationToken);
     }
 }

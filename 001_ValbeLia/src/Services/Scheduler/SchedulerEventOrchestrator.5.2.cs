@@ -1,6 +1,7 @@
 using Microsoft.EntityFrameworkCore;
 using ValbeLia.Models.Enums;
 using ValbeLia.Models.Scheduler;
+using ValbeLia.WebServer.DataTransferObjects.Scheduler;
 
 namespace ValbeLia.Services.Scheduler;
 
@@ -65,6 +66,35 @@ public partial class SchedulerEventOrchestrator
                 eventParticipantModel.LastError = result.Message;
             }
         }
+
+        // The invite as this participant publishes it; only the invited participant's own caps differ.
+        SchedulerFederationInviteDto BuildInvite(SchedulerEventParticipantModel invited) => new()
+        {
+            EventGuid = schedulerEvent.EventGuid,
+            Name = schedulerEvent.Name,
+            Description = schedulerEvent.Description,
+            OwnerName = schedulerEvent.OwnerName,
+            StartUtcMs = schedulerEvent.StartUtcMs,
+            EndUtcMs = schedulerEvent.EndUtcMs,
+            Timezone = schedulerEvent.Timezone,
+            IsRecurring = schedulerEvent.IsRecurring,
+            RecurringEvery = schedulerEvent.RecurringEvery,
+            RecurringUnit = schedulerEvent.RecurringUnit,
+            IsOngoing = schedulerEvent.IsOngoing,
+            OriginParticipant = Describe(localParticipant),
+            Tags = SchedulerEventService.SplitTags(schedulerEvent.Tags),
+            PartyLines = partyLines.Select(p => new SchedulerFederationPartyLineDto { PartyLineKey = p.PartyLineKey, Label = p.Label, Page = p.Page, OrderIndex = p.OrderIndex, PortSlot = p.PortSlot }).ToList(),
+            Feeds = feeds,
+            ReservedPortSlots = schedulerEvent.ReservedPortSlots,
+            CanPublishNonPartyLineAudio = invited.CanPublishNonPartyLineAudio,
+            CanInviteOthers = invited.CanInviteOthers,
+            IsLocked = schedulerEvent.IsLocked,
+            StreamCodec = schedulerEvent.StreamCodec,
+            StreamSampleRate = schedulerEvent.StreamSampleRate,
+            StreamPacketTimeMicroseconds = schedulerEvent.StreamPacketTimeMicroseconds,
+            Participants = roster,
+            MismatchedCorePolicy = schedulerEvent.MismatchedCorePolicy.ToString()
+        };
 
         // Saved once after the loop, so every status change and LastSeenAtUtcMs update lands
         // together; a cancellation or exception before this point persists none of them.

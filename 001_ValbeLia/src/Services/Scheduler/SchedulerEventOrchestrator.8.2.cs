@@ -45,7 +45,7 @@ namespace ValbeLia.Services.Scheduler
             {
                 foreach (var problem in problems)
                     logger.LogError("Scheduler: event {Guid} cannot be distributed: {Problem}", schedulerEvent.EventGuid, problem);
-                AddChange(schedulerEvent, SchedulerEventChangeType.Modified, null, $"could not be started: {string.Join("; ", problems)}");
+                AddChange(schedulerEvent, SchedulerEventChangeType.MeshFailed, null, $"could not be started: {string.Join("; ", problems)}");
                 await context.SaveChangesAsync(cancellationToken);
                 return false;
             }
@@ -99,44 +99,6 @@ namespace ValbeLia.Services.Scheduler
             }
             await context.SaveChangesAsync(cancellationToken);
             return true;
-        }
-
-        /// <summary>
-        /// Numbers every core of the event from 0 in participant-id then core-id order, the same
-        /// order FreezeAndDistributeAsync reads cores in, so both see one numbering. Returns, per
-        /// peer key, the indices of at most CoresPerPeer of its cores; every core is still
-        /// numbered. An event with no cores gives an empty dictionary.
-        /// </summary>
-        public async Task<IReadOnlyDictionary<string, IReadOnlyList<long>>> AssignCoreIndicesAsync(long eventId, long quameniaInstanceId, AppDbContext context, CancellationToken cancellationToken)
-        {
-            var rows = await context.SchedulerEventCore
-                .Where(c => c.SchedulerEventModelId == eventId)
-                .OrderBy(c => c.SchedulerEventParticipantModelId)
-                .ThenBy(c => c.Id)
-                .Select(c => new { c.PeerKey, c.SchedulerEventParticipantModelId, Id = c.Id.Value })
-                .ToListAsync(cancellationToken);
-
-            var byPeer = new Dictionary<string, List<long>>();
-            int index = 0;
-            foreach (var row in rows)
-            {
-                // Each core is written with its own statement, so one round trip per core; the
-                // extra event-id condition keeps a stray id from touching another event's row.
-                await context.Database.ExecuteSqlRawAsync(
-                    "UPDATE \"SchedulerEventCore\" SET \"PeerIndex\" = {0} WHERE \"Id\" = {1} AND \"SchedulerEventModelId\" = {2}",
-                    new object[] { index, row.Id, eventId });
-
-                if (!byPeer.TryGetValue(row.PeerKey, out var list))
-                    byPeer[row.PeerKey] = list = new List<long>();
-                // Cores past CoresPerPeer for a peer still take an index and move the counter on,
-                // but are left out of that peer's list.
-                if (list.Count < MeshCorePeerSlot.CoresPerPeer)
-                    list.Add(index);
-
-                index++;
-            }
-
-            return byPeer.ToDictionary(kv => kv.Key, kv => (IReadOnlyList<long>)kv.Value);
         }
     }
 }

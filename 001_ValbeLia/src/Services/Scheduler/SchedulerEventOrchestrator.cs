@@ -43,7 +43,7 @@ namespace ValbeLia.Services.Scheduler
         }
 
         /// <summary>
-        /// One pass: advance every event that has neither ended nor been archived.
+        /// One pass: advance every event that has not ended.
         /// </summary>
         public async Task RunOnce(CancellationToken cancellationToken = default)
         {
@@ -60,7 +60,7 @@ namespace ValbeLia.Services.Scheduler
             long now = Now();
 
             List<SchedulerEventModel> events = await context.SchedulerEvent
-                .Where(e => e.Status != SchedulerEventStatus.Completed && e.Status != SchedulerEventStatus.Archived)
+                .Where(e => e.Status != SchedulerEventStatus.Completed)
                 .ToListAsync(cancellationToken);
 
             foreach (SchedulerEventModel schedulerEvent in events)

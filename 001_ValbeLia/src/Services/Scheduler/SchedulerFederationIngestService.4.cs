@@ -8,11 +8,11 @@ namespace ValbeLia.Services.Scheduler;
 
 public partial class SchedulerFederationIngestService
 {
-    public async Task<SchedulerFederationAckDto> HandoverEventAdministration(
+    public async Task<SchedulerFederationAckDto> ApplyHandover(
         SchedulerFederationHandoverDto handover,
         CancellationToken cancellationToken)
     {
-        SchedulerEventModel? schedulerEvent = await db.SchedulerEvent
+        SchedulerEventModel? schedulerEvent = await context.SchedulerEvent
             .Include(e => e.PartyLines)
             .FirstOrDefaultAsync(e => e.EventGuid == handover.EventGuid, cancellationToken);
         if (schedulerEvent == null) return SchedulerFederationAckDto.Refused("no such event");
@@ -30,11 +30,11 @@ public partial class SchedulerFederationIngestService
         SchedulerFederationAckDto? fromRefusal = await NotFromAdministrator(schedulerEvent, handover.FormerAdministrator, cancellationToken);
         if (fromRefusal != null) return fromRefusal;
         // The end is exclusive: a handover arriving exactly at EndUtcMs is refused.
-        if (schedulerEvent.Status is SchedulerEventStatus.Cancelled or SchedulerEventStatus.Expired
+        if (schedulerEvent.Status is SchedulerEventStatus.Cancelled or SchedulerEventStatus.Completed
             || schedulerEvent.HostCancelledAtUtcMs.HasValue || Now() >= schedulerEvent.EndUtcMs)
             return SchedulerFederationAckDto.Refused("this participant is no longer taking part in the event");
 
-        List<SchedulerEventParticipantModel> invites = await db.SchedulerEventParticipant
+        List<SchedulerEventParticipantModel> invites = await context.SchedulerEventParticipant
             .Where(s => s.SchedulerEventModelId == schedulerEvent.Id!.Value)
             .ToListAsync(cancellationToken);
 
@@ -57,8 +57,9 @@ public partial class SchedulerFederationIngestService
         if (handedPolicy.HasValue) schedulerEvent.MismatchedCorePolicy = handedPolicy.Value;
         schedulerEvent.HostCoreVersions = null;
         MoveWindow(schedulerEvent, handover.StartUtcMs, handover.EndUtcMs);
-        bool partyLinesChanged = SyncPartyLines(schedulerEvent, handover.PartyLines);
-        ownInvite.InviteStatus = SchedulerParticipantInviteStatus.Pending;
+        SyncPartyLines(schedulerEvent, handover.PartyLines);
+        bool partyLinesChanged = context.ChangeTracker.Entries<SchedulerEventPartyLineModel>().Any(e => e.State is EntityState.Added or EntityState.Modified or EntityState.Deleted);
+        ownInvite.InviteStatus = SchedulerParticipantInviteStatus.Host;
         ownInvite.LastError = null;
 
         SchedulerEventParticipantModel? formerInvite = invites.FirstOrDefault(i => i.SchedulerParticipantModelId == formerId);
@@ -71,7 +72,7 @@ public partial class SchedulerFederationIngestService
         string me = SchedulerAdministration.Normalize(localParticipant.BaseUrl);
         Dictionary<string, SchedulerEventParticipantModel> coreOwners = new(StringComparer.Ordinal);
         // The local and former admin rows are seeded here so the decline sweep below skips them.
-        // The former row is already declined, and the own row stays Pending.
+        // The former row is already declined, and the own row is the host's.
         HashSet<long> listed = [localParticipant.Id!.Value, formerId];
         foreach (SchedulerFederationHandoverParticipantDto p in handover.Participants)
         {
@@ -85,13 +86,13 @@ public partial class SchedulerFederationIngestService
             SchedulerParticipantModel? peer = await ResolvePeerParticipant(p.Participant, cancellationToken);
             // A newly created peer has no Id until it is saved, and the Id is needed below for the
             // listed set and the invite lookup.
-            if (peer.Id == null) await db.SaveChangesAsync(cancellationToken);
+            if (peer.Id == null) await context.SaveChangesAsync(cancellationToken);
             listed.Add(peer.Id!.Value);
             SchedulerEventParticipantModel? invite = invites.FirstOrDefault(i => i.SchedulerParticipantModelId == peer.Id);
             if (invite == null)
             {
                 invite = NewEventParticipant(schedulerEvent, peer, p.Status);
-                db.SchedulerEventParticipant.Add(invite);
+                context.SchedulerEventParticipant.Add(invite);
                 invites.Add(invite);
             }
             invite.InviteStatus = p.Status;
@@ -118,10 +119,10 @@ public partial class SchedulerFederationIngestService
 
         // This save gives the invites added above their Ids, which the core step below reads
         // through owner.Id!.Value.
-        await db.SaveChangesAsync(cancellationToken);
+        await context.SaveChangesAsync(cancellationToken);
 
         // Every core the handover carries is reassigned to its participant row.
-        List<SchedulerEventCoreModel> localCores = await db.SchedulerEventCore
+        List<SchedulerEventCoreModel> localCores = await context.SchedulerEventCore
             .Where(c => c.SchedulerEventModelId == schedulerEvent.Id!.Value && c.AtherInstanceModelId == null)
             .ToListAsync(cancellationToken);
         bool coresChanged = false;
@@ -129,14 +130,14 @@ public partial class SchedulerFederationIngestService
         // or whose key no listed participant claimed, are removed.
         foreach (SchedulerEventCoreModel core in localCores.Where(core =>
                      handover.Cores.All(c => c.PeerKey != core.PeerKey) || !coreOwners.ContainsKey(core.PeerKey)))
-        { db.SchedulerEventCore.Remove(core); coresChanged = true; }
+        { context.SchedulerEventCore.Remove(core); coresChanged = true; }
         foreach (SchedulerFederationCoreDto core in handover.Cores)
         {
             if (!coreOwners.TryGetValue(core.PeerKey, out SchedulerEventParticipantModel? owner)) continue;
             SchedulerEventCoreModel? existing = localCores.FirstOrDefault(c => c.PeerKey == core.PeerKey);
             // A row already marked for removal above is not updated; a fresh row is added in its
             // place.
-            if (existing != null && db.Entry(existing).State != EntityState.Deleted)
+            if (existing != null && context.Entry(existing).State != EntityState.Deleted)
             {
                 existing.SchedulerEventParticipantModelId = owner.Id!.Value;
                 // An incoming version that normalises to null keeps the stored version.
@@ -144,7 +145,7 @@ public partial class SchedulerFederationIngestService
             }
             else
             {
-                db.SchedulerEventCore.Add(new SchedulerEventCoreModel
+                context.SchedulerEventCore.Add(new SchedulerEventCoreModel
                 {
                     Id = null,
                     SchedulerEventModelId = schedulerEvent.Id!.Value,
@@ -157,14 +158,14 @@ public partial class SchedulerFederationIngestService
                     PublicIpAddress = core.PublicIpAddress,
                     PortBase = core.PortBase,
                     PeerIndex = core.PeerIndex,
-                    PushState = SchedulerCorePushState.NothingPushed,
+                    PushState = SchedulerCorePushState.Pending,
                     CoreVersion = SchedulerCoreVersions.Normalize(core.CoreVersion),
                 });
                 coresChanged = true;
             }
         }
         // Core changes are committed before feeds and bindings are rebuilt from them.
-        await db.SaveChangesAsync(cancellationToken);
+        await context.SaveChangesAsync(cancellationToken);
 
         // The feed matrix is re-stated from the handover onto this instance.
         await routing.SyncRemoteFeeds(schedulerEvent, localParticipant, handover.Feeds,
@@ -187,14 +188,14 @@ public partial class SchedulerFederationIngestService
             RepushLocalCores(schedulerEvent);
         }
 
-        SchedulerActivity.Share(db, schedulerEvent, SchedulerEventChangeType.AdministrationTransferred, name,
-            handover.Change?.Note ?? $"{name} left the event; {localParticipant.Name} is now the event admin",
+        SchedulerActivity.Share(context, schedulerEvent, SchedulerEventChangeType.AdministratorChanged, name,
+            handover.Change?.Note ?? $"{name} left the event; {localParticipant.Name} is now the event admin", false,
             changeGuid: handover.Change?.ChangeGuid);
-        await db.SaveChangesAsync(cancellationToken);
+        await context.SaveChangesAsync(cancellationToken);
         logger.LogInformation("Scheduler: event {Guid}: {Former} left and handed the event to this participant",
             schedulerEvent.EventGuid, name);
-        // The bus is optional; with none configured, nothing is nudged.
-        bus?.Nudge();
+        // The signal is optional; with none configured, nothing is nudged.
+        signal?.Nudge();
         return SchedulerFederationAckDto.Ok("this participant is now the event admin");
     }
 }

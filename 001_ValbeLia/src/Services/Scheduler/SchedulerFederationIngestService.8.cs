@@ -12,7 +12,7 @@ namespace ValbeLia.Services.Scheduler;
 /// event's origin (scheduler-federation-v1.md), so an "event we hold but did not publish"
 /// is enough to know a request comes from the right place.
 /// </summary>
-public class SchedulerFederationIngestService
+public partial class SchedulerFederationIngestService
 {
 	private AppDbContext context;
 	private ILogger<SchedulerFederationIngestService> logger;

@@ -33,12 +33,12 @@ public partial class SchedulerSiteService
         {
             // A null groupId matches every group, so the resource's rows are removed from all of
             // them; otherwise only from that group.
-            var feeds = await fay.SchedulerEventFeed
+            var feeds = await context.SchedulerEventFeed
                 .Where(f => f.SchedulerSiteResourceModelId == resourceId
                          && (groupId == null || f.SchedulerGroupModelId == groupId))
                 .ToListAsync(cancellationToken);
 
-            var receives = await fay.SchedulerEventReceive
+            var receives = await context.SchedulerEventReceive
                 .Where(r => r.SchedulerSiteResourceModelId == resourceId
                          && (groupId == null || r.SchedulerGroupModelId == groupId))
                 .ToListAsync(cancellationToken);
@@ -46,13 +46,13 @@ public partial class SchedulerSiteService
             affected.UnionWith(feeds.Select(f => f.SchedulerEventModelId));
             affected.UnionWith(receives.Select(r => r.SchedulerEventModelId));
 
-            fay.SchedulerEventFeed.RemoveRange(feeds);
-            fay.SchedulerEventReceive.RemoveRange(receives);
+            context.SchedulerEventFeed.RemoveRange(feeds);
+            context.SchedulerEventReceive.RemoveRange(receives);
 
             // The event goes out again as it now reads.
             foreach (long eventId in feeds.Select(f => f.SchedulerEventModelId).Distinct())
             {
-                SchedulerEventModel? schedulerEvent = await fay.SchedulerEvent.FirstOrDefaultAsync(e => e.Id == eventId, cancellationToken);
+                SchedulerEventModel? schedulerEvent = await context.SchedulerEvent.FirstOrDefaultAsync(e => e.Id == eventId, cancellationToken);
 
                 if (schedulerEvent != null && !schedulerEvent.IsRemoteOrigin)
                 {
@@ -64,7 +64,7 @@ public partial class SchedulerSiteService
         }
 
         // One save for all cut entries, so the removals and version bumps are written together.
-        await fay.SaveChangesAsync(cancellationToken);
+        await context.SaveChangesAsync(cancellationToken);
 
         return affected;
     }
@@ -78,7 +78,7 @@ public partial class SchedulerSiteService
     /// </summary>
     public async Task<string?> SetPartner(long resourceId, long? partnerId, CancellationToken cancellationToken = default)
     {
-        SchedulerSiteResourceModel? resource = await fay.SchedulerSiteResource.FirstOrDefaultAsync(r => r.Id == resourceId, cancellationToken);
+        SchedulerSiteResourceModel? resource = await context.SchedulerSiteResource.FirstOrDefaultAsync(r => r.Id == resourceId, cancellationToken);
 
         if (resource == null)
         {
@@ -87,7 +87,7 @@ public partial class SchedulerSiteService
 
         if (partnerId != null)
         {
-            SchedulerSiteResourceModel? partner = await fay.SchedulerSiteResource.FirstOrDefaultAsync(r => r.Id == partnerId, cancellationToken);
+            SchedulerSiteResourceModel? partner = await context.SchedulerSiteResource.FirstOrDefaultAsync(r => r.Id == partnerId, cancellationToken);
 
             // Pairing a resource with itself is refused here as well as a missing partner or one
             // at another site.
@@ -111,7 +111,7 @@ public partial class SchedulerSiteService
         }
 
         // The pairing runs both ways, so every end of the old and the new pair is let go first.
-        List<SchedulerSiteResourceModel> touched = await fay.SchedulerSiteResource
+        List<SchedulerSiteResourceModel> touched = await context.SchedulerSiteResource
             .Where(r => r.Id == resourceId
                      || r.PartnerResourceId == resourceId
                      || (partnerId != null && (r.Id == partnerId || r.PartnerResourceId == partnerId))
@@ -139,7 +139,7 @@ public partial class SchedulerSiteService
             }
         }
 
-        await fay.SaveChangesAsync(cancellationToken);
+        await context.SaveChangesAsync(cancellationToken);
 
         // Every event that one of the resources of the old or the new pair is wired into is
         // rebound against the pairing as it now reads.
@@ -168,12 +168,12 @@ public partial class SchedulerSiteService
             return [];
         }
 
-        var events = (await fay.SchedulerEventFeed
+        var events = (await context.SchedulerEventFeed
             .Where(f => f.SchedulerSiteResourceModelId != null && resourceIds.Contains(f.SchedulerSiteResourceModelId.Value))
             .Select(f => f.SchedulerEventModelId)
             .ToListAsync(cancellationToken)).ToHashSet();
 
-        events.UnionWith(await fay.SchedulerEventReceive
+        events.UnionWith(await context.SchedulerEventReceive
             .Where(r => resourceIds.Contains(r.SchedulerSiteResourceModelId))
             .Select(r => r.SchedulerEventModelId)
             .ToListAsync(cancellationToken));
@@ -191,7 +191,7 @@ public partial class SchedulerSiteService
 
         foreach (long eventId in eventIds)
         {
-            SchedulerEventModel? schedulerEvent = await fay.SchedulerEvent.FirstOrDefaultAsync(e => e.Id == eventId, cancellationToken);
+            SchedulerEventModel? schedulerEvent = await context.SchedulerEvent.FirstOrDefaultAsync(e => e.Id == eventId, cancellationToken);
 
             if (schedulerEvent != null)
             {
@@ -225,7 +225,7 @@ public partial class SchedulerSiteService
 
         if (id == null)
         {
-            SchedulerSiteModel? site = await fay.SchedulerSite
+            SchedulerSiteModel? site = await context.SchedulerSite
                 .Include(s => s.Participant)
                 .FirstOrDefaultAsync(s => s.Id == dto.SiteId, cancellationToken);
 
@@ -244,14 +244,14 @@ public partial class SchedulerSiteService
             {
                 SchedulerSiteModelId = site.Id!.Value,
                 Name = dto.Name.Trim(),
-                OrderIndex = await fay.SchedulerGroup.CountAsync(g => g.SchedulerSiteModelId == site.Id, cancellationToken),
+                OrderIndex = await context.SchedulerGroup.CountAsync(g => g.SchedulerSiteModelId == site.Id, cancellationToken),
             };
 
-            fay.SchedulerGroup.Add(group);
+            context.SchedulerGroup.Add(group);
         }
         else
         {
-            SchedulerGroupModel? existing = await fay.SchedulerGroup.FirstOrDefaultAsync(g => g.Id == id, cancellationToken);
+            SchedulerGroupModel? existing = await context.SchedulerGroup.FirstOrDefaultAsync(g => g.Id == id, cancellationToken);
 
             if (existing == null)
             {
@@ -267,7 +267,7 @@ public partial class SchedulerSiteService
         group.Description = string.IsNullOrWhiteSpace(dto.Description) ? null : dto.Description.Trim();
         group.Prefix = prefix;
 
-        await fay.SaveChangesAsync(cancellationToken);
+        await context.SaveChangesAsync(cancellationToken);
 
         // The shape the client keeps, rather than the entity.
         List<SchedulerGroupDto> sites = await Groups(group.SchedulerSiteModelId, cancellationToken);
@@ -304,18 +304,18 @@ public partial class SchedulerSiteService
 
         foreach (long coreId in coreIds)
         {
-            SchedulerEventCoreModel? core = await fay.SchedulerEventCore.FirstOrDefaultAsync(c => c.Id == coreId, cancellationToken);
+            SchedulerEventCoreModel? core = await context.SchedulerEventCore.FirstOrDefaultAsync(c => c.Id == coreId, cancellationToken);
 
             // Only cores that were pushed and sit on an instance are told; a pending core gets the
             // new state when it is pushed again.
-            if (core?.AtherInstanceModelId is not long instanceId || core.PushState != SchedulerCorePushState.Pushed)
+            if (core?.AtherInstanceModelId is not long instanceId || core.PushState != SchedulerCorePushState.Prepared)
             {
                 continue;
             }
 
-            SchedulerEventModel? schedulerEvent = await fay.SchedulerEvent.FirstOrDefaultAsync(e => e.Id == core.SchedulerEventModelId, cancellationToken);
+            SchedulerEventModel? schedulerEvent = await context.SchedulerEvent.FirstOrDefaultAsync(e => e.Id == core.SchedulerEventModelId, cancellationToken);
 
-            AudioEngineGrpcClient? client = faz.GetClient(instanceId);
+            AudioEngineGrpcClient? client = instanceManager.GetClient(instanceId);
 
             if (schedulerEvent == null || client == null)
             {
@@ -323,11 +323,11 @@ public partial class SchedulerSiteService
             }
 
             // What this core still carries for the event.
-            IReadOnlyList<SchedulerResourceBindingDefinition> remaining = await SchedulerEventOrchestrator.ResourceBindingsOf(fay, coreId, cancellationToken);
+            IReadOnlyList<SchedulerResourceBindingDefinition> remaining = await SchedulerEventOrchestrator.ResourceBindingsOf(context, coreId, cancellationToken);
 
             // The party-line keys are sent with the bindings, so the core receives the event's
             // full current list.
-            List<string> keys = await fay.SchedulerEventPartyLine
+            List<string> keys = await context.SchedulerEventPartyLine
                 .Where(p => p.SchedulerEventModelId == schedulerEvent.Id)
                 .Select(p => p.PartyLineKey)
                 .ToListAsync(cancellationToken);
@@ -350,14 +350,14 @@ public partial class SchedulerSiteService
                 core.PushState = SchedulerCorePushState.Pending;
                 core.LastError = result.Message;
 
-                fba.LogWarning(
+                logger.LogWarning(
                     "Scheduler: core {Core} was not told about the resources event {Guid} lost: {Error}. It will be pushed again.",
                     core.DisplayName, schedulerEvent.EventGuid, result.Message);
             }
         }
 
         // Saves the Pending marks and errors for every core that failed, after the loop.
-        await fay.SaveChangesAsync(cancellationToken);
+        await context.SaveChangesAsync(cancellationToken);
 
         return told;
     }

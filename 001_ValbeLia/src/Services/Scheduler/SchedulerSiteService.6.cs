@@ -12,11 +12,11 @@ namespace ValbeLia.Services.Scheduler;
 
 public partial class SchedulerSiteService
 {
-    public async Task<SchedulerSiteResourcesDto?> FetchSchedulerSiteAsync(
+    public async Task<SchedulerSiteResourcesDto?> GetResources(
         long siteId,
         CancellationToken cancellationToken = default)
     {
-        var site = await _ctx.SchedulerSite.FirstOrDefaultAsync(
+        var site = await context.SchedulerSite.FirstOrDefaultAsync(
             r => r.Id == siteId,
             cancellationToken);
 
@@ -27,7 +27,7 @@ public partial class SchedulerSiteService
             return null;
         }
 
-        var resources = await _ctx.SchedulerSiteResource.Where(
+        var resources = await context.SchedulerSiteResource.Where(
                 r => r.SchedulerSiteModelId == siteId)
             .ToListAsync(cancellationToken);
         var usage = await UsageByResource(
@@ -37,7 +37,7 @@ public partial class SchedulerSiteService
 
         // Same ids as passed to usage; reused so the group link query can filter on them.
         var allowedIds = resources.Select(r => r.Id!.Value).ToList();
-        var links = await _ctx.SchedulerGroupResource
+        var links = await context.SchedulerGroupResource
             .Where(m => allowedIds.Contains(m.SchedulerSiteResourceModelId))
             .Select(m => new
             {
@@ -55,7 +55,7 @@ public partial class SchedulerSiteService
 
         if (site.AtherInstanceAudioNetworkConfigurationModelId is { } ancId)
         {
-            var duplexStreams = await _ctx.DuplexStream
+            var duplexStreams = await context.DuplexStream
                 .Where(d =>
                     d.AtherInstanceAudioNetworkConfigurationModelId == ancId)
                 .OrderBy(d => d.StreamName)
@@ -75,7 +75,7 @@ public partial class SchedulerSiteService
                      channel++)
                 {
                     candidates.Add(Describe(
-                        EntityType.Duplex,
+                        EntityType.DuplexStream,
                         (uint)duplex.SessionId,
                         channel,
                         SchedulerResourceNames.DuplexLabel(
@@ -88,16 +88,16 @@ public partial class SchedulerSiteService
 
             // Local inputs and outputs are listed once, by their channel 0 entity, rather than
             // once per channel.
-            var siteEntities = await _ctx.AudioEntity
+            var siteEntities = await context.AudioEntity
                 .Where(e =>
                     e.AtherInstanceAudioNetworkConfigurationModelId == ancId &&
-                    (e.EntityType == EntityType.DuplexOutput ||
-                     e.EntityType == EntityType.DuplexInput ||
-                     e.EntityType == EntityType.VirtualInput ||
-                     e.EntityType == EntityType.VirtualOutput ||
-                     e.EntityType == EntityType.Generic ||
-                     ((e.EntityType == EntityType.LocalInput ||
-                       e.EntityType == EntityType.LocalOutput) &&
+                    (e.EntityType == EntityType.OutboundChannel ||
+                     e.EntityType == EntityType.InboundChannel ||
+                     e.EntityType == EntityType.AudioFileChannel ||
+                     e.EntityType == EntityType.ToneChannel ||
+                     e.EntityType == EntityType.SipChannel ||
+                     ((e.EntityType == EntityType.InputDevice ||
+                       e.EntityType == EntityType.OutputDevice) &&
                       e.ChannelIndex == 0)))
                 .OrderBy(e => e.EntityType)
                 .ThenBy(e => e.SessionId)
@@ -107,12 +107,12 @@ public partial class SchedulerSiteService
             foreach (var entity in siteEntities.Where(entity =>
             {
                 var type = entity.EntityType;
-                // A duplex input/output whose session is a listed duplex stream mirrors that
+                // An inbound/outbound channel whose session is a listed duplex stream mirrors that
                 // stream's channels, so it is shown only when a configured resource already points
                 // at it; otherwise the duplex channel rows above cover it.
                 var duplexMirror =
-                    (type == EntityType.DuplexInput ||
-                     type == EntityType.DuplexOutput) &&
+                    (type == EntityType.InboundChannel ||
+                     type == EntityType.OutboundChannel) &&
                     duplexSessions.Contains(entity.SessionId);
 
                 return !duplexMirror ||
@@ -131,7 +131,7 @@ public partial class SchedulerSiteService
                     usage));
             }
 
-            var partyLines = await _ctx.PartyLine
+            var partyLines = await context.PartyLine
                 .Where(p => p.AtherInstanceAudioNetworkConfigurationModelId == ancId)
                 .OrderBy(p => p.Label)
                 .ToListAsync(cancellationToken);
@@ -173,7 +173,7 @@ public partial class SchedulerSiteService
 
         // With no audio network configuration the pairing set is loaded for an empty scope.
         var set = await SchedulerPairing.LoadAsync(
-            _ctx,
+            context,
             site.AtherInstanceAudioNetworkConfigurationModelId is { } scopeId
                 ? new[] { scopeId }
                 : Array.Empty<long>(),
@@ -198,9 +198,9 @@ public partial class SchedulerSiteService
                 }
             }
 
-            // Duplex channels never get automatic partners; only their mirrored input/output
-            // entities and the other types do.
-            if (candidate.EntityType != EntityType.Duplex)
+            // Duplex channels never get automatic partners; only their mirrored inbound/outbound
+            // channels and the other types do.
+            if (candidate.EntityType != EntityType.DuplexStream)
             {
                 candidate.AutomaticPartners = set
                     .AutomaticPartners(
@@ -210,8 +210,10 @@ public partial class SchedulerSiteService
                         site.AtherInstanceAudioNetworkConfigurationModelId)
                     .Select(p => new SchedulerResourcePartnerDto
                     {
-                        Id = p.Id,
-                        Label = p.Label
+                        Label = candidates.FirstOrDefault(c => c.EntityType == p.EntityType && c.SessionId == p.SessionId && c.ChannelIndex == p.ChannelIndex)?.Label
+                            ?? SchedulerResourceNames.Fallback(p.EntityType, p.SessionId, p.ChannelIndex),
+                        Source = p.Source.ToString(),
+                        PartyLineLabel = p.PartyLineLabel
                     })
                     .ToList();
             }
@@ -223,6 +225,35 @@ public partial class SchedulerSiteService
             AtherInstanceAudioNetworkConfigurationModelId =
                 site.AtherInstanceAudioNetworkConfigurationModelId,
             Resources = candidates
+        };
+    }
+
+    /// <summary>
+    /// One bookable resource as the site lists it: allowed when the site holds it, with the site's
+    /// label over the configuration's and the events that use it.
+    /// </summary>
+    private static SchedulerSiteResourceDto Describe(
+        EntityType entityType,
+        uint sessionId,
+        int channelIndex,
+        string configurationLabel,
+        List<SchedulerSiteResourceModel> resources,
+        Dictionary<long, List<SchedulerResourceUsageDto>> usage)
+    {
+        var held = resources.FirstOrDefault(r =>
+            r.EntityType == entityType && r.SessionId == sessionId && r.ChannelIndex == channelIndex);
+        return new SchedulerSiteResourceDto
+        {
+            Id = held?.Id,
+            EntityType = entityType,
+            SessionId = sessionId,
+            ChannelIndex = channelIndex,
+            Label = held?.LabelOverride ?? configurationLabel,
+            ConfigurationLabel = configurationLabel,
+            Allowed = held != null,
+            CanFeed = SchedulerSiteResourceModel.Feeds(entityType),
+            CanTake = SchedulerSiteResourceModel.Takes(entityType),
+            UsedBy = held?.Id is { } id ? usage.GetValueOrDefault(id, []) : [],
         };
     }
 }

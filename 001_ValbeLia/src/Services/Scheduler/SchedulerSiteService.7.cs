@@ -20,10 +20,10 @@ public partial class SchedulerSiteService
     /// joined <c>SchedulerGroupResourceModel + SchedulerSiteResourceModel</c> rows,
     /// loaded in one batched query, with their display names.
     /// </summary>
-    public async Task<List<SchedulerGroupDto>> ListSiteResources(long? siteId, CancellationToken cancellationToken)
+    public async Task<List<SchedulerGroupDto>> Groups(long? siteId, CancellationToken cancellationToken)
     {
         // 1) Load the site's group rows in their canonical sort order.
-        var groups = await _context.SchedulerGroup
+        var groups = await context.SchedulerGroup
             .Where(g => siteId == null || g.SchedulerSiteModelId == siteId)
             .OrderBy(g => g.SchedulerSiteModelId).ThenBy(g => g.OrderIndex).ThenBy(g => g.Name)
             .ToListAsync(cancellationToken);
@@ -34,10 +34,10 @@ public partial class SchedulerSiteService
         // group simply lists fewer resources. The ordering by OrderIndex then Id is applied before
         // the join and is what each group's list keeps, since the later per-group filter preserves
         // sequence.
-        var members = await _context.SchedulerGroupResource
+        var members = await context.SchedulerGroupResource
             .Where(m => ids.Contains(m.SchedulerGroupModelId))
             .OrderBy(m => m.OrderIndex).ThenBy(m => m.Id)
-            .Join(_context.SchedulerSiteResource,
+            .Join(context.SchedulerSiteResource,
                 m => m.SchedulerSiteResourceModelId,
                 r => r.Id,
                 (m, r) => new
@@ -47,7 +47,7 @@ public partial class SchedulerSiteService
                 })
             .ToListAsync(cancellationToken);
         // Bulk-resolve every joined SchedulerSiteResourceModel to its display label.
-        var names = await SchedulerResourceNames.Of(_context, members.Select(m => m.Resource), cancellationToken);
+        var names = await SchedulerResourceNames.Of(context, members.Select(m => m.Resource), cancellationToken);
 
         // Groups with no members still appear, with an empty Resources list. An empty site yields
         // an empty list and the membership query matches nothing.
@@ -57,18 +57,15 @@ public partial class SchedulerSiteService
         // have completed.
         SchedulerGroupResourceDto ToMemberDto(SchedulerSiteResourceModel resource)
         {
-            // Id here is the site resource's id, not the membership row's. ResourceName is null
-            // when the name lookup has no entry for that id.
+            // ResourceId here is the site resource's id, not the membership row's. A resource the
+            // name lookup has no entry for is labelled by its fallback name.
             return new SchedulerGroupResourceDto
             {
-                Id = resource.Id!.Value,
-                ResourceId = resource.ResourceId,
-                ResourceType = resource.ResourceType,
-                ResourceSubId = resource.ResourceSubId,
-                OperationType = resource.OperationType,
-                ProjectProcessState = resource.ProjectProcessState,
-                OrderIndex = resource.OrderIndex,
-                ResourceName = names.TryGetValue(resource.Id!.Value, out var n) ? n : null,
+                ResourceId = resource.Id!.Value,
+                Label = names.TryGetValue(resource.Id!.Value, out var n) ? n : SchedulerResourceNames.Fallback(resource.EntityType, resource.SessionId, resource.ChannelIndex),
+                EntityType = resource.EntityType,
+                CanFeed = resource.CanFeed,
+                CanTake = resource.CanTake,
             };
         }
 
@@ -76,9 +73,10 @@ public partial class SchedulerSiteService
         SchedulerGroupDto ToGroupDto(SchedulerGroupModel g) => new()
         {
             Id = g.Id!.Value,
-            SchedulerSiteModelId = g.SchedulerSiteModelId,
+            SiteId = g.SchedulerSiteModelId,
             Name = g.Name,
             Description = g.Description,
+            Prefix = g.Prefix,
             OrderIndex = g.OrderIndex,
             Resources = members
                 .Where(m => m.SchedulerGroupModelId == g.Id!.Value)

@@ -6,7 +6,7 @@ namespace ValbeLia.Services.Scheduler;
 
 public partial class SchedulerSiteService
 {
-    public async Task<Dictionary<long, List<SchedulerResourceUsageDto>>> GetResourceEventsBatchAsync(
+    private async Task<Dictionary<long, List<SchedulerResourceUsageDto>>> UsageByResource(
         List<long> resourceIds,
         long? groupId = null,
         CancellationToken cancellationToken = default)
@@ -17,12 +17,12 @@ public partial class SchedulerSiteService
 
         // Feeds without a resource are skipped. A null groupId turns off the group filter, and
         // cancelled or completed events are excluded.
-        var feeds = await dbs.SchedulerEventFeed
+        var feeds = await context.SchedulerEventFeed
             .Where(f => f.SchedulerSiteResourceModelId != null
                         && resourceIds.Contains(f.SchedulerSiteResourceModelId!.Value)
                         && (groupId == null || f.SchedulerGroupModelId == groupId))
             .Join(
-                dbs.SchedulerEvent,
+                context.SchedulerEvent,
                 f => f.SchedulerEventModelId,
                 e => e.Id,
                 (f, e) => new
@@ -37,11 +37,11 @@ public partial class SchedulerSiteService
 
         // A receive row appears only when a feed with the same event id and feed key exists, and
         // its usage text takes that feed's label.
-        var receives = await dbs.SchedulerEventReceive
+        var receives = await context.SchedulerEventReceive
             .Where(r => resourceIds.Contains(r.SchedulerSiteResourceModelId)
                         && (groupId == null || (long?)r.SchedulerGroupModelId == groupId))
             .Join(
-                dbs.SchedulerEventFeed,
+                context.SchedulerEventFeed,
                 r => new { r.SchedulerEventModelId, r.FeedKey },
                 f => new { f.SchedulerEventModelId, FeedKey = f.FeedKey },
                 (r, f) => new
@@ -51,7 +51,7 @@ public partial class SchedulerSiteService
                     EventId = r.SchedulerEventModelId
                 })
             .Join(
-                dbs.SchedulerEvent,
+                context.SchedulerEvent,
                 x => x.EventId,
                 e => e.Id,
                 (x, e) => new

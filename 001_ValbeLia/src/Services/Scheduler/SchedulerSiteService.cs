@@ -22,7 +22,7 @@ namespace ValbeLia.Services.Scheduler
             bool confirmed,
             CancellationToken cancellationToken = default)
         {
-            var site = await fay.SchedulerSite.FirstOrDefaultAsync(s => s.Id == siteId, cancellationToken);
+            var site = await context.SchedulerSite.FirstOrDefaultAsync(s => s.Id == siteId, cancellationToken);
             if (site == null)
                 return new SchedulerSetSiteResourcesResultDto
                 {
@@ -30,9 +30,9 @@ namespace ValbeLia.Services.Scheduler
                     Message = "no such site",
                 };
 
-            var held = await fay.SchedulerSiteResource.Where(r => r.SchedulerSiteModelId == siteId).ToListAsync(cancellationToken);
+            var held = await context.SchedulerSiteResource.Where(r => r.SchedulerSiteModelId == siteId).ToListAsync(cancellationToken);
 
-            var siteGroups = (await fay.SchedulerGroup.Where(g => g.SchedulerSiteModelId == siteId).Select(g => g.Id!.Value).ToListAsync(cancellationToken)).ToHashSet();
+            var siteGroups = (await context.SchedulerGroup.Where(g => g.SchedulerSiteModelId == siteId).Select(g => g.Id!.Value).ToListAsync(cancellationToken)).ToHashSet();
 
             var invalid = resources.SelectMany(r => r.GroupIds ?? new List<long>()).Where(g => !siteGroups.Contains(g)).ToList();
             if (invalid is not null && invalid.Count >= 1)
@@ -53,7 +53,7 @@ namespace ValbeLia.Services.Scheduler
             var keptIds = held.Except(removed).Select(h => h.Id!.Value).ToList();
 
             //a kept resource's membership leaves when a group list is posted for it that no longer holds its group
-            var leaving = (await fay.SchedulerGroupResource.Where(m => keptIds.Contains(m.SchedulerSiteResourceModelId)).ToListAsync(cancellationToken)).Where(m =>
+            var leaving = (await context.SchedulerGroupResource.Where(m => keptIds.Contains(m.SchedulerSiteResourceModelId)).ToListAsync(cancellationToken)).Where(m =>
             {
                 // First cannot fail here because keptIds come only from held.
                 var resource = held.First(h => h.Id == m.SchedulerSiteResourceModelId);
@@ -94,17 +94,17 @@ namespace ValbeLia.Services.Scheduler
             var affectedEvents = await DropRouting(endpoints, cancellationToken);
 
             var affectedCoreIds = new HashSet<long>();
-            var rows = await fay.SchedulerEventResourceBinding.Where(b => removedIds.Contains(b.SchedulerSiteResourceModelId)).ToListAsync(cancellationToken);
+            var rows = await context.SchedulerEventResourceBinding.Where(b => removedIds.Contains(b.SchedulerSiteResourceModelId)).ToListAsync(cancellationToken);
             foreach (var row in rows)
                 affectedCoreIds.Add(row.SchedulerEventCoreModelId);
             // Cores that lose a binding are collected before the rows are removed, so they can be
             // detached after saving.
-            fay.SchedulerEventResourceBinding.RemoveRange(rows);
+            context.SchedulerEventResourceBinding.RemoveRange(rows);
 
-            fay.SchedulerGroupResource.RemoveRange(leaving);
-            fay.SchedulerGroupResource.RemoveRange(await fay.SchedulerGroupResource.Where(m => removedIds.Contains(m.SchedulerSiteResourceModelId)).ToListAsync(cancellationToken));
+            context.SchedulerGroupResource.RemoveRange(leaving);
+            context.SchedulerGroupResource.RemoveRange(await context.SchedulerGroupResource.Where(m => removedIds.Contains(m.SchedulerSiteResourceModelId)).ToListAsync(cancellationToken));
 
-            fay.SchedulerSiteResource.RemoveRange(removed);
+            context.SchedulerSiteResource.RemoveRange(removed);
             // Kept resources that partnered a removed one lose the link. Events using them are
             // rebuilt too, because the pairing changed.
             var partnered = held.Except(removed).Where(h => h.PartnerResourceId is { } partnerId && removedIds.Contains(partnerId)).ToList();
@@ -120,7 +120,7 @@ namespace ValbeLia.Services.Scheduler
                 if (existing != null)
                     existing.LabelOverride = LabelOverride(resource);
                 else
-                    fay.SchedulerSiteResource.Add(new SchedulerSiteResourceModel
+                    context.SchedulerSiteResource.Add(new SchedulerSiteResourceModel
                     {
                         SchedulerSiteModelId = siteId,
                         LabelOverride = LabelOverride(resource),
@@ -132,12 +132,12 @@ namespace ValbeLia.Services.Scheduler
 
             // This first save assigns ids to the new resources. The membership pass below needs
             // those ids.
-            await fay.SaveChangesAsync(cancellationToken);
+            await context.SaveChangesAsync(cancellationToken);
 
             //memberships for the resources being granted, against the rows we now have
-            var nowHeld = await fay.SchedulerSiteResource.Where(r => r.SchedulerSiteModelId == siteId).ToListAsync(cancellationToken);
+            var nowHeld = await context.SchedulerSiteResource.Where(r => r.SchedulerSiteModelId == siteId).ToListAsync(cancellationToken);
             var nowHeldIds = nowHeld.Select(r => r.Id!.Value).ToList();
-            var memberships = await fay.SchedulerGroupResource.Where(m => nowHeldIds.Contains(m.SchedulerSiteResourceModelId)).ToListAsync(cancellationToken);
+            var memberships = await context.SchedulerGroupResource.Where(m => nowHeldIds.Contains(m.SchedulerSiteResourceModelId)).ToListAsync(cancellationToken);
             foreach (var posted in resources.Where(r => r.GroupIds is not null))
             {
                 // Every posted entry survived the filter at line 49, so after the save a matching
@@ -158,11 +158,11 @@ namespace ValbeLia.Services.Scheduler
                         // The membership is tracked locally as well, so the next existence check
                         // and count see it before it is saved.
                         memberships.Add(membership);
-                        fay.SchedulerGroupResource.Add(membership);
+                        context.SchedulerGroupResource.Add(membership);
                     }
                 }
             }
-            await fay.SaveChangesAsync(cancellationToken);
+            await context.SaveChangesAsync(cancellationToken);
 
             // Events are rebuilt only after both saves, so they read the new resource set. The
             // cores these rebuilds return are added to those found from removed bindings.

@@ -23,5 +23,6 @@ public enum SchedulerEventChangeType
     FeedRemoved = 14,
     PartyLineCreated = 15,
     LockChanged = 16,
-    AdministratorChanged = 17
+    AdministratorChanged = 17,
+    MeshFailed = 18
 }
