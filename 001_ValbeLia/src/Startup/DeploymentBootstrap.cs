@@ -381,11 +381,11 @@ public sealed class DeploymentBootstrap : BackgroundService
             throw new InvalidOperationException("The admin password must be at least 8 characters and not the default.");
         }
 
-        var user = await context.AdminUser.FirstOrDefaultAsync(u => u.Kind == AdminUserKind.User && u.UserName == username, ct);
+        var user = await context.AdminUser.FirstOrDefaultAsync(u => u.Kind == AdminUserKind.Local && u.UserName == username, ct);
         if (user is null)
         {
             // The default "admin" account, if it's there, takes the name.
-            var taken = await context.AdminUser.FirstOrDefaultAsync(u => u.Kind == AdminUserKind.User && u.UserName == "admin", ct);
+            var taken = await context.AdminUser.FirstOrDefaultAsync(u => u.Kind == AdminUserKind.Local && u.UserName == "admin", ct);
             if (taken is not null)
             {
                 taken.UserName = username;
@@ -393,12 +393,13 @@ public sealed class DeploymentBootstrap : BackgroundService
             }
             else
             {
-                user = new AdminUserModel { Kind = AdminUserKind.User, UserName = username, CreatedAt = DateTimeOffset.UtcNow };
+                user = new AdminUserModel { Id = null, Kind = AdminUserKind.Local, UserName = username, CreatedAt = DateTimeOffset.UtcNow };
                 context.AdminUser.Add(user);
                 // Saved first so the new user has an Id for the membership row below.
                 await context.SaveChangesAsync(ct);
                 context.AdminGroupMember.Add(new AdminGroupMemberModel
                 {
+                    Id = null,
                     AdminGroupId = 1L,
                     PrincipalKind = PrincipalKind.User,
                     PrincipalId = user.Id!.Value
@@ -447,6 +448,7 @@ public sealed class DeploymentBootstrap : BackgroundService
         var partition = await Partitions.EnsureDefaultAsync(context, ct);
         var configuration = new AudioNetworkConfigurationModel
         {
+            Id = null,
             Name = name,
             LicenseProfileModelId = license.Id,
             PartitionId = partition.Id!.Value
@@ -666,7 +668,7 @@ public sealed class DeploymentBootstrap : BackgroundService
         var policy = await context.AutoscalePolicy.FirstOrDefaultAsync(p => p.IntrameshClusterModelId == clusterId, ct);
         if (policy is null)
         {
-            policy = new AutoscalePolicyModel { IntrameshClusterModelId = clusterId };
+            policy = new AutoscalePolicyModel { Id = null, IntrameshClusterModelId = clusterId };
             context.AutoscalePolicy.Add(policy);
         }
         var dto = BuildAutoscalePolicy(policy, spec);
@@ -730,7 +732,7 @@ public sealed class DeploymentBootstrap : BackgroundService
             var secure = CoreTrust.WithHttps(grpcUri);
             // Matches the address either as given or in its HTTPS form, so re-registering doesn't
             // switch a core's stored address back.
-            var registered = await context.QuameniaInstance.Where(i => i.GrpcUri == grpcUri || i.GrpcUri == secure)
+            var registered = await context.AtherInstance.Where(i => i.GrpcUri == grpcUri || i.GrpcUri == secure)
                 .Select(i => i.GrpcUri).FirstOrDefaultAsync(ct);
             uri = registered ?? grpcUri;
         }
@@ -774,7 +776,7 @@ public sealed class DeploymentBootstrap : BackgroundService
                 .Select(c => c.Id).FirstOrDefaultAsync(ct);
             if (caId is null) { throw new InvalidOperationException("There's no default CA that Admin holds the key for."); }
 
-            var already = await context.QuameniaInstance.AsNoTracking().AnyAsync(i => i.Id == instanceId
+            var already = await context.AtherInstance.AsNoTracking().AnyAsync(i => i.Id == instanceId
                 && i.CertificateAuthorityId == caId && i.TlsCaCertificatePem != null, ct);
             // Already issued from this CA with a stored CA certificate: no call to the core is
             // made.
@@ -833,7 +835,7 @@ public sealed class DeploymentBootstrap : BackgroundService
     internal static async Task<long> EnsureAdminCredentialAsync(AppDbContext context, string username, CancellationToken ct)
     {
         var credentialId = await context.GrpcCredential.AsNoTracking()
-            .Where(c => c.OwnerKind == GrpcCredentialOwnerKind.User && c.OwnerName == username && c.RevokedUnixMs == null)
+            .Where(c => c.OwnerKind == GrpcCredentialOwnerKind.AdminUser && c.OwnerName == username && c.RevokedUnixMs == null)
             .Select(c => c.Id)
             .FirstOrDefaultAsync(ct);
         // An unrevoked credential is reused, and it is granted on every instance whether reused or
@@ -851,10 +853,10 @@ public sealed class DeploymentBootstrap : BackgroundService
             username, "urn:quamenia:user:" + Uri.EscapeDataString(username), 0);
         var certificate = new GrpcCredentialModel
         {
-            OwnerKind = GrpcCredentialOwnerKind.User,
+            OwnerKind = GrpcCredentialOwnerKind.AdminUser,
             OwnerName = username,
-            Role = GrpcAuthRole.ApiUser,
-            Source = GrpcCredentialSource.Admin,
+            Role = GrpcAuthRole.Admin,
+            Source = GrpcCredentialSource.Generated,
             CertificateAuthorityId = ca.Id,
             CertificatePem = issued.CertificatePem,
             PrivateKeyPem = issued.PrivateKeyPem,
@@ -878,18 +880,18 @@ public sealed class DeploymentBootstrap : BackgroundService
     internal static async Task<long> AllowAdminCredentialAsync(AppDbContext context, string username, long instanceId, CancellationToken ct)
     {
         var credentialId = await context.GrpcCredential.AsNoTracking()
-            .Where(c => c.OwnerKind == GrpcCredentialOwnerKind.User && c.OwnerName == username && c.RevokedUnixMs == null)
+            .Where(c => c.OwnerKind == GrpcCredentialOwnerKind.AdminUser && c.OwnerName == username && c.RevokedUnixMs == null)
             .Select(c => c.Id).FirstOrDefaultAsync(ct)
             ?? throw new InvalidOperationException($"Waiting for the gRPC credential of {username}.");
         // Existing access rows are set back to allowed instead of duplicated.
         var access = await context.GrpcCredentialAccess
-            .FirstOrDefaultAsync(a => a.GrpcCredentialModelId == credentialId && a.QuameniaInstanceModelId == instanceId, ct);
+            .FirstOrDefaultAsync(a => a.GrpcCredentialModelId == credentialId && a.AtherInstanceModelId == instanceId, ct);
         if (access is null)
         {
             context.GrpcCredentialAccess.Add(new GrpcCredentialAccessModel
             {
                 GrpcCredentialModelId = credentialId,
-                QuameniaInstanceModelId = instanceId,
+                AtherInstanceModelId = instanceId,
                 Allowed = true
             });
         }
@@ -924,7 +926,7 @@ public sealed class DeploymentBootstrap : BackgroundService
         {
             var context = readScope.ServiceProvider.GetRequiredService<AppDbContext>();
             var access = await context.GrpcCredentialAccess.AsNoTracking()
-                .Where(a => a.GrpcCredentialModelId == credentialId && a.QuameniaInstanceModelId == instanceId)
+                .Where(a => a.GrpcCredentialModelId == credentialId && a.AtherInstanceModelId == instanceId)
                 .Select(a => new { a.ApiKey, a.LastError })
                 .FirstOrDefaultAsync(ct);
             // Success is judged by the key the sync stored, not by the sync call, so a core that

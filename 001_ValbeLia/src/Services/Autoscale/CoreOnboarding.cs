@@ -17,15 +17,15 @@ public sealed class CoreOnboarding : ICoreOnboarding
 {
     private readonly IServiceScopeFactory _scopeFactory;
 
-    private readonly QuameniaInstanceManager _instances;
+    private readonly AtherInstanceManager _instances;
 
-    private readonly ChannelWriter<QuameniaInstanceControllerToGrpcWorker> _workers;
+    private readonly ChannelWriter<AtherInstanceControllerToGrpcWorker> _workers;
 
     private readonly ILogger<CoreOnboarding> _logger;
 
     public CoreOnboarding(IServiceScopeFactory scopeFactory,
-        QuameniaInstanceManager instances,
-        ChannelWriter<QuameniaInstanceControllerToGrpcWorker> workers,
+        AtherInstanceManager instances,
+        ChannelWriter<AtherInstanceControllerToGrpcWorker> workers,
         ILogger<CoreOnboarding> logger)
     {
         _scopeFactory = scopeFactory;
@@ -50,7 +50,7 @@ public sealed class CoreOnboarding : ICoreOnboarding
 
             // Matching on GrpcUri makes a repeat call reuse the existing row instead of adding a
             // second one for the same address.
-            QuameniaInstanceModel? instance = await context.QuameniaInstance.FirstOrDefaultAsync(i => i.GrpcUri == grpcUri, ct);
+            AtherInstanceModel? instance = await context.AtherInstance.FirstOrDefaultAsync(i => i.GrpcUri == grpcUri, ct);
             if (instance is null)
             {
                 SystemSettings? settings = null;
@@ -62,7 +62,7 @@ public sealed class CoreOnboarding : ICoreOnboarding
                 {
                     try
                     {
-                        settings = await QuameniaInstanceController.GetConfigurationFromGrpcServer(grpcUri);
+                        settings = await AtherInstanceController.GetConfigurationFromGrpcServer(grpcUri);
                     }
                     catch (Exception e) when (e is not OperationCanceledException)
                     {
@@ -78,7 +78,7 @@ public sealed class CoreOnboarding : ICoreOnboarding
 
                 // Placeholder defaults, which ApplyRetrievedSettings overwrites with whatever the
                 // core reported.
-                instance = new QuameniaInstanceModel
+                instance = new AtherInstanceModel
                 {
                     Id = null,
                     Name = name,
@@ -105,7 +105,7 @@ public sealed class CoreOnboarding : ICoreOnboarding
                     SdpAddress = "239.255.255.255",
                     SdpPort = 9875
                 };
-                QuameniaInstanceController.ApplyRetrievedSettings(instance, settings);
+                AtherInstanceController.ApplyRetrievedSettings(instance, settings, null);
                 // The retrieved settings may leave LogFile null, so it is reset to an empty
                 // string.
                 instance.LogFile ??= "";
@@ -117,18 +117,18 @@ public sealed class CoreOnboarding : ICoreOnboarding
                     .Select(c => c.Id)
                     .FirstOrDefaultAsync(ct);
 
-                context.QuameniaInstance.Add(instance);
+                context.AtherInstance.Add(instance);
                 await context.SaveChangesAsync(ct);
 
                 // The worker is told only after SaveChangesAsync, so the instance it receives
                 // already carries its database Id.
-                await _workers.WriteAsync(new QuameniaInstanceControllerToGrpcWorker
+                await _workers.WriteAsync(new AtherInstanceControllerToGrpcWorker
                 {
                     CrudOperation = CrudOperation.Create,
-                    QuameniaInstance = instance
+                    AtherInstance = instance
                 }, ct);
 
-                QuameniaInstanceModel added = instance;
+                AtherInstanceModel added = instance;
                 LoggerExtensions.LogInformation(_logger, "Autoscaling: registered {Name} at {Uri} as instance {Id}", name, grpcUri, added.Id);
             }
 
@@ -138,14 +138,14 @@ public sealed class CoreOnboarding : ICoreOnboarding
 
             // The configuration the core joined has to be in its link-candidate set, or no MASTER it
             // describes will ever reach it.
-            bool linked = await context.QuameniaInstanceAudioNetworkConfiguration.AnyAsync(
-                j => j.QuameniaInstanceModelId == instanceId && j.AudioNetworkConfigurationModelId == configurationId, ct);
+            bool linked = await context.AtherInstanceAudioNetworkConfiguration.AnyAsync(
+                j => j.AtherInstanceModelId == instanceId && j.AudioNetworkConfigurationModelId == configurationId, ct);
             if (!linked)
             {
-                context.QuameniaInstanceAudioNetworkConfiguration.Add(new QuameniaInstanceAudioNetworkConfigurationModel
+                context.AtherInstanceAudioNetworkConfiguration.Add(new AtherInstanceAudioNetworkConfigurationModel
                 {
                     Id = null,
-                    QuameniaInstanceModelId = instanceId,
+                    AtherInstanceModelId = instanceId,
                     AudioNetworkConfigurationModelId = configurationId
                 });
                 await context.SaveChangesAsync(ct);
@@ -202,7 +202,7 @@ public sealed class CoreOnboarding : ICoreOnboarding
             new(template, StringComparer.Ordinal) { ["intramesh_cores"] = 1 };
 
         LicenseProfileAllocationModel? existing = await context.LicenseProfileAllocation
-            .FirstOrDefaultAsync(a => a.LicenseProfileModelId == profileId && a.QuameniaInstanceModelId == instanceId, ct);
+            .FirstOrDefaultAsync(a => a.LicenseProfileModelId == profileId && a.AtherInstanceModelId == instanceId, ct);
 
         string data = LicenseItems.Serialize(LicenseItems.CleanAllocation(quantities));
         // Keyed by profile and instance, so a retry overwrites the quantities rather than adding a
@@ -213,7 +213,7 @@ public sealed class CoreOnboarding : ICoreOnboarding
             {
                 Id = null,
                 LicenseProfileModelId = profileId,
-                QuameniaInstanceModelId = instanceId,
+                AtherInstanceModelId = instanceId,
                 QUANTITIES = data
             });
         }
@@ -229,7 +229,7 @@ public sealed class CoreOnboarding : ICoreOnboarding
         await LicenseProfileService.RebuildAssignmentsAsync(context, master, ct);
 
         List<AssignedLicenseModel> assignments = await context.AssignedLicense
-            .Where(a => a.MasterLicenseModelId == master.Id && a.QuameniaInstanceModelId == instanceId)
+            .Where(a => a.MasterLicenseModelId == master.Id && a.AtherInstanceModelId == instanceId)
             .ToListAsync(ct);
 
         LicensePushOutcome outcome = await scope.ServiceProvider.GetRequiredService<LicenseAllocationService>()
@@ -253,14 +253,14 @@ public sealed class CoreOnboarding : ICoreOnboarding
             .FirstAsync(c => c.Id == clusterId, ct);
 
         bool already = await context.IntrameshClusterMember.AnyAsync(
-            m => m.QuameniaInstanceModelId == instanceId && m.IntrameshClusterModelId == clusterId, ct);
+            m => m.AtherInstanceModelId == instanceId && m.IntrameshClusterModelId == clusterId, ct);
         if (!already)
         {
             context.IntrameshClusterMember.Add(new IntrameshClusterMemberModel
             {
                 Id = null,
                 IntrameshClusterModelId = clusterId,
-                QuameniaInstanceModelId = instanceId
+                AtherInstanceModelId = instanceId
             });
             await context.SaveChangesAsync(ct);
         }

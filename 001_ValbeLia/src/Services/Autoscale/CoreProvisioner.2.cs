@@ -75,6 +75,12 @@ public sealed class CoreProvisioner(
         return match.Success ? int.Parse(match.Groups[1].Value) : null;
     }
 
+    /// <summary>The host text for a core's own site: the cluster's pattern with {n} replaced, so
+    /// a cluster reachable at users-{n}.example.com gives each core its own name. Null when it
+    /// doesn't use one.</summary>
+    public static string? PublicHostFor(AutoscalePolicyModel policy, int ordinal) =>
+        !string.IsNullOrWhiteSpace(policy.PublicHost) ? policy.PublicHost.Replace("{n}", ordinal.ToString()) : null;
+
     /// <summary>
     /// A new core's own URL. One address per core or the webphone's failover
     /// contract doesn't hold: each must describe exactly itself.
@@ -224,7 +230,7 @@ public sealed class CoreProvisioner(
             instanceId = await _onboarding.RegisterAsync(pod, GrpcUri(policy, pod), configurationId, RegisterTimeout, ct);
             // The id is stored on the operation at once, so a failure in licensing or joining
             // still reports which instance was created.
-            operation.QuameniaInstanceModelId = instanceId;
+            operation.AtherInstanceModelId = instanceId;
             await StepAsync(operation, ScaleStep.Licensing, ct);
 
             await _onboarding.LicenseAsync(clusterId, instanceId, template, ct);
@@ -321,7 +327,7 @@ public sealed class CoreProvisioner(
         _logger.LogWarning("Autoscaling: {Error}", error);
         // Whatever instance and pod were reached are returned so the caller can see how far the
         // attempt got.
-        return new ProvisionOutcome(false, operation.QuameniaInstanceModelId, operation.PodName, null, error);
+        return new ProvisionOutcome(false, operation.AtherInstanceModelId, operation.PodName, null, error);
     }
 
     private async Task<ScaleOperationModel> StartAsync(long clusterId, string reason, CancellationToken ct)

@@ -43,7 +43,7 @@ namespace ValbeLia.WebServer.Controllers
         /// active progress for each surface.
         /// <see cref="UpdatesOverviewDto.LastError"/> carries the why of a failed refresh.
         /// </summary>
-        [Authorize(Policy = "QuameniaInstances_Read")]
+        [Authorize(Policy = "AtherInstances_Read")]
         [HttpGet]
         public ActionResult<UpdatesOverviewDto> Overview() => BuildOverview();
 
@@ -113,7 +113,7 @@ namespace ValbeLia.WebServer.Controllers
         /// 
         /// Apply to an explicit version or latest
         /// stable; a refused start comes back 409 with the reason.</summary>
-        [Authorize(Policy = "QuameniaInstances_Write")]
+        [Authorize(Policy = "AtherInstances_Write")]
         [HttpPost("{id:long}")]
         public ActionResult<UpdateProgressDto> UpdateCore(long id, [FromBody] UpdateCoreRequestDto dto)
         {
@@ -134,7 +134,7 @@ namespace ValbeLia.WebServer.Controllers
         /// >"Update All Cores" — starts an
         /// update for every behind Core in one click.
         /// Per-instance refusals are reported in the result.</summary>
-        [Authorize(Policy = "QuameniaInstances_Write")]
+        [Authorize(Policy = "AtherInstances_Write")]
         [HttpPost]
         public ActionResult<UpdateStartResultDto[]> UpdateAllCores()
         {
@@ -160,7 +160,7 @@ namespace ValbeLia.WebServer.Controllers
         }
       
         /// <summary>Progress for one Core (poll)</summary>
-        [Authorize(Policy = "QuameniaInstances_Read")]
+        [Authorize(Policy = "AtherInstances_Read")]
         [HttpGet("{id:long}")]
         public ActionResult<UpdateProgressDto> CoreStatus(long id)
         {

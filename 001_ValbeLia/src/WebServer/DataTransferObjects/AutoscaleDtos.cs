@@ -38,6 +38,11 @@ public class AutoscalePolicyDto
     /// Base for per-core web ports.
     /// </summary>
     public int WebPortBase { get; set; } = 30443;
+    /// <summary>
+    /// Annotations and load balancer class for each core's own Service; see CoreServiceTemplate.
+    /// </summary>
+    public Dictionary<string, string> ServiceAnnotations { get; set; } = new();
+    public string? LoadBalancerClass { get; set; }
     public Dictionary<string, int> NewCoreLicence { get; set; } = new();
 }
 
