@@ -26,7 +26,7 @@ namespace ValbeLia.Services
         int                               NmosEventsPort,
         bool                              NmosControllerEnabled,
         int                               NmosControllerPort,
-        IReadOnlyList<(string Name, string Address)> StoredInterfaces,
+        IReadOnlyList<(string Name, string IpAddress)> StoredInterfaces,
         PtpState                          Ptp,
         NetworkCoreLive                   Live,
         IReadOnlyList<MulticastInterfaceFact>? StoredInterfaceFacts = null,

@@ -20,9 +20,10 @@ namespace ValbeLia.Services;
 /// <param name="Codec">Audio codec.</param>
 /// <param name="Channels">Channel count.</param>
 /// <param name="Enabled">Enable / disable flag.</param>
+/// <param name="SecurityMethod">The stream's security method (StreamSecrets.Method of its security JSON); null when unsecured.</param>
 public sealed record NetworkStreamInput(
     NetworkStreamEntity         Entity,
-    long                        EntityId,
+    long?                       EntityId,
     long?                       DestinationId,
     long                        InstanceId,
     long                         ConfigurationId,
@@ -35,4 +36,5 @@ public sealed record NetworkStreamInput(
     string                      MulticastSenderIp,
     string                      Codec,
     int?                        Channels,
-    bool                        Enabled);
+    bool                        Enabled,
+    string?                     SecurityMethod = null);

@@ -59,7 +59,7 @@ public class NetworkTopologyService
 			.AsNoTracking()
 			.Where(c => configurationId == null || c.Id == configurationId)
 			.OrderBy(c => c.Name)
-			.Select(c => new { c.Id, c.Name, c.IntrameshEnabled })
+			.Select(c => new { Id = c.Id!.Value, c.Name, c.IntrameshEnabled })
 			.ToListAsync(cancellationToken);
 		// An unknown configuration id yields null. An unfiltered request with no configurations
 		// still builds an empty report.
@@ -423,7 +423,7 @@ public class NetworkTopologyService
 				meshTask.Result?.CoreId is > 0 and var meshCore ? meshCore : null,
 			interfaces?.Interfaces.Select(i => new MulticastInterfaceFact(
 				i.InterfaceName, i.IpAddress, i.HasMulticastCapable ? i.MulticastCapable : null)).ToList(),
-			os == null ? null : GrpcWorker.CloudPlatformOf(os));
+			os == null ? null : MulticastRisks.CloudPlatformOf(os.CloudPlatform));
 
 		return new LiveRead(instanceId, true, live, meshTask.Result, failoverTask.Result);
 	}

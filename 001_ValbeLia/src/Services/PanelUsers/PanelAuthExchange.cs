@@ -377,7 +377,7 @@ public sealed class PanelAuthExchange
             is not { } running)
             return null;
 
-        if (await LogicalCore.OfJunctionAsync(context, running.Id, cancellationToken)
+        if (await LogicalCore.OfJunctionAsync(context, running.Id!.Value, cancellationToken)
             is not { } core)
             return null;
 

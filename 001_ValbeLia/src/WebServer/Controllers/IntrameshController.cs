@@ -68,16 +68,14 @@ namespace ValbeLia.WebServer.Controllers {
 		}
 
 		/// <summary>
-		/// Inputs subscribable into a party line.
+		/// Inputs subscribable into a party line: tone, file player, input
+		/// device and inbound stream channels.
 		/// </summary>
 		private static readonly HashSet<EntityType> PartyLineMemberKinds = new() {
-			EntityType.Producer,
-			EntityType.Player,
-			EntityType.Microphone,
-			EntityType.Network,
-			EntityType.Logic,
-			EntityType.GpioIn,
-			EntityType.GpioOut,
+			EntityType.ToneChannel,
+			EntityType.AudioFileChannel,
+			EntityType.InputDevice,
+			EntityType.InboundChannel,
 		};
 
 		/// <summary>
@@ -88,14 +86,14 @@ namespace ValbeLia.WebServer.Controllers {
 		private async Task<List<RemoteChannelDto>> OtherCores(long junctionId, IntrameshScope mesh,
 			System.Func<AudioEntityModel, bool> include) {
 			// Other cores' junctions, joined to their core for naming.
-			var joins = await emi.QuameniaInstanceAudioNetworkConfiguration
+			var joins = await emi.AtherInstanceAudioNetworkConfiguration
 				.Where(j => j.AudioNetworkConfigurationModelId == mesh.ConfigurationId && j.Id != junctionId
 					&& j.Id != (long?)null)
 				.Select(j => new {
 					Id = j.Id!.Value,
-					j.QuameniaInstanceModelId,
-					j.QuameniaInstance.Name,
-					j.QuameniaInstance.MeshCoreId,
+					j.AtherInstanceModelId,
+					j.AtherInstance.Name,
+					j.AtherInstance.MeshCoreId,
 				})
 				.ToListAsync();
 
@@ -107,7 +105,7 @@ namespace ValbeLia.WebServer.Controllers {
 			// Entities of every other junction are loaded into memory, and the include predicate
 			// is applied afterwards rather than in SQL.
 			List<AudioEntityModel> entities = await emi.AudioEntity
-				.Where(e => ids.Contains(e.QuameniaInstanceAudioNetworkConfigurationModelId))
+				.Where(e => ids.Contains(e.AtherInstanceAudioNetworkConfigurationModelId))
 				.ToListAsync();
 			// Loaded once per request so each entity's disabled flag is checked against one
 			// snapshot.
@@ -118,7 +116,7 @@ namespace ValbeLia.WebServer.Controllers {
 				.Select(e => {
 					// Every entity was loaded by junction id from this dictionary's keys, so the
 					// lookup always finds a junction.
-					var j = byJunction[e.QuameniaInstanceAudioNetworkConfigurationModelId];
+					var j = byJunction[e.AtherInstanceAudioNetworkConfigurationModelId];
 					return new RemoteChannelDto {
 						Id = e.Id!.Value,
 						Label = e.Label,
@@ -127,7 +125,7 @@ namespace ValbeLia.WebServer.Controllers {
 						ChannelIndex = e.ChannelIndex,
 						AudioDirection = e.AudioDirection,
 						JunctionId = j.Id,
-						InstanceId = j.QuameniaInstanceModelId,
+						InstanceId = j.AtherInstanceModelId,
 						CoreName = j.Name,
 						MeshCoreId = j.MeshCoreId > 0 ? j.MeshCoreId : null,
 						OwnerDisabled = disabled.Owns(e),

@@ -92,7 +92,7 @@ namespace ValbeLia.WebServer.Controllers
 
             // The removal above covers both sources but only the roles of this configuration. A
             // list sent empty clears that source, and other configurations' groups are untouched.
-            AddGroups(dto.Groups, WebPanelDirectoryGroupSource.Manual);
+            AddGroups(dto.Groups, WebPanelDirectoryGroupSource.Ldap);
             AddGroups(dto.EntraGroups, WebPanelDirectoryGroupSource.Entra);
 
             await _context.SaveChangesAsync();
@@ -298,7 +298,7 @@ namespace ValbeLia.WebServer.Controllers
 
             return new WebPanelDirectoryGroupsDto
             {
-                Groups = Fold(groups.Where(g => g.Source == WebPanelDirectoryGroupSource.Manual)),
+                Groups = Fold(groups.Where(g => g.Source == WebPanelDirectoryGroupSource.Ldap)),
                 EntraGroups = Fold(groups.Where(g => g.Source == WebPanelDirectoryGroupSource.Entra)),
                 Roles = roles.Select(r => new WebPanelDirectoryRoleDto
                 {

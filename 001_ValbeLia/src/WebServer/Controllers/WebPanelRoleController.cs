@@ -7,7 +7,6 @@ using ValbeLia.Services;
 using ValbeLia.Services.PanelUsers;
 using ValbeLia.Seeding;
 using ValbeLia.Services.WebPanel;
-using ValbeLia.Services.WebServer;
 using ValbeLia.WebServer.DataTransferObjects;
 using System.Text.Json;
 
@@ -43,9 +42,9 @@ namespace ValbeLia.WebServer.Controllers
             Id = r.Id,
             Name = r.Name,
             IsAdmin = r.IsAdmin,
-            IsConfigurationWide = r.QuameniaInstanceAudioNetworkConfigurationModelId == null,
+            IsConfigurationWide = r.AtherInstanceAudioNetworkConfigurationModelId == null,
             IsGlobal = PanelUserScope.IsGlobal(r),
-            IntrameshClusterId = r.QuameniaInstanceAudioNetworkConfigurationModelId == null
+            IntrameshClusterId = r.AtherInstanceAudioNetworkConfigurationModelId == null
                 ? r.IntrameshClusterModelId : null
         };
 
@@ -53,7 +52,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpGet("{junctionId}")]
         public async Task<ActionResult<IEnumerable<WebPanelRoleDto>>> GetItems(long junctionId)
         {
-            var configId = await gtx.QuameniaInstanceAudioNetworkConfiguration
+            var configId = await gtx.AtherInstanceAudioNetworkConfiguration
                 .Where(j => j.Id == junctionId)
                 .Select(j => j.AudioNetworkConfigurationModelId)
                 .FirstOrDefaultAsync();
@@ -64,10 +63,10 @@ namespace ValbeLia.WebServer.Controllers
             // Roles on this core, plus the configuration-wide ones, which every core
             // shares. Cluster-scoped roles aren't saved on a core at all.
             var roles = await gtx.WebPanelRole
-                .Where(r => r.QuameniaInstanceAudioNetworkConfigurationModelId == junctionId
-                    || r.QuameniaInstanceAudioNetworkConfigurationModelId == null
+                .Where(r => r.AtherInstanceAudioNetworkConfigurationModelId == junctionId
+                    || r.AtherInstanceAudioNetworkConfigurationModelId == null
                         && r.AudioNetworkConfigurationModelId == configId)
-                .OrderBy(r => r.QuameniaInstanceAudioNetworkConfigurationModelId != null)
+                .OrderBy(r => r.AtherInstanceAudioNetworkConfigurationModelId != null)
                 .ThenBy(r => !r.IsAdmin)
                 .ThenBy(r => r.Name)
                 .ToListAsync();
@@ -81,7 +80,7 @@ namespace ValbeLia.WebServer.Controllers
             // Only roles bound neither to a core nor to a cluster. Admins come first.
             var roles = await gtx.WebPanelRole
                 .Where(r => r.AudioNetworkConfigurationModelId == configId
-                    && r.QuameniaInstanceAudioNetworkConfigurationModelId == null
+                    && r.AtherInstanceAudioNetworkConfigurationModelId == null
                     && r.IntrameshClusterModelId == null)
                 .OrderByDescending(r => r.IsAdmin)
                 .ThenBy(r => r.Name)
@@ -328,20 +327,20 @@ namespace ValbeLia.WebServer.Controllers
             // A core id wins when both a core and a configuration are sent.
             if (dto.QuameniaInstanceAudioNetworkConfigurationModelId is long junctionId)
             {
-                var junction = await gtx.QuameniaInstanceAudioNetworkConfiguration.FirstOrDefaultAsync(j => j.Id == junctionId);
+                var junction = await gtx.AtherInstanceAudioNetworkConfiguration.FirstOrDefaultAsync(j => j.Id == junctionId);
                 if (junction == null)
                     return BadRequest("This core isn't in the configuration");
 
                 // Role names are unique per core.
                 var taken = await gtx.WebPanelRole.AnyAsync(r =>
-                    r.QuameniaInstanceAudioNetworkConfigurationModelId == junctionId && r.Name == name);
+                    r.AtherInstanceAudioNetworkConfigurationModelId == junctionId && r.Name == name);
                 if (taken)
                     return BadRequest("A role with this name already exists on this core");
 
                 role = new WebPanelRoleModel
                 {
                     AudioNetworkConfigurationModelId = junction.AudioNetworkConfigurationModelId,
-                    QuameniaInstanceAudioNetworkConfigurationModelId = junctionId,
+                    AtherInstanceAudioNetworkConfigurationModelId = junctionId,
                     Name = name
                 };
             }
@@ -374,7 +373,7 @@ namespace ValbeLia.WebServer.Controllers
                 // Names of global roles are unique per configuration and cluster.
                 var taken = await gtx.WebPanelRole.AnyAsync(r =>
                     r.AudioNetworkConfigurationModelId == configId
-                    && r.QuameniaInstanceAudioNetworkConfigurationModelId == null
+                    && r.AtherInstanceAudioNetworkConfigurationModelId == null
                     && r.IntrameshClusterModelId == clusterId
                     && r.Name == name);
                 if (taken)
@@ -395,7 +394,7 @@ namespace ValbeLia.WebServer.Controllers
             await gtx.SaveChangesAsync();
             await WebPanelRoleKeySeeder.EnsureFirstPageAsync(gtx, role.Id);
             gty.LogInformation("Created web panel role '{Name}' (configuration {ConfigId}, core junction {JunctionId})",
-                name, role.AudioNetworkConfigurationModelId, role.QuameniaInstanceAudioNetworkConfigurationModelId);
+                name, role.AudioNetworkConfigurationModelId, role.AtherInstanceAudioNetworkConfigurationModelId);
             return Ok(ToDto(role));
         }
 
@@ -408,8 +407,8 @@ namespace ValbeLia.WebServer.Controllers
         private Task<bool> NameTakenAsync(WebPanelRoleModel scope, string name, long? exceptId)
             => gtx.WebPanelRole.AnyAsync(r =>
                 r.AudioNetworkConfigurationModelId == scope.AudioNetworkConfigurationModelId
-                && r.QuameniaInstanceAudioNetworkConfigurationModelId == scope.QuameniaInstanceAudioNetworkConfigurationModelId
-                && (scope.QuameniaInstanceAudioNetworkConfigurationModelId != null
+                && r.AtherInstanceAudioNetworkConfigurationModelId == scope.AtherInstanceAudioNetworkConfigurationModelId
+                && (scope.AtherInstanceAudioNetworkConfigurationModelId != null
                     || r.IntrameshClusterModelId == scope.IntrameshClusterModelId)
                 && r.Name == name
                 && (exceptId == null || r.Id != exceptId));
@@ -418,7 +417,7 @@ namespace ValbeLia.WebServer.Controllers
         /// Mirrors the messages Create gives for the same two scopes.
         /// </summary>
         private static string NameTakenMessage(WebPanelRoleModel scope)
-            => scope.QuameniaInstanceAudioNetworkConfigurationModelId != null
+            => scope.AtherInstanceAudioNetworkConfigurationModelId != null
                 ? "A role with this name already exists on this core"
                 : "A global role with this name already exists in this cluster";
 
@@ -490,7 +489,7 @@ namespace ValbeLia.WebServer.Controllers
             var copy = new WebPanelRoleModel
             {
                 AudioNetworkConfigurationModelId = source.AudioNetworkConfigurationModelId,
-                QuameniaInstanceAudioNetworkConfigurationModelId = source.QuameniaInstanceAudioNetworkConfigurationModelId,
+                AtherInstanceAudioNetworkConfigurationModelId = source.AtherInstanceAudioNetworkConfigurationModelId,
                 IntrameshClusterModelId = source.IntrameshClusterModelId,
                 Name = name,
                 IsAdmin = source.IsAdmin,
@@ -627,14 +626,14 @@ namespace ValbeLia.WebServer.Controllers
             // role spans every core, and a cluster-wide one every core of the cluster.
             HashSet<long> validJunctions;
             // j.Id is nullable, so rows without an id are left out before .Value is read.
-            if (role.QuameniaInstanceAudioNetworkConfigurationModelId is long junctionId)
+            if (role.AtherInstanceAudioNetworkConfigurationModelId is long junctionId)
                 validJunctions = new HashSet<long> { junctionId };
             else if (role.IntrameshClusterModelId is long clusterId)
                 validJunctions = (await PartyLineScope.JunctionsOfCluster(gtx, clusterId)
                         .ToListAsync())
                     .ToHashSet();
             else
-                validJunctions = (await gtx.QuameniaInstanceAudioNetworkConfiguration
+                validJunctions = (await gtx.AtherInstanceAudioNetworkConfiguration
                         .Where(j => j.AudioNetworkConfigurationModelId == role.AudioNetworkConfigurationModelId
                             && j.Id != null)
                         .Select(j => j.Id!.Value).ToListAsync())
@@ -650,7 +649,7 @@ namespace ValbeLia.WebServer.Controllers
                 var plJunctions = await PartyLineScope.JunctionsOfAsync(gtx, pl);
                 // A line passes if any of its cores is among the role's valid cores.
                 if (!plJunctions.Any(validJunctions.Contains))
-                    return BadRequest(role.QuameniaInstanceAudioNetworkConfigurationModelId != null
+                    return BadRequest(role.AtherInstanceAudioNetworkConfigurationModelId != null
                         ? $"Party line {plId} does not belong to this role's core"
                         : $"Party line {plId} isn't on a core in this role's configuration");
             }
@@ -691,8 +690,7 @@ namespace ValbeLia.WebServer.Controllers
             var candidates = new List<ConfigurationPanelUserModel>();
             // One query per core of the role. The candidates feed the link choice below.
             foreach (var junctionId in junctionIds)
-                candidates.AddRange(await gtx.ConfigurationPanelUser
-                    .Where(PanelUserScope.ForJunction(gtx, junctionId))
+                candidates.AddRange(await PanelUserScope.ForJunction(gtx, junctionId)
                     .Where(l => l.AudioNetworkConfigurationModelId == role.AudioNetworkConfigurationModelId
                         && desired.Contains(l.PanelUserId))
                     .ToListAsync());
@@ -702,8 +700,8 @@ namespace ValbeLia.WebServer.Controllers
             var links = candidates
                 .GroupBy(l => l.PanelUserId)
                 .ToDictionary(g => g.Key, g => g.OrderBy(l =>
-                    role.QuameniaInstanceAudioNetworkConfigurationModelId != null
-                        ? l.QuameniaInstanceAudioNetworkConfigurationModelId != role.QuameniaInstanceAudioNetworkConfigurationModelId ? 1 : 0
+                    role.AtherInstanceAudioNetworkConfigurationModelId != null
+                        ? l.AtherInstanceAudioNetworkConfigurationModelId != role.AtherInstanceAudioNetworkConfigurationModelId ? 1 : 0
                         : l.IntrameshClusterModelId != role.IntrameshClusterModelId ? 1 : 0)
                     .ThenBy(l => l.Id).First());
             // Each user must exist and have a link on the role's cores. The first failure returns
@@ -772,7 +770,7 @@ namespace ValbeLia.WebServer.Controllers
                     .Join(gtx.WebPanelRole, ur => ur.WebPanelRoleId, r => r.Id, (ur, r) => new { ur, r })
                     .Where(x => x.ur.ConfigurationPanelUserId == membership.ConfigurationPanelUserId
                         && x.r.AudioNetworkConfigurationModelId == role.AudioNetworkConfigurationModelId
-                        && x.r.QuameniaInstanceAudioNetworkConfigurationModelId == role.QuameniaInstanceAudioNetworkConfigurationModelId
+                        && x.r.AtherInstanceAudioNetworkConfigurationModelId == role.AtherInstanceAudioNetworkConfigurationModelId
                         && x.r.IntrameshClusterModelId == role.IntrameshClusterModelId
                         && x.ur.IsForced && x.ur.WebPanelRoleId != dto.RoleId)
                     .Select(x => x.ur)

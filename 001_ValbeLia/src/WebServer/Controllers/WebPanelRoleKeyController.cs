@@ -64,29 +64,29 @@ namespace ValbeLia.WebServer.Controllers
         /// <summary>
         /// Which target types keys may use for a core.
         /// </summary>
-        [Authorize(Policy = "QuameniaInstances_Read")]
+        [Authorize(Policy = "AtherInstances_Read")]
         [HttpGet("{instanceId:long}")]
         public async Task<ActionResult<WebPanelAllowedKeyTargetTypesDto>> GetAllowedTargetTypes(long instanceId)
         {
-            var row = await _context.InstanceWebPanel.FirstOrDefaultAsync(w => w.QuameniaInstanceModelId == instanceId);
+            var row = await _context.InstanceWebPanel.FirstOrDefaultAsync(w => w.AtherInstanceModelId == instanceId);
             // A core without a row yet gets whatever ParseAllowed makes of null.
             return new WebPanelAllowedKeyTargetTypesDto { Types = WebPanelKeyCatalog.ParseAllowed(row?.AllowedKeyTargetTypes) };
         }
 
-        [Authorize(Policy = "QuameniaInstances_Write")]
+        [Authorize(Policy = "AtherInstances_Write")]
         [HttpPut("{instanceId:long}")]
         public async Task<ActionResult<WebPanelAllowedKeyTargetTypesDto>> SetAllowedTargetTypes(long instanceId, [FromBody] WebPanelAllowedKeyTargetTypesDto dto)
         {
             if (dto == null) return BadRequest("Invalid request");
 
-            if (!await _context.QuameniaInstance.AnyAsync(i => i.Id == instanceId))
+            if (!await _context.AtherInstance.AnyAsync(i => i.Id == instanceId))
                 return NotFound("Core not found");
 
-            var row = await _context.InstanceWebPanel.FirstOrDefaultAsync(w => w.QuameniaInstanceModelId == instanceId);
+            var row = await _context.InstanceWebPanel.FirstOrDefaultAsync(w => w.AtherInstanceModelId == instanceId);
             // Creates the per-core row on first write, so this endpoint works as an upsert.
             if (row == null)
             {
-                row = new InstanceWebPanelModel { QuameniaInstanceModelId = instanceId };
+                row = new InstanceWebPanelModel { AtherInstanceModelId = instanceId };
                 _context.InstanceWebPanel.Add(row);
             }
 
@@ -132,7 +132,7 @@ namespace ValbeLia.WebServer.Controllers
                 Priority = dto.Priority
             };
 
-            ApplyTargets(key, dto);
+            ApplyTargets(key, dto, options);
 
             _context.WebPanelRoleKey.Add(key);
             await _context.SaveChangesAsync();
@@ -188,7 +188,7 @@ namespace ValbeLia.WebServer.Controllers
             // back in the returned dto.
             _context.WebPanelRoleKeyTarget.RemoveRange(key.Targets);
             key.Targets.Clear();
-            ApplyTargets(key, dto);
+            ApplyTargets(key, dto, options);
 
             await _context.SaveChangesAsync();
             await _grpcWorker.SyncWebPanelUsersToAllInstancesNow();
@@ -400,9 +400,10 @@ namespace ValbeLia.WebServer.Controllers
         }
 
         /// <summary>
-        /// Each target gets only its own kind's foreign key.
+        /// Each target gets only its own kind's foreign key. A user target's RefId is the user's link
+        /// id among the options; the key stores the panel user it names.
         /// </summary>
-        private static void ApplyTargets(WebPanelRoleKeyModel key, WebPanelRoleKeySaveDto dto)
+        private static void ApplyTargets(WebPanelRoleKeyModel key, WebPanelRoleKeySaveDto dto, List<WebPanelKeyTargetOptionDto> options)
         {
             var all = new[]
             {
@@ -418,8 +419,10 @@ namespace ValbeLia.WebServer.Controllers
                     {
                         Direction = direction,
                         Kind = t.Kind,
-                        PartyLineModelId = t.Kind == WebPanelKeyTargetKind.Conference ? t.RefId : null,
-                        WebPanelUserModelId = t.Kind == WebPanelKeyTargetKind.User ? t.RefId : null,
+                        PartyLineModelId = t.Kind == WebPanelKeyTargetKind.PartyLine ? t.RefId : null,
+                        PanelUserId = t.Kind == WebPanelKeyTargetKind.WebUser
+                            ? options.FirstOrDefault(o => o.Kind == WebPanelKeyTargetKind.WebUser && o.TalkRefId == t.RefId)?.PanelUserId
+                            : null,
                         AudioEntityModelId = t.Kind == WebPanelKeyTargetKind.AudioEntity ? t.RefId : null
                     });
             }
@@ -435,7 +438,7 @@ namespace ValbeLia.WebServer.Controllers
             var keys = await _context.WebPanelRoleKey
                 .Where(k => k.WebPanelRoleId == role.Id)
                 .Include(k => k.Targets).ThenInclude(t => t.PartyLine)
-                .Include(k => k.Targets).ThenInclude(t => t.WebPanelUser)
+                .Include(k => k.Targets).ThenInclude(t => t.PanelUser)
                 .Include(k => k.Targets).ThenInclude(t => t.AudioEntity)
                 .AsSplitQuery()
                 .ToListAsync();
