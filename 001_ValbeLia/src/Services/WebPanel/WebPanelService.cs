@@ -477,6 +477,203 @@ public sealed class WebPanelService
     }
 
 
+    /// <summary>
+    /// Save the instance's panel audio and video profiles on the row the panel reads (that of the
+    /// logical core's active instance) and hand them to the connected cores of that core. Null
+    /// when the instance doesn't exist; a bad profile throws <see cref="ArgumentException"/>.
+    /// </summary>
+    public async Task<InstancePanelMediaSaveResultDto?> SaveMediaAsync(
+        long instanceId, PanelMediaProfileDto media, CancellationToken cancellationToken)
+    {
+        if (PanelMediaProfiles.Problem(media) is { } problem) throw new ArgumentException(problem);
+
+        using var scope = scopeFactory.CreateScope();
+        var context = scope.ServiceProvider.GetRequiredService<AppDbContext>();
+        if (!await context.AtherInstance.AnyAsync(i => i.Id == instanceId, cancellationToken)) return null;
+
+        var profile = await Profile(context, await InstancePanelMedia.SourceInstanceAsync(context, instanceId, cancellationToken), cancellationToken);
+        profile.AudioProfileJson = PanelMediaProfiles.Write(media.Audio);
+        profile.VideoProfileJson = PanelMediaProfiles.Write(media.Video);
+        await context.SaveChangesAsync(cancellationToken);
+
+        var result = new InstancePanelMediaSaveResultDto
+        {
+            Media = (await InstancePanelMedia.GetAsync(context, instanceId, cancellationToken))!
+        };
+        var settings = new ValbeLia.Protos.WebPanelSettings
+        {
+            AudioProfile = PanelMediaProfiles.ToProto(result.Media.Audio),
+            VideoProfile = PanelMediaProfiles.ToProto(result.Media.Video)
+        };
+        foreach (var id in await InstancePanelMedia.InstancesSharingAsync(context, instanceId, cancellationToken))
+        {
+            var name = await context.AtherInstance.Where(i => i.Id == id).Select(i => i.Name).FirstOrDefaultAsync(cancellationToken);
+            // A core that isn't connected gets the profiles with its configuration when it connects.
+            var applied = await OnCore(id, client => client.SetWebPanelSettings(settings, cancellationToken), cancellationToken);
+            if (!applied.Success) result.Warnings.Add($"{name}: {applied.Error} It gets the profiles with its next configuration load.");
+        }
+
+        return result;
+    }
+
+    /// <summary>
+    /// Start (or restart) a dns-01 order for the hostname: the TXT record the admin has to publish
+    /// stays on the profile until the order is completed or cancelled. A missing instance throws
+    /// <see cref="KeyNotFoundException"/>, a bad hostname <see cref="ArgumentException"/>, and a
+    /// refusal or an unreachable authority <see cref="InvalidOperationException"/> (also kept as
+    /// the profile's last error).
+    /// </summary>
+    public async Task<LetsEncryptStateDto> StartLetsEncryptAsync(
+        long instanceId, StartLetsEncryptDto request, CancellationToken cancellationToken)
+    {
+        var hostname = request.Hostname?.Trim().TrimEnd('.').ToLowerInvariant();
+        if (string.IsNullOrEmpty(hostname) || Uri.CheckHostName(hostname) != UriHostNameType.Dns)
+            throw new ArgumentException($"'{request.Hostname}' isn't a DNS name Let's Encrypt can issue for.");
+
+        var gate = _letsEncryptLocks.GetOrAdd(instanceId, _ => new SemaphoreSlim(1, 1));
+        await gate.WaitAsync(cancellationToken);
+        try
+        {
+            using var scope = scopeFactory.CreateScope();
+            var context = scope.ServiceProvider.GetRequiredService<AppDbContext>();
+            if (!await context.AtherInstance.AnyAsync(i => i.Id == instanceId, cancellationToken))
+                throw new KeyNotFoundException($"Instance {instanceId} doesn't exist.");
+
+            var profile = await Profile(context, instanceId, cancellationToken);
+            // A restart drops the earlier order here; the authority lets it expire.
+            ClearPending(profile);
+            profile.LetsEncryptStaging = request.Staging;
+
+            AcmeAccountModel account;
+            try
+            {
+                (var acme, account) = await AcmeFor(context, request.Staging, request.Email, cancellationToken);
+                var order = await acme.NewOrderAsync([hostname], cancellationToken);
+                var authorization = await acme.GetAuthorizationAsync(
+                    order.AuthorizationUrls.FirstOrDefault()
+                    ?? throw new AcmeException("malformed", "The order names no authorization."), cancellationToken);
+                var challenge = authorization.Challenges.FirstOrDefault(c => c.Type == "dns-01")
+                    ?? throw new AcmeException("unsupported", $"No DNS challenge was offered for {hostname}.");
+
+                profile.PendingOrderUrl = order.Url;
+                profile.PendingHostname = hostname;
+                profile.PendingTxtName = "_acme-challenge." + hostname;
+                profile.PendingTxtValue = acme.DnsTxtValue(challenge.Token);
+                profile.PendingCreatedUnixMs = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+                profile.LastError = null;
+                profile.LastErrorUnixMs = null;
+            }
+            catch (Exception e) when (e is AcmeException or HttpRequestException
+                                          || (e is TaskCanceledException && !cancellationToken.IsCancellationRequested))
+            {
+                RecordError(profile, e);
+                await context.SaveChangesAsync(CancellationToken.None);
+                throw new InvalidOperationException(profile.LastError, e);
+            }
+
+            await context.SaveChangesAsync(cancellationToken);
+            return LetsEncryptState(profile, account, null);
+        }
+        finally
+        {
+            gate.Release();
+        }
+    }
+
+    /// <summary>
+    /// Finish the pending order once its TXT record is published: have the authority check it,
+    /// finalize with a CSR of a new panel key, and install the issued chain on the core.
+    /// </summary>
+    public async Task<WebPanelActionResultDto> CompleteLetsEncryptAsync(long instanceId, CancellationToken cancellationToken)
+    {
+        var gate = _letsEncryptLocks.GetOrAdd(instanceId, _ => new SemaphoreSlim(1, 1));
+        await gate.WaitAsync(cancellationToken);
+        try
+        {
+            using var scope = scopeFactory.CreateScope();
+            var context = scope.ServiceProvider.GetRequiredService<AppDbContext>();
+            var profile = await context.InstanceWebPanel
+                .FirstOrDefaultAsync(p => p.AtherInstanceModelId == instanceId, cancellationToken);
+            if (profile?.PendingOrderUrl == null || profile.PendingHostname == null)
+                return Fail("There's no Let's Encrypt order to finish. Start one first.");
+            // The certificate is only worth ordering when the core can take it.
+            if (atherInstanceManager.GetClient(instanceId) == null) return Fail("The instance isn't connected.");
+
+            try
+            {
+                var (acme, _) = await AcmeFor(context, profile.LetsEncryptStaging, null, cancellationToken);
+                var order = await acme.GetOrderAsync(profile.PendingOrderUrl, cancellationToken);
+                if (order.Status == "invalid") return await Abandon(context, profile, "Let's Encrypt gave up on this order.");
+
+                foreach (var url in order.AuthorizationUrls)
+                {
+                    var authorization = await acme.GetAuthorizationAsync(url, cancellationToken);
+                    if (authorization.Status == "pending")
+                    {
+                        var challenge = authorization.Challenges.FirstOrDefault(c => c.Type == "dns-01");
+                        if (challenge == null) return await Abandon(context, profile, "The order has no DNS challenge.");
+                        await acme.RespondToChallengeAsync(challenge.Url, cancellationToken);
+                        authorization = await WaitFor(() => acme.GetAuthorizationAsync(url, cancellationToken),
+                            a => a.Status != "pending", cancellationToken);
+                    }
+                    if (authorization.Status != "valid")
+                    {
+                        var reason = authorization.Challenges.Select(c => c.Error).FirstOrDefault(e => e != null);
+                        return await Abandon(context, profile,
+                            $"Let's Encrypt couldn't verify the TXT record for {authorization.Identifier}{(reason == null ? "." : $": {reason}")}");
+                    }
+                }
+
+                using var key = ECDsa.Create(ECCurve.NamedCurves.nistP256);
+                order = await WaitFor(() => acme.GetOrderAsync(order.Url, cancellationToken),
+                    o => o.Status != "pending", cancellationToken);
+                if (order.Status == "ready")
+                    order = await acme.FinalizeAsync(order, SigningRequest(profile.PendingHostname, key), cancellationToken);
+                order = await WaitFor(() => acme.GetOrderAsync(order.Url, cancellationToken),
+                    o => o.Status is not ("pending" or "ready" or "processing"), cancellationToken);
+                if (order.Status != "valid" || order.CertificateUrl == null)
+                    return await Abandon(context, profile, "Let's Encrypt didn't issue the certificate.");
+
+                var chain = await acme.DownloadCertificateAsync(order.CertificateUrl, cancellationToken);
+                using var certificate = X509Certificate2.CreateFromPem(chain);
+                var facts = CertificateIssuer.Describe(certificate);
+
+                var result = await OnCore(instanceId,
+                    client => client.InstallWebPanelCertificates(chain, key.ExportPkcs8PrivateKeyPem(), "", cancellationToken),
+                    cancellationToken);
+                if (!result.Success)
+                {
+                    RecordError(profile, new InvalidOperationException(result.Error));
+                    await context.SaveChangesAsync(CancellationToken.None);
+                    return result;
+                }
+
+                profile.IssuedFingerprint = facts.Sha256Fingerprint;
+                profile.IssuedHostname = profile.PendingHostname;
+                profile.IssuedUnixMs = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+                profile.IssuedNotAfterUnixMs = facts.NotAfterUnixMs;
+                profile.IssuedStaging = profile.LetsEncryptStaging;
+                profile.LastError = null;
+                profile.LastErrorUnixMs = null;
+                ClearPending(profile);
+                await context.SaveChangesAsync(CancellationToken.None);
+                return result;
+            }
+            catch (Exception e) when (e is AcmeException or HttpRequestException or TimeoutException or CryptographicException
+                                          || (e is TaskCanceledException && !cancellationToken.IsCancellationRequested))
+            {
+                // The order is kept: a slow authority or a record not yet seen can be finished later.
+                RecordError(profile, e);
+                await context.SaveChangesAsync(CancellationToken.None);
+                return Fail(profile.LastError!);
+            }
+        }
+        finally
+        {
+            gate.Release();
+        }
+    }
+
     /// <summary>A CSR for the hostname, with it as a SAN, signed by the panel's own key.</summary>
     internal static byte[] SigningRequest(string hostname, ECDsa key)
     {
