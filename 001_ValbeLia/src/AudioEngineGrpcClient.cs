@@ -1133,12 +1133,13 @@ namespace ValbeLia
         public Task<ValbeLia.Protos.DeleteAudioLibraryFileResponse> DeleteAudioLibraryFile(string fileName, System.Threading.CancellationToken cancellationToken = default)
             => _audioFileService.DeleteAudioLibraryFile(fileName, cancellationToken);
         public Task<List<AudioFile>> GetAudioFiles() => _audioFileService.GetAudioFiles();
-        public Task<List<AudioActionStatus>> PlayAudioFile(List<int> sessionIds, int userData) => _audioFileService.PlayAudioFile(sessionIds, userData);
-        public Task<List<AudioActionStatus>> PauseAudioFile(List<int> sessionIds, int userData) => _audioFileService.PauseAudioFile(sessionIds, userData);
-        public Task<List<AudioActionStatus>> ResumeAudioFile(List<int> sessionIds, int userData) => _audioFileService.ResumeAudioFile(sessionIds, userData);
-        public Task<List<AudioActionStatus>> StopAudioFile(List<int> sessionIds, int userData) => _audioFileService.StopAudioFile(sessionIds, userData);
-        public Task<List<AudioActionStatus>> SeekAudioFile(List<SeekPosition> positions, int userData) => _audioFileService.SeekAudioFile(positions, userData);
-        public Task<List<AudioFilePosition>> GetAudioFilePosition(List<uint> sessionIds, int userData) => _audioFileService.GetAudioFilePosition(sessionIds, userData);
+        public Task<List<AudioActionStatus>> PlayAudioFile(List<int> sessionIds, int userData, CancellationToken cancellationToken = default) => _audioFileService.PlayAudioFile(sessionIds, userData, cancellationToken);
+        public Task<List<AudioActionStatus>> PauseAudioFile(List<int> sessionIds, int userData, CancellationToken cancellationToken = default) => _audioFileService.PauseAudioFile(sessionIds, userData, cancellationToken);
+        public Task<List<AudioActionStatus>> ResumeAudioFile(List<int> sessionIds, int userData, CancellationToken cancellationToken = default) => _audioFileService.ResumeAudioFile(sessionIds, userData, cancellationToken);
+        public Task<List<AudioActionStatus>> StopAudioFile(List<int> sessionIds, int userData, CancellationToken cancellationToken = default) => _audioFileService.StopAudioFile(sessionIds, userData, cancellationToken);
+        public Task<List<AudioActionStatus>> SeekAudioFile(List<SeekPosition> positions, int userData, CancellationToken cancellationToken = default) => _audioFileService.SeekAudioFile(positions, userData, cancellationToken);
+        public Task<List<AudioActionStatus>> SetAudioFileRepeat(List<AudioFileRepeat> files, int userData, CancellationToken cancellationToken = default) => _audioFileService.SetAudioFileRepeat(files, userData, cancellationToken);
+        public Task<List<AudioFilePosition>> GetAudioFilePosition(List<uint> sessionIds, int userData, CancellationToken cancellationToken = default) => _audioFileService.GetAudioFilePosition(sessionIds, userData, cancellationToken);
 
         // delegate TONE-CHANNEL methods
         public Task<List<AudioActionStatus>> AddToneChannels(List<ToneChannel> channels, int userData) => _toneChannelService.AddToneChannels(channels, userData);

@@ -235,7 +235,7 @@ namespace ValbeLia.WebServer.Controllers
 			var receivedProblem = ValbeLia.Services.VideoMapping.FormatProblem(
 				model.ReceiveVideoFormatJson, transcode && string.Equals(receivedCodec, "Raw", StringComparison.OrdinalIgnoreCase));
 			if (receivedProblem is not null) return "Received format: " + receivedProblem;
-			var sentProblem = ValbeLia.Services.VideoMapping.FormatProblem(model.SendVideoFormatJson, alphaAllowed: false);
+			var sentProblem = ValbeLia.Services.VideoMapping.FormatProblem(model.SendVideoFormatJson, false);
 			if (sentProblem is not null) return "Sent format: " + sentProblem;
 			return null;
 		}

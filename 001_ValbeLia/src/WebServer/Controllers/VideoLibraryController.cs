@@ -8,7 +8,6 @@ using ValbeLia.Protos;
 using ValbeLia.Services;
 using ValbeLia.WebServer.DataTransferObjects;
 using ValbeLia.WebServer.Filters;
-using ValbeLia.WebServer.RpcClients;
 
 namespace ValbeLia.WebServer.Controllers;
 

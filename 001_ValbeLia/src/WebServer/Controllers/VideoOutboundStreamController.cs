@@ -167,7 +167,7 @@ namespace ValbeLia.WebServer.Controllers
                 return "Bitrate and GOP can't be negative.";
 
             string? formatProblem = VideoMapping.FormatProblem(item.Width, item.Height, item.FpsNum, item.FpsDen,
-                item.Sampling, item.BitDepth, allowFormatless: false);
+                item.Sampling, item.BitDepth, string.Equals(item.Codec, "Raw", StringComparison.OrdinalIgnoreCase));
             if (formatProblem != null)
                 return formatProblem;
 

@@ -171,7 +171,7 @@ namespace ValbeLia.WebServer.Controllers
             // The format is checked only when a codec is set, because Normalise has zeroed it
             // otherwise.
             if (item.Codec != null &&
-                VideoMapping.FormatProblem(item.Width, item.Height, item.FpsNum, item.FpsDen) is string format)
+                VideoMapping.FormatProblem(item.Width, item.Height, item.FpsNum, item.FpsDen, null, 0, false) is string format)
                 return format;
 
             // Excluding the item's own Id lets an update keep its session id without counting as a

@@ -165,7 +165,7 @@ namespace ValbeLia.WebServer.Controllers
 
                 chunk = call.ResponseStream.Current;
             }
-            catch (RpcException ex) when (ex.StatusCode is StatusCode.NotFound or StatusCode.FailedPrecondition)
+            catch (RpcException ex) when (ex.StatusCode is Grpc.Core.StatusCode.NotFound or Grpc.Core.StatusCode.FailedPrecondition)
             {
                 // NotFound and FailedPrecondition are the core's "gone" and "busy" answers. They
                 // become 409 with the core's own detail instead of the generic 502.
@@ -303,14 +303,14 @@ namespace ValbeLia.WebServer.Controllers
             // carries the core's detail.
             return ex.StatusCode switch
             {
-                StatusCode.Unimplemented
+                Grpc.Core.StatusCode.Unimplemented
                     => Conflict(Unsupported),
 
-                StatusCode.Unauthenticated
+                Grpc.Core.StatusCode.Unauthenticated
                     => StatusCode(StatusCodes.Status403Forbidden, "The core refused Admin's credentials."),
-                StatusCode.PermissionDenied
+                Grpc.Core.StatusCode.PermissionDenied
                     => StatusCode(StatusCodes.Status403Forbidden, "Admin's key on this core can't do this."),
-                StatusCode.DeadlineExceeded
+                Grpc.Core.StatusCode.DeadlineExceeded
                     => StatusCode(StatusCodes.Status504GatewayTimeout, "The core didn't answer in time."),
 
                 _ => StatusCode(StatusCodes.Status502BadGateway, $"The core returned an error ({ex.StatusCode}: {ex.Status.Detail})."),
