@@ -1,8 +1,10 @@
+using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
 using ValbeLia.DesignTime;
 using ValbeLia.Models;
 using ValbeLia.Models.Enums;
 using ValbeLia.Services;
+using ValbeLia.WebServer.Controllers;
 
 namespace ValbeLia.Tests;
 
@@ -133,5 +135,26 @@ public class EntitiesRulesTests : IDisposable
 
         line.TranscriptionEnabled = false;
         Assert.Null(PartyLineTranscriptionMapping.ToProto(line));
+    }
+
+    [Fact]
+    public async Task AVideoRecordingIsSavedNormalisedAndRefusedForAWrongContainerOrATakenSession()
+    {
+        var controller = new VideoRecordingController(_context);
+        VideoRecordingModel Recording(string container, string? codec) => new()
+        {
+            Id = null, AtherInstanceAudioNetworkConfigurationModelId = 1, SessionId = 9, RecordingName = " Stage ",
+            SourceSessionId = 4, Container = container, Codec = codec!,
+        };
+
+        var refused = Assert.IsType<BadRequestObjectResult>((await controller.PostItem(Recording("mp4", "vp9"))).Result);
+        Assert.Equal("MP4 files hold H.264, H.265 or AV1. Choose WebM or MKV for VP8 or VP9.", refused.Value);
+
+        Assert.IsType<CreatedAtActionResult>((await controller.PostItem(Recording("mp4", "h264"))).Result);
+        var saved = await _context.VideoRecording.SingleAsync();
+        Assert.Equal(("Stage", "Mp4", "H264"), (saved.RecordingName, saved.Container, saved.Codec));
+
+        var taken = Assert.IsType<BadRequestObjectResult>((await controller.PostItem(Recording("Mkv", null))).Result);
+        Assert.Equal("Session id 9 is already used by another video recording on this core.", taken.Value);
     }
 }
