@@ -56,6 +56,18 @@ public class ConfigurationDriftTests
     }
 
     [Fact]
+    public void OneSidedItemsAreToldApartByTheLastLoad()
+    {
+        // 1 was loaded and dropped on the core, 2 was made here since, 3 was made on the core, 4 was loaded and dropped here.
+        var loaded = Admin(Stream(1, "A", 2), Stream(4, "D", 2));
+        var diff = ConfigurationDiff.Compare(Admin(Stream(1, "A", 2), Stream(2, "B", 2)), Core(Stream(3, "C", 2), Stream(4, "D", 2)), loaded, _ => true);
+
+        Assert.Equal([ConfigurationChangeKind.RemovedOnCore, ConfigurationChangeKind.Added, ConfigurationChangeKind.AddedOnCore, ConfigurationChangeKind.Removed],
+            diff.Changes.Select(c => c.Kind));
+        Assert.Equal(2, diff.PendingCount);
+    }
+
+    [Fact]
     public void SectionTheCoreLacksIsSkipped()
     {
         var diff = ConfigurationDiff.Compare(Admin(Stream(1, "A", 2)), Core(), null,

@@ -216,11 +216,11 @@ public static partial class ConfigurationDiff
 			// With a previous snapshot to compare against, knowing whether this
 			// was applied before tells a genuine removal apart from an item
 			// that the core has never held.
-			return new ConfigurationChange($"{section.Field}:{key}", section.Field, section.Title, Item, haveSnapshot && applied != null ? ConfigurationChangeKind.Removed : ConfigurationChangeKind.AddedOnCore, comparer.Describe(admin, true));
+			return new ConfigurationChange($"{section.Field}:{key}", section.Field, section.Title, Item, haveSnapshot && applied != null ? ConfigurationChangeKind.RemovedOnCore : ConfigurationChangeKind.Added, comparer.Describe(admin, true));
 		}
 
 		if (admin == null && core != null) {
-			return new ConfigurationChange($"{section.Field}:{key}", section.Field, section.Title, Item, haveSnapshot && applied == null ? ConfigurationChangeKind.Added : ConfigurationChangeKind.AddedOnCore, comparer.Describe(core, false));
+			return new ConfigurationChange($"{section.Field}:{key}", section.Field, section.Title, Item, haveSnapshot && applied != null ? ConfigurationChangeKind.Removed : ConfigurationChangeKind.AddedOnCore, comparer.Describe(core, false));
 		}
 
 		List<FieldChange> Fields = comparer.Diff(admin!, core!, "");
