@@ -1,13 +1,19 @@
 extern alias CoreStandIn;
 
+using System.Threading.Channels;
+using Microsoft.AspNetCore.Mvc;
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging.Abstractions;
+using ValbeLia.ChannelModels;
 using ValbeLia.Compatibility;
+using ValbeLia.Drift;
 using ValbeLia.Models;
 using ValbeLia.Services;
 using ValbeLia.Versioning;
+using ValbeLia.WebServer.Controllers;
+using ValbeLia.WebServer.DataTransferObjects;
 using ValbeLia.WebServer.Services;
 
 namespace ValbeLia.Tests;
@@ -113,5 +119,82 @@ public class FleetTests
         Assert.Equal((1, 0), (revoked.Revoked, revoked.Failed));
         Assert.Empty(await client.ListApiKeys());
         manager.ClearClients();
+    }
+
+    // A core registered by its gRPC address is stored with the settings read from it and handed to
+    // the worker, which connects it; one registered where nothing listens stays offline until a
+    // core is started there and a recheck is asked for.
+    [Fact]
+    public async Task RegisteredCoreIsConnectedAndAnOfflineOneOnRecheck()
+    {
+        var port = GrpcCoreTests.FreeLoopbackPort();
+        var laterPort = GrpcCoreTests.FreeLoopbackPort();
+        await using var core = CoreStandIn::CoreStandIn.StandInCore.Build(port);
+        await core.StartAsync();
+        SecretColumns.Cipher ??= new Security.DataProtectionSecretCipher(Directory.CreateTempSubdirectory().FullName);
+        using var connection = new SqliteConnection("Data Source=:memory:;Foreign Keys=False");
+        connection.Open();
+        var requests = Channel.CreateUnbounded<AtherInstanceControllerToGrpcWorker>();
+        // The services the fleet's controller and worker take, registered as ServiceRegistration does.
+        await using var services = new ServiceCollection().AddLogging()
+            .AddDbContext<AppDbContext>(o => o.UseSqlite(connection))
+            .AddSingleton(requests.Reader).AddSingleton(requests.Writer)
+            .AddSingleton<WebsocketsService>().AddSingleton(sp => new PtpModel(sp.GetRequiredService<WebsocketsService>()) { Synced = true })
+            .AddSingleton<SystemEventMonitor>().AddSingleton<GrpcWorker>().AddSingleton<QuameniaInstanceMdnsScanService>()
+            .AddSingleton<AtherInstanceManager>().AddSingleton<CoreCapabilityRegistry>().AddSingleton<ConfigurationDriftService>()
+            .AddSingleton<GrpcCredentialProvisioner>().AddSingleton<CoreCertificateService>()
+            .AddSingleton(sp => new AdminIdentityService(sp.GetRequiredService<IServiceScopeFactory>(), () => null!, NullLogger<AdminIdentityService>.Instance))
+            .AddSingleton<CoreControllerService>().AddSingleton<CoreAccessMonitor>().AddSingleton<AdminDirectoryService>()
+            .AddSingleton<LiveStreamViewers>().AddSingleton<InstanceInventoryRefresher>()
+            .AddSingleton<IFailoverStatusSource, FailoverStatusSource>().AddSingleton(TimeProvider.System).AddScoped<ActiveCoreResolver>()
+            .BuildServiceProvider();
+        using (var scope = services.CreateScope())
+            scope.ServiceProvider.GetRequiredService<AppDbContext>().Database.EnsureCreated();
+        var worker = services.GetRequiredService<GrpcWorker>();
+        await worker.StartAsync(CancellationToken.None);
+        var manager = services.GetRequiredService<AtherInstanceManager>();
+
+        async Task<(long Id, bool Retrieved)> Register(int corePort)
+        {
+            using var scope = services.CreateScope();
+            var controller = ActivatorUtilities.CreateInstance<AtherInstanceController>(scope.ServiceProvider);
+            var created = Assert.IsType<CreatedAtActionResult>((await controller.PostItem(
+                new AtherInstanceModel
+                {
+                    Id = null, Name = $"Core {corePort}", GrpcUri = $"http://127.0.0.1:{corePort}", InstanceType = default, PtpInterfaceAddress = "",
+                    AudioInterfaceAddress = "", PtpDomain = 0, SyncInterval = 0, AudioRecordingLength = 60, AudioRecordingFilePathTemplate = "",
+                    MulticastTtl = 32, IgnoreMasterClock = true, RpcPort = corePort, WsPort = 0, HttpPort = 0, WebRtcUdpPort = 0, LogFile = "",
+                    LogLevel = 2, AudioProvider = "", AudioDriftPackets = 0, InboundJitterMs = 10, OutboundJitterMs = 10,
+                    SdpAddress = "239.255.255.255", SdpPort = 9875,
+                })).Result);
+            var body = Assert.IsType<InstancePostItemResponseDto>(created.Value);
+            return (body.Instance.Id!.Value, body.RetrievedSettingsFromInstance);
+        }
+        // The worker connects in the background: wait up to ten seconds for what it is to bring.
+        static async Task<bool> Soon(Func<bool> condition)
+        {
+            for (var i = 0; i < 100 && !condition(); i++)
+                await Task.Delay(100);
+            return condition();
+        }
+
+        var online = await Register(port);
+        Assert.True(online.Retrieved);
+        Assert.True(await Soon(() => manager.GetClient(online.Id)?.IsAlive == true));
+        Assert.True(await Soon(() => services.GetRequiredService<CoreCapabilityRegistry>().Get(online.Id)?.ReflectionAvailable == true));
+        Assert.True(manager.GetClient(online.Id)!.LastHeartbeat > DateTime.MinValue);
+        Assert.False(string.IsNullOrEmpty(manager.GetAssessment(online.Id)?.ReportedCoreVersion));
+
+        var offline = await Register(laterPort);
+        Assert.False(offline.Retrieved);
+        Assert.True(await Soon(() => manager.GetClient(offline.Id) != null));
+        Assert.False(manager.GetClient(offline.Id)!.IsAlive);
+        await using var later = CoreStandIn::CoreStandIn.StandInCore.Build(laterPort);
+        await later.StartAsync();
+        using (var scope = services.CreateScope())
+            await ActivatorUtilities.CreateInstance<AtherInstanceController>(scope.ServiceProvider).ForceHeartbeatRecheck();
+        Assert.True(manager.GetClient(offline.Id)?.IsAlive);
+
+        await worker.StopAsync(CancellationToken.None);
     }
 }
