@@ -184,6 +184,12 @@ public class FleetTests
         Assert.True(await Soon(() => services.GetRequiredService<CoreCapabilityRegistry>().Get(online.Id)?.ReflectionAvailable == true));
         Assert.True(manager.GetClient(online.Id)!.LastHeartbeat > DateTime.MinValue);
         Assert.False(string.IsNullOrEmpty(manager.GetAssessment(online.Id)?.ReportedCoreVersion));
+        // The inventory refresh stores the network interfaces the core reports (this machine's).
+        Assert.True(await Soon(() =>
+        {
+            using var scope = services.CreateScope();
+            return scope.ServiceProvider.GetRequiredService<AppDbContext>().AtherInstanceNetworkInterface.Any(n => n.AtherInstanceModelId == online.Id);
+        }));
 
         var offline = await Register(laterPort);
         Assert.False(offline.Retrieved);
