@@ -1,5 +1,6 @@
 // CoreStandIn: the stand-in core's AuthService - it runs without gRPC authentication (mode OFF),
-// so it checks no keys; the keys the server creates are held, listed and revoked. See Program.cs.
+// so it checks no keys; the keys the server creates are held, listed and revoked, and a confirmed
+// restart is recorded. See Program.cs.
 using Google.Protobuf.WellKnownTypes;
 using Grpc.Core;
 using ValbeLia.Protos;
@@ -28,5 +29,26 @@ public sealed class AuthServiceImpl(CoreState state) : AuthService.AuthServiceBa
         bool found;
         lock (state.Gate) found = state.ApiKeys.RemoveAll(k => k.Id == request.Id) > 0;
         return Task.FromResult(new RevokeApiKeyResponse { UserData = request.UserData, Status = found ? AudioActionStatus.Success : AudioActionStatus.Fail });
+    }
+
+    /// <summary>A restart is asked for, then confirmed with the token handed out; the stand-in
+    /// records the confirmed restart's reason instead of restarting.</summary>
+    public override Task<RequestRestartResponse> RequestRestart(RequestRestartRequest request, ServerCallContext context)
+    {
+        var token = Guid.NewGuid().ToString("N");
+        lock (state.Gate) state.PendingRestart = (token, request.Reason);
+        return Task.FromResult(new RequestRestartResponse { UserData = request.UserData, Status = AudioActionStatus.Success, Token = token, ExpiresUnixMs = DateTimeOffset.UtcNow.AddMinutes(1).ToUnixTimeMilliseconds() });
+    }
+
+    public override Task<ConfirmRestartResponse> ConfirmRestart(ConfirmRestartRequest request, ServerCallContext context)
+    {
+        lock (state.Gate)
+        {
+            if (state.PendingRestart is not { } pending || pending.Token != request.Token)
+                return Task.FromResult(new ConfirmRestartResponse { UserData = request.UserData, Status = AudioActionStatus.Fail, Error = "No restart was asked for with this token." });
+            state.PendingRestart = null;
+            state.Restarts.Add(pending.Reason);
+        }
+        return Task.FromResult(new ConfirmRestartResponse { UserData = request.UserData, Status = AudioActionStatus.Success });
     }
 }

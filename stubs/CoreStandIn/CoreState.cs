@@ -34,6 +34,12 @@ public sealed class CoreState
     /// <summary>The API keys created through AuthService.</summary>
     public List<ApiKeyInfo> ApiKeys { get; } = new();
 
+    /// <summary>The restart asked for and not yet confirmed: its token and reason.</summary>
+    public (string Token, string Reason)? PendingRestart { get; set; }
+
+    /// <summary>The reasons of the confirmed restarts, which the stand-in records instead of restarting.</summary>
+    public List<string> Restarts { get; } = new();
+
     /// <summary>
     /// Copies every field of <paramref name="from"/> into the field of the same name and type in
     /// <paramref name="to"/>. The running configuration is kept as a FullConfigurationRequest and

@@ -122,10 +122,10 @@ public class FleetTests
     }
 
     // A core registered by its gRPC address is stored with the settings read from it and handed to
-    // the worker, which connects it; one registered where nothing listens stays offline until a
-    // core is started there and a recheck is asked for.
+    // the worker, which connects it, and a restart asked of it reaches it; one registered where
+    // nothing listens stays offline until a core is started there and a recheck is asked for.
     [Fact]
-    public async Task RegisteredCoreIsConnectedAndAnOfflineOneOnRecheck()
+    public async Task RegisteredCoreIsConnectedAndRestartedAndAnOfflineOneOnRecheck()
     {
         var port = GrpcCoreTests.FreeLoopbackPort();
         var laterPort = GrpcCoreTests.FreeLoopbackPort();
@@ -190,6 +190,14 @@ public class FleetTests
             using var scope = services.CreateScope();
             return scope.ServiceProvider.GetRequiredService<AppDbContext>().AtherInstanceNetworkInterface.Any(n => n.AtherInstanceModelId == online.Id);
         }));
+
+        using (var scope = services.CreateScope())
+        {
+            var restart = await ActivatorUtilities.CreateInstance<AtherInstanceController>(scope.ServiceProvider)
+                .RestartCore(online.Id, new RestartCoreDto { Reason = "maintenance window" }, CancellationToken.None);
+            Assert.True(restart.Value?.Success, restart.Value?.Error);
+        }
+        Assert.Equal(["maintenance window"], core.Services.GetRequiredService<CoreStandIn::CoreStandIn.CoreState>().Restarts);
 
         var offline = await Register(laterPort);
         Assert.False(offline.Retrieved);
