@@ -27,7 +27,7 @@ namespace ValbeLia.WebServer.Controllers
             _logger = logger;
         }
 
-        [Authorize(Policy = "QuameniaInstances_Read")]
+        [Authorize(Policy = "AtherInstances_Read")]
         [HttpGet]
         public async Task<ActionResult<List<NmosNodeDto>>> GetNodes(CancellationToken cancellationToken)
         {
@@ -35,7 +35,7 @@ namespace ValbeLia.WebServer.Controllers
             return (ActionResult<List<NmosNodeDto>>)nodes;
         }
 
-        [Authorize(Policy = "QuameniaInstances_Read")]
+        [Authorize(Policy = "AtherInstances_Read")]
         [HttpPost]
         public async Task<ActionResult<List<NmosNodeDto>>> Discover(CancellationToken cancellationToken)
         {
@@ -43,77 +43,77 @@ namespace ValbeLia.WebServer.Controllers
             return (ActionResult<List<NmosNodeDto>>)nodes;
         }
 
-        [Authorize(Policy = "QuameniaInstances_Read")]
+        [Authorize(Policy = "AtherInstances_Read")]
         [HttpGet]
         public Task<ActionResult<NmosNodeDetailDto>> GetNodeDetail([FromQuery] string nodeBaseUrl, CancellationToken cancellationToken)
         {
             return Run(() => _control.GetNodeDetailAsync(nodeBaseUrl, cancellationToken));
         }
 
-        [Authorize(Policy = "QuameniaInstances_Read")]
+        [Authorize(Policy = "AtherInstances_Read")]
         [HttpGet]
         public Task<ActionResult<NmosRoutingSnapshotDto>> GetRoutingSnapshot(CancellationToken cancellationToken)
         {
             return Run(() => _control.GetRoutingSnapshotAsync(cancellationToken));
         }
 
-        [Authorize(Policy = "QuameniaInstances_Read")]
+        [Authorize(Policy = "AtherInstances_Read")]
         [HttpGet]
         public Task<ActionResult<string>> GetResourceJson([FromQuery] string nodeBaseUrl, [FromQuery] NmosResourceKind kind, [FromQuery] string id, CancellationToken cancellationToken)
         {
             return Run(() => _control.GetResourceJsonAsync(nodeBaseUrl, kind, id, cancellationToken));
         }
 
-        [Authorize(Policy = "QuameniaInstances_Read")]
+        [Authorize(Policy = "AtherInstances_Read")]
         [HttpGet]
         public Task<ActionResult<NmosConnectionStateDto>> GetConnectionState([FromQuery] string nodeBaseUrl, [FromQuery] NmosConnectionKind kind, [FromQuery] string id, CancellationToken cancellationToken)
         {
             return Run(() => _control.GetConnectionStateAsync(nodeBaseUrl, kind, id, cancellationToken));
         }
 
-        [Authorize(Policy = "QuameniaInstances_Write")]
+        [Authorize(Policy = "AtherInstances_Write")]
         [HttpPost]
         public Task<ActionResult<NmosOperationResultDto>> Connect([FromBody] NmosConnectRequestDto request, CancellationToken cancellationToken)
         {
             return Run(() => _control.ConnectAsync(request, cancellationToken));
         }
 
-        [Authorize(Policy = "QuameniaInstances_Write")]
+        [Authorize(Policy = "AtherInstances_Write")]
         [HttpPost]
         public Task<ActionResult<NmosOperationResultDto>> Disconnect([FromBody] NmosDisconnectRequestDto request, CancellationToken cancellationToken)
         {
             return Run(() => _control.DisconnectAsync(request, cancellationToken));
         }
 
-        [Authorize(Policy = "QuameniaInstances_Write")]
+        [Authorize(Policy = "AtherInstances_Write")]
         [HttpPost]
         public Task<ActionResult<NmosOperationResultDto>> SetSenderEnabled([FromBody] NmosSenderEnableRequestDto request, CancellationToken cancellationToken)
         {
             return Run(() => _control.SetSenderEnabledAsync(request, cancellationToken));
         }
 
-        [Authorize(Policy = "QuameniaInstances_Read")]
+        [Authorize(Policy = "AtherInstances_Read")]
         [HttpGet]
         public Task<ActionResult<NmosChannelMapDto>> GetChannelMap([FromQuery] string nodeBaseUrl, CancellationToken cancellationToken)
         {
             return Run(() => _control.GetChannelMapAsync(nodeBaseUrl, cancellationToken));
         }
 
-        [Authorize(Policy = "QuameniaInstances_Write")]
+        [Authorize(Policy = "AtherInstances_Write")]
         [HttpPost]
         public Task<ActionResult<NmosOperationResultDto>> SetChannelMap([FromBody] NmosChannelMapRequestDto request, CancellationToken cancellationToken)
         {
             return Run(() => _control.SetChannelMapAsync(request, cancellationToken));
         }
 
-        [Authorize(Policy = "QuameniaInstances_Read")]
+        [Authorize(Policy = "AtherInstances_Read")]
         [HttpGet]
         public Task<ActionResult<NmosEventStatesDto>> GetEventStates([FromQuery] string nodeBaseUrl, CancellationToken cancellationToken)
         {
             return Run(() => _control.GetEventStatesAsync(nodeBaseUrl, cancellationToken));
         }
 
-        [Authorize(Policy = "QuameniaInstances_Read")]
+        [Authorize(Policy = "AtherInstances_Read")]
         [HttpGet]
         public async Task<ActionResult<List<NmosEndpointDto>>> GetEndpoints(CancellationToken cancellationToken)
         {
@@ -122,7 +122,7 @@ namespace ValbeLia.WebServer.Controllers
             return (ActionResult<List<NmosEndpointDto>>)list.Select(ToDto).ToList();
         }
 
-        [Authorize(Policy = "QuameniaInstances_Write")]
+        [Authorize(Policy = "AtherInstances_Write")]
         [HttpPost]
         public async Task<ActionResult<NmosEndpointDto>> SaveEndpoint([FromBody] NmosEndpointUpsertDto dto, CancellationToken cancellationToken)
         {
@@ -177,7 +177,7 @@ namespace ValbeLia.WebServer.Controllers
             return (ActionResult<NmosEndpointDto>)ToDto(endpoint);
         }
 
-        [Authorize(Policy = "QuameniaInstances_Write")]
+        [Authorize(Policy = "AtherInstances_Write")]
         [HttpDelete("{id:long}")]
         public async Task<IActionResult> DeleteEndpoint(long id, CancellationToken cancellationToken)
         {

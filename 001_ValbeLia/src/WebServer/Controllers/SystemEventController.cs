@@ -29,7 +29,7 @@ namespace ValbeLia.WebServer.Controllers
         /// Stored events, newest first, paginated. Active conditions are not part of this
         /// feed — see <see cref="GetActiveConditions"/>.
         /// </summary>
-        [Authorize(Policy = "QuameniaInstances_Read")]
+        [Authorize(Policy = "AtherInstances_Read")]
         [HttpGet]
         public async Task<ActionResult<SystemEventPageDto>> GetEvents(
             [FromQuery] long? instanceId,
@@ -104,7 +104,7 @@ namespace ValbeLia.WebServer.Controllers
         /// <summary>
         /// Live active conditions from the monitor, per instance. 0 = Admin.
         /// </summary>
-        [Authorize(Policy = "QuameniaInstances_Read")]
+        [Authorize(Policy = "AtherInstances_Read")]
         [HttpGet]
         public async Task<ActionResult<List<InstanceActiveConditionsDto>>> GetActiveConditions(CancellationToken cancellationToken)
         {
