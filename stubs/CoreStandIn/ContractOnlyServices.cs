@@ -18,7 +18,6 @@ public static class ContractOnlyServices
         app.MapGrpcService<DiagnosticServiceContract>();
         app.MapGrpcService<IntermeshConfigurationServiceContract>();
         app.MapGrpcService<LinkTestServiceContract>();
-        app.MapGrpcService<PtpServiceContract>();
         app.MapGrpcService<SchedulerServiceContract>();
         app.MapGrpcService<SdpServiceContract>();
         app.MapGrpcService<SpeechToTextServiceContract>();
@@ -36,7 +35,6 @@ public static class ContractOnlyServices
     private sealed class DiagnosticServiceContract : DiagnosticService.DiagnosticServiceBase;
     private sealed class IntermeshConfigurationServiceContract : IntermeshConfigurationService.IntermeshConfigurationServiceBase;
     private sealed class LinkTestServiceContract : LinkTestService.LinkTestServiceBase;
-    private sealed class PtpServiceContract : PtpService.PtpServiceBase;
     private sealed class SchedulerServiceContract : SchedulerService.SchedulerServiceBase;
     private sealed class SdpServiceContract : SdpService.SdpServiceBase;
     private sealed class SpeechToTextServiceContract : SpeechToTextService.SpeechToTextServiceBase;

@@ -45,6 +45,7 @@ public static class StandInCore
         app.MapGrpcService<VideoDeviceServiceImpl>();
         app.MapGrpcService<VideoFileServiceImpl>();
         app.MapGrpcService<VideoRecordingServiceImpl>();
+        app.MapGrpcService<PtpServiceImpl>();
         ContractOnlyServices.Map(app);
         app.MapGrpcReflectionService();
         return app;

@@ -122,7 +122,7 @@ public class FleetTests
     }
 
     // A core registered by its gRPC address is stored with the settings read from it and handed to
-    // the worker, which connects it, and a restart asked of it reaches it; one registered where
+    // the worker, which connects it and follows its PTP status, and a restart asked of it reaches it; one registered where
     // nothing listens stays offline until a core is started there and a recheck is asked for.
     [Fact]
     public async Task RegisteredCoreIsConnectedAndRestartedAndAnOfflineOneOnRecheck()
@@ -190,6 +190,10 @@ public class FleetTests
             using var scope = services.CreateScope();
             return scope.ServiceProvider.GetRequiredService<AppDbContext>().AtherInstanceNetworkInterface.Any(n => n.AtherInstanceModelId == online.Id);
         }));
+        // The core's PTP status is followed: the stand-in follows no clock, so PTP status reads unsynced.
+        Assert.True(await Soon(() => manager.GetAllPtpStates().ContainsKey(online.Id)));
+        Assert.False(manager.GetAllPtpStates()[online.Id].Synced);
+        Assert.False(services.GetRequiredService<PtpModel>().Synced);
 
         using (var scope = services.CreateScope())
         {
