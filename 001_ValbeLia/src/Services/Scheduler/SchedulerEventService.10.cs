@@ -1744,4 +1744,27 @@ public partial class SchedulerEventService
 
         return SchedulerEventResult.Ok(eventId);
     }
+
+    /// <summary>
+    /// The latest changes of every event, newest first; <paramref name="recent"/> caps how many
+    /// (all of them when null).
+    /// </summary>
+    public async Task<List<SchedulerActivityDto>> GetActivity(int? recent, CancellationToken cancellationToken)
+    {
+        var query = _context.SchedulerEventChange
+            .Join(_context.SchedulerEvent, c => c.SchedulerEventModelId, e => e.Id, (c, e) => new { Change = c, Event = e })
+            .OrderByDescending(x => x.Change.AtUtcMs)
+            .Select(x => new SchedulerActivityDto
+            {
+                Id = x.Change.Id!.Value,
+                EventId = x.Event.Id!.Value,
+                EventName = x.Event.Name,
+                ChangeType = x.Change.ChangeType,
+                UserName = x.Change.UserName,
+                AtUtcMs = x.Change.AtUtcMs,
+                Note = x.Change.Note,
+                Read = x.Change.ReadAtUtcMs != null
+            });
+        return await (recent is { } count ? query.Take(count) : query).ToListAsync(cancellationToken);
+    }
 }

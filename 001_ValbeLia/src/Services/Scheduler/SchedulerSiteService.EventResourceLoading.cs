@@ -92,4 +92,36 @@ public partial class SchedulerSiteService
 
         return result;
     }
+
+    /// <summary>
+    /// The events the site's core holds, as the core reports them. A site without a core, or a
+    /// core that cannot be reached, gives an empty list.
+    /// </summary>
+    public async Task<List<SchedulerResourceUsageDto>> EventsOnCore(long siteId, CancellationToken cancellationToken = default)
+    {
+        var site = await context.SchedulerSite.FirstOrDefaultAsync(s => s.Id == siteId, cancellationToken);
+        if (site?.AtherInstanceModelId is not long instanceId || instanceManager.GetClient(instanceId) is not { } client)
+            return [];
+
+        using IDisposable _ = ValbeLia.Security.GrpcCaller.AsAdmin();
+        using CancellationTokenSource timeout = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
+        timeout.CancelAfter(CoreCallTimeout);
+        SchedulerCoreEventsResult result = await client.QueryEvents(null, timeout.Token);
+        if (!result.Reached)
+            return [];
+
+        var guids = result.Events.Select(e => e.EventId).ToList();
+        var known = await context.SchedulerEvent.Where(e => guids.Contains(e.EventGuid))
+            .ToDictionaryAsync(e => e.EventGuid, e => e.Id!.Value, cancellationToken);
+        return result.Events.Select(e => new SchedulerResourceUsageDto
+        {
+            EventId = known.GetValueOrDefault(e.EventId),
+            EventGuid = e.EventId,
+            EventName = e.EventName,
+            StartUtcMs = e.EffectiveStartUnixMs,
+            EndUtcMs = e.EffectiveEndUnixMs,
+            Running = e.EffectiveStartUnixMs <= result.CoreNowUnixMs && result.CoreNowUnixMs < e.EffectiveEndUnixMs,
+            Usage = e.State.ToString()
+        }).ToList();
+    }
 }

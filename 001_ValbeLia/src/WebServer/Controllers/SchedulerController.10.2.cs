@@ -14,15 +14,13 @@ using ValbeLia.WebServer.DataTransferObjects.Scheduler;
 
 namespace ValbeLia.WebServer.Controllers
 {
-    [ApiController]
-    [Route("api/[controller]/[Action]")]
     public partial class SchedulerController : ControllerBase
     {
         [HttpPost(Name = "SetSchedulerPortRange")]
         [Authorize(Policy = IdentityPolicies.Admin)]
         public async Task<ActionResult<SchedulerPortRangeDto>> SetSchedulerPortRange(long id, SchedulerPortRangeDto dto, CancellationToken cancellationToken)
         {
-            var site = await eon.SchedulerSite.FirstOrDefaultAsync(r => r.Id == id, cancellationToken);
+            var site = await _context.SchedulerSite.FirstOrDefaultAsync(r => r.Id == id, cancellationToken);
             // A site with no instance is treated the same as a missing site.
             if (site?.AtherInstanceModelId == null)
             {
@@ -39,27 +37,26 @@ namespace ValbeLia.WebServer.Controllers
                 return BadRequest($"the scheduler port range must lie within 1024-65535 and span at least {MinSlots} ports, enough for one event");
             }
 
-            var instance = await eon.AtherInstance.FirstOrDefaultAsync(i => i.Id == instanceId, cancellationToken);
+            var instance = await _context.AtherInstance.FirstOrDefaultAsync(i => i.Id == instanceId, cancellationToken);
             if (instance == null)
             {
                 return NotFound();
             }
 
             // Every live event's core on this instance must stay inside the range.
-            var liveCores = await eon.SchedulerEventCore
+            var liveCores = await _context.SchedulerEventCore
                 .Where(c => c.AtherInstanceModelId == instanceId)
-                .Join(eon.SchedulerEvent, c => c.SchedulerEventModelId, e => e.Id, (c, e) => new { Core = c, Event = e })
-                .Where(x => x.Event.Status != SchedulerEventStatus.Ended
+                .Join(_context.SchedulerEvent, c => c.SchedulerEventModelId, e => e.Id, (c, e) => new { Core = c, Event = e })
+                .Where(x => x.Event.Status != SchedulerEventStatus.Completed
                     && x.Event.Status != SchedulerEventStatus.Cancelled
                     && x.Event.EndUtcMs > DateTimeOffset.UtcNow.ToUnixTimeMilliseconds())
                 .Select(x => x.Core)
                 .ToListAsync(cancellationToken);
 
             var outOfRange = liveCores
-                .Any(c => c.Port != null && (c.Port < dto.SchedulerPortRangeStart || c.Port > dto.SchedulerPortRangeEnd));
+                .Any(c => c.PortBase < dto.SchedulerPortRangeStart || c.PortBase > dto.SchedulerPortRangeEnd);
 
-            // Only the live cores loaded above are checked; a core with a null Port is never
-            // counted as out of range. Narrowing is refused rather than moving cores, so events
+            // Only the live cores loaded above are checked, by their port base. Narrowing is refused rather than moving cores, so events
             // already running keep their ports.
             if (outOfRange)
             {
@@ -69,7 +66,7 @@ namespace ValbeLia.WebServer.Controllers
             // Both ends are set before one save, so they are stored together.
             instance.SchedulerPortRangeStart = dto.SchedulerPortRangeStart;
             instance.SchedulerPortRangeEnd = dto.SchedulerPortRangeEnd;
-            await eon.SaveChangesAsync(cancellationToken);
+            await _context.SaveChangesAsync(cancellationToken);
 
             // The push happens only after the range is saved. If it fails, the new range stays
             // stored and CorePushed reports false, so a caller must read that flag rather than

@@ -47,7 +47,6 @@ public partial class SchedulerController : ControllerBase
         // small.
         var sites = await _context.SchedulerEventSite
             .Where(r => ids.Contains(r.SchedulerEventModelId))
-            .Select(r => new { r.SchedulerEventModelId, r.SchedulerSiteModelId })
             .ToListAsync(cancellationToken);
 
         // These rows feed both the participant list and the Coordinator check. With no local
@@ -55,69 +54,34 @@ public partial class SchedulerController : ControllerBase
         // to Observer.
         var eventParticipants = await _context.SchedulerEventParticipant
             .Where(s => ids.Contains(s.SchedulerEventModelId))
-            .Select(s => new { s.SchedulerEventModelId, s.SchedulerParticipantModelId, s.InviteStatus, s.Acknowledged, s.RejectReason, s.CanPublishNonPartyLineAudio, s.CanInviteOthers })
             .ToListAsync(cancellationToken);
 
         var feeds = await _context.SchedulerEventFeed
             .Where(f => ids.Contains(f.SchedulerEventModelId))
-            .Select(f => new { f.SchedulerEventModelId, f.SchedulerGroupModelId })
             .ToListAsync(cancellationToken);
 
         var receives = await _context.SchedulerEventReceive
             .Where(r => ids.Contains(r.SchedulerEventModelId))
-            .Select(r => new { r.SchedulerEventModelId, GroupId = r.SchedulerGroupModelId })
             .ToListAsync(cancellationToken);
 
-        // Matching children to events is a linear scan per event, so cost grows as events times
-        // child rows. Access is Edit only when the local participant is both the access id and the
-        // creator, View when only the access id matches, and None otherwise or when no participant
-        // is local. Names missing from the lookup come out null rather than failing.
-        return events.Select(n => new SchedulerEventSummaryDto
-        {
-            Id = n.Id!.Value,
-            SeriesId = n.SeriesId,
-            OccurrenceDate = n.OccurrenceDate,
-            Title = n.Title,
-            Description = n.Description,
-            StartTime = n.ScheduledStart,
-            EndTime = n.ScheduledEnd,
-            State = n.State,
-            SourceType = n.SourceType,
-            HostParticipantId = n.HostParticipantId,
-            HostParticipantName = participantNames.TryGetValue(n.HostParticipantId, out var hostName) ? hostName : null,
-            CreatedBySettingParticipantId = n.CreatedBySettingParticipantId,
-            CreatedBySettingParticipantName = participantNames.TryGetValue(n.CreatedBySettingParticipantId, out var createdByName) ? createdByName : null,
-            CreatedAt = n.CreatedAt,
-            StartedAt = n.StartedAt,
-            EndedAt = n.EndedAt,
-            LastObservedAt = n.LastObservedAt,
-            LastRescheduledAt = n.LastRescheduledAt,
-            CancelReason = n.CancelReason,
-            RetentionDays = n.RetentionDays,
-            ExpiresAt = n.ExpiresAt,
-            AccessLevel = localParticipantId.HasValue
-                ? ((n.SchedulerAccessModelId == localParticipantId.Value && n.CreatedBySettingParticipantId == localParticipantId.Value)
-                    ? "Edit"
-                    : (n.SchedulerAccessModelId == localParticipantId.Value)
-                        ? "View"
-                        : "None")
-                : "None",
-            CurrentUserRole = n.CreatedBySettingParticipantId == localParticipantId ? "Host"
-                : eventParticipants.Any(s => s.SchedulerEventModelId == n.Id && s.SchedulerParticipantModelId == localParticipantId && s.CanInviteOthers) ? "Coordinator"
-                : "Observer",
-            Sites = sites.Where(r => r.SchedulerEventModelId == n.Id).Select(r => new SchedulerEventSiteDto
-            {
-                SiteId = r.SchedulerSiteModelId
-            }).ToList(),
-            Participants = eventParticipants.Where(s => s.SchedulerEventModelId == n.Id).Select(s => new SchedulerEventParticipantDto
-            {
-                ParticipantId = s.SchedulerParticipantModelId,
-                ParticipantName = participantNames.TryGetValue(s.SchedulerParticipantModelId, out var pName) ? pName : null,
-                CanPublishNonPartyLineAudio = s.CanPublishNonPartyLineAudio
-            }).ToList(),
-            FeedGroupIds = feeds.Where(f => f.SchedulerEventModelId == n.Id).Select(f => f.SchedulerGroupModelId).ToList(),
-            ReceiveGroupIds = receives.Where(r => r.SchedulerEventModelId == n.Id).Select(r => r.GroupId).ToList(),
-            PartyLineCount = partyLineCounts.TryGetValue(n.Id!.Value, out var plCount) ? plCount : 0
-        }).ToList();
+        // A change counts as unread while ReadAtUtcMs is null; events without one fall back to 0.
+        var unreadCounts = (await _context.SchedulerEventChange
+                .Where(c => ids.Contains(c.SchedulerEventModelId) && c.ReadAtUtcMs == null)
+                .GroupBy(c => c.SchedulerEventModelId)
+                .Select(g => new { EventId = g.Key, Count = g.Count() })
+                .ToListAsync(cancellationToken))
+            .ToDictionary(x => x.EventId, x => x.Count);
+
+        // Only cores linked to an instance are this participant's own.
+        var localCores = await _context.SchedulerEventCore
+            .Where(c => ids.Contains(c.SchedulerEventModelId) && c.AtherInstanceModelId != null)
+            .ToListAsync(cancellationToken);
+
+        // The local participant reports this service's own version instead of the stored one.
+        var adminVersions = await _context.SchedulerParticipant
+            .ToDictionaryAsync(s => s.Id!.Value, s => s.IsLocal ? LocalAdminVersion : s.AdminVersion ?? string.Empty, cancellationToken);
+
+        return BuildEventSummaries(events, participantNames, eventParticipants, localParticipantId,
+            unreadCounts, partyLineCounts, sites, feeds, receives, localCores, adminVersions);
     }
 }

@@ -9,12 +9,11 @@ using Grpc.Core;
 using Grpc.Net.Client;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
-using ValbeLia.CoreClient;
 using ValbeLia.Models;
 using ValbeLia.Models.Scheduler;
-using ValbeLia.Proto.AtherCore.Scheduler.V1;
+using ValbeLia.Services.Licensing;
+using ValbeLia.Services.Scheduler;
 using ValbeLia.WebServer.DataTransferObjects.Scheduler;
-using ValbeLia.Utilities;
 using Microsoft.EntityFrameworkCore;
 using System.Net.Sockets;
 using Makaretu.Dns;
@@ -28,7 +27,7 @@ namespace ValbeLia.WebServer.Controllers
         // ---------------------------------------------------------------------
 
         private IQueryable<SchedulerSiteDto> SiteQuery() =>
-            grl.SchedulerSite
+            _context.SchedulerSite
                 .OrderBy(r => r.SchedulerParticipantModelId)
                 .ThenBy(r => r.Name)
                 .Select(r => new SchedulerSiteDto
@@ -44,7 +43,7 @@ namespace ValbeLia.WebServer.Controllers
                         ? null
                         : r.AudioNetworkConfiguration.AudioNetworkConfiguration.Name,
                     ConfigurationNotActive = r.AtherInstanceAudioNetworkConfigurationModelId != null &&
-                                             !ActiveConfigurations.Ids(grl).Contains(r.AudioNetworkConfiguration.AudioNetworkConfigurationModelId),
+                                             !_context.Partition.Any(p => p.IsEnabled && p.ActiveConfigurationId == r.AudioNetworkConfiguration.AudioNetworkConfigurationModelId),
                     SchedulerPortRangeStart = r.AtherInstance == null ? null : r.AtherInstance.SchedulerPortRangeStart,
                     SchedulerPortRangeEnd = r.AtherInstance == null ? null : r.AtherInstance.SchedulerPortRangeEnd,
                     SchedulerAudioAddress = r.SchedulerAudioAddress,
@@ -59,78 +58,6 @@ namespace ValbeLia.WebServer.Controllers
                     OpusComplexity = r.OpusComplexity,
                 });
 
-        /// <summary>
-        /// Builds one summary per event, keeping the input order and dropping instance events whose
-        /// change is already applied for the same actor.
-        /// </summary>
-        private async Task<List<SchedulerEventSummaryDto>> Summarize(List<SchedulerEventModel> events, CancellationToken cancellationToken)
-        {
-            // The suppression set is loaded once for the whole batch, so the loop does a set
-            // lookup per event instead of a query.
-            var suppressInstances = await GetDeliverableChangeQuery.LoadInstancesAlreadyAppliedAsync(grl, events, cancellationToken);
-
-            // Capacity is an upper bound: suppressed events leave the list shorter than the input.
-            var summaries = new List<SchedulerEventSummaryDto>(events.Count);
-            foreach (var evt in events)
-            {
-                // Details are awaited before the suppression check, so they are loaded even for
-                // events that are then skipped.
-                var details = await GetDeliverableChangeQuery.LoadSummaryDetailsAsync(grl, evt, cancellationToken);
-                // Only instance events can be suppressed. The key pairs the model key with the
-                // event's own actor name, not the name from the loaded details.
-                if (evt.ModelType == SchedulerModelTypes.Instance &&
-                    suppressInstances.Contains((evt.ModelKey, evt.ActorName)))
-                {
-                    // A suppressed event produces no summary at all, rather than a summary flagged
-                    // as already applied.
-                    continue;
-                }
-
-                // Event identity, type, version and timestamp come from the stored event; display
-                // fields come from the loaded details.
-                summaries.Add(new SchedulerEventSummaryDto
-                {
-                    EventId = evt.Id,
-                    ModelType = evt.ModelType,
-                    ModelKey = evt.ModelKey,
-                    ChangeType = evt.ChangeType,
-                    VersionMs = evt.Version,
-                    ActorName = details.ActorName,
-                    Description = details.Description,
-                    ChangedAt = evt.CreatedAt.ToUniversalTime().ToString("O"),
-                    InviteToken = details.InviteToken,
-                    InviteePersonId = details.InviteePersonId,
-                    InviteeDisplayName = details.InviteeDisplayName,
-                    InviteStatus = details.InviteStatus,
-                    PartyLineKey = details.PartyLineKey,
-                    CoreModelId = details.CoreModelId,
-                    SiteModelId = details.SiteModelId,
-                    ParticipantModelId = details.ParticipantModelId,
-                    AtherInstanceId = details.AtherInstanceId,
-                    AtherInstanceName = details.AtherInstanceName,
-                    AtherInstanceModelId = details.AtherInstanceModelId,
-                    AudioNetworkConfigurationModelId = details.AudioNetworkConfigurationModelId,
-                    ConfigurationNotActive = details.ConfigurationNotActive,
-                    SchedulerPortRangeStart = details.SchedulerPortRangeStart,
-                    SchedulerPortRangeEnd = details.SchedulerPortRangeEnd,
-                    SchedulerEventStartMs = details.SchedulerEventStartMs,
-                    DisplayName = details.DisplayName,
-                    ResourceNames = details.ResourceNames,
-                    AgendaOutputs = details.AgendaOutputs,
-                    AgendaInputs = details.AgendaInputs,
-                    AgendaVolumeDb = details.AgendaVolumeDb,
-                    AgendaEndPolicy = details.AgendaEndPolicy,
-                    AgendaHasAudio = details.AgendaHasAudio,
-                    AgendaHasCue = details.AgendaHasCue,
-                    AgendaHasWatchdog = details.AgendaHasWatchdog,
-                    PartyLineRoles = details.PartyLineRoles,
-                    ChangeSummary = GetDeliverableChangeQuery.BuildChangeSummary(evt),
-                });
-            }
-
-            // The list is empty when every event was suppressed or none were passed in.
-            return summaries;
-        }
 
         /// <summary>
         /// Expression-bodied, so the version string is rebuilt from AdminVersion.Current on every
@@ -141,5 +68,20 @@ namespace ValbeLia.WebServer.Controllers
         /// Fixed three-second limit, shared by every instance of the controller.
         /// </summary>
         private static readonly TimeSpan CoreCallTimeout = TimeSpan.FromSeconds(3);
+
+        /// <summary>
+        /// Marks the sites whose core may not run events because event scheduling is not
+        /// licensed, and adds each site's core version.
+        /// </summary>
+        private async Task<List<SchedulerSiteDto>> Licensed(List<SchedulerSiteDto> sites, CancellationToken cancellationToken)
+        {
+            bool licensed = await LicenseProfileService.EventSchedulingLicensedAsync(_context, cancellationToken);
+            foreach (SchedulerSiteDto site in sites)
+            {
+                site.SchedulingNotLicensed = site.AtherInstanceModelId != null && !licensed;
+                site.CoreVersion = SchedulerCoreVersions.OfLocalCore(_instanceManager, site.AtherInstanceModelId);
+            }
+            return sites;
+        }
     }
 }

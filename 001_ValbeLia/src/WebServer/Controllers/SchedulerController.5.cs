@@ -5,14 +5,11 @@ using System.Text.Json;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
-using ValbeLia.Database;
-using ValbeLia.Exceptions;
 using ValbeLia.Models;
 using ValbeLia.Models.Enums;
 using ValbeLia.Models.Scheduler;
 using ValbeLia.Protos;
 using ValbeLia.Services.Scheduler;
-using ValbeLia.Services.Sunshine;
 using ValbeLia.WebServer.DataTransferObjects.Scheduler;
 
 namespace ValbeLia.WebServer.Controllers;
@@ -36,7 +33,7 @@ public partial class SchedulerController : ControllerBase
 		{
 			// One binding covers a duplex pair: report inbound||outbound.
 			var attach = SchedulerPairing.ExpandDuplex(r.Resource.EntityType, r.Binding.Inbound, r.Binding.Outbound)
-				.Select(half => attachStates.TryGetValue(r.Core.Id.ToString() + "|" + r.Binding.PartyLineKey + "|" + SchedulerPrepareRequestFactory.ResourceKeyOf(half.Kind, r.Resource.SessionId, r.Resource.ChannelIndex), out var found) ? found : default((string? State, string? Message)))
+				.Select(half => attachStates.TryGetValue(r.Core.Id.ToString() + "|" + r.Binding.PartyLineKey + "|" + SchedulerPrepareRequestFactory.ResourceKeyOf(half.EntityType, r.Resource.SessionId, r.Resource.ChannelIndex), out var found) ? found : default((string? State, string? Message)))
 					.OrderBy(found => found.State switch { null => 1, "Attached" => 2, _ => 0 })
 				.FirstOrDefault();
 			// A null binding, site or resource id throws here. The party-line label falls back to
@@ -65,19 +62,19 @@ public partial class SchedulerController : ControllerBase
 	/// Remote-origin events take host core versions from the persisted string. Local events derive
 	/// them from their local cores.
 	/// </summary>
-	public List<SchedulerEventSummaryDto> BuildEventSummaries(
+	private List<SchedulerEventSummaryDto> BuildEventSummaries(
 		List<SchedulerEventModel> events, Dictionary<long, string> participantNames,
 		List<SchedulerEventParticipantModel> eventParticipants, long? localParticipantId,
 		Dictionary<long, int> unreadCounts, Dictionary<long, int> partyLineCounts,
-		List<SchedulerEventSiteModel> sites, List<SchedulerEventGroupModel> feeds,
-		List<SchedulerEventGroupModel> receives, List<SchedulerEventCoreModel> localCores,
+		List<SchedulerEventSiteModel> sites, List<SchedulerEventFeedModel> feeds,
+		List<SchedulerEventReceiveModel> receives, List<SchedulerEventCoreModel> localCores,
 		Dictionary<long, string> adminVersions)
 	{
 		// Each event scans the whole participant, site and group lists, so cost grows with events
-		// times rows. Accepted counts PENDING alongside ACCEPTED. Awaiting-approval is always 0
+		// times rows. Accepted counts Invited alongside Accepted. Awaiting-approval is always 0
 		// for remote-origin events and skips participants admitted despite a mismatch. GroupIds
 		// merges non-null feed groups with receive groups without duplicates, while FeedCount
-		// includes feeds with no group. Cancelled or archived events are never editable.
+		// includes feeds with no group. Cancelled or completed events are never editable.
 		return events.Select(e =>
 		{
 			var id = e.Id!.Value;
@@ -108,7 +105,7 @@ public partial class SchedulerController : ControllerBase
 				LocalCanPublishNonPartyLineAudio = local?.CanPublishNonPartyLineAudio ?? false,
 				IsAdministrator = SchedulerAdministration.IsAdministrator(e),
 				IsLocked = e.IsLocked,
-				CanEdit = e.Status is not SchedulerEventStatus.CANCELLED and not SchedulerEventStatus.ARCHIVED
+				CanEdit = e.Status is not SchedulerEventStatus.Cancelled and not SchedulerEventStatus.Completed
 							&& SchedulerAdministration.CanEdit(e, local?.InviteStatus),
 				HandedOverToName = e.HandedOverToSchedulerParticipantModelId is { } h
 					&& participantNames.TryGetValue(h, out var handover)
@@ -118,9 +115,9 @@ public partial class SchedulerController : ControllerBase
 				PartyLineCount = partyLineCounts.TryGetValue(id, out var lines) ? lines : 0,
 				SiteIds = sites.Where(r => r.SchedulerEventModelId == id).Select(r => r.SchedulerSiteModelId).ToList(),
 				GroupIds = feeds.Where(f => f.SchedulerEventModelId == id && f.SchedulerGroupModelId is not null).Select(f => f.SchedulerGroupModelId!.Value)
-					.Concat(receives.Where(r => r.SchedulerEventModelId == id).Select(r => r.GroupId)).Distinct().ToList(),
+					.Concat(receives.Where(r => r.SchedulerEventModelId == id).Select(r => r.SchedulerGroupModelId)).Distinct().ToList(),
 				FeedCount = feeds.Count(f => f.SchedulerEventModelId == id),
-				AcceptedParticipantCount = eventParticipants.Count(s => s.SchedulerEventModelId == id && s.InviteStatus is SchedulerParticipantInviteStatus.ACCEPTED or SchedulerParticipantInviteStatus.PENDING),
+				AcceptedParticipantCount = eventParticipants.Count(s => s.SchedulerEventModelId == id && s.InviteStatus is SchedulerParticipantInviteStatus.Accepted or SchedulerParticipantInviteStatus.Invited),
 				InvitedParticipantCount = eventParticipants.Count(s => s.SchedulerEventModelId == id),
 				HostCancelledAtUtcMs = e.HostCancelledAtUtcMs,
 				HostCancelReason = e.HostCancelReason,
@@ -129,10 +126,10 @@ public partial class SchedulerController : ControllerBase
 				HostCoreVersions = e.IsRemoteOrigin
 					? SchedulerCoreVersions.Split(e.HostCoreVersions)
 					: SchedulerCoreVersions.Known(localCores.Where(c => c.SchedulerEventModelId == id)
-						.Select(c => SchedulerCoreVersions.OfLocalCore(grp, c.AtherInstanceModelId))),
+						.Select(c => SchedulerCoreVersions.OfLocalCore(_instanceManager, c.AtherInstanceModelId))),
 				HostAdminVersion = adminVersions.GetValueOrDefault(e.OriginSchedulerParticipantModelId),
 				LocalAwaitingHostApproval = local?.AwaitingHostApproval ?? false,
-				AwaitingApprovalCount = e.IsRemoteOrigin ? 0 : eventParticipants.Count(s => s.SchedulerEventModelId == id && s.InviteStatus == SchedulerParticipantInviteStatus.PENDING_APPROVAL && !s.AdmittedDespiteMismatch),
+				AwaitingApprovalCount = e.IsRemoteOrigin ? 0 : eventParticipants.Count(s => s.SchedulerEventModelId == id && s.InviteStatus == SchedulerParticipantInviteStatus.AwaitingApproval && !s.AdmittedDespiteMismatch),
 			};
 		}).ToList();
 	}
@@ -175,7 +172,7 @@ public partial class SchedulerController : ControllerBase
 		=> ownedBindings.ToDictionary(p => p.PartyLineKey, p => p.Label);
 
 	// Scheduler events' cores with their addresses and port band.
-	public List<SchedulerEventCoreDto> BuildEventCoreDtos(
+	private List<SchedulerEventCoreDto> BuildEventCoreDtos(
 		IEnumerable<SchedulerEventCoreModel> cores, string localAdminVersion)
 		=> cores.Select(c => new SchedulerEventCoreDto
 		{
@@ -188,7 +185,7 @@ public partial class SchedulerController : ControllerBase
 			// persisted report.
 			CoreVersion = c.AtherInstanceModelId is not null
 				? SchedulerCoreVersions.OfLocalCore(
-					grp, c.AtherInstanceModelId)
+					_instanceManager, c.AtherInstanceModelId)
 				: c.CoreVersion,
 		}).ToList();
 

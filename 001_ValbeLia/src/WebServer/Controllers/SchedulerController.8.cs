@@ -15,14 +15,14 @@ namespace ValbeLia.WebServer.Controllers
         public async Task<ActionResult<SchedulerEventDetailDto>> GetEvent(long id, CancellationToken cancellationToken)
         {
             // Nothing else is loaded until the event is known to exist.
-            SchedulerEventModel? evt = await _db.SchedulerEvent.FirstOrDefaultAsync(e => e.Id == id, cancellationToken);
+            SchedulerEventModel? evt = await _context.SchedulerEvent.FirstOrDefaultAsync(e => e.Id == id, cancellationToken);
             // An unknown id returns 404 before any related query runs.
             if (evt is null) return NotFound();
 
-            // Summarize works on a list and returns one summary per input event, so index 0 is
+            // ProjectSummariesAsync works on a list and returns one summary per input event, so index 0 is
             // this event's summary. Reusing it keeps the header fields the same as the ones the
             // list view shows for this event.
-            SchedulerEventSummaryDto summary = (await Summarize(new List<SchedulerEventModel> { evt }, cancellationToken))[0];
+            SchedulerEventSummaryDto summary = (await ProjectSummariesAsync(new List<SchedulerEventModel> { evt }, cancellationToken))[0];
 
             // Read once before the query so that every local participant row gets this process's
             // admin version instead of the stored one. The projection then captures a plain value.
@@ -31,9 +31,9 @@ namespace ValbeLia.WebServer.Controllers
             // This is an inner join, so an invite row whose participant row is missing is left out
             // of the list. The queries run one after another because a single DbContext allows
             // only one operation at a time.
-            List<SchedulerEventParticipantStatusDto> participants = await _db.SchedulerEventParticipant
+            List<SchedulerEventParticipantStatusDto> participants = await _context.SchedulerEventParticipant
                 .Where(s => s.SchedulerEventModelId == id)
-                .Join(_db.SchedulerParticipant,
+                .Join(_context.SchedulerParticipant,
                     s => s.SchedulerParticipantModelId,
                     participant => participant.Id,
                     (s, participant) => new SchedulerEventParticipantStatusDto
@@ -61,7 +61,7 @@ namespace ValbeLia.WebServer.Controllers
 
             // Hidden lines are left out of this list, and the rest are returned in OrderIndex
             // order.
-            List<SchedulerEventPartyLineDto> partyLines = await _db.SchedulerEventPartyLine
+            List<SchedulerEventPartyLineDto> partyLines = await _context.SchedulerEventPartyLine
                 .Where(p => p.SchedulerEventModelId == id && !p.Hidden)
                 .OrderBy(p => p.OrderIndex)
                 .Select(p => new SchedulerEventPartyLineDto
@@ -76,10 +76,10 @@ namespace ValbeLia.WebServer.Controllers
             // LineKey: explicit partyline key when set, otherwise the
             // port-map line for port-map feeds (PortSlot != null),
             // otherwise null.
-            List<SchedulerEventFeedDto> feeds = await _db.SchedulerEventFeed
+            List<SchedulerEventFeedDto> feeds = await _context.SchedulerEventFeed
                 .Where(f => f.SchedulerEventModelId == id)
                 .OrderBy(f => f.OrderIndex)
-                .Join(_db.SchedulerParticipant,
+                .Join(_context.SchedulerParticipant,
                     f => f.PublisherSchedulerParticipantModelId,
                     p => p.Id,
                     (f, p) => new SchedulerEventFeedDto
@@ -92,7 +92,7 @@ namespace ValbeLia.WebServer.Controllers
                         PartyLineKey = f.PartyLineKey,
                         OrderIndex = f.OrderIndex,
                         LineKey = f.PartyLineKey ?? (f.PortSlot != null ? "feed-" + f.FeedKey : null),
-                        ShownInPanel = _db.SchedulerEventPartyLine.Any(line =>
+                        ShownInPanel = _context.SchedulerEventPartyLine.Any(line =>
                             line.SchedulerEventModelId == id
                             && line.SourceFeedKey == f.FeedKey
                             && line.ShowInPanel),
@@ -104,7 +104,7 @@ namespace ValbeLia.WebServer.Controllers
 
             // No ordering is applied, so receives come back in whatever order the database returns
             // them.
-            List<SchedulerEventReceiveDto> receives = await _db.SchedulerEventReceive
+            List<SchedulerEventReceiveDto> receives = await _context.SchedulerEventReceive
                 .Where(r => r.SchedulerEventModelId == id)
                 .Select(r => new SchedulerEventReceiveDto
                 {
@@ -115,7 +115,7 @@ namespace ValbeLia.WebServer.Controllers
                 .ToListAsync(cancellationToken);
 
             // PartyLineKey -> WebPanelRoleModelIds.
-            List<SchedulerPartyLineRolesDto> partyLineRoles = (await _db.SchedulerEventPartyLineRole
+            List<SchedulerPartyLineRolesDto> partyLineRoles = (await _context.SchedulerEventPartyLineRole
                     .Where(r => r.SchedulerEventModelId == id)
                     .Select(r => new { r.PartyLineKey, r.WebPanelRoleModelId })
                     .ToListAsync(cancellationToken))
@@ -129,13 +129,13 @@ namespace ValbeLia.WebServer.Controllers
 
             // Cores are loaded as entities in PeerIndex order. They are converted to DTOs in
             // memory when the detail is built.
-            List<SchedulerEventCoreModel> cores = await _db.SchedulerEventCore
+            List<SchedulerEventCoreModel> cores = await _context.SchedulerEventCore
                 .Where(c => c.SchedulerEventModelId == id)
                 .OrderBy(c => c.PeerIndex)
                 .ToListAsync(cancellationToken);
 
             // Changes are listed newest first. A change counts as read once ReadAtUtcMs is set.
-            List<SchedulerEventChangeDto> changes = await _db.SchedulerEventChange
+            List<SchedulerEventChangeDto> changes = await _context.SchedulerEventChange
                 .Where(c => c.SchedulerEventModelId == id)
                 .OrderByDescending(c => c.AtUtcMs)
                 .Select(c => new SchedulerEventChangeDto
@@ -200,7 +200,7 @@ namespace ValbeLia.WebServer.Controllers
                 Receives = receives,
                 PartyLineRoles = partyLineRoles,
                 Participants = participants,
-                Cores = cores.Select(EventCoreToDto).ToList(),
+                Cores = BuildEventCoreDtos(cores, localAdminVersion),
                 Changes = changes,
                 Bindings = bindings,
                 StreamCodec = evt.StreamCodec,

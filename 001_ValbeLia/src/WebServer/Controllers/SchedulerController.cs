@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
 using ValbeLia.Models.Scheduler;
 using ValbeLia.Services;
-using ValbeLia.Services.Ather;
 using ValbeLia.Services.Licensing;
 using ValbeLia.Services.Scheduler;
 using ValbeLia.WebServer.DataTransferObjects.Scheduler;
