@@ -49,7 +49,7 @@ public class OnboardingController : ControllerBase
 
 		status.DefaultPasswordInUse = await DefaultPasswordInUse();
 		status.HttpsEnabled = await HttpsEnabled();
-		status.IsLocalUser = HttpContext.Session.GetString("Domain") == "local";
+		status.IsLocalUser = User.FindFirst("quamenia:kind")?.Value == nameof(AdminUserKind.Local);
 
 		return status;
 	}
