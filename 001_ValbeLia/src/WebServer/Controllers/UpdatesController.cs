@@ -88,14 +88,14 @@ namespace ValbeLia.WebServer.Controllers
                 // Logged at warning level so every bundle import leaves a trace naming the file
                 // and the signed-in user, even where informational logs are filtered out.
                 _logger.LogWarning(
-                    "Update bundle {File} imported by {User}: {Manifests} manifests, {Packages} packages",
-                    file.FileName, User.Identity?.Name, result.Manifests.Count, result.Packages.Count);
+                    "Update bundle {File} imported by {User}: {Imported} imported, {Rejected} rejected",
+                    file.FileName, User.Identity?.Name, result.Imported.Count, result.Rejected.Count);
 
                 return new BundleImportResultDto
                 {
-                    Manifests = result.Manifests.ToList(),
-                    Packages = result.Packages.ToList(),
-                    Skipped = result.Skipped.ToList(),
+                    Manifests = result.Imported.Where(n => n.StartsWith("manifest-", StringComparison.Ordinal)).ToList(),
+                    Packages = result.Imported.Where(n => !n.StartsWith("manifest-", StringComparison.Ordinal)).ToList(),
+                    Skipped = result.Rejected.Concat(result.Ignored).ToList(),
                 };
             }
             catch (Exception exception) when (
@@ -218,7 +218,7 @@ namespace ValbeLia.WebServer.Controllers
                 LastChecked = Catalog.LastChecked,
                 LastError = Catalog.LastError,
                 LastSource = Catalog.LastSource,
-                LatestAdmin = Summary(adminManifest),
+                LatestAdmin = Summary(adminManifest, Catalog.Get("admin")?.Document.Channel),
                 AdminUpdateAvailable = adminManifest is not null &&
                     ReleaseVersions.Compare(
                         adminManifest.Version, AdminSelfUpdater.CurrentVersion) > 0,
@@ -242,7 +242,7 @@ namespace ValbeLia.WebServer.Controllers
                     StartedAt = progress.StartedAt,
                     FinishedAt = progress.FinishedAt,
                 },
-                CoreRelease = Summary(expectedCoreRelease),
+                CoreRelease = Summary(expectedCoreRelease, Catalog.Get("core")?.Document.Channel),
                 CoreDockerImage = expectedCoreRelease is null
                     ? null : $"atheraudio/athercore:v{expectedCoreRelease.Version}",
                 AdminDockerImage = adminManifest is null
@@ -256,13 +256,13 @@ namespace ValbeLia.WebServer.Controllers
         /// Null in gives null out, so a missing manifest shows as an absent summary rather than
         /// empty fields.
         /// </summary>
-        private static ReleaseSummaryDto? Summary(ManifestRelease? release) =>
+        private static ReleaseSummaryDto? Summary(ManifestRelease? release, string? channel) =>
             release is null ? null : new ReleaseSummaryDto
             {
-                Version = release.Version,
-                Channel = release.Channel,
-                Released = release.Released,
-                NotesUrl = release.NotesUrl,
+                Version = release.Version ?? "",
+                Channel = channel ?? "",
+                Released = release.PublishedAt?.ToString("O"),
+                NotesUrl = release.ChangelogUrl,
             };
 
         private static UpdateProgressDto ToDto(CoreUpdateProgress progress) => new()
