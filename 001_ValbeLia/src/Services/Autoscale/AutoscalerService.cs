@@ -31,7 +31,7 @@ public sealed class AutoscalerService : BackgroundService
     private readonly Dictionary<long, Task<ProvisionOutcome>> _provisioning = new();
     private readonly Dictionary<long, DateTimeOffset> _lastScaleAt = new();
 
-    private volatile AutoscalerStatus _status = new(false, false, []);
+    private volatile AutoscalerStatus _status;
 
     public AutoscalerService(IServiceScopeFactory scopeFactory, IKubernetesCluster kubernetes,
         CoreProvisioner provisioner, AtherInstanceManager instances, ILogger<AutoscalerService> logger)
@@ -41,6 +41,7 @@ public sealed class AutoscalerService : BackgroundService
         _provisioner = provisioner;
         _instances = instances;
         _logger = logger;
+        _status = new AutoscalerStatus(kubernetes.Available, false, []);
     }
 
     /// <summary>The autoscaler as of its last pass.</summary>
@@ -48,7 +49,6 @@ public sealed class AutoscalerService : BackgroundService
 
     protected override async Task ExecuteAsync(CancellationToken stoppingToken)
     {
-        _status = new AutoscalerStatus(_kubernetes.Available, false, []);
         if (!_kubernetes.Available)
         {
             _logger.LogInformation("Autoscaling: no Kubernetes cluster, so no cluster is scaled");
@@ -129,6 +129,10 @@ public sealed class AutoscalerService : BackgroundService
             if (_provisioning.TryGetValue(clusterId, out var running) && running.IsCompleted)
             {
                 _provisioning.Remove(clusterId);
+                if (running.IsFaulted)
+                {
+                    _logger.LogWarning(running.Exception, "Autoscaling: adding a core to cluster {Id} failed", clusterId);
+                }
             }
 
             var cooledDown = !_lastScaleAt.TryGetValue(clusterId, out var last) || now - last >= TimeSpan.FromSeconds(policy.CooldownSeconds);
