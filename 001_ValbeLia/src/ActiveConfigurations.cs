@@ -24,12 +24,15 @@ public static class ActiveConfigurations
             .AnyAsync(p => p.IsEnabled && p.ActiveConfigurationId == configurationId, cancellationToken);
 
     /// <summary>The active configuration of each partition that has one, enabled or not, newest first.</summary>
-    public static Task<List<PartitionActiveConfiguration>> ByPartitionAsync(AppDbContext context, CancellationToken cancellationToken = default) =>
-        context.Partition.AsNoTracking()
+    public static async Task<List<PartitionActiveConfiguration>> ByPartitionAsync(AppDbContext context, CancellationToken cancellationToken = default)
+    {
+        var active = await context.Partition.AsNoTracking()
             .Where(p => p.ActiveConfigurationId != null)
-            .OrderByDescending(p => p.ActivatedAt)
             .Select(p => new PartitionActiveConfiguration(p.Id!.Value, p.Name, p.IsEnabled, p.ActiveConfigurationId!.Value, p.ActivatedAt))
             .ToListAsync(cancellationToken);
+        // Ordered here: SQLite cannot order by a DateTimeOffset column.
+        return active.OrderByDescending(a => a.ActivatedAt).ToList();
+    }
 }
 
 /// <summary>A partition and the configuration active in it.</summary>

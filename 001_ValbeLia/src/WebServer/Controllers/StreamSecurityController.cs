@@ -49,7 +49,7 @@ namespace ValbeLia.WebServer.Controllers {
             // pairing code.
             var code = StreamSecrets.DecodePairingCode(request.Code ?? "");
             if (code == null) {
-                return BadRequest("That is not a stream pairing code. It starts with quamenia-stream-v1:");
+                return BadRequest("That is not a stream pairing code. It starts with " + StreamSecrets.PairingCodePrefix);
             }
             // Code is always returned empty, so reading a code never echoes the code itself back.
             return new PairingCodeDto { Code = "", PairingId = code.PairingId, Endpoint = code.Endpoint };
