@@ -21,6 +21,8 @@ public partial class GrpcWorker
         {
             var context = scope.ServiceProvider.GetRequiredService<AppDbContext>();
             instances = await context.AtherInstance.AsNoTracking().ToListAsync(cancellationToken);
+            // The status page shows whether this worker runs.
+            scope.ServiceProvider.GetRequiredService<SystemStatusModel>().GrpcWorkerRunning = true;
         }
 
         foreach (var instance in instances.Where(i => i.Id != null))
@@ -58,6 +60,8 @@ public partial class GrpcWorker
         {
         }
         _atherInstanceManager.ClearClients();
+        using var scope = _scopeFactory.CreateScope();
+        scope.ServiceProvider.GetRequiredService<SystemStatusModel>().GrpcWorkerRunning = false;
     }
 
     public void Dispose()
