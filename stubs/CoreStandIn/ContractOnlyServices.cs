@@ -19,7 +19,6 @@ public static class ContractOnlyServices
         app.MapGrpcService<IntermeshConfigurationServiceContract>();
         app.MapGrpcService<LinkTestServiceContract>();
         app.MapGrpcService<PtpServiceContract>();
-        app.MapGrpcService<SchedulerServiceContract>();
         app.MapGrpcService<SdpServiceContract>();
         app.MapGrpcService<SpeechToTextServiceContract>();
         app.MapGrpcService<SystemEventServiceContract>();
@@ -37,7 +36,6 @@ public static class ContractOnlyServices
     private sealed class IntermeshConfigurationServiceContract : IntermeshConfigurationService.IntermeshConfigurationServiceBase;
     private sealed class LinkTestServiceContract : LinkTestService.LinkTestServiceBase;
     private sealed class PtpServiceContract : PtpService.PtpServiceBase;
-    private sealed class SchedulerServiceContract : SchedulerService.SchedulerServiceBase;
     private sealed class SdpServiceContract : SdpService.SdpServiceBase;
     private sealed class SpeechToTextServiceContract : SpeechToTextService.SpeechToTextServiceBase;
     private sealed class SystemEventServiceContract : SystemEventService.SystemEventServiceBase;

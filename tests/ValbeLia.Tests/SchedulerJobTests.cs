@@ -1,15 +1,21 @@
+extern alias CoreStandIn;
+
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging.Abstractions;
+using ValbeLia.Models;
 using ValbeLia.Models.Enums;
 using ValbeLia.Models.Scheduler;
+using ValbeLia.Services;
 using ValbeLia.Services.Scheduler;
+using ValbeLia.WebServer.Services;
 using ValbeLia.WebServer.DataTransferObjects.Scheduler;
 
 namespace ValbeLia.Tests;
 
 // The event jobs through the scheduler's own services on a real (in-memory SQLite) database:
-// an event whose end lies before its start is refused, and the scheduler's pass ends an event
-// once its window has elapsed.
+// an event whose end lies before its start is refused; an event created for a site is pushed to
+// the site's core (the stand-in core on loopback) when it is due, and once its window has elapsed
+// the pass ends it and the core no longer holds it.
 public class SchedulerJobTests
 {
     private static async Task<AppDbContext> NewDatabaseAsync()
@@ -72,5 +78,62 @@ public class SchedulerJobTests
 
         Assert.Equal(SchedulerEventStatus.Completed, context.SchedulerEvent.AsNoTracking().Single().Status);
         Assert.Contains(context.SchedulerEventChange, c => c.ChangeType == SchedulerEventChangeType.Completed);
+    }
+
+    [Fact]
+    public async Task DueEventIsPushedToTheSiteCoreAndEndedAfterItsWindow()
+    {
+        var port = GrpcCoreTests.FreeLoopbackPort();
+        await using var core = CoreStandIn::CoreStandIn.StandInCore.Build(port);
+        await core.StartAsync();
+        await using var context = await NewDatabaseAsync();
+        var instance = new AtherInstanceModel
+        {
+            Id = null, Name = "Core", GrpcUri = $"http://127.0.0.1:{port}", InstanceType = default, PtpInterfaceAddress = "",
+            // Only handed to the core as the event's audio address; nothing is sent to it.
+            AudioInterfaceAddress = "192.0.2.10", PtpDomain = 0, SyncInterval = 0, AudioRecordingLength = 60, AudioRecordingFilePathTemplate = "",
+            MulticastTtl = 32, IgnoreMasterClock = true, RpcPort = 50051, WsPort = 0, HttpPort = 0, WebRtcUdpPort = 0, LogFile = "",
+            LogLevel = 2, AudioProvider = "", AudioDriftPackets = 0, InboundJitterMs = 10, OutboundJitterMs = 10,
+            SdpAddress = "239.255.255.255", SdpPort = 9875,
+        };
+        context.AtherInstance.Add(instance);
+        await context.SaveChangesAsync();
+        var site = new SchedulerSiteModel
+        {
+            SchedulerParticipantModelId = context.SchedulerParticipant.Single().Id!.Value, Name = "Studio", Code = "ST",
+            AtherInstanceModelId = instance.Id,
+        };
+        context.SchedulerSite.Add(site);
+        await context.SaveChangesAsync();
+
+        long start = DateTimeOffset.UtcNow.AddSeconds(1).ToUnixTimeMilliseconds();
+        var created = await new SchedulerEventService(context, NullLogger<SchedulerEventService>.Instance).CreateEvent(new SchedulerCreateEventDto
+        {
+            Name = "Briefing",
+            StartUtcMs = start,
+            EndUtcMs = start + 3_000,
+            PartyLines = [new SchedulerCreatePartyLineDto { Label = "Net" }],
+            SiteIds = [site.Id!.Value],
+        });
+        Assert.True(created.Success, created.Message);
+        string guid = context.SchedulerEvent.Single().EventGuid;
+
+        var instances = new AtherInstanceManager(NullLogger<AtherInstanceManager>.Instance);
+        using var client = new AudioEngineGrpcClient((int)instance.Id!.Value, instance.GrpcUri, new WebsocketsService());
+        instances.AddClient(instance.Id!.Value, client);
+        // A standalone core is its own active core, so no failover status is asked for; the event
+        // has no peers, so nothing goes to a federation partner.
+        var orchestrator = new SchedulerEventOrchestrator(context, null!, instances,
+            new ActiveCoreResolver(context, null!), NullLogger<SchedulerEventOrchestrator>.Instance);
+
+        await orchestrator.RunOnce();
+        Assert.Equal(SchedulerCorePushState.Prepared, context.SchedulerEventCore.AsNoTracking().Single().PushState);
+        var held = Assert.Single((await client.QueryEvents([guid])).Events);
+        Assert.Equal("pl-0", Assert.Single(held.Materialized).PartyLineKey);
+
+        await Task.Delay((int)Math.Max(0, start + 3_200 - DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()));
+        await orchestrator.RunOnce();
+        Assert.Equal(SchedulerEventStatus.Completed, context.SchedulerEvent.AsNoTracking().Single().Status);
+        Assert.Empty((await client.QueryEvents([guid])).Events);
     }
 }
