@@ -18,7 +18,6 @@ public static class ContractOnlyServices
         app.MapGrpcService<DiagnosticServiceContract>();
         app.MapGrpcService<IntermeshConfigurationServiceContract>();
         app.MapGrpcService<LinkTestServiceContract>();
-        app.MapGrpcService<PtpServiceContract>();
         app.MapGrpcService<SdpServiceContract>();
         app.MapGrpcService<SpeechToTextServiceContract>();
         app.MapGrpcService<SystemEventServiceContract>();
@@ -35,7 +34,6 @@ public static class ContractOnlyServices
     private sealed class DiagnosticServiceContract : DiagnosticService.DiagnosticServiceBase;
     private sealed class IntermeshConfigurationServiceContract : IntermeshConfigurationService.IntermeshConfigurationServiceBase;
     private sealed class LinkTestServiceContract : LinkTestService.LinkTestServiceBase;
-    private sealed class PtpServiceContract : PtpService.PtpServiceBase;
     private sealed class SdpServiceContract : SdpService.SdpServiceBase;
     private sealed class SpeechToTextServiceContract : SpeechToTextService.SpeechToTextServiceBase;
     private sealed class SystemEventServiceContract : SystemEventService.SystemEventServiceBase;

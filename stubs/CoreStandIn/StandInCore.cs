@@ -47,6 +47,7 @@ public static class StandInCore
         app.MapGrpcService<VideoFileServiceImpl>();
         app.MapGrpcService<VideoRecordingServiceImpl>();
         app.MapGrpcService<SchedulerServiceImpl>();
+        app.MapGrpcService<PtpServiceImpl>();
         ContractOnlyServices.Map(app);
         app.MapGrpcReflectionService();
         return app;
