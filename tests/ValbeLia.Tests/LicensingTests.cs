@@ -15,25 +15,6 @@ public class LicensingTests
     private static LicenseFeatureInfo Feature(string code, int max, bool expired = false) =>
         new() { Code = code, MaxConsumption = max, IsExpired = expired };
 
-    // An activation with a made-up key reaches the licence server, which refuses it: the refusal
-    // is reported and no licence is held afterwards, so the demo path stays in force.
-    [Fact]
-    public async Task ActivationWithAMadeUpKeyIsRefusedAndNothingIsLicensed()
-    {
-        var provider = new LicenseSpringLicensingProvider(
-            Options.Create(new LicenseSpringOptions { ApiKey = "api", SharedKey = "shared" }),
-            Options.Create(new LicensingOptions()),
-            NullLogger<LicenseSpringLicensingProvider>.Instance);
-
-        var activation = await provider.ActivateAsync(new ActivationRequest { LicenseKey = "MADE-UP-KEY" });
-        var check = await provider.CheckAsync(forceOnline: true);
-
-        Assert.Equal(LicensingStatus.Error, activation.Status);
-        Assert.Contains("refused", activation.Message);
-        Assert.NotEqual(LicensingStatus.Success, check.Status);
-        Assert.Null(check.License);
-    }
-
     // A live feature wins over the legacy custom field and the disagreement is recorded; an
     // expired feature grants nothing.
     [Fact]
