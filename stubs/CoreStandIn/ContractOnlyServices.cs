@@ -22,7 +22,6 @@ public static class ContractOnlyServices
         app.MapGrpcService<SchedulerServiceContract>();
         app.MapGrpcService<SdpServiceContract>();
         app.MapGrpcService<SpeechToTextServiceContract>();
-        app.MapGrpcService<SystemEventServiceContract>();
         app.MapGrpcService<UpdateServiceContract>();
         app.MapGrpcService<VideoStreamServiceContract>();
     }
@@ -40,7 +39,6 @@ public static class ContractOnlyServices
     private sealed class SchedulerServiceContract : SchedulerService.SchedulerServiceBase;
     private sealed class SdpServiceContract : SdpService.SdpServiceBase;
     private sealed class SpeechToTextServiceContract : SpeechToTextService.SpeechToTextServiceBase;
-    private sealed class SystemEventServiceContract : SystemEventService.SystemEventServiceBase;
     private sealed class UpdateServiceContract : UpdateService.UpdateServiceBase;
     private sealed class VideoStreamServiceContract : VideoStreamService.VideoStreamServiceBase;
 }

@@ -1,12 +1,60 @@
+extern alias CoreStandIn;
+
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging.Abstractions;
+using ValbeLia.Services;
 using ValbeLia.Services.Autoscale;
 using ValbeLia.Startup;
+using ValbeLia.WebServer.Services;
+using Core = CoreStandIn::ValbeLia.Protos;
 
 namespace ValbeLia.Tests;
 
-/// <summary>Rules of autoscaling (J17) and of the deployment bootstrap (J18).</summary>
+/// <summary>System events of a core (J16), rules of autoscaling (J17) and of the deployment bootstrap (J18).</summary>
 public class OperationsTests
 {
+    // The core's events of this boot are stored once, also across a reconnect, and a condition it
+    // raises is active until it clears it.
+    [Fact]
+    public async Task A_cores_events_are_stored_once_and_its_condition_is_active_until_cleared()
+    {
+        var port = GrpcCoreTests.FreeLoopbackPort();
+        await using var core = CoreStandIn::CoreStandIn.StandInCore.Build(port);
+        await core.StartAsync();
+        var log = core.Services.GetRequiredService<CoreStandIn::CoreStandIn.SystemEventLog>();
+        // A file, so the monitor and the checks below each open their own connection.
+        var database = Path.Join(Directory.CreateTempSubdirectory().FullName, "events.db");
+        var services = new ServiceCollection().AddLogging()
+            .AddDbContext<AppDbContext>(o => o.UseSqlite($"Data Source={database};Foreign Keys=False")).BuildServiceProvider();
+        int Stored() { using var scope = services.CreateScope(); return scope.ServiceProvider.GetRequiredService<AppDbContext>().SystemEvent.Count(); }
+        using (var scope = services.CreateScope()) scope.ServiceProvider.GetRequiredService<AppDbContext>().Database.EnsureCreated();
+        var monitor = new SystemEventMonitor(services.GetRequiredService<IServiceScopeFactory>(), NullLogger<SystemEventMonitor>.Instance, new WebsocketsService(), []);
+        using var client = new AudioEngineGrpcClient(1, $"http://127.0.0.1:{port}", new WebsocketsService());
+
+        using (var first = new CancellationTokenSource(TimeSpan.FromSeconds(30)))
+        {
+            var run = monitor.RunAsync(client, 1, first.Token);
+            await Until(() => Stored() == 1);
+            log.Record(Core.SystemEventKind.Raised, Core.SystemEventSeverity.Alarm, Core.SystemEventCategory.Ptp, "ptp/lock", "PTP lock lost", "");
+            await Until(() => monitor.GetActiveConditions(1).Count == 1);
+            log.Record(Core.SystemEventKind.Cleared, Core.SystemEventSeverity.Alarm, Core.SystemEventCategory.Ptp, "ptp/lock", "PTP lock lost", "");
+            await Until(() => monitor.GetActiveConditions(1).Count == 0 && Stored() == 3);
+            first.Cancel();
+            await run;
+        }
+
+        using var second = new CancellationTokenSource(TimeSpan.FromSeconds(2));
+        await monitor.RunAsync(client, 1, second.Token);
+        Assert.Equal(3, Stored());
+    }
+
+    private static async Task Until(Func<bool> condition)
+    {
+        for (var i = 0; i < 200 && !condition(); i++) await Task.Delay(100);
+        Assert.True(condition());
+    }
+
     [Fact]
     public void Autoscale_asks_for_a_core_only_when_every_core_is_busy_for_the_whole_window()
     {
