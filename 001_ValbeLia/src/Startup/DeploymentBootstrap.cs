@@ -320,6 +320,13 @@ public sealed class DeploymentBootstrap : BackgroundService
                     ct => GrantUserAccessAsync(instanceId, adminUsername, marker, adminCredentialFingerprint, ct), true));
             }
 
+            // A core with nothing after its registration is remembered by the registration, or the
+            // runner would never run its chain (it runs only chains with a recorded step not done).
+            if (steps.Count == 1)
+            {
+                steps[0] = steps[0] with { Fingerprint = DeploymentBootstrapReader.Fingerprint(identity), Recorded = true };
+            }
+
             // Activation waits only for the steps that are recorded.
             coreSteps.AddRange(steps.Where(s => s.Recorded));
             activationParts.Add(name);
