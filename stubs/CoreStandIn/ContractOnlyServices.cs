@@ -20,7 +20,6 @@ public static class ContractOnlyServices
         app.MapGrpcService<LinkTestServiceContract>();
         app.MapGrpcService<SdpServiceContract>();
         app.MapGrpcService<SpeechToTextServiceContract>();
-        app.MapGrpcService<SystemEventServiceContract>();
         app.MapGrpcService<UpdateServiceContract>();
         app.MapGrpcService<VideoStreamServiceContract>();
     }
@@ -36,7 +35,6 @@ public static class ContractOnlyServices
     private sealed class LinkTestServiceContract : LinkTestService.LinkTestServiceBase;
     private sealed class SdpServiceContract : SdpService.SdpServiceBase;
     private sealed class SpeechToTextServiceContract : SpeechToTextService.SpeechToTextServiceBase;
-    private sealed class SystemEventServiceContract : SystemEventService.SystemEventServiceBase;
     private sealed class UpdateServiceContract : UpdateService.UpdateServiceBase;
     private sealed class VideoStreamServiceContract : VideoStreamService.VideoStreamServiceBase;
 }

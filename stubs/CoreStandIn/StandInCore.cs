@@ -22,6 +22,7 @@ public static class StandInCore
         builder.Services.AddSingleton<CoreState>();
         builder.Services.AddSingleton<MediaState>();
         builder.Services.AddSingleton<SchedulerState>();
+        builder.Services.AddSingleton<SystemEventLog>();
 
         var app = builder.Build();
         app.MapGrpcService<SystemServiceImpl>();
@@ -47,6 +48,7 @@ public static class StandInCore
         app.MapGrpcService<VideoFileServiceImpl>();
         app.MapGrpcService<VideoRecordingServiceImpl>();
         app.MapGrpcService<SchedulerServiceImpl>();
+        app.MapGrpcService<SystemEventServiceImpl>();
         app.MapGrpcService<PtpServiceImpl>();
         ContractOnlyServices.Map(app);
         app.MapGrpcReflectionService();
