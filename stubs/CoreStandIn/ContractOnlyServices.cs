@@ -16,7 +16,6 @@ public static class ContractOnlyServices
         app.MapGrpcService<ArcherFirmwareServiceContract>();
         app.MapGrpcService<CertificateServiceContract>();
         app.MapGrpcService<DiagnosticServiceContract>();
-        app.MapGrpcService<IntermeshConfigurationServiceContract>();
         app.MapGrpcService<LinkTestServiceContract>();
         app.MapGrpcService<PtpServiceContract>();
         app.MapGrpcService<SchedulerServiceContract>();
@@ -34,7 +33,6 @@ public static class ContractOnlyServices
     private sealed class ArcherFirmwareServiceContract : ArcherFirmwareService.ArcherFirmwareServiceBase;
     private sealed class CertificateServiceContract : CertificateService.CertificateServiceBase;
     private sealed class DiagnosticServiceContract : DiagnosticService.DiagnosticServiceBase;
-    private sealed class IntermeshConfigurationServiceContract : IntermeshConfigurationService.IntermeshConfigurationServiceBase;
     private sealed class LinkTestServiceContract : LinkTestService.LinkTestServiceBase;
     private sealed class PtpServiceContract : PtpService.PtpServiceBase;
     private sealed class SchedulerServiceContract : SchedulerService.SchedulerServiceBase;

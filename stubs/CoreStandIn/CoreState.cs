@@ -28,6 +28,14 @@ public sealed class CoreState
 
     public SystemSettings Settings { get; set; } = new();
 
+    /// <summary>The web panel's settings as last set; Enabled says whether it runs.</summary>
+    public WebPanelSettings WebPanel { get; } = new() { Enabled = false, WebPort = 8443 };
+
+    /// <summary>The certificate chain the web panel serves (PEM) and where it came from; null serves none.</summary>
+    public string? WebPanelCertificatePem { get; set; }
+
+    public CertificateSource WebPanelCertificateSource { get; set; }
+
     /// <summary>The last licence pushed, or null before the first push.</summary>
     public PushLicenseRequest? License { get; set; }
 

@@ -21,6 +21,7 @@ public static class StandInCore
         builder.Services.AddGrpcReflection();
         builder.Services.AddSingleton<CoreState>();
         builder.Services.AddSingleton<MediaState>();
+        builder.Services.AddSingleton(new IntermeshState(port));
 
         var app = builder.Build();
         app.MapGrpcService<SystemServiceImpl>();
@@ -45,6 +46,7 @@ public static class StandInCore
         app.MapGrpcService<VideoDeviceServiceImpl>();
         app.MapGrpcService<VideoFileServiceImpl>();
         app.MapGrpcService<VideoRecordingServiceImpl>();
+        app.MapGrpcService<IntermeshServiceImpl>();
         ContractOnlyServices.Map(app);
         app.MapGrpcReflectionService();
         return app;

@@ -9,7 +9,7 @@ using NetInterface = System.Net.NetworkInformation.NetworkInterface;
 
 namespace CoreStandIn;
 
-public sealed class SystemServiceImpl(CoreState state) : SystemService.SystemServiceBase
+public sealed partial class SystemServiceImpl(CoreState state) : SystemService.SystemServiceBase
 {
     private static readonly TimeSpan HeartbeatInterval = TimeSpan.FromSeconds(1);
     private static readonly TimeSpan SystemInfoInterval = TimeSpan.FromSeconds(5);

@@ -3,8 +3,6 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging.Abstractions;
-using ValbeLia.Models;
-using ValbeLia.Models.Enums;
 using ValbeLia.Services.WebPanel;
 using ValbeLia.WebServer.DataTransferObjects;
 
@@ -29,14 +27,7 @@ public class WebPanelAcmeTests
         {
             var context = scope.ServiceProvider.GetRequiredService<AppDbContext>();
             context.Database.EnsureCreated();
-            context.AtherInstance.Add(new AtherInstanceModel
-            {
-                Id = 1, Name = "core1", GrpcUri = "http://127.0.0.1:50051", PtpInterfaceAddress = "", AudioInterfaceAddress = "",
-                PtpDomain = 0, SyncInterval = 0, AudioRecordingLength = 0, AudioRecordingFilePathTemplate = "",
-                InstanceType = InstanceType.QuameniaCore, MulticastTtl = 16, IgnoreMasterClock = false, RpcPort = 50051,
-                WsPort = 0, HttpPort = 0, WebRtcUdpPort = 0, LogFile = "", LogLevel = 0, AudioProvider = "",
-                AudioDriftPackets = 0, InboundJitterMs = 0, OutboundJitterMs = 0, SdpAddress = "", SdpPort = 0
-            });
+            context.AtherInstance.Add(MeshCoresTests.Instance(1, "http://127.0.0.1:50051"));
             await context.SaveChangesAsync();
         }
         var configuration = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>

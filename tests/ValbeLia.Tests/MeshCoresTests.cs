@@ -1,0 +1,116 @@
+extern alias CoreStandIn;
+
+using Microsoft.Data.Sqlite;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
+using ValbeLia.Models;
+using ValbeLia.Models.Enums;
+using ValbeLia.Protos;
+using ValbeLia.Services;
+using ValbeLia.Services.WebPanel;
+using ValbeLia.WebServer.DataTransferObjects;
+using ValbeLia.WebServer.Services;
+
+namespace ValbeLia.Tests;
+
+// The mesh and web panel jobs against two stand-in cores: an intramesh cluster of both is applied
+// (one joins the other's mesh, both get the cluster's audio encryption), and a core's web panel is
+// switched on and given a certificate.
+public class MeshCoresTests
+{
+    internal static AtherInstanceModel Instance(long id, string grpcUri) => new()
+    {
+        Id = id, Name = "core" + id, GrpcUri = grpcUri, PtpInterfaceAddress = "", AudioInterfaceAddress = "",
+        PtpDomain = 0, SyncInterval = 0, AudioRecordingLength = 0, AudioRecordingFilePathTemplate = "",
+        InstanceType = InstanceType.QuameniaCore, MulticastTtl = 16, IgnoreMasterClock = false, RpcPort = 50051,
+        WsPort = 0, HttpPort = 0, WebRtcUdpPort = 0, LogFile = "", LogLevel = 0, AudioProvider = "",
+        AudioDriftPackets = 0, InboundJitterMs = 0, OutboundJitterMs = 0, SdpAddress = "", SdpPort = 0
+    };
+
+    private sealed class Fleet : IAsyncDisposable
+    {
+        public readonly SqliteConnection Connection = new("Data Source=:memory:");
+        public readonly ServiceProvider Services;
+        public readonly AtherInstanceManager Manager = new(NullLogger<AtherInstanceManager>.Instance);
+        private readonly List<Microsoft.AspNetCore.Builder.WebApplication> _cores = [];
+
+        public Fleet()
+        {
+            Connection.Open();
+            Services = new ServiceCollection().AddLogging().AddDbContext<AppDbContext>(o => o.UseSqlite(Connection)).BuildServiceProvider();
+        }
+
+        public AppDbContext Context() => Services.CreateScope().ServiceProvider.GetRequiredService<AppDbContext>();
+
+        public async Task<AppDbContext> StartAsync(int cores)
+        {
+            var context = Context();
+            context.Database.EnsureCreated();
+            context.AudioNetworkConfiguration.Add(new AudioNetworkConfigurationModel { Id = 1, Name = "Studio" });
+            for (long id = 1; id <= cores; id++)
+            {
+                var port = GrpcCoreTests.FreeLoopbackPort();
+                var core = CoreStandIn::CoreStandIn.StandInCore.Build(port);
+                await core.StartAsync();
+                _cores.Add(core);
+                context.AtherInstance.Add(Instance(id, $"http://127.0.0.1:{port}"));
+                context.AtherInstanceAudioNetworkConfiguration.Add(new AtherInstanceAudioNetworkConfigurationModel
+                    { Id = id, AtherInstanceModelId = id, AudioNetworkConfigurationModelId = 1 });
+                var client = new AudioEngineGrpcClient((int)id, $"http://127.0.0.1:{port}", new WebsocketsService());
+                client.SetAlive(true);
+                Manager.AddClient(id, client);
+            }
+            await context.SaveChangesAsync();
+            return context;
+        }
+
+        public async ValueTask DisposeAsync()
+        {
+            Manager.ClearClients();
+            foreach (var core in _cores) await core.DisposeAsync();
+            await Services.DisposeAsync();
+            Connection.Dispose();
+        }
+    }
+
+    [Fact]
+    public async Task AnIntrameshClusterOfTwoCoresMeshesThemWithItsEncryption()
+    {
+        await using var fleet = new Fleet();
+        var context = await fleet.StartAsync(2);
+        context.IntrameshCluster.Add(new IntrameshClusterModel
+        {
+            Id = 1, AudioNetworkConfigurationModelId = 1, Name = "Mesh", AudioEncryption = IntrameshAudioEncryption.Mlkem,
+            Members = [new() { Id = 1, IntrameshClusterModelId = 1, AtherInstanceModelId = 1 }, new() { Id = 2, IntrameshClusterModelId = 1, AtherInstanceModelId = 2 }]
+        });
+        await context.SaveChangesAsync();
+
+        var notes = await new IntrameshClusterService(fleet.Context(), fleet.Manager, NullLogger<IntrameshClusterService>.Instance).ApplyAsync(1);
+
+        Assert.Contains(notes, n => n.EndsWith("is joining"));
+        foreach (var id in new long[] { 1, 2 })
+        {
+            var core = fleet.Manager.GetClient(id)!.Intermesh;
+            Assert.Equal(2, (await core.GetRaftIdentity(CancellationToken.None)).MemberIds.Count);
+            Assert.Equal(MeshAudioEncryption.Mlkem, (await core.GetSettings(CancellationToken.None)).Settings.AudioEncryption);
+        }
+    }
+
+    [Fact]
+    public async Task AWebPanelSwitchedOnServesTheCertificateGeneratedForIt()
+    {
+        await using var fleet = new Fleet();
+        await fleet.StartAsync(1);
+        var webPanels = new WebPanelService(fleet.Services.GetRequiredService<IServiceScopeFactory>(), fleet.Manager,
+            NullLogger<WebPanelService>.Instance, new Microsoft.Extensions.Configuration.ConfigurationBuilder().Build());
+
+        Assert.True((await webPanels.SetEnabledAsync(1, true, CancellationToken.None)).Success);
+        Assert.Equal(WebPanelStateDto.NoTls, (await webPanels.GetAsync(1, CancellationToken.None)).Status!.State);
+        Assert.True((await webPanels.GenerateCertificateAsync(1, new GenerateCertificatesDto { CommonName = "panel.local" }, CancellationToken.None)).Success);
+
+        var panel = await webPanels.GetAsync(1, CancellationToken.None);
+        Assert.Equal((true, WebPanelStateDto.Running), (panel.Settings!.Enabled == true, panel.Status!.State));
+        Assert.Contains("panel.local", panel.Status.Certificate!.Certificate!.Subject);
+    }
+}
