@@ -97,6 +97,22 @@ public class MeshCoresTests
         }
     }
 
+    // Without a master licence that covers redundancy clusters, none is set up: the cores stay alone.
+    [Fact]
+    public async Task AnUnlicensedRedundancyClusterIsNotSetUp()
+    {
+        await using var fleet = new Fleet();
+        var context = await fleet.StartAsync(2);
+        context.RedundancyCluster.Add(new RedundancyClusterModel
+            { Id = 1, AudioNetworkConfigurationModelId = 1, Name = "Pair", ActiveInstanceId = 1, StandbyInstanceId = 2, WitnessInstanceId = 0 });
+        await context.SaveChangesAsync();
+
+        var notes = await new RedundancyClusterService(fleet.Context(), fleet.Manager, NullLogger<RedundancyClusterService>.Instance).ApplyAsync(1);
+
+        Assert.Contains("Pair: not set up, because the license covers 0 redundancy clusters and this configuration has 1", notes);
+        Assert.Equal("ALONE", (await fleet.Manager.GetClient(2)!.Intermesh.GetFailoverStatus(CancellationToken.None)).Role);
+    }
+
     [Fact]
     public async Task AWebPanelSwitchedOnServesTheCertificateGeneratedForIt()
     {
