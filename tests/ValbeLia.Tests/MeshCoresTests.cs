@@ -97,6 +97,38 @@ public class MeshCoresTests
         }
     }
 
+    // A core gets the roles of its junction and the panel users linked to it, and no one linked
+    // only to another core; what it holds afterwards is read back over gRPC.
+    [Fact]
+    public async Task PanelUsersAndRolesOfACoreAreSyncedToIt()
+    {
+        await using var fleet = new Fleet();
+        var context = await fleet.StartAsync(2);
+        context.WebPanelRole.Add(new WebPanelRoleModel { Id = 5, AudioNetworkConfigurationModelId = 1, AtherInstanceAudioNetworkConfigurationModelId = 1, Name = "Crew" });
+        foreach (var (name, junction) in new[] { ("anna", 1L), ("bob", 2L) })
+        {
+            var user = new PanelUserModel { Id = Guid.NewGuid(), Username = name, DisplayName = name, NeedsSetup = true };
+            context.PanelUser.Add(user);
+            var link = new ConfigurationPanelUserModel { AudioNetworkConfigurationModelId = 1, AtherInstanceAudioNetworkConfigurationModelId = junction, PanelUserId = user.Id };
+            context.ConfigurationPanelUser.Add(link);
+            await context.SaveChangesAsync();
+            if (junction == 1) context.WebPanelUserRole.Add(new WebPanelUserRoleModel { ConfigurationPanelUserId = link.Id, WebPanelRoleId = 5 });
+        }
+        await context.SaveChangesAsync();
+
+        var snapshot = await ValbeLia.Services.PanelUsers.PanelUserSnapshot.BuildAsync(fleet.Context(), 1);
+        var core = fleet.Manager.GetClient(1)!.WebUsers;
+        var result = await WebPanelCoreReconciler.Reconcile(new GrpcWebUserCore(core), snapshot.Roles,
+            snapshot.Users.Select(u => new DesiredWebUser(u.UserId, u.RoleIds.ToList(), u.ForcedRoleId, u.AllowEmptyPassword,
+                u.PasswordIsReset, u.DefaultRoleId, u.AuthSource)).ToList(), CancellationToken.None);
+
+        Assert.True(result.Ok, string.Join("; ", result.Errors));
+        var anna = Assert.Single((await core.GetUsers(CancellationToken.None)).Users);
+        Assert.Equal(("anna", true), (anna.UserId, anna.PasswordIsReset));
+        Assert.Equal([5u], anna.RoleIds);
+        Assert.Equal("Crew", Assert.Single((await core.GetRoles(CancellationToken.None)).Roles).Name);
+    }
+
     // Without a master licence that covers redundancy clusters, none is set up: the cores stay alone.
     [Fact]
     public async Task AnUnlicensedRedundancyClusterIsNotSetUp()
