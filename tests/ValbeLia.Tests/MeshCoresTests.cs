@@ -97,6 +97,37 @@ public class MeshCoresTests
         }
     }
 
+    // The topology of a configuration lists both cores live, the intramesh link between them and
+    // an outbound stream drawn from the sending core to the one that owns its destination address.
+    [Fact]
+    public async Task TheTopologyListsBothCoresTheirMeshLinkAndAStreamBetweenThem()
+    {
+        await using var fleet = new Fleet();
+        var context = await fleet.StartAsync(2);
+        (await context.AtherInstance.FindAsync(2L))!.AudioInterfaceAddress = "10.9.9.2";
+        context.IntrameshCluster.Add(new IntrameshClusterModel
+        {
+            Id = 1, AudioNetworkConfigurationModelId = 1, Name = "Mesh",
+            Members = [new() { Id = 1, IntrameshClusterModelId = 1, AtherInstanceModelId = 1 }, new() { Id = 2, IntrameshClusterModelId = 1, AtherInstanceModelId = 2 }]
+        });
+        context.OutboundStream.Add(new OutboundStreamModel
+        {
+            Id = 1, AtherInstanceAudioNetworkConfigurationModelId = 1, Codec = "L24", StreamName = "Program", SampleRate = 48000,
+            PacketTimeMicroseconds = 1000, SessionId = 1, SessionVersion = 1,
+            DestinationAddresses = [new() { Id = 1, OutboundStreamModelId = 1, IpAddress = "10.9.9.2", Port = 5004, InterfaceAddress = "" }]
+        });
+        await context.SaveChangesAsync();
+
+        var topology = (await new NetworkTopologyService(fleet.Context(), fleet.Manager,
+            new ValbeLia.Compatibility.CoreCapabilityRegistry(NullLogger<ValbeLia.Compatibility.CoreCapabilityRegistry>.Instance),
+            NullLogger<NetworkTopologyService>.Instance).BuildAsync(1, true, CancellationToken.None))!;
+
+        Assert.Equal([true, true], topology.Cores.Select(c => c.Online));
+        Assert.Single(topology.Edges, e => e.Kind == NetworkEdgeKind.MeshLink);
+        var flow = Assert.Single(topology.Edges, e => e.Kind == NetworkEdgeKind.Stream);
+        Assert.Equal((1L, 2L, "Program"), (flow.FromInstanceId!.Value, flow.ToInstanceId!.Value, flow.Name));
+    }
+
     // A core gets the roles of its junction and the panel users linked to it, and no one linked
     // only to another core; what it holds afterwards is read back over gRPC.
     [Fact]
