@@ -539,7 +539,7 @@ public sealed class DuplexStreamServiceImpl(CoreState state) : DuplexStreamServi
 /// The web panel's users and roles. A new user has no password yet: it gets a reset token to set
 /// one with, as the panel expects.
 /// </summary>
-public sealed class WebUserServiceImpl(CoreState state) : WebUserService.WebUserServiceBase
+public sealed partial class WebUserServiceImpl(CoreState state) : WebUserService.WebUserServiceBase
 {
     private static WebUserActionStatus Status(bool done) => done ? WebUserActionStatus.Success : WebUserActionStatus.Fail;
 

@@ -36,6 +36,12 @@ public sealed class CoreState
 
     public CertificateSource WebPanelCertificateSource { get; set; }
 
+    /// <summary>The directory sign-in settings the web panel was last given; null before the first.</summary>
+    public DirectoryConfig? WebPanelDirectory { get; set; }
+
+    /// <summary>The remote mic kills asked of this core, in order.</summary>
+    public List<RemoteMicKillRequest> RemoteMicKills { get; } = new();
+
     /// <summary>The last licence pushed, or null before the first push.</summary>
     public PushLicenseRequest? License { get; set; }
 

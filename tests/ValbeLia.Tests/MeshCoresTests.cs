@@ -33,7 +33,7 @@ public class MeshCoresTests
         public readonly SqliteConnection Connection = new("Data Source=:memory:");
         public readonly ServiceProvider Services;
         public readonly AtherInstanceManager Manager = new(NullLogger<AtherInstanceManager>.Instance);
-        private readonly List<Microsoft.AspNetCore.Builder.WebApplication> _cores = [];
+        public readonly List<Microsoft.AspNetCore.Builder.WebApplication> Cores = [];
 
         public Fleet()
         {
@@ -53,7 +53,7 @@ public class MeshCoresTests
                 var port = GrpcCoreTests.FreeLoopbackPort();
                 var core = CoreStandIn::CoreStandIn.StandInCore.Build(port);
                 await core.StartAsync();
-                _cores.Add(core);
+                Cores.Add(core);
                 context.AtherInstance.Add(Instance(id, $"http://127.0.0.1:{port}"));
                 context.AtherInstanceAudioNetworkConfiguration.Add(new AtherInstanceAudioNetworkConfigurationModel
                     { Id = id, AtherInstanceModelId = id, AudioNetworkConfigurationModelId = 1 });
@@ -68,7 +68,7 @@ public class MeshCoresTests
         public async ValueTask DisposeAsync()
         {
             Manager.ClearClients();
-            foreach (var core in _cores) await core.DisposeAsync();
+            foreach (var core in Cores) await core.DisposeAsync();
             await Services.DisposeAsync();
             Connection.Dispose();
         }
@@ -158,6 +158,26 @@ public class MeshCoresTests
         Assert.Equal(("anna", true), (anna.UserId, anna.PasswordIsReset));
         Assert.Equal([5u], anna.RoleIds);
         Assert.Equal("Crew", Assert.Single((await core.GetRoles(CancellationToken.None)).Roles).Name);
+    }
+
+    // A remote mic kill of one panel user is sent to the core as a kill of that user, by the operator.
+    [Fact]
+    public async Task ARemoteMicKillOfAPanelUserReachesTheCore()
+    {
+        await using var fleet = new Fleet();
+        var context = await fleet.StartAsync(1);
+        var anna = new PanelUserModel { Id = Guid.NewGuid(), Username = "anna", DisplayName = "Anna" };
+        context.PanelUser.Add(anna);
+        await context.SaveChangesAsync();
+
+        var (target, error) = await ValbeLia.Services.PanelUsers.RemoteMicKillCommand.BuildAsync(context,
+            new RemoteMicKillRequestDto { Scope = RemoteMicKillScope.User, PanelUserId = anna.Id }, "operator");
+        Assert.Null(error);
+        await fleet.Manager.GetClient(1)!.WebUsers.RemoteMicKill(target!.Request, CancellationToken.None);
+
+        var kill = Assert.Single(fleet.Cores[0].Services.GetRequiredService<CoreStandIn::CoreStandIn.CoreState>().RemoteMicKills);
+        Assert.Equal(("anna", "Admin: operator"), (kill.WebUserId, kill.ByName));
+        Assert.Equal("anna on all party lines", target.Description);
     }
 
     // Without a master licence that covers redundancy clusters, none is set up: the cores stay alone.
