@@ -641,12 +641,10 @@ public sealed class WebPanelService
                 var result = await OnCore(instanceId,
                     client => client.InstallWebPanelCertificates(chain, key.ExportPkcs8PrivateKeyPem(), "", cancellationToken),
                     cancellationToken);
+                // The key of this order's certificate lives only in this call, so a refused
+                // install ends the order.
                 if (!result.Success)
-                {
-                    RecordError(profile, new InvalidOperationException(result.Error));
-                    await context.SaveChangesAsync(CancellationToken.None);
-                    return result;
-                }
+                    return await Abandon(context, profile, $"The core didn't take the certificate: {result.Error}");
 
                 profile.IssuedFingerprint = facts.Sha256Fingerprint;
                 profile.IssuedHostname = profile.PendingHostname;
