@@ -149,15 +149,20 @@ public class MeshCoresTests
 
         var snapshot = await ValbeLia.Services.PanelUsers.PanelUserSnapshot.BuildAsync(fleet.Context(), 1);
         var core = fleet.Manager.GetClient(1)!.WebUsers;
-        var result = await WebPanelCoreReconciler.Reconcile(new GrpcWebUserCore(core), snapshot.Roles,
+        Task<WebPanelReconcileResult> Sync() => WebPanelCoreReconciler.Reconcile(new GrpcWebUserCore(core), snapshot.Roles,
             snapshot.Users.Select(u => new DesiredWebUser(u.UserId, u.RoleIds.ToList(), u.ForcedRoleId, u.AllowEmptyPassword,
                 u.PasswordIsReset, u.DefaultRoleId, u.AuthSource)).ToList(), CancellationToken.None);
+        var result = await Sync();
 
         Assert.True(result.Ok, string.Join("; ", result.Errors));
         var anna = Assert.Single((await core.GetUsers(CancellationToken.None)).Users);
         Assert.Equal(("anna", true), (anna.UserId, anna.PasswordIsReset));
         Assert.Equal([5u], anna.RoleIds);
         Assert.Equal("Crew", Assert.Single((await core.GetRoles(CancellationToken.None)).Roles).Name);
+
+        // A user still awaiting a password is reset on the core again at the next sync.
+        Assert.True((await Sync()).Ok);
+        Assert.NotEqual(anna.ResetToken, Assert.Single((await core.GetUsers(CancellationToken.None)).Users).ResetToken);
     }
 
     // A remote mic kill of one panel user is sent to the core as a kill of that user, by the operator.
