@@ -23,6 +23,7 @@ public static class StandInCore
         builder.Services.AddSingleton<MediaState>();
         builder.Services.AddSingleton<SchedulerState>();
         builder.Services.AddSingleton<SystemEventLog>();
+        builder.Services.AddSingleton(new IntermeshState(port));
 
         var app = builder.Build();
         app.MapGrpcService<SystemServiceImpl>();
@@ -49,6 +50,7 @@ public static class StandInCore
         app.MapGrpcService<VideoRecordingServiceImpl>();
         app.MapGrpcService<SchedulerServiceImpl>();
         app.MapGrpcService<SystemEventServiceImpl>();
+        app.MapGrpcService<IntermeshServiceImpl>();
         app.MapGrpcService<PtpServiceImpl>();
         ContractOnlyServices.Map(app);
         app.MapGrpcReflectionService();
