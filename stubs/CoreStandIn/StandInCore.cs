@@ -22,6 +22,8 @@ public static class StandInCore
         builder.Services.AddSingleton<CoreState>();
         builder.Services.AddSingleton<MediaState>();
         builder.Services.AddSingleton<SchedulerState>();
+        builder.Services.AddSingleton<SystemEventLog>();
+        builder.Services.AddSingleton(new IntermeshState(port));
 
         var app = builder.Build();
         app.MapGrpcService<SystemServiceImpl>();
@@ -47,6 +49,8 @@ public static class StandInCore
         app.MapGrpcService<VideoFileServiceImpl>();
         app.MapGrpcService<VideoRecordingServiceImpl>();
         app.MapGrpcService<SchedulerServiceImpl>();
+        app.MapGrpcService<SystemEventServiceImpl>();
+        app.MapGrpcService<IntermeshServiceImpl>();
         app.MapGrpcService<PtpServiceImpl>();
         ContractOnlyServices.Map(app);
         app.MapGrpcReflectionService();
