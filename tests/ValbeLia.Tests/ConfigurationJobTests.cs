@@ -27,7 +27,9 @@ public sealed class ServerFactory : WebApplicationFactory<Program>
     public ServerFactory(Dictionary<string, string?>? settings = null)
     {
         _settings = settings ?? [];
-        Environment.SetEnvironmentVariable("ATHER_ADMIN_DATA_DIR", Directory.CreateTempSubdirectory("server-").FullName);
+        Environment.SetEnvironmentVariable(AppDataPaths.DataDirectoryOverrideVariable, Directory.CreateTempSubdirectory("server-").FullName);
+        // The policies cached from a server started before in this process are not this one's.
+        Security.AdminPolicyCache.Invalidate();
     }
 
     protected override void ConfigureWebHost(IWebHostBuilder builder) =>
