@@ -15,7 +15,6 @@ public static class ContractOnlyServices
         app.MapGrpcService<ArcherNetworkServiceContract>();
         app.MapGrpcService<ArcherFirmwareServiceContract>();
         app.MapGrpcService<CertificateServiceContract>();
-        app.MapGrpcService<DiagnosticServiceContract>();
         app.MapGrpcService<IntermeshConfigurationServiceContract>();
         app.MapGrpcService<LinkTestServiceContract>();
         app.MapGrpcService<SchedulerServiceContract>();
@@ -32,7 +31,6 @@ public static class ContractOnlyServices
     private sealed class ArcherNetworkServiceContract : ArcherNetworkService.ArcherNetworkServiceBase;
     private sealed class ArcherFirmwareServiceContract : ArcherFirmwareService.ArcherFirmwareServiceBase;
     private sealed class CertificateServiceContract : CertificateService.CertificateServiceBase;
-    private sealed class DiagnosticServiceContract : DiagnosticService.DiagnosticServiceBase;
     private sealed class IntermeshConfigurationServiceContract : IntermeshConfigurationService.IntermeshConfigurationServiceBase;
     private sealed class LinkTestServiceContract : LinkTestService.LinkTestServiceBase;
     private sealed class SchedulerServiceContract : SchedulerService.SchedulerServiceBase;

@@ -40,6 +40,9 @@ public sealed class CoreState
     /// <summary>The reasons of the confirmed restarts, which the stand-in records instead of restarting.</summary>
     public List<string> Restarts { get; } = new();
 
+    /// <summary>The reset to defaults asked for and not yet confirmed: its token and whether it takes the licence too.</summary>
+    public (string Token, bool IncludeLicense)? PendingReset { get; set; }
+
     /// <summary>
     /// Copies every field of <paramref name="from"/> into the field of the same name and type in
     /// <paramref name="to"/>. The running configuration is kept as a FullConfigurationRequest and

@@ -21,6 +21,8 @@ public static class StandInCore
         builder.Services.AddGrpcReflection();
         builder.Services.AddSingleton<CoreState>();
         builder.Services.AddSingleton<MediaState>();
+        builder.Services.AddSingleton<CoreLog>();
+        builder.Services.Configure<Grpc.AspNetCore.Server.GrpcServiceOptions>(o => o.Interceptors.Add<CallLogInterceptor>());
 
         var app = builder.Build();
         app.MapGrpcService<SystemServiceImpl>();
@@ -46,6 +48,7 @@ public static class StandInCore
         app.MapGrpcService<VideoFileServiceImpl>();
         app.MapGrpcService<VideoRecordingServiceImpl>();
         app.MapGrpcService<PtpServiceImpl>();
+        app.MapGrpcService<DiagnosticServiceImpl>();
         ContractOnlyServices.Map(app);
         app.MapGrpcReflectionService();
         return app;

@@ -183,4 +183,28 @@ public sealed class SystemServiceImpl(CoreState state) : SystemService.SystemSer
         {
         }
     }
+    /// <summary>Hands out a token that ConfirmResetToDefault takes within a minute.</summary>
+    public override Task<RequestResetToDefaultResponse> RequestResetToDefault(RequestResetToDefaultRequest request, ServerCallContext context)
+    {
+        var token = Guid.NewGuid().ToString("N");
+        lock (state.Gate) state.PendingReset = (token, request.IncludeLicense);
+        return Task.FromResult(new RequestResetToDefaultResponse { UserData = request.UserData, Status = SystemActionStatus.Success, Token = token,
+            ExpiresUnixMs = DateTimeOffset.UtcNow.AddMinutes(1).ToUnixTimeMilliseconds() });
+    }
+
+    /// <summary>Drops the configuration and settings held (and the licence when asked), as a reset core starts empty.</summary>
+    public override Task<ConfirmResetToDefaultResponse> ConfirmResetToDefault(ConfirmResetToDefaultRequest request, ServerCallContext context)
+    {
+        lock (state.Gate)
+        {
+            if (state.PendingReset is not { } pending || pending.Token != request.Token)
+                return Task.FromResult(new ConfirmResetToDefaultResponse { UserData = request.UserData, Status = SystemActionStatus.Fail, Error = "No reset was asked for with this token." });
+            state.PendingReset = null;
+            state.Configuration = new FullConfigurationRequest();
+            state.PartyLineMembers.Clear();
+            state.Settings = new SystemSettings();
+            if (pending.IncludeLicense) state.License = null;
+        }
+        return Task.FromResult(new ConfirmResetToDefaultResponse { UserData = request.UserData, Status = SystemActionStatus.Success });
+    }
 }
