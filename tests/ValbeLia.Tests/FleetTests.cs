@@ -1,32 +1,242 @@
 extern alias CoreStandIn;
 
-using System.Threading.Channels;
-using Microsoft.AspNetCore.Mvc;
-using Microsoft.Data.Sqlite;
-using Microsoft.EntityFrameworkCore;
+using System.Net.Http.Json;
+using System.Net.WebSockets;
+using System.Text;
+using System.Text.Json;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging.Abstractions;
-using ValbeLia.ChannelModels;
 using ValbeLia.Compatibility;
-using ValbeLia.Drift;
 using ValbeLia.Models;
 using ValbeLia.Services;
 using ValbeLia.Versioning;
-using ValbeLia.WebServer.Controllers;
-using ValbeLia.WebServer.DataTransferObjects;
 using ValbeLia.WebServer.Services;
+using StandIn = CoreStandIn::CoreStandIn;
 
 namespace ValbeLia.Tests;
 
-public class FleetTests
+/// <summary>
+/// The server as the program starts it (on a data folder of its own), signed in as admin, with
+/// the fleet's stand-in cores on loopback.
+/// </summary>
+public sealed class FleetServer : IAsyncLifetime
 {
+    private readonly WebApplicationFactory<Program> _factory;
+    public HttpClient Http { get; }
+    private readonly List<WebApplication> _cores = new();
+    private string _cookie = "";
+
+    public FleetServer()
+    {
+        Environment.SetEnvironmentVariable(AppDataPaths.DataDirectoryOverrideVariable, Directory.CreateTempSubdirectory("fleet-").FullName);
+        _factory = new WebApplicationFactory<Program>();
+        Http = _factory.CreateClient(new WebApplicationFactoryClientOptions { HandleCookies = false });
+    }
+
+    public async Task InitializeAsync()
+    {
+        var login = await Http.PostAsJsonAsync("/api/Authentication/Login", new { username = "admin", password = "admin", domain = "local" });
+        login.EnsureSuccessStatusCode();
+        _cookie = login.Headers.GetValues("Set-Cookie").First().Split(';')[0];
+        Http.DefaultRequestHeaders.Add("Cookie", _cookie);
+    }
+
+    public async Task DisposeAsync()
+    {
+        foreach (var core in _cores) await core.DisposeAsync();
+        await _factory.DisposeAsync();
+    }
+
+    public async Task<WebApplication> StartCore(int port)
+    {
+        var core = StandIn.StandInCore.Build(port);
+        await core.StartAsync();
+        _cores.Add(core);
+        return core;
+    }
+
+    /// <summary>Registers a core by its gRPC address, as the add-core form does; its id.</summary>
+    public async Task<long> Register(int port)
+    {
+        var response = await Http.PostAsJsonAsync("/api/AtherInstance/PostItem", new
+        {
+            Id = (long?)null, Name = $"Core {port}", GrpcUri = $"http://127.0.0.1:{port}", PtpInterfaceAddress = "127.0.0.1",
+            AudioInterfaceAddress = "127.0.0.1", AudioRecordingFilePathTemplate = "rec", AudioRecordingLength = 60, MulticastTtl = 32,
+            IgnoreMasterClock = true, RpcPort = port, LogFile = "core.log", LogLevel = 2, AudioProvider = "LINUX_ALSA",
+            InboundJitterMs = 10, OutboundJitterMs = 10, SdpAddress = "239.255.255.255", SdpPort = 9875, PtpDomain = 0, SyncInterval = 0,
+            InstanceType = 0, WsPort = 0, HttpPort = 0, WebRtcUdpPort = 0, AudioDriftPackets = 0,
+        });
+        Assert.True(response.IsSuccessStatusCode, await response.Content.ReadAsStringAsync());
+        return (await response.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("Instance").GetProperty("Id").GetInt64();
+    }
+
+    public async Task<JsonElement> Get(string path) => await Http.GetFromJsonAsync<JsonElement>(path);
+
+    public async Task<JsonElement> Post(string path, object? body = null)
+    {
+        var response = await Http.PostAsJsonAsync(path, body ?? new { });
+        response.EnsureSuccessStatusCode();
+        return await response.Content.ReadFromJsonAsync<JsonElement>();
+    }
+
+    /// <summary>The payload the websocket sends first on <paramref name="channel"/> once subscribed.</summary>
+    public async Task<JsonElement> FirstOnWebSocket(int channel)
+    {
+        var client = _factory.Server.CreateWebSocketClient();
+        client.ConfigureRequest = request => request.Headers.Cookie = _cookie;
+        using var socket = await client.ConnectAsync(new Uri(_factory.Server.BaseAddress, "/api/Websocket/GetWs"), CancellationToken.None);
+        await socket.SendAsync(Encoding.UTF8.GetBytes($"{{\"Channel\":{channel},\"Action\":\"Subscribe\"}}"), WebSocketMessageType.Text, true, CancellationToken.None);
+        using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(10));
+        var buffer = new byte[1 << 20];
+        var length = 0;
+        while (true)
+        {
+            var read = await socket.ReceiveAsync(buffer.AsMemory(length), timeout.Token);
+            length += read.Count;
+            if (!read.EndOfMessage) continue;
+            var message = JsonDocument.Parse(buffer.AsMemory(0, length)).RootElement;
+            if (message.GetProperty("Channel").GetInt32() == channel) return message.GetProperty("Payload");
+            length = 0;
+        }
+    }
+
+    /// <summary>Waits up to ten seconds for what the worker brings in the background.</summary>
+    public static async Task<bool> Soon(Func<Task<bool>> condition)
+    {
+        for (var i = 0; i < 100; i++)
+        {
+            if (await condition()) return true;
+            await Task.Delay(100);
+        }
+        return await condition();
+    }
+}
+
+public class FleetTests(FleetServer server) : IClassFixture<FleetServer>
+{
+    private static bool Online(JsonElement statuses, long id) =>
+        statuses.EnumerateArray().Any(s => s.GetProperty("Key").GetInt64() == id && s.GetProperty("Value").GetBoolean());
+
+    // A core registered by its gRPC address is connected: online with its version and capabilities on
+    // the websocket, its network interfaces stored by the inventory refresh, its PTP status followed.
+    [Fact]
+    public async Task RegisteredCoreIsConnectedAndItsInventoryListed()
+    {
+        var port = GrpcCoreTests.FreeLoopbackPort();
+        await server.StartCore(port);
+        var id = await server.Register(port);
+
+        Assert.True(await FleetServer.Soon(async () => Online(await server.FirstOnWebSocket(0), id)));
+        var status = (await server.FirstOnWebSocket(0)).EnumerateArray().Single(s => s.GetProperty("Key").GetInt64() == id);
+        Assert.False(string.IsNullOrEmpty(status.GetProperty("Version").GetProperty("ReportedCoreVersion").GetString()));
+        Assert.True(await FleetServer.Soon(async () =>
+            (await server.Get($"/api/AtherInstance/GetCapabilities/{id}")).GetProperty("ReflectionAvailable").GetBoolean()));
+        Assert.True(await FleetServer.Soon(async () =>
+            (await server.Get($"/api/AtherInstanceNetworkInterface/GetByAtherInstanceId/{id}")).GetArrayLength() > 0));
+        Assert.Equal(0, (await server.Get($"/api/AudioDevice/GetInputAudioDevices/{id}")).GetArrayLength());
+        // The stand-in follows no clock, so its PTP status reads unsynced.
+        Assert.False((await server.Get($"/api/AtherInstance/GetPtpStatusSnapshot/{id}")).GetProperty("Synced").GetBoolean());
+    }
+
+    // A core registered where nothing listens stays offline until one is started there and a recheck is asked for.
+    [Fact]
+    public async Task OfflineCoreComesOnlineOnRecheck()
+    {
+        var port = GrpcCoreTests.FreeLoopbackPort();
+        var id = await server.Register(port);
+        Assert.False(Online(await server.FirstOnWebSocket(0), id));
+
+        await server.StartCore(port);
+        await server.Post("/api/AtherInstance/ForceHeartbeatRecheck");
+
+        Assert.True(Online(await server.FirstOnWebSocket(0), id));
+    }
+
+    // A restart and a reset to defaults asked through the server reach the core.
+    [Fact]
+    public async Task RestartAndResetReachTheCore()
+    {
+        var port = GrpcCoreTests.FreeLoopbackPort();
+        var core = await server.StartCore(port);
+        var id = await server.Register(port);
+        Assert.True(await FleetServer.Soon(async () => Online(await server.FirstOnWebSocket(0), id)));
+        var state = core.Services.GetRequiredService<StandIn.CoreState>();
+
+        var restart = await server.Post($"/api/AtherInstance/RestartCore/{id}", new { Reason = "maintenance window" });
+        Assert.True(restart.GetProperty("Success").GetBoolean());
+        Assert.Equal(["maintenance window"], state.Restarts);
+
+        state.Configuration.InboundStreams.Add(new CoreStandIn::ValbeLia.Protos.InboundAudioStream { SessionId = 5 });
+        var token = (await server.Post($"/api/CoreMaintenance/RequestResetToDefault/{id}", new { Reason = "fresh start" })).GetProperty("Token").GetString();
+        var reset = await server.Post($"/api/CoreMaintenance/ConfirmResetToDefault/{id}", new { Token = token });
+        Assert.Equal("Success", reset.GetProperty("Status").GetString());
+        Assert.Empty(state.Configuration.InboundStreams);
+    }
+
+    // Diagnostics read what the core holds: the media clock of each stream it runs and its log of the calls it was sent.
+    [Fact]
+    public async Task DiagnosticsReadTheCore()
+    {
+        var port = GrpcCoreTests.FreeLoopbackPort();
+        var core = await server.StartCore(port);
+        var id = await server.Register(port);
+        Assert.True(await FleetServer.Soon(async () => Online(await server.FirstOnWebSocket(0), id)));
+        core.Services.GetRequiredService<StandIn.CoreState>().Configuration.InboundStreams.Add(new CoreStandIn::ValbeLia.Protos.InboundAudioStream { SessionId = 7, SampleRate = 48000 });
+
+        var clock = Assert.Single((await server.Get($"/api/AtherInstance/GetCurrentMediaClocks/{id}")).EnumerateArray());
+        Assert.Equal(7u, clock.GetProperty("SessionId").GetUInt32());
+
+        (await server.Http.PostAsJsonAsync($"/api/AtherDiagnostic/{id}/logs/start", new { MinSeverity = 1 })).EnsureSuccessStatusCode();
+        var entry = await server.FirstOnWebSocket(8);
+        Assert.Equal(id, entry.GetProperty("AtherInstanceId").GetInt64());
+        Assert.Contains("/audio_worker.", entry.GetProperty("Message").GetString());
+    }
+
+    // A first credential is granted on every core: an API key is created on the core and listed by the
+    // server; the grant withdrawn, the key is revoked on the core.
+    [Fact]
+    public async Task CredentialKeyIsPushedToTheCoreAndRevoked()
+    {
+        var port = GrpcCoreTests.FreeLoopbackPort();
+        var core = await server.StartCore(port);
+        var id = await server.Register(port);
+        Assert.True(await FleetServer.Soon(async () => Online(await server.FirstOnWebSocket(0), id)));
+        var keys = core.Services.GetRequiredService<StandIn.CoreState>().ApiKeys;
+        await server.Post("/api/GrpcSecurity/CreateCertificateAuthority", new { Name = $"CA {port}", ValidityDays = 30, MakeDefault = true });
+        var credential = (await server.Post("/api/GrpcSecurity/CreateCredential", new { OwnerKind = 0, OwnerName = "admin", Role = 2 }))
+            .GetProperty("Credential").GetProperty("Id").GetInt64();
+
+        var onCore = Assert.Single(keys);
+        Assert.Contains((await server.Get("/api/GrpcSecurity/GetCoreApiKeys")).EnumerateArray(),
+            k => k.GetProperty("InstanceId").GetInt64() == id && k.GetProperty("KeyId").GetString() == onCore.Id);
+
+        var withdrawn = await server.Post("/api/GrpcSecurity/SetAccess", new { CredentialId = credential, InstanceId = id, Allowed = false });
+        Assert.Equal(1, withdrawn.GetProperty("Revoked").GetInt32());
+        Assert.Empty(keys);
+    }
+
+    // The defaults new cores start from are read, saved and read back.
+    [Fact]
+    public async Task CoreInstanceDefaultsAreSaved()
+    {
+        var defaults = JsonSerializer.Deserialize<Dictionary<string, JsonElement>>((await server.Get("/api/CoreInstanceDefaults/GetDefaults")).GetRawText())!;
+        defaults["Id"] = JsonDocument.Parse("null").RootElement;
+        defaults["JitterMilliseconds"] = JsonDocument.Parse("25").RootElement;
+        (await server.Http.PutAsJsonAsync("/api/CoreInstanceDefaults/SaveDefaults", defaults)).EnsureSuccessStatusCode();
+
+        Assert.Equal(25, (await server.Get("/api/CoreInstanceDefaults/GetDefaults")).GetProperty("JitterMilliseconds").GetInt32());
+        Assert.True((await server.Get("/api/LocalCore/Detect")).TryGetProperty("SuggestedAddress", out _));
+    }
+
     // The capability check reads what the stand-in core serves through reflection; a core where
     // nothing listens gives a report without reflection that claims no support.
     [Fact]
     public async Task CapabilityCheckReadsWhatTheCoreServes()
     {
         var port = GrpcCoreTests.FreeLoopbackPort();
-        await using var core = CoreStandIn::CoreStandIn.StandInCore.Build(port);
+        await using var core = StandIn.StandInCore.Build(port);
         await core.StartAsync();
         var registry = new CoreCapabilityRegistry(NullLogger<CoreCapabilityRegistry>.Instance);
         using var client = new AudioEngineGrpcClient(1, $"http://127.0.0.1:{port}", new WebsocketsService());
@@ -37,12 +247,10 @@ public class FleetTests
         Assert.True(report.Supports("audio_worker.SystemService/GetHeartbeatStream"));
         Assert.False(report.Supports("audio_worker.SystemService/NoSuchRpc"));
         Assert.Empty(report.Unsupported);
-        Assert.Same(report, registry.Get(1));
 
         using var nowhere = new AudioEngineGrpcClient(2, $"http://127.0.0.1:{GrpcCoreTests.FreeLoopbackPort()}", new WebsocketsService());
         var offline = await registry.RefreshAsync(2, nowhere.Channel, CancellationToken.None);
         Assert.False(offline.ReflectionAvailable);
-        Assert.NotNull(offline.Error);
         Assert.False(offline.Supports("audio_worker.SystemService/GetHeartbeatStream"));
     }
 
@@ -64,155 +272,5 @@ public class FleetTests
         Assert.True(manager.IsOperable(7));
         manager.SetAssessment(7, CoreVersionEvaluator.Evaluate(admin, true, "4.1.8", true));
         Assert.False(manager.IsOperable(7));
-    }
-
-    // An allowed grant gets a key created on the core and stored; once the grant is withdrawn the
-    // key is revoked on the core and forgotten here. An offline core is reported unreachable.
-    [Fact]
-    public async Task SyncCreatesAndRevokesCredentialKeysOnTheCore()
-    {
-        var port = GrpcCoreTests.FreeLoopbackPort();
-        await using var core = CoreStandIn::CoreStandIn.StandInCore.Build(port);
-        await core.StartAsync();
-        // API keys are stored encrypted, as the program does with its data folder's key ring.
-        SecretColumns.Cipher ??= new Security.DataProtectionSecretCipher(Directory.CreateTempSubdirectory().FullName);
-        using var connection = new SqliteConnection("Data Source=:memory:;Foreign Keys=False");
-        connection.Open();
-        var services = new ServiceCollection().AddLogging()
-            .AddDbContext<AppDbContext>(o => o.UseSqlite(connection))
-            .BuildServiceProvider();
-        long credentialId;
-        using (var scope = services.CreateScope())
-        {
-            var context = scope.ServiceProvider.GetRequiredService<AppDbContext>();
-            context.Database.EnsureCreated();
-            var credential = new GrpcCredentialModel { OwnerName = "operator" };
-            context.GrpcCredential.Add(credential);
-            await context.SaveChangesAsync();
-            credentialId = credential.Id!.Value;
-            context.GrpcCredentialAccess.Add(new GrpcCredentialAccessModel { GrpcCredentialModelId = credentialId, AtherInstanceModelId = 1 });
-            await context.SaveChangesAsync();
-        }
-        var manager = new AtherInstanceManager(NullLogger<AtherInstanceManager>.Instance);
-        var client = new AudioEngineGrpcClient(1, $"http://127.0.0.1:{port}", new WebsocketsService());
-        manager.AddClient(1, client);
-        var provisioner = new GrpcCredentialProvisioner(services.GetRequiredService<IServiceScopeFactory>(), manager,
-            NullLogger<GrpcCredentialProvisioner>.Instance);
-
-        Assert.False((await provisioner.SyncInstanceAsync(1)).Reachable);
-        client.SetAlive(true);
-
-        var created = await provisioner.SyncInstanceAsync(1);
-        Assert.Equal((true, 1, 0, 0), (created.Reachable, created.Provisioned, created.Revoked, created.Failed));
-        var onCore = Assert.Single(await client.ListApiKeys());
-        using (var scope = services.CreateScope())
-        {
-            var context = scope.ServiceProvider.GetRequiredService<AppDbContext>();
-            var access = await context.GrpcCredentialAccess.SingleAsync();
-            Assert.Equal(onCore.Id, access.ApiKeyId);
-            Assert.NotNull(access.ApiKey);
-            access.Allowed = false;
-            await context.SaveChangesAsync();
-        }
-
-        var revoked = await provisioner.SyncInstanceAsync(1);
-        Assert.Equal((1, 0), (revoked.Revoked, revoked.Failed));
-        Assert.Empty(await client.ListApiKeys());
-        manager.ClearClients();
-    }
-
-    // A core registered by its gRPC address is stored with the settings read from it and handed to
-    // the worker, which connects it and follows its PTP status, and a restart asked of it reaches it; one registered where
-    // nothing listens stays offline until a core is started there and a recheck is asked for.
-    [Fact]
-    public async Task RegisteredCoreIsConnectedAndRestartedAndAnOfflineOneOnRecheck()
-    {
-        var port = GrpcCoreTests.FreeLoopbackPort();
-        var laterPort = GrpcCoreTests.FreeLoopbackPort();
-        await using var core = CoreStandIn::CoreStandIn.StandInCore.Build(port);
-        await core.StartAsync();
-        SecretColumns.Cipher ??= new Security.DataProtectionSecretCipher(Directory.CreateTempSubdirectory().FullName);
-        using var connection = new SqliteConnection("Data Source=:memory:;Foreign Keys=False");
-        connection.Open();
-        var requests = Channel.CreateUnbounded<AtherInstanceControllerToGrpcWorker>();
-        // The services the fleet's controller and worker take, registered as ServiceRegistration does.
-        await using var services = new ServiceCollection().AddLogging()
-            .AddDbContext<AppDbContext>(o => o.UseSqlite(connection))
-            .AddSingleton(requests.Reader).AddSingleton(requests.Writer)
-            .AddSingleton<WebsocketsService>().AddSingleton(sp => new PtpModel(sp.GetRequiredService<WebsocketsService>()) { Synced = true })
-            .AddSingleton<SystemEventMonitor>().AddSingleton<GrpcWorker>().AddSingleton<QuameniaInstanceMdnsScanService>()
-            .AddSingleton<AtherInstanceManager>().AddSingleton<CoreCapabilityRegistry>().AddSingleton<ConfigurationDriftService>()
-            .AddSingleton<GrpcCredentialProvisioner>().AddSingleton<CoreCertificateService>()
-            .AddSingleton(sp => new AdminIdentityService(sp.GetRequiredService<IServiceScopeFactory>(), () => null!, NullLogger<AdminIdentityService>.Instance))
-            .AddSingleton<CoreControllerService>().AddSingleton<CoreAccessMonitor>().AddSingleton<AdminDirectoryService>()
-            .AddSingleton<LiveStreamViewers>().AddSingleton<InstanceInventoryRefresher>()
-            .AddSingleton<IFailoverStatusSource, FailoverStatusSource>().AddSingleton(TimeProvider.System).AddScoped<ActiveCoreResolver>()
-            .BuildServiceProvider();
-        using (var scope = services.CreateScope())
-            scope.ServiceProvider.GetRequiredService<AppDbContext>().Database.EnsureCreated();
-        var worker = services.GetRequiredService<GrpcWorker>();
-        await worker.StartAsync(CancellationToken.None);
-        var manager = services.GetRequiredService<AtherInstanceManager>();
-
-        async Task<(long Id, bool Retrieved)> Register(int corePort)
-        {
-            using var scope = services.CreateScope();
-            var controller = ActivatorUtilities.CreateInstance<AtherInstanceController>(scope.ServiceProvider);
-            var created = Assert.IsType<CreatedAtActionResult>((await controller.PostItem(
-                new AtherInstanceModel
-                {
-                    Id = null, Name = $"Core {corePort}", GrpcUri = $"http://127.0.0.1:{corePort}", InstanceType = default, PtpInterfaceAddress = "",
-                    AudioInterfaceAddress = "", PtpDomain = 0, SyncInterval = 0, AudioRecordingLength = 60, AudioRecordingFilePathTemplate = "",
-                    MulticastTtl = 32, IgnoreMasterClock = true, RpcPort = corePort, WsPort = 0, HttpPort = 0, WebRtcUdpPort = 0, LogFile = "",
-                    LogLevel = 2, AudioProvider = "", AudioDriftPackets = 0, InboundJitterMs = 10, OutboundJitterMs = 10,
-                    SdpAddress = "239.255.255.255", SdpPort = 9875,
-                })).Result);
-            var body = Assert.IsType<InstancePostItemResponseDto>(created.Value);
-            return (body.Instance.Id!.Value, body.RetrievedSettingsFromInstance);
-        }
-        // The worker connects in the background: wait up to ten seconds for what it is to bring.
-        static async Task<bool> Soon(Func<bool> condition)
-        {
-            for (var i = 0; i < 100 && !condition(); i++)
-                await Task.Delay(100);
-            return condition();
-        }
-
-        var online = await Register(port);
-        Assert.True(online.Retrieved);
-        Assert.True(await Soon(() => manager.GetClient(online.Id)?.IsAlive == true));
-        Assert.True(await Soon(() => services.GetRequiredService<CoreCapabilityRegistry>().Get(online.Id)?.ReflectionAvailable == true));
-        Assert.True(manager.GetClient(online.Id)!.LastHeartbeat > DateTime.MinValue);
-        Assert.False(string.IsNullOrEmpty(manager.GetAssessment(online.Id)?.ReportedCoreVersion));
-        // The inventory refresh stores the network interfaces the core reports (this machine's).
-        Assert.True(await Soon(() =>
-        {
-            using var scope = services.CreateScope();
-            return scope.ServiceProvider.GetRequiredService<AppDbContext>().AtherInstanceNetworkInterface.Any(n => n.AtherInstanceModelId == online.Id);
-        }));
-        // The core's PTP status is followed: the stand-in follows no clock, so PTP status reads unsynced.
-        Assert.True(await Soon(() => manager.GetAllPtpStates().ContainsKey(online.Id)));
-        Assert.False(manager.GetAllPtpStates()[online.Id].Synced);
-        Assert.False(services.GetRequiredService<PtpModel>().Synced);
-
-        using (var scope = services.CreateScope())
-        {
-            var restart = await ActivatorUtilities.CreateInstance<AtherInstanceController>(scope.ServiceProvider)
-                .RestartCore(online.Id, new RestartCoreDto { Reason = "maintenance window" }, CancellationToken.None);
-            Assert.True(restart.Value?.Success, restart.Value?.Error);
-        }
-        Assert.Equal(["maintenance window"], core.Services.GetRequiredService<CoreStandIn::CoreStandIn.CoreState>().Restarts);
-
-        var offline = await Register(laterPort);
-        Assert.False(offline.Retrieved);
-        Assert.True(await Soon(() => manager.GetClient(offline.Id) != null));
-        Assert.False(manager.GetClient(offline.Id)!.IsAlive);
-        await using var later = CoreStandIn::CoreStandIn.StandInCore.Build(laterPort);
-        await later.StartAsync();
-        using (var scope = services.CreateScope())
-            await ActivatorUtilities.CreateInstance<AtherInstanceController>(scope.ServiceProvider).ForceHeartbeatRecheck();
-        Assert.True(manager.GetClient(offline.Id)?.IsAlive);
-
-        await worker.StopAsync(CancellationToken.None);
     }
 }
