@@ -14,7 +14,6 @@ public static class ContractOnlyServices
         app.MapGrpcService<ArcherAnalogServiceContract>();
         app.MapGrpcService<ArcherNetworkServiceContract>();
         app.MapGrpcService<ArcherFirmwareServiceContract>();
-        app.MapGrpcService<CertificateServiceContract>();
         app.MapGrpcService<IntermeshConfigurationServiceContract>();
         app.MapGrpcService<LinkTestServiceContract>();
         app.MapGrpcService<SchedulerServiceContract>();
@@ -30,7 +29,6 @@ public static class ContractOnlyServices
     private sealed class ArcherAnalogServiceContract : ArcherAnalogService.ArcherAnalogServiceBase;
     private sealed class ArcherNetworkServiceContract : ArcherNetworkService.ArcherNetworkServiceBase;
     private sealed class ArcherFirmwareServiceContract : ArcherFirmwareService.ArcherFirmwareServiceBase;
-    private sealed class CertificateServiceContract : CertificateService.CertificateServiceBase;
     private sealed class IntermeshConfigurationServiceContract : IntermeshConfigurationService.IntermeshConfigurationServiceBase;
     private sealed class LinkTestServiceContract : LinkTestService.LinkTestServiceBase;
     private sealed class SchedulerServiceContract : SchedulerService.SchedulerServiceBase;

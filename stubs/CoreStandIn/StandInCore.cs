@@ -14,6 +14,7 @@ public static class StandInCore
     public static WebApplication Build(int port)
     {
         var builder = WebApplication.CreateSlimBuilder();
+        builder.WebHost.ConfigureKestrel(kestrel => { kestrel.AllowAlternateSchemes = true; kestrel.ConfigureEndpointDefaults(listen => listen.Use(CoreCertificates.Tls(kestrel))); });
         builder.WebHost.ConfigureKestrel(kestrel =>
             kestrel.Listen(IPAddress.Loopback, port, listen => listen.Protocols = HttpProtocols.Http2));
         builder.Logging.SetMinimumLevel(LogLevel.Warning);
@@ -22,6 +23,7 @@ public static class StandInCore
         builder.Services.AddSingleton<CoreState>();
         builder.Services.AddSingleton<MediaState>();
         builder.Services.AddSingleton<CoreLog>();
+        builder.Services.AddSingleton<CoreCertificates>();
         builder.Services.Configure<Grpc.AspNetCore.Server.GrpcServiceOptions>(o => o.Interceptors.Add<CallLogInterceptor>());
 
         var app = builder.Build();
@@ -49,6 +51,7 @@ public static class StandInCore
         app.MapGrpcService<VideoRecordingServiceImpl>();
         app.MapGrpcService<PtpServiceImpl>();
         app.MapGrpcService<DiagnosticServiceImpl>();
+        app.MapGrpcService<CertificateServiceImpl>();
         ContractOnlyServices.Map(app);
         app.MapGrpcReflectionService();
         return app;
