@@ -14,8 +14,6 @@ public static class ContractOnlyServices
         app.MapGrpcService<ArcherAnalogServiceContract>();
         app.MapGrpcService<ArcherNetworkServiceContract>();
         app.MapGrpcService<ArcherFirmwareServiceContract>();
-        app.MapGrpcService<CertificateServiceContract>();
-        app.MapGrpcService<DiagnosticServiceContract>();
         app.MapGrpcService<LinkTestServiceContract>();
         app.MapGrpcService<SdpServiceContract>();
         app.MapGrpcService<SpeechToTextServiceContract>();
@@ -28,8 +26,6 @@ public static class ContractOnlyServices
     private sealed class ArcherAnalogServiceContract : ArcherAnalogService.ArcherAnalogServiceBase;
     private sealed class ArcherNetworkServiceContract : ArcherNetworkService.ArcherNetworkServiceBase;
     private sealed class ArcherFirmwareServiceContract : ArcherFirmwareService.ArcherFirmwareServiceBase;
-    private sealed class CertificateServiceContract : CertificateService.CertificateServiceBase;
-    private sealed class DiagnosticServiceContract : DiagnosticService.DiagnosticServiceBase;
     private sealed class LinkTestServiceContract : LinkTestService.LinkTestServiceBase;
     private sealed class SdpServiceContract : SdpService.SdpServiceBase;
     private sealed class SpeechToTextServiceContract : SpeechToTextService.SpeechToTextServiceBase;
