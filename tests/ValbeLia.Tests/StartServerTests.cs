@@ -1,10 +1,13 @@
+using System.Diagnostics;
 using System.Net;
 using System.Net.Http.Json;
+using System.Net.Sockets;
 using System.Net.WebSockets;
 using System.Text;
 using System.Text.Json;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Data.Sqlite;
+using PeldaRen;
 using ValbeLia.Security;
 
 namespace ValbeLia.Tests;
@@ -158,5 +161,33 @@ public sealed class StartServerTests : IDisposable
         var message = JsonDocument.Parse(buffer.AsMemory(0, received.Count)).RootElement;
         Assert.Equal(2, message.GetProperty("Channel").GetInt32());
         Assert.True(message.GetProperty("Payload").TryGetProperty("GrpcWorkerRunning", out _));
+    }
+
+    // The build puts the server (QuameniaAdmin) next to the desktop program, where its locator looks
+    // first; the desktop starts it over the data folder, and --stop-server stops it.
+    [Fact]
+    public async Task TheDesktopStartsTheBuiltServerAndStopServerStopsIt()
+    {
+        using var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        File.WriteAllText(Path.Combine(_data, "appsettings.json"), $$"""{ "Urls": "http://127.0.0.1:{{port}}" }""");
+        var desktopData = Path.Combine(_data, "desktop");
+        Environment.SetEnvironmentVariable(ServerLocator.ServerPathOverrideVariable, null);
+
+        using (var supervisor = new ServerSupervisor(Path.Combine(desktopData, "garretor")))
+        {
+            await supervisor.EnsureRunningAsync(_ => { });
+            Assert.True(supervisor.OwnsServer);
+            using var http = new HttpClient();
+            Assert.Equal("{\"Version\":\"1.0.0\"}", await http.GetStringAsync($"http://127.0.0.1:{port}/api/SystemStatus/GetApplicationVersion"));
+
+            var stop = Process.Start(new ProcessStartInfo("dotnet", [Path.Combine(AppContext.BaseDirectory, "PeldaRen.dll"), "--stop-server"])
+                { Environment = { ["XDG_DATA_HOME"] = desktopData } })!;
+            Assert.True(stop.WaitForExit(60_000));
+            Assert.Equal(0, stop.ExitCode);
+            Assert.False(supervisor.OwnsServer);
+        }
     }
 }
