@@ -7,7 +7,10 @@ using System.Text;
 using System.Text.Json;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Data.Sqlite;
+using Microsoft.Extensions.DependencyInjection;
+using MySqlConnector;
 using PeldaRen;
+using ValbeLia.Configuration;
 using ValbeLia.Security;
 
 namespace ValbeLia.Tests;
@@ -22,7 +25,8 @@ public sealed class StartServerCollection;
 [Collection(nameof(StartServerTests))]
 public sealed class StartServerTests : IDisposable
 {
-    private static readonly string[] Variables = [AppDataPaths.DataDirectoryOverrideVariable, "Workers__Enabled", "Updates__AutoCheck"];
+    private static readonly string[] Variables =
+        [AppDataPaths.DataDirectoryOverrideVariable, "Workers__Enabled", "Updates__AutoCheck", "Database__Provider", "ConnectionStrings__DefaultConnection"];
     private readonly string _data = Directory.CreateTempSubdirectory("server-").FullName;
     private WebApplicationFactory<Program> _server;
 
@@ -188,6 +192,30 @@ public sealed class StartServerTests : IDisposable
             Assert.True(stop.WaitForExit(60_000));
             Assert.Equal(0, stop.ExitCode);
             Assert.False(supervisor.OwnsServer);
+        }
+    }
+
+    // The same start on MariaDB (the server the test command starts on loopback, named by
+    // VALBELIA_TEST_MYSQL): the configured provider migrates its database and the admin signs in there.
+    [Fact]
+    public async Task AStartOnMySqlMigratesMariaDbAndTheAdminSignsIn()
+    {
+        var server = new MySqlConnectionStringBuilder(Environment.GetEnvironmentVariable("VALBELIA_TEST_MYSQL")
+            ?? "Server=127.0.0.1;Port=3307;User=valbelia;Password=valbelia");
+        Environment.SetEnvironmentVariable("Database__Provider", "MySql");
+        Environment.SetEnvironmentVariable("ConnectionStrings__DefaultConnection",
+            new MySqlConnectionStringBuilder(server.ConnectionString) { Database = "valbelia_start_test" }.ConnectionString);
+        try
+        {
+            await SignIn("admin", "admin");
+            Assert.Equal(DatabaseProvider.MySql, _server.Services.GetRequiredService<DatabaseRuntimeState>().EffectiveProvider);
+        }
+        finally
+        {
+            _server.Dispose();
+            using var connection = new MySqlConnection(server.ConnectionString);
+            connection.Open();
+            new MySqlCommand("DROP DATABASE IF EXISTS valbelia_start_test", connection).ExecuteNonQuery();
         }
     }
 }
