@@ -14,14 +14,9 @@ public static class ContractOnlyServices
         app.MapGrpcService<ArcherAnalogServiceContract>();
         app.MapGrpcService<ArcherNetworkServiceContract>();
         app.MapGrpcService<ArcherFirmwareServiceContract>();
-        app.MapGrpcService<CertificateServiceContract>();
-        app.MapGrpcService<DiagnosticServiceContract>();
-        app.MapGrpcService<IntermeshConfigurationServiceContract>();
         app.MapGrpcService<LinkTestServiceContract>();
-        app.MapGrpcService<SchedulerServiceContract>();
         app.MapGrpcService<SdpServiceContract>();
         app.MapGrpcService<SpeechToTextServiceContract>();
-        app.MapGrpcService<SystemEventServiceContract>();
         app.MapGrpcService<UpdateServiceContract>();
         app.MapGrpcService<VideoStreamServiceContract>();
     }
@@ -31,14 +26,9 @@ public static class ContractOnlyServices
     private sealed class ArcherAnalogServiceContract : ArcherAnalogService.ArcherAnalogServiceBase;
     private sealed class ArcherNetworkServiceContract : ArcherNetworkService.ArcherNetworkServiceBase;
     private sealed class ArcherFirmwareServiceContract : ArcherFirmwareService.ArcherFirmwareServiceBase;
-    private sealed class CertificateServiceContract : CertificateService.CertificateServiceBase;
-    private sealed class DiagnosticServiceContract : DiagnosticService.DiagnosticServiceBase;
-    private sealed class IntermeshConfigurationServiceContract : IntermeshConfigurationService.IntermeshConfigurationServiceBase;
     private sealed class LinkTestServiceContract : LinkTestService.LinkTestServiceBase;
-    private sealed class SchedulerServiceContract : SchedulerService.SchedulerServiceBase;
     private sealed class SdpServiceContract : SdpService.SdpServiceBase;
     private sealed class SpeechToTextServiceContract : SpeechToTextService.SpeechToTextServiceBase;
-    private sealed class SystemEventServiceContract : SystemEventService.SystemEventServiceBase;
     private sealed class UpdateServiceContract : UpdateService.UpdateServiceBase;
     private sealed class VideoStreamServiceContract : VideoStreamService.VideoStreamServiceBase;
 }

@@ -14,6 +14,7 @@ public static class StandInCore
     public static WebApplication Build(int port)
     {
         var builder = WebApplication.CreateSlimBuilder();
+        builder.WebHost.ConfigureKestrel(kestrel => { kestrel.AllowAlternateSchemes = true; kestrel.ConfigureEndpointDefaults(listen => listen.Use(CoreCertificates.Tls(kestrel))); });
         builder.WebHost.ConfigureKestrel(kestrel =>
             kestrel.Listen(IPAddress.Loopback, port, listen => listen.Protocols = HttpProtocols.Http2));
         builder.Logging.SetMinimumLevel(LogLevel.Warning);
@@ -21,6 +22,12 @@ public static class StandInCore
         builder.Services.AddGrpcReflection();
         builder.Services.AddSingleton<CoreState>();
         builder.Services.AddSingleton<MediaState>();
+        builder.Services.AddSingleton<SchedulerState>();
+        builder.Services.AddSingleton<SystemEventLog>();
+        builder.Services.AddSingleton(new IntermeshState(port));
+        builder.Services.AddSingleton<CoreLog>();
+        builder.Services.AddSingleton<CoreCertificates>();
+        builder.Services.Configure<Grpc.AspNetCore.Server.GrpcServiceOptions>(o => o.Interceptors.Add<CallLogInterceptor>());
 
         var app = builder.Build();
         app.MapGrpcService<SystemServiceImpl>();
@@ -45,7 +52,12 @@ public static class StandInCore
         app.MapGrpcService<VideoDeviceServiceImpl>();
         app.MapGrpcService<VideoFileServiceImpl>();
         app.MapGrpcService<VideoRecordingServiceImpl>();
+        app.MapGrpcService<SchedulerServiceImpl>();
+        app.MapGrpcService<SystemEventServiceImpl>();
+        app.MapGrpcService<IntermeshServiceImpl>();
         app.MapGrpcService<PtpServiceImpl>();
+        app.MapGrpcService<DiagnosticServiceImpl>();
+        app.MapGrpcService<CertificateServiceImpl>();
         ContractOnlyServices.Map(app);
         app.MapGrpcReflectionService();
         return app;
