@@ -1,10 +1,16 @@
+using System.Diagnostics;
 using System.Net;
 using System.Net.Http.Json;
+using System.Net.Sockets;
 using System.Net.WebSockets;
 using System.Text;
 using System.Text.Json;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Data.Sqlite;
+using Microsoft.Extensions.DependencyInjection;
+using MySqlConnector;
+using PeldaRen;
+using ValbeLia.Configuration;
 using ValbeLia.Security;
 
 namespace ValbeLia.Tests;
@@ -19,7 +25,8 @@ public sealed class StartServerCollection;
 [Collection(nameof(StartServerTests))]
 public sealed class StartServerTests : IDisposable
 {
-    private static readonly string[] Variables = [AppDataPaths.DataDirectoryOverrideVariable, "Workers__Enabled", "Updates__AutoCheck"];
+    private static readonly string[] Variables =
+        [AppDataPaths.DataDirectoryOverrideVariable, "Workers__Enabled", "Updates__AutoCheck", "Database__Provider", "ConnectionStrings__DefaultConnection"];
     private readonly string _data = Directory.CreateTempSubdirectory("server-").FullName;
     private WebApplicationFactory<Program> _server;
 
@@ -158,5 +165,57 @@ public sealed class StartServerTests : IDisposable
         var message = JsonDocument.Parse(buffer.AsMemory(0, received.Count)).RootElement;
         Assert.Equal(2, message.GetProperty("Channel").GetInt32());
         Assert.True(message.GetProperty("Payload").TryGetProperty("GrpcWorkerRunning", out _));
+    }
+
+    // The build puts the server (QuameniaAdmin) next to the desktop program, where its locator looks
+    // first; the desktop starts it over the data folder, and --stop-server stops it.
+    [Fact]
+    public async Task TheDesktopStartsTheBuiltServerAndStopServerStopsIt()
+    {
+        using var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        File.WriteAllText(Path.Combine(_data, "appsettings.json"), $$"""{ "Urls": "http://127.0.0.1:{{port}}" }""");
+        var desktopData = Path.Combine(_data, "desktop");
+        Environment.SetEnvironmentVariable(ServerLocator.ServerPathOverrideVariable, null);
+
+        using (var supervisor = new ServerSupervisor(Path.Combine(desktopData, "garretor")))
+        {
+            await supervisor.EnsureRunningAsync(_ => { });
+            Assert.True(supervisor.OwnsServer);
+            using var http = new HttpClient();
+            Assert.Equal("{\"Version\":\"1.0.0\"}", await http.GetStringAsync($"http://127.0.0.1:{port}/api/SystemStatus/GetApplicationVersion"));
+
+            var stop = Process.Start(new ProcessStartInfo("dotnet", [Path.Combine(AppContext.BaseDirectory, "PeldaRen.dll"), "--stop-server"])
+                { Environment = { ["XDG_DATA_HOME"] = desktopData } })!;
+            Assert.True(stop.WaitForExit(60_000));
+            Assert.Equal(0, stop.ExitCode);
+            Assert.False(supervisor.OwnsServer);
+        }
+    }
+
+    // The same start on MariaDB (the server the test command starts on loopback, named by
+    // VALBELIA_TEST_MYSQL): the configured provider migrates its database and the admin signs in there.
+    [Fact]
+    public async Task AStartOnMySqlMigratesMariaDbAndTheAdminSignsIn()
+    {
+        var server = new MySqlConnectionStringBuilder(Environment.GetEnvironmentVariable("VALBELIA_TEST_MYSQL")
+            ?? "Server=127.0.0.1;Port=3307;User=valbelia;Password=valbelia");
+        Environment.SetEnvironmentVariable("Database__Provider", "MySql");
+        Environment.SetEnvironmentVariable("ConnectionStrings__DefaultConnection",
+            new MySqlConnectionStringBuilder(server.ConnectionString) { Database = "valbelia_start_test" }.ConnectionString);
+        try
+        {
+            await SignIn("admin", "admin");
+            Assert.Equal(DatabaseProvider.MySql, _server.Services.GetRequiredService<DatabaseRuntimeState>().EffectiveProvider);
+        }
+        finally
+        {
+            _server.Dispose();
+            using var connection = new MySqlConnection(server.ConnectionString);
+            connection.Open();
+            new MySqlCommand("DROP DATABASE IF EXISTS valbelia_start_test", connection).ExecuteNonQuery();
+        }
     }
 }
