@@ -153,7 +153,7 @@ public class VideoLibraryController : ControllerBase
     [HttpGet("{id:long}")]
     public async Task<ActionResult<IEnumerable<VideoFileStatusDto>>> GetStatus(long id, CancellationToken cancellationToken)
     {
-        var (client, error) = await Connected(id, "GetVideoFilesStatus");
+        var (client, error) = await Connected(id, "GetVideoFiles");
         if (error != null) return error;
 
         try
