@@ -14,9 +14,6 @@ public static class ContractOnlyServices
         app.MapGrpcService<ArcherAnalogServiceContract>();
         app.MapGrpcService<ArcherNetworkServiceContract>();
         app.MapGrpcService<ArcherFirmwareServiceContract>();
-        app.MapGrpcService<CertificateServiceContract>();
-        app.MapGrpcService<DiagnosticServiceContract>();
-        app.MapGrpcService<IntermeshConfigurationServiceContract>();
         app.MapGrpcService<LinkTestServiceContract>();
         app.MapGrpcService<SdpServiceContract>();
         app.MapGrpcService<SpeechToTextServiceContract>();
@@ -29,9 +26,6 @@ public static class ContractOnlyServices
     private sealed class ArcherAnalogServiceContract : ArcherAnalogService.ArcherAnalogServiceBase;
     private sealed class ArcherNetworkServiceContract : ArcherNetworkService.ArcherNetworkServiceBase;
     private sealed class ArcherFirmwareServiceContract : ArcherFirmwareService.ArcherFirmwareServiceBase;
-    private sealed class CertificateServiceContract : CertificateService.CertificateServiceBase;
-    private sealed class DiagnosticServiceContract : DiagnosticService.DiagnosticServiceBase;
-    private sealed class IntermeshConfigurationServiceContract : IntermeshConfigurationService.IntermeshConfigurationServiceBase;
     private sealed class LinkTestServiceContract : LinkTestService.LinkTestServiceBase;
     private sealed class SdpServiceContract : SdpService.SdpServiceBase;
     private sealed class SpeechToTextServiceContract : SpeechToTextService.SpeechToTextServiceBase;

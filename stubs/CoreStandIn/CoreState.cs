@@ -28,6 +28,20 @@ public sealed class CoreState
 
     public SystemSettings Settings { get; set; } = new();
 
+    /// <summary>The web panel's settings as last set; Enabled says whether it runs.</summary>
+    public WebPanelSettings WebPanel { get; } = new() { Enabled = false, WebPort = 8443 };
+
+    /// <summary>The certificate chain the web panel serves (PEM) and where it came from; null serves none.</summary>
+    public string? WebPanelCertificatePem { get; set; }
+
+    public CertificateSource WebPanelCertificateSource { get; set; }
+
+    /// <summary>The directory sign-in settings the web panel was last given; null before the first.</summary>
+    public DirectoryConfig? WebPanelDirectory { get; set; }
+
+    /// <summary>The remote mic kills asked of this core, in order.</summary>
+    public List<RemoteMicKillRequest> RemoteMicKills { get; } = new();
+
     /// <summary>The last licence pushed, or null before the first push.</summary>
     public PushLicenseRequest? License { get; set; }
 
@@ -39,6 +53,9 @@ public sealed class CoreState
 
     /// <summary>The reasons of the confirmed restarts, which the stand-in records instead of restarting.</summary>
     public List<string> Restarts { get; } = new();
+
+    /// <summary>The reset to defaults asked for and not yet confirmed: its token and whether it takes the licence too.</summary>
+    public (string Token, bool IncludeLicense)? PendingReset { get; set; }
 
     /// <summary>
     /// Copies every field of <paramref name="from"/> into the field of the same name and type in
