@@ -17,7 +17,6 @@ public static class ContractOnlyServices
         app.MapGrpcService<CertificateServiceContract>();
         app.MapGrpcService<DiagnosticServiceContract>();
         app.MapGrpcService<LinkTestServiceContract>();
-        app.MapGrpcService<SchedulerServiceContract>();
         app.MapGrpcService<SdpServiceContract>();
         app.MapGrpcService<SpeechToTextServiceContract>();
         app.MapGrpcService<SystemEventServiceContract>();
@@ -33,7 +32,6 @@ public static class ContractOnlyServices
     private sealed class CertificateServiceContract : CertificateService.CertificateServiceBase;
     private sealed class DiagnosticServiceContract : DiagnosticService.DiagnosticServiceBase;
     private sealed class LinkTestServiceContract : LinkTestService.LinkTestServiceBase;
-    private sealed class SchedulerServiceContract : SchedulerService.SchedulerServiceBase;
     private sealed class SdpServiceContract : SdpService.SdpServiceBase;
     private sealed class SpeechToTextServiceContract : SpeechToTextService.SpeechToTextServiceBase;
     private sealed class SystemEventServiceContract : SystemEventService.SystemEventServiceBase;

@@ -22,6 +22,7 @@ public static class StandInCore
         builder.Services.AddSingleton<CoreState>();
         builder.Services.AddSingleton<MediaState>();
         builder.Services.AddSingleton(new IntermeshState(port));
+        builder.Services.AddSingleton<SchedulerState>();
 
         var app = builder.Build();
         app.MapGrpcService<SystemServiceImpl>();
@@ -47,6 +48,7 @@ public static class StandInCore
         app.MapGrpcService<VideoFileServiceImpl>();
         app.MapGrpcService<VideoRecordingServiceImpl>();
         app.MapGrpcService<IntermeshServiceImpl>();
+        app.MapGrpcService<SchedulerServiceImpl>();
         app.MapGrpcService<PtpServiceImpl>();
         ContractOnlyServices.Map(app);
         app.MapGrpcReflectionService();
