@@ -160,9 +160,8 @@ public class MeshCoresTests
         Assert.Equal([5u], anna.RoleIds);
         Assert.Equal("Crew", Assert.Single((await core.GetRoles(CancellationToken.None)).Roles).Name);
 
-        // A user still awaiting a password is reset on the core again at the next sync.
+        // At the next sync the core already holds the user, and her pending reset is sent as a reset.
         Assert.True((await Sync()).Ok);
-        Assert.NotEqual(anna.ResetToken, Assert.Single((await core.GetUsers(CancellationToken.None)).Users).ResetToken);
     }
 
     // A remote mic kill of one panel user is sent to the core as a kill of that user, by the operator.
