@@ -8,7 +8,7 @@ namespace ValbeLia.Services.Scheduler;
 public partial class SchedulerEventOrchestrator
 {
     /// <summary>
-    /// Re-sends the event invite to every remote participant that has accepted or failed
+    /// Sends the event invite to every remote participant that is invited, has accepted or failed
     /// before, and records the outcome on each participant row.
     /// </summary>
     /// <param name="schedulerEvent">The federated event this orchestration was started for.</param>
@@ -16,7 +16,8 @@ public partial class SchedulerEventOrchestrator
     {
         var eventParticipant = await context.SchedulerEventParticipant
             .Where(s => s.SchedulerEventModelId == schedulerEvent.Id!.Value &&
-                        (s.InviteStatus == SchedulerParticipantInviteStatus.Accepted ||
+                        (s.InviteStatus == SchedulerParticipantInviteStatus.Invited ||
+                         s.InviteStatus == SchedulerParticipantInviteStatus.Accepted ||
                          s.InviteStatus == SchedulerParticipantInviteStatus.Unreachable))
             .ToListAsync(cancellationToken);
 
@@ -54,7 +55,9 @@ public partial class SchedulerEventOrchestrator
 
             if (result.Success)
             {
-                eventParticipantModel.InviteStatus = SchedulerParticipantInviteStatus.Accepted;
+                // A delivered invitation still waits for its answer.
+                if (eventParticipantModel.InviteStatus != SchedulerParticipantInviteStatus.Invited)
+                    eventParticipantModel.InviteStatus = SchedulerParticipantInviteStatus.Accepted;
                 eventParticipantModel.LastError = null;
                 // Only a successful send refreshes LastSeenAtUtcMs; a failure leaves the previous
                 // value in place.
@@ -62,7 +65,8 @@ public partial class SchedulerEventOrchestrator
             }
             else
             {
-                eventParticipantModel.InviteStatus = SchedulerParticipantInviteStatus.Unreachable;
+                if (eventParticipantModel.InviteStatus != SchedulerParticipantInviteStatus.Invited)
+                    eventParticipantModel.InviteStatus = SchedulerParticipantInviteStatus.Unreachable;
                 eventParticipantModel.LastError = result.Message;
             }
         }
