@@ -15,7 +15,8 @@ namespace ValbeLia.Tests;
 // The event jobs through the scheduler's own services on a real (in-memory SQLite) database:
 // an event whose end lies before its start is refused; an event created for a site is pushed to
 // the site's core (the stand-in core on loopback) when it is due, and once its window has elapsed
-// the pass ends it and the core no longer holds it.
+// the pass ends it and the core no longer holds it; an invitation goes out to the invited peer and
+// stays waiting for its answer once delivered.
 public class SchedulerJobTests
 {
     private static async Task<AppDbContext> NewDatabaseAsync()
@@ -135,5 +136,56 @@ public class SchedulerJobTests
         await orchestrator.RunOnce();
         Assert.Equal(SchedulerEventStatus.Completed, context.SchedulerEvent.AsNoTracking().Single().Status);
         Assert.Empty((await client.QueryEvents([guid])).Events);
+    }
+
+    [Fact]
+    public async Task DeliveredInvitationWaitsForItsAnswer()
+    {
+        await using var context = await NewDatabaseAsync();
+        long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+        var peer = new SchedulerParticipantModel { Name = "There", Abbreviation = "TH", IsLocal = false, BaseUrl = "http://127.0.0.1:9" };
+        context.SchedulerParticipant.Add(peer);
+        var schedulerEvent = new SchedulerEventModel
+        {
+            EventGuid = Guid.NewGuid().ToString("N"), Name = "Shared", Status = SchedulerEventStatus.Planned,
+            StartUtcMs = now + 3_600_000, EndUtcMs = now + 7_200_000, IsRecurring = false, IsRemoteOrigin = false,
+            OriginSchedulerParticipantModelId = context.SchedulerParticipant.Single(p => p.IsLocal).Id!.Value, CreatedAtUtcMs = now,
+        };
+        context.SchedulerEvent.Add(schedulerEvent);
+        await context.SaveChangesAsync();
+        context.SchedulerEventParticipant.Add(new SchedulerEventParticipantModel
+        {
+            SchedulerEventModelId = schedulerEvent.Id!.Value, SchedulerParticipantModelId = peer.Id!.Value,
+            InviteStatus = SchedulerParticipantInviteStatus.Invited,
+        });
+        await context.SaveChangesAsync();
+
+        // The peer answers the invitation as an Admin does: received, the answer comes later.
+        var peerAdmin = new AnsweringHandler();
+        var federation = new SchedulerFederationClient(new OneClientFactory(peerAdmin), NullLogger<SchedulerFederationClient>.Instance);
+        await new SchedulerEventOrchestrator(context, federation, null!, null!, NullLogger<SchedulerEventOrchestrator>.Instance).RunOnce();
+
+        Assert.Equal("/api/SchedulerFederation/Invite", peerAdmin.Paths.Single());
+        var invited = context.SchedulerEventParticipant.AsNoTracking().Single(s => s.SchedulerParticipantModelId == peer.Id);
+        Assert.Equal((SchedulerParticipantInviteStatus.Invited, (string?)null), (invited.InviteStatus, invited.LastError));
+    }
+
+    private sealed class AnsweringHandler : HttpMessageHandler
+    {
+        public List<string> Paths { get; } = [];
+
+        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            Paths.Add(request.RequestUri!.AbsolutePath);
+            return Task.FromResult(new HttpResponseMessage(System.Net.HttpStatusCode.OK)
+            {
+                Content = System.Net.Http.Json.JsonContent.Create(SchedulerFederationAckDto.Ok("invitation received")),
+            });
+        }
+    }
+
+    private sealed class OneClientFactory(HttpMessageHandler handler) : IHttpClientFactory
+    {
+        public HttpClient CreateClient(string name) => new(handler, disposeHandler: false);
     }
 }
