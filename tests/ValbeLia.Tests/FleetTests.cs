@@ -114,6 +114,14 @@ public sealed class FleetServer : IAsyncLifetime
     }
 }
 
+/// <summary>
+/// The server takes its data folder from the process environment, which other tests set for
+/// themselves: the fleet's tests run on their own.
+/// </summary>
+[CollectionDefinition(nameof(FleetTests), DisableParallelization = true)]
+public sealed class FleetCollection;
+
+[Collection(nameof(FleetTests))]
 public class FleetTests(FleetServer server) : IClassFixture<FleetServer>
 {
     private static bool Online(JsonElement statuses, long id) =>
@@ -215,6 +223,29 @@ public class FleetTests(FleetServer server) : IClassFixture<FleetServer>
         var withdrawn = await server.Post("/api/GrpcSecurity/SetAccess", new { CredentialId = credential, InstanceId = id, Allowed = false });
         Assert.Equal(1, withdrawn.GetProperty("Revoked").GetInt32());
         Assert.Empty(keys);
+    }
+
+    // A CA of the server's applied to a core issues it a certificate it then answers TLS with, and
+    // the server switches the core to https verified against that CA.
+    [Fact]
+    public async Task CertificateAuthorityIsAppliedToTheCore()
+    {
+        var port = GrpcCoreTests.FreeLoopbackPort();
+        var core = await server.StartCore(port);
+        var id = await server.Register(port);
+        Assert.True(await FleetServer.Soon(async () => Online(await server.FirstOnWebSocket(0), id)));
+        await server.Post("/api/GrpcSecurity/CreateCertificateAuthority", new { Name = $"Applied CA {port}", ValidityDays = 30 });
+        var ca = (await server.Get("/api/GrpcSecurity/GetCertificateAuthorities")).EnumerateArray()
+            .Single(c => c.GetProperty("Name").GetString() == $"Applied CA {port}");
+
+        var applied = await server.Post("/api/GrpcSecurity/ApplyCertificateAuthority",
+            new { CertificateAuthorityId = ca.GetProperty("Id").GetInt64(), InstanceIds = new[] { id }, ValidityDays = 30 });
+
+        var result = applied[0].GetProperty("Result");
+        Assert.True(result.GetProperty("Success").GetBoolean(), result.GetRawText());
+        Assert.Contains($"Applied CA {port}", core.Services.GetRequiredService<StandIn.CoreCertificates>().Server!.Issuer);
+        Assert.Equal($"https://127.0.0.1:{port}", (await server.Get($"/api/AtherInstance/GetItem/{id}")).GetProperty("GrpcUri").GetString());
+        Assert.True((await server.Get($"/api/AtherInstance/GetCertificates/{id}")).GetProperty("Reachable").GetBoolean());
     }
 
     // The defaults new cores start from are read, saved and read back.
