@@ -25,6 +25,9 @@ public static class StandInCore
         builder.Services.AddSingleton<CoreLog>();
         builder.Services.AddSingleton<CoreCertificates>();
         builder.Services.Configure<Grpc.AspNetCore.Server.GrpcServiceOptions>(o => o.Interceptors.Add<CallLogInterceptor>());
+        builder.Services.AddSingleton<SchedulerState>();
+        builder.Services.AddSingleton<SystemEventLog>();
+        builder.Services.AddSingleton(new IntermeshState(port));
 
         var app = builder.Build();
         app.MapGrpcService<SystemServiceImpl>();
@@ -49,6 +52,9 @@ public static class StandInCore
         app.MapGrpcService<VideoDeviceServiceImpl>();
         app.MapGrpcService<VideoFileServiceImpl>();
         app.MapGrpcService<VideoRecordingServiceImpl>();
+        app.MapGrpcService<SchedulerServiceImpl>();
+        app.MapGrpcService<SystemEventServiceImpl>();
+        app.MapGrpcService<IntermeshServiceImpl>();
         app.MapGrpcService<PtpServiceImpl>();
         app.MapGrpcService<DiagnosticServiceImpl>();
         app.MapGrpcService<CertificateServiceImpl>();
