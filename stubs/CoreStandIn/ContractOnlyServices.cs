@@ -9,9 +9,6 @@ public static class ContractOnlyServices
 {
     public static void Map(IEndpointRouteBuilder app)
     {
-        app.MapGrpcService<ArcherDeviceServiceContract>();
-        app.MapGrpcService<ArcherGpioServiceContract>();
-        app.MapGrpcService<ArcherAnalogServiceContract>();
         app.MapGrpcService<ArcherNetworkServiceContract>();
         app.MapGrpcService<ArcherFirmwareServiceContract>();
         app.MapGrpcService<LinkTestServiceContract>();
@@ -21,9 +18,6 @@ public static class ContractOnlyServices
         app.MapGrpcService<VideoStreamServiceContract>();
     }
 
-    private sealed class ArcherDeviceServiceContract : ArcherDeviceService.ArcherDeviceServiceBase;
-    private sealed class ArcherGpioServiceContract : ArcherGpioService.ArcherGpioServiceBase;
-    private sealed class ArcherAnalogServiceContract : ArcherAnalogService.ArcherAnalogServiceBase;
     private sealed class ArcherNetworkServiceContract : ArcherNetworkService.ArcherNetworkServiceBase;
     private sealed class ArcherFirmwareServiceContract : ArcherFirmwareService.ArcherFirmwareServiceBase;
     private sealed class LinkTestServiceContract : LinkTestService.LinkTestServiceBase;

@@ -24,6 +24,7 @@ public static class StandInCore
         builder.Services.AddSingleton<MediaState>();
         builder.Services.AddSingleton<CoreLog>();
         builder.Services.AddSingleton<CoreCertificates>();
+        builder.Services.AddSingleton<ArcherAnalogServiceImpl>();
         builder.Services.Configure<Grpc.AspNetCore.Server.GrpcServiceOptions>(o => o.Interceptors.Add<CallLogInterceptor>());
         builder.Services.AddSingleton<SchedulerState>();
         builder.Services.AddSingleton<SystemEventLog>();
@@ -58,6 +59,9 @@ public static class StandInCore
         app.MapGrpcService<PtpServiceImpl>();
         app.MapGrpcService<DiagnosticServiceImpl>();
         app.MapGrpcService<CertificateServiceImpl>();
+        app.MapGrpcService<ArcherDeviceServiceImpl>();
+        app.MapGrpcService<ArcherGpioServiceImpl>();
+        app.MapGrpcService<ArcherAnalogServiceImpl>();
         ContractOnlyServices.Map(app);
         app.MapGrpcReflectionService();
         return app;
