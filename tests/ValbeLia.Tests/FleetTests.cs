@@ -58,7 +58,7 @@ public sealed class FleetServer : IAsyncLifetime
     }
 
     /// <summary>Registers a core by its gRPC address, as the add-core form does; its id.</summary>
-    public async Task<long> Register(int port)
+    public async Task<long> Register(int port, int instanceType = 0)
     {
         var response = await Http.PostAsJsonAsync("/api/AtherInstance/PostItem", new
         {
@@ -66,7 +66,7 @@ public sealed class FleetServer : IAsyncLifetime
             AudioInterfaceAddress = "127.0.0.1", AudioRecordingFilePathTemplate = "rec", AudioRecordingLength = 60, MulticastTtl = 32,
             IgnoreMasterClock = true, RpcPort = port, LogFile = "core.log", LogLevel = 2, AudioProvider = "LINUX_ALSA",
             InboundJitterMs = 10, OutboundJitterMs = 10, SdpAddress = "239.255.255.255", SdpPort = 9875, PtpDomain = 0, SyncInterval = 0,
-            InstanceType = 0, WsPort = 0, HttpPort = 0, WebRtcUdpPort = 0, AudioDriftPackets = 0,
+            InstanceType = instanceType, WsPort = 0, HttpPort = 0, WebRtcUdpPort = 0, AudioDriftPackets = 0,
         });
         Assert.True(response.IsSuccessStatusCode, await response.Content.ReadAsStringAsync());
         return (await response.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("Instance").GetProperty("Id").GetInt64();
@@ -246,6 +246,21 @@ public class FleetTests(FleetServer server) : IClassFixture<FleetServer>
         Assert.Contains($"Applied CA {port}", core.Services.GetRequiredService<StandIn.CoreCertificates>().Server!.Issuer);
         Assert.Equal($"https://127.0.0.1:{port}", (await server.Get($"/api/AtherInstance/GetItem/{id}")).GetProperty("GrpcUri").GetString());
         Assert.True((await server.Get($"/api/AtherInstance/GetCertificates/{id}")).GetProperty("Reachable").GetBoolean());
+    }
+
+    // An Archer 8x8 unit is read and its stored analogue settings pushed to it.
+    [Fact]
+    public async Task ArcherUnitIsReadAndItsAnalogueSettingsPushed()
+    {
+        var port = GrpcCoreTests.FreeLoopbackPort();
+        var core = await server.StartCore(port);
+        var id = await server.Register(port, instanceType: 2);
+        Assert.True(await FleetServer.Soon(async () => (await server.Http.GetAsync($"/api/Archer/GetDevice/{id}")).IsSuccessStatusCode));
+
+        Assert.Equal(core.Services.GetRequiredService<StandIn.CoreState>().CoreId, (await server.Get($"/api/Archer/GetDevice/{id}")).GetProperty("Serial").GetString());
+        var pushed = await server.Post($"/api/Archer/PushAnalog/{id}");
+        var live = (await server.Get($"/api/Archer/GetAnalog/{id}")).GetProperty("Live");
+        Assert.Equal(pushed.GetProperty("Stored").GetProperty("Inputs").GetArrayLength(), live.GetProperty("Inputs").GetArrayLength());
     }
 
     // The defaults new cores start from are read, saved and read back.
