@@ -11,7 +11,6 @@ public static class ContractOnlyServices
     {
         app.MapGrpcService<ArcherNetworkServiceContract>();
         app.MapGrpcService<ArcherFirmwareServiceContract>();
-        app.MapGrpcService<LinkTestServiceContract>();
         app.MapGrpcService<SdpServiceContract>();
         app.MapGrpcService<SpeechToTextServiceContract>();
         app.MapGrpcService<UpdateServiceContract>();
@@ -20,7 +19,6 @@ public static class ContractOnlyServices
 
     private sealed class ArcherNetworkServiceContract : ArcherNetworkService.ArcherNetworkServiceBase;
     private sealed class ArcherFirmwareServiceContract : ArcherFirmwareService.ArcherFirmwareServiceBase;
-    private sealed class LinkTestServiceContract : LinkTestService.LinkTestServiceBase;
     private sealed class SdpServiceContract : SdpService.SdpServiceBase;
     private sealed class SpeechToTextServiceContract : SpeechToTextService.SpeechToTextServiceBase;
     private sealed class UpdateServiceContract : UpdateService.UpdateServiceBase;

@@ -25,6 +25,7 @@ public static class StandInCore
         builder.Services.AddSingleton<CoreLog>();
         builder.Services.AddSingleton<CoreCertificates>();
         builder.Services.AddSingleton<ArcherAnalogServiceImpl>();
+        builder.Services.AddSingleton<LinkTestReports>();
         builder.Services.Configure<Grpc.AspNetCore.Server.GrpcServiceOptions>(o => o.Interceptors.Add<CallLogInterceptor>());
         builder.Services.AddSingleton<SchedulerState>();
         builder.Services.AddSingleton<SystemEventLog>();
@@ -62,6 +63,7 @@ public static class StandInCore
         app.MapGrpcService<ArcherDeviceServiceImpl>();
         app.MapGrpcService<ArcherGpioServiceImpl>();
         app.MapGrpcService<ArcherAnalogServiceImpl>();
+        app.MapGrpcService<LinkTestServiceImpl>();
         ContractOnlyServices.Map(app);
         app.MapGrpcReflectionService();
         return app;
