@@ -124,6 +124,8 @@ public sealed class FleetCollection;
 [Collection(nameof(FleetTests))]
 public class FleetTests(FleetServer server) : IClassFixture<FleetServer>
 {
+    private static Func<long, bool> Online(JsonElement statuses) => id => Online(statuses, id);
+
     private static bool Online(JsonElement statuses, long id) =>
         statuses.EnumerateArray().Any(s => s.GetProperty("Key").GetInt64() == id && s.GetProperty("Value").GetBoolean());
 
@@ -261,6 +263,31 @@ public class FleetTests(FleetServer server) : IClassFixture<FleetServer>
         var pushed = await server.Post($"/api/Archer/PushAnalog/{id}");
         var live = (await server.Get($"/api/Archer/GetAnalog/{id}")).GetProperty("Live");
         Assert.Equal(pushed.GetProperty("Stored").GetProperty("Inputs").GetArrayLength(), live.GetProperty("Inputs").GetArrayLength());
+    }
+
+    // A link test between two cores runs each protocol's step on both and ends in a report kept by the source.
+    [Fact]
+    public async Task LinkTestBetweenTwoCoresIsReported()
+    {
+        int[] ports = [GrpcCoreTests.FreeLoopbackPort(), GrpcCoreTests.FreeLoopbackPort()];
+        var ids = new List<long>();
+        foreach (var port in ports)
+        {
+            await server.StartCore(port);
+            ids.Add(await server.Register(port));
+        }
+        Assert.True(await FleetServer.Soon(async () => ids.All(Online(await server.FirstOnWebSocket(0)).Invoke)));
+
+        var testId = (await server.Post("/api/LinkTest/Start", new
+        {
+            SourceInstanceId = ids[0], DestinationInstanceId = ids[1], Protocols = new[] { "Udp", "Tcp" },
+            Source = new { Address = "127.0.0.1", Port = GrpcCoreTests.FreeLoopbackPort() }, Destination = new { Address = "127.0.0.1", Port = GrpcCoreTests.FreeLoopbackPort() },
+        })).GetProperty("TestId").GetString();
+
+        Assert.True(await FleetServer.Soon(async () => (await server.Get($"/api/LinkTest/Get/{testId}")).GetProperty("State").GetString() == "Completed"));
+        var report = Assert.Single((await server.Get($"/api/LinkTest/Reports/{ids[0]}")).EnumerateArray());
+        Assert.All(report.GetProperty("Steps").EnumerateArray(), step => Assert.Equal("Connected", step.GetProperty("Outcome").GetString()));
+        Assert.Equal(2, report.GetProperty("Steps").GetArrayLength());
     }
 
     // The defaults new cores start from are read, saved and read back.
