@@ -9,16 +9,12 @@ public static class ContractOnlyServices
 {
     public static void Map(IEndpointRouteBuilder app)
     {
-        app.MapGrpcService<ArcherNetworkServiceContract>();
-        app.MapGrpcService<ArcherFirmwareServiceContract>();
         app.MapGrpcService<SdpServiceContract>();
         app.MapGrpcService<SpeechToTextServiceContract>();
         app.MapGrpcService<UpdateServiceContract>();
         app.MapGrpcService<VideoStreamServiceContract>();
     }
 
-    private sealed class ArcherNetworkServiceContract : ArcherNetworkService.ArcherNetworkServiceBase;
-    private sealed class ArcherFirmwareServiceContract : ArcherFirmwareService.ArcherFirmwareServiceBase;
     private sealed class SdpServiceContract : SdpService.SdpServiceBase;
     private sealed class SpeechToTextServiceContract : SpeechToTextService.SpeechToTextServiceBase;
     private sealed class UpdateServiceContract : UpdateService.UpdateServiceBase;

@@ -26,6 +26,8 @@ public static class StandInCore
         builder.Services.AddSingleton<CoreCertificates>();
         builder.Services.AddSingleton<ArcherAnalogServiceImpl>();
         builder.Services.AddSingleton<LinkTestReports>();
+        builder.Services.AddSingleton<ArcherNetworkServiceImpl>();
+        builder.Services.AddSingleton<ArcherFirmwareServiceImpl>();
         builder.Services.Configure<Grpc.AspNetCore.Server.GrpcServiceOptions>(o => o.Interceptors.Add<CallLogInterceptor>());
         builder.Services.AddSingleton<SchedulerState>();
         builder.Services.AddSingleton<SystemEventLog>();
@@ -64,6 +66,8 @@ public static class StandInCore
         app.MapGrpcService<ArcherGpioServiceImpl>();
         app.MapGrpcService<ArcherAnalogServiceImpl>();
         app.MapGrpcService<LinkTestServiceImpl>();
+        app.MapGrpcService<ArcherNetworkServiceImpl>();
+        app.MapGrpcService<ArcherFirmwareServiceImpl>();
         ContractOnlyServices.Map(app);
         app.MapGrpcReflectionService();
         return app;
