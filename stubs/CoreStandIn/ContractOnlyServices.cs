@@ -9,24 +9,12 @@ public static class ContractOnlyServices
 {
     public static void Map(IEndpointRouteBuilder app)
     {
-        app.MapGrpcService<ArcherDeviceServiceContract>();
-        app.MapGrpcService<ArcherGpioServiceContract>();
-        app.MapGrpcService<ArcherAnalogServiceContract>();
-        app.MapGrpcService<ArcherNetworkServiceContract>();
-        app.MapGrpcService<ArcherFirmwareServiceContract>();
-        app.MapGrpcService<LinkTestServiceContract>();
         app.MapGrpcService<SdpServiceContract>();
         app.MapGrpcService<SpeechToTextServiceContract>();
         app.MapGrpcService<UpdateServiceContract>();
         app.MapGrpcService<VideoStreamServiceContract>();
     }
 
-    private sealed class ArcherDeviceServiceContract : ArcherDeviceService.ArcherDeviceServiceBase;
-    private sealed class ArcherGpioServiceContract : ArcherGpioService.ArcherGpioServiceBase;
-    private sealed class ArcherAnalogServiceContract : ArcherAnalogService.ArcherAnalogServiceBase;
-    private sealed class ArcherNetworkServiceContract : ArcherNetworkService.ArcherNetworkServiceBase;
-    private sealed class ArcherFirmwareServiceContract : ArcherFirmwareService.ArcherFirmwareServiceBase;
-    private sealed class LinkTestServiceContract : LinkTestService.LinkTestServiceBase;
     private sealed class SdpServiceContract : SdpService.SdpServiceBase;
     private sealed class SpeechToTextServiceContract : SpeechToTextService.SpeechToTextServiceBase;
     private sealed class UpdateServiceContract : UpdateService.UpdateServiceBase;

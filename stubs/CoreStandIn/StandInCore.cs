@@ -22,12 +22,16 @@ public static class StandInCore
         builder.Services.AddGrpcReflection();
         builder.Services.AddSingleton<CoreState>();
         builder.Services.AddSingleton<MediaState>();
+        builder.Services.AddSingleton<CoreLog>();
+        builder.Services.AddSingleton<CoreCertificates>();
+        builder.Services.AddSingleton<ArcherAnalogServiceImpl>();
+        builder.Services.AddSingleton<LinkTestReports>();
+        builder.Services.AddSingleton<ArcherNetworkServiceImpl>();
+        builder.Services.AddSingleton<ArcherFirmwareServiceImpl>();
+        builder.Services.Configure<Grpc.AspNetCore.Server.GrpcServiceOptions>(o => o.Interceptors.Add<CallLogInterceptor>());
         builder.Services.AddSingleton<SchedulerState>();
         builder.Services.AddSingleton<SystemEventLog>();
         builder.Services.AddSingleton(new IntermeshState(port));
-        builder.Services.AddSingleton<CoreLog>();
-        builder.Services.AddSingleton<CoreCertificates>();
-        builder.Services.Configure<Grpc.AspNetCore.Server.GrpcServiceOptions>(o => o.Interceptors.Add<CallLogInterceptor>());
 
         var app = builder.Build();
         app.MapGrpcService<SystemServiceImpl>();
@@ -58,6 +62,12 @@ public static class StandInCore
         app.MapGrpcService<PtpServiceImpl>();
         app.MapGrpcService<DiagnosticServiceImpl>();
         app.MapGrpcService<CertificateServiceImpl>();
+        app.MapGrpcService<ArcherDeviceServiceImpl>();
+        app.MapGrpcService<ArcherGpioServiceImpl>();
+        app.MapGrpcService<ArcherAnalogServiceImpl>();
+        app.MapGrpcService<LinkTestServiceImpl>();
+        app.MapGrpcService<ArcherNetworkServiceImpl>();
+        app.MapGrpcService<ArcherFirmwareServiceImpl>();
         ContractOnlyServices.Map(app);
         app.MapGrpcReflectionService();
         return app;

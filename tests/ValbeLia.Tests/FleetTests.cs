@@ -58,7 +58,7 @@ public sealed class FleetServer : IAsyncLifetime
     }
 
     /// <summary>Registers a core by its gRPC address, as the add-core form does; its id.</summary>
-    public async Task<long> Register(int port)
+    public async Task<long> Register(int port, int instanceType = 0)
     {
         var response = await Http.PostAsJsonAsync("/api/AtherInstance/PostItem", new
         {
@@ -66,7 +66,7 @@ public sealed class FleetServer : IAsyncLifetime
             AudioInterfaceAddress = "127.0.0.1", AudioRecordingFilePathTemplate = "rec", AudioRecordingLength = 60, MulticastTtl = 32,
             IgnoreMasterClock = true, RpcPort = port, LogFile = "core.log", LogLevel = 2, AudioProvider = "LINUX_ALSA",
             InboundJitterMs = 10, OutboundJitterMs = 10, SdpAddress = "239.255.255.255", SdpPort = 9875, PtpDomain = 0, SyncInterval = 0,
-            InstanceType = 0, WsPort = 0, HttpPort = 0, WebRtcUdpPort = 0, AudioDriftPackets = 0,
+            InstanceType = instanceType, WsPort = 0, HttpPort = 0, WebRtcUdpPort = 0, AudioDriftPackets = 0,
         });
         Assert.True(response.IsSuccessStatusCode, await response.Content.ReadAsStringAsync());
         return (await response.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("Instance").GetProperty("Id").GetInt64();
@@ -114,8 +114,18 @@ public sealed class FleetServer : IAsyncLifetime
     }
 }
 
+/// <summary>
+/// The server takes its data folder from the process environment, which other tests set for
+/// themselves: the fleet's tests run on their own.
+/// </summary>
+[CollectionDefinition(nameof(FleetTests), DisableParallelization = true)]
+public sealed class FleetCollection;
+
+[Collection(nameof(FleetTests))]
 public class FleetTests(FleetServer server) : IClassFixture<FleetServer>
 {
+    private static Func<long, bool> Online(JsonElement statuses) => id => Online(statuses, id);
+
     private static bool Online(JsonElement statuses, long id) =>
         statuses.EnumerateArray().Any(s => s.GetProperty("Key").GetInt64() == id && s.GetProperty("Value").GetBoolean());
 
@@ -215,6 +225,69 @@ public class FleetTests(FleetServer server) : IClassFixture<FleetServer>
         var withdrawn = await server.Post("/api/GrpcSecurity/SetAccess", new { CredentialId = credential, InstanceId = id, Allowed = false });
         Assert.Equal(1, withdrawn.GetProperty("Revoked").GetInt32());
         Assert.Empty(keys);
+    }
+
+    // A CA of the server's applied to a core issues it a certificate it then answers TLS with, and
+    // the server switches the core to https verified against that CA.
+    [Fact]
+    public async Task CertificateAuthorityIsAppliedToTheCore()
+    {
+        var port = GrpcCoreTests.FreeLoopbackPort();
+        var core = await server.StartCore(port);
+        var id = await server.Register(port);
+        Assert.True(await FleetServer.Soon(async () => Online(await server.FirstOnWebSocket(0), id)));
+        await server.Post("/api/GrpcSecurity/CreateCertificateAuthority", new { Name = $"Applied CA {port}", ValidityDays = 30 });
+        var ca = (await server.Get("/api/GrpcSecurity/GetCertificateAuthorities")).EnumerateArray()
+            .Single(c => c.GetProperty("Name").GetString() == $"Applied CA {port}");
+
+        var applied = await server.Post("/api/GrpcSecurity/ApplyCertificateAuthority",
+            new { CertificateAuthorityId = ca.GetProperty("Id").GetInt64(), InstanceIds = new[] { id }, ValidityDays = 30 });
+
+        var result = applied[0].GetProperty("Result");
+        Assert.True(result.GetProperty("Success").GetBoolean(), result.GetRawText());
+        Assert.Contains($"Applied CA {port}", core.Services.GetRequiredService<StandIn.CoreCertificates>().Server!.Issuer);
+        Assert.Equal($"https://127.0.0.1:{port}", (await server.Get($"/api/AtherInstance/GetItem/{id}")).GetProperty("GrpcUri").GetString());
+        Assert.True((await server.Get($"/api/AtherInstance/GetCertificates/{id}")).GetProperty("Reachable").GetBoolean());
+    }
+
+    // An Archer 8x8 unit is read and its stored analogue settings pushed to it.
+    [Fact]
+    public async Task ArcherUnitIsReadAndItsAnalogueSettingsPushed()
+    {
+        var port = GrpcCoreTests.FreeLoopbackPort();
+        var core = await server.StartCore(port);
+        var id = await server.Register(port, instanceType: 2);
+        Assert.True(await FleetServer.Soon(async () => (await server.Http.GetAsync($"/api/Archer/GetDevice/{id}")).IsSuccessStatusCode));
+
+        Assert.Equal(core.Services.GetRequiredService<StandIn.CoreState>().CoreId, (await server.Get($"/api/Archer/GetDevice/{id}")).GetProperty("Serial").GetString());
+        var pushed = await server.Post($"/api/Archer/PushAnalog/{id}");
+        var live = (await server.Get($"/api/Archer/GetAnalog/{id}")).GetProperty("Live");
+        Assert.Equal(pushed.GetProperty("Stored").GetProperty("Inputs").GetArrayLength(), live.GetProperty("Inputs").GetArrayLength());
+    }
+
+    // A link test between two cores runs each protocol's step on both and ends in a report kept by the source.
+    [Fact]
+    public async Task LinkTestBetweenTwoCoresIsReported()
+    {
+        int[] ports = [GrpcCoreTests.FreeLoopbackPort(), GrpcCoreTests.FreeLoopbackPort()];
+        var ids = new List<long>();
+        foreach (var port in ports)
+        {
+            await server.StartCore(port);
+            ids.Add(await server.Register(port));
+        }
+        Assert.True(await FleetServer.Soon(async () => ids.All(Online(await server.FirstOnWebSocket(0)).Invoke)));
+
+        var testId = (await server.Post("/api/LinkTest/Start", new
+        {
+            SourceInstanceId = ids[0], DestinationInstanceId = ids[1], Protocols = new[] { "Udp", "Tcp" },
+            Source = new { Address = "127.0.0.1", Port = GrpcCoreTests.FreeLoopbackPort() }, Destination = new { Address = "127.0.0.1", Port = GrpcCoreTests.FreeLoopbackPort() },
+        })).GetProperty("TestId").GetString();
+
+        Assert.True(await FleetServer.Soon(async () => (await server.Get($"/api/LinkTest/Get/{testId}")).GetProperty("State").GetString() == "Completed"));
+        var report = Assert.Single((await server.Get($"/api/LinkTest/Reports/{ids[0]}")).EnumerateArray());
+        Assert.All(report.GetProperty("Steps").EnumerateArray(), step => Assert.Equal("Connected", step.GetProperty("Outcome").GetString()));
+        Assert.Equal(2, report.GetProperty("Steps").GetArrayLength());
     }
 
     // The defaults new cores start from are read, saved and read back.
