@@ -1,0 +1,72 @@
+using System.Net;
+using System.Net.Http.Json;
+using System.Text.Json;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Data.Sqlite;
+using ValbeLia.Security;
+
+namespace ValbeLia.Tests;
+
+// The data-folder variable is process-wide, so these tests run alone.
+[CollectionDefinition(nameof(OperationsServerTests), DisableParallelization = true)]
+public sealed class OperationsServerCollection;
+
+// The operations jobs through the started program's HTTP API, over an empty data folder.
+[Collection(nameof(OperationsServerTests))]
+public sealed class OperationsServerTests : IDisposable
+{
+    private static readonly string[] Variables = [AppDataPaths.DataDirectoryOverrideVariable, "Workers__Enabled", "Updates__AutoCheck"];
+    private readonly string _data = Directory.CreateTempSubdirectory("ops-server-").FullName;
+    private readonly WebApplicationFactory<Program> _server;
+
+    public OperationsServerTests()
+    {
+        Environment.SetEnvironmentVariable(Variables[0], _data);
+        Environment.SetEnvironmentVariable(Variables[1], "false");
+        Environment.SetEnvironmentVariable(Variables[2], "false");
+        AdminPolicyCache.Invalidate();
+        _server = new WebApplicationFactory<Program>();
+    }
+
+    public void Dispose()
+    {
+        _server.Dispose();
+        foreach (var variable in Variables) Environment.SetEnvironmentVariable(variable, null);
+        AdminPolicyCache.Invalidate();
+        SqliteConnection.ClearAllPools();
+        Directory.Delete(_data, true);
+    }
+
+    private static async Task<JsonElement> Json(Task<HttpResponseMessage> request)
+    {
+        var response = await request;
+        Assert.True(response.IsSuccessStatusCode, $"{response.StatusCode}: {await response.Content.ReadAsStringAsync()}");
+        return await response.Content.ReadFromJsonAsync<JsonElement>();
+    }
+
+    // With no Kubernetes here, a cluster's autoscale policy reads with its defaults and says there is
+    // no cluster to scale; a policy whose fewest cores exceed its most is refused.
+    [Fact]
+    public async Task Autoscale_reports_no_cluster_and_refuses_a_policy_it_cannot_keep()
+    {
+        var api = _server.CreateClient(new WebApplicationFactoryClientOptions { HandleCookies = false });
+        var login = await api.PostAsJsonAsync("/api/Authentication/Login", new { Username = "admin", Password = "admin", Domain = "local" });
+        Assert.Equal(HttpStatusCode.OK, login.StatusCode);
+        api.DefaultRequestHeaders.Add("Cookie", string.Join("; ", login.Headers.GetValues("Set-Cookie").Select(c => c.Split(';')[0])));
+
+        var configuration = await Json(api.PostAsJsonAsync("/api/AudioNetworkConfiguration/PostItem", new { Id = (long?)null, Name = "Main", AtherInstances = Array.Empty<object>() }));
+        var cluster = await Json(api.PostAsJsonAsync($"/api/IntrameshCluster/{configuration.GetProperty("Id").GetInt64()}",
+            new { Name = "Mesh", InstanceIds = Array.Empty<long>() }));
+        var path = $"/api/Autoscale/{cluster.GetProperty("Id").GetInt64()}";
+
+        var status = await Json(api.GetAsync(path));
+        Assert.False(status.GetProperty("KubernetesAvailable").GetBoolean());
+        Assert.Equal(1, status.GetProperty("Policy").GetProperty("MinReplicas").GetInt32());
+
+        var refused = await api.PutAsJsonAsync(path, new { Enabled = true, CpuThresholdPercent = 60, MemoryThresholdPercent = 60, SustainSeconds = 5,
+            CooldownSeconds = 180, MinReplicas = 3, MaxReplicas = 2, Namespace = "ather", StatefulSetName = "athercore",
+            HeadlessServiceName = "athercore-hl", GrpcPort = 50051, WebPortBase = 30443 });
+        Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);
+        Assert.Equal(HttpStatusCode.NotFound, (await api.GetAsync("/api/Autoscale/999")).StatusCode);
+    }
+}
