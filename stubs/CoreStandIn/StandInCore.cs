@@ -21,6 +21,7 @@ public static class StandInCore
         builder.Services.AddGrpcReflection();
         builder.Services.AddSingleton<CoreState>();
         builder.Services.AddSingleton<MediaState>();
+        builder.Services.AddSingleton<SchedulerState>();
         builder.Services.AddSingleton<SystemEventLog>();
 
         var app = builder.Build();
@@ -46,6 +47,7 @@ public static class StandInCore
         app.MapGrpcService<VideoDeviceServiceImpl>();
         app.MapGrpcService<VideoFileServiceImpl>();
         app.MapGrpcService<VideoRecordingServiceImpl>();
+        app.MapGrpcService<SchedulerServiceImpl>();
         app.MapGrpcService<SystemEventServiceImpl>();
         app.MapGrpcService<PtpServiceImpl>();
         ContractOnlyServices.Map(app);
