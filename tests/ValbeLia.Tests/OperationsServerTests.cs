@@ -1,5 +1,7 @@
 using System.Net;
 using System.Net.Http.Json;
+using System.Security.Cryptography;
+using System.Text;
 using System.Text.Json;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Data.Sqlite;
@@ -15,7 +17,7 @@ public sealed class OperationsServerCollection;
 [Collection(nameof(OperationsServerTests))]
 public sealed class OperationsServerTests : IDisposable
 {
-    private static readonly string[] Variables = [AppDataPaths.DataDirectoryOverrideVariable, "Workers__Enabled", "Updates__AutoCheck"];
+    private static readonly string[] Variables = [AppDataPaths.DataDirectoryOverrideVariable, "Workers__Enabled", "Updates__AutoCheck", "Updates__ManifestBaseUrl"];
     private readonly string _data = Directory.CreateTempSubdirectory("ops-server-").FullName;
     private readonly WebApplicationFactory<Program> _server;
 
@@ -37,6 +39,15 @@ public sealed class OperationsServerTests : IDisposable
         Directory.Delete(_data, true);
     }
 
+    private async Task<HttpClient> SignIn()
+    {
+        var api = _server.CreateClient(new WebApplicationFactoryClientOptions { HandleCookies = false });
+        var login = await api.PostAsJsonAsync("/api/Authentication/Login", new { Username = "admin", Password = "admin", Domain = "local" });
+        Assert.Equal(HttpStatusCode.OK, login.StatusCode);
+        api.DefaultRequestHeaders.Add("Cookie", string.Join("; ", login.Headers.GetValues("Set-Cookie").Select(c => c.Split(';')[0])));
+        return api;
+    }
+
     private static async Task<JsonElement> Json(Task<HttpResponseMessage> request)
     {
         var response = await request;
@@ -49,11 +60,7 @@ public sealed class OperationsServerTests : IDisposable
     [Fact]
     public async Task Autoscale_reports_no_cluster_and_refuses_a_policy_it_cannot_keep()
     {
-        var api = _server.CreateClient(new WebApplicationFactoryClientOptions { HandleCookies = false });
-        var login = await api.PostAsJsonAsync("/api/Authentication/Login", new { Username = "admin", Password = "admin", Domain = "local" });
-        Assert.Equal(HttpStatusCode.OK, login.StatusCode);
-        api.DefaultRequestHeaders.Add("Cookie", string.Join("; ", login.Headers.GetValues("Set-Cookie").Select(c => c.Split(';')[0])));
-
+        var api = await SignIn();
         var configuration = await Json(api.PostAsJsonAsync("/api/AudioNetworkConfiguration/PostItem", new { Id = (long?)null, Name = "Main", AtherInstances = Array.Empty<object>() }));
         var cluster = await Json(api.PostAsJsonAsync($"/api/IntrameshCluster/{configuration.GetProperty("Id").GetInt64()}",
             new { Name = "Mesh", InstanceIds = Array.Empty<long>() }));
@@ -68,5 +75,41 @@ public sealed class OperationsServerTests : IDisposable
             HeadlessServiceName = "athercore-hl", GrpcPort = 50051, WebPortBase = 30443 });
         Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);
         Assert.Equal(HttpStatusCode.NotFound, (await api.GetAsync("/api/Autoscale/999")).StatusCode);
+    }
+
+    // "Check now" reads the admin manifest signed with the trusted key from a listener on this
+    // machine (Updates:ManifestBaseUrl) and shows its newer release; a core manifest it can't get
+    // is reported as the check's error.
+    [Fact]
+    public async Task Updates_check_reads_a_signed_manifest_from_a_local_listener_and_shows_the_newer_release()
+    {
+        using var key = ECDsa.Create(ECCurve.NamedCurves.nistP256);
+        Directory.CreateDirectory(Path.Join(_data, "updates"));
+        File.WriteAllText(Path.Join(_data, "updates", "manifest-signing-key.pem"), key.ExportSubjectPublicKeyInfoPem());
+        var manifest = Encoding.UTF8.GetBytes("""{"manifestVersion":1,"sequence":1,"channel":"stable","product":"admin","publishedAt":"2026-12-01T00:00:00Z","releases":[{"version":"9.1.0","packages":[]}]}""");
+        var files = new Dictionary<string, byte[]>
+        {
+            ["/manifest-admin.json"] = manifest,
+            ["/manifest-admin.json.sig"] = Encoding.ASCII.GetBytes(Convert.ToBase64String(key.SignData(manifest, HashAlgorithmName.SHA256))),
+        };
+        var port = GrpcCoreTests.FreeLoopbackPort();
+        using var listener = new HttpListener { Prefixes = { $"http://127.0.0.1:{port}/" } };
+        listener.Start();
+        _ = Task.Run(async () =>
+        {
+            while (listener.IsListening)
+            {
+                var context = await listener.GetContextAsync();
+                if (files.TryGetValue(context.Request.Url!.AbsolutePath, out var body)) await context.Response.OutputStream.WriteAsync(body);
+                else context.Response.StatusCode = 404;
+                context.Response.Close();
+            }
+        });
+        Environment.SetEnvironmentVariable("Updates__ManifestBaseUrl", $"http://127.0.0.1:{port}/");
+
+        var overview = await Json((await SignIn()).PostAsync("/api/Updates/Check", null));
+        Assert.Equal("9.1.0", overview.GetProperty("LatestAdmin").GetProperty("Version").GetString());
+        Assert.True(overview.GetProperty("AdminUpdateAvailable").GetBoolean());
+        Assert.StartsWith("core:", overview.GetProperty("LastError").GetString());
     }
 }
