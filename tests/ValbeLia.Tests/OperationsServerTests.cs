@@ -19,7 +19,7 @@ public sealed class OperationsServerTests : IDisposable
 {
     private static readonly string[] Variables = [AppDataPaths.DataDirectoryOverrideVariable, "Workers__Enabled", "Updates__AutoCheck", "Updates__ManifestBaseUrl"];
     private readonly string _data = Directory.CreateTempSubdirectory("ops-server-").FullName;
-    private readonly WebApplicationFactory<Program> _server;
+    private WebApplicationFactory<Program> _server;
 
     public OperationsServerTests()
     {
@@ -111,5 +111,26 @@ public sealed class OperationsServerTests : IDisposable
         Assert.Equal("9.1.0", overview.GetProperty("LatestAdmin").GetProperty("Version").GetString());
         Assert.True(overview.GetProperty("AdminUpdateAvailable").GetBoolean());
         Assert.StartsWith("core:", overview.GetProperty("LastError").GetString());
+    }
+
+    // A backup downloaded from one server and restored into a server on a fresh data folder brings
+    // its configurations; a file that isn't a SQLite database is refused.
+    [Fact]
+    public async Task A_backup_is_restored_into_a_fresh_data_folder()
+    {
+        var api = await SignIn();
+        await Json(api.PostAsJsonAsync("/api/AudioNetworkConfiguration/PostItem", new { Id = (long?)null, Name = "Kept", AtherInstances = Array.Empty<object>() }));
+        var backup = await (await api.GetAsync("/api/Backup/Download")).Content.ReadAsByteArrayAsync();
+        _server.Dispose();
+
+        Environment.SetEnvironmentVariable(Variables[0], Directory.CreateDirectory(Path.Join(_data, "fresh")).FullName);
+        _server = new WebApplicationFactory<Program>();
+        api = await SignIn();
+        static MultipartFormDataContent Upload(byte[] bytes) => new() { { new ByteArrayContent(bytes), "file", "backup.db" } };
+        Assert.Equal(HttpStatusCode.BadRequest, (await api.PostAsync("/api/Backup/Restore", Upload("not a database"u8.ToArray()))).StatusCode);
+        (await api.PostAsync("/api/Backup/Restore", Upload(backup))).EnsureSuccessStatusCode();
+
+        var configurations = await Json(api.GetAsync("/api/AudioNetworkConfiguration/GetAll"));
+        Assert.Contains("Kept", configurations.EnumerateArray().Select(c => c.GetProperty("Name").GetString()));
     }
 }
