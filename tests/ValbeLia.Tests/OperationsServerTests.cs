@@ -48,6 +48,23 @@ public sealed class OperationsServerTests : IDisposable
         return api;
     }
 
+    /// <summary>A listener on a free loopback port that answers every request with handle.</summary>
+    private static HttpListener Listen(Func<HttpListenerContext, Task> handle)
+    {
+        var listener = new HttpListener { Prefixes = { $"http://127.0.0.1:{GrpcCoreTests.FreeLoopbackPort()}/" } };
+        listener.Start();
+        _ = Task.Run(async () =>
+        {
+            while (listener.IsListening)
+            {
+                var context = await listener.GetContextAsync();
+                await handle(context);
+                context.Response.Close();
+            }
+        });
+        return listener;
+    }
+
     private static async Task<JsonElement> Json(Task<HttpResponseMessage> request)
     {
         var response = await request;
@@ -92,20 +109,12 @@ public sealed class OperationsServerTests : IDisposable
             ["/manifest-admin.json"] = manifest,
             ["/manifest-admin.json.sig"] = Encoding.ASCII.GetBytes(Convert.ToBase64String(key.SignData(manifest, HashAlgorithmName.SHA256))),
         };
-        var port = GrpcCoreTests.FreeLoopbackPort();
-        using var listener = new HttpListener { Prefixes = { $"http://127.0.0.1:{port}/" } };
-        listener.Start();
-        _ = Task.Run(async () =>
+        using var listener = Listen(async context =>
         {
-            while (listener.IsListening)
-            {
-                var context = await listener.GetContextAsync();
-                if (files.TryGetValue(context.Request.Url!.AbsolutePath, out var body)) await context.Response.OutputStream.WriteAsync(body);
-                else context.Response.StatusCode = 404;
-                context.Response.Close();
-            }
+            if (files.TryGetValue(context.Request.Url!.AbsolutePath, out var body)) await context.Response.OutputStream.WriteAsync(body);
+            else context.Response.StatusCode = 404;
         });
-        Environment.SetEnvironmentVariable("Updates__ManifestBaseUrl", $"http://127.0.0.1:{port}/");
+        Environment.SetEnvironmentVariable("Updates__ManifestBaseUrl", listener.Prefixes.Single());
 
         var overview = await Json((await SignIn()).PostAsync("/api/Updates/Check", null));
         Assert.Equal("9.1.0", overview.GetProperty("LatestAdmin").GetProperty("Version").GetString());
@@ -132,5 +141,28 @@ public sealed class OperationsServerTests : IDisposable
 
         var configurations = await Json(api.GetAsync("/api/AudioNetworkConfiguration/GetAll"));
         Assert.Contains("Kept", configurations.EnumerateArray().Select(c => c.GetProperty("Name").GetString()));
+    }
+
+    // A webhook channel's test message reaches a listener on this machine, signed with the
+    // channel's secret.
+    [Fact]
+    public async Task A_webhook_channels_test_message_arrives_signed()
+    {
+        var received = new TaskCompletionSource<(string Body, string? Signature, string? Timestamp)>();
+        using var listener = Listen(async context =>
+        {
+            var body = await new StreamReader(context.Request.InputStream).ReadToEndAsync();
+            received.TrySetResult((body, context.Request.Headers["X-Quamenia-Signature"], context.Request.Headers["X-Quamenia-Timestamp"]));
+        });
+        var api = await SignIn();
+        var channel = await Json(api.PostAsJsonAsync("/api/Notifications/CreateChannel",
+            new { Name = "Hook", Provider = "Webhook", Settings = new { Url = listener.Prefixes.Single() + "hook" }, Secret = "hook-secret" }));
+        var channelId = channel.GetProperty("Id").GetInt64();
+        await Json(api.PostAsJsonAsync("/api/Notifications/CreateRecipient", new { ChannelId = channelId, Name = "Ops", Address = "ops" }));
+
+        var result = Assert.Single((await Json(api.PostAsync($"/api/Notifications/Test/{channelId}", null))).EnumerateArray());
+        Assert.True(result.GetProperty("Success").GetBoolean(), result.ToString());
+        var (sent, signature, timestamp) = await received.Task.WaitAsync(TimeSpan.FromSeconds(10));
+        Assert.Equal(ValbeLia.Services.Notifications.Senders.WebhookSender.Signature("hook-secret", timestamp!, sent), signature);
     }
 }
