@@ -50,8 +50,8 @@ public sealed class TurnServerHost : IHostedService, IDisposable
 
     private static string Folder => Path.Join(AppDataPaths.BasePath, "turn");
 
-    /// <summary>A new shared secret for `use-auth-secret` (32 random bytes, hex).</summary>
-    public static string NewSecret() => Convert.ToHexString(RandomNumberGenerator.GetBytes(32)).ToLowerInvariant();
+    /// <summary>A new shared secret for `use-auth-secret` (16 random bytes, hex), so its encrypted form fits AuthSecret's 200 characters.</summary>
+    public static string NewSecret() => Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
 
     /// <summary>The `turnserver` program on the PATH, or null when it isn't installed.</summary>
     public static string? Locate()
