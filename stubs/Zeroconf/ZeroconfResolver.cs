@@ -129,7 +129,7 @@ public static class ZeroconfResolver
                         StringComparer.OrdinalIgnoreCase))
                 .ToList();
 
-            var fullName = instance.ToString();
+            var fullName = string.Join(".", instance.Labels);
             host.ServiceMap[fullName] = new Service(instance.Labels[0], fullName, srv.Port, properties);
         }
 
