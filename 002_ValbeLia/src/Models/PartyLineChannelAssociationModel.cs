@@ -37,7 +37,7 @@ public class PartyLineChannelAssociationModel
 
     /// <summary>Navigation to the parent party line.</summary>
     [ForeignKey(nameof(PartyLineModelId))]
-    public PartyLineModel PartyLine { get; set; } = null!;
+    public PartyLineModel? PartyLine { get; set; }
 
     /// <summary>
     /// FK to the talk participant entity, or null for a listen-only member.

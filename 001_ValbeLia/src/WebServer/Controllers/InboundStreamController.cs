@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
@@ -62,6 +63,28 @@ namespace ValbeLia.WebServer.Controllers
             }
 
             return item;
+        }
+
+        [Authorize(Policy = "InboundStreams_Write")]
+        [HttpPost]
+        public async Task<ActionResult<InboundStreamModel>> PostItem([FromBody] InboundStreamModel inboundStreamItem)
+        {
+            // Rejects bad SRT settings before anything is added to the context.
+            if (!SrtSettingsJsonHelper.IsValid(inboundStreamItem.SrtSettingsJson, out var schemaError))
+            {
+                return BadRequest($"Invalid SRT settings: {schemaError}");
+            }
+
+            inboundStreamItem.ProvisionedAt = Utilities.ProvisionedAtNow();  // overrides web client input.
+            _context.InboundStream.Add(inboundStreamItem);
+
+            // Parse throws on a malformed or null address, so SaveChangesAsync is never reached
+            // and nothing is written.
+            IPAddress.Parse(inboundStreamItem.RemoteAddress);
+
+            await _context.SaveChangesAsync();
+
+            return CreatedAtAction(nameof(PostItem), new { id = inboundStreamItem.Id }, inboundStreamItem);
         }
 
         // PUT: api/InboundStream/5

@@ -12,14 +12,14 @@ namespace ValbeLia.WebServer.Controllers;
 public class PartyLineCreateDto
 {
     public required string Label { get; set; }
-    public string Page { get; set; }
+    public string? Page { get; set; }
     public long? AtherInstanceAudioNetworkConfigurationModelId { get; set; }
     public long? IntrameshClusterModelId { get; set; }
-    public List<string> Categories { get; set; }
+    public List<string>? Categories { get; set; }
     public bool IntrameshGlobal { get; set; }
     public bool? Enabled { get; set; }
     /// <summary>Per-slot live-transcription settings.</summary>
-    public PartyLineTranscriptionDto Transcription { get; set; }
+    public PartyLineTranscriptionDto? Transcription { get; set; }
 }
 
 /// <summary>
@@ -29,13 +29,13 @@ public class PartyLineCreateDto
 public class PartyLineUpdateDto
 {
     public required string Label { get; set; }
-    public string Page { get; set; }
-    public List<string> Categories { get; set; }
+    public string? Page { get; set; }
+    public List<string>? Categories { get; set; }
     public bool? IntrameshGlobal { get; set; }
     public long? AtherInstanceAudioNetworkConfigurationModelId { get; set; }
     public bool? Enabled { get; set; }
     /// <summary>Per-slot live-transcription settings.</summary>
-    public PartyLineTranscriptionDto Transcription { get; set; }
+    public PartyLineTranscriptionDto? Transcription { get; set; }
 }
 
 /// <summary>Page and category strings of the party lines.</summary>
