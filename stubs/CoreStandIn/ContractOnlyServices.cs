@@ -16,7 +16,6 @@ public static class ContractOnlyServices
         app.MapGrpcService<ArcherFirmwareServiceContract>();
         app.MapGrpcService<LinkTestServiceContract>();
         app.MapGrpcService<SdpServiceContract>();
-        app.MapGrpcService<SpeechToTextServiceContract>();
         app.MapGrpcService<UpdateServiceContract>();
         app.MapGrpcService<VideoStreamServiceContract>();
     }
@@ -28,7 +27,6 @@ public static class ContractOnlyServices
     private sealed class ArcherFirmwareServiceContract : ArcherFirmwareService.ArcherFirmwareServiceBase;
     private sealed class LinkTestServiceContract : LinkTestService.LinkTestServiceBase;
     private sealed class SdpServiceContract : SdpService.SdpServiceBase;
-    private sealed class SpeechToTextServiceContract : SpeechToTextService.SpeechToTextServiceBase;
     private sealed class UpdateServiceContract : UpdateService.UpdateServiceBase;
     private sealed class VideoStreamServiceContract : VideoStreamService.VideoStreamServiceBase;
 }

@@ -52,6 +52,7 @@ public static class StandInCore
         app.MapGrpcService<VideoDeviceServiceImpl>();
         app.MapGrpcService<VideoFileServiceImpl>();
         app.MapGrpcService<VideoRecordingServiceImpl>();
+        app.MapGrpcService<SpeechToTextServiceImpl>();
         app.MapGrpcService<SchedulerServiceImpl>();
         app.MapGrpcService<SystemEventServiceImpl>();
         app.MapGrpcService<IntermeshServiceImpl>();

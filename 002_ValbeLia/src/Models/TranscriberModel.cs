@@ -61,7 +61,7 @@ namespace ValbeLia.Models
         /// </summary>
         [ForeignKey(nameof(SourceAudioEntityModelId))]
         [JsonIgnore]
-        public AudioEntityModel SourceAudioEntity { get; set; } = null!;
+        public AudioEntityModel? SourceAudioEntity { get; set; }
 
         // ---- Privacy / VAD ----
         public bool VadEnabled { get; set; } = true;
@@ -163,7 +163,7 @@ namespace ValbeLia.Models
         /// </summary>
         [ForeignKey(nameof(TranscriberModelId))]
         [JsonIgnore]
-        public TranscriberModel Transcriber { get; set; } = null!;
+        public TranscriberModel? Transcriber { get; set; }
 
         /// <summary>
         /// Required and capped at 100 characters; an empty or whitespace-only phrase fails

@@ -1,0 +1,21 @@
+// CoreStandIn: the speech-to-text calls of the stand-in core. It transcribes nothing: the transcript
+// stream reports the state of each transcriber the running configuration holds (stopped, as
+// nothing listens), then ends. See Program.cs.
+using Grpc.Core;
+using ValbeLia.Protos;
+
+namespace CoreStandIn;
+
+public sealed class SpeechToTextServiceImpl(CoreState state) : SpeechToTextService.SpeechToTextServiceBase
+{
+    public override async Task StreamTranscripts(StreamTranscriptsRequest request, IServerStreamWriter<TranscriptEvent> responseStream, ServerCallContext context)
+    {
+        List<Transcriber> held;
+        lock (state.Gate) held = state.Configuration.Transcribers.Where(t => request.SessionIds.Count == 0 || request.SessionIds.Contains(t.SessionId)).ToList();
+        foreach (var transcriber in held)
+            await responseStream.WriteAsync(new TranscriptEvent
+            {
+                Status = new TranscriberStatus { SessionId = transcriber.SessionId, State = TranscriberState.Stopped },
+            });
+    }
+}
