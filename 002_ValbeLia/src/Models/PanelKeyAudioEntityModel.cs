@@ -23,10 +23,10 @@ public class PanelKeyAudioEntityModel
     public required int AudioEntityModelId { get; set; }
 
     /// <summary>Reference to the panel key configuration row.</summary>
-    public PanelKeyModel? PanelKey { get; set; }
+    public PanelKeyModel PanelKey { get; set; } = null!;
 
     /// <summary>Reference to the audio entity (e.g. routing stream, IntraMesh session) for this audio line.</summary>
-    public AudioEntityModel? AudioEntity { get; set; }
+    public AudioEntityModel AudioEntity { get; set; } = null!;
 
     /// <summary>Direction / role of this audio line on the panel key.</summary>
     [Required]

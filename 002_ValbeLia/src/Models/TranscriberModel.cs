@@ -61,7 +61,8 @@ namespace ValbeLia.Models
         /// </summary>
         [ForeignKey(nameof(SourceAudioEntityModelId))]
         [JsonIgnore]
-        public AudioEntityModel? SourceAudioEntity { get; set; }
+        [Microsoft.AspNetCore.Mvc.ModelBinding.Validation.ValidateNever]
+        public AudioEntityModel SourceAudioEntity { get; set; } = null!;
 
         // ---- Privacy / VAD ----
         public bool VadEnabled { get; set; } = true;
@@ -163,7 +164,8 @@ namespace ValbeLia.Models
         /// </summary>
         [ForeignKey(nameof(TranscriberModelId))]
         [JsonIgnore]
-        public TranscriberModel? Transcriber { get; set; }
+        [Microsoft.AspNetCore.Mvc.ModelBinding.Validation.ValidateNever]
+        public TranscriberModel Transcriber { get; set; } = null!;
 
         /// <summary>
         /// Required and capped at 100 characters; an empty or whitespace-only phrase fails
