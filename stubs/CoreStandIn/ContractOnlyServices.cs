@@ -10,13 +10,11 @@ public static class ContractOnlyServices
     public static void Map(IEndpointRouteBuilder app)
     {
         app.MapGrpcService<SdpServiceContract>();
-        app.MapGrpcService<SpeechToTextServiceContract>();
         app.MapGrpcService<UpdateServiceContract>();
         app.MapGrpcService<VideoStreamServiceContract>();
     }
 
     private sealed class SdpServiceContract : SdpService.SdpServiceBase;
-    private sealed class SpeechToTextServiceContract : SpeechToTextService.SpeechToTextServiceBase;
     private sealed class UpdateServiceContract : UpdateService.UpdateServiceBase;
     private sealed class VideoStreamServiceContract : VideoStreamService.VideoStreamServiceBase;
 }

@@ -61,6 +61,7 @@ namespace ValbeLia.Models
         /// </summary>
         [ForeignKey(nameof(SourceAudioEntityModelId))]
         [JsonIgnore]
+        [Microsoft.AspNetCore.Mvc.ModelBinding.Validation.ValidateNever]
         public AudioEntityModel SourceAudioEntity { get; set; } = null!;
 
         // ---- Privacy / VAD ----
@@ -163,6 +164,7 @@ namespace ValbeLia.Models
         /// </summary>
         [ForeignKey(nameof(TranscriberModelId))]
         [JsonIgnore]
+        [Microsoft.AspNetCore.Mvc.ModelBinding.Validation.ValidateNever]
         public TranscriberModel Transcriber { get; set; } = null!;
 
         /// <summary>
