@@ -18,7 +18,7 @@ public partial class SchedulerEventService
         string? actor,
         CancellationToken cancellationToken)
     {
-        var schedulerEvent = await dbContext.SchedulerEvent
+        var schedulerEvent = await _context.SchedulerEvent
             .FirstOrDefaultAsync(e => e.Id == eventId, cancellationToken);
         if (schedulerEvent == null)
         {
@@ -46,7 +46,7 @@ public partial class SchedulerEventService
                 return SchedulerEventResult.Fail("accept the invitation before you add partylines");
             }
 
-            var localParticipant = await dbContext.SchedulerParticipant
+            var localParticipant = await _context.SchedulerParticipant
                 .FirstOrDefaultAsync(participant => participant.IsLocal, cancellationToken);
 
             return await RelayToAdministrator(schedulerEvent, localParticipant, new SchedulerFederationRequestChangeDto
@@ -59,12 +59,12 @@ public partial class SchedulerEventService
             }, cancellationToken);
         }
 
-        var partyLines = await dbContext.SchedulerEventPartyLine
+        var partyLines = await _context.SchedulerEventPartyLine
             .Where(p => p.SchedulerEventModelId == eventId)
             .ToListAsync(cancellationToken);
         var visiblePartyLines = partyLines.Where(p => !p.Hidden).ToList();
 
-        var freeSlot = await routing.FreePartyLineSlot(schedulerEvent, cancellationToken);
+        var freeSlot = await _routing.FreePartyLineSlot(schedulerEvent, cancellationToken);
         if (freeSlot is not { } portSlot)
         {
             return SchedulerEventResult.Fail($"the event has used all {schedulerEvent.ReservedPortSlots} of its port slots");
@@ -90,7 +90,7 @@ public partial class SchedulerEventService
 
         // OrderIndex goes one past the highest visible index rather than the count, so the new
         // line sorts last even when indexes have gaps.
-        dbContext.SchedulerEventPartyLine.Add(new SchedulerEventPartyLineModel
+        _context.SchedulerEventPartyLine.Add(new SchedulerEventPartyLineModel
         {
             SchedulerEventModelId = eventId,
             PartyLineKey = $"pl-{keyIndex}",
@@ -101,7 +101,7 @@ public partial class SchedulerEventService
         });
 
         var actorName = actor ?? await LocalName(cancellationToken);
-        SchedulerActivity.Share(dbContext, schedulerEvent, SchedulerEventChangeType.PartyLineCreated, actorName,
+        SchedulerActivity.Share(_context, schedulerEvent, SchedulerEventChangeType.PartyLineCreated, actorName,
             $"{actorName} created partyline {partyLineLabel}", actor == null, null);
 
         await RepushPanelView(eventId, cancellationToken);
