@@ -132,7 +132,7 @@ namespace ValbeLia.WebServer.Controllers
                 return NotFound();
             }
 
-            _context.AudioEntity.RemoveRange(
+            _context.RemoveAudioEntities(
             _context.AudioEntity.Where(ae => ae.SessionId == item.SessionId && ae.EntityType == ValbeLia.Models.Enums.EntityType.SipChannel && ae.AtherInstanceAudioNetworkConfigurationModelId == item.AtherInstanceAudioNetworkConfigurationModelId));
 
             _context.SipCallChannelAssociation.RemoveRange(
