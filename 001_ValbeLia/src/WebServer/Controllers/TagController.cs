@@ -30,7 +30,7 @@ namespace ValbeLia.WebServer.Controllers
             // AudioNetworkConfigurations section.
             return TagEntityTypes.Normalize(entityType) switch
             {
-                "Partition" or "AtherInstance" => "AtherInstances",
+                "Partition" or TagEntityTypes.Instance => "AtherInstances",
                 "PanelUser" or "AdminUser" or "AdminGroup"
                     or "AdminApiKey" or "DirectoryServer"
                     or "GrpcCredential" or "CertificateAuthority" => "UserSettings",
@@ -67,7 +67,7 @@ namespace ValbeLia.WebServer.Controllers
                     case "Partition":
                         // Keys that don't parse as numbers are hidden.
                         return long.TryParse(key, out long pid) && visiblePartitions.Contains(pid);
-                    case "AtherInstance":
+                    case TagEntityTypes.Instance:
                         return long.TryParse(key, out long iid) && visibleInstances.Contains(iid);
                     case "AudioNetworkConfiguration":
                         // A configuration is visible only through its partition. One missing from
