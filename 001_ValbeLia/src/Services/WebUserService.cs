@@ -91,6 +91,10 @@ public class WebUserService : BaseGrpcService
             new TestDirectorySignInRequest { UserId = userId, Password = password },
             deadline: Deadline, cancellationToken: cancellationToken).ResponseAsync);
 
+    public Task<GetWebPanelSessionsResponse> GetPanelSessions(CancellationToken cancellationToken = default) =>
+        Call(() => _client.GetPanelSessionsAsync(new Empty(), deadline: Deadline,
+            cancellationToken: cancellationToken).ResponseAsync);
+
     public Task<GetPanelKeyStatesResponse> GetPanelKeyStates(string webUserId, CancellationToken cancellationToken = default) =>
         Call(() => _client.GetPanelKeyStatesAsync(new GetPanelKeyStatesRequest { WebUserId = webUserId },
             deadline: Deadline, cancellationToken: cancellationToken).ResponseAsync);

@@ -547,5 +547,63 @@ namespace ValbeLia.WebServer.Controllers
 
             return Ok(LivePanelKeysMapping.ToDto(reply, userId, displayName));
         }
+
+        // The core's panel users with their live sessions, from the core the active-instance
+        // resolution picks. A failing user read answers an empty list; a failing session read
+        // leaves the users listed without sessions.
+        [Authorize(Policy = "AtherInstances_Read")]
+        [HttpGet]
+        public async Task<ActionResult<List<LivePanelUserDto>>> GetPanelUsers(long id)
+        {
+            var client = _atherInstanceManager.GetClient(await _activeCores.CurrentActiveAsync(id, HttpContext.RequestAborted));
+            if (client is null)
+                return NotFound();
+
+            GetWebUsersResponse users;
+            try
+            {
+                users = await client.WebUsers.GetUsers(HttpContext.RequestAborted);
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError(ex, "Error getting web panel users for instance {Id}", id);
+                return Ok(new List<LivePanelUserDto>());
+            }
+
+            List<WebPanelSessionDto> sessions = [];
+            try
+            {
+                sessions = (await client.WebUsers.GetPanelSessions(HttpContext.RequestAborted)).Sessions.Select(s => s.ToDto()).ToList();
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError(ex, "Error getting web panel sessions for instance {Id}", id);
+            }
+
+            // If a user id appears more than once, the latest LastLogin is kept.
+            var lastLogin = users.Users.GroupBy(u => u.UserId).ToDictionary(g => g.Key, g => g.Max(u => u.LastLogin));
+            var userIds = lastLogin.Keys.ToList();
+            // Grouping tolerates duplicate usernames in the database; the first display name wins.
+            var names = (await _context.PanelUser
+                    .Where(u => userIds.Contains(u.Username))
+                    .Select(u => new { u.Username, u.DisplayName })
+                    .ToListAsync())
+                .GroupBy(n => n.Username)
+                .ToDictionary(g => g.Key, g => g.First().DisplayName);
+
+            // Users who only have a live session are still listed, with no display name and a
+            // LastLogin of 0.
+            return Ok(userIds.Concat(sessions.Select(s => s.WebUserId))
+                .Distinct()
+                .OrderBy(u => u, StringComparer.CurrentCultureIgnoreCase)
+                .Select(u => new LivePanelUserDto
+                {
+                    WebUserId = u,
+                    DisplayName = names.GetValueOrDefault(u) ?? string.Empty,
+                    LastLoginUnixSeconds = lastLogin.GetValueOrDefault(u),
+                    Sessions = sessions.Where(s => string.Equals(s.WebUserId, u, StringComparison.OrdinalIgnoreCase)).ToList()
+                })
+                .ToList());
+        }
     }
 }
