@@ -34,7 +34,8 @@ namespace ValbeLia
         /// Builds the configuration of junction <paramref name="junctionId"/> (one instance in one
         /// audio network configuration) and loads it onto <paramref name="target"/>, which is that
         /// instance or, after a failover, the core that runs its part now. The load goes through
-        /// ApplyConfigurationChanges, which reports its problems; a core too old for it takes the
+        /// ApplyConfigurationChanges, with the party-line members stored for the junction in place of
+        /// the core's, which reports its problems; a core too old for it takes the
         /// whole configuration through FullConfiguration and gives no reasons. The configuration
         /// version is the time of the load, so each load is told apart on the core. A successful
         /// load is recorded on the junction: its version, time and the snapshot that was sent.
@@ -57,7 +58,10 @@ namespace ValbeLia
             SystemActionStatus status;
             try
             {
-                var response = await client.ApplyConfigurationChanges(new ApplyConfigurationChangesRequest { Configuration = request });
+                // The junction's stored party-line members replace the core's own.
+                var changes = new ApplyConfigurationChangesRequest { Configuration = request, ReplacePartyLineMembers = true };
+                changes.PartyLineMembers.AddRange(await PartyLineMembersAsync(context, junctionId, request));
+                var response = await client.ApplyConfigurationChanges(changes);
                 status = response.Status;
                 problems.AddRange(response.Problems);
             }
@@ -83,5 +87,37 @@ namespace ValbeLia
 
             return new LoadConfigurationResult(outcome, problems);
         }
+
+        /// <summary>
+        /// One join per stored member of the lines the configuration declares whose channels are on
+        /// this junction, built as PartyLineService.JoinPartyLine builds one.
+        /// </summary>
+        private static async Task<List<JoinPartyLineRequest>> PartyLineMembersAsync(AppDbContext context, long junctionId,
+            FullConfigurationRequest configuration)
+        {
+            var lineIds = configuration.PartyLines.Select(pl => (long)pl.PartyLineId).ToList();
+            var rows = await context.PartyLineChannelAssociation
+                .Include(a => a.TalkAudioEntity).Include(a => a.ListenAudioEntity)
+                .Where(a => lineIds.Contains(a.PartyLineModelId)
+                    && ((a.TalkAudioEntity != null && a.TalkAudioEntity.AtherInstanceAudioNetworkConfigurationModelId == junctionId)
+                        || (a.ListenAudioEntity != null && a.ListenAudioEntity.AtherInstanceAudioNetworkConfigurationModelId == junctionId)))
+                .OrderBy(a => a.Id)
+                .ToListAsync();
+
+            var members = new List<JoinPartyLineRequest>();
+            foreach (var row in rows)
+            {
+                var member = new JoinPartyLineRequest { UserData = 0, PartyLineId = (uint)row.PartyLineModelId, ListenDbLevel = row.ListenDbLevel ?? 0 };
+                if (ChannelOf(row.TalkAudioEntity) is { } talk) member.TalkChannel = talk;
+                if (ChannelOf(row.ListenAudioEntity) is { } listen) member.ListenChannel = listen;
+                members.Add(member);
+            }
+            return members;
+        }
+
+        private static AudioChannel? ChannelOf(AudioEntityModel? entity) =>
+            entity != null && Utilities.TryEntityTypeToProtoEntityType(entity.EntityType, out var type)
+                ? new AudioChannel { EntityType = type, SessionId = entity.SessionId, ChannelIndex = (int)entity.ChannelIndex }
+                : null;
     }
 }

@@ -140,4 +140,28 @@ public class EntitiesJobTests : IAsyncLifetime
         Assert.Contains("event: status\ndata: {\"SessionId\":1400", events);
         Assert.EndsWith("event: end\ndata: {}\n\n", events);
     }
+
+    [Fact]
+    public async Task StoredPartyLineMembersReachTheCoreAndASipMemberDeletes()
+    {
+        await Post("/api/PartyLine/PostItem", new { Label = "Line 1", AtherInstanceAudioNetworkConfigurationModelId = _junction });
+        await Post("/api/PartyLine/PostItem", new { Label = "Line 2", AtherInstanceAudioNetworkConfigurationModelId = _junction });
+        await Post("/api/SipAccount/PostItem", new { Id = (long?)null, SessionId = 301, Username = "user1", Password = "pw", Domain = "127.0.0.1", TransportProtocol = "Udp", AtherInstanceAudioNetworkConfigurationModelId = _junction });
+        var channel = new Dictionary<int, long>();
+        foreach (var (type, session) in new[] { ("ToneChannel", 101), ("ToneChannel", 102), ("SipChannel", 301) })
+        {
+            if (type == "ToneChannel")
+                await Post("/api/ToneChannel/PostItem", new { Id = (long?)null, SessionId = session, StreamName = $"Tone {session}", Frequency = 1000, Gain = -20, SampleRate = 48000, Shape = 0, AtherInstanceAudioNetworkConfigurationModelId = _junction });
+            channel[session] = (long)(await ServerFactory.Json(await _api.PutAsJsonAsync("/api/AudioEntity/SetChannels", new { AtherInstanceAudioNetworkConfigurationModelId = _junction, EntityType = type, SessionId = session, Labels = new[] { $"{session}" } })))![0]!["Id"]!;
+        }
+        foreach (var (line, talk, listen) in new[] { (1, 101, 301), (1, 102, 102), (2, 301, 101), (2, 102, 301) })
+            await Post("/api/PartyLineChannelAssociation/PostItem", new { Id = (long?)null, PartyLineModelId = line, TalkAudioEntityModelId = channel[talk], ListenAudioEntityModelId = channel[listen] });
+        static string Members(GetFullConfigurationResponse held) =>
+            string.Join(" ", held.PartyLineMembers.Select(m => $"{m.PartyLineId}:{m.TalkChannel?.SessionId}>{m.ListenChannel?.SessionId}"));
+
+        Assert.Equal("1:101>301 1:102>102 2:301>101 2:102>301", Members(await LoadAndReadCore()));
+        Assert.Equal(HttpStatusCode.NoContent, (await _api.DeleteAsync("/api/PartyLineChannelAssociation/DeleteItem/2")).StatusCode);
+        Assert.Equal(HttpStatusCode.NoContent, (await _api.DeleteAsync("/api/SipAccount/DeleteItem/1")).StatusCode);
+        Assert.Equal("1:101> 2:>101 2:102>", Members(await LoadAndReadCore()));
+    }
 }
