@@ -79,6 +79,7 @@ namespace ValbeLia
 
             if (outcome == LoadConfigurationOutcome.Success)
             {
+                await AddSipCallChannelsAsync(context, junctionId, request, client, problems);
                 junction.LastAppliedConfigurationVersion = version;
                 junction.LastAppliedAt = DateTimeOffset.UtcNow;
                 junction.LastAppliedSnapshot = request.ToByteArray();
@@ -113,6 +114,40 @@ namespace ValbeLia
                 members.Add(member);
             }
             return members;
+        }
+
+        /// <summary>
+        /// The stored SIP call channels of the accounts the configuration declares, whose sources are on
+        /// this junction, added to the core's SIP calls once the configuration is in place. What fails
+        /// is reported as a problem of the load.
+        /// </summary>
+        private static async Task AddSipCallChannelsAsync(AppDbContext context, long junctionId,
+            FullConfigurationRequest configuration, AudioEngineGrpcClient client, List<string> problems)
+        {
+            var sessionIds = configuration.SipAccounts.Select(s => s.SessionId).ToList();
+            var rows = await context.SipCallChannelAssociation
+                .Include(a => a.SourceEntity)
+                .Where(a => sessionIds.Contains(a.SessionId) && a.SourceEntity!.AtherInstanceAudioNetworkConfigurationModelId == junctionId)
+                .OrderBy(a => a.Id)
+                .ToListAsync();
+            var associations = rows.Where(a => ChannelOf(a.SourceEntity) is not null)
+                .Select(a => new SipCallChannelAssociation
+                {
+                    SessionId = a.SessionId, TxChannelIndex = a.TxChannelIndex, SourceChannel = ChannelOf(a.SourceEntity), Gain = a.Gain
+                }).ToList();
+            if (associations.Count == 0)
+                return;
+
+            try
+            {
+                var refused = (await client.AddChannelsToSipCall(associations, 0)).Count(s => s != AudioActionStatus.Success);
+                if (refused > 0)
+                    problems.Add($"The core refused {refused} of {associations.Count} SIP call channels.");
+            }
+            catch (RpcException ex)
+            {
+                problems.Add($"SIP call channels weren't sent: the core answered {ex.StatusCode}.");
+            }
         }
 
         private static AudioChannel? ChannelOf(AudioEntityModel? entity) =>
