@@ -59,8 +59,11 @@ public partial class GrpcWorker : IHostedService, IDisposable
                         var instanceIdUpdate = change.AtherInstance.Id.Value;
                         var existingClient = _atherInstanceManager.GetClient(instanceIdUpdate);
 
-                        // Check if URI changed
-                        if (existingClient != null && existingClient.ServiceEndpoint != change.AtherInstance.GrpcUri)
+                        // Rebuilt when there is none yet (a first attempt on an address that doesn't
+                        // parse leaves none), when the URI changed, or when the trust it was
+                        // created with (TLS, verified) no longer matches the trust table.
+                        if (existingClient == null || existingClient.ServiceEndpoint != change.AtherInstance.GrpcUri
+                            || (existingClient.UsesTls, existingClient.TlsVerified) != Security.CoreTrust.Describe(change.AtherInstance.GrpcUri))
                         {
                             // Cancel existing heartbeat task
                             if (_cancellationTokenSources.TryRemove(instanceIdUpdate, out var oldCts))
@@ -88,7 +91,7 @@ public partial class GrpcWorker : IHostedService, IDisposable
                             var newTask = MaintainHeartbeatStream(change.AtherInstance, newCts);
                             _heartbeatTasks[instanceIdUpdate] = newTask;
 
-                            _logger.LogInformation("Updated GRPC client for instance {InstanceId} with new URI", instanceIdUpdate);
+                            _logger.LogInformation("Updated GRPC client for instance {InstanceId} with new URI or trust", instanceIdUpdate);
                         }
                         break;
 

@@ -58,11 +58,11 @@ public sealed class FleetServer : IAsyncLifetime
     }
 
     /// <summary>Registers a core by its gRPC address, as the add-core form does; its id.</summary>
-    public async Task<long> Register(int port, int instanceType = 0)
+    public async Task<long> Register(int port, int instanceType = 0, string? grpcUri = null)
     {
         var response = await Http.PostAsJsonAsync("/api/AtherInstance/PostItem", new
         {
-            Id = (long?)null, Name = $"Core {port}", GrpcUri = $"http://127.0.0.1:{port}", PtpInterfaceAddress = "127.0.0.1",
+            Id = (long?)null, Name = $"Core {port}", GrpcUri = grpcUri ?? $"http://127.0.0.1:{port}", PtpInterfaceAddress = "127.0.0.1",
             AudioInterfaceAddress = "127.0.0.1", AudioRecordingFilePathTemplate = "rec", AudioRecordingLength = 60, MulticastTtl = 32,
             IgnoreMasterClock = true, RpcPort = port, LogFile = "core.log", LogLevel = 2, AudioProvider = "LINUX_ALSA",
             InboundJitterMs = 10, OutboundJitterMs = 10, SdpAddress = "239.255.255.255", SdpPort = 9875, PtpDomain = 0, SyncInterval = 0,
@@ -164,6 +164,21 @@ public class FleetTests(FleetServer server) : IClassFixture<FleetServer>
         Assert.True(Online(await server.FirstOnWebSocket(0), id));
     }
 
+    // A core registered under a mistyped address comes online once the address is corrected.
+    [Fact]
+    public async Task CorrectedAddressIsFollowed()
+    {
+        var port = GrpcCoreTests.FreeLoopbackPort();
+        await server.StartCore(port);
+        var id = await server.Register(port, grpcUri: $"http//127.0.0.1:{port}");
+        var item = System.Text.Json.Nodes.JsonNode.Parse((await server.Get($"/api/AtherInstance/GetItem/{id}")).GetRawText())!;
+        item["GrpcUri"] = $"http://127.0.0.1:{port}";
+
+        (await server.Http.PutAsJsonAsync($"/api/AtherInstance/PutItem/{id}", item)).EnsureSuccessStatusCode();
+
+        Assert.True(await FleetServer.Soon(async () => Online(await server.FirstOnWebSocket(0), id)));
+    }
+
     // A restart and a reset to defaults asked through the server reach the core.
     [Fact]
     public async Task RestartAndResetReachTheCore()
@@ -225,6 +240,8 @@ public class FleetTests(FleetServer server) : IClassFixture<FleetServer>
         var withdrawn = await server.Post("/api/GrpcSecurity/SetAccess", new { CredentialId = credential, InstanceId = id, Allowed = false });
         Assert.Equal(1, withdrawn.GetProperty("Revoked").GetInt32());
         Assert.Empty(keys);
+        // Cores registered by the next tests aren't put under this CA when they first connect.
+        await server.Post("/api/GrpcSecurity/ClearDefaultCertificateAuthority");
     }
 
     // A CA of the server's applied to a core issues it a certificate it then answers TLS with, and
@@ -248,6 +265,10 @@ public class FleetTests(FleetServer server) : IClassFixture<FleetServer>
         Assert.Contains($"Applied CA {port}", core.Services.GetRequiredService<StandIn.CoreCertificates>().Server!.Issuer);
         Assert.Equal($"https://127.0.0.1:{port}", (await server.Get($"/api/AtherInstance/GetItem/{id}")).GetProperty("GrpcUri").GetString());
         Assert.True((await server.Get($"/api/AtherInstance/GetCertificates/{id}")).GetProperty("Reachable").GetBoolean());
+        // The live link follows without a restart: online over TLS verified against the CA.
+        Assert.True(await FleetServer.Soon(async () => (await server.FirstOnWebSocket(0)).EnumerateArray().Any(s =>
+            s.GetProperty("Key").GetInt64() == id && s.GetProperty("Value").GetBoolean() && s.GetProperty("GrpcTlsVerified").GetBoolean())));
+        await server.Post("/api/GrpcSecurity/ClearDefaultCertificateAuthority");
     }
 
     // An Archer 8x8 unit is read and its stored analogue settings pushed to it.

@@ -2,6 +2,8 @@ using System.Net;
 using System.Security.Cryptography;
 using Grpc.Core;
 using Microsoft.EntityFrameworkCore;
+using System.Threading.Channels;
+using ValbeLia.ChannelModels;
 using ValbeLia.Security;
 using ValbeLia.Models;
 using ValbeLia.Protos;
@@ -20,15 +22,18 @@ public sealed class CoreCertificateService
     private readonly IServiceScopeFactory _scopeFactory;
     private readonly AtherInstanceManager _atherInstanceManager;
     private readonly ILogger<CoreCertificateService> _logger;
+    private readonly ChannelWriter<AtherInstanceControllerToGrpcWorker> _workers;
 
     public CoreCertificateService(
         IServiceScopeFactory scopeFactory,
         AtherInstanceManager atherInstanceManager,
-        ILogger<CoreCertificateService> logger)
+        ILogger<CoreCertificateService> logger,
+        ChannelWriter<AtherInstanceControllerToGrpcWorker> workers)
     {
         _scopeFactory = scopeFactory;
         _atherInstanceManager = atherInstanceManager;
         _logger = logger;
+        _workers = workers;
     }
 
     /// <param name="caId">
@@ -271,13 +276,31 @@ public sealed class CoreCertificateService
         // A validity of 0 and no extra names are passed, leaving the length and the names up to
         // the issuer and the core.
         var result = await ApplyCaAsync(instanceId, caId, 0, null, null, cancellationToken);
-        if (!result.Success)
+        if (result.Success)
+        {
+            await ReconnectAsync(instanceId, cancellationToken);
+        }
+        else
         {
             _logger.LogWarning(
                 "Could not issue the default CA's certificate to new instance " +
                 "{InstanceId}: {Error}",
                 instanceId, result.Error);
         }
+    }
+
+    /// <summary>
+    /// Hands the instance's stored address and trust on to the worker, the way an instance update
+    /// is handed on, so that the live connection follows a certificate just applied. Called once
+    /// the caller's own calls over the present connection are done.
+    /// </summary>
+    public async Task ReconnectAsync(long instanceId, CancellationToken cancellationToken)
+    {
+        using var scope = _scopeFactory.CreateScope();
+        var instance = await scope.ServiceProvider.GetRequiredService<AppDbContext>().AtherInstance.AsNoTracking()
+            .FirstOrDefaultAsync(i => i.Id == instanceId, cancellationToken);
+        if (instance is not null)
+            await _workers.WriteAsync(new AtherInstanceControllerToGrpcWorker { CrudOperation = CrudOperation.Update, AtherInstance = instance }, cancellationToken);
     }
 
     /// <summary>

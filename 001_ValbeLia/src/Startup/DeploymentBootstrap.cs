@@ -793,6 +793,7 @@ public sealed class DeploymentBootstrap : BackgroundService
         await WaitAliveAsync(instanceId, ct);
         var applied = await _coreCertificates.ApplyCaAsync(instanceId, caId, 0, null, null, ct);
         if (!applied.Success) { throw new InvalidOperationException(applied.Error ?? "The core didn't take the certificate."); }
+        await _coreCertificates.ReconnectAsync(instanceId, ct);
 
         // The core is connected again before anything else goes over it.
         await WaitAliveAsync(instanceId, ct);

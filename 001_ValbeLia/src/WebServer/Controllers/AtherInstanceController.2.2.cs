@@ -105,6 +105,7 @@ namespace ValbeLia.WebServer.Controllers
                 // Nothing is adopted unless the call succeeded and returned a CA; otherwise the
                 // stored trust is left as it was.
                 CoreTrust.Set(id, instance.GrpcUri, instance.TlsCaCertificatePem, instance.GrpcTlsActive, instance.GrpcApiKey);
+                await NotifyWorkers(CrudOperation.Update, instance);
             }
 
             return Ok(ActionResult(instance, response));
@@ -174,6 +175,7 @@ namespace ValbeLia.WebServer.Controllers
                 if (instance.GrpcTlsActive) instance.GrpcUri = CoreTrust.WithHttps(instance.GrpcUri);
                 await _context.SaveChangesAsync(cancellationToken);
                 CoreTrust.Set(id, instance.GrpcUri, instance.TlsCaCertificatePem, instance.GrpcTlsActive, instance.GrpcApiKey);
+                await NotifyWorkers(CrudOperation.Update, instance);
             }
 
             return Ok(ActionResult(instance, response));
@@ -206,6 +208,7 @@ namespace ValbeLia.WebServer.Controllers
             await _context.SaveChangesAsync(cancellationToken);
             // The API key is kept; only the trust and the TLS flag are reset.
             CoreTrust.Set(id, instance.GrpcUri, null, false, instance.GrpcApiKey);
+            await NotifyWorkers(CrudOperation.Update, instance);
 
             return NoContent();
         }

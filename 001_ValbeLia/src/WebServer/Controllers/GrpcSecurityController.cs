@@ -418,9 +418,13 @@ namespace ValbeLia.WebServer.Controllers
                     request.CertificateAuthorityId, request.ValidityDays,
                     request.DnsNames, request.IpAddresses, cancellationToken);
 
-                // Once the core has the new files, the master claims it
+                // Once the core has the new files, the master claims it, and the live connection
+                // then follows the new trust
                 if(result.Success)
+                {
                     await coreController.ClaimAsync(instanceId, false, cancellationToken);
+                    await coreCertificates.ReconnectAsync(instanceId, cancellationToken);
+                }
 
                 results.Add(new ApplyCertificateAuthorityResultDto
                 {
