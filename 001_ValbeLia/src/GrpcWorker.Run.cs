@@ -21,6 +21,9 @@ public partial class GrpcWorker
         {
             var context = scope.ServiceProvider.GetRequiredService<AppDbContext>();
             instances = await context.AtherInstance.AsNoTracking().ToListAsync(cancellationToken);
+            // A standby or witness also holds its primary's key and CA to fall back on.
+            foreach (var instance in instances.Where(i => i.Id != null))
+                await Services.RedundancyClusterService.RestoreInheritedAccessAsync(context, instance.Id!.Value, cancellationToken);
             // The status page shows whether this worker runs.
             scope.ServiceProvider.GetRequiredService<SystemStatusModel>().GrpcWorkerRunning = true;
         }

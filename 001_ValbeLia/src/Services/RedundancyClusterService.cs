@@ -196,6 +196,16 @@ public sealed class RedundancyClusterService(AppDbContext context, AtherInstance
         return access is null ? null : (access.GrpcApiKey, access.TlsCaCertificatePem);
     }
 
+    /// <summary>
+    /// Arms the instance's inherited access (<see cref="InheritedAccessAsync"/>) in the trust table,
+    /// or clears it where the instance inherits none.
+    /// </summary>
+    public static async Task RestoreInheritedAccessAsync(AppDbContext context, long instanceId, CancellationToken ct = default)
+    {
+        var inherited = await InheritedAccessAsync(context, instanceId, ct);
+        Security.CoreTrust.SetInherited(instanceId, inherited?.ApiKey, inherited?.CaCertificatePem);
+    }
+
     /// <summary>The message a standby or witness gives for changing something only its active core can be changed on.</summary>
     public static string ControlledByPrimaryMessage(InstanceRedundancyRole role)
         => $"{role.PrimaryName} controls this setting for the redundancy group {role.ClusterName}. Change it on {role.PrimaryName}.";

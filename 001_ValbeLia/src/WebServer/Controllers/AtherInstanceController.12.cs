@@ -90,7 +90,8 @@ namespace ValbeLia.WebServer.Controllers
             }
         }
 
-        // Hands the stored connection details of the instance with the given id to the core trust, so the core can be reached with them.
+        // Hands the stored connection details of the instance with the given id to the core trust, so the core can be reached with them;
+        // a standby or witness also gets its primary's key and CA to fall back on.
         private async Task RestoreCoreTrustAsync(long id)
         {
             var link = await _context.AtherInstance.AsNoTracking()
@@ -99,7 +100,10 @@ namespace ValbeLia.WebServer.Controllers
                 .FirstOrDefaultAsync();
             // An unknown id leaves the trust store unchanged.
             if (link != null)
+            {
                 CoreTrust.Set(id, link.GrpcUri, link.TlsCaCertificatePem, link.GrpcTlsActive, link.GrpcApiKey);
+                await RedundancyClusterService.RestoreInheritedAccessAsync(_context, id);
+            }
         }
     }
 }

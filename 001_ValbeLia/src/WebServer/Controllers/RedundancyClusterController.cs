@@ -157,10 +157,12 @@ public class RedundancyClusterController : ControllerBase
     {
         try
         {
+            var before = await StoredMembersAsync(clusterId, cancellationToken);
             await _redundancy.DeleteAsync(configId, clusterId, cancellationToken);
             // Runs only after the delete succeeded. A RedundancyClusterException skips it and
             // becomes a 400 carrying the exception message. Other exceptions propagate.
             await ValbeLia.Security.GrpcAccessRegistry.ReloadAsync(_context, cancellationToken);
+            await RestoreInheritedAccessAsync(before, cancellationToken);
             return NoContent();
         }
         catch (RedundancyClusterException e)
@@ -177,6 +179,7 @@ public class RedundancyClusterController : ControllerBase
     {
         try
         {
+            var before = await StoredMembersAsync(clusterId, cancellationToken);
             var saved = await _redundancy.SaveAsync(
                 configId, clusterId, dto.Name ?? string.Empty,
                 dto.ActiveInstanceId, dto.StandbyInstanceId, dto.WitnessInstanceId, dto.VirtualIp, dto.HoldMs,
@@ -184,6 +187,7 @@ public class RedundancyClusterController : ControllerBase
             // Reloaded only after the save returned. A RedundancyClusterException from the save
             // skips the reload.
             await ValbeLia.Security.GrpcAccessRegistry.ReloadAsync(_context, cancellationToken);
+            await RestoreInheritedAccessAsync(before.Concat(RedundancyClusterService.MembersOf(saved)), cancellationToken);
             // The request body is echoed back with only the new id filled in. Other fields are
             // returned as sent, not read back from the store.
             dto.Id = saved.Id!.Value;
@@ -193,5 +197,22 @@ public class RedundancyClusterController : ControllerBase
         {
             return BadRequest(e.Message);
         }
+    }
+
+    /// <summary>The cores of a stored cluster; none for a new one.</summary>
+    private async Task<List<long>> StoredMembersAsync(long? clusterId, CancellationToken cancellationToken)
+    {
+        var cluster = await _context.RedundancyCluster.AsNoTracking().FirstOrDefaultAsync(c => c.Id == clusterId, cancellationToken);
+        return cluster is null ? [] : RedundancyClusterService.MembersOf(cluster).ToList();
+    }
+
+    /// <summary>
+    /// Each core, the old members as well as the new, holds its primary's API key and CA in the
+    /// trust table while it is a standby or witness, and none once it isn't.
+    /// </summary>
+    private async Task RestoreInheritedAccessAsync(IEnumerable<long> instanceIds, CancellationToken cancellationToken)
+    {
+        foreach (var id in instanceIds.Distinct())
+            await RedundancyClusterService.RestoreInheritedAccessAsync(_context, id, cancellationToken);
     }
 }
