@@ -50,8 +50,10 @@ public class EventLogController : ControllerBase
 
     [Authorize(Policy = "EventLog_Read")]
     [HttpGet]
-    public ActionResult<bool> Export()
+    public IActionResult Export()
     {
-        return Ok();
+        // Every entry the runtime sink holds, oldest first, one line each, as a text file.
+        var lines = _runtimeSink.GetLogs().Select(item => $"{item.Timestamp:O} {item.Level} {item.RenderMessage()}");
+        return File(System.Text.Encoding.UTF8.GetBytes(string.Join("\n", lines) + "\n"), "text/plain", "eventlog.txt");
     }
 }
