@@ -4918,7 +4918,6 @@ namespace ValbeLia.Migrations.MySql.Migrations
                         .HasColumnType("tinyint(1)");
 
                     b.Property<string>("AuthSecret")
-                        .IsRequired()
                         .HasMaxLength(200)
                         .HasColumnType("varchar(200)");
 
@@ -4929,7 +4928,6 @@ namespace ValbeLia.Migrations.MySql.Migrations
                         .HasColumnType("tinyint(1)");
 
                     b.Property<string>("ExternalAddress")
-                        .IsRequired()
                         .HasMaxLength(255)
                         .HasColumnType("varchar(255)");
 
@@ -4937,7 +4935,6 @@ namespace ValbeLia.Migrations.MySql.Migrations
                         .HasColumnType("int");
 
                     b.Property<string>("ListeningAddress")
-                        .IsRequired()
                         .HasMaxLength(100)
                         .HasColumnType("varchar(100)");
 

@@ -4919,7 +4919,6 @@ namespace ValbeLia.Migrations.SqlServer.Migrations
                         .HasColumnType("bit");
 
                     b.Property<string>("AuthSecret")
-                        .IsRequired()
                         .HasMaxLength(200)
                         .HasColumnType("nvarchar(200)");
 
@@ -4930,7 +4929,6 @@ namespace ValbeLia.Migrations.SqlServer.Migrations
                         .HasColumnType("bit");
 
                     b.Property<string>("ExternalAddress")
-                        .IsRequired()
                         .HasMaxLength(255)
                         .HasColumnType("nvarchar(255)");
 
@@ -4938,7 +4936,6 @@ namespace ValbeLia.Migrations.SqlServer.Migrations
                         .HasColumnType("int");
 
                     b.Property<string>("ListeningAddress")
-                        .IsRequired()
                         .HasMaxLength(100)
                         .HasColumnType("nvarchar(100)");
 

@@ -4722,7 +4722,6 @@ namespace ValbeLia.Migrations
                         .HasColumnType("INTEGER");
 
                     b.Property<string>("AuthSecret")
-                        .IsRequired()
                         .HasMaxLength(200)
                         .HasColumnType("TEXT");
 
@@ -4733,7 +4732,6 @@ namespace ValbeLia.Migrations
                         .HasColumnType("INTEGER");
 
                     b.Property<string>("ExternalAddress")
-                        .IsRequired()
                         .HasMaxLength(255)
                         .HasColumnType("TEXT");
 
@@ -4741,7 +4739,6 @@ namespace ValbeLia.Migrations
                         .HasColumnType("INTEGER");
 
                     b.Property<string>("ListeningAddress")
-                        .IsRequired()
                         .HasMaxLength(100)
                         .HasColumnType("TEXT");
 

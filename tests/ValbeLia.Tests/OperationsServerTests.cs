@@ -94,6 +94,22 @@ public sealed class OperationsServerTests : IDisposable
         Assert.Equal(HttpStatusCode.NotFound, (await api.GetAsync("/api/Autoscale/999")).StatusCode);
     }
 
+    // TURN settings save with blank addresses, first with TURN off (no secret yet), then on; where
+    // coturn is missing the server says so.
+    [Fact]
+    public async Task Turn_settings_save_with_blank_addresses()
+    {
+        var api = await SignIn();
+        JsonElement overview = default;
+        foreach (var enabled in new[] { false, true })
+            overview = await Json(api.PutAsJsonAsync("/api/TurnServer/PutSettings", new { Enabled = enabled, ListenPort = 3478, TlsPort = 5349,
+                RelayPortMin = 49160, RelayPortMax = 49260, ListeningAddress = "", ExternalAddress = " ", Realm = "ather", AllowPrivatePeers = true }));
+
+        Assert.True(overview.GetProperty("SecretConfigured").GetBoolean());
+        if (!overview.GetProperty("Installed").GetBoolean())
+            Assert.Equal("NotInstalled", overview.GetProperty("Status").GetProperty("State").GetString());
+    }
+
     // "Check now" reads the admin manifest signed with the trusted key from a listener on this
     // machine (Updates:ManifestBaseUrl) and shows its newer release; a core manifest it can't get
     // is reported as the check's error.

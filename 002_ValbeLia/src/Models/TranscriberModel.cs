@@ -208,11 +208,11 @@ namespace ValbeLia.Models
         /// Sent to WebRTC TURN clients as the ICE Server URL.
         /// </summary>
         [MaxLength(100)]
-        public string ListeningAddress { get; set; }
+        public string? ListeningAddress { get; set; }
 
         /// <summary>Optional public/advertised name or IP for clients outside the local network.</summary>
         [MaxLength(255)]
-        public string ExternalAddress { get; set; }
+        public string? ExternalAddress { get; set; }
 
         /// <summary>STUN/TURN UDP listening port.</summary>
         public int ListenPort { get; set; } = 3478;
@@ -242,7 +242,7 @@ namespace ValbeLia.Models
         /// </summary>
         [MaxLength(200)]
         [JsonIgnore]
-        public string AuthSecret { get; set; }
+        public string? AuthSecret { get; set; }
 
         /// <summary>When the current auth secret was generated/rotated. Used to support graceful secret rollover. 0 = unknown/pre-rotation data.</summary>
         public long AuthSecretCreatedUnixMs { get; set; } = 0;
