@@ -54,7 +54,7 @@ internal static class Held
     }
 }
 
-public sealed class PartyLineServiceImpl(CoreState state) : PartyLineService.PartyLineServiceBase
+public sealed partial class PartyLineServiceImpl(CoreState state) : PartyLineService.PartyLineServiceBase
 {
     public override Task<AddPartyLinesResponse> AddPartyLines(AddPartyLinesRequest request, ServerCallContext context)
     {
@@ -134,7 +134,7 @@ public sealed class PartyLineServiceImpl(CoreState state) : PartyLineService.Par
     }
 }
 
-public sealed class PanelServiceImpl(CoreState state) : PanelService.PanelServiceBase
+public sealed partial class PanelServiceImpl(CoreState state) : PanelService.PanelServiceBase
 {
     public override Task<SetPanelConfigurationResponse> SetPanelConfiguration(SetPanelConfigurationRequest request, ServerCallContext context)
     {
@@ -177,7 +177,7 @@ public sealed class PanelServiceImpl(CoreState state) : PanelService.PanelServic
     }
 }
 
-public sealed class OutboundAudioServiceImpl(CoreState state) : OutboundAudioService.OutboundAudioServiceBase
+public sealed partial class OutboundAudioServiceImpl(CoreState state) : OutboundAudioService.OutboundAudioServiceBase
 {
     public override Task<AddOutboundAudioStreamsResponse> AddOutboundAudioStreams(AddOutboundAudioStreamsRequest request, ServerCallContext context)
     {
@@ -200,7 +200,7 @@ public sealed class OutboundAudioServiceImpl(CoreState state) : OutboundAudioSer
     }
 }
 
-public sealed class InboundStreamServiceImpl(CoreState state) : InboundStreamService.InboundStreamServiceBase
+public sealed partial class InboundStreamServiceImpl(CoreState state) : InboundStreamService.InboundStreamServiceBase
 {
     public override Task<AddInboundAudioStreamsResponse> AddInboundAudioStreams(AddInboundAudioStreamsRequest request, ServerCallContext context)
     {
@@ -225,7 +225,7 @@ public sealed class InboundStreamServiceImpl(CoreState state) : InboundStreamSer
 }
 
 /// <summary>The stand-in has no audio hardware: it lists no devices, but keeps the device streams it is sent.</summary>
-public sealed class InputDeviceAudioServiceImpl(CoreState state) : InputDeviceAudioService.InputDeviceAudioServiceBase
+public sealed partial class InputDeviceAudioServiceImpl(CoreState state) : InputDeviceAudioService.InputDeviceAudioServiceBase
 {
     public override Task<AddInputDeviceAudioStreamsResponse> AddInputDeviceAudioStreams(AddInputDeviceAudioStreamsRequest request, ServerCallContext context)
     {
@@ -252,7 +252,7 @@ public sealed class InputDeviceAudioServiceImpl(CoreState state) : InputDeviceAu
 }
 
 /// <summary>The stand-in has no audio hardware: it lists no devices, and reads back the device streams it was sent.</summary>
-public sealed class OutputDeviceAudioServiceImpl(CoreState state) : OutputDeviceAudioService.OutputDeviceAudioServiceBase
+public sealed partial class OutputDeviceAudioServiceImpl(CoreState state) : OutputDeviceAudioService.OutputDeviceAudioServiceBase
 {
     public override Task<GetOutputDeviceAudioStreamsResponse> GetOutputDeviceAudioStreams(Empty request, ServerCallContext context)
     {
@@ -348,7 +348,7 @@ public sealed partial class AudioRecordingServiceImpl(CoreState state, MediaStat
     }
 }
 
-public sealed class SipUserAgentServiceImpl(CoreState state) : SipUserAgentService.SipUserAgentServiceBase
+public sealed partial class SipUserAgentServiceImpl(CoreState state) : SipUserAgentService.SipUserAgentServiceBase
 {
     public override Task<AddSipAccountsResponse> AddSipAccounts(AddSipAccountsRequest request, ServerCallContext context)
     {

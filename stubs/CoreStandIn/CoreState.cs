@@ -7,7 +7,7 @@ using ValbeLia.Protos;
 
 namespace CoreStandIn;
 
-public sealed class CoreState
+public sealed partial class CoreState
 {
     /// <summary>Taken on every read and write of the state below.</summary>
     public object Gate { get; } = new();

@@ -1,7 +1,7 @@
 // CoreStandIn: the media calls of the stand-in core - the audio and video file libraries kept in
 // memory, playback and recording start/stop of the items the configuration holds, and the lists of
-// video files, video recordings and webcams read from the running configuration. Nothing is played,
-// recorded or captured. See Program.cs.
+// video files, video recordings and webcams read from the running configuration (the files video
+// recordings leave are in MediaCalls.cs). Nothing is played, recorded or captured. See Program.cs.
 using Google.Protobuf.WellKnownTypes;
 using Grpc.Core;
 using ValbeLia.Protos;
@@ -9,7 +9,7 @@ using ValbeLia.Protos;
 namespace CoreStandIn;
 
 /// <summary>Uploaded files by name, and what is playing or recording, in memory.</summary>
-public sealed class MediaState
+public sealed partial class MediaState
 {
     public Dictionary<string, long> AudioLibrary { get; } = new();
     public Dictionary<string, long> VideoLibrary { get; } = new();
@@ -115,7 +115,7 @@ public sealed partial class AudioRecordingServiceImpl
     {
         lock (state.Gate)
             return Task.FromResult(new StartAudioRecordingResponse { UserData = request.UserData,
-                Status = { MediaState.Each(request.RecordingId, IsHeld, id => media.RunningAudioRecordings.Add(id)) } });
+                Status = { MediaState.Each(request.RecordingId, IsHeld, id => { media.RunningAudioRecordings.Add(id); media.PausedAudioRecordings.Remove(id); }) } });
     }
 
     public override Task<StopAudioRecordingResponse> StopAudioRecording(StopAudioRecordingRequest request, ServerCallContext context)
@@ -139,7 +139,7 @@ public sealed class VideoDeviceServiceImpl(CoreState state) : VideoDeviceService
     }
 }
 
-public sealed class VideoFileServiceImpl(CoreState state, MediaState media) : VideoFileService.VideoFileServiceBase
+public sealed partial class VideoFileServiceImpl(CoreState state, MediaState media) : VideoFileService.VideoFileServiceBase
 {
     private bool IsHeld(uint sessionId) => state.Configuration.VideoFiles.Any(f => f.SessionId == sessionId);
 
@@ -197,7 +197,7 @@ public sealed class VideoFileServiceImpl(CoreState state, MediaState media) : Vi
     }
 }
 
-public sealed class VideoRecordingServiceImpl(CoreState state, MediaState media) : VideoRecordingService.VideoRecordingServiceBase
+public sealed partial class VideoRecordingServiceImpl(CoreState state, MediaState media) : VideoRecordingService.VideoRecordingServiceBase
 {
     private bool IsHeld(uint sessionId) => state.Configuration.VideoRecordings.Any(r => r.SessionId == sessionId);
 
@@ -210,16 +210,12 @@ public sealed class VideoRecordingServiceImpl(CoreState state, MediaState media)
     public override Task<VideoRecordingActionResponse> StartVideoRecordings(VideoRecordingIdsRequest request, ServerCallContext context)
     {
         lock (state.Gate)
-            return Task.FromResult(new VideoRecordingActionResponse { Status = { MediaState.Each(request.SessionIds, IsHeld, id => media.RunningVideoRecordings.Add(id)) } });
+            return Task.FromResult(new VideoRecordingActionResponse { Status = { MediaState.Each(request.SessionIds, IsHeld, Begin) } });
     }
 
     public override Task<VideoRecordingActionResponse> StopVideoRecordings(VideoRecordingIdsRequest request, ServerCallContext context)
     {
         lock (state.Gate)
-            return Task.FromResult(new VideoRecordingActionResponse { Status = { MediaState.Each(request.SessionIds, IsHeld, id => media.RunningVideoRecordings.Remove(id)) } });
+            return Task.FromResult(new VideoRecordingActionResponse { Status = { MediaState.Each(request.SessionIds, IsHeld, End) } });
     }
-
-    // Nothing is recorded, so there are no recorded files.
-    public override Task<GetRecordedVideoFilesResponse> GetRecordedVideoFiles(Empty request, ServerCallContext context) =>
-        Task.FromResult(new GetRecordedVideoFilesResponse());
 }
