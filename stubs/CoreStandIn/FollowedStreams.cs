@@ -70,12 +70,15 @@ public sealed class Feed<T>
             foreach (var listener in _listeners) listener.TryWrite(item);
     }
 
-    public async Task Follow(ServerCallContext context, Func<T, Task> write)
+    /// <summary>Writes what <paramref name="first"/> gives once listening, then each event, until the call ends.</summary>
+    public async Task Follow(ServerCallContext context, Func<T, Task> write, Func<IEnumerable<T>>? first = null)
     {
         var channel = Channel.CreateUnbounded<T>();
         lock (_listeners) _listeners.Add(channel.Writer);
         try
         {
+            foreach (var item in first?.Invoke() ?? [])
+                await write(item);
             await foreach (var item in channel.Reader.ReadAllAsync(context.CancellationToken))
                 await write(item);
         }

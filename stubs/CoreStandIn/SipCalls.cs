@@ -1,8 +1,9 @@
 // CoreStandIn: SIP calls on the stand-in core, held in memory between its own accounts. A call made
-// to one of its accounts (sip:user@domain) arrives there as an incoming call, rings until answered
-// (at once with auto answer) and carries DTMF to the other end; a call to anyone else fails, as the
-// stand-in reaches no SIP network and registers with no registrar. No audio flows: the channels
-// given to a call are only kept with it. See Program.cs.
+// to one of its accounts (sip:user@domain) arrives there as an incoming call (told to listeners then,
+// and to those that connect while it rings), rings until answered (at once with auto answer) and
+// carries DTMF to the other end; a call to anyone else fails, as the stand-in reaches no SIP network
+// and registers with no registrar. No audio flows: the channels given to a call are only kept with
+// it. See Program.cs.
 using Google.Protobuf.Collections;
 using Grpc.Core;
 using ValbeLia.Protos;
@@ -19,6 +20,9 @@ public sealed class SipCall
     public RepeatedField<SipCallChannelAssociation> Channels { get; } = [];
 
     public static string Uri(SipAccount account) => "sip:" + account.Username + (account.Domain == "" ? "" : "@" + account.Domain);
+
+    public IncomingCallNotification Incoming() =>
+        new() { SessionId = Callee.SessionId, FromUri = Uri(Caller), FromDisplayName = Caller.DisplayName, CallId = CallId };
 }
 
 public sealed partial class CoreState
@@ -60,8 +64,7 @@ public sealed partial class SipUserAgentServiceImpl
             var call = new SipCall { CallId = Guid.NewGuid().ToString("N"), Caller = caller.Clone(), Callee = callee.Clone(),
                 AnsweredAt = callee.AutoAnswer ? DateTimeOffset.UtcNow : null };
             state.SipCalls.Add(call);
-            state.IncomingCalls.Publish(new IncomingCallNotification { UserData = request.UserData, SessionId = callee.SessionId,
-                FromUri = SipCall.Uri(caller), FromDisplayName = caller.DisplayName, CallId = call.CallId });
+            state.IncomingCalls.Publish(call.Incoming());
             return Task.FromResult(Made(request, true));
         }
     }
@@ -134,8 +137,13 @@ public sealed partial class SipUserAgentServiceImpl
                 }) } });
     }
 
-    public override Task ListenForIncomingCalls(ListenForIncomingCallsRequest request, IServerStreamWriter<IncomingCallNotification> responseStream, ServerCallContext context) =>
-        state.IncomingCalls.Follow(context, call => responseStream.WriteAsync(call));
+    /// <summary>Each call that arrives, after the calls still ringing when the listener connects (each call once).</summary>
+    public override Task ListenForIncomingCalls(ListenForIncomingCallsRequest request, IServerStreamWriter<IncomingCallNotification> responseStream, ServerCallContext context)
+    {
+        var told = new HashSet<string>();
+        return state.IncomingCalls.Follow(context, call => told.Add(call.CallId) ? responseStream.WriteAsync(new IncomingCallNotification(call) { UserData = request.UserData }) : Task.CompletedTask,
+            () => { lock (state.Gate) return state.SipCalls.Where(c => c.AnsweredAt == null).Select(c => c.Incoming()).ToList(); });
+    }
 
     public override Task ListenForDtmf(ListenForDtmfRequest request, IServerStreamWriter<DtmfEvent> responseStream, ServerCallContext context) =>
         state.Dtmf.Follow(context, dtmf => responseStream.WriteAsync(new DtmfEvent(dtmf) { UserData = request.UserData }));
