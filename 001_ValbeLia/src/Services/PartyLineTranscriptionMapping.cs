@@ -11,8 +11,8 @@ public class PartyLineTranscriptionDto
 {
     /// <summary>Always use a real-time model — a file model can't work a live line.</summary>
     public bool Enabled { get; set; }
-    public string ModelId { get; set; }
-    public string Language { get; set; }
+    public string? ModelId { get; set; }
+    public string? Language { get; set; }
 
     /// <summary>Live captions on by default: they are the point of transcribing a line.</summary>
     public bool PartialResults { get; set; } = true;

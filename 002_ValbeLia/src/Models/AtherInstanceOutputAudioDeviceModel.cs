@@ -62,9 +62,9 @@ namespace ValbeLia.Models {
 
 		/// <summary>
 		/// Not serialized, so JSON carries only AtherInstanceModelId and cannot cycle back through
-		/// the instance. Non-nullable in type, yet null until EF Core loads it.
+		/// the instance. Null until EF Core loads it.
 		/// </summary>
 		[JsonIgnore]
-		public AtherInstanceModel AtherInstance { get; set; }
+		public AtherInstanceModel? AtherInstance { get; set; }
 	}
 }

@@ -37,7 +37,7 @@ namespace ValbeLia.Models {
 		[JsonRequired]
 		public uint ChannelIndex { get; set; }
 
-		public ICollection<PanelKeyAudioEntityModel> AssociatedPanelKeys { get; set; }
+		public ICollection<PanelKeyAudioEntityModel>? AssociatedPanelKeys { get; set; }
 
 		/// <summary>
 		/// Not stored; it exists only on the loaded object and in JSON.

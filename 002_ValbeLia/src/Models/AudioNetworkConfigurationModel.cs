@@ -22,6 +22,6 @@ namespace ValbeLia.Models {
 
 		public long? LicenseProfileModelId { get; set; }   // FK to LicenseProfileModel
 
-		public ICollection<AtherInstanceAudioNetworkConfigurationModel> AtherInstances { get; set; }
+		public ICollection<AtherInstanceAudioNetworkConfigurationModel>? AtherInstances { get; set; }
 	}
 }

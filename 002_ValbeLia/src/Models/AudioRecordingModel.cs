@@ -95,6 +95,6 @@ namespace ValbeLia.Models {
         /// Multi-target recording: each row maps one of the stream's source entities to one
         /// destination recording channel.
         /// </summary>
-        public ICollection<AudioRecordingSourceChannelAssociationModel> SourceChannelAssociations { get; set; }
+        public ICollection<AudioRecordingSourceChannelAssociationModel>? SourceChannelAssociations { get; set; }
 	}
 }

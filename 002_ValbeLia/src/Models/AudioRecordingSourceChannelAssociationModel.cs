@@ -26,14 +26,14 @@ namespace ValbeLia.Models
 		public long AudioRecordingModelId { get; set; }
 
 		[ForeignKey("AudioRecordingModelId")]
-		public AudioRecordingModel AudioRecording { get; set; }
+		public AudioRecordingModel? AudioRecording { get; set; }
 
 		[Required]
 		[JsonRequired]
 		public long SourceAudioEntityModelId { get; set; }
 
 		[ForeignKey("SourceAudioEntityModelId")]
-		public AudioEntityModel SourceAudioEntity { get; set; }
+		public AudioEntityModel? SourceAudioEntity { get; set; }
 
 		[Required]
 		public required int RecordingChannelIndex { get; set; }

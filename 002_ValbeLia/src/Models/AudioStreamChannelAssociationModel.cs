@@ -8,12 +8,12 @@ namespace ValbeLia.Models {
 		[JsonRequired]
 		public required long? Id { get; set; }
 
-		public AudioEntityModel SourceEntity { get; set; }
+		public AudioEntityModel? SourceEntity { get; set; }
 
 		[Required]
 		public long SourceEntityId { get; set; }
 
-		public AudioEntityModel DestinationEntity { get; set; }
+		public AudioEntityModel? DestinationEntity { get; set; }
 
 		[Required]
 		public long DestinationEntityId { get; set; }

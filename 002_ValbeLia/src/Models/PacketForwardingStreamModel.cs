@@ -303,7 +303,7 @@ public class PacketForwardingStreamModel
     /// from the <c>Forward</c> array of the PACKET_FORWARDING_STREAMS config blob;
     /// each entry carries a port plus an optional destination interface.
     /// </summary>
-    public ICollection<PacketForwardingDestinationAddressModel> DestinationAddresses { get; set; }
+    public ICollection<PacketForwardingDestinationAddressModel>? DestinationAddresses { get; set; }
 
     /// <summary>
     /// Unix milliseconds when this row was first committed by the Configurator. Zero means

@@ -96,5 +96,5 @@ public class PanelConfigurationModel
     /// Per-key configuration. One row per key on the panel; the client applies
     /// these when the StartPanel socket command is received.
     /// </summary>
-    public ICollection<PanelKeyModel> KeyConfigurations { get; set; }
+    public ICollection<PanelKeyModel>? KeyConfigurations { get; set; }
 }

@@ -36,7 +36,7 @@ public class PanelKeyModel
     /// <summary>
     /// Audio lines associated with this key (mic / speaker assignments per role).
     /// </summary>
-    public ICollection<PanelKeyAudioEntityModel> Channels { get; set; }
+    public ICollection<PanelKeyAudioEntityModel>? Channels { get; set; }
 
     /// <summary>Activation method: momentary hold, latched toggle, or unassigned.</summary>
     [Required]

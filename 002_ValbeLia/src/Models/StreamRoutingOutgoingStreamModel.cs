@@ -71,5 +71,5 @@ public class StreamRoutingOutgoingStreamModel
     public required long AtherInstanceAudioNetworkConfigurationModelId { get; set; }
 
     /// <summary>Destination addresses this stream forwards packets to.</summary>
-    public ICollection<StreamRoutingDestinationAddressModel> DestinationAddresses { get; set; }
+    public ICollection<StreamRoutingDestinationAddressModel>? DestinationAddresses { get; set; }
 }

@@ -367,7 +367,7 @@ namespace ValbeLia.Models
         /// No initializer, so null until assigned or loaded. Code building a new stream must create
         /// the collection.
         /// </summary>
-        public ICollection<VideoOutboundDestinationModel> DestinationAddresses { get; set; }
+        public ICollection<VideoOutboundDestinationModel>? DestinationAddresses { get; set; }
     }
 
     /// <summary>
@@ -395,7 +395,7 @@ namespace ValbeLia.Models
         /// Kept out of JSON so the stream's DestinationAddresses do not lead back to the stream in
         /// a cycle.
         /// </summary>
-        [JsonIgnore] public VideoOutboundStreamModel VideoOutboundStream { get; set; }
+        [JsonIgnore] public VideoOutboundStreamModel? VideoOutboundStream { get; set; }
     }
 
     /// <summary>
@@ -437,7 +437,7 @@ namespace ValbeLia.Models
         /// <summary>
         /// No initializer, so null until assigned or loaded.
         /// </summary>
-        public ICollection<VideoFileDestinationModel> DestinationAddresses { get; set; }
+        public ICollection<VideoFileDestinationModel>? DestinationAddresses { get; set; }
     }
 
     /// <summary>
@@ -460,7 +460,7 @@ namespace ValbeLia.Models
         /// <summary>
         /// Kept out of JSON to avoid a cycle through the file's DestinationAddresses.
         /// </summary>
-        [JsonIgnore] public VideoFileModel VideoFile { get; set; }
+        [JsonIgnore] public VideoFileModel? VideoFile { get; set; }
     }
 
     /// <summary>

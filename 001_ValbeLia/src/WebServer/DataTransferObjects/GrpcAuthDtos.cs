@@ -59,7 +59,7 @@ public class UseGrpcApiKeyDto { public string ApiKey { get; set; } = ""; }
 
 public class ShareGrpcAccessDto
 {
-    public string AdminId   { get; set; }
+    public string? AdminId   { get; set; }
     public string AdminName { get; set; } = "";
 }
 
@@ -191,10 +191,10 @@ public class RevokedCertificateDto
 public class RevokeCoreCertificateDto
 {
     public string Serial { get; set; } = "";
-    public string Note   { get; set; }
+    public string? Note   { get; set; }
 }
 
-public class RestartCoreDto { public string Reason { get; set; } }
+public class RestartCoreDto { public string? Reason { get; set; } }
 
 public class RestartCoreResultDto
 {
@@ -232,7 +232,7 @@ public class UploadCertificateAuthorityDto
     public string  Name             { get; set; } = "";
     public string  CertificatePem   { get; set; } = "";
     public bool    MakeDefault      { get; set; }
-    public string  PrivateKeyPem    { get; set; }
+    public string? PrivateKeyPem    { get; set; }
 }
 
 /// <summary>

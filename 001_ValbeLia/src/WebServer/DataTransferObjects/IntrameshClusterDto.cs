@@ -80,8 +80,8 @@ public class SaveIntrameshClusterDto
     /// <summary>
     /// Has no initializer, unlike the other DTOs, so readers must allow for null.
     /// </summary>
-    public string Name { get; set; }
-    public List<long> InstanceIds { get; set; }
+    public string? Name { get; set; }
+    public List<long>? InstanceIds { get; set; }
     public List<long>? RedundancyClusterIds { get; set; }
     public IntrameshAudioEncryption? AudioEncryption { get; set; }
 }

@@ -13,7 +13,7 @@ public class RedundancyClusterDto
     /// Name and VirtualIp have no initializer, so they are null unless set. For VirtualIp it is the
     /// empty string that means no VIP.
     /// </summary>
-    public string Name { get; set; }
+    public string? Name { get; set; }
     /// <summary>
     /// Active, standby and witness are three member instances of the same configuration, so the
     /// three ids are expected to differ.
@@ -25,7 +25,7 @@ public class RedundancyClusterDto
     /// <summary>
     /// Virtual IP the active slot holds while it serves. Empty = no VIP.
     /// </summary>
-    public string VirtualIp { get; set; }
+    public string? VirtualIp { get; set; }
 
     /// <summary>
     /// How long a newly-active core holds the output failsafe open before

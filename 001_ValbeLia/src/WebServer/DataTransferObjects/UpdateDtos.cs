@@ -75,13 +75,13 @@ public class UpdatesOverviewDto
 
 public class UpdateCoreRequestDto
 {
-    public string Version { get; set; }
+    public string? Version { get; set; }
     public bool AllowDowngrade { get; set; }
 }
 
 public class UpdateAdminRequestDto
 {
-    public string Version { get; set; }
+    public string? Version { get; set; }
 }
 
 /// <summary>
@@ -113,9 +113,9 @@ public class UploadMasterDto
 
 public class UploadPublicKeyDto
 {
-    public string KeyVersion { get; set; }
-    public string PublicKeyPem { get; set; }
-    public string Algorithm { get; set; }
+    public string? KeyVersion { get; set; }
+    public string? PublicKeyPem { get; set; }
+    public string? Algorithm { get; set; }
 }
 
 public class UpsertMasterRequest

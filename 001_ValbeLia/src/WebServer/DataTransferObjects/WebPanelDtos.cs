@@ -99,7 +99,7 @@ public class WebPanelRoleVideoSourceDto
     /// Label may be null, because MaxLength checks only a non-null value.
     /// </summary>
     [MaxLength(100)]
-    public string Label { get; set; }
+    public string? Label { get; set; }
 
     /// <summary>
     /// A body that omits Kind gets "Webcam".
