@@ -774,7 +774,6 @@ namespace ValbeLia.Migrations.MySql.Migrations
                         .HasColumnType("int");
 
                     b.Property<string>("DeviceUid")
-                        .IsRequired()
                         .HasMaxLength(1000)
                         .HasColumnType("varchar(1000)");
 
@@ -808,7 +807,6 @@ namespace ValbeLia.Migrations.MySql.Migrations
                         .HasColumnType("int");
 
                     b.Property<string>("SampleRatesJson")
-                        .IsRequired()
                         .HasMaxLength(2000)
                         .HasColumnType("varchar(2000)");
 
@@ -2992,26 +2990,20 @@ namespace ValbeLia.Migrations.MySql.Migrations
 
                     MySqlPropertyBuilderExtensions.UseMySqlIdentityColumn(b.Property<long>("Id"));
 
-                    b.Property<long>("AudioEntityId")
+                    b.Property<long>("AudioEntityModelId")
                         .HasColumnType("bigint");
-
-                    b.Property<int>("AudioEntityModelId")
-                        .HasColumnType("int");
 
                     b.Property<int>("Direction")
                         .HasColumnType("int");
 
-                    b.Property<long>("PanelKeyId")
+                    b.Property<long>("PanelKeyModelId")
                         .HasColumnType("bigint");
-
-                    b.Property<int>("PanelKeyModelId")
-                        .HasColumnType("int");
 
                     b.HasKey("Id");
 
-                    b.HasIndex("AudioEntityId");
+                    b.HasIndex("AudioEntityModelId");
 
-                    b.HasIndex("PanelKeyId");
+                    b.HasIndex("PanelKeyModelId");
 
                     b.ToTable("PanelKeyAudioEntity");
                 });
@@ -6225,13 +6217,13 @@ namespace ValbeLia.Migrations.MySql.Migrations
                 {
                     b.HasOne("ValbeLia.Models.AudioEntityModel", "AudioEntity")
                         .WithMany("AssociatedPanelKeys")
-                        .HasForeignKey("AudioEntityId")
+                        .HasForeignKey("AudioEntityModelId")
                         .OnDelete(DeleteBehavior.Cascade)
                         .IsRequired();
 
                     b.HasOne("ValbeLia.Models.PanelKeyModel", "PanelKey")
                         .WithMany("Channels")
-                        .HasForeignKey("PanelKeyId")
+                        .HasForeignKey("PanelKeyModelId")
                         .OnDelete(DeleteBehavior.Cascade)
                         .IsRequired();
 

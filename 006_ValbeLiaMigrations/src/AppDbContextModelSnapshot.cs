@@ -741,7 +741,6 @@ namespace ValbeLia.Migrations
                         .HasColumnType("INTEGER");
 
                     b.Property<string>("DeviceUid")
-                        .IsRequired()
                         .HasMaxLength(1000)
                         .HasColumnType("TEXT");
 
@@ -775,7 +774,6 @@ namespace ValbeLia.Migrations
                         .HasColumnType("INTEGER");
 
                     b.Property<string>("SampleRatesJson")
-                        .IsRequired()
                         .HasMaxLength(2000)
                         .HasColumnType("TEXT");
 
@@ -2874,26 +2872,20 @@ namespace ValbeLia.Migrations
                         .ValueGeneratedOnAdd()
                         .HasColumnType("INTEGER");
 
-                    b.Property<long>("AudioEntityId")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<int>("AudioEntityModelId")
+                    b.Property<long>("AudioEntityModelId")
                         .HasColumnType("INTEGER");
 
                     b.Property<int>("Direction")
                         .HasColumnType("INTEGER");
 
-                    b.Property<long>("PanelKeyId")
-                        .HasColumnType("INTEGER");
-
-                    b.Property<int>("PanelKeyModelId")
+                    b.Property<long>("PanelKeyModelId")
                         .HasColumnType("INTEGER");
 
                     b.HasKey("Id");
 
-                    b.HasIndex("AudioEntityId");
+                    b.HasIndex("AudioEntityModelId");
 
-                    b.HasIndex("PanelKeyId");
+                    b.HasIndex("PanelKeyModelId");
 
                     b.ToTable("PanelKeyAudioEntity");
                 });
@@ -5995,13 +5987,13 @@ namespace ValbeLia.Migrations
                 {
                     b.HasOne("ValbeLia.Models.AudioEntityModel", "AudioEntity")
                         .WithMany("AssociatedPanelKeys")
-                        .HasForeignKey("AudioEntityId")
+                        .HasForeignKey("AudioEntityModelId")
                         .OnDelete(DeleteBehavior.Cascade)
                         .IsRequired();
 
                     b.HasOne("ValbeLia.Models.PanelKeyModel", "PanelKey")
                         .WithMany("Channels")
-                        .HasForeignKey("PanelKeyId")
+                        .HasForeignKey("PanelKeyModelId")
                         .OnDelete(DeleteBehavior.Cascade)
                         .IsRequired();
 

@@ -27,7 +27,7 @@ namespace ValbeLia.Models {
 
 		// Unique id of the device, retrieved from PortAudio. Empty if not available.
 		[MaxLength(1000)]
-		public string DeviceUid { get; set; }
+		public string? DeviceUid { get; set; }
 
 		// Number of output channels on the device, retrieved from PortAudio
 		public int OutputChannels { get; set; }
@@ -46,7 +46,7 @@ namespace ValbeLia.Models {
 
 		// Supported sample rates of the device, retrieved from PortAudio. JSON array of ints.
 		[MaxLength(2000)]
-		public string SampleRatesJson { get; set; }
+		public string? SampleRatesJson { get; set; }
 
 		// Device sample rate in Hz
 		public int CurrentSampleRate { get; set; }

@@ -16,17 +16,17 @@ public class PanelKeyAudioEntityModel
 
     /// <summary>FK to the owning panel key.</summary>
     [Required]
-    public required int PanelKeyModelId { get; set; }
+    public required long PanelKeyModelId { get; set; }
 
     /// <summary>FK to the associated audio entity.</summary>
     [Required]
-    public required int AudioEntityModelId { get; set; }
+    public required long AudioEntityModelId { get; set; }
 
     /// <summary>Reference to the panel key configuration row.</summary>
-    public PanelKeyModel PanelKey { get; set; } = null!;
+    public PanelKeyModel? PanelKey { get; set; }
 
     /// <summary>Reference to the audio entity (e.g. routing stream, IntraMesh session) for this audio line.</summary>
-    public AudioEntityModel AudioEntity { get; set; } = null!;
+    public AudioEntityModel? AudioEntity { get; set; }
 
     /// <summary>Direction / role of this audio line on the panel key.</summary>
     [Required]
