@@ -140,4 +140,42 @@ public class EntitiesJobTests : IAsyncLifetime
         Assert.Contains("event: status\ndata: {\"SessionId\":1400", events);
         Assert.EndsWith("event: end\ndata: {}\n\n", events);
     }
+
+    #region Bodies naming related rows by id
+
+    [Fact]
+    public async Task PanelKeyBoundToAPartyLineByIdsCarriesItToTheCore()
+    {
+        await Post("/api/PartyLine/PostItem", new { Label = "Line", AtherInstanceAudioNetworkConfigurationModelId = _junction });
+        var line = (await ServerFactory.Json(await _api.GetAsync($"/api/AudioEntity/GetItemByParent/{_junction}")))!.AsArray().Single(e => (string)e!["EntityType"]! == "PartyLine")!;
+        var panel = (long)(await Post("/api/PanelConfiguration/PostItem", new
+        {
+            Id = 0, PanelName = "Desk", TalkSampleRate = 48000, TalkPacketTimeMicroseconds = 1000, ListenSampleRate = 48000, ListenPacketTimeMicroseconds = 1000,
+            TalkCodec = "L24", ListenCodec = "L24", TalkPort = 6001, ListenPort = 6002, NumberOfKeys = 1, AtherInstanceAudioNetworkConfigurationModelId = _junction,
+        }))!["id"]!;
+        var key = (long)(await Post("/api/PanelKey/PostItem", new { Id = (long?)null, PanelConfigurationModelId = panel, KeyPosition = 0, Label = "Key", Activation = 0 }))!["Id"]!;
+        foreach (var direction in new[] { "Inbound", "Outbound" })
+            Assert.True((bool)(await Post("/api/PanelKey/AssociatedAudioEntity", new { Id = (long?)null, PanelKeyModelId = key, AudioEntityModelId = (long)line["Id"]!, Direction = direction }))!);
+
+        var held = Assert.Single(Assert.Single((await LoadAndReadCore()).Panels).KeyConfigurations);
+        Assert.Equal((uint)line["SessionId"]!, Assert.Single(held.TalkChannels).SessionId);
+        Assert.Equal(EntityType.Partyline, Assert.Single(held.ListenChannels).EntityType);
+    }
+
+    [Fact]
+    public async Task CrosspointMadeByIdsReachesTheCore()
+    {
+        await Post("/api/InboundStream/PostItem", new { Id = (long?)null, RemoteAddress = "239.1.1.1", RemoteAddressPort = 5004, Codec = "L24", StreamName = "In", SampleRate = 48000, PacketTimeMicroseconds = 1000, SessionId = 400, SessionVersion = 1, AtherInstanceAudioNetworkConfigurationModelId = _junction });
+        await Post("/api/OutboundStream/PostItem", new { Id = (long?)null, StreamName = "Out", SessionId = 500, Codec = "L24", SampleRate = 48000, PacketTimeMicroseconds = 1000, SessionVersion = 1, AtherInstanceAudioNetworkConfigurationModelId = _junction });
+        async Task<long> Channel(string type, int session) => (long)(await ServerFactory.Json(await _api.PutAsJsonAsync("/api/AudioEntity/SetChannels", new { AtherInstanceAudioNetworkConfigurationModelId = _junction, EntityType = type, SessionId = session, Labels = new[] { type } })))![0]!["Id"]!;
+        var (source, destination) = (await Channel("InboundChannel", 400), await Channel("OutboundChannel", 500));
+        var crosspoint = (long)(await Post("/api/AudioStreamChannelAssociation/PostItem", new { Id = (long?)null, SourceEntityId = source, DestinationEntityId = destination, Gain = 0 }))!["Id"]!;
+        Assert.Equal(HttpStatusCode.NoContent, (await _api.PutAsJsonAsync($"/api/AudioStreamChannelAssociation/PutItem/{crosspoint}", new { Id = crosspoint, SourceEntityId = source, DestinationEntityId = destination, Gain = -6 })).StatusCode);
+        Assert.Equal("Source entity not found", await (await _api.PostAsJsonAsync("/api/AudioStreamChannelAssociation/PostItem", new { Id = (long?)null, SourceEntityId = 999, DestinationEntityId = destination, Gain = 0 })).Content.ReadAsStringAsync());
+
+        var held = Assert.Single((await LoadAndReadCore()).OutboundChannelAssociations);
+        Assert.Equal((400u, 500u, -6L), (held.SourceChannel.SessionId, held.DestinationChannel.SessionId, (long)held.Gain));
+    }
+
+    #endregion
 }
