@@ -1,22 +1,24 @@
-// CoreStandIn: the stand-in core's AuthService - it runs without gRPC authentication (mode OFF),
-// so it checks no keys; the keys the server creates are held, listed and revoked, and a confirmed
-// restart is recorded. See Program.cs.
+// CoreStandIn: the stand-in core's AuthService - the keys the server creates are held, listed and
+// revoked, and a confirmed restart is recorded. The auth mode, the caller and the controller are in
+// AuthServiceControl.cs. See Program.cs.
 using Google.Protobuf.WellKnownTypes;
 using Grpc.Core;
 using ValbeLia.Protos;
 
 namespace CoreStandIn;
 
-public sealed class AuthServiceImpl(CoreState state) : AuthService.AuthServiceBase
+public sealed partial class AuthServiceImpl(CoreState state, AuthState auth) : AuthService.AuthServiceBase
 {
-    public override Task<AuthStatus> GetAuthStatus(Empty request, ServerCallContext context) =>
-        Task.FromResult(new AuthStatus { Mode = GrpcAuthMode.Off, CoreId = state.CoreId, Tls = false });
-    /// <summary>Keys are held, listed and revoked; the stand-in checks none of them (mode OFF).</summary>
+    /// <summary>Keys are held, listed and revoked; the auth mode says whether calls need one.</summary>
     public override Task<CreateApiKeyResponse> CreateApiKey(CreateApiKeyRequest request, ServerCallContext context)
     {
-        var info = new ApiKeyInfo { Id = Guid.NewGuid().ToString("N")[..12], Name = request.Name, Role = request.Role, CreatedUnixMs = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() };
+        var now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+        var info = new ApiKeyInfo { Id = Guid.NewGuid().ToString("N")[..12], Name = request.Name, Role = request.Role, CreatedUnixMs = now,
+            ExpiresUnixMs = request.LifetimeSeconds > 0 ? now + request.LifetimeSeconds * 1000 : 0 };
+        var key = "ak_" + info.Id + "." + Guid.NewGuid().ToString("N");
         lock (state.Gate) state.ApiKeys.Add(info);
-        return Task.FromResult(new CreateApiKeyResponse { UserData = request.UserData, Status = AudioActionStatus.Success, ApiKey = "ak_" + info.Id + "." + Guid.NewGuid().ToString("N"), Info = info });
+        lock (auth.Gate) auth.KeyOf[info.Id] = key;
+        return Task.FromResult(new CreateApiKeyResponse { UserData = request.UserData, Status = AudioActionStatus.Success, ApiKey = key, Info = info });
     }
 
     public override Task<ListApiKeysResponse> ListApiKeys(Empty request, ServerCallContext context)

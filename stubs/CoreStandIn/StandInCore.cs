@@ -32,6 +32,8 @@ public static class StandInCore
         builder.Services.AddSingleton<SchedulerState>();
         builder.Services.AddSingleton<SystemEventLog>();
         builder.Services.AddSingleton(new IntermeshState(port));
+        builder.Services.AddSingleton<AuthState>();
+        builder.Services.Configure<Grpc.AspNetCore.Server.GrpcServiceOptions>(o => o.Interceptors.Add<AuthInterceptor>());
 
         var app = builder.Build();
         app.MapGrpcService<SystemServiceImpl>();
