@@ -1,7 +1,5 @@
 // CoreStandIn: the host of the stand-in core; it maps every service the stand-in answers and
 // gRPC server reflection. See Program.cs.
-using System.Net;
-using Microsoft.AspNetCore.Server.Kestrel.Core;
 
 namespace CoreStandIn;
 
@@ -14,9 +12,10 @@ public static class StandInCore
     public static WebApplication Build(int port)
     {
         var builder = WebApplication.CreateSlimBuilder();
+        var endpoint = new RpcEndpoint(port);
         builder.WebHost.ConfigureKestrel(kestrel => { kestrel.AllowAlternateSchemes = true; kestrel.ConfigureEndpointDefaults(listen => listen.Use(CoreCertificates.Tls(kestrel))); });
         builder.WebHost.ConfigureKestrel(kestrel =>
-            kestrel.Listen(IPAddress.Loopback, port, listen => listen.Protocols = HttpProtocols.Http2));
+            kestrel.Configure(endpoint.Kestrel, reloadOnChange: true));
         builder.Logging.SetMinimumLevel(LogLevel.Warning);
         builder.Services.AddGrpc();
         builder.Services.AddGrpcReflection();
@@ -32,7 +31,7 @@ public static class StandInCore
         builder.Services.AddSingleton<SchedulerState>();
         builder.Services.AddSingleton<SystemEventLog>();
         builder.Services.AddSingleton(new IntermeshState(port));
-        builder.Services.AddSingleton<AuthState>();
+        builder.Services.AddSingleton(endpoint).AddSingleton<AuthState>().AddSingleton<ControlState>();
         builder.Services.Configure<Grpc.AspNetCore.Server.GrpcServiceOptions>(o => o.Interceptors.Add<AuthInterceptor>());
 
         var app = builder.Build();

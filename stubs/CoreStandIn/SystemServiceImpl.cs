@@ -9,7 +9,7 @@ using NetInterface = System.Net.NetworkInformation.NetworkInterface;
 
 namespace CoreStandIn;
 
-public sealed partial class SystemServiceImpl(CoreState state) : SystemService.SystemServiceBase
+public sealed partial class SystemServiceImpl(CoreState state, ControlState control, RpcEndpoint endpoint) : SystemService.SystemServiceBase
 {
     private static readonly TimeSpan HeartbeatInterval = TimeSpan.FromSeconds(1);
     private static readonly TimeSpan SystemInfoInterval = TimeSpan.FromSeconds(5);
@@ -17,10 +17,19 @@ public sealed partial class SystemServiceImpl(CoreState state) : SystemService.S
     /// <summary>The version of this build, the one the schema it serves came with.</summary>
     private static readonly Version BuildVersion = typeof(SystemServiceImpl).Assembly.GetName().Version ?? new Version(0, 0, 0);
 
+    /// <summary>The build's version, or the one an applied update recorded.</summary>
+    private Version Running
+    {
+        get
+        {
+            lock (control.Gate) return control.Version is { } recorded && Version.TryParse(recorded.Split('-', '+')[0], out var version) ? version : BuildVersion;
+        }
+    }
+
     public override Task<ServerInfo> GetServerInfo(Empty request, ServerCallContext context) =>
         Task.FromResult(new ServerInfo
         {
-            Semver = $"{BuildVersion.Major}.{BuildVersion.Minor}.{Math.Max(BuildVersion.Build, 0)}",
+            Semver = $"{Running.Major}.{Running.Minor}.{Math.Max(Running.Build, 0)}",
             BuildId = "CoreStandIn",
             // Not a release of the engine, so the server treats its version as unverified.
             IsRelease = false,
@@ -31,9 +40,9 @@ public sealed partial class SystemServiceImpl(CoreState state) : SystemService.S
     public override Task<GetSystemVersionResponse> GetSystemVersion(Empty request, ServerCallContext context) =>
         Task.FromResult(new GetSystemVersionResponse
         {
-            Major = BuildVersion.Major,
-            Minor = BuildVersion.Minor,
-            Patch = Math.Max(BuildVersion.Build, 0),
+            Major = Running.Major,
+            Minor = Running.Minor,
+            Patch = Math.Max(Running.Build, 0),
         });
 
     /// <summary>Beats once a second until the caller cancels.</summary>
