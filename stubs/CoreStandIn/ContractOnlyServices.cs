@@ -9,12 +9,8 @@ public static class ContractOnlyServices
 {
     public static void Map(IEndpointRouteBuilder app)
     {
-        app.MapGrpcService<SdpServiceContract>();
-        app.MapGrpcService<UpdateServiceContract>();
         app.MapGrpcService<VideoStreamServiceContract>();
     }
 
-    private sealed class SdpServiceContract : SdpService.SdpServiceBase;
-    private sealed class UpdateServiceContract : UpdateService.UpdateServiceBase;
     private sealed class VideoStreamServiceContract : VideoStreamService.VideoStreamServiceBase;
 }

@@ -70,6 +70,8 @@ public static class StandInCore
         app.MapGrpcService<LinkTestServiceImpl>();
         app.MapGrpcService<ArcherNetworkServiceImpl>();
         app.MapGrpcService<ArcherFirmwareServiceImpl>();
+        app.MapGrpcService<UpdateServiceImpl>();
+        app.MapGrpcService<SdpServiceImpl>();
         ContractOnlyServices.Map(app);
         app.MapGrpcReflectionService();
         return app;
