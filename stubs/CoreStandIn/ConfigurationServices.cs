@@ -453,7 +453,7 @@ public sealed class PacketForwardingServiceImpl(CoreState state) : PacketForward
     }
 }
 
-public sealed class AutomationServiceImpl(CoreState state) : AutomationService.AutomationServiceBase
+public sealed partial class AutomationServiceImpl(CoreState state) : AutomationService.AutomationServiceBase
 {
     private static AutomationActionStatus Status(bool done) => done ? AutomationActionStatus.Success : AutomationActionStatus.Fail;
 

@@ -7,7 +7,7 @@ using ValbeLia.Protos;
 
 namespace CoreStandIn;
 
-public sealed class DiagnosticServiceImpl(CoreState state, CoreLog log) : DiagnosticService.DiagnosticServiceBase
+public sealed partial class DiagnosticServiceImpl(CoreState state, CoreLog log) : DiagnosticService.DiagnosticServiceBase
 {
     private static readonly TimeSpan LevelsInterval = TimeSpan.FromMilliseconds(250);
     private const int DefaultSampleRate = 48000;

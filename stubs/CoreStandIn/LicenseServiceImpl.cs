@@ -8,7 +8,7 @@ using ValbeLia.Protos;
 
 namespace CoreStandIn;
 
-public sealed class LicenseServiceImpl(CoreState state) : LicenseService.LicenseServiceBase
+public sealed partial class LicenseServiceImpl(CoreState state) : LicenseService.LicenseServiceBase
 {
     public override Task<Empty> PushLicense(PushLicenseRequest request, ServerCallContext context)
     {
