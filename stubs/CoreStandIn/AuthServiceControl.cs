@@ -6,6 +6,7 @@
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
+using Google.Protobuf;
 using Google.Protobuf.Reflection;
 using Google.Protobuf.WellKnownTypes;
 using Grpc.Core;
@@ -35,8 +36,25 @@ public sealed class AuthState
         .Select(t => t.GetProperty("Descriptor", BindingFlags.Public | BindingFlags.Static)?.GetValue(null))
         .OfType<FileDescriptor>()
         .SelectMany(f => f.Services).SelectMany(s => s.Methods)
-        .ToDictionary(m => $"/{m.Service.FullName}/{m.Name}",
-            m => m.GetOptions()?.GetExtension(PermissionsExtensions.RequiredPermission).ToArray() ?? []);
+        .ToDictionary(m => $"/{m.Service.FullName}/{m.Name}", RequiredOf);
+
+    /// <summary>
+    /// Read from the options' own bytes: where another assembly built from the same contract
+    /// registered the extension first (the tests load the server beside the stand-in), its typed
+    /// read refuses the other assembly's enum.
+    /// </summary>
+    private static Permission[] RequiredOf(MethodDescriptor method)
+    {
+        var field = PermissionsExtensions.RequiredPermission.FieldNumber;
+        var required = new Google.Protobuf.Collections.RepeatedField<Permission>();
+        var input = new CodedInputStream(method.GetOptions()?.ToByteArray() ?? []);
+        for (uint tag; (tag = input.ReadTag()) != 0;)
+            if (WireFormat.GetTagFieldNumber(tag) == field)
+                required.AddEntriesFrom(input, FieldCodec.ForEnum(tag, p => (int)p, p => (Permission)p));
+            else
+                input.SkipLastField();
+        return required.ToArray();
+    }
 
     /// <summary>
     /// What a role may do: the roles climb viewer, operator, engineer, admin as the permissions
