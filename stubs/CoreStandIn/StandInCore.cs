@@ -1,7 +1,5 @@
 // CoreStandIn: the host of the stand-in core; it maps every service the stand-in answers and
 // gRPC server reflection. See Program.cs.
-using System.Net;
-using Microsoft.AspNetCore.Server.Kestrel.Core;
 
 namespace CoreStandIn;
 
@@ -14,9 +12,10 @@ public static class StandInCore
     public static WebApplication Build(int port)
     {
         var builder = WebApplication.CreateSlimBuilder();
+        var endpoint = new RpcEndpoint(port);
         builder.WebHost.ConfigureKestrel(kestrel => { kestrel.AllowAlternateSchemes = true; kestrel.ConfigureEndpointDefaults(listen => listen.Use(CoreCertificates.Tls(kestrel))); });
         builder.WebHost.ConfigureKestrel(kestrel =>
-            kestrel.Listen(IPAddress.Loopback, port, listen => listen.Protocols = HttpProtocols.Http2));
+            kestrel.Configure(endpoint.Kestrel, reloadOnChange: true));
         builder.Logging.SetMinimumLevel(LogLevel.Warning);
         builder.Services.AddGrpc();
         builder.Services.AddGrpcReflection();
@@ -32,6 +31,8 @@ public static class StandInCore
         builder.Services.AddSingleton<SchedulerState>();
         builder.Services.AddSingleton<SystemEventLog>();
         builder.Services.AddSingleton(new IntermeshState(port));
+        builder.Services.AddSingleton(endpoint).AddSingleton<AuthState>().AddSingleton<ControlState>();
+        builder.Services.Configure<Grpc.AspNetCore.Server.GrpcServiceOptions>(o => o.Interceptors.Add<AuthInterceptor>());
 
         var app = builder.Build();
         app.MapGrpcService<SystemServiceImpl>();
@@ -69,6 +70,8 @@ public static class StandInCore
         app.MapGrpcService<LinkTestServiceImpl>();
         app.MapGrpcService<ArcherNetworkServiceImpl>();
         app.MapGrpcService<ArcherFirmwareServiceImpl>();
+        app.MapGrpcService<UpdateServiceImpl>();
+        app.MapGrpcService<SdpServiceImpl>();
         ContractOnlyServices.Map(app);
         app.MapGrpcReflectionService();
         return app;
