@@ -2,8 +2,8 @@
 // to one of its accounts (sip:user@domain) arrives there as an incoming call (told to listeners then,
 // and to those that connect while it rings), rings until answered (at once with auto answer) and
 // carries DTMF to the other end; a call to anyone else fails, as the stand-in reaches no SIP network
-// and registers with no registrar. No audio flows: the channels given to a call are only kept with
-// it. See Program.cs.
+// and registers with no registrar. No audio flows: the channels given to an account's calls are only
+// kept with the account, for whatever call it makes or takes. See Program.cs.
 using Google.Protobuf.Collections;
 using Grpc.Core;
 using ValbeLia.Protos;
@@ -17,7 +17,6 @@ public sealed class SipCall
     public required SipAccount Caller { get; init; }
     public required SipAccount Callee { get; init; }
     public DateTimeOffset? AnsweredAt { get; set; }
-    public RepeatedField<SipCallChannelAssociation> Channels { get; } = [];
 
     public static string Uri(SipAccount account) => "sip:" + account.Username + (account.Domain == "" ? "" : "@" + account.Domain);
 
@@ -30,6 +29,7 @@ public sealed partial class CoreState
     public List<SipCall> SipCalls { get; } = [];
     public Feed<IncomingCallNotification> IncomingCalls { get; } = new();
     public Feed<DtmfEvent> Dtmf { get; } = new();
+    public Dictionary<uint, RepeatedField<SipCallChannelAssociation>> SipCallChannels { get; } = [];
 }
 
 public sealed partial class SipUserAgentServiceImpl
@@ -47,6 +47,12 @@ public sealed partial class SipUserAgentServiceImpl
             || !state.Configuration.SipAccounts.Any(a => a.SessionId == c.Callee.SessionId));
         return state.SipCalls.FirstOrDefault(c => c.Caller.SessionId == sessionId || c.Callee.SessionId == sessionId);
     }
+
+    /// <summary>The channels kept for a held account's calls; none for an account not held.</summary>
+    private RepeatedField<SipCallChannelAssociation>? ChannelsOf(uint sessionId) =>
+        state.Configuration.SipAccounts.Any(a => a.SessionId == sessionId)
+            ? state.SipCallChannels.TryGetValue(sessionId, out var held) ? held : state.SipCallChannels[sessionId] = []
+            : null;
 
     /// <summary>The destination is one of the stand-in's idle accounts, by user name and (when given) domain.</summary>
     public override Task<MakeCallResponse> MakeCall(MakeCallRequest request, ServerCallContext context)
@@ -110,19 +116,19 @@ public sealed partial class SipUserAgentServiceImpl
         }
     }
 
-    /// <summary>Channels are given to the call of the account each association names; giving one again sets its gain.</summary>
+    /// <summary>Channels are given to the calls of the held account each association names; giving one again sets its gain.</summary>
     public override Task<AddChannelsToSipCallResponse> AddChannelsToSipCall(AddChannelsToSipCallRequest request, ServerCallContext context)
     {
         lock (state.Gate)
             return Task.FromResult(new AddChannelsToSipCallResponse { UserData = request.UserData,
-                Status = { request.Associations.Select(a => CallOf(a.SessionId) is { } call && Held.Put(call.Channels, [a.Clone()], Key).Single()).Select(Held.Audio) } });
+                Status = { request.Associations.Select(a => ChannelsOf(a.SessionId) is { } held && Held.Put(held, [a.Clone()], Key).Single()).Select(Held.Audio) } });
     }
 
     public override Task<RemoveChannelsFromSipCallResponse> RemoveChannelsFromSipCall(RemoveChannelsFromSipCallRequest request, ServerCallContext context)
     {
         lock (state.Gate)
             return Task.FromResult(new RemoveChannelsFromSipCallResponse { UserData = request.UserData,
-                Status = { request.Associations.Select(a => CallOf(a.SessionId) is { } call && Held.Remove(call.Channels, [Key(a)], Key).Single()).Select(Held.Audio) } });
+                Status = { request.Associations.Select(a => ChannelsOf(a.SessionId) is { } held && Held.Remove(held, [Key(a)], Key).Single()).Select(Held.Audio) } });
     }
 
     public override Task<AdjustLevelOfChannelsToSipCallResponse> AdjustLevelOfChannelsToSipCall(AdjustLevelOfChannelsToSipCallRequest request, ServerCallContext context)
@@ -131,7 +137,7 @@ public sealed partial class SipUserAgentServiceImpl
             return Task.FromResult(new AdjustLevelOfChannelsToSipCallResponse { UserData = request.UserData,
                 Status = { request.Associations.Select(a =>
                 {
-                    var given = CallOf(a.SessionId)?.Channels.FirstOrDefault(c => Key(c) == Key(a));
+                    var given = ChannelsOf(a.SessionId)?.FirstOrDefault(c => Key(c) == Key(a));
                     if (given != null) given.Gain = a.Gain;
                     return Held.Audio(given != null);
                 }) } });
