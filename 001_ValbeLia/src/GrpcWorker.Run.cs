@@ -14,6 +14,8 @@ namespace ValbeLia;
 /// </summary>
 public partial class GrpcWorker
 {
+    private SystemStatusModel? _status;
+
     public async Task StartAsync(CancellationToken cancellationToken)
     {
         List<AtherInstanceModel> instances;
@@ -25,7 +27,8 @@ public partial class GrpcWorker
             foreach (var instance in instances.Where(i => i.Id != null))
                 await Services.RedundancyClusterService.RestoreInheritedAccessAsync(context, instance.Id!.Value, cancellationToken);
             // The status page shows whether this worker runs.
-            scope.ServiceProvider.GetRequiredService<SystemStatusModel>().GrpcWorkerRunning = true;
+            _status = scope.ServiceProvider.GetRequiredService<SystemStatusModel>();
+            _status.GrpcWorkerRunning = true;
         }
 
         foreach (var instance in instances.Where(i => i.Id != null))
@@ -63,8 +66,9 @@ public partial class GrpcWorker
         {
         }
         _atherInstanceManager.ClearClients();
-        using var scope = _scopeFactory.CreateScope();
-        scope.ServiceProvider.GetRequiredService<SystemStatusModel>().GrpcWorkerRunning = false;
+        // Kept from the start: the host may already be tearing down its services by now.
+        if (_status != null)
+            _status.GrpcWorkerRunning = false;
     }
 
     public void Dispose()

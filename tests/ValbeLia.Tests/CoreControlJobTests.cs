@@ -89,7 +89,11 @@ public class CoreControlJobTests : IAsyncLifetime
         var next = GrpcCoreTests.FreeLoopbackPort();
         var moved = await Post($"/api/AtherInstance/SetRpcPort/{_id}", new { RpcPort = next, UpdateGrpcUri = true });
         Assert.Equal($"http://127.0.0.1:{next}", (string)moved!["GrpcUri"]!);
-        Assert.True(await FleetServer.Soon(async () => (await _api.GetAsync($"/api/CoreMaintenance/ListSourceRoutes/{_id}")).IsSuccessStatusCode));
+        // The core moves once it has answered, so a first reconnect can come too soon; a recheck
+        // tries again at once instead of after the worker's retry delay.
+        Assert.True(await FleetServer.Soon(async () =>
+            (await _api.PostAsync("/api/AtherInstance/ForceHeartbeatRecheck", null)).IsSuccessStatusCode
+            && (await _api.GetAsync($"/api/CoreMaintenance/ListSourceRoutes/{_id}")).IsSuccessStatusCode));
     }
 
     [Fact]
