@@ -309,7 +309,7 @@ namespace ValbeLia
                                 continue;
                             }
 
-                            var call = _diagnosticToolsService.StreamAudioDbLevels();
+                            using var call = _diagnosticToolsService.StreamAudioDbLevels();
 
                             // The token passed to MoveNext lets Stop end a read that is blocked
                             // waiting for the next message.
@@ -737,7 +737,7 @@ namespace ValbeLia
                             // No liveness check comes before this call. A failed call falls
                             // through to the one-second retry delay below.
                             var request = new StreamLogsRequest { MinSeverity = _logStreamMinSeverity };
-                            var call = _diagnosticToolsService.StreamLogs(request);
+                            using var call = _diagnosticToolsService.StreamLogs(request);
 
                             while (await call.ResponseStream.MoveNext(ct))
                             {
@@ -815,7 +815,7 @@ namespace ValbeLia
                             // makes no call before that.
                             if (!_isAlive) { await Task.Delay(1000, ct); continue; }
 
-                            var call = _automationRulesGrpcService.StreamAutomationEvents();
+                            using var call = _automationRulesGrpcService.StreamAutomationEvents();
 
                             while (await call.ResponseStream.MoveNext(ct))
                             {
@@ -901,7 +901,7 @@ namespace ValbeLia
                             // The loop only polls liveness while the instance is down.
                             if (!_isAlive) { await Task.Delay(1000, ct); continue; }
 
-                            var call = _sdpGrpcService.StreamSdpRecords();
+                            using var call = _sdpGrpcService.StreamSdpRecords();
 
                             while (await call.ResponseStream.MoveNext(ct))
                             {
