@@ -206,7 +206,7 @@ namespace ValbeLia.Drift
                 // snapshot means the admin has since removed it, so this reads as Added (the
                 // panel's pending change).
                 return Describe(comparer, section, key, item,
-                    haveSnapshot && applied == null ? ConfigurationChangeKind.Added : ConfigurationChangeKind.AddedByCore,
+                    haveSnapshot && applied == null ? ConfigurationChangeKind.AddedByCore : ConfigurationChangeKind.Added,
                     comparer.Describe(core, admin: false), false);
             }
 
