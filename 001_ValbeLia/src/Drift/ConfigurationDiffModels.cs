@@ -43,7 +43,7 @@ namespace ValbeLia.Drift
         bool ComparedAgainstSnapshot)
     {
         /// <summary>Number of changes still pending — not yet carried out on the Core.</summary>
-        public int PendingCount => Changes.Count(c => c.Kind is ConfigurationChangeKind.Added or ConfigurationChangeKind.Changed or ConfigurationChangeKind.Removed);
+        public int PendingCount => Changes.Count(c => !c.AlsoChangedOnCore && c.Kind is ConfigurationChangeKind.Added or ConfigurationChangeKind.Changed or ConfigurationChangeKind.Removed);
 
         /// <summary>Number of changes already carried out on the Core.</summary>
         public int CoreChangeCount => Changes.Count - PendingCount;
