@@ -300,8 +300,8 @@ public partial class GrpcWorker : IHostedService, IDisposable
         // Dispose the active gRPC stream
         lock (_incomingCallsLiveLock)
         {
-            // Any call the loop left registered is disposed here, after the loop has ended.
-            if (_activeIncomingCallsStreams.TryGetValue(instanceId, out var stream))
+            // Any call the loop left registered is disposed here, after the loop has ended, unless a newer loop has started since.
+            if (!_incomingCallsLiveTasks.ContainsKey(instanceId) && _activeIncomingCallsStreams.TryGetValue(instanceId, out var stream))
             {
                 try { stream.Dispose(); }
                 catch (Exception ex) { _logger.LogError(ex, "Error disposing incoming calls stream for instance {InstanceId}", instanceId); }
@@ -485,7 +485,7 @@ public partial class GrpcWorker : IHostedService, IDisposable
 
         lock (_dtmfLiveLock)
         {
-            if (_activeDtmfStreams.TryGetValue(instanceId, out var stream))
+            if (!_dtmfLiveTasks.ContainsKey(instanceId) && _activeDtmfStreams.TryGetValue(instanceId, out var stream))
             {
                 try { stream.Dispose(); }
                 catch (Exception ex) { _logger.LogError(ex, "Error disposing DTMF stream for instance {InstanceId}", instanceId); }
