@@ -403,7 +403,7 @@ public partial class GrpcWorker : IHostedService, IDisposable
         }
         lock (_sipStatusLiveLock)
         {
-            if (_activeSipStatusStreams.TryGetValue(instanceId, out var call))
+            if (!_sipStatusLiveTasks.ContainsKey(instanceId) && _activeSipStatusStreams.TryGetValue(instanceId, out var call))
             {
                 try { call.Dispose(); }
                 catch (Exception ex) { _logger.LogError(ex, "Error disposing SIP status stream for instance {InstanceId}", instanceId); }
