@@ -21,7 +21,8 @@ public static class CoreProbe
             return new Result(false, false, false, null, "The address isn't an http:// or https:// address.");
 
         var ca = CoreTrust.LoadCa(caPem);
-        var transports = uri.Scheme == Uri.UriSchemeHttps ? new[] { true } : new[] { false, true };
+        var transports = uri.Scheme == Uri.UriSchemeHttps ? new[] { true }
+            : apiKey != null ? new[] { true, false } : new[] { false, true };
         string? finalError = null;
 
         foreach (var tls in transports)
