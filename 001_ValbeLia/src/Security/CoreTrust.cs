@@ -183,7 +183,7 @@ public static class CoreTrust
     {
         if (ByInstance.TryRemove(instanceId, out Entry? entry))
         {
-            ByEndpoint.TryRemove(entry.EndpointKey, out _);
+            ByEndpoint.TryRemove(new KeyValuePair<string, Entry>(entry.EndpointKey, entry));
         }
     }
 
