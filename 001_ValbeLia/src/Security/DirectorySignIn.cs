@@ -107,7 +107,8 @@ public static class AdminDirectorySignIn
                 chain.ChainPolicy.TrustMode = X509ChainTrustMode.CustomRootTrust;
                 chain.ChainPolicy.CustomTrustStore.Add(ca);
                 chain.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
-                return chain.Build(new X509Certificate2(certificate));
+                using var serverCertificate = new X509Certificate2(certificate);
+                return chain.Build(serverCertificate) && serverCertificate.MatchesHostname(server.Host);
             };
         }
         // SecureSocketLayer must be set before the first operation, which is the bind.
