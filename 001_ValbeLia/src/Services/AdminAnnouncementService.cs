@@ -109,9 +109,14 @@ public sealed class AdminAnnouncementService : BackgroundService
         label = new string(label.Where(c => c != '.' && !char.IsControl(c)).ToArray()).Trim();
         if (Encoding.UTF8.GetByteCount(label) > MaxLabel)
         {
-            // Cuts to 40 characters, not bytes: 40 characters of at most 3 UTF-8 bytes each (120
-            // bytes) can still exceed 63, and a surrogate pair can be split.
-            label = label[..Math.Min(label.Length, 40)].Trim();
+            // Cuts to at most 40 characters and 63 UTF-8 bytes, without splitting a surrogate pair.
+            int length = Math.Min(label.Length, 40);
+            while (length > 0 && (char.IsHighSurrogate(label[length - 1])
+                || Encoding.UTF8.GetByteCount(label.AsSpan(0, length)) > MaxLabel))
+            {
+                length--;
+            }
+            label = label[..length].Trim();
         }
         var properties = new List<KeyValuePair<string, string>>
         {
