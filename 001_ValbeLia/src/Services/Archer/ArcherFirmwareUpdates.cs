@@ -96,7 +96,7 @@ public sealed class ArcherFirmwareUpdates
         {
             Set(instanceId, ArcherFirmwareState.Downloading, $"Downloading {package.File}", 0, 0, package.Size);
             var path = await _catalog.EnsurePackageAsync(package, new Progress<long>(done =>
-                Set(instanceId, ArcherFirmwareState.Downloading, $"Downloading {package.File}", 0, done, package.Size)), token);
+                Update(instanceId, p => p.State == ArcherFirmwareState.Downloading ? p with { BytesDone = done } : p)), token);
             // The hash is lowered so the unit receives the same lowercase hex form as for an
             // uploaded file.
             return (path, package.Size, package.Sha256.ToLowerInvariant(), package.File, false);
@@ -204,7 +204,7 @@ public sealed class ArcherFirmwareUpdates
             {
                 upload = await client.Archer.UploadFirmware(
                     stream, size, sha, fileName,
-                    new Progress<long>(done => Set(instanceId, ArcherFirmwareState.Uploading, "Sending the firmware to the unit", 0, done, size)),
+                    new Progress<long>(done => Update(instanceId, p => p.State == ArcherFirmwareState.Uploading ? p with { BytesDone = done } : p)),
                     token);
             }
 
@@ -230,7 +230,7 @@ public sealed class ArcherFirmwareUpdates
             // token.
             Finish(instanceId, ArcherFirmwareState.Failed, "The firmware update timed out.");
         }
-        catch (Exception ex) when (ex is Grpc.Core.RpcException or IOException or InvalidOperationException or HttpRequestException)
+        catch (Exception ex)
         {
             _logger.LogWarning(ex, "Archer firmware update for instance {InstanceId} failed", instanceId);
             Finish(instanceId, ArcherFirmwareState.Failed,
@@ -344,9 +344,9 @@ public sealed class ArcherFirmwareUpdates
     private void Update(long instanceId, Func<ArcherFirmwareProgress, ArcherFirmwareProgress> change)
     {
         // Does nothing when the instance has no entry.
-        if (_progress.TryGetValue(instanceId, out var current))
+        while (_progress.TryGetValue(instanceId, out var current)
+               && !_progress.TryUpdate(instanceId, change(current), current))
         {
-            _progress[instanceId] = change(current);
         }
     }
 
