@@ -62,6 +62,8 @@ public sealed class ArcherNetworkChanges
     /// One entry per unit. A new start overwrites the previous finished record.
     /// </summary>
     private readonly ConcurrentDictionary<long, ArcherNetworkChange> _changes = new();
+    /// <summary>Units whose start request is still being processed.</summary>
+    private readonly ConcurrentDictionary<long, byte> _starting = new();
 
     public ArcherNetworkChanges(
         IServiceScopeFactory scopeFactory,
@@ -84,6 +86,26 @@ public sealed class ArcherNetworkChanges
     /// <summary>Start a move and follow it in the background. Returns null once the unit has
     /// accepted the settings and a change is running, otherwise the reason it was refused.</summary>
     public async Task<string?> StartAsync(
+        long instanceId,
+        string iface,
+        ArcherNetworkConfigDto config,
+        int revertAfterS,
+        string user,
+        CancellationToken cancellationToken)
+    {
+        if (!_starting.TryAdd(instanceId, 0))
+            return "A network change is already running for this unit.";
+        try
+        {
+            return await StartCoreAsync(instanceId, iface, config, revertAfterS, user, cancellationToken);
+        }
+        finally
+        {
+            _starting.TryRemove(instanceId, out _);
+        }
+    }
+
+    private async Task<string?> StartCoreAsync(
         long instanceId,
         string iface,
         ArcherNetworkConfigDto config,
@@ -204,7 +226,9 @@ public sealed class ArcherNetworkChanges
             {
                 // Admin keeps its own connection, so the unit's answer is on this one: revert means
                 // the unit stops answering here, confirm means it still does.
-                await ConfirmWhenReachableAsync(instanceId, iface, deadline);
+                if (!await ConfirmWhenReachableAsync(instanceId, iface, deadline))
+                    Finish(instanceId, ArcherNetworkChangePhase.Reverted,
+                        "The unit did not confirm in time, so it goes back to its previous settings by itself.");
                 return;
             }
 
@@ -233,7 +257,9 @@ public sealed class ArcherNetworkChanges
             if (mode != ArcherNetworkMode.Dhcp)
             {
                 // Nothing to follow: confirm on the connection Admin already has.
-                await ConfirmWhenReachableAsync(instanceId, iface, deadline);
+                if (!await ConfirmWhenReachableAsync(instanceId, iface, deadline))
+                    Finish(instanceId, ArcherNetworkChangePhase.Reverted,
+                        "The unit did not confirm in time, so it goes back to its previous settings by itself.");
                 return;
             }
 
