@@ -31,8 +31,8 @@ namespace ValbeLia.Services
         }
 
         /// <summary>
-        /// Installs the given PEM material. The chain and key may be null and are passed on as
-        /// given; restartIfNeeded lets the service restart itself to put the certificates into use.
+        /// Installs the given PEM material. The chain and key may be null and are then sent as
+        /// empty; restartIfNeeded lets the service restart itself to put the certificates into use.
         /// </summary>
         public async Task<CertificateActionResponse> InstallCertificates(
             string? certificateChainPem,
@@ -44,8 +44,8 @@ namespace ValbeLia.Services
             var request = new InstallCertificatesRequest
             {
                 UserData = 0,
-                CertificateChainPem = certificateChainPem,
-                PrivateKeyPem = privateKeyPem,
+                CertificateChainPem = certificateChainPem ?? string.Empty,
+                PrivateKeyPem = privateKeyPem ?? string.Empty,
                 CaCertificatesPem = caCertificatesPem,
                 RestartIfNeeded   = restartIfNeeded
             };
