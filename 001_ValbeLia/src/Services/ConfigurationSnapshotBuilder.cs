@@ -224,12 +224,18 @@ public static class ConfigurationSnapshotBuilder
         // device of this instance.
         foreach (var association in context.AudioStreamChannelAssociation.AsEnumerable().Where(association => OutputDeviceAudio.Any(s => association.DestinationEntity is not null && s.SessionId == association.DestinationEntity.SessionId)).ToList())
         {
-            var sourceChannel = audioEntities.Find(s => s.Id == association.SourceEntity.Id);
+            var sourceChannel = audioEntities.Find(s => s.Id == association.SourceEntity?.Id);
             var outCfg = OutputDeviceAudio.Find(device => device.SessionId == association.DestinationEntity.SessionId);
 
-            // The source must be among this instance's entities and the device must be found, or
-            // the whole build throws.
-            if (sourceChannel is null || outCfg is null)
+            // A source that is not among this instance's entities skips just this association.
+            // The device must be found, or the whole build throws.
+            if (sourceChannel is null)
+            {
+                Log.Warning("Skipping output device association {Id}: its source is not an audio entity of this instance.", association.Id);
+                continue;
+            }
+
+            if (outCfg is null)
             {
                 throw new ArgumentNullException("Well this is awkward");
             }
