@@ -365,6 +365,7 @@ public sealed class IntrameshClusterService
         foreach (var cluster in clusters)
         {
             var members = new List<IntrameshCoreIdentity>();
+            var unread = false;
             foreach (var member in cluster.Members ?? [])
             {
                 var memberName = configuration.FirstOrDefault(j => j.QuameniaInstanceModelId == member.QuameniaInstanceModelId)?.QuameniaInstance?.Name;
@@ -372,6 +373,7 @@ public sealed class IntrameshClusterService
                 // contacted.
                 if (memberName is null) continue;
                 var (identity, why) = await IdentityAsync(member.QuameniaInstanceModelId, memberName, ct);
+                unread |= identity is null;
                 if (identity is not null) members.Add(identity);
                 else if (why is not null) notes.Add($"{cluster.Name}: {why}");
             }
@@ -435,7 +437,8 @@ public sealed class IntrameshClusterService
             // RemoveDevices takes device names, so raft ids are mapped to names through the seed's
             // device list; an id with no listed device is dropped silently.
             var toRemove = devices.Devices.Where(d => removing.Contains(d.RaftServerId)).Select(d => d.Name).ToList();
-            if (toRemove.Count > 0)
+            // While any member could not be read its raft id is unknown, so nothing is removed.
+            if (toRemove.Count > 0 && !unread)
             {
                 await client.Intermesh.RemoveDevices(toRemove, ct);
                 notes.Add($"{cluster.Name}: removed {string.Join(", ", toRemove)} from the mesh");
