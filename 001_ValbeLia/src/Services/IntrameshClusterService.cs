@@ -212,6 +212,7 @@ public sealed class IntrameshClusterService
         foreach (IntrameshClusterModel cluster in clusters)
         {
             List<IntrameshCoreIdentity> identities = [];
+            bool allRead = true;
             List<(RedundancyClusterModel Pair, Dictionary<long, IntrameshCoreIdentity> ByInstance)> decided = [];
 
             foreach (IntrameshClusterMemberModel member in cluster.Members ?? [])
@@ -228,7 +229,11 @@ public sealed class IntrameshClusterService
                     if (name is null) continue;
                     (IntrameshCoreIdentity? identity, string? reason) = await IdentityAsync(instance, name, ct, isPair);
                     if (identity is not null) { identities.Add(identity); read[instance] = identity; }
-                    else if (reason is not null) notes.Add($"{cluster.Name}: {reason}");
+                    else
+                    {
+                        allRead = false;
+                        if (reason is not null) notes.Add($"{cluster.Name}: {reason}");
+                    }
                 }
                 if (isPair) decided.Add((redundant[member.RedundancyClusterModelId!.Value], read));
             }
@@ -313,8 +318,9 @@ public sealed class IntrameshClusterService
             // stale.
             List<FailoverGroupStatus> stale = status.Groups.Where(g => g.Group is not null && !ourGroups.Contains(g.Group.CoreId)).ToList();
             // Raft ids in the seed's mesh that belong to no core read for this cluster. The seed
-            // itself is never included.
-            IReadOnlyList<int> removing = NeedRemoving(seed, identities, new HashSet<int>());
+            // itself is never included. While any core of the cluster couldn't be read, its raft
+            // id is unknown, so the seed's whole mesh is kept.
+            IReadOnlyList<int> removing = NeedRemoving(seed, identities, allRead ? new HashSet<int>() : seed.MemberIds.ToHashSet());
             if (stale.Count > 0)
             {
                 HashSet<int> left = stale.Select(g => g.Group.CoreId).ToHashSet();
