@@ -70,10 +70,12 @@ public sealed class LicensePropagationService
     /// </summary>
     public LicensePropagationState QueuePropagation(string reason, DateTimeOffset? expiryOverride = null)
     {
-        // Begins the state with zero targets before the background task starts, so callers polling
-        // straight away see a pass as started; RunAsync begins it again once the real count is
-        // known.
-        var started = _store.Begin(reason, 0, DateTimeOffset.UtcNow);
+        // Unless a pass is already running, begins the state with zero targets before the background
+        // task starts, so callers polling straight away see a pass as started; RunAsync begins it
+        // again once the real count is known.
+        var started = _gate.CurrentCount == 0
+            ? _store.Current
+            : _store.Begin(reason, 0, DateTimeOffset.UtcNow);
         // Fire-and-forget with no token: the pass must outlive the request, and its failures only
         // reach the store and the log.
         _ = Task.Run(() => RunAsync(reason, expiryOverride, CancellationToken.None));
