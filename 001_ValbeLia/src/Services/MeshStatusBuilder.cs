@@ -185,7 +185,7 @@ namespace ValbeLia.Services
             foreach (var spec in logical ?? Array.Empty<MeshLogicalCoreSpec>())
             {
                 // Instances without a reading are dropped; the spec's order is kept.
-                var shardReadings = spec.Instances.Select(i => readings.FirstOrDefault(r => r.InstanceId == i.InstanceId)).Where(r => r != null).ToList();
+                var shardReadings = spec.Instances.Select(i => readings.FirstOrDefault(r => r.InstanceId == i.Id)).Where(r => r != null).ToList();
                 // This is null when the primary instance has no reading or is not listed in
                 // spec.Instances.
                 var serving = shardReadings.FirstOrDefault(r => r!.InstanceId == spec.PrimaryInstanceId);
@@ -220,7 +220,7 @@ namespace ValbeLia.Services
                     IntrameshClusterId = spec.IntrameshClusterId,
                     Instances = spec.Instances
                         .Select(i => new MeshLogicalCoreInstanceDto
-                            { InstanceId = i.InstanceId, Name = readings.FirstOrDefault(r => r.InstanceId == i.InstanceId)?.Name ?? $"#{i.InstanceId}", Role = i.Role, Online = readings.FirstOrDefault(r => r.InstanceId == i.InstanceId)?.Online ?? false, Active = activeInstance == i.InstanceId })
+                            { InstanceId = i.Id, Name = readings.FirstOrDefault(r => r.InstanceId == i.Id)?.Name ?? $"#{i.Id}", Role = i.Name, Online = readings.FirstOrDefault(r => r.InstanceId == i.Id)?.Online ?? false, Active = activeInstance == i.Id })
                         .ToList(),
                     ExportList = exports,
                     ImportList = Imports(coreState, state, coreNames),
