@@ -621,12 +621,19 @@ public static class NetworkReportBuilder
         // the same, since the input topology is the same.
         foreach (var group in MulticastGroups(topology, cores).Where(g => g.Use == MulticastUse.Stream))
         {
-            var subnetsUsed = group.Senders.Concat(group.Receivers)
+            var participantSubnets = group.Senders.Concat(group.Receivers)
                 .Where(byName.ContainsKey)
-                .SelectMany(n => SubnetsOf(byName[n]).Take(1))
-                .ToHashSet();
+                .Select(n => SubnetsOf(byName[n]))
+                .Where(s => s.Count > 0)
+                .ToList();
+            var subnetsUsed = participantSubnets.SelectMany(s => s).ToHashSet();
+            var sharedSubnets = new HashSet<string>(subnetsUsed);
+            foreach (var s in participantSubnets)
+            {
+                sharedSubnets.IntersectWith(s);
+            }
 
-            if (subnetsUsed.Count > 1)
+            if (subnetsUsed.Count > 1 && sharedSubnets.Count == 0)
             {
                 notes.Add(new RoutingNoteDto
                 {
