@@ -381,7 +381,7 @@ public class NetworkTopologyService
 
 		var panelTask = Call("audio_worker.SystemService/GetWebPanelStatus", () => client.GetWebPanelStatus(token));
 		var serverTask = Call("audio_worker.SystemService/GetServerInfo", () => client.GetServerInfo(token));
-		var interfacesTask = Call("audio_worker.SystemService/GetNetworkInterfaces", () => client.GetNetworkInterfaces());
+		var interfacesTask = Call("audio_worker.SystemService/GetNetworkInterfaces", () => client.GetNetworkInterfaces().WaitAsync(token));
 		var systemTask = Call("audio_worker.SystemService/GetSystemInfoStream", async () =>
 		{
 			using var call = client.GetSystemInfoStream(token);
