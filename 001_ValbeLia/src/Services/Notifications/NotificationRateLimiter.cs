@@ -103,6 +103,11 @@ public sealed class NotificationRateLimiter
             // raise can be sent again later.
             _lastRaised[(recipientId, message.SourceId, message.ConditionId)] = now;
         }
+        else if (!message.IsSynthetic && message.Kind == SystemEventKind.Cleared && message.ConditionId is not null)
+        {
+            // A sent clear ends the condition, so its next raise is new rather than a repeat.
+            _lastRaised.Remove((recipientId, message.SourceId, message.ConditionId));
+        }
 
         return RateDecision.Send;
     }
