@@ -457,8 +457,10 @@ namespace ValbeLia.Services.Scheduler
             // pass into the founding join.
             IReadOnlyList<SchedulerResourceBindingDefinition> resources = routing.LocalHolderId == null
                 ? []
-                : await ResourceBindingsOf(cores.First(core => core.AtherInstanceModelId != null &&
-                                                               routing.LocalHolderId == (long?)core.AtherInstanceModelId.Value).Id!.Value, cancellationToken);
+                : cores.FirstOrDefault(core => core.AtherInstanceModelId != null &&
+                                               routing.LocalHolderId == (long?)core.AtherInstanceModelId.Value) is { } localHolderCore
+                    ? await ResourceBindingsOf(localHolderCore.Id!.Value, cancellationToken)
+                    : [];
 
             IReadOnlyDictionary<string, IReadOnlyList<long>> localPartyLineRoles = routing.LocalHolderId == null
                 ? new Dictionary<string, IReadOnlyList<long>>()
@@ -540,9 +542,14 @@ namespace ValbeLia.Services.Scheduler
                 .Where(c => c.SchedulerEventModelId == schedulerEvent.Id!.Value)
                 .ToListAsync(cancellationToken);
 
-            // Only cores bound to an instance can be pushed. Cores without one stay in the mesh
-            // through allCores.
-            List<SchedulerEventCoreModel> mine = allCores.Where(c => c.AtherInstanceModelId != null).ToList();
+            SchedulerParticipantModel? localParticipant = await dbContext.SchedulerParticipant
+                .FirstOrDefaultAsync(participant => participant.IsLocal, cancellationToken);
+
+            // Only cores bound to an instance of this participant can be pushed. All other cores
+            // stay in the mesh through allCores.
+            List<SchedulerEventCoreModel> mine = allCores.Where(c => c.AtherInstanceModelId != null &&
+                                                                    localParticipant != null &&
+                                                                    routing.IsLocal(c.AtherInstanceModelId, localParticipant.Id)).ToList();
 
             if (mine.Count == 0)
             {
@@ -1034,7 +1041,7 @@ namespace ValbeLia.Services.Scheduler
                 && c.VersionNumber == schedulerEvent.ScheduleVersion
                 && c.HostName == GrpcEventHelper.ServerName(holder.Hostname));
 
-            if (update == null)
+            if (update == null && schedulerEvent.Status == SchedulerEventStatus.Cancelling)
             {
                 update = new SchedulerEventUpdateModel
                 {
@@ -1058,7 +1065,7 @@ namespace ValbeLia.Services.Scheduler
                 cancellationToken);
 
             // A successful query means the host still knows the event. The cancellation package is
-            // sent only when the query fails.
+            // sent only when the query fails for a cancelling event.
             if (query.Success)
             {
                 // Recording the host's cancellation stops further answers, because Advance checks
@@ -1072,6 +1079,11 @@ namespace ValbeLia.Services.Scheduler
                     await TellCoresToCancel(schedulerEvent, cancellationToken);
                 }
 
+                return;
+            }
+
+            if (schedulerEvent.Status != SchedulerEventStatus.Cancelling)
+            {
                 return;
             }
 
