@@ -344,9 +344,9 @@ namespace ValbeLia.Services.Scheduler
 
             if (schedulerEvent.HandedOverToSchedulerParticipantModelId == null)
             {
-                // Before any hand-over, the clock starts at the later of now and the event start.
-                // With start 10_000 and now 4_000 it is 10_000; with now 12_000 it is 12_000.
-                administratorLastHeard = now > schedulerEvent.StartUtcMs ? now : schedulerEvent.StartUtcMs;
+                // Before any hand-over, the clock starts at the event start.
+                // With start 10_000 it is 10_000, whatever now is.
+                administratorLastHeard = schedulerEvent.StartUtcMs;
             }
             else
             {
@@ -506,14 +506,12 @@ namespace ValbeLia.Services.Scheduler
             // Only changes strictly later than the last confirmed one are replayed, oldest first.
             foreach (SchedulerEventChangeModel missedChange in missed)
             {
-                SchedulerFederationChangeRequestDto replay = change == null
-                    ? new SchedulerFederationChangeRequestDto
+                SchedulerFederationChangeRequestDto replay = new SchedulerFederationChangeRequestDto
                     {
                         EventGuid = schedulerEvent.EventGuid,
                         Kind = missedChange.ChangeType,
                         Change = SchedulerActivity.ToDto(missedChange)
-                    }
-                    : change;
+                    };
 
                 SchedulerRemoteChangeResult outcome = await _federation.SendChange(baseUrl, replay, cancellationToken);
 
