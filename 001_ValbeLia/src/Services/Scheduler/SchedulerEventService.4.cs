@@ -65,6 +65,8 @@ public partial class SchedulerEventService
             });
         }
 
+        var portBases = new Dictionary<long, int>();
+
         // One event core per ather-core: a port block lives on the core, however many of the
         // participant's sites it carries.
         foreach (var group in booked.GroupBy(b => b.Core.Id!.Value))
@@ -86,6 +88,15 @@ public partial class SchedulerEventService
             if (portBase == null)
                 return SchedulerEventResult.Fail(
                     $"the core for site '{site.Name}' has no free ports left in its scheduler port range");
+
+            portBases[core.Id!.Value] = portBase.Value;
+        }
+
+        // Every core has its port block before anything below is saved.
+        foreach (var group in booked.GroupBy(b => b.Core.Id!.Value))
+        {
+            var (site, core, peerAddress) = group.First();
+            int? portBase = portBases[core.Id!.Value];
 
             // Indexes already on the event, including cores saved in earlier passes of this loop.
             var taken = await db.SchedulerEventCore
@@ -109,8 +120,8 @@ public partial class SchedulerEventService
                 PushState = SchedulerCorePushState.NotPushed
             });
 
-            // Saving per core lets the next pass's peer-index query see this core's index. If a
-            // later core fails, cores saved in earlier passes stay written.
+            // Saving per core lets the next pass's peer-index query see this core's index. Port
+            // blocks were all found above, so no core fails for lack of ports after another is saved.
             await db.SaveChangesAsync(cancellationToken);
         }
 
