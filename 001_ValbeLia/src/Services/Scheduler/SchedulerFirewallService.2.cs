@@ -52,11 +52,11 @@ public class SchedulerFirewallService
         rules.Add(Rule("inbound", "tcp", instance.RpcPort, peer: null, purpose: "ather-admin to this core (LAN only)"));
         rules.Add(Rule("inbound", "tcp", BrowserPanelPort, peer: null, purpose: "browser audio panel"));
         rules.Add(Rule("inbound", "udp", instance.WebRtcUdpPort, peer: null, purpose: "browser audio panel audio (WebRTC)"));
-        rules.Add(Rule("inbound", "udp", 319, PtpMulticastGroup, "PTP event messages"));
-        rules.Add(Rule("inbound", "udp", 320, PtpMulticastGroup, "PTP general messages"));
+        rules.Add(Rule("inbound", "udp", 319, peer: null, purpose: "PTP event messages"));
+        rules.Add(Rule("inbound", "udp", 320, peer: null, purpose: "PTP general messages"));
         rules.Add(Rule("outbound", "udp", 319, PtpMulticastGroup, "PTP event messages"));
         rules.Add(Rule("outbound", "udp", 320, PtpMulticastGroup, "PTP general messages"));
-        rules.Add(Rule("inbound", "udp", instance.SdpPort, instance.SdpAddress, "SAP stream announcements"));
+        rules.Add(Rule("inbound", "udp", instance.SdpPort, peer: null, purpose: "SAP stream announcements"));
         rules.Add(Rule("outbound", "udp", instance.SdpPort, instance.SdpAddress, "SAP stream announcements"));
         rules.Add(Rule("inbound", "igmp", 0, peer: null,
             purpose: "multicast group membership (needs a querier on the LAN)"));
