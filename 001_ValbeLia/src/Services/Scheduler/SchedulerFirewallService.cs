@@ -6,6 +6,8 @@ using ValbeLia.WebServer.DataTransferObjects.Scheduler;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -256,10 +258,10 @@ namespace ValbeLia.Services.Scheduler
             {
                 string chain = rule.Direction == "inbound" ? "INPUT" : "OUTPUT";
                 // The peer is a source filter on inbound rules and a destination filter on
-                // outbound rules.
+                // outbound rules and on inbound rules whose peer is a multicast group.
                 string peer = rule.Peer == null
                     ? string.Empty
-                    : rule.Direction == "inbound" ? " -s " + rule.Peer : " -d " + rule.Peer;
+                    : rule.Direction == "inbound" && !IsMulticast(rule.Peer) ? " -s " + rule.Peer : " -d " + rule.Peer;
                 string protocol = rule.Protocol;
                 // IGMP and ipv6-icmp have no ports, so their port 0 is never written. A range
                 // renders as "--dport 5000:5099"; a single port renders as "--dport 5000".
@@ -289,6 +291,20 @@ namespace ValbeLia.Services.Scheduler
             }
 
             return builder.ToString();
+        }
+
+        private static bool IsMulticast(string address)
+        {
+            if (!IPAddress.TryParse(address, out IPAddress ip))
+            {
+                return false;
+            }
+            if (ip.AddressFamily == AddressFamily.InterNetworkV6)
+            {
+                return ip.IsIPv6Multicast;
+            }
+            byte first = ip.GetAddressBytes()[0];
+            return first >= 224 && first <= 239;
         }
     }
 }
