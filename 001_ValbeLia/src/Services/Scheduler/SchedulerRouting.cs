@@ -90,6 +90,7 @@ public class SchedulerRouting(AppDbContext context)
 
 		List<SchedulerEventFeedModel> build = [];
 		HashSet<long> published = [];
+		HashSet<string> listedKeys = new(StringComparer.Ordinal);
 
 		foreach (SchedulerFeedInputDto f in feeds)
 		{
@@ -121,12 +122,13 @@ public class SchedulerRouting(AppDbContext context)
 			// An unknown or null FeedKey counts as a new feed and gets a fresh key, order and
 			// slot.
 			SchedulerEventFeedModel? old = f.FeedKey == null ? null : own.FirstOrDefault(e => e.FeedKey == f.FeedKey);
+			if (old != null && !listedKeys.Add(old.FeedKey))
+				return $"feed '{old.FeedKey}' is listed twice";
 
 			int? slot = partyLine != null ? null : old?.PortSlot;
 			if (assignsSlots && partyLine == null)
 			{
-				// Remove makes each kept slot reusable once. If two input entries name the same
-				// old FeedKey, the second one draws a free slot instead of sharing it.
+				// Remove makes each kept slot reusable once.
 				if (slot.HasValue && kept.Remove(slot.Value))
 				{
 					slot = slot.Value;
@@ -328,6 +330,7 @@ public class SchedulerRouting(AppDbContext context)
 			.Where(f => f.SchedulerEventModelId == eventId)
 			.ToListAsync(cancellationToken);
 
+		HashSet<string> seenKeys = new(StringComparer.Ordinal);
 		foreach (SchedulerFederationFeedDto f in feeds)
 		{
 			if (f.PartyLineKey != null && !partyLines.Contains(f.PartyLineKey))
@@ -346,6 +349,9 @@ public class SchedulerRouting(AppDbContext context)
 			int length = f.FeedKey.Length;
 			if (length == 0 || length > SchedulerRouting.MaxFeedKeyLength)
 				return ($"feed key '{f.FeedKey}' must be 1 to {SchedulerRouting.MaxFeedKeyLength} characters", false);
+
+			if (!seenKeys.Add(f.FeedKey))
+				return ($"feed key '{f.FeedKey}' is listed twice", false);
 		}
 
 		List<SchedulerEventFeedModel> own = [.. existing.Where(f => f.PublisherSchedulerParticipantModelId == publisherId)];
