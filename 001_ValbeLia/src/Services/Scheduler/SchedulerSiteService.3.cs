@@ -128,12 +128,18 @@ public class SchedulerSiteService(ApplicationContext db)
 		SchedulerSiteModel? site = await db.SchedulerSiteModels
 			.FirstOrDefaultAsync(s => s.Id == id && s.AtherInstanceModelId == atherInstanceId, cancellationToken)
 		                           ?? throw new InvalidOperationException("Scheduler site not found.");
+		await using var transaction = await db.Database.BeginTransactionAsync(cancellationToken);
 		// Loaded before ApplyResourcesAsync adds the new rows, so this list holds only the
 		// previous layout's resources.
 		List<SchedulerSiteResourceModel> existing = await db.SchedulerSiteResourceModels
 			.Where(r => r.SchedulerSiteModelId == id)
 			.ToListAsync(cancellationToken);
 		List<SchedulerSiteResourceModel> toRemove = existing;
+		List<long> previousIds = existing.Select(r => r.Id!.Value).ToList();
+		List<SchedulerGroupResourceModel> previousMemberships = await db.SchedulerGroupResourceModels
+			.AsNoTracking()
+			.Where(m => previousIds.Contains(m.SchedulerSiteResourceModelId))
+			.ToListAsync(cancellationToken);
 		// Each request's GroupId is resolved against the old resources' memberships. The old rows
 		// must therefore still exist while this runs, which is why RemoveRange comes after it.
 		await ApplyResourcesAsync(atherInstanceId, id, request.Resources, warnings, cancellationToken);
@@ -153,6 +159,7 @@ public class SchedulerSiteService(ApplicationContext db)
 		}
 
 		await db.SaveChangesAsync(cancellationToken);
+		await transaction.CommitAsync(cancellationToken);
 		// Feed warnings are only worked out for a non-empty list that the caller has not yet
 		// confirmed.
 		if (request.Resources.Count > 0 && !request.Confirmed)
@@ -180,7 +187,7 @@ public class SchedulerSiteService(ApplicationContext db)
 				.Where(g => g.HasValue).Distinct().ToHashSet();
 			foreach (int value in allowedGroupIds)
 			{
-				List<long> groupIds = memberships.Where(r => r.SchedulerSiteResourceModelId == value).ToList()
+				List<long> groupIds = previousMemberships.Where(r => r.SchedulerSiteResourceModelId == value).ToList()
 					.Select(_ => _.SchedulerGroupModelId).ToList();
 				int count = groupUsage.Count(g => g.SourceResourceId != value && groupIds.Contains(g.SourceResourceId));
 				if (count > 0)
