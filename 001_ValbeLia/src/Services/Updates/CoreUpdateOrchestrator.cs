@@ -38,6 +38,7 @@ namespace ValbeLia.Services.Updates
     public sealed class CoreUpdateOrchestrator
     {
         private readonly ConcurrentDictionary<long, CoreUpdateProgress> _progress = new();
+        private readonly object _startLock = new();
         private readonly ReleaseCatalog _catalog;
         private readonly AtherInstanceManager _instances;
         private readonly ILogger<CoreUpdateOrchestrator> _logger;
@@ -101,16 +102,19 @@ namespace ValbeLia.Services.Updates
                                                   DateTimeOffset.UtcNow,
                                                   null);
 
-            // The check and the write below are separate dictionary calls, so two Start calls
-            // racing for the same instance can both pass this check and both launch a run.
-            var existing = _progress.GetValueOrDefault(instanceId);
+            // The check and the write below are separate dictionary calls, so they run under one
+            // lock to keep two Start calls for the same instance from both launching a run.
+            lock (_startLock)
+            {
+                var existing = _progress.GetValueOrDefault(instanceId);
 
-            if (existing is not null && existing.Active)
-                return "An update is already running for this core.";
+                if (existing is not null && existing.Active)
+                    return "An update is already running for this core.";
 
-            // Written before the background task starts, so Set and Finish always find an existing
-            // record and keep TargetVersion and StartedAt from here.
-            _progress[instanceId] = progress;
+                // Written before the background task starts, so Set and Finish always find an existing
+                // record and keep TargetVersion and StartedAt from here.
+                _progress[instanceId] = progress;
+            }
 
             _logger.LogWarning("Core update to {Version} started for instance {InstanceId} by {User}",
                                target,
@@ -300,6 +304,11 @@ namespace ValbeLia.Services.Updates
                 Finish(instanceId,
                        CoreUpdateState.Failed,
                        ex is RpcException rpc ? "The core returned an error: " + rpc.Status.Detail : ex.Message);
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError(ex, "Core update for instance {InstanceId} failed", instanceId);
+                Finish(instanceId, CoreUpdateState.Failed, ex.Message);
             }
         }
 
