@@ -77,10 +77,9 @@ public class WebPanelKeyCatalog
     /// <summary>Normalizes a token list back to the stored comma form.</summary>
     public static string FormatAllowed(IEnumerable<string> types)
     {
-        // Tokens come from the EntityType names, so the three synthetic tokens are not in this set
-        // and FormatAllowed drops them. Matching is case-sensitive, and duplicates collapse to
-        // their first occurrence.
-        var known = AllTypes.Select(t => t.Token).ToHashSet(StringComparer.Ordinal);
+        // Tokens come from the EntityType names plus the three synthetic tokens. Matching is
+        // case-sensitive, and duplicates collapse to their first occurrence.
+        var known = AllTypes.Select(t => t.Token).Concat(DefaultAllowedTypes).ToHashSet(StringComparer.Ordinal);
         return string.Join(",", types.Where(known.Contains).Distinct());
     }
 
