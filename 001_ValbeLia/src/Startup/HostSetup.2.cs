@@ -34,9 +34,8 @@ public static class HostSetup
 
         Console.WriteLine("Loaded appsettings.json");
         var configurationLoaded = builder.Configuration;
-        // The debug view prints every key and value to the console, including any secrets stored
-        // in the files.
-        var debugView = configurationLoaded.GetDebugView();
+        // The debug view prints every key to the console, with each value masked.
+        var debugView = configurationLoaded.GetDebugView(context => "***");
         Console.WriteLine(debugView);
         return builder;
     }
