@@ -1,4 +1,5 @@
 using System.Net.Http;
+using System.Net.Security;
 using System.Text.Json.Serialization;
 using System.Threading.Channels;
 using BradaVik.Presentation.Controllers;
@@ -273,10 +274,10 @@ public static class ServiceRegistration
             client.Timeout = TimeSpan.FromSeconds(10);
         }).ConfigurePrimaryHttpMessageHandler(() => new HttpClientHandler
         {
-            // Operators point this at whatever they run — internal CAs, a
-            // self-signed test controller — so don't fail the whole batch on chain
-            // validation.
-            ServerCertificateCustomValidationCallback = (_, _, _, _) => true
+            // Operators point this at whatever they run; its certificate must
+            // validate against a CA the host trusts (internal CAs go in the
+            // system trust store).
+            ServerCertificateCustomValidationCallback = (_, _, _, errors) => errors == SslPolicyErrors.None
         });
         builder.Services.AddSingleton<SchedulerWorkerSignal>();
         builder.Services.AddScoped<SchedulerEventService>();
