@@ -285,10 +285,10 @@ public static class Utilities
                 return Protos.EntityType.AudioFileChannel;
             case EntityType.ToneChannel:
                 return Protos.EntityType.ToneChannel;
-            // AudioRecording is sent as Unknown, so converting back gives Unknown rather than
-            // AudioRecording.
+            // AudioRecording is sent as AudioRecording, so converting back gives AudioRecording
+            // again.
             case EntityType.AudioRecording:
-                return Protos.EntityType.Unknown;
+                return Protos.EntityType.AudioRecording;
             case EntityType.DuplexStream:
                 return Protos.EntityType.DuplexStream;
             case EntityType.Nmos:
@@ -307,8 +307,8 @@ public static class Utilities
     /// </summary>
     public static bool TryEntityTypeToProtoEntityType(EntityType entity, out Protos.EntityType protoEntity)
     {
-        // Only a value outside every case reaches the catch; AudioRecording still returns true
-        // with Unknown.
+        // Only a value outside every case reaches the catch; every listed value returns true
+        // with its proto counterpart.
         try
         {
             protoEntity = EntityTypeToProtoEntityType(entity);
