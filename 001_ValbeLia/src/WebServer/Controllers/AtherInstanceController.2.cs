@@ -38,7 +38,7 @@ public partial class AtherInstanceController : ControllerBase
             var partners = await client.ListStreamPartners(cancellationToken);
             return partners.Select(ToStreamPartnerDto).ToList();
         }
-        catch (RpcException ex) when (ex.StatusCode == StatusCode.Unimplemented)
+        catch (RpcException ex) when (ex.StatusCode == Grpc.Core.StatusCode.Unimplemented)
         {
             return StatusCode(StatusCodes.Status501NotImplemented,
                 "This core can't hold stream partner certificates. Update Ather Core.");
@@ -94,7 +94,7 @@ public partial class AtherInstanceController : ControllerBase
                 Partners = response.Partners.Select(ToStreamPartnerDto).ToList()
             };
         }
-        catch (RpcException ex) when (ex.StatusCode == StatusCode.Unimplemented)
+        catch (RpcException ex) when (ex.StatusCode == Grpc.Core.StatusCode.Unimplemented)
         {
             // Here gRPC failures come back as a normal result with Success false, unlike the list
             // action; only non-gRPC failures give a 502.
@@ -170,7 +170,7 @@ public partial class AtherInstanceController : ControllerBase
                 Error = success ? null : string.IsNullOrEmpty(confirmed.Error) ? "The core refused to restart." : confirmed.Error
             };
         }
-        catch (RpcException ex) when (ex.StatusCode == StatusCode.Unimplemented)
+        catch (RpcException ex) when (ex.StatusCode == Grpc.Core.StatusCode.Unimplemented)
         {
             // A core that predates restart RPCs.
             return new RestartCoreResultDto { Success = false, Error = "This core can't be restarted from Admin. Update Ather Core, or restart it on the box." };
@@ -203,7 +203,7 @@ public partial class AtherInstanceController : ControllerBase
                 ? new CoreAuthStatusDto { Reachable = false, Error = "The instance isn't connected" }
                 : (await client.GetAuthStatus(cancellationToken)).ToDto();
         }
-        catch (RpcException ex) when (ex.StatusCode == StatusCode.Unimplemented)
+        catch (RpcException ex) when (ex.StatusCode == Grpc.Core.StatusCode.Unimplemented)
         {
             // A core without the auth service: reachable, but there's nothing to show.
             dto = new CoreAuthStatusDto { Reachable = true, Supported = false };
