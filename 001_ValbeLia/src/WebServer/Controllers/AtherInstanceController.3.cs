@@ -519,9 +519,10 @@ namespace ValbeLia.WebServer.Controllers
             catch (Exception ex)
             {
                 _log.LogError(ex, "Could not execute the system settings");
+                return StatusCode(StatusCodes.Status502BadGateway, "Could not reach the instance");
             }
 
-            // 204 is returned whether or not the settings reached the core.
+            // A failed get or set call ends as 502 above; otherwise 204 is returned.
             return NoContent();
         }
     }
