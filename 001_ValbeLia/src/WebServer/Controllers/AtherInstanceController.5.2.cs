@@ -106,9 +106,9 @@ public partial class AtherInstanceController : ControllerBase
         catch (Exception exception)
         {
             _logger.LogError(exception, "Error getting audio channels for instance {Id}", id);
-            // A failure here is logged but answered with 200 and an empty list, not a 500, so a
-            // caller cannot tell an unreachable instance from one that has no channels.
-            return Ok(new List<AudioChannelParametersDto>());
+            // A failure here is logged and answered with a 500, so a caller can tell an
+            // unreachable instance from one that has no channels.
+            return StatusCode(500, "Error retrieving audio channels");
         }
     }
     
@@ -159,9 +159,9 @@ public partial class AtherInstanceController : ControllerBase
         catch (Exception exception)
         {
             _logger.LogError(exception, "Error getting channel labels for instance {Id}", id);
-            // As with the channel list, a failure yields 200 with an empty list, so callers see
-            // "no labels" rather than an error.
-            return Ok(new List<LabeledAudioChannelDto>());
+            // As with the channel list, a failure yields a 500, so callers see an error rather
+            // than "no labels".
+            return StatusCode(500, "Error retrieving channel labels");
         }
     }
 
