@@ -114,7 +114,7 @@ namespace ValbeLia.WebServer.Controllers
             return CreatedAtAction("GetItems", audioEntityItems);
         }
 
-        [AllowAnonymous]
+        [Authorize]
         [HttpPut("{id}")]
         public async Task<IActionResult> PutItem(long id,
             [FromBody] AudioEntityModel AudioEntityItem)
@@ -144,7 +144,7 @@ namespace ValbeLia.WebServer.Controllers
             return NoContent();
         }
 
-        [AllowAnonymous]
+        [Authorize]
         [HttpDelete("{id:long}")]
         public async Task<IActionResult> DeleteItem(long id)
         {
