@@ -11,7 +11,7 @@ public class AudioFileController(AppDbContext context, AtherInstanceManager athe
 {
     private readonly AppDbContext _context = context;
 
-    [AllowAnonymous]
+    [Authorize(Policy = "AudioFiles_Read")]
     [HttpGet]
     public async Task<ActionResult<IEnumerable<AudioFileModel>>> GetItems()
     {
@@ -19,7 +19,7 @@ public class AudioFileController(AppDbContext context, AtherInstanceManager athe
         return items;
     }
 
-    [AllowAnonymous]
+    [Authorize(Policy = "AudioFiles_Read")]
     [HttpGet("{id:long}")]
     public async Task<ActionResult<IEnumerable<AudioFileModel>>> GetItemsByParentId(long id)
     {
