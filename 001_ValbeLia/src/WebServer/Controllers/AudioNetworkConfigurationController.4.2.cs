@@ -20,11 +20,21 @@ namespace ValbeLia.WebServer.Controllers
         {
             // Use ExecutionStrategy to handle transient failures
             var strategy = context.Database.CreateExecutionStrategy();
+            var attempt = 0;
 
             // The execution strategy may run the whole delegate again on a transient failure. A
             // retry starts over from the insert of the new configuration.
             var newConfig = await strategy.ExecuteAsync(async () =>
             {
+                // A retry drops whatever the failed run left in the change tracker.
+                if (attempt++ > 0)
+                {
+                    context.ChangeTracker.Clear();
+                }
+
+                // All saves of one run share a transaction, so a failed run leaves no rows behind.
+                await using var transaction = await context.Database.BeginTransactionAsync();
+
                 // Throws if the source configuration has no Id, which means it must already be
                 // saved.
                 var id = sourceConfig.Id.Value;
@@ -714,6 +724,8 @@ namespace ValbeLia.WebServer.Controllers
                 // configuration ids.
                 await IntrameshClusterService.CopyAsync(context, id, configurationModelId);
                 await RedundancyClusterService.CopyAsync(context, id, configurationModelId);
+
+                await transaction.CommitAsync();
 
                 // The new configuration is returned from inside the delegate so that a retried run
                 // returns its own copy.
