@@ -42,12 +42,18 @@ public partial class AudioNetworkConfigurationController : ControllerBase
         _activation = activation;
     }
 
+    private async Task<bool> IsConfigurationVisibleAsync(long id, CancellationToken cancellationToken = default)
+    {
+        var config = await _context.AudioNetworkConfiguration.AsNoTracking().FirstOrDefaultAsync(c => c.Id == id, cancellationToken);
+        return config is not null && (await this.Access(_context).VisiblePartitionIdsAsync()).Contains(config.PartitionId);
+    }
+
     // Evaluates the configuration and returns every problem so the editor can flag a broken config.
     [Authorize(Policy = "AudioNetworkConfigurations_Read")]
     [HttpGet("{id:long}")]
     public async Task<ActionResult<ConfigurationValidationDto>> Validate(long id, CancellationToken cancellationToken)
     {
-        var exists = await _context.AudioNetworkConfiguration.AnyAsync(c => c.Id == id, cancellationToken);
+        var exists = await IsConfigurationVisibleAsync(id, cancellationToken);
         if (!exists)
         {
             return NotFound();
@@ -81,6 +87,10 @@ public partial class AudioNetworkConfigurationController : ControllerBase
     [HttpGet("{audioNetworkConfigId:long}")]
     public async Task<ActionResult<IEnumerable<AtherInstanceModel>>> GetAssociatedInstances(long audioNetworkConfigId)
     {
+        if (!await IsConfigurationVisibleAsync(audioNetworkConfigId))
+        {
+            return NotFound();
+        }
         var list = await _context.AtherInstanceAudioNetworkConfiguration
         .Where(junction => junction.AudioNetworkConfigurationModelId == audioNetworkConfigId)
         .Include(junction => junction.AtherInstance)
@@ -93,6 +103,10 @@ public partial class AudioNetworkConfigurationController : ControllerBase
     [HttpGet("{audioNetworkConfigId:long}")]
     public async Task<ActionResult<IEnumerable<AddressSuggestionDto>>> GetAddressSuggestions(long audioNetworkConfigId, CancellationToken cancellationToken)
     {
+        if (!await IsConfigurationVisibleAsync(audioNetworkConfigId, cancellationToken))
+        {
+            return NotFound();
+        }
         var suggestions = await AddressSuggestionBuilder.BuildAsync(_context, audioNetworkConfigId, cancellationToken);
         return Ok(suggestions);
     }
@@ -101,6 +115,11 @@ public partial class AudioNetworkConfigurationController : ControllerBase
     [HttpGet("{audioNetworkConfigId:long}")]
     public async Task<ActionResult<IEnumerable<AtherInstanceModel>>> GetAvailableInstances(long audioNetworkConfigId)
     {
+        if (!await IsConfigurationVisibleAsync(audioNetworkConfigId))
+        {
+            return NotFound();
+        }
+
         // Instances already associated with this config can't be associated again...
         var associatedInstanceIds = await _context.AtherInstanceAudioNetworkConfiguration
             .Where(j => j.AudioNetworkConfigurationModelId == audioNetworkConfigId)
