@@ -25,7 +25,7 @@ namespace ValbeLia.WebServer.Controllers
             _context = context;
         }
 
-        [AllowAnonymous]
+        [Authorize(Policy = "AudioRecordings_Read")]
         [HttpGet]
         public async Task<ActionResult<IEnumerable<AudioRecordingModel>>> GetItems()
         {
@@ -34,7 +34,7 @@ namespace ValbeLia.WebServer.Controllers
             return list;
         }
 
-        [AllowAnonymous]
+        [Authorize(Policy = "AudioRecordings_Read")]
         [HttpGet("{id:long}")]
         public async Task<ActionResult<IEnumerable<AudioRecordingModel>>> GetItemsByParentId(long id)
         {
