@@ -66,6 +66,9 @@ public class AudioStreamChannelAssociationController(AppDbContext context, ILogg
     [HttpPost]
     public async Task<ActionResult<AudioStreamChannelAssociationModel>> PostItem([FromBody] AudioStreamChannelAssociationModel audioStreamChannelAssociationItem)
     {
+        audioStreamChannelAssociationItem.SourceEntity = null;
+        audioStreamChannelAssociationItem.DestinationEntity = null;
+
         if (audioStreamChannelAssociationItem.SourceEntity == null)
         {
             audioStreamChannelAssociationItem.SourceEntity = await _context.AudioEntity.FindAsync(audioStreamChannelAssociationItem.SourceEntityId);
@@ -106,6 +109,9 @@ public class AudioStreamChannelAssociationController(AppDbContext context, ILogg
         {
             return BadRequest();
         }
+
+        audioStreamChannelAssociationItem.SourceEntity = null;
+        audioStreamChannelAssociationItem.DestinationEntity = null;
 
         if (audioStreamChannelAssociationItem.SourceEntity == null)
         {
