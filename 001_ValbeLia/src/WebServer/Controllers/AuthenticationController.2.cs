@@ -154,8 +154,8 @@ public class AuthenticationController : ControllerBase
       // Verify the supplied password against the stored hash instead of
       // comparing passwords directly.
       var passwordHasher = new PasswordHasher<LoginModel>();
-      if (!passwordHasher.VerifyHashedPassword(user, user.Password, loginRequest.Password)
-             .Equals(PasswordVerificationResult.Success))
+      if (passwordHasher.VerifyHashedPassword(user, user.Password, loginRequest.Password)
+             .Equals(PasswordVerificationResult.Failed))
          return Unauthorized();
 
       var claims = new List<Claim>
