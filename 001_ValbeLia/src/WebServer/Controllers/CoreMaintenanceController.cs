@@ -229,10 +229,10 @@ public class CoreMaintenanceController : ControllerBase
         // has a name.
         var name = await _context.AtherInstance.Where(i => i.Id == id).Select(i => i.Name)
             .FirstOrDefaultAsync(cancellationToken) ?? $"core-{id}";
-        // Every run of characters other than word characters, dots and hyphens becomes one hyphen,
+        // Every run of characters other than ASCII letters, digits, underscores, dots and hyphens becomes one hyphen,
         // so the name cannot break out of the quoted filename; e.g. "Studio A/B" gives
         // "Studio-A-B-data-20240101-120000.tar.gz".
-        var fileName = $"{Regex.Replace(name, @"[^\w.-]+", "-")}-data-{DateTime.UtcNow:yyyyMMdd-HHmmss}.tar.gz";
+        var fileName = $"{Regex.Replace(name, @"[^A-Za-z0-9_.-]+", "-")}-data-{DateTime.UtcNow:yyyyMMdd-HHmmss}.tar.gz";
 
         // From here on the status line is out, so a failure can only end the
         // file early; the client notices through the length and the
