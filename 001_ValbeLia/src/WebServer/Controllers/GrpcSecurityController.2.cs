@@ -483,6 +483,8 @@ public class GrpcSecurityController : ControllerBase
         _logger.LogInformation("Added gRPC credential {Id} for {Kind} {Owner}", credential.Id,
             credential.OwnerKind, credential.OwnerName);
 
+        await GrpcAccessRegistry.ReloadAsync(_dataBase, cancellationToken);
+
         // Sync the new credential's instances first, then each replaced one's. The replaced
         // credentials are revoked by now, so their sync can withdraw the old keys.
         await SyncInstancesOf(credential.Id!.Value, cancellationToken);
