@@ -710,6 +710,8 @@ namespace ValbeLia.WebServer.Controllers
                 await context.SaveChangesAsync(cancellationToken);
             }
 
+            await GrpcAccessRegistry.ReloadAsync(context, cancellationToken);
+
             logger.LogInformation("Added gRPC credential {Id} for {Kind} {Owner}",
                 credential.Id, credential.OwnerKind, credential.OwnerName);
 
