@@ -74,9 +74,12 @@ namespace ValbeLia.WebServer.Controllers
             inboundStreamItem.ProvisionedAt = Utilities.ProvisionedAtNow();  // overrides web client input.
             AppDbContext.InboundStream.Add(inboundStreamItem);
           
-            // Parse throws on a malformed or null address, so SaveChangesAsync is never reached
+            // A malformed or null address returns 400, so SaveChangesAsync is never reached
             // and nothing is written.
-            IPAddress.Parse(inboundStreamItem.RemoteAddress);
+            if (!IPAddress.TryParse(inboundStreamItem.RemoteAddress, out _))
+            {
+                return BadRequest("Invalid remote address");
+            }
 
             await AppDbContext.SaveChangesAsync();
             
