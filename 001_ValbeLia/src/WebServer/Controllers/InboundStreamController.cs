@@ -27,7 +27,7 @@ namespace ValbeLia.WebServer.Controllers
         /// <summary>
         /// Gets all the Inbound Stream Items
         /// </summary>
-        [AllowAnonymous]
+        [Authorize(Policy = "InboundStreams_Read" )]
         [HttpGet]
         public async Task<ActionResult<IEnumerable<InboundStreamModel>>> GetItems()
         {
