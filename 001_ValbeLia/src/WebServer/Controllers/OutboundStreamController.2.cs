@@ -49,14 +49,14 @@ public class OutboundStreamController : ControllerBase
         return NoContent();
     }
 
-    [AllowAnonymous]
+    [Authorize(Policy = "OutboundStreams_Read")]
     [HttpGet]
     public async Task<ActionResult<IEnumerable<OutboundStreamModel>>> GetItems()
     {
         return await _context.OutboundStream.ToListAsync();
     }
 
-    [AllowAnonymous]
+    [Authorize(Policy = "OutboundStreams_Read")]
     [HttpGet("{id:long}")]
     public async Task<ActionResult<IEnumerable<OutboundStreamModel>>> GetItemsByParentId(long id)
     {
