@@ -19,7 +19,7 @@ public class PacketForwardingController : ControllerBase
     }
 
     [HttpGet]
-    [AllowAnonymous]
+    [Authorize(Policy = "PacketForwarding_Read")]
     public async Task<ActionResult<IEnumerable<PacketForwardingStreamModel>>> GetItems()
     {
         return await context.PacketForwardingStream
@@ -28,7 +28,7 @@ public class PacketForwardingController : ControllerBase
     }
 
     [HttpGet("{configId:long}")]
-    [AllowAnonymous]
+    [Authorize(Policy = "PacketForwarding_Read")]
     public async Task<ActionResult<IEnumerable<PacketForwardingStreamModel>>> GetItemsByConfigId(long configId)
     {
         return await context.PacketForwardingStream
