@@ -18,12 +18,12 @@ namespace ValbeLia.WebServer.Controllers
 			_context = context;
 		}
 
-		[AllowAnonymous]
+		[Authorize(Policy = "PacketForwarding_Read")]
 		[HttpGet]
 		public async Task<ActionResult<IEnumerable<PacketForwardingStreamModel>>> GetItems() => await _context.PacketForwardingStream
 			.Include(p => p.DestinationAddresses)
 			.ToListAsync();
-		[AllowAnonymous]
+		[Authorize(Policy = "PacketForwarding_Read")]
 		[HttpGet("{configId:long}")]
 		public async Task<ActionResult<IEnumerable<PacketForwardingStreamModel>>> GetItemsByConfigId(long configId) => await _context.PacketForwardingStream
 			.Include(p => p.DestinationAddresses)
