@@ -19,7 +19,7 @@ public class PanelConfigurationController : ControllerBase
         this._context = context;
     }
 
-    [AllowAnonymous]
+    [Authorize(Policy = "PanelConfigurations_Read")]
     [HttpGet]
     public async Task<ActionResult<IEnumerable<PanelConfigurationModel>>> GetItems()
     {
@@ -39,7 +39,7 @@ public class PanelConfigurationController : ControllerBase
         return item;
     }
 
-    [AllowAnonymous]
+    [Authorize(Policy = "PanelConfigurations_Read")]
     [HttpGet("{id:long}")]
     public async Task<ActionResult<IEnumerable<PanelConfigurationModel>>> GetItemByParent(long id)
     {
