@@ -56,7 +56,7 @@ public class PanelKeyController : ControllerBase
         return Panel;
     }
 
-    [AllowAnonymous]
+    [Authorize(Policy = "PanelConfigurations_Write")]
     [HttpPost]
     public async Task<ActionResult<PanelKeyModel>> PostItem([FromBody] PanelKeyModel PanelKeyItem)
     {
@@ -66,7 +66,7 @@ public class PanelKeyController : ControllerBase
         return CreatedAtAction(nameof(PostItem), new { id = PanelKeyItem.Id }, PanelKeyItem);
     }
 
-    [AllowAnonymous]
+    [Authorize(Policy = "PanelConfigurations_Write")]
     [HttpPut("{id}")]
     public async Task<IActionResult> PutItem(long id, [FromBody] PanelKeyModel PanelKeyItem)
     {
@@ -96,7 +96,7 @@ public class PanelKeyController : ControllerBase
         return NoContent();
     }
 
-    [AllowAnonymous]
+    [Authorize(Policy = "PanelConfigurations_Write")]
     [HttpDelete("{id:long}")]
     public async Task<IActionResult> DeleteItem(long id)
     {
@@ -125,7 +125,7 @@ public class PanelKeyController : ControllerBase
                 .ToListAsync();
     }
 
-    [AllowAnonymous]
+    [Authorize(Policy = "PanelConfigurations_Write")]
     [HttpPost]
     public async Task<ActionResult<bool>> AssociatedAudioEntity([FromBody] PanelKeyAudioEntityModel PanelKeyAudioEntityItem)
     {
@@ -135,7 +135,7 @@ public class PanelKeyController : ControllerBase
         return true;
     }
 
-    [AllowAnonymous]
+    [Authorize(Policy = "PanelConfigurations_Write")]
     [HttpDelete("{id:long}")]
     public async Task<ActionResult<bool>> RemoveAssociatedAudioEntity(long id)
     {
