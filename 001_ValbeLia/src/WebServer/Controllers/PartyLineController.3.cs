@@ -18,7 +18,7 @@ namespace ValbeLia.WebServer.Controllers
         }
 
         // GET: api/PartyLine/GetItems
-        [AllowAnonymous]
+        [Authorize(Policy = "PartyLines_Read")]
         [HttpGet]
         public async Task<ActionResult<IEnumerable<PartyLineModel>>> GetItems()
         {
@@ -30,7 +30,7 @@ namespace ValbeLia.WebServer.Controllers
         }
 
         // GET: api/PartyLine/GetItemsByParentId/{configGroupId}
-        [AllowAnonymous]
+        [Authorize(Policy = "PartyLines_Read")]
         [HttpGet("{id:long}")]
         public async Task<ActionResult<IEnumerable<PartyLineModel>>> GetItemsByParentId(long id)
         {
