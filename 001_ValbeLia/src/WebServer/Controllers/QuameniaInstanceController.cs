@@ -258,6 +258,11 @@ public partial class QuameniaInstanceController : ControllerBase
             return BadRequest();
         }
 
+        if (!(await this.Access(_context).VisibleInstanceIdsAsync()).Contains(id))
+        {
+            return NotFound();
+        }
+
         if (Ipv6Problem(QuameniaInstanceItem) is { } problem)
         {
             return BadRequest(problem);
