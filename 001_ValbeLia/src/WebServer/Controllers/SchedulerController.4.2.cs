@@ -73,11 +73,10 @@ public partial class SchedulerController : ControllerBase
         // For each event, roles are grouped by party line key, and each key lists its web panel
         // role ids in ascending order. Duplicate role ids are kept.
         var rolesForPartyLinePickerByEventId = rolesByEventId.Where(r => r.PartyLineKey != null).GroupBy(r => r.SchedulerEventModelId).ToDictionary(g => g.Key, g => g.GroupBy(r => r.PartyLineKey!).Select(g => new SchedulerPartyLineRolesDto { PartyLineKey = g.Key, RoleIds = g.Select(r => r.WebPanelRoleModelId).OrderBy(r => r).ToList() }).ToList());
-        // Keyed by event id, so each event gets one invitee response. ToDictionaryAsync throws on
-        // a duplicate key, so an event with two or more invited participants makes the whole
-        // summary fail. The inner joins drop any participant row whose participant or event is
-        // missing.
-        var inviteeResponsesByEventId = await (from r in eon.SchedulerEventParticipants where eventIds.Contains(r.SchedulerEventModelId) join p in eon.SchedulerParticipants on r.SchedulerParticipantModelId equals p.Id join e in eon.SchedulerEvents on r.SchedulerEventModelId equals e.Id select new { r, ConfiguredResponseEmailAddress = r.ResponseEmailAddress ?? p.EmailAddress, TemplateVersion = e.InviteEmailTemplateVersion, r.AudioResollEnabled, p.CotURI }).ToDictionaryAsync(r => r.r.SchedulerEventModelId, r => new SchedulerInviteResponseDto
+        // Keyed by event id, so each event gets one invitee response. When an event has two or
+        // more invited participants, the row with the lowest id is used. The inner joins drop any
+        // participant row whose participant or event is missing.
+        var inviteeResponsesByEventId = (await (from r in eon.SchedulerEventParticipants where eventIds.Contains(r.SchedulerEventModelId) join p in eon.SchedulerParticipants on r.SchedulerParticipantModelId equals p.Id join e in eon.SchedulerEvents on r.SchedulerEventModelId equals e.Id orderby r.Id select new { r, ConfiguredResponseEmailAddress = r.ResponseEmailAddress ?? p.EmailAddress, TemplateVersion = e.InviteEmailTemplateVersion, r.AudioResollEnabled, p.CotURI }).ToListAsync(cancellationToken)).DistinctBy(r => r.r.SchedulerEventModelId).ToDictionary(r => r.r.SchedulerEventModelId, r => new SchedulerInviteResponseDto
         {
             Id = r.r.Id,
             SchedulerParticipantModelId = r.r.SchedulerParticipantModelId,
@@ -94,7 +93,7 @@ public partial class SchedulerController : ControllerBase
             InviteEmailTemplateVersion = r.TemplateVersion,
             ResponseFormVersion = r.r.ResponseFormVersion,
             AudioResollEnabled = r.AudioResollEnabled,
-        }, cancellationToken);
+        });
 
         return events.Select(r =>
         {
