@@ -9,7 +9,6 @@ using ValbeLia.Models.Scheduler;
 
 namespace ValbeLia.WebServer.Controllers;
 
-[ApiController]
 [Route("api/[controller]/[Action]")]
 public partial class SchedulerController : ControllerBase
 {
