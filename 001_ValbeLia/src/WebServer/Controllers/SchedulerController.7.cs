@@ -152,6 +152,7 @@ public partial class SchedulerController : ControllerBase
                 p => p.ParticipantModelId,
                 u => u.Id,
                 (p, u) => new { p = p, u = u })
+            .OrderBy(a => a.p.Id)
             .Take(500)
             .Select(a => new SchedulerFeedDto
             {
@@ -299,7 +300,7 @@ public partial class SchedulerController : ControllerBase
         var novel = new List<SchedulerEventChangeModel>();
         foreach (var item in list)
         {
-            if (list.First().ChangeType == null)
+            if (item.ChangeType == null)
             {
                 ids.Add(item.Id);
                 continue;
@@ -375,7 +376,6 @@ public partial class SchedulerController : ControllerBase
         if (onlyEnabled ?? false) events = events.Where(e => e.IsActive);
 
         await using var transaction = await grl.Database.BeginTransactionAsync(cancellationToken);
-        var total = await events.AsNoTracking().LongCountAsync(cancellationToken);
 
         var joined
             = events.Join(grl.SchedulerEventParticipantStatus, e => e.Id,
@@ -389,6 +389,7 @@ public partial class SchedulerController : ControllerBase
             joined = joined.Where(row =>
                 row.status.DateApplied != null && row.status.DateAccepted == null);
 
+        var total = await joined.LongCountAsync(cancellationToken);
         joined = joined.Take(hardMaxPageSize);
 
         var items = await joined.Select(row => new SchedulerEventCoreDto
@@ -523,9 +524,7 @@ public partial class SchedulerController : ControllerBase
         var canChangeProposal = firewall.CanCollaboratorsChangeProposals && firewall.CanCollaboratorsTakeLead;
         var legacyRole = firewall.CanParticipantsPost ? 2L :
             firewall.CanCollaboratorsTakeLead ? 1L : 0;
-        var participant = firewall.CanParticipantsPost
-            ? participants.FirstOrDefault(e => e.s.ParticipantId == participantId)
-            : null;
+        var participant = participants.FirstOrDefault(e => e.s.ParticipantId == participantId);
 
         bool amActive = participant is { s.DateAccepted: not null, s.LeaveDateAccepted: null },
             amCollaborator = participant is { s.DateApplied: not null, s.LeaveDateAccepted: null },
@@ -706,13 +705,15 @@ public partial class SchedulerController : ControllerBase
             cancellationToken);
         if (participantJoinApplied is not null)
             participantJoinApplied.DateAccepted = AppClock.ToUtcEpochMs(DateTime.UtcNow);
-
-        await grl.SchedulerEventParticipantStatus.AddAsync(new SchedulerEventParticipantStatusModel
+        else
         {
-            SchedulerEventModelId = request.EventId,
-            ParticipantId = row.Item2,
-            DateAccepted = AppClock.ToUtcEpochMs(DateTime.UtcNow)
-        }, cancellationToken);
+            await grl.SchedulerEventParticipantStatus.AddAsync(new SchedulerEventParticipantStatusModel
+            {
+                SchedulerEventModelId = request.EventId,
+                ParticipantId = row.Item2,
+                DateAccepted = AppClock.ToUtcEpochMs(DateTime.UtcNow)
+            }, cancellationToken);
+        }
         
         await grl.SchedulerEventChange.AddAsync(new SchedulerEventChangeModel
         {
@@ -747,15 +748,20 @@ public partial class SchedulerController : ControllerBase
             c => c.SchedulerEventModelId == request.EventId && c.ParticipantId == row.Item2,
             cancellationToken);
         if (participantJoinApplied is not null)
-            participantJoinApplied.DateAccepted = AppClock.ToUtcEpochMs(DateTime.UtcNow);
-
-        await grl.SchedulerEventParticipantStatus.AddAsync(new SchedulerEventParticipantStatusModel
         {
-            SchedulerEventModelId = request.EventId,
-            ParticipantId = row.Item2,
-            DateAccepted = AppClock.ToUtcEpochMs(DateTime.UtcNow),
-            IsPluginHub = true,
-        }, cancellationToken);
+            participantJoinApplied.DateAccepted = AppClock.ToUtcEpochMs(DateTime.UtcNow);
+            participantJoinApplied.IsPluginHub = true;
+        }
+        else
+        {
+            await grl.SchedulerEventParticipantStatus.AddAsync(new SchedulerEventParticipantStatusModel
+            {
+                SchedulerEventModelId = request.EventId,
+                ParticipantId = row.Item2,
+                DateAccepted = AppClock.ToUtcEpochMs(DateTime.UtcNow),
+                IsPluginHub = true,
+            }, cancellationToken);
+        }
         
         await grl.SchedulerEventChange.AddAsync(new SchedulerEventChangeModel
         {
