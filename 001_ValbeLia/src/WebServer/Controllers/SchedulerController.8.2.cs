@@ -23,11 +23,12 @@ namespace ValbeLia.WebServer.Controllers
             var local = await eon.SchedulerParticipant.FirstOrDefaultAsync(s => s.IsLocal, cancellationToken);
             if (local == null) return NotFound();
 
-            // The joined "host" is the participant row for the local participant, not the event's
-            // origin. HostName is therefore taken from the local participant's record. Only
+            // The joined "host" is the participant row for the event's origin, and HostName is
+            // taken from that record. Only
             // invites in status 2, 3 or 4, or ones already acknowledged, make the event visible.
             var participant = await (from part in eon.SchedulerEventParticipant
-                                     join host in eon.SchedulerParticipant on part.SchedulerParticipantModelId equals host.Id
+                                     join ev in eon.SchedulerEvent on part.SchedulerEventModelId equals ev.Id
+                                     join host in eon.SchedulerParticipant on ev.OriginSchedulerParticipantModelId equals host.Id
                                      where part.SchedulerEventModelId == id && part.SchedulerParticipantModelId == local.Id
                                       && (part.InviteStatus == 2 || part.InviteStatus == 3 || part.InviteStatus == 4 || part.Acknowledged)
                                      select new
