@@ -222,6 +222,11 @@ public partial class SchedulerController : ControllerBase
         var problem = await ConfigurationProblem(dto, cancellationToken);
         if (problem != null) return BadRequest(problem);
 
+        if (string.IsNullOrWhiteSpace(dto.Name) || string.IsNullOrWhiteSpace(dto.Code))
+        {
+            return BadRequest("a site needs a name and a code");
+        }
+
         site.Name = dto.Name.Trim();
         site.Code = dto.Code.Trim();
         site.AtherInstanceModelId = dto.AtherInstanceModelId;
