@@ -26,7 +26,7 @@ namespace ValbeLia.WebServer.Controllers
             _context = context;
         }
 
-        [AllowAnonymous]
+        [Authorize(Policy = "SipAccounts_Read")]
         [HttpGet]
         public async Task<ActionResult<IEnumerable<SipAccountModel>>> GetItems()
         {
@@ -34,7 +34,7 @@ namespace ValbeLia.WebServer.Controllers
 
         }
 
-        [AllowAnonymous]
+        [Authorize(Policy = "SipAccounts_Read")]
         [HttpGet("{configId:long}")]
         public async Task<ActionResult<IEnumerable<SipAccountModel>>> GetItemsByConfigId(long configId)
         {
@@ -52,7 +52,7 @@ namespace ValbeLia.WebServer.Controllers
 
         }
 
-        [AllowAnonymous]
+        [Authorize(Policy = "SipAccounts_Read")]
         [HttpGet("{id:long}")]
         public async Task<ActionResult<IEnumerable<SipAccountModel>>> GetItemsByParentId(long id)
         {
