@@ -17,14 +17,14 @@ public class StreamRoutingController : ControllerBase
     }
 
     #region IncomingStream
-    [AllowAnonymous]
+    [Authorize(Policy = "StreamRouting_Read")]
     [HttpGet]
     public async Task<ActionResult<IEnumerable<StreamRoutingIncomingStreamModel>>> GetIncomingStreams()
     {
         return await epc.StreamRoutingIncomingStream.ToListAsync();
     }
 
-    [AllowAnonymous]
+    [Authorize(Policy = "StreamRouting_Read")]
     [HttpGet("{configId:long}")]
     public async Task<ActionResult<IEnumerable<StreamRoutingIncomingStreamModel>>> GetIncomingStreamsByConfigId(long configId)
     {
@@ -104,7 +104,7 @@ public class StreamRoutingController : ControllerBase
     #endregion
 
     #region OutgoingStream
-    [AllowAnonymous]
+    [Authorize(Policy = "StreamRouting_Read")]
     [HttpGet]
     public async Task<ActionResult<IEnumerable<StreamRoutingOutgoingStreamModel>>> GetOutgoingStreams()
     {
@@ -113,7 +113,7 @@ public class StreamRoutingController : ControllerBase
             .ToListAsync();
     }
 
-    [AllowAnonymous]
+    [Authorize(Policy = "StreamRouting_Read")]
     [HttpGet("{configId:long}")]
     public async Task<ActionResult<IEnumerable<StreamRoutingOutgoingStreamModel>>> GetOutgoingStreamsByConfigId(long configId)
     {
@@ -277,14 +277,14 @@ public class StreamRoutingController : ControllerBase
     #endregion
 
     #region Stream Mappings
-    [AllowAnonymous]
+    [Authorize(Policy = "StreamRouting_Read")]
     [HttpGet]
     public async Task<ActionResult<IEnumerable<StreamChannelMappingModel>>> GetMappings()
     {
         return await epc.StreamChannelMapping.ToListAsync();
     }
 
-    [AllowAnonymous]
+    [Authorize(Policy = "StreamRouting_Read")]
     [HttpGet("{configId:long}")]
     public async Task<ActionResult<IEnumerable<StreamChannelMappingModel>>> GetMappingsByConfigId(long configId)
     {
