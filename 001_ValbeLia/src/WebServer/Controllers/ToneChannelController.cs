@@ -17,7 +17,7 @@ namespace ValbeLia.WebServer.Controllers
             _context = context;
         }
 
-        [AllowAnonymous]
+        [Authorize(Policy = nameof(AppPermission.ToneChannels_Read))]
         [HttpGet]
         public async Task<ActionResult<IEnumerable<ToneChannelModel>>> GetItems()
         {
@@ -25,7 +25,7 @@ namespace ValbeLia.WebServer.Controllers
             return items;
         }
 
-        [AllowAnonymous]
+        [Authorize(Policy = nameof(AppPermission.ToneChannels_Read))]
         [HttpGet("{id:long}")]
         public async Task<ActionResult<IEnumerable<ToneChannelModel>>> GetItemsByParentId(long id)
         {
