@@ -40,6 +40,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpPost]
         public async Task<ActionResult<VideoOutboundStreamModel>> PostItem([FromBody] VideoOutboundStreamModel item)
         {
+            item.Id = null;
             var error = await Problem(item);
             if (error != null)
                 return BadRequest(error);
