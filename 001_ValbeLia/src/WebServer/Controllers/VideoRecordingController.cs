@@ -32,6 +32,8 @@ namespace ValbeLia.WebServer.Controllers
         public async Task<ActionResult<VideoRecordingModel>> PostItem([FromBody] VideoRecordingModel item)
         {
             // Normalise runs before Problem so the checks see trimmed names and canonical casing.
+            // The id is cleared first so the uniqueness check compares against every stored row.
+            item.Id = null;
             Normalise(item);
             if (await Problem(item) is string failure)
                 return BadRequest(failure);
