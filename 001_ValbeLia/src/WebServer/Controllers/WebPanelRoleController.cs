@@ -499,7 +499,11 @@ namespace ValbeLia.WebServer.Controllers
                 // ride on the configuration's video profile when the one being
                 // duplicated was tuned away from it.
                 AudioProfileJson = source.AudioProfileJson,
-                VideoProfileJson = source.VideoProfileJson
+                VideoProfileJson = source.VideoProfileJson,
+                AllowCameraShare = source.AllowCameraShare,
+                MaxVideoWindows = source.MaxVideoWindows,
+                MaxVideoKbps = source.MaxVideoKbps,
+                VideoSourcesJson = source.VideoSourcesJson
             };
             gtx.WebPanelRole.Add(copy);
             // Saved first so copy.Id exists for the pages, keys and links below. Members and pins
