@@ -58,7 +58,15 @@ public class KestrelConfigurationController : ControllerBase
     {
         try
         {
-            await _settings.SaveAsync(configDto.ToModel());
+            var model = configDto.ToModel();
+            // The stored password is never sent out, so an endpoint that comes back without one and
+            // with its certificate unchanged keeps the stored password.
+            var stored = (await _settings.LoadAsync()).Endpoints;
+            foreach (var endpoint in model.Endpoints.Where(e => e.CertificatePassword == null))
+                endpoint.CertificatePassword = stored.FirstOrDefault(s =>
+                    string.Equals(s.Name, endpoint.OriginalName, StringComparison.OrdinalIgnoreCase) &&
+                    string.Equals(s.CertificateThumbprint, endpoint.CertificateThumbprint, StringComparison.OrdinalIgnoreCase))?.CertificatePassword;
+            await _settings.SaveAsync(model);
             return Ok(new { message = "Configuration updated successfully. Server restart required to apply changes." });
         }
         catch (KestrelSettingsException ex)

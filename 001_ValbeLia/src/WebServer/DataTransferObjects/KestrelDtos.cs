@@ -27,7 +27,7 @@ public class KestrelEndpointDto
     public string? Url { get; set; }
     public string? CertificateThumbprint { get; set; }
     /// <summary>
-    /// Travels in both directions, so ToDto sends the stored password back out to the browser.
+    /// Accepted from the browser; ToDto leaves it empty so the stored password is never sent back out.
     /// </summary>
     public string? CertificatePassword { get; set; }
     public bool UsesDefaultCertificate { get; set; }
@@ -126,7 +126,7 @@ public static class KestrelConfigurationDtoExtensions
             Enabled = model.Enabled,
             Url = model.Url,
             CertificateThumbprint = model.CertificateThumbprint,
-            CertificatePassword = model.CertificatePassword,
+            CertificatePassword = null,
             UsesDefaultCertificate = model.UsesDefaultCertificate,
             CertificateState = model.CertificateState,
             CertificateFileName = model.CertificateFileName,
