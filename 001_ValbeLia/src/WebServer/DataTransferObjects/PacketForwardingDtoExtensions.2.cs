@@ -300,6 +300,7 @@ namespace ValbeLia.WebServer.DataTransferObjects
                 SampleRate = model.SampleRate,
                 PacketTimeMicroseconds = model.PacketTimeMicroseconds,
                 PacketLossConcealment = PacketLossConcealmentOf(model),
+                Enabled = model.Enabled,
                 Kind = model.Kind,
                 NumberOfChannels = model.NumberOfChannels,
             };
