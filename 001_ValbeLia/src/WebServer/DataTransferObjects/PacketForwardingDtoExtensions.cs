@@ -336,6 +336,7 @@ namespace ValbeLia.WebServer.DataTransferObjects
                 SampleRate = model.SampleRate,
                 PacketTimeMicroseconds = model.PacketTimeMicroseconds,
                 PacketLossConcealment = PacketLossConcealmentOf(model),
+                Enabled = model.Enabled,
                 Kind = model.Kind,
                 NumberOfChannels = model.NumberOfChannels,
                 ReceiveVideoCodec = model.ReceiveVideoCodec,
