@@ -282,6 +282,7 @@ namespace ValbeLia.WebServer.DataTransferObjects
                 ChannelLabels = !string.IsNullOrEmpty(model.ChannelLabelsJson)
                     ? JsonSerializer.Deserialize<List<string>>(model.ChannelLabelsJson) ?? new List<string>()
                     : new List<string>(),
+                AtherInstanceAudioNetworkConfigurationModelId = model.AtherInstanceAudioNetworkConfigurationModelId,
             };
         }
 
