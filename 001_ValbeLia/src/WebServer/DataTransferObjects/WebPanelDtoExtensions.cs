@@ -48,6 +48,8 @@ public static class WebPanelDtoExtensions
         if (dto.HttpRedirectPort                  is { } a4) s.HttpRedirectPort          = a4;
         // Surrounding whitespace is dropped from the address before it is stored.
         if (dto.BindAddress                       is { } a5) s.BindAddress               = a5.Trim();
+        if (dto.CertificateFile                   is { } cf) s.CertificateFile           = cf;
+        if (dto.PrivateKeyFile                    is { } pk) s.PrivateKeyFile            = pk;
         // Free-form address lists are normalised to one comma-separated string; see CleanList.
         if (dto.WebRtcAdvertisedAddresses          is { } a6) s.WebrtcAdvertisedAddresses = CleanList(a6);
         if (dto.WebRtcAdvertiseLocalAddresses     is { } a7) s.WebrtcAdvertiseLocalAddresses   = a7;
