@@ -263,6 +263,8 @@ public static class WebPanelDtoExtensions
 		if (dto.WebRtcUdpPort is long udpPort)           result.WebrtcUdpPort                     = udpPort;
 		// An empty string is still sent, because only null means unchanged.
 		if (dto.BindAddress != null)                     result.BindAddress                       = dto.BindAddress.Trim();
+		if (dto.CertificateFile != null)                 result.CertificateFile                   = dto.CertificateFile;
+		if (dto.PrivateKeyFile != null)                  result.PrivateKeyFile                    = dto.PrivateKeyFile;
 		// Address lists are normalised, e.g. "a; b\nc" becomes "a,b,c".
 		if (dto.WebRtcAdvertisedAddresses != null)       result.WebrtcAdvertisedAddresses         = CleanList(dto.WebRtcAdvertisedAddresses);
 		if (dto.WebRtcAdvertiseLocalAddresses is bool a) result.WebrtcAdvertiseLocalAddresses     = a;
