@@ -324,6 +324,11 @@ namespace ValbeLia.WebServer.Services
                 // The MySQL version goes in MySqlServerVersion. ServerVersion stays null.
                 return new DatabaseConnectionTestResult(true, "Connection succeeded.", null, version);
             }
+            catch (MySqlException ex) when (ex.Number == MySqlUnknownDatabase)
+            {
+                // A missing database is the common first-time case; BradaVik creates it when it starts.
+                return await TestMySqlWithoutDatabaseAsync(connectionString);
+            }
             catch (MySqlException ex) when (ex.Number == 1044 || ex.Number == 1045)
             {
                 // 1045 is a rejected login; 1044 is a valid login with no privilege on the schema. Both
@@ -334,6 +339,37 @@ namespace ValbeLia.WebServer.Services
             {
                 // Non-MySQL exceptions, such as a builder parse error, get the driver's message
                 // with no hint.
+                return new DatabaseConnectionTestResult(false, ex.Message + MySqlHint(ex), null, null);
+            }
+        }
+
+        /// <summary>
+        /// Connects with no default database to tell a missing database from an unreachable server.
+        /// Only reached after <see cref="MySqlUnknownDatabase"/>.
+        /// </summary>
+        private static async Task<DatabaseConnectionTestResult> TestMySqlWithoutDatabaseAsync(string connectionString)
+        {
+            var builder = new MySqlConnectionStringBuilder(connectionString)
+            {
+                ConnectionTimeout = TimeoutSeconds
+            };
+
+            var database = builder.Database;
+            builder.Database = "";
+
+            try
+            {
+                await using var connection = new MySqlConnection(builder.ConnectionString);
+                await connection.OpenAsync();
+
+                await using var command = connection.CreateCommand();
+                command.CommandText = "SELECT VERSION()";
+                var version = (string) await command.ExecuteScalarAsync();
+
+                return new DatabaseConnectionTestResult(true, $"Connected. The database '{database}' doesn't exist yet; BradaVik creates it when it starts.", null, version);
+            }
+            catch (Exception ex)
+            {
                 return new DatabaseConnectionTestResult(false, ex.Message + MySqlHint(ex), null, null);
             }
         }
