@@ -157,6 +157,8 @@ public sealed class LiveStreamViewers
     /// <summary>Withdraws a viewer and, if it was the last one, stops the stream.</summary>
     public async Task StopAsync(HttpContext httpContext, long instanceId, string name)
     {
+        GrpcAccessRegistry.EnsureCallerMayUse(instanceId);
+
         // Stopping a stream that was never started does nothing.
         if (!_streams.TryGetValue((instanceId, name), out var stream))
         {
