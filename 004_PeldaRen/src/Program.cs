@@ -43,11 +43,11 @@ public static class Program
         }
 
         // The "Global\" name makes the mutex machine-wide across sessions. A second desktop exits
-        // with 0 before its log is opened.
+        // with 0 before its log is opened; --stop-server exits with 1, as it stopped nothing.
         using var singleInstance = new Mutex(true, "Global\\GarreTor", out var createdNew);
         if (!createdNew)
         {
-            return 0;
+            return args.Contains("--stop-server") ? 1 : 0;
         }
 
         Log.Initialize(localState);
