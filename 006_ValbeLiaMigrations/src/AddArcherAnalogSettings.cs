@@ -7,7 +7,7 @@ namespace ValbeLia.Migrations
 {
     [DbContext(typeof(AppDbContext))]
     [Migration("20261202010000_AddArcherAnalogSettings")]
-    public class AddArcherAnalogSettings : Migration
+    public partial class AddArcherAnalogSettings : Migration
     {
         protected override void Up(MigrationBuilder migrationBuilder)
         {
