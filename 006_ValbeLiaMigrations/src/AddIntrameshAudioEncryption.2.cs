@@ -9,8 +9,6 @@ using ValbeLia.Data;
 namespace ValbeLia.Migrations
 {
     /// <inheritdoc />
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261130211059_AddIntrameshAudioEncryption")]
     public partial class AddIntrameshAudioEncryption : Migration
     {
         /// <inheritdoc />
