@@ -7,8 +7,6 @@ using Microsoft.EntityFrameworkCore.Migrations.Operations.Builders;
 #nullable disable
 
 namespace ValbeLia.Migrations {
-	[DbContext(typeof(AppDbContext))]
-	[Migration("20261126175529_AddSchedulerEventCorePublicIp")]
 	public partial class AddSchedulerEventCorePublicIp : Migration {
 
 		/// <summary>
