@@ -67,6 +67,12 @@ namespace ValbeLia.Migrations
 
             // AtherInstance loses both of its links to AudioNetworkConfiguration; that relation
             // now lives only in AtherInstanceAudioNetworkConfiguration.
+            migrationBuilder.Sql(
+                "CREATE TEMP TABLE \"AtherInstanceNetworkPairs\" AS " +
+                "SELECT \"Id\" AS \"AtherInstanceModelId\", \"AudioNetworkConfigurationModelId1\" AS \"AudioNetworkConfigurationModelId\" " +
+                "FROM \"AtherInstance\" WHERE \"AudioNetworkConfigurationModelId1\" IS NOT NULL " +
+                "UNION SELECT \"Id\", \"AudioNetworkConfigurationModelId\" FROM \"AtherInstance\";");
+
             migrationBuilder.DropColumn(
                 name: "AudioNetworkConfigurationModelId",
                 table: "AtherInstance");
@@ -163,6 +169,13 @@ namespace ValbeLia.Migrations
                         principalColumn: "Id",
                         onDelete: ReferentialAction.Cascade);
                 });
+
+            migrationBuilder.Sql(
+                "INSERT INTO \"AtherInstanceAudioNetworkConfiguration\" (\"AtherInstanceModelId\", \"AudioNetworkConfigurationModelId\") " +
+                "SELECT p.\"AtherInstanceModelId\", p.\"AudioNetworkConfigurationModelId\" FROM \"AtherInstanceNetworkPairs\" p " +
+                "WHERE p.\"AudioNetworkConfigurationModelId\" IN (SELECT \"Id\" FROM \"AudioNetworkConfiguration\");");
+
+            migrationBuilder.Sql("DROP TABLE \"AtherInstanceNetworkPairs\";");
 
             // Each foreign key column gets its own index so lookups and cascade deletes from
             // either side avoid a full scan.
