@@ -203,10 +203,11 @@ public partial class GrpcWorker : IHostedService, IDisposable
             catch (Exception ex) { _logger.LogError(ex, "Error awaiting party line members live task for instance {InstanceId}", instanceId); }
         }
         // Runs after the task has finished, so any call still registered for the instance is
-        // released here. Without this, an open gRPC stream could outlive its subscribers.
+        // released here, unless a newer task has started since. Without this, an open gRPC stream
+        // could outlive its subscribers.
         lock (_partyLineMembersLiveLock)
         {
-            if (_activePartyLineMembersStreams.TryGetValue(instanceId, out var call))
+            if (!_partyLineMembersLiveTasks.ContainsKey(instanceId) && _activePartyLineMembersStreams.TryGetValue(instanceId, out var call))
             {
                 try { call.Dispose(); }
                 catch (Exception ex) { _logger.LogError(ex, "Error disposing party line members stream for instance {InstanceId}", instanceId); }
