@@ -5,6 +5,7 @@ using System.Net.WebSockets;
 using System.Text;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
 using ValbeLia.WebServer.Models;
 
 namespace ValbeLia.Tests;
@@ -120,6 +121,28 @@ public class AudioCallsJobTests : IAsyncLifetime
         Assert.Equal((302, "7"), ((int)(await dtmf)["SessionId"]!, (string)(await dtmf)["Key"]!));
         Assert.Equal("""{"Status":"Success"}""", await Send(HttpMethod.Post, Core + "EndCall/1/sip-accounts/301/end-call"));
         Assert.Equal("""{"Status":"Fail"}""", await Send(HttpMethod.Post, Core + "EndCall/1/sip-accounts/302/end-call"));
+    }
+
+    // A subscriber that starts the SIP status feed while the last one's stop still waits for the
+    // old stream keeps a stream open on the core.
+    [Fact]
+    public async Task SipStatusFeedStartedDuringAStopStaysOpen()
+    {
+        await Load();
+        var worker = _server.Services.GetRequiredService<GrpcWorker>();
+        var auth = _core.Services.GetRequiredService<CoreStandIn::CoreStandIn.AuthState>();
+        int Open() { lock (auth.Gate) return auth.Streams.Values.Count(s => s.Method.EndsWith("/ListenForSipStatus")); }
+        worker.StartSipStatusLive(1);
+        Assert.True(await FleetServer.Soon(() => Task.FromResult(Open() == 1)));
+
+        var stop = worker.StopSipStatusLiveAsync(1);
+        worker.StartSipStatusLive(1);
+        await stop;
+
+        Assert.True(await FleetServer.Soon(() => Task.FromResult(Open() == 1)));
+        await Task.Delay(1000);
+        Assert.Equal(1, Open());
+        await worker.StopSipStatusLiveAsync(1);
     }
 
     [Fact]
