@@ -92,6 +92,24 @@ public class GrpcCoreTests
         Assert.All(findings, f => Assert.Equal((ContractSeverity.Breaking, ContractChange.MissingOnCore), (f.Severity, f.Change)));
     }
 
+    // Two instances registered on one address: removing the older one leaves the newer one's TLS
+    // and CA on that address.
+    [Fact]
+    public void RemovingAnInstanceKeepsTheNewerOneOnTheSameAddress()
+    {
+        using var key = System.Security.Cryptography.ECDsa.Create();
+        using var ca = new System.Security.Cryptography.X509Certificates.CertificateRequest("CN=Shared CA", key,
+            System.Security.Cryptography.HashAlgorithmName.SHA256).CreateSelfSigned(DateTimeOffset.UtcNow, DateTimeOffset.UtcNow.AddDays(1));
+        const string address = "http://shared-core.test:7001";
+        Security.CoreTrust.Set(9001, address, ca.ExportCertificatePem(), true, "older");
+        Security.CoreTrust.Set(9002, address, ca.ExportCertificatePem(), true, "newer");
+
+        Security.CoreTrust.Remove(9001);
+
+        Assert.Equal((true, true), Security.CoreTrust.Describe(address));
+        Security.CoreTrust.Remove(9002);
+    }
+
     internal static int FreeLoopbackPort()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
