@@ -16,7 +16,8 @@ namespace ValbeLia.Tests;
 // an event whose end lies before its start is refused; an event created for a site is pushed to
 // the site's core (the stand-in core on loopback) when it is due, and once its window has elapsed
 // the pass ends it and the core no longer holds it; an invitation goes out to the invited peer and
-// stays waiting for its answer once delivered.
+// stays waiting for its answer once delivered; a site's firewall commands accept PTP and SAP sent
+// to their multicast groups, and a peer's feed list that names one key twice is refused.
 public class SchedulerJobTests
 {
     private static async Task<AppDbContext> NewDatabaseAsync()
@@ -168,6 +169,74 @@ public class SchedulerJobTests
         Assert.Equal("/api/SchedulerFederation/Invite", peerAdmin.Paths.Single());
         var invited = context.SchedulerEventParticipant.AsNoTracking().Single(s => s.SchedulerParticipantModelId == peer.Id);
         Assert.Equal((SchedulerParticipantInviteStatus.Invited, (string?)null), (invited.InviteStatus, invited.LastError));
+    }
+
+    [Fact]
+    public async Task SiteFirewallAcceptsPtpAndSapSentToTheirMulticastGroups()
+    {
+        await using var context = await NewDatabaseAsync();
+        var instance = new AtherInstanceModel
+        {
+            Id = null, Name = "Core", GrpcUri = "http://127.0.0.1:9", InstanceType = default, PtpInterfaceAddress = "",
+            AudioInterfaceAddress = "192.0.2.10", PtpDomain = 0, SyncInterval = 0, AudioRecordingLength = 60, AudioRecordingFilePathTemplate = "",
+            MulticastTtl = 32, IgnoreMasterClock = true, RpcPort = 50051, WsPort = 0, HttpPort = 0, WebRtcUdpPort = 0, LogFile = "",
+            LogLevel = 2, AudioProvider = "", AudioDriftPackets = 0, InboundJitterMs = 10, OutboundJitterMs = 10,
+            SdpAddress = "239.255.255.255", SdpPort = 9875,
+        };
+        context.AtherInstance.Add(instance);
+        await context.SaveChangesAsync();
+        var site = new SchedulerSiteModel
+        {
+            SchedulerParticipantModelId = context.SchedulerParticipant.Single().Id!.Value, Name = "Studio", Code = "ST",
+            AtherInstanceModelId = instance.Id,
+        };
+        context.SchedulerSite.Add(site);
+        await context.SaveChangesAsync();
+
+        var firewall = await new SchedulerFirewallService(context).ForSite(site.Id!.Value);
+
+        // Multicast packets carry the group as their destination, never as their source.
+        Assert.Contains("iptables -A INPUT -p udp -d 224.0.1.129 --dport 319 -j ACCEPT", firewall.CommandText);
+        Assert.Contains("iptables -A INPUT -p udp -d 224.0.1.129 --dport 320 -j ACCEPT", firewall.CommandText);
+        Assert.Contains("iptables -A INPUT -p udp -d 239.255.255.255 --dport 9875 -j ACCEPT", firewall.CommandText);
+    }
+
+    [Fact]
+    public async Task PeerFeedListNamingOneKeyTwiceIsRefusedAndWritesNothing()
+    {
+        await using var context = await NewDatabaseAsync();
+        long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+        var peer = new SchedulerParticipantModel { Name = "There", Abbreviation = "TH", IsLocal = false, BaseUrl = "http://127.0.0.1:9" };
+        context.SchedulerParticipant.Add(peer);
+        var schedulerEvent = new SchedulerEventModel
+        {
+            EventGuid = Guid.NewGuid().ToString("N"), Name = "Shared", Status = SchedulerEventStatus.Planned,
+            StartUtcMs = now + 3_600_000, EndUtcMs = now + 7_200_000, IsRecurring = false, IsRemoteOrigin = false,
+            OriginSchedulerParticipantModelId = context.SchedulerParticipant.Single(p => p.IsLocal).Id!.Value, CreatedAtUtcMs = now,
+        };
+        context.SchedulerEvent.Add(schedulerEvent);
+        await context.SaveChangesAsync();
+        context.SchedulerEventPartyLine.Add(new SchedulerEventPartyLineModel
+        {
+            SchedulerEventModelId = schedulerEvent.Id!.Value, PartyLineKey = "pl-0", Label = "Net", OrderIndex = 0,
+        });
+        var joined = new SchedulerEventParticipantModel
+        {
+            SchedulerEventModelId = schedulerEvent.Id!.Value, SchedulerParticipantModelId = peer.Id!.Value,
+            InviteStatus = SchedulerParticipantInviteStatus.Accepted,
+        };
+        context.SchedulerEventParticipant.Add(joined);
+        await context.SaveChangesAsync();
+
+        var publisher = new SchedulerFederationParticipantDto { Name = "There", Abbreviation = "TH", BaseUrl = "http://127.0.0.1:9" };
+        SchedulerFederationFeedDto Feed(string label) => new()
+        {
+            FeedKey = "f-1", Label = label, Publisher = publisher, PartyLineKey = "pl-0", OrderIndex = 0,
+        };
+        var (error, changed) = await new SchedulerRouting(context).ReplaceFeedsOf(schedulerEvent, joined, [Feed("Mic"), Feed("Mic 2")], default);
+
+        Assert.Equal(("feed key 'f-1' is listed twice", false), (error, changed));
+        Assert.Empty(context.SchedulerEventFeed.AsNoTracking());
     }
 
     private sealed class AnsweringHandler : HttpMessageHandler
