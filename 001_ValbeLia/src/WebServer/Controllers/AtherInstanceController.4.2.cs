@@ -166,7 +166,7 @@ namespace ValbeLia.WebServer.Controllers
 
                 // The settings sent back are the core's own values with only the panel-owned
                 // fields changed, so fields the panel does not own keep their values on the core.
-                // A failure in either call is only logged, and the method still returns 204.
+                // A failure in either call is logged and answered with 502.
                 var systemSettingsUpdateResponse = await client.SetSystemSettingsAsync(new SetSystemSettingsRequest
                 {
                     UserData = 0,
@@ -176,6 +176,8 @@ namespace ValbeLia.WebServer.Controllers
             catch (Exception ex)
             {
                 _logger.LogError(ex, "Could not execute the system settings");
+
+                return StatusCode(502, "Could not reach the instance");
             }
 
             return NoContent();
