@@ -99,9 +99,7 @@ public partial class AtherInstanceController : ControllerBase
         catch (Exception ex)
         {
             gls.LogError(ex, "Error getting audio channels for instance {Id}", id);
-            // Any failure is reported as 200 with an empty list. Callers cannot tell an
-            // unreachable engine from an instance with no channels.
-            return Ok(new List<AudioChannelParametersDto>());
+            return StatusCode(500, "Error retrieving audio channels");
         }
     }
 
@@ -153,8 +151,7 @@ public partial class AtherInstanceController : ControllerBase
         catch (Exception ex)
         {
             gls.LogError(ex, "Error getting channel labels for instance {Id}", id);
-            // As with channels, errors are reported as an empty 200 list rather than a 500.
-            return Ok(new List<LabeledAudioChannelDto>());
+            return StatusCode(500, "Error retrieving channel labels");
         }
     }
 
