@@ -12,14 +12,14 @@ namespace ValbeLia.WebServer.Controllers
     {
         private AppDbContext _context = context;
 
-        [AllowAnonymous]
+        [Authorize(Policy = "AudioRecordings_Read")]
         [HttpGet]
         public async Task<ActionResult<IEnumerable<AudioRecordingSourceChannelAssociationModel>>> GetItems()
         {
             return await _context.AudioRecordingSourceChannelAssociation.Include(a => a.SourceAudioEntity).ToListAsync();
         }
 
-        [AllowAnonymous]
+        [Authorize(Policy = "AudioRecordings_Read")]
         [HttpGet("{id:long}")]
         public async Task<ActionResult<IEnumerable<AudioRecordingSourceChannelAssociationModel>>> GetItemsByParentId(long id)
         {

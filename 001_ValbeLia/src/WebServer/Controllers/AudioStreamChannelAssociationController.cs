@@ -13,7 +13,7 @@ public class AudioStreamChannelAssociationController(AppDbContext context, ILogg
 {
     private AppDbContext _context = context;
 
-    [AllowAnonymous]
+    [Authorize(Policy = "AudioStreamChannelAssociation_Read")]
     [HttpGet]
     public async Task<ActionResult<IEnumerable<AudioStreamChannelAssociationModel>>> GetItems()
     {
