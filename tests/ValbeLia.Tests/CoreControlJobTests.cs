@@ -76,6 +76,16 @@ public class CoreControlJobTests : IAsyncLifetime
         Assert.Equal(Convert.ToHexString(SHA256.HashData(archive.ToArray())).ToLowerInvariant(), download.Headers.GetValues("X-Archive-Sha256").Single());
     }
 
+    // Once the core is gone, loading its settings and reading its channels answer with errors,
+    // not with success or an empty list.
+    [Fact]
+    public async Task AnUnreachableCoreIsReportedAsAnError()
+    {
+        await _core.StopAsync();
+        Assert.Equal(HttpStatusCode.BadGateway, (await _api.PostAsync($"/api/AtherInstance/LoadConfiguration?id={_id}", null)).StatusCode);
+        Assert.Equal(HttpStatusCode.InternalServerError, (await _api.GetAsync($"/api/AtherInstance/GetAudioChannels/{_id}/channels")).StatusCode);
+    }
+
     [Fact]
     public async Task TheCoresAddressFollowsItsRpcPortOnlyWhenItMoved()
     {
