@@ -30,7 +30,7 @@ namespace ValbeLia.WebServer.Controllers
         /// Gets the items.
         /// </summary>
         /// <returns></returns>
-        [AllowAnonymous]
+        [Authorize(Policy = "PartyLines_Read")]
         [HttpGet]
         public async Task<ActionResult<IEnumerable<PartyLineChannelAssociationModel>>> GetItems()
         {
@@ -48,7 +48,7 @@ namespace ValbeLia.WebServer.Controllers
         /// single junction: only members whose Talk or Listen channel is
         /// on that junction are returned.
         /// </summary>
-        [AllowAnonymous]
+        [Authorize(Policy = "PartyLines_Read")]
         [HttpGet("{partyLineId:long}")]
         public async Task<ActionResult<IEnumerable<PartyLineChannelAssociationModel>>> GetItemsByPartyLineId(long partyLineId, [FromQuery] long? junctionId = null)
         {

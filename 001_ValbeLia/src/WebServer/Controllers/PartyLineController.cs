@@ -23,7 +23,7 @@ namespace ValbeLia.WebServer.Controllers
             _context = context;
         }
 
-        [AllowAnonymous]
+        [Authorize(Policy = "PartyLines_Read")]
         [HttpGet]
         public async Task<ActionResult<IEnumerable<PartyLineModel>>> GetItems()
         {
@@ -32,7 +32,7 @@ namespace ValbeLia.WebServer.Controllers
             return items;
         }
 
-        [AllowAnonymous]
+        [Authorize(Policy = "PartyLines_Read")]
         [HttpGet("{id:long}")]
         public async Task<ActionResult<IEnumerable<PartyLineModel>>> GetItemsByParentId(long id)
         {
@@ -44,7 +44,7 @@ namespace ValbeLia.WebServer.Controllers
         /// <summary>
         /// Every party line that belongs to an Intramesh cluster.
         /// </summary>
-        [AllowAnonymous]
+        [Authorize(Policy = "PartyLines_Read")]
         [HttpGet("{clusterId:long}")]
         public async Task<ActionResult<IEnumerable<PartyLineModel>>> GetItemsByClusterId(long clusterId)
         {
