@@ -40,6 +40,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpPost]
         public async Task<ActionResult<VideoFileModel>> PostItem([FromBody] VideoFileModel item)
         {
+            item.Id = null;
             Normalise(item);
             var localProblem = await Problem(item);
             if (localProblem != null)

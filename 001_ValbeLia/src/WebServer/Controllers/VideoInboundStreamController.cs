@@ -30,6 +30,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpPost]
         public async Task<ActionResult<VideoInboundStreamModel>> PostItem([FromBody] VideoInboundStreamModel item)
         {
+            item.Id = null;
             var problem = await Problem(item);
             if (problem is not null) return BadRequest(problem);
 

@@ -41,6 +41,7 @@ namespace ValbeLia.WebServer.Controllers
         {
             // Normalise runs first, so Problem can test lengths on DeviceId and DeviceName, which
             // are never null here.
+            item.Id = null;
             Normalise(item);
             if (await Problem(item) is string failure)
                 return BadRequest(failure);
