@@ -13,6 +13,7 @@ using ValbeLia;
 using ValbeLia.ChannelModels;
 using ValbeLia.Models;
 using ValbeLia.Protos;
+using ValbeLia.Security;
 using ValbeLia.Services;
 using ValbeLia.WebServer.DataTransferObjects;
 using ValbeLia.WebServer.Filters;
@@ -204,6 +205,8 @@ namespace ValbeLia.WebServer.Controllers
             // different row.
             if (id != AtherInstanceItem.Id)
                 return BadRequest();
+            if (!(await this.Access(_context).VisibleInstanceIdsAsync()).Contains(id))
+                return NotFound();
             AtherInstanceItem.LogFile ??= "";
             // Reject a scheduler range that falls outside 1-65535 or spans fewer than 32 ports.
             // The span counts both ends, so 40000-40031 gives 40031 - 40000 + 1 = 32 and passes,
