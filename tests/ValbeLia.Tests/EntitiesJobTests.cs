@@ -165,6 +165,35 @@ public class EntitiesJobTests : IAsyncLifetime
         Assert.Equal("1:101> 2:>101 2:102>", Members(await LoadAndReadCore()));
     }
 
+    [Fact]
+    public async Task ListsAndPanelKeyWritesAskForSignIn()
+    {
+        await Post("/api/PartyLine/PostItem", new { Label = "Line 1", AtherInstanceAudioNetworkConfigurationModelId = _junction });
+        using var anonymous = _server.CreateClient();
+        foreach (var list in new[] { "PartyLine/GetItems", $"PartyLine/GetItemsByParentId/{_junction}", "ToneChannel/GetItems", "SipAccount/GetItems", "PacketForwarding/GetItems",
+                     "InboundStream/GetItems", "PanelConfiguration/GetItems", "StreamRouting/GetIncomingStreams", "StreamRouting/GetOutgoingStreams" })
+            Assert.Equal((list, HttpStatusCode.Unauthorized), (list, (await anonymous.GetAsync("/api/" + list)).StatusCode));
+        Assert.Equal(HttpStatusCode.Unauthorized, (await anonymous.PostAsJsonAsync("/api/PanelKey/PostItem", new { Id = (long?)null, PanelConfigurationModelId = 1, KeyPosition = 0, Label = "Key", Activation = 0 })).StatusCode);
+    }
+
+    [Fact]
+    public async Task ANewVideoRecordingCarryingAStoredIdClashesOnItsSessionId()
+    {
+        var stored = (long)(await Post("/api/VideoRecording/PostItem", new { Id = (long?)null, SessionId = 1100, RecordingName = "Rec", Codec = "H264", SourceKind = "File", SourceSessionId = 1300, AtherInstanceAudioNetworkConfigurationModelId = _junction }))!["Id"]!;
+        var again = await _api.PostAsJsonAsync("/api/VideoRecording/PostItem", new { Id = stored, SessionId = 1100, RecordingName = "Rec 2", Codec = "H264", SourceKind = "File", SourceSessionId = 1300, AtherInstanceAudioNetworkConfigurationModelId = _junction });
+        Assert.Equal(HttpStatusCode.BadRequest, again.StatusCode);
+    }
+
+    [Fact]
+    public async Task ADuplicatedPanelRoleKeepsItsVideoSettings()
+    {
+        var role = (long)(await Post("/api/WebPanelRole/Create", new { Name = "Crew", QuameniaInstanceAudioNetworkConfigurationModelId = _junction }))!["Id"]!;
+        (await _api.PostAsJsonAsync("/api/WebPanelRole/SetRoleVideo", new { RoleId = role, Video = new { AllowCameraShare = true, MaxVideoWindows = 6, MaxVideoKbps = 2000, Sources = Array.Empty<object>() } })).EnsureSuccessStatusCode();
+        var copy = (long)(await Post($"/api/WebPanelRole/Duplicate/{role}", new { Name = "Crew copy" }))!["Id"]!;
+        var video = (await ServerFactory.Json(await _api.GetAsync($"/api/WebPanelRole/GetItem/{copy}")))!["Video"]!;
+        Assert.Equal((true, 6, 2000), ((bool)video["AllowCameraShare"]!, (int)video["MaxVideoWindows"]!, (int)video["MaxVideoKbps"]!));
+    }
+
     #region Bodies naming related rows by id
 
     [Fact]
