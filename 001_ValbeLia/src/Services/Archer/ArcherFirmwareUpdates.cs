@@ -41,6 +41,7 @@ public sealed class ArcherFirmwareUpdates
     private readonly AtherInstanceManager _instances;
     private readonly ILogger<ArcherFirmwareUpdates> _logger;
     private readonly ConcurrentDictionary<long, ArcherFirmwareProgress> _progress = new();
+    private readonly object _startLock = new();
 
     public ArcherFirmwareUpdates(
         ReleaseCatalog catalog, AtherInstanceManager instances, ILogger<ArcherFirmwareUpdates> logger)
@@ -128,22 +129,26 @@ public sealed class ArcherFirmwareUpdates
         Func<IProgress<long>?, CancellationToken, Task<(string Path, long Size, string Sha, string FileName, bool TempFile)>> prepare)
     {
         // Only one running update per instance is allowed; a finished entry (Succeeded or Failed)
-        // is not Active and is simply replaced by the new one below.
-        if (_progress.GetValueOrDefault(instanceId) is { Active: true })
+        // is not Active and is simply replaced by the new one below. The check and the write run
+        // under one lock, so two Start calls for the same unit can't both pass.
+        lock (_startLock)
         {
-            return "A firmware update is already running for this unit.";
-        }
+            if (_progress.GetValueOrDefault(instanceId) is { Active: true })
+            {
+                return "A firmware update is already running for this unit.";
+            }
 
-        var client = _instances.GetClient(instanceId);
-        if (client is null || !client.IsAlive)
-        {
-            return "The unit is not connected.";
-        }
+            var client = _instances.GetClient(instanceId);
+            if (client is null || !client.IsAlive)
+            {
+                return "The unit is not connected.";
+            }
 
-        // Seeds the entry that Set, Update and Finish later amend; StartedAt is fixed here.
-        _progress[instanceId] = new ArcherFirmwareProgress(instanceId, ArcherFirmwareState.Preparing,
-            "Preparing the firmware", source, 0, 0, 0, null, null,
-            DateTimeOffset.UtcNow, null);
+            // Seeds the entry that Set, Update and Finish later amend; StartedAt is fixed here.
+            _progress[instanceId] = new ArcherFirmwareProgress(instanceId, ArcherFirmwareState.Preparing,
+                "Preparing the firmware", source, 0, 0, 0, null, null,
+                DateTimeOffset.UtcNow, null);
+        }
         _logger.LogWarning(
             "Archer firmware update from {Source} started for instance {InstanceId} by {User}",
             source, instanceId, user);
