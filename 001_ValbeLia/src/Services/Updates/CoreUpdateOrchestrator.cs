@@ -240,7 +240,7 @@ namespace ValbeLia.Services.Updates
 
                 var localPath = await _catalog.EnsurePackageAsync(
                                     package,
-                                    new Progress<long>(done => Set(instanceId, CoreUpdateState.Downloading, "Downloading " + package.File, done, package.Size)),
+                                    new Progress<long>(done => Advance(instanceId, CoreUpdateState.Downloading, done)),
                                     token);
 
                 Set(instanceId, CoreUpdateState.Uploading, "Sending the package to the core", 0, package.Size);
@@ -257,7 +257,7 @@ namespace ValbeLia.Services.Updates
                                  package.File,
                                  allowDowngrade,
                                  stream,
-                                 new Progress<long>(done => Set(instanceId, CoreUpdateState.Uploading, "Sending the package to the core", done, package.Size)),
+                                 new Progress<long>(done => Advance(instanceId, CoreUpdateState.Uploading, done)),
                                  token);
                 }
 
@@ -401,6 +401,18 @@ namespace ValbeLia.Services.Updates
                                                               DateTimeOffset.UtcNow,
                                                               null),
                                   (_, p) => p with {State = state, Message = message, BytesDone = done, BytesTotal = total});
+        }
+
+        /// <summary>
+        /// A progress report counts only while the record is still in its step, so one that lands
+        /// late can't take a record that has moved on back to that step.
+        /// </summary>
+        private void Advance(long instanceId, CoreUpdateState state, long done)
+        {
+            while (_progress.TryGetValue(instanceId, out var current) && current.State == state
+                   && !_progress.TryUpdate(instanceId, current with {BytesDone = done}, current))
+            {
+            }
         }
 
         /// <summary>
