@@ -21,6 +21,12 @@ public class OpsRulesTests
         Kind = SystemEventKind.Raised, Title = "PTP lost", ConditionId = condition, Timestamp = DateTimeOffset.UnixEpoch,
     };
 
+    private static NotificationMessage Cleared(string condition) => new()
+    {
+        Source = "core-1", SourceId = 1, Severity = SystemEventSeverity.Alarm, Category = SystemEventCategory.Ptp,
+        Kind = SystemEventKind.Cleared, Title = "PTP lost", ConditionId = condition, Timestamp = DateTimeOffset.UnixEpoch,
+    };
+
     [Fact]
     public void A_recipient_past_its_burst_is_held_and_gets_one_digest_when_the_window_has_passed()
     {
@@ -49,6 +55,19 @@ public class OpsRulesTests
         clock.Now = clock.Now.AddMinutes(29);
         Assert.Equal(RateDecision.Duplicate, limiter.Decide(settings, 10, 20, Raised("ptp")));
         clock.Now = clock.Now.AddMinutes(2);
+        Assert.Equal(RateDecision.Send, limiter.Decide(settings, 10, 20, Raised("ptp")));
+    }
+
+    [Fact]
+    public void A_condition_raised_again_after_its_clear_is_sent_inside_the_dedupe_window()
+    {
+        var clock = new Clock(DateTimeOffset.Parse("2026-01-01T00:00:00Z"));
+        var limiter = new NotificationRateLimiter(clock);
+        var settings = new NotificationSettingsModel { Id = 1, DedupeMinutes = 30 };
+
+        Assert.Equal(RateDecision.Send, limiter.Decide(settings, 10, 20, Raised("ptp")));
+        Assert.Equal(RateDecision.Send, limiter.Decide(settings, 10, 20, Cleared("ptp")));
+        clock.Now = clock.Now.AddMinutes(5);
         Assert.Equal(RateDecision.Send, limiter.Decide(settings, 10, 20, Raised("ptp")));
     }
 
