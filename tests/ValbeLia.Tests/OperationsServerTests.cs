@@ -1,6 +1,7 @@
 using System.Net;
 using System.Net.Http.Json;
 using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.Json;
 using Microsoft.AspNetCore.Mvc.Testing;
@@ -108,6 +109,30 @@ public sealed class OperationsServerTests : IDisposable
         Assert.True(overview.GetProperty("SecretConfigured").GetBoolean());
         if (!overview.GetProperty("Installed").GetBoolean())
             Assert.Equal("NotInstalled", overview.GetProperty("Status").GetProperty("State").GetString());
+    }
+
+    // An HTTPS endpoint's certificate password is kept in the settings but not sent back out, and
+    // the settings as read back save again.
+    [Fact]
+    public async Task Kestrel_settings_keep_the_certificate_password_without_showing_it()
+    {
+        var api = await SignIn();
+        using var key = RSA.Create(2048);
+        using var certificate = new CertificateRequest("CN=localhost", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
+            .CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(30));
+        var pfx = Convert.ToBase64String(certificate.Export(X509ContentType.Pfx, "pw"));
+        var thumbprint = (await Json(api.PostAsJsonAsync("/api/KestrelConfiguration/UploadCertificate", new { FileName = "site.pfx", Base64Content = pfx, Password = "pw" })))
+            .GetProperty("Thumbprint").GetString();
+        await Json(api.PostAsJsonAsync("/api/KestrelConfiguration/UpdateConfiguration", new { Endpoints = new object[]
+        {
+            new { Name = "Http", Enabled = true, Url = "http://127.0.0.1:5010" },
+            new { Name = "Https", Enabled = true, Url = "https://127.0.0.1:5011", CertificateThumbprint = thumbprint, CertificatePassword = "pw" },
+        } }));
+
+        var read = await api.GetStringAsync("/api/KestrelConfiguration/GetConfiguration");
+        Assert.DoesNotContain("\"pw\"", read);
+        Assert.Contains("\"Password\": \"pw\"", await File.ReadAllTextAsync(Path.Join(_data, "appsettings.json")));
+        await Json(api.PostAsync("/api/KestrelConfiguration/UpdateConfiguration", new StringContent(read, Encoding.UTF8, "application/json")));
     }
 
     // "Check now" reads the admin manifest signed with the trusted key from a listener on this
