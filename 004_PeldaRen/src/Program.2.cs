@@ -23,7 +23,7 @@ public static class Program
         if (!firstInstance)
         {
             // Another instance is already running.
-            return 0;
+            return args.Contains("--stop-server") ? 1 : 0;
         }
 
         var stateDirectory = Path.Combine(
