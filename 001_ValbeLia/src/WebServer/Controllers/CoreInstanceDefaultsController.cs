@@ -10,18 +10,18 @@ namespace ValbeLia.WebServer.Controllers;
 [Route("api/[controller]/[Action]")]
 public class CoreInstanceDefaultsController : ControllerBase
 {
-    private readonly AppDbContext god;
+    private readonly AppDbContext _context;
 
     public CoreInstanceDefaultsController(AppDbContext context)
     {
-        god = context;
+        _context = context;
     }
 
     [Authorize]
     [HttpGet]
     public async Task<ActionResult<CoreInstanceDefaultsModel>> GetDefaults()
     {
-        var defaults = await god.CoreInstanceDefaults.AsNoTracking().FirstOrDefaultAsync();
+        var defaults = await _context.CoreInstanceDefaults.AsNoTracking().FirstOrDefaultAsync();
         // Before anything is saved, callers get a new model with default values.
         return defaults ?? new CoreInstanceDefaultsModel { Id = default };
     }
@@ -32,23 +32,23 @@ public class CoreInstanceDefaultsController : ControllerBase
     {
         var problem = Problem(defaults);
         if (problem != null) return BadRequest(problem);
-        if (defaults.DefaultPartitionId is long partitionId && !await god.Partition.AnyAsync(p => p.Id == partitionId))
+        if (defaults.DefaultPartitionId is long partitionId && !await _context.Partition.AnyAsync(p => p.Id == partitionId))
             return BadRequest("The default partition no longer exists.");
 
-        var stored = await god.CoreInstanceDefaults.FirstOrDefaultAsync();
+        var stored = await _context.CoreInstanceDefaults.FirstOrDefaultAsync();
         if (stored == null)
         {
             // A client-supplied Id is ignored, so the key comes from the database.
             defaults.Id = default;
-            god.CoreInstanceDefaults.Add(defaults);
+            _context.CoreInstanceDefaults.Add(defaults);
         }
         else
         {
             // Copying the stored key stops SetValues from changing the row's Id.
             defaults.Id = stored.Id;
-            god.Entry(stored).CurrentValues.SetValues(defaults);
+            _context.Entry(stored).CurrentValues.SetValues(defaults);
         }
-        await god.SaveChangesAsync();
+        await _context.SaveChangesAsync();
         // When a row already existed, the tracked row now holding the new values is returned, not
         // the request body.
         return stored ?? defaults;

@@ -18,11 +18,11 @@ namespace ValbeLia.WebServer.Controllers
     [Route("api/[controller]/[Action]")]
     public class HttpAuthProfileController : ControllerBase
     {
-        private readonly AppDbContext emd;
+        private readonly AppDbContext _context;
 
         public HttpAuthProfileController(AppDbContext context)
         {
-            emd = context;
+            _context = context;
         }
 
         // GET: api/HttpAuthProfile/GetItems
@@ -31,7 +31,7 @@ namespace ValbeLia.WebServer.Controllers
         public async Task<ActionResult<IEnumerable<HttpAuthProfileModel>>> GetItems()
         {
             // Returns every profile across all configurations, unpaged.
-            return await emd.HttpAuthProfile.ToListAsync();
+            return await _context.HttpAuthProfile.ToListAsync();
         }
 
         // GET: api/HttpAuthProfile/GetItemsByParentId/5
@@ -40,7 +40,7 @@ namespace ValbeLia.WebServer.Controllers
         public async Task<ActionResult<IEnumerable<HttpAuthProfileModel>>> GetItemsByParentId(long id)
         {
             // An unknown parent id yields an empty list with 200, not 404.
-            return await emd.HttpAuthProfile
+            return await _context.HttpAuthProfile
                 .Where(p => p.InstanceAudioNetworkConfigurationModelId == id)
                 .ToListAsync();
         }
@@ -52,7 +52,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpGet("{id:long}")]
         public async Task<ActionResult<HttpAuthProfileModel>> GetItem(long id)
         {
-            var item = await emd.HttpAuthProfile.FindAsync(id);
+            var item = await _context.HttpAuthProfile.FindAsync(id);
             return item == null ? NotFound() : item;
         }
 
@@ -81,8 +81,8 @@ namespace ValbeLia.WebServer.Controllers
                 Enabled = dto.Enabled ?? true
             };
 
-            emd.HttpAuthProfile.Add(entity);
-            await emd.SaveChangesAsync();
+            _context.HttpAuthProfile.Add(entity);
+            await _context.SaveChangesAsync();
 
             // Returns 201 with a Location header pointing at GetItem for the new id.
             return CreatedAtAction(nameof(GetItem), new { id = entity.Id }, entity);
@@ -96,7 +96,7 @@ namespace ValbeLia.WebServer.Controllers
         {
             // Looked up before the JSON is checked, so an unknown id returns 404 even when the
             // body is also invalid.
-            HttpAuthProfileModel?  entity = await emd.HttpAuthProfile.FindAsync(id);
+            HttpAuthProfileModel?  entity = await _context.HttpAuthProfile.FindAsync(id);
             if (entity == null) { return NotFound(); }
 
             try { HttpAuthProfileJsonHelper.ParseProfile(dto.ProfileDefinitionJson); }
@@ -110,7 +110,7 @@ namespace ValbeLia.WebServer.Controllers
             // by an update.
             entity.Enabled = dto.Enabled ?? entity.Enabled;
 
-            await emd.SaveChangesAsync();
+            await _context.SaveChangesAsync();
             return NoContent();
         }
 
@@ -118,14 +118,14 @@ namespace ValbeLia.WebServer.Controllers
         [HttpDelete("{id:long}")]
         public async Task<IActionResult> DeleteItem(long id)
         {
-            var entity = await emd.HttpAuthProfile.FindAsync(id);
+            var entity = await _context.HttpAuthProfile.FindAsync(id);
             if (entity == null)
             {
                 return NotFound();
             }
 
-            emd.HttpAuthProfile.Remove(entity); 
-            await emd.SaveChangesAsync();
+            _context.HttpAuthProfile.Remove(entity); 
+            await _context.SaveChangesAsync();
 
             return NoContent();
         }

@@ -19,10 +19,10 @@ namespace ValbeLia.WebServer.Controllers {
 		/// <summary>
 		/// One context per request, shared by every query this controller issues.
 		/// </summary>
-		private AppDbContext emi;
+		private AppDbContext _context;
 
 		public IntrameshController(AppDbContext context) {
-			emi = context;
+			_context = context;
 		}
 
 		/// <summary>
@@ -34,7 +34,7 @@ namespace ValbeLia.WebServer.Controllers {
 		public async Task<ActionResult<List<RemoteChannelDto>>> RemoteSources(long junctionId) {
 			// The scope is loaded before anything else because its Enabled flag decides whether
 			// any query runs at all.
-			IntrameshScope mesh = await IntrameshScope.LoadAsync(emi, junctionId);
+			IntrameshScope mesh = await IntrameshScope.LoadAsync(_context, junctionId);
 			if (!mesh.Enabled)
 				return new List<RemoteChannelDto>();
 
@@ -58,7 +58,7 @@ namespace ValbeLia.WebServer.Controllers {
 		[Authorize(Policy = "AudioNetworkConfigurations_Read")]
 		[HttpGet("{junctionId:long}")]
 		public async Task<ActionResult<List<RemoteChannelDto>>> PartyLineMemberChannels(long junctionId) {
-			IntrameshScope mesh = await IntrameshScope.LoadAsync(emi, junctionId);
+			IntrameshScope mesh = await IntrameshScope.LoadAsync(_context, junctionId);
 			if (!mesh.Enabled)
 				return new List<RemoteChannelDto>();
 
@@ -86,7 +86,7 @@ namespace ValbeLia.WebServer.Controllers {
 		private async Task<List<RemoteChannelDto>> OtherCores(long junctionId, IntrameshScope mesh,
 			System.Func<AudioEntityModel, bool> include) {
 			// Other cores' junctions, joined to their core for naming.
-			var joins = await emi.AtherInstanceAudioNetworkConfiguration
+			var joins = await _context.AtherInstanceAudioNetworkConfiguration
 				.Where(j => j.AudioNetworkConfigurationModelId == mesh.ConfigurationId && j.Id != junctionId
 					&& j.Id != (long?)null)
 				.Select(j => new {
@@ -104,12 +104,12 @@ namespace ValbeLia.WebServer.Controllers {
 
 			// Entities of every other junction are loaded into memory, and the include predicate
 			// is applied afterwards rather than in SQL.
-			List<AudioEntityModel> entities = await emi.AudioEntity
+			List<AudioEntityModel> entities = await _context.AudioEntity
 				.Where(e => ids.Contains(e.AtherInstanceAudioNetworkConfigurationModelId))
 				.ToListAsync();
 			// Loaded once per request so each entity's disabled flag is checked against one
 			// snapshot.
-			DisabledConfigurationItems disabled = await DisabledConfigurationItems.LoadAsync(emi);
+			DisabledConfigurationItems disabled = await DisabledConfigurationItems.LoadAsync(_context);
 
 			return entities
 				.Where(include)

@@ -14,7 +14,7 @@ namespace ValbeLia.WebServer.Controllers;
 [Route("api/[controller]/[Action]")]
 public partial class NotificationsController : ControllerBase
 {
-    private AppDbContext enr;
+    private AppDbContext _context;
     private NotificationDispatcher ens;
 
     private const string SettingsRead = "SystemSettings_Read";
@@ -23,7 +23,7 @@ public partial class NotificationsController : ControllerBase
 
     public NotificationsController(AppDbContext context, NotificationDispatcher dispatcher)
     {
-        enr = context;
+        _context = context;
         ens = dispatcher;
     }
 
@@ -42,13 +42,13 @@ public partial class NotificationsController : ControllerBase
     {
         // Settings are kept as a single row, and the one with the lowest Id is used. When no row
         // exists, defaults with a null Id are returned and nothing is written.
-        NotificationSettingsModel? settings = await enr.NotificationSettings.AsNoTracking()
+        NotificationSettingsModel? settings = await _context.NotificationSettings.AsNoTracking()
             .OrderBy(s => s.Id)
             .FirstOrDefaultAsync(cancellationToken);
 
         settings ??= new NotificationSettingsModel { Id = null };
 
-        List<NotificationChannelModel> channels = await enr.NotificationChannel.AsNoTracking()
+        List<NotificationChannelModel> channels = await _context.NotificationChannel.AsNoTracking()
             .Include(c => c.Recipients)
             .OrderBy(c => c.Kind)
             .ThenBy(c => c.Name)
@@ -88,7 +88,7 @@ public partial class NotificationsController : ControllerBase
             return BadRequest(new NotificationErrorDto { Code = NotificationErrorCode.InvalidUrl, Field = "AdminPublicUrl" });
         }
 
-        NotificationSettingsModel? settings = await enr.NotificationSettings
+        NotificationSettingsModel? settings = await _context.NotificationSettings
             .OrderBy(s => s.Id)
             .FirstOrDefaultAsync(cancellationToken);
 
@@ -97,7 +97,7 @@ public partial class NotificationsController : ControllerBase
         if (settings == null)
         {
             settings = new NotificationSettingsModel { Id = null };
-            enr.NotificationSettings.Add(settings);
+            _context.NotificationSettings.Add(settings);
         }
 
         settings.RecipientBurst = dto.RecipientBurst;
@@ -107,7 +107,7 @@ public partial class NotificationsController : ControllerBase
         settings.SendDigest = dto.SendDigest;
         settings.AdminPublicUrl = string.IsNullOrEmpty(url) ? null : url;
 
-        await enr.SaveChangesAsync(cancellationToken);
+        await _context.SaveChangesAsync(cancellationToken);
 
         return ToDto(settings);
     }
@@ -138,8 +138,8 @@ public partial class NotificationsController : ControllerBase
             Secret = string.IsNullOrEmpty(dto.Secret) ? null : dto.Secret
         };
 
-        enr.NotificationChannel.Add(channel);
-        await enr.SaveChangesAsync(cancellationToken);
+        _context.NotificationChannel.Add(channel);
+        await _context.SaveChangesAsync(cancellationToken);
 
         return ToDto(channel);
     }
@@ -148,7 +148,7 @@ public partial class NotificationsController : ControllerBase
     [HttpPut("{id:long}")]
     public async Task<ActionResult<NotificationChannelDto>> UpdateChannel(long id, [FromBody] SaveNotificationChannelDto dto, CancellationToken cancellationToken)
     {
-        NotificationChannelModel? channel = await enr.NotificationChannel
+        NotificationChannelModel? channel = await _context.NotificationChannel
             .Include(c => c.Recipients)
             .FirstOrDefaultAsync(c => c.Id == id, cancellationToken);
 
@@ -195,7 +195,7 @@ public partial class NotificationsController : ControllerBase
 
         channel.UpdatedAt = DateTimeOffset.UtcNow;
 
-        await enr.SaveChangesAsync(cancellationToken);
+        await _context.SaveChangesAsync(cancellationToken);
 
         return ToDto(channel);
     }
@@ -204,7 +204,7 @@ public partial class NotificationsController : ControllerBase
     [HttpDelete("{id:long}")]
     public async Task<IActionResult> DeleteChannel(long id, CancellationToken cancellationToken)
     {
-        NotificationChannelModel? channel = await enr.NotificationChannel
+        NotificationChannelModel? channel = await _context.NotificationChannel
             .Include(c => c.Recipients)
             .FirstOrDefaultAsync(c => c.Id == id, cancellationToken);
 
@@ -221,8 +221,8 @@ public partial class NotificationsController : ControllerBase
             ens.Forget(recipient.Id!.Value);
         }
 
-        enr.NotificationChannel.Remove(channel);
-        await enr.SaveChangesAsync(cancellationToken);
+        _context.NotificationChannel.Remove(channel);
+        await _context.SaveChangesAsync(cancellationToken);
 
         return NoContent();
     }
@@ -235,7 +235,7 @@ public partial class NotificationsController : ControllerBase
     [HttpPost]
     public async Task<ActionResult<NotificationRecipientDto>> CreateRecipient([FromBody] SaveNotificationRecipientDto dto, CancellationToken cancellationToken)
     {
-        NotificationChannelModel? channel = await enr.NotificationChannel.AsNoTracking()
+        NotificationChannelModel? channel = await _context.NotificationChannel.AsNoTracking()
             .FirstOrDefaultAsync(c => c.Id == dto.ChannelId, cancellationToken);
 
         if (channel == null)
@@ -259,8 +259,8 @@ public partial class NotificationsController : ControllerBase
 
         Apply(recipient, channel.Kind, dto);
 
-        enr.NotificationRecipient.Add(recipient);
-        await enr.SaveChangesAsync(cancellationToken);
+        _context.NotificationRecipient.Add(recipient);
+        await _context.SaveChangesAsync(cancellationToken);
 
         return ToDto(recipient);
     }
@@ -269,7 +269,7 @@ public partial class NotificationsController : ControllerBase
     [HttpPut("{id:long}")]
     public async Task<ActionResult<NotificationRecipientDto>> UpdateRecipient(long id, [FromBody] SaveNotificationRecipientDto dto, CancellationToken cancellationToken)
     {
-        NotificationRecipientModel? recipient = await enr.NotificationRecipient
+        NotificationRecipientModel? recipient = await _context.NotificationRecipient
             .Include(r => r.Channel)
             .FirstOrDefaultAsync(r => r.Id == id, cancellationToken);
 
@@ -290,7 +290,7 @@ public partial class NotificationsController : ControllerBase
         recipient.Name = dto.Name.Trim();
         Apply(recipient, recipient.Channel.Kind, dto);
 
-        await enr.SaveChangesAsync(cancellationToken);
+        await _context.SaveChangesAsync(cancellationToken);
 
         return ToDto(recipient);
     }
@@ -299,7 +299,7 @@ public partial class NotificationsController : ControllerBase
     [HttpDelete("{id:long}")]
     public async Task<IActionResult> DeleteRecipient(long id, CancellationToken cancellationToken)
     {
-        NotificationRecipientModel? recipient = await enr.NotificationRecipient
+        NotificationRecipientModel? recipient = await _context.NotificationRecipient
             .FirstOrDefaultAsync(r => r.Id == id, cancellationToken);
 
         if (recipient == null)
@@ -307,8 +307,8 @@ public partial class NotificationsController : ControllerBase
             return NotFound(new NotificationErrorDto { Code = NotificationErrorCode.RecipientNotFound });
         }
 
-        enr.NotificationRecipient.Remove(recipient);
-        await enr.SaveChangesAsync(cancellationToken);
+        _context.NotificationRecipient.Remove(recipient);
+        await _context.SaveChangesAsync(cancellationToken);
 
         // Forget runs only after the delete is saved, so a failed save leaves the dispatcher state
         // for this recipient untouched.
@@ -359,7 +359,7 @@ public partial class NotificationsController : ControllerBase
         page = Math.Max(1, page);
         pageSize = Math.Clamp(pageSize, 1, MaxPageSize);
 
-        IQueryable<NotificationDeliveryModel> query = enr.NotificationDelivery.AsNoTracking();
+        IQueryable<NotificationDeliveryModel> query = _context.NotificationDelivery.AsNoTracking();
 
         if (channelId.HasValue)
         {

@@ -9,17 +9,17 @@ namespace ValbeLia.WebServer.Controllers;
 [Route("api/[controller]/[Action]")]
 public class PanelKeyController : ControllerBase
 {
-    AppDbContext eof;
+    AppDbContext _context;
     public PanelKeyController(AppDbContext context)
     {
-        eof = context;
+        _context = context;
     }
 
     [AllowAnonymous]
     [HttpGet]
     public async Task<ActionResult<IEnumerable<PanelKeyModel>>> GetItems()
     {
-        return await eof.PanelKey
+        return await _context.PanelKey
                 .Include(key => key.Channels)
                 .ToListAsync();
     }
@@ -28,7 +28,7 @@ public class PanelKeyController : ControllerBase
     [HttpGet("{id:long}")]
     public async Task<ActionResult<IEnumerable<PanelKeyModel>>> GetItemByParent(long id)
     {
-        var configurationModel = await (from key in eof.PanelKey
+        var configurationModel = await (from key in _context.PanelKey
                                         where  key.PanelConfigurationModelId == id
                                         select key)
                 .Include(str => str.Channels) // Eagerly load the channels
@@ -46,7 +46,7 @@ public class PanelKeyController : ControllerBase
     [HttpGet("{id:long}")]
     public async Task<ActionResult<PanelKeyModel>> GetItem(long id)
     {
-        var Panel = await eof.PanelKey.FindAsync(id);
+        var Panel = await _context.PanelKey.FindAsync(id);
 
         if (Panel == null)
         {
@@ -60,8 +60,8 @@ public class PanelKeyController : ControllerBase
     [HttpPost]
     public async Task<ActionResult<PanelKeyModel>> PostItem([FromBody] PanelKeyModel PanelKeyItem)
     {
-        eof.PanelKey.Add(PanelKeyItem);
-        await eof.SaveChangesAsync();
+        _context.PanelKey.Add(PanelKeyItem);
+        await _context.SaveChangesAsync();
 
         return CreatedAtAction(nameof(PostItem), new { id = PanelKeyItem.Id }, PanelKeyItem);
     }
@@ -75,11 +75,11 @@ public class PanelKeyController : ControllerBase
             return BadRequest();
         }
 
-        eof.Entry(PanelKeyItem).State = EntityState.Modified;
+        _context.Entry(PanelKeyItem).State = EntityState.Modified;
 
         try
         {
-            await eof.SaveChangesAsync();
+            await _context.SaveChangesAsync();
         }
         catch (DbUpdateConcurrencyException)
         {
@@ -100,14 +100,14 @@ public class PanelKeyController : ControllerBase
     [HttpDelete("{id:long}")]
     public async Task<IActionResult> DeleteItem(long id)
     {
-        var Panel = await eof.PanelKey.FindAsync(id);
+        var Panel = await _context.PanelKey.FindAsync(id);
         if (Panel == null)
         {
             return NotFound();
         }
 
-        eof.PanelKey.Remove(Panel);
-        await eof.SaveChangesAsync();
+        _context.PanelKey.Remove(Panel);
+        await _context.SaveChangesAsync();
 
         return NoContent();
     }
@@ -118,7 +118,7 @@ public class PanelKeyController : ControllerBase
     [HttpGet("{id:long}")]
     public async Task<ActionResult<IEnumerable<PanelKeyAudioEntityModel>>> GetAssociatedAudioEntity(long id)
     {
-        return await (from key in eof.PanelKeyAudioEntity
+        return await (from key in _context.PanelKeyAudioEntity
                       where key.PanelKeyModelId == id
                       select key)
                 .Include(str => str.AudioEntity)
@@ -129,8 +129,8 @@ public class PanelKeyController : ControllerBase
     [HttpPost]
     public async Task<ActionResult<bool>> AssociatedAudioEntity([FromBody] PanelKeyAudioEntityModel PanelKeyAudioEntityItem)
     {
-        this.eof.PanelKeyAudioEntity.Add(PanelKeyAudioEntityItem);
-        await this.eof.SaveChangesAsync();
+        this._context.PanelKeyAudioEntity.Add(PanelKeyAudioEntityItem);
+        await this._context.SaveChangesAsync();
 
         return true;
     }
@@ -139,15 +139,15 @@ public class PanelKeyController : ControllerBase
     [HttpDelete("{id:long}")]
     public async Task<ActionResult<bool>> RemoveAssociatedAudioEntity(long id)
     {
-        var Panel = await eof.PanelKeyAudioEntity.FindAsync(id);
+        var Panel = await _context.PanelKeyAudioEntity.FindAsync(id);
 
         if (Panel == null)
         {
             return NotFound();
         }
 
-        eof.PanelKeyAudioEntity.Remove(Panel);
-        await eof.SaveChangesAsync();
+        _context.PanelKeyAudioEntity.Remove(Panel);
+        await _context.SaveChangesAsync();
 
         return NoContent();
     }
@@ -156,6 +156,6 @@ public class PanelKeyController : ControllerBase
 
     private bool PanelKeyItemExists(long id)
     {
-        return eof.PanelKey.Any(e => e.Id == id);
+        return _context.PanelKey.Any(e => e.Id == id);
     }
 }

@@ -15,7 +15,7 @@ namespace ValbeLia.WebServer.Controllers
         /// <summary>
         /// The database context
         /// </summary>
-        private AppDbContext gre;
+        private AppDbContext _context;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="PartyLineChannelAssociationController"/> class.
@@ -23,7 +23,7 @@ namespace ValbeLia.WebServer.Controllers
         /// <param name="context">The context.</param>
         public PartyLineChannelAssociationController(AppDbContext context)
         {
-            gre = context;
+            _context = context;
         }
 
         /// <summary>
@@ -34,7 +34,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpGet]
         public async Task<ActionResult<IEnumerable<PartyLineChannelAssociationModel>>> GetItems()
         {
-            List<PartyLineChannelAssociationModel> memeberItems = await gre.PartyLineChannelAssociation
+            List<PartyLineChannelAssociationModel> memeberItems = await _context.PartyLineChannelAssociation
                 .Include(a => a.PartyLine)
                 .Include(a => a.TalkAudioEntity)
                 .Include(a => a.ListenAudioEntity)
@@ -52,7 +52,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpGet("{partyLineId:long}")]
         public async Task<ActionResult<IEnumerable<PartyLineChannelAssociationModel>>> GetItemsByPartyLineId(long partyLineId, [FromQuery] long? junctionId = null)
         {
-            IQueryable<PartyLineChannelAssociationModel> query = gre.PartyLineChannelAssociation
+            IQueryable<PartyLineChannelAssociationModel> query = _context.PartyLineChannelAssociation
                 .Include(a => a.PartyLine)
                 .Include(a => a.TalkAudioEntity)
                 .Include(a => a.ListenAudioEntity)
@@ -78,7 +78,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpGet("{id:long}")]
         public async Task<ActionResult<PartyLineChannelAssociationModel>> GetItem(long id)
         {
-            PartyLineChannelAssociationModel? memberItem = await gre.PartyLineChannelAssociation
+            PartyLineChannelAssociationModel? memberItem = await _context.PartyLineChannelAssociation
                 .Include(a => a.PartyLine)
                 .Include(a => a.TalkAudioEntity)
                 .Include(a => a.ListenAudioEntity)
@@ -108,7 +108,7 @@ namespace ValbeLia.WebServer.Controllers
 
             if (item.TalkAudioEntityModelId != null)
             {
-                var talk = await gre.AudioEntity.FindAsync(item.TalkAudioEntityModelId.Value);
+                var talk = await _context.AudioEntity.FindAsync(item.TalkAudioEntityModelId.Value);
                 if (talk == null)
                 {
                     return BadRequest("Talk AudioEntity not found.");
@@ -122,7 +122,7 @@ namespace ValbeLia.WebServer.Controllers
 
             if (item.ListenAudioEntityModelId != null)
             {
-                var listen = await gre.AudioEntity.FindAsync(item.ListenAudioEntityModelId.Value);
+                var listen = await _context.AudioEntity.FindAsync(item.ListenAudioEntityModelId.Value);
                 if (listen == null)
                 {
                     return BadRequest("Listen AudioEntity not found.");
@@ -134,7 +134,7 @@ namespace ValbeLia.WebServer.Controllers
                 }
             }
 
-            PartyLineModel? line = await gre.PartyLine.FindAsync(item.PartyLineModelId);
+            PartyLineModel? line = await _context.PartyLine.FindAsync(item.PartyLineModelId);
             if (line == null)
             {
                 return BadRequest("PartyLine not found.");
@@ -146,8 +146,8 @@ namespace ValbeLia.WebServer.Controllers
                 return BadRequest(error);
             }
 
-            gre.PartyLineChannelAssociation.Add(item);
-            await gre.SaveChangesAsync();
+            _context.PartyLineChannelAssociation.Add(item);
+            await _context.SaveChangesAsync();
 
             return CreatedAtAction(nameof(GetItem), new { id = item.Id }, item);
         }
@@ -174,7 +174,7 @@ namespace ValbeLia.WebServer.Controllers
 
             if (item.TalkAudioEntityModelId != null)
             {
-                AudioEntityModel? talk = await gre.AudioEntity.FindAsync(item.TalkAudioEntityModelId.Value);
+                AudioEntityModel? talk = await _context.AudioEntity.FindAsync(item.TalkAudioEntityModelId.Value);
                 if (talk == null)
                 {
                     return BadRequest("Talk AudioEntity not found.");
@@ -188,7 +188,7 @@ namespace ValbeLia.WebServer.Controllers
 
             if (item.ListenAudioEntityModelId != null)
             {
-                AudioEntityModel? listen = await gre.AudioEntity.FindAsync(item.ListenAudioEntityModelId.Value);
+                AudioEntityModel? listen = await _context.AudioEntity.FindAsync(item.ListenAudioEntityModelId.Value);
                 if (listen == null)
                 {
                     return BadRequest("Listen AudioEntity not found.");
@@ -200,13 +200,13 @@ namespace ValbeLia.WebServer.Controllers
                 }
             }
 
-            PartyLineChannelAssociationModel? existing = await gre.PartyLineChannelAssociation.FindAsync(id);
+            PartyLineChannelAssociationModel? existing = await _context.PartyLineChannelAssociation.FindAsync(id);
             if (existing == null)
             {
                 return NotFound();
             }
 
-            PartyLineModel? line = await gre.PartyLine.FindAsync(item.PartyLineModelId);
+            PartyLineModel? line = await _context.PartyLine.FindAsync(item.PartyLineModelId);
             if (line == null)
             {
                 return BadRequest("PartyLine not found.");
@@ -222,7 +222,7 @@ namespace ValbeLia.WebServer.Controllers
             existing.TalkAudioEntityModelId = item.TalkAudioEntityModelId;
             existing.ListenAudioEntityModelId = item.ListenAudioEntityModelId;
             existing.ListenDbLevel = item.ListenDbLevel;
-            await gre.SaveChangesAsync();
+            await _context.SaveChangesAsync();
 
             return NoContent();
         }
@@ -237,14 +237,14 @@ namespace ValbeLia.WebServer.Controllers
         [HttpDelete("{id:long}")]
         public async Task<IActionResult> DeleteItem(long id)
         {
-            PartyLineChannelAssociationModel? memberItem = await gre.PartyLineChannelAssociation.FindAsync(id);
+            PartyLineChannelAssociationModel? memberItem = await _context.PartyLineChannelAssociation.FindAsync(id);
             if (memberItem == null)
             {
                 return NotFound();
             }
 
-            gre.PartyLineChannelAssociation.Remove(memberItem);
-            await gre.SaveChangesAsync();
+            _context.PartyLineChannelAssociation.Remove(memberItem);
+            await _context.SaveChangesAsync();
 
             return NoContent();
         }
@@ -279,7 +279,7 @@ namespace ValbeLia.WebServer.Controllers
             {
                 if (id != null)
                 {
-                    AudioEntityModel? entity = await gre.AudioEntity.FindAsync(id.Value);
+                    AudioEntityModel? entity = await _context.AudioEntity.FindAsync(id.Value);
                     if (entity != null)
                     {
                         entities.Add(entity);
@@ -300,7 +300,7 @@ namespace ValbeLia.WebServer.Controllers
             }
 
             // Scope (local vs Intramesh) is judged by the shared helper.
-            bool isMember = await PartyLineScope.IsMemberJunctionAsync(gre, line, junction);
+            bool isMember = await PartyLineScope.IsMemberJunctionAsync(_context, line, junction);
 
             if (isMember)
             {

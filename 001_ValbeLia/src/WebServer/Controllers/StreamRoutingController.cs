@@ -10,10 +10,10 @@ namespace ValbeLia.WebServer.Controllers;
 [Route("api/[controller]/[Action]")]
 public class StreamRoutingController : ControllerBase
 {
-    private AppDbContext epc;
+    private AppDbContext _context;
     public StreamRoutingController(AppDbContext context, AtherInstanceManager atherInstanceManager)
     {
-        epc = context;
+        _context = context;
     }
 
     #region IncomingStream
@@ -21,14 +21,14 @@ public class StreamRoutingController : ControllerBase
     [HttpGet]
     public async Task<ActionResult<IEnumerable<StreamRoutingIncomingStreamModel>>> GetIncomingStreams()
     {
-        return await epc.StreamRoutingIncomingStream.ToListAsync();
+        return await _context.StreamRoutingIncomingStream.ToListAsync();
     }
 
     [Authorize(Policy = "StreamRouting_Read")]
     [HttpGet("{configId:long}")]
     public async Task<ActionResult<IEnumerable<StreamRoutingIncomingStreamModel>>> GetIncomingStreamsByConfigId(long configId)
     {
-        return await epc.StreamRoutingIncomingStream
+        return await _context.StreamRoutingIncomingStream
             .Where(s => s.AtherInstanceAudioNetworkConfigurationModelId == configId)
             .ToListAsync();
     }
@@ -37,7 +37,7 @@ public class StreamRoutingController : ControllerBase
     [HttpGet("{id:long}")]
     public async Task<ActionResult<StreamRoutingIncomingStreamModel>> GetIncomingStream(long id)
     {
-        var streamRoutingIncomingStreamModel = await epc.StreamRoutingIncomingStream.FindAsync(id);
+        var streamRoutingIncomingStreamModel = await _context.StreamRoutingIncomingStream.FindAsync(id);
         if (streamRoutingIncomingStreamModel == null)
         {
             return NotFound();
@@ -49,8 +49,8 @@ public class StreamRoutingController : ControllerBase
     [HttpPost]
     public async Task<ActionResult<StreamRoutingIncomingStreamModel>> PostIncomingStream(StreamRoutingIncomingStreamModel item)
     {
-        epc.StreamRoutingIncomingStream.Add(item);
-        await epc.SaveChangesAsync();
+        _context.StreamRoutingIncomingStream.Add(item);
+        await _context.SaveChangesAsync();
 
         return CreatedAtAction("GetIncomingStream", new { id = item.Id }, item);
     }
@@ -65,15 +65,15 @@ public class StreamRoutingController : ControllerBase
             return BadRequest();
         }
 
-        epc.Entry(item).State = EntityState.Modified;
+        _context.Entry(item).State = EntityState.Modified;
 
         try
         {
-            await epc.SaveChangesAsync();
+            await _context.SaveChangesAsync();
         }
         catch (DbUpdateConcurrencyException)
         {
-            if (!await epc.StreamRoutingIncomingStream.AnyAsync(e => e.Id == id))
+            if (!await _context.StreamRoutingIncomingStream.AnyAsync(e => e.Id == id))
             {
                 return NotFound();
             }
@@ -90,14 +90,14 @@ public class StreamRoutingController : ControllerBase
     [HttpDelete("{id:long}")]
     public async Task<IActionResult> DeleteIncomingStream(long id)
     {
-        var streamRoutingIncomingStreamModel = await epc.StreamRoutingIncomingStream.FindAsync(id);
+        var streamRoutingIncomingStreamModel = await _context.StreamRoutingIncomingStream.FindAsync(id);
         if (streamRoutingIncomingStreamModel == null)
         {
             return NotFound();
         }
 
-        epc.StreamRoutingIncomingStream.Remove(streamRoutingIncomingStreamModel);
-        await epc.SaveChangesAsync();
+        _context.StreamRoutingIncomingStream.Remove(streamRoutingIncomingStreamModel);
+        await _context.SaveChangesAsync();
 
         return NoContent();
     }
@@ -108,7 +108,7 @@ public class StreamRoutingController : ControllerBase
     [HttpGet]
     public async Task<ActionResult<IEnumerable<StreamRoutingOutgoingStreamModel>>> GetOutgoingStreams()
     {
-        return await epc.StreamRoutingOutgoingStream
+        return await _context.StreamRoutingOutgoingStream
             .Include(s => s.DestinationAddresses)
             .ToListAsync();
     }
@@ -117,7 +117,7 @@ public class StreamRoutingController : ControllerBase
     [HttpGet("{configId:long}")]
     public async Task<ActionResult<IEnumerable<StreamRoutingOutgoingStreamModel>>> GetOutgoingStreamsByConfigId(long configId)
     {
-        return await epc.StreamRoutingOutgoingStream
+        return await _context.StreamRoutingOutgoingStream
             .Include(s => s.DestinationAddresses)
             .Where(s => s.AtherInstanceAudioNetworkConfigurationModelId == configId)
             .ToListAsync();
@@ -127,7 +127,7 @@ public class StreamRoutingController : ControllerBase
     [HttpGet("{id:long}")]
     public async Task<ActionResult<StreamRoutingOutgoingStreamModel>> GetOutgoingStream(long id)
     {
-        var outgoingStream = await epc.StreamRoutingOutgoingStream
+        var outgoingStream = await _context.StreamRoutingOutgoingStream
             .Include(s => s.DestinationAddresses)
             .FirstOrDefaultAsync(s => s.Id == id);
 
@@ -145,14 +145,14 @@ public class StreamRoutingController : ControllerBase
     {
         var model = dto.ToModel();
 
-        epc.StreamRoutingOutgoingStream.Add(model);
-        await epc.SaveChangesAsync();
+        _context.StreamRoutingOutgoingStream.Add(model);
+        await _context.SaveChangesAsync();
 
         if (dto.DestinationAddresses != null && dto.DestinationAddresses.Count > 0 && model.Id.HasValue)
         {
             foreach (var a in dto.DestinationAddresses)
             {
-                epc.StreamRoutingDestinationAddress.Add(new StreamRoutingDestinationAddressModel
+                _context.StreamRoutingDestinationAddress.Add(new StreamRoutingDestinationAddressModel
                 {
                     Id = null,
                     StreamRoutingOutgoingStreamModelId = model.Id.Value,
@@ -161,7 +161,7 @@ public class StreamRoutingController : ControllerBase
                     DestinationInterfaceAddress = a.DestinationInterfaceAddress
                 });
             }
-            await epc.SaveChangesAsync();
+            await _context.SaveChangesAsync();
         }
 
         return CreatedAtAction("GetOutgoingStream", new { id = model.Id }, model);
@@ -176,15 +176,15 @@ public class StreamRoutingController : ControllerBase
             return BadRequest();
         }
 
-        epc.Entry(item).State = EntityState.Modified;
+        _context.Entry(item).State = EntityState.Modified;
 
         try
         {
-            await epc.SaveChangesAsync();
+            await _context.SaveChangesAsync();
         }
         catch (DbUpdateConcurrencyException)
         {
-            if (!await epc.StreamRoutingOutgoingStream.AnyAsync(e => e.Id == id))
+            if (!await _context.StreamRoutingOutgoingStream.AnyAsync(e => e.Id == id))
             {
                 return NotFound();
             }
@@ -201,8 +201,8 @@ public class StreamRoutingController : ControllerBase
     [HttpPost]
     public async Task<ActionResult<StreamRoutingDestinationAddressModel>> AddDestinationAddress(StreamRoutingDestinationAddressModel destinationAddress)
     {
-        epc.StreamRoutingDestinationAddress.Add(destinationAddress);
-        await epc.SaveChangesAsync();
+        _context.StreamRoutingDestinationAddress.Add(destinationAddress);
+        await _context.SaveChangesAsync();
         return CreatedAtAction("GetOutgoingStream", new { id = destinationAddress.Id }, destinationAddress);
     }
 
@@ -210,14 +210,14 @@ public class StreamRoutingController : ControllerBase
     [HttpDelete]
     public async Task<IActionResult> RemoveDestinationAddress(long id)
     {
-        var outgoingStreamDestinationModel = await epc.StreamRoutingDestinationAddress.FindAsync(id);
+        var outgoingStreamDestinationModel = await _context.StreamRoutingDestinationAddress.FindAsync(id);
         if (outgoingStreamDestinationModel == null)
         {
             return NotFound();
         }
 
-        epc.StreamRoutingDestinationAddress.Remove(outgoingStreamDestinationModel);
-        await epc.SaveChangesAsync();
+        _context.StreamRoutingDestinationAddress.Remove(outgoingStreamDestinationModel);
+        await _context.SaveChangesAsync();
 
         return NoContent();
     }
@@ -231,15 +231,15 @@ public class StreamRoutingController : ControllerBase
             return BadRequest();
         }
 
-        epc.Entry(destinationAddress).State = EntityState.Modified;
+        _context.Entry(destinationAddress).State = EntityState.Modified;
 
         try
         {
-            await epc.SaveChangesAsync();
+            await _context.SaveChangesAsync();
         }
         catch (DbUpdateConcurrencyException)
         {
-            if (!await epc.StreamRoutingDestinationAddress.AnyAsync(e => e.Id == id))
+            if (!await _context.StreamRoutingDestinationAddress.AnyAsync(e => e.Id == id))
             {
                 return NotFound();
             }
@@ -256,7 +256,7 @@ public class StreamRoutingController : ControllerBase
     [HttpDelete("{id:long}")]
     public async Task<IActionResult> DeleteOutgoingStream(long id)
     {
-        var s = await epc.StreamRoutingOutgoingStream
+        var s = await _context.StreamRoutingOutgoingStream
             .Include(s => s.DestinationAddresses)
             .FirstOrDefaultAsync(s => s.Id == id);
 
@@ -267,10 +267,10 @@ public class StreamRoutingController : ControllerBase
 
         if (s.DestinationAddresses != null)
         {
-            epc.StreamRoutingDestinationAddress.RemoveRange(s.DestinationAddresses);
+            _context.StreamRoutingDestinationAddress.RemoveRange(s.DestinationAddresses);
         }
-        epc.StreamRoutingOutgoingStream.Remove(s);
-        await epc.SaveChangesAsync();
+        _context.StreamRoutingOutgoingStream.Remove(s);
+        await _context.SaveChangesAsync();
 
         return NoContent();
     }
@@ -281,14 +281,14 @@ public class StreamRoutingController : ControllerBase
     [HttpGet]
     public async Task<ActionResult<IEnumerable<StreamChannelMappingModel>>> GetMappings()
     {
-        return await epc.StreamChannelMapping.ToListAsync();
+        return await _context.StreamChannelMapping.ToListAsync();
     }
 
     [Authorize(Policy = "StreamRouting_Read")]
     [HttpGet("{configId:long}")]
     public async Task<ActionResult<IEnumerable<StreamChannelMappingModel>>> GetMappingsByConfigId(long configId)
     {
-        return await epc.StreamChannelMapping
+        return await _context.StreamChannelMapping
             .Where(m => m.AtherInstanceAudioNetworkConfigurationModelId == configId)
             .ToListAsync();
     }
@@ -297,7 +297,7 @@ public class StreamRoutingController : ControllerBase
     [HttpGet("{id:long}")]
     public async Task<ActionResult<StreamChannelMappingModel>> GetMapping(long id)
     {
-        var streamChannelMappingModel = await epc.StreamChannelMapping.FindAsync(id);
+        var streamChannelMappingModel = await _context.StreamChannelMapping.FindAsync(id);
         if (streamChannelMappingModel == null)
         {
             return NotFound();
@@ -309,8 +309,8 @@ public class StreamRoutingController : ControllerBase
     [HttpPost]
     public async Task<ActionResult<StreamChannelMappingModel>> PostMapping(StreamChannelMappingModel item)
     {
-        epc.StreamChannelMapping.Add(item);
-        await epc.SaveChangesAsync();
+        _context.StreamChannelMapping.Add(item);
+        await _context.SaveChangesAsync();
 
         return CreatedAtAction("GetMapping", new { id = item.Id }, item);
     }
@@ -325,15 +325,15 @@ public class StreamRoutingController : ControllerBase
             return BadRequest();
         }
 
-        epc.Entry(item).State = EntityState.Modified;
+        _context.Entry(item).State = EntityState.Modified;
 
         try
         {
-            await epc.SaveChangesAsync();
+            await _context.SaveChangesAsync();
         }
         catch (DbUpdateConcurrencyException)
         {
-            if (!await epc.StreamChannelMapping.AnyAsync(e => e.Id == id))
+            if (!await _context.StreamChannelMapping.AnyAsync(e => e.Id == id))
             {
                 return NotFound();
             }
@@ -350,14 +350,14 @@ public class StreamRoutingController : ControllerBase
     [HttpDelete("{id:long}")]
     public async Task<IActionResult> DeleteMapping(long id)
     {
-        var streamChannelMappingModel = await epc.StreamChannelMapping.FindAsync(id);
+        var streamChannelMappingModel = await _context.StreamChannelMapping.FindAsync(id);
         if (streamChannelMappingModel == null)
         {
             return NotFound();
         }
 
-        epc.StreamChannelMapping.Remove(streamChannelMappingModel);
-        await epc.SaveChangesAsync();
+        _context.StreamChannelMapping.Remove(streamChannelMappingModel);
+        await _context.SaveChangesAsync();
 
         return NoContent();
     }

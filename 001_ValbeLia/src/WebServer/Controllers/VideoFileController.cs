@@ -16,11 +16,11 @@ namespace ValbeLia.WebServer.Controllers
         /// </summary>
         private static readonly string[] Extensions = [".mp4", ".m4v", ".mov", ".mkv", ".webm", ".mk3d"];
 
-        private AppDbContext gtl;
+        private AppDbContext _context;
 
         public VideoFileController(AppDbContext context)
         {
-            gtl = context;
+            _context = context;
         }
 
         [Authorize(Policy = "AudioFiles_Read")]
@@ -28,7 +28,7 @@ namespace ValbeLia.WebServer.Controllers
         public async Task<ActionResult<IEnumerable<VideoFileModel>>> GetItemsByParent(long id)
         {
             // An unknown parent id gives an empty list, not 404.
-            var localFilter = await gtl.VideoFile
+            var localFilter = await _context.VideoFile
                 .Include(v => v.DestinationAddresses)
                 .Where(v => v.AtherInstanceAudioNetworkConfigurationModelId == id)
                 .OrderBy(v => v.StreamName)
@@ -55,8 +55,8 @@ namespace ValbeLia.WebServer.Controllers
             {
                 a.Id = null;
             }
-            gtl.VideoFile.Add(item);
-            await gtl.SaveChangesAsync();
+            _context.VideoFile.Add(item);
+            await _context.SaveChangesAsync();
             return CreatedAtAction(nameof(PostItem), new { id = item.Id }, item);
         }
 
@@ -76,7 +76,7 @@ namespace ValbeLia.WebServer.Controllers
             {
                 return BadRequest(localProblem);
             }
-            var localExisting = await gtl.VideoFile
+            var localExisting = await _context.VideoFile
                 .Include(v => v.DestinationAddresses)
                 .FirstOrDefaultAsync(v => v.Id == id);
             if (localExisting == null)
@@ -84,16 +84,16 @@ namespace ValbeLia.WebServer.Controllers
                 return NotFound();
             }
             var localProvisionedAt = localExisting.ProvisionedAt;
-            gtl.Entry(localExisting).CurrentValues.SetValues(item);
+            _context.Entry(localExisting).CurrentValues.SetValues(item);
             // SetValues copies every property from the request body, ProvisionedAt included, so
             // the stored time is put back to keep the first provisioning time.
             localExisting.ProvisionedAt = localProvisionedAt;
             // Destinations are replaced wholesale. The old rows go and new ones are built with a
             // null Id and this file's id, so any ids or parent ids in the body are ignored.
-            gtl.VideoFileDestination.RemoveRange(localExisting.DestinationAddresses ?? []);
+            _context.VideoFileDestination.RemoveRange(localExisting.DestinationAddresses ?? []);
             foreach (var a in item.DestinationAddresses ?? [])
             {
-                gtl.VideoFileDestination.Add(new VideoFileDestinationModel
+                _context.VideoFileDestination.Add(new VideoFileDestinationModel
                 {
                     Id = null,
                     VideoFileModelId = id,
@@ -106,7 +106,7 @@ namespace ValbeLia.WebServer.Controllers
                     SecurityJson = a.SecurityJson
                 });
             }
-            await gtl.SaveChangesAsync();
+            await _context.SaveChangesAsync();
             return NoContent();
         }
 
@@ -114,13 +114,13 @@ namespace ValbeLia.WebServer.Controllers
         [HttpDelete("{id:long}")]
         public async Task<IActionResult> DeleteItem(long id)
         {
-            var localItem = await gtl.VideoFile.FindAsync(id);
+            var localItem = await _context.VideoFile.FindAsync(id);
             if (localItem == null)
             {
                 return NotFound();
             }
-            gtl.VideoFile.Remove(localItem);
-            await gtl.SaveChangesAsync();
+            _context.VideoFile.Remove(localItem);
+            await _context.SaveChangesAsync();
             return NoContent();
         }
 
@@ -206,7 +206,7 @@ namespace ValbeLia.WebServer.Controllers
             }
 
             // Look at existing video files and check for session id conflicts
-            var localConflict = await gtl.VideoFile.AnyAsync(v =>
+            var localConflict = await _context.VideoFile.AnyAsync(v =>
                 v.AtherInstanceAudioNetworkConfigurationModelId
                     == item.AtherInstanceAudioNetworkConfigurationModelId
                 && v.SessionId == item.SessionId && v.Id != item.Id);

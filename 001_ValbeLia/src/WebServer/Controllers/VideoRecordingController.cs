@@ -15,13 +15,13 @@ namespace ValbeLia.WebServer.Controllers
     [Route("api/[controller]/[Action]")]
     public class VideoRecordingController(AppDbContext context) : ControllerBase
     {
-        AppDbContext gtm = context;
+        AppDbContext _context = context;
 
         [Authorize(Policy = "AudioRecordings_Read")]
         [HttpGet("{id:long}")]
         public async Task<ActionResult<IEnumerable<VideoRecordingModel>>> GetItemsByParent(long id)
         {
-            return await gtm.VideoRecording
+            return await _context.VideoRecording
                 .Where(v => v.AtherInstanceAudioNetworkConfigurationModelId == id)
                 .OrderBy(v => v.RecordingName)
                 .ToListAsync();
@@ -42,8 +42,8 @@ namespace ValbeLia.WebServer.Controllers
             // rather than taking it from the body.
             item.Id = null;
             item.ProvisionedAt = Utilities.ProvisionedAtNow();
-            gtm.VideoRecording.Add(item);
-            await gtm.SaveChangesAsync();
+            _context.VideoRecording.Add(item);
+            await _context.SaveChangesAsync();
             return CreatedAtAction(nameof(PostItem), new { id = item.Id }, item);
         }
 
@@ -65,16 +65,16 @@ namespace ValbeLia.WebServer.Controllers
             if (await Problem(item) is string failure)
                 return BadRequest(failure);
 
-            var v = await gtm.VideoRecording.FirstOrDefaultAsync(v => v.Id == id);
+            var v = await _context.VideoRecording.FirstOrDefaultAsync(v => v.Id == id);
             if (v == null)
                 return NotFound();
 
             // SetValues copies every property from the request, so the stored ProvisionedAt is put
             // back afterwards to keep the creation time.
             var provisionedAt = v.ProvisionedAt;
-            gtm.Entry(v).CurrentValues.SetValues(item);
+            _context.Entry(v).CurrentValues.SetValues(item);
             v.ProvisionedAt = provisionedAt;
-            await gtm.SaveChangesAsync();
+            await _context.SaveChangesAsync();
 
             return NoContent();
         }
@@ -88,12 +88,12 @@ namespace ValbeLia.WebServer.Controllers
         [HttpDelete("{id:long}")]
         public async Task<IActionResult> DeleteItem(long id)
         {
-            var v = await gtm.VideoRecording.FindAsync(id);
+            var v = await _context.VideoRecording.FindAsync(id);
             if (v == null)
                 return NotFound();
 
-            gtm.VideoRecording.Remove(v);
-            await gtm.SaveChangesAsync();
+            _context.VideoRecording.Remove(v);
+            await _context.SaveChangesAsync();
 
             return NoContent();
         }
@@ -178,7 +178,7 @@ namespace ValbeLia.WebServer.Controllers
 
             // Excluding the item's own Id lets an update keep its session id without counting as a
             // duplicate.
-            return await gtm.VideoRecording.AnyAsync(v =>
+            return await _context.VideoRecording.AnyAsync(v =>
                     v.AtherInstanceAudioNetworkConfigurationModelId == item.AtherInstanceAudioNetworkConfigurationModelId &&
                     v.SessionId == item.SessionId && v.Id != item.Id)
                 ? $"Session id {item.SessionId} is already used by another video recording on this core."

@@ -21,13 +21,13 @@ namespace ValbeLia.WebServer.Controllers
     [Route("api/[controller]/[Action]")]
     public class WebPanelRoleController : ControllerBase
     {
-        private AppDbContext gtx;
+        private AppDbContext _context;
         private ILogger<WebPanelRoleController> gty;
         private GrpcWorker gtz;
 
         public WebPanelRoleController(AppDbContext context, ILogger<WebPanelRoleController> logger, GrpcWorker grpcWorker)
         {
-            gtx = context;
+            _context = context;
             gty = logger;
             gtz = grpcWorker;
         }
@@ -52,7 +52,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpGet("{junctionId}")]
         public async Task<ActionResult<IEnumerable<WebPanelRoleDto>>> GetItems(long junctionId)
         {
-            var configId = await gtx.AtherInstanceAudioNetworkConfiguration
+            var configId = await _context.AtherInstanceAudioNetworkConfiguration
                 .Where(j => j.Id == junctionId)
                 .Select(j => j.AudioNetworkConfigurationModelId)
                 .FirstOrDefaultAsync();
@@ -62,7 +62,7 @@ namespace ValbeLia.WebServer.Controllers
                 return Ok(Array.Empty<WebPanelRoleDto>());
             // Roles on this core, plus the configuration-wide ones, which every core
             // shares. Cluster-scoped roles aren't saved on a core at all.
-            var roles = await gtx.WebPanelRole
+            var roles = await _context.WebPanelRole
                 .Where(r => r.AtherInstanceAudioNetworkConfigurationModelId == junctionId
                     || r.AtherInstanceAudioNetworkConfigurationModelId == null
                         && r.AudioNetworkConfigurationModelId == configId)
@@ -78,7 +78,7 @@ namespace ValbeLia.WebServer.Controllers
         public async Task<ActionResult<IEnumerable<WebPanelRoleDto>>> GetConfigurationRoles(long configId)
         {
             // Only roles bound neither to a core nor to a cluster. Admins come first.
-            var roles = await gtx.WebPanelRole
+            var roles = await _context.WebPanelRole
                 .Where(r => r.AudioNetworkConfigurationModelId == configId
                     && r.AtherInstanceAudioNetworkConfigurationModelId == null
                     && r.IntrameshClusterModelId == null)
@@ -93,7 +93,7 @@ namespace ValbeLia.WebServer.Controllers
         public async Task<ActionResult<IEnumerable<WebPanelRoleDto>>> GetClusterRoles(long clusterId)
         {
             // Roles that exist in every core that is, or becomes, part of the cluster.
-            var roles = await gtx.WebPanelRole
+            var roles = await _context.WebPanelRole
                 .Where(r => r.IntrameshClusterModelId == clusterId)
                 .OrderByDescending(r => r.IsAdmin)
                 .ThenBy(r => r.Name)
@@ -105,13 +105,13 @@ namespace ValbeLia.WebServer.Controllers
         [HttpGet("{id}")]
         public async Task<ActionResult<WebPanelRoleDetailDto>> GetItem(long id)
         {
-            var role = await gtx.WebPanelRole.FindAsync(id);
+            var role = await _context.WebPanelRole.FindAsync(id);
             if (role == null)
                 return NotFound("Role not found");
 
             // UserId is the global panel user id, not the id of the link that carries the
             // membership.
-            var members = await gtx.WebPanelUserRole
+            var members = await _context.WebPanelUserRole
                 .Where(ur => ur.WebPanelRoleId == id)
                 .Select(ur => new WebPanelRoleMemberDto
                 {
@@ -120,17 +120,17 @@ namespace ValbeLia.WebServer.Controllers
                     IsDefault = ur.IsDefault
                 })
                 .ToListAsync();
-            var partyLineIds = await gtx.WebPanelRolePartyLine
+            var partyLineIds = await _context.WebPanelRolePartyLine
                 .Where(rpl => rpl.WebPanelRoleId == id)
                 .Select(rpl => rpl.PartyLineModelId)
                 .ToListAsync();
 
             // RMK lines are returned sorted by line id, and users in the order their rows were
             // stored.
-            var rmkLineIds = await gtx.WebPanelRoleRmkPartyLine
+            var rmkLineIds = await _context.WebPanelRoleRmkPartyLine
                 .Where(x => x.WebPanelRoleId == id).Select(x => x.PartyLineModelId)
                 .OrderBy(x => x).ToListAsync();
-            List<Guid> rmkUserIds = await gtx.WebPanelRoleRmkUser
+            List<Guid> rmkUserIds = await _context.WebPanelRoleRmkUser
                 .Where(x => x.WebPanelRoleId == id).OrderBy(x => x.Id)
                 .Select(x => x.PanelUserId).ToListAsync();
 
@@ -174,14 +174,14 @@ namespace ValbeLia.WebServer.Controllers
             if (problem != null)
                 return BadRequest(problem);
 
-            var role = await gtx.WebPanelRole.FindAsync(roleId);
+            var role = await _context.WebPanelRole.FindAsync(roleId);
             if (role == null)
                 return NotFound("Role not found");
 
             // The log reports a null profile as inherited.
             role.AudioProfileJson = PanelMediaProfiles.Write(dto.Audio);
             role.VideoProfileJson = PanelMediaProfiles.Write(dto.Video);
-            await gtx.SaveChangesAsync();
+            await _context.SaveChangesAsync();
             gty.LogInformation("Set the audio ({Audio}) and video ({Video}) settings of web panel role '{Name}'",
                 dto.Audio == null ? "inherited" : "own",
                 dto.Video == null ? "inherited" : "own",
@@ -197,7 +197,7 @@ namespace ValbeLia.WebServer.Controllers
         {
             if (dto == null)
                 return BadRequest("Invalid request");
-            var role = await gtx.WebPanelRole.FindAsync(roleId);
+            var role = await _context.WebPanelRole.FindAsync(roleId);
             if (role == null)
                 return NotFound("Role not found");
 
@@ -206,11 +206,11 @@ namespace ValbeLia.WebServer.Controllers
             var lines = (dto.PartyLineIds ?? new List<long>()).Distinct().ToList();
             var users = (dto.PanelUserIds ?? new List<Guid>()).Distinct().ToList();
             // Nothing is saved when validation reports a problem.
-            var problem = await RoleRmkScope.ValidateAsync(gtx, role, dto.Permission, lines, users);
+            var problem = await RoleRmkScope.ValidateAsync(_context, role, dto.Permission, lines, users);
             if (problem != null)
                 return BadRequest(problem);
 
-            await RoleRmkScope.SaveAsync(gtx, role, dto.Permission, lines, users);
+            await RoleRmkScope.SaveAsync(_context, role, dto.Permission, lines, users);
             gty.LogInformation("Set RMK for web panel role '{Name}' to {Permission}: {Lines} party line(s), {Users} user(s)",
                 role.Name, role.RmkPermission, lines.Count, users.Count);
             await gtz.SyncWebPanelUsersToAllInstancesNow();
@@ -227,12 +227,12 @@ namespace ValbeLia.WebServer.Controllers
             if (!Enum.IsDefined(dto.PanelEncryption))
                 return BadRequest("That encryption setting isn't valid");
 
-            var role = await gtx.WebPanelRole.FindAsync(dto.RoleId);
+            var role = await _context.WebPanelRole.FindAsync(dto.RoleId);
             if (role == null)
                 return NotFound("Role not found");
 
             role.PanelEncryption = dto.PanelEncryption;
-            await gtx.SaveChangesAsync();
+            await _context.SaveChangesAsync();
             gty.LogInformation("Set ML-KEM for web panel role '{Name}' to {Encryption}",
                 role.Name, role.PanelEncryption);
             await gtz.SyncWebPanelUsersToAllInstancesNow();
@@ -245,7 +245,7 @@ namespace ValbeLia.WebServer.Controllers
         {
             if (dto?.Video == null)
                 return BadRequest("Invalid request");
-            var role = await gtx.WebPanelRole.FindAsync(dto.RoleId);
+            var role = await _context.WebPanelRole.FindAsync(dto.RoleId);
             if (role == null)
                 return NotFound("Role not found");
 
@@ -306,7 +306,7 @@ namespace ValbeLia.WebServer.Controllers
             // No sources are stored as null rather than an empty JSON array.
             role.VideoSourcesJson = sources.Count == 0
                 ? null : JsonSerializer.Serialize(sources);
-            await gtx.SaveChangesAsync();
+            await _context.SaveChangesAsync();
             gty.LogInformation("Set video for web panel role '{Name}': camera sharing {Share}, {Count} source(s)",
                 role.Name, role.AllowCameraShare, sources.Count);
             await gtz.SyncWebPanelUsersToAllInstancesNow();
@@ -327,12 +327,12 @@ namespace ValbeLia.WebServer.Controllers
             // A core id wins when both a core and a configuration are sent.
             if (dto.QuameniaInstanceAudioNetworkConfigurationModelId is long junctionId)
             {
-                var junction = await gtx.AtherInstanceAudioNetworkConfiguration.FirstOrDefaultAsync(j => j.Id == junctionId);
+                var junction = await _context.AtherInstanceAudioNetworkConfiguration.FirstOrDefaultAsync(j => j.Id == junctionId);
                 if (junction == null)
                     return BadRequest("This core isn't in the configuration");
 
                 // Role names are unique per core.
-                var taken = await gtx.WebPanelRole.AnyAsync(r =>
+                var taken = await _context.WebPanelRole.AnyAsync(r =>
                     r.AtherInstanceAudioNetworkConfigurationModelId == junctionId && r.Name == name);
                 if (taken)
                     return BadRequest("A role with this name already exists on this core");
@@ -347,10 +347,10 @@ namespace ValbeLia.WebServer.Controllers
             else if (dto.AudioNetworkConfigurationModelId is long configId)
             {
                 // A global role: it spans every core of one Intramesh cluster.
-                var config = await gtx.AudioNetworkConfiguration.FindAsync(configId);
+                var config = await _context.AudioNetworkConfiguration.FindAsync(configId);
                 if (config == null)
                     return BadRequest("The configuration doesn't exist");
-                var clusterIds = await gtx.IntrameshCluster
+                var clusterIds = await _context.IntrameshCluster
                     .Where(c => c.AudioNetworkConfigurationModelId == configId)
                     .Select(c => c.Id!.Value).ToListAsync();
                 // A global role needs at least one cluster in the configuration.
@@ -371,7 +371,7 @@ namespace ValbeLia.WebServer.Controllers
                     return BadRequest("Choose the Intramesh cluster the role is global to");
 
                 // Names of global roles are unique per configuration and cluster.
-                var taken = await gtx.WebPanelRole.AnyAsync(r =>
+                var taken = await _context.WebPanelRole.AnyAsync(r =>
                     r.AudioNetworkConfigurationModelId == configId
                     && r.AtherInstanceAudioNetworkConfigurationModelId == null
                     && r.IntrameshClusterModelId == clusterId
@@ -389,10 +389,10 @@ namespace ValbeLia.WebServer.Controllers
             else
                 return BadRequest("Choose the core the role is on, or a configuration for a global role");
 
-            gtx.WebPanelRole.Add(role);
+            _context.WebPanelRole.Add(role);
             // Saved first so role.Id exists for the first-page seeder.
-            await gtx.SaveChangesAsync();
-            await WebPanelRoleKeySeeder.EnsureFirstPageAsync(gtx, role.Id);
+            await _context.SaveChangesAsync();
+            await WebPanelRoleKeySeeder.EnsureFirstPageAsync(_context, role.Id);
             gty.LogInformation("Created web panel role '{Name}' (configuration {ConfigId}, core junction {JunctionId})",
                 name, role.AudioNetworkConfigurationModelId, role.AtherInstanceAudioNetworkConfigurationModelId);
             return Ok(ToDto(role));
@@ -405,7 +405,7 @@ namespace ValbeLia.WebServer.Controllers
         /// own name.
         /// </summary>
         private Task<bool> NameTakenAsync(WebPanelRoleModel scope, string name, long? exceptId)
-            => gtx.WebPanelRole.AnyAsync(r =>
+            => _context.WebPanelRole.AnyAsync(r =>
                 r.AudioNetworkConfigurationModelId == scope.AudioNetworkConfigurationModelId
                 && r.AtherInstanceAudioNetworkConfigurationModelId == scope.AtherInstanceAudioNetworkConfigurationModelId
                 && (scope.AtherInstanceAudioNetworkConfigurationModelId != null
@@ -429,7 +429,7 @@ namespace ValbeLia.WebServer.Controllers
             if (string.IsNullOrEmpty(name))
                 return BadRequest("A role name is required");
 
-            var role = await gtx.WebPanelRole.FindAsync(id);
+            var role = await _context.WebPanelRole.FindAsync(id);
             if (role == null)
                 return NotFound("Role not found");
             // An unchanged name (after trimming) returns without saving or syncing.
@@ -441,7 +441,7 @@ namespace ValbeLia.WebServer.Controllers
 
             var previous = role.Name;
             role.Name = name;
-            await gtx.SaveChangesAsync();
+            await _context.SaveChangesAsync();
             gty.LogInformation("Renamed web panel role {RoleId} from '{Previous}' to '{Name}'", role.Id, previous, name);
             await gtz.SyncWebPanelUsersToAllInstancesNow();
             return Ok(ToDto(role));
@@ -456,7 +456,7 @@ namespace ValbeLia.WebServer.Controllers
                 return BadRequest("A role name is required");
 
             // AsNoTracking keeps the source detached, so the copy is a separate entity.
-            var source = await gtx.WebPanelRole.AsNoTracking().FirstOrDefaultAsync(r => r.Id == id);
+            var source = await _context.WebPanelRole.AsNoTracking().FirstOrDefaultAsync(r => r.Id == id);
             if (source == null)
                 return NotFound("Role not found");
             if (await NameTakenAsync(source, name, null))
@@ -464,27 +464,27 @@ namespace ValbeLia.WebServer.Controllers
 
             // Carry over the whole screen layout and which party lines the role touches,
             // so the copy starts off as a working starting point rather than an alert screen.
-            var pages = await gtx.WebPanelRolePage.AsNoTracking().Where(p => p.WebPanelRoleId == id).ToListAsync();
-            var keys = await gtx.WebPanelRoleKey.AsNoTracking().Include(k => k.Targets)
+            var pages = await _context.WebPanelRolePage.AsNoTracking().Where(p => p.WebPanelRoleId == id).ToListAsync();
+            var keys = await _context.WebPanelRoleKey.AsNoTracking().Include(k => k.Targets)
                 .Where(k => k.WebPanelRoleId == id).ToListAsync();
-            var partyLineIds = await gtx.WebPanelRolePartyLine.AsNoTracking()
+            var partyLineIds = await _context.WebPanelRolePartyLine.AsNoTracking()
                 .Where(p => p.WebPanelRoleId == id).Select(p => p.PartyLineModelId).ToListAsync();
             // RMK presets and user directory filters are part of the role too — the
             // operator reviews who may share which room on the copy, just like the
             // keys it was duplicated from, and copying a role that's restricted to
             // named rooms without its lines would silently widen that to every room
             // of the cluster.
-            var groups = await gtx.WebPanelDirectoryGroup.AsNoTracking()
+            var groups = await _context.WebPanelDirectoryGroup.AsNoTracking()
                 .Where(g => g.WebPanelRoleId == id).ToListAsync();
-            var rmkLineIds = await gtx.WebPanelRoleRmkPartyLine.AsNoTracking()
+            var rmkLineIds = await _context.WebPanelRoleRmkPartyLine.AsNoTracking()
                 .Where(x => x.WebPanelRoleId == id).Select(x => x.PartyLineModelId).ToListAsync();
-            var rmkUserIds = await gtx.WebPanelRoleRmkUser.AsNoTracking()
+            var rmkUserIds = await _context.WebPanelRoleRmkUser.AsNoTracking()
                 .Where(x => x.WebPanelRoleId == id).Select(x => x.PanelUserId).ToListAsync();
 
             // The copy, its pages, keys and links commit together. If a save throws before
             // CommitAsync, disposing the transaction rolls it back, so no half-copied role is
             // left.
-            await using var transaction = await gtx.Database.BeginTransactionAsync();
+            await using var transaction = await _context.Database.BeginTransactionAsync();
 
             var copy = new WebPanelRoleModel
             {
@@ -505,10 +505,10 @@ namespace ValbeLia.WebServer.Controllers
                 MaxVideoKbps = source.MaxVideoKbps,
                 VideoSourcesJson = source.VideoSourcesJson
             };
-            gtx.WebPanelRole.Add(copy);
+            _context.WebPanelRole.Add(copy);
             // Saved first so copy.Id exists for the pages, keys and links below. Members and pins
             // aren't copied, so the copy starts with no users.
-            await gtx.SaveChangesAsync();
+            await _context.SaveChangesAsync();
 
             // Maps each source page id to its new page. The save at 466 fills in the new page ids
             // that the keys at 475 need.
@@ -521,10 +521,10 @@ namespace ValbeLia.WebServer.Controllers
                     Name = page.Name,
                     Position = page.Position
                 };
-                gtx.WebPanelRolePage.Add(newPage);
+                _context.WebPanelRolePage.Add(newPage);
                 pageMap[page.Id] = newPage;
             }
-            await gtx.SaveChangesAsync();
+            await _context.SaveChangesAsync();
 
             foreach (var key in keys)
             {
@@ -532,7 +532,7 @@ namespace ValbeLia.WebServer.Controllers
                 // a page of the source role.
                 if (!pageMap.TryGetValue(key.WebPanelRolePageId, out var newPage))
                     continue;
-                gtx.WebPanelRoleKey.Add(new WebPanelRoleKeyModel
+                _context.WebPanelRoleKey.Add(new WebPanelRoleKeyModel
                 {
                     WebPanelRoleId = copy.Id,
                     WebPanelRolePageId = newPage.Id,
@@ -556,11 +556,11 @@ namespace ValbeLia.WebServer.Controllers
 
             // Distinct stops a duplicate link row from being added when the source holds repeats.
             foreach (var plId in partyLineIds.Distinct())
-                gtx.WebPanelRolePartyLine.Add(new WebPanelRolePartyLineModel { WebPanelRoleId = copy.Id, PartyLineModelId = plId });
+                _context.WebPanelRolePartyLine.Add(new WebPanelRolePartyLineModel { WebPanelRoleId = copy.Id, PartyLineModelId = plId });
 
             foreach (var group in groups)
             {
-                gtx.WebPanelDirectoryGroup.Add(new WebPanelDirectoryGroupModel
+                _context.WebPanelDirectoryGroup.Add(new WebPanelDirectoryGroupModel
                 {
                     WebPanelRoleId = copy.Id,
                     Source = group.Source,
@@ -569,18 +569,18 @@ namespace ValbeLia.WebServer.Controllers
             }
 
             foreach (var lineId in rmkLineIds.Distinct())
-                gtx.WebPanelRoleRmkPartyLine.Add(new WebPanelRoleRmkPartyLineModel
+                _context.WebPanelRoleRmkPartyLine.Add(new WebPanelRoleRmkPartyLineModel
                     { WebPanelRoleId = copy.Id, PartyLineModelId = lineId });
             foreach (var userId in rmkUserIds.Distinct())
-                gtx.WebPanelRoleRmkUser.Add(new WebPanelRoleRmkUserModel
+                _context.WebPanelRoleRmkUser.Add(new WebPanelRoleRmkUserModel
                     { WebPanelRoleId = copy.Id, PanelUserId = userId });
 
-            await gtx.SaveChangesAsync();
+            await _context.SaveChangesAsync();
             await transaction.CommitAsync();
 
             // ensureFirstPage creates a fill-in first page when a role has none
             if (pages.Count == 0)
-                await WebPanelRoleKeySeeder.EnsureFirstPageAsync(gtx, copy.Id);
+                await WebPanelRoleKeySeeder.EnsureFirstPageAsync(_context, copy.Id);
 
             // Counts are taken from the source before duplicates are dropped.
             gty.LogInformation("Duplicated web panel role '{Source}' ({SourceId}) as '{Name}' ({Id}): {Pages} page(s), {Keys} key(s), {PartyLines} party line(s)",
@@ -593,12 +593,12 @@ namespace ValbeLia.WebServer.Controllers
         [HttpDelete("{id}")]
         public async Task<IActionResult> Delete(long id)
         {
-            var role = await gtx.WebPanelRole.FindAsync(id);
+            var role = await _context.WebPanelRole.FindAsync(id);
             if (role == null)
                 return NotFound("Role not found");
 
-            gtx.WebPanelRole.Remove(role);
-            await gtx.SaveChangesAsync();
+            _context.WebPanelRole.Remove(role);
+            await _context.SaveChangesAsync();
             gty.LogInformation("Deleted web panel role '{Name}'", role.Name);
             await gtz.SyncWebPanelUsersToAllInstancesNow();
             return Ok();
@@ -609,7 +609,7 @@ namespace ValbeLia.WebServer.Controllers
         public async Task<ActionResult<List<long>>> GetRolePartyLines(long roleId)
         {
             // An unknown role gives an empty list, not 404.
-            var plIds = await gtx.WebPanelRolePartyLine
+            var plIds = await _context.WebPanelRolePartyLine
                 .Where(rpl => rpl.WebPanelRoleId == roleId)
                 .Select(rpl => rpl.PartyLineModelId)
                 .ToListAsync();
@@ -622,7 +622,7 @@ namespace ValbeLia.WebServer.Controllers
         {
             if (dto == null)
                 return BadRequest("Invalid request");
-            var role = await gtx.WebPanelRole.FindAsync(dto.RoleId);
+            var role = await _context.WebPanelRole.FindAsync(dto.RoleId);
             if (role == null)
                 return NotFound("Role not found");
 
@@ -633,11 +633,11 @@ namespace ValbeLia.WebServer.Controllers
             if (role.AtherInstanceAudioNetworkConfigurationModelId is long junctionId)
                 validJunctions = new HashSet<long> { junctionId };
             else if (role.IntrameshClusterModelId is long clusterId)
-                validJunctions = (await PartyLineScope.JunctionsOfCluster(gtx, clusterId)
+                validJunctions = (await PartyLineScope.JunctionsOfCluster(_context, clusterId)
                         .ToListAsync())
                     .ToHashSet();
             else
-                validJunctions = (await gtx.AtherInstanceAudioNetworkConfiguration
+                validJunctions = (await _context.AtherInstanceAudioNetworkConfiguration
                         .Where(j => j.AudioNetworkConfigurationModelId == role.AudioNetworkConfigurationModelId
                             && j.Id != null)
                         .Select(j => j.Id!.Value).ToListAsync())
@@ -646,11 +646,11 @@ namespace ValbeLia.WebServer.Controllers
             // role's lines unchanged.
             foreach (var plId in dto.PartyLineIds)
             {
-                var pl = await gtx.PartyLine.FirstOrDefaultAsync(p => p.Id == plId);
+                var pl = await _context.PartyLine.FirstOrDefaultAsync(p => p.Id == plId);
                 if (pl == null)
                     return BadRequest($"Party line {plId} not found");
                 // Party lines on the core, or on another core of the role's cluster.
-                var plJunctions = await PartyLineScope.JunctionsOfAsync(gtx, pl);
+                var plJunctions = await PartyLineScope.JunctionsOfAsync(_context, pl);
                 // A line passes if any of its cores is among the role's valid cores.
                 if (!plJunctions.Any(validJunctions.Contains))
                     return BadRequest(role.AtherInstanceAudioNetworkConfigurationModelId != null
@@ -660,11 +660,11 @@ namespace ValbeLia.WebServer.Controllers
 
             // Replaces the whole set, so an empty list clears the role's lines. The log count is
             // taken before duplicates are dropped.
-            var existing = gtx.WebPanelRolePartyLine.Where(rpl => rpl.WebPanelRoleId == dto.RoleId);
-            gtx.WebPanelRolePartyLine.RemoveRange(existing);
+            var existing = _context.WebPanelRolePartyLine.Where(rpl => rpl.WebPanelRoleId == dto.RoleId);
+            _context.WebPanelRolePartyLine.RemoveRange(existing);
             foreach (var plId in dto.PartyLineIds.Distinct())
-                gtx.WebPanelRolePartyLine.Add(new WebPanelRolePartyLineModel { WebPanelRoleId = dto.RoleId, PartyLineModelId = plId });
-            await gtx.SaveChangesAsync();
+                _context.WebPanelRolePartyLine.Add(new WebPanelRolePartyLineModel { WebPanelRoleId = dto.RoleId, PartyLineModelId = plId });
+            await _context.SaveChangesAsync();
             gty.LogInformation("Assigned {Count} party line(s) to role {RoleId}", dto.PartyLineIds.Count, dto.RoleId);
             await gtz.SyncWebPanelUsersToAllInstancesNow();
             return Ok();
@@ -676,7 +676,7 @@ namespace ValbeLia.WebServer.Controllers
         {
             if (dto == null)
                 return BadRequest("Invalid request");
-            var role = await gtx.WebPanelRole.FindAsync(dto.RoleId);
+            var role = await _context.WebPanelRole.FindAsync(dto.RoleId);
             if (role == null)
                 return NotFound("Role not found");
 
@@ -685,16 +685,16 @@ namespace ValbeLia.WebServer.Controllers
             // Every directory, not just the local one: a user's account lives in its
             // portal's core directory, so on a clustered role most of these users
             // aren't local users at all.
-            var users = await gtx.PanelUser.Where(u => desired.Contains(u.Id)).ToListAsync();
+            var users = await _context.PanelUser.Where(u => desired.Contains(u.Id)).ToListAsync();
 
-            var junctionIds = await PanelUserScope.JunctionsOfRoleAsync(gtx, role);
+            var junctionIds = await PanelUserScope.JunctionsOfRoleAsync(_context, role);
             // PanelUser.Id is global, so the user's link on the role's own core (or
             // cluster) is preferred over the links made on the other cores. The
             // selected link carries the role assignment.
             var candidates = new List<ConfigurationPanelUserModel>();
             // One query per core of the role. The candidates feed the link choice below.
             foreach (var junctionId in junctionIds)
-                candidates.AddRange(await PanelUserScope.ForJunction(gtx, junctionId)
+                candidates.AddRange(await PanelUserScope.ForJunction(_context, junctionId)
                     .Where(l => l.AudioNetworkConfigurationModelId == role.AudioNetworkConfigurationModelId
                         && desired.Contains(l.PanelUserId))
                     .ToListAsync());
@@ -719,7 +719,7 @@ namespace ValbeLia.WebServer.Controllers
                     return BadRequest($"User {user.Username} can't sign in to this role's cores");
             }
 
-            var existing = await gtx.WebPanelUserRole
+            var existing = await _context.WebPanelUserRole
                 .Include(ur => ur.ConfigurationPanelUser)
                 .Where(ur => ur.WebPanelRoleId == dto.RoleId)
                 .ToListAsync();
@@ -731,19 +731,19 @@ namespace ValbeLia.WebServer.Controllers
             // Remove users that are no longer in the list
             var toRemove = existing.Where(ur => !desired.Contains(ur.ConfigurationPanelUser.PanelUserId)).ToList();
             // Removing a membership drops its IsForced and IsDefault flags with it.
-            gtx.WebPanelUserRole.RemoveRange(toRemove);
+            _context.WebPanelUserRole.RemoveRange(toRemove);
 
             // Add new user assignments
             foreach (var userId in desired.Where(uid => !existingUserIds.Contains(uid)))
             {
-                gtx.WebPanelUserRole.Add(new WebPanelUserRoleModel
+                _context.WebPanelUserRole.Add(new WebPanelUserRoleModel
                 {
                     ConfigurationPanelUserId = links[userId].Id,
                     WebPanelRoleId = dto.RoleId
                 });
             }
 
-            await gtx.SaveChangesAsync();
+            await _context.SaveChangesAsync();
             gty.LogInformation("Assigned {Count} user(s) to role {RoleId}", desired.Count, dto.RoleId);
             await gtz.SyncWebPanelUsersToAllInstancesNow();
             return Ok();
@@ -755,11 +755,11 @@ namespace ValbeLia.WebServer.Controllers
         {
             if (dto == null)
                 return BadRequest("Invalid request");
-            var role = await gtx.WebPanelRole.FindAsync(dto.RoleId);
+            var role = await _context.WebPanelRole.FindAsync(dto.RoleId);
             if (role == null)
                 return NotFound("Role not found");
 
-            var membership = await gtx.WebPanelUserRole
+            var membership = await _context.WebPanelUserRole
                 .FirstOrDefaultAsync(ur => ur.WebPanelRoleId == dto.RoleId
                     && ur.ConfigurationPanelUser.PanelUserId == dto.UserId);
             // Pinning needs membership. Unpinning a non-member changes nothing but still saves and
@@ -770,8 +770,8 @@ namespace ValbeLia.WebServer.Controllers
                     return BadRequest("Cannot pin a user to a role they are not a member of");
 
                 // At most one forced role per user per configuration
-                var siblings = await gtx.WebPanelUserRole
-                    .Join(gtx.WebPanelRole, ur => ur.WebPanelRoleId, r => r.Id, (ur, r) => new { ur, r })
+                var siblings = await _context.WebPanelUserRole
+                    .Join(_context.WebPanelRole, ur => ur.WebPanelRoleId, r => r.Id, (ur, r) => new { ur, r })
                     .Where(x => x.ur.ConfigurationPanelUserId == membership.ConfigurationPanelUserId
                         && x.r.AudioNetworkConfigurationModelId == role.AudioNetworkConfigurationModelId
                         && x.r.AtherInstanceAudioNetworkConfigurationModelId == role.AtherInstanceAudioNetworkConfigurationModelId
@@ -787,7 +787,7 @@ namespace ValbeLia.WebServer.Controllers
             else if (membership != null)
                 membership.IsForced = false;
 
-            await gtx.SaveChangesAsync();
+            await _context.SaveChangesAsync();
             gty.LogInformation("Set pin={Forced} for user {UserId} on role {RoleId}", dto.Forced, dto.UserId, dto.RoleId);
             await gtz.SyncWebPanelUsersToAllInstancesNow();
             return Ok();

@@ -15,7 +15,7 @@ namespace ValbeLia.WebServer.Controllers
     [Route("api/[controller]/[Action]")]
     public class WebcamController(AppDbContext context) : ControllerBase
     {
-        AppDbContext gtn = context;
+        AppDbContext _context = context;
 
         // GET: api/Webcam/GetItemsByParent/5
         // Finds all of the WebcamModels where 5 == WebcamModel.AtherInstanceAudioNetworkConfigurationModelId
@@ -23,7 +23,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpGet("{id:long}")]
         public async Task<ActionResult<IEnumerable<WebcamModel>>> GetItemsByParent(long id)
         {
-            return await gtn.Webcam
+            return await _context.Webcam
                 .Where(v => v.AtherInstanceAudioNetworkConfigurationModelId == id)
                 .OrderBy(v => v.Name)
                 .ToListAsync();
@@ -48,8 +48,8 @@ namespace ValbeLia.WebServer.Controllers
 
             item.Id = null;
             item.ProvisionedAt = Utilities.ProvisionedAtNow();
-            gtn.Webcam.Add(item);
-            await gtn.SaveChangesAsync();
+            _context.Webcam.Add(item);
+            await _context.SaveChangesAsync();
             return CreatedAtAction(nameof(PostItem), new { id = item.Id }, item);
         }
 
@@ -71,14 +71,14 @@ namespace ValbeLia.WebServer.Controllers
             if (await Problem(item) is string failure)
                 return BadRequest(failure);
 
-            var v = await gtn.Webcam.FirstOrDefaultAsync(v => v.Id == id);
+            var v = await _context.Webcam.FirstOrDefaultAsync(v => v.Id == id);
             if (v == null)
                 return NotFound();
 
             var provisionedAt = v.ProvisionedAt;
-            gtn.Entry(v).CurrentValues.SetValues(item);
+            _context.Entry(v).CurrentValues.SetValues(item);
             v.ProvisionedAt = provisionedAt;
-            await gtn.SaveChangesAsync();
+            await _context.SaveChangesAsync();
 
             return NoContent();
         }
@@ -93,12 +93,12 @@ namespace ValbeLia.WebServer.Controllers
         [HttpDelete("{id:long}")]
         public async Task<IActionResult> DeleteItem(long id)
         {
-            var v = await gtn.Webcam.FindAsync(id);
+            var v = await _context.Webcam.FindAsync(id);
             if (v == null)
                 return NotFound();
 
-            gtn.Webcam.Remove(v);
-            await gtn.SaveChangesAsync();
+            _context.Webcam.Remove(v);
+            await _context.SaveChangesAsync();
 
             return NoContent();
         }
@@ -149,14 +149,14 @@ namespace ValbeLia.WebServer.Controllers
             // Both the session id check and the camera check are limited to webcams on the same
             // core.
             var junction = item.AtherInstanceAudioNetworkConfigurationModelId;
-            if (await gtn.Webcam.AnyAsync(v =>
+            if (await _context.Webcam.AnyAsync(v =>
                     v.AtherInstanceAudioNetworkConfigurationModelId == junction &&
                     v.SessionId == item.SessionId && v.Id != item.Id))
                 return $"Session id {item.SessionId} is already used by another webcam on this core.";
 
             // The camera match uses DeviceId when this item has one, and DeviceName otherwise.
             // Only other webcams that are enabled count.
-            var inUse = await gtn.Webcam
+            var inUse = await _context.Webcam
                 .Where(v =>
                     v.AtherInstanceAudioNetworkConfigurationModelId == junction &&
                     v.Id != item.Id && v.Enabled)
