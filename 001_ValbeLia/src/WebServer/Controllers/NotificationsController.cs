@@ -15,7 +15,7 @@ namespace ValbeLia.WebServer.Controllers;
 public partial class NotificationsController : ControllerBase
 {
     private AppDbContext _context;
-    private NotificationDispatcher ens;
+    private NotificationDispatcher _dispatcher;
 
     private const string SettingsRead = "SystemSettings_Read";
     private const string SettingsWrite = "SystemSettings_Write";
@@ -24,7 +24,7 @@ public partial class NotificationsController : ControllerBase
     public NotificationsController(AppDbContext context, NotificationDispatcher dispatcher)
     {
         _context = context;
-        ens = dispatcher;
+        _dispatcher = dispatcher;
     }
 
     /// <summary>
@@ -218,7 +218,7 @@ public partial class NotificationsController : ControllerBase
             // The dispatcher is told to forget each recipient before the channel row is removed,
             // while the recipient ids are still loaded. Recipients is included in the query only
             // so this loop can see them.
-            ens.Forget(recipient.Id!.Value);
+            _dispatcher.Forget(recipient.Id!.Value);
         }
 
         _context.NotificationChannel.Remove(channel);
@@ -312,7 +312,7 @@ public partial class NotificationsController : ControllerBase
 
         // Forget runs only after the delete is saved, so a failed save leaves the dispatcher state
         // for this recipient untouched.
-        ens.Forget(id);
+        _dispatcher.Forget(id);
 
         return NoContent();
     }
@@ -329,7 +329,7 @@ public partial class NotificationsController : ControllerBase
         // not caught here.
         try
         {
-            List<NotificationTestResult> results = await ens.SendTestAsync(channelId, recipientId, cancellationToken);
+            List<NotificationTestResult> results = await _dispatcher.SendTestAsync(channelId, recipientId, cancellationToken);
 
             return results.Select(r => new NotificationTestResultDto
             {

@@ -22,14 +22,14 @@ namespace ValbeLia.WebServer.Controllers
     public class WebPanelRoleController : ControllerBase
     {
         private AppDbContext _context;
-        private ILogger<WebPanelRoleController> gty;
-        private GrpcWorker gtz;
+        private ILogger<WebPanelRoleController> _logger;
+        private GrpcWorker _grpcWorker;
 
         public WebPanelRoleController(AppDbContext context, ILogger<WebPanelRoleController> logger, GrpcWorker grpcWorker)
         {
             _context = context;
-            gty = logger;
-            gtz = grpcWorker;
+            _logger = logger;
+            _grpcWorker = grpcWorker;
         }
 
         /// <summary>
@@ -182,11 +182,11 @@ namespace ValbeLia.WebServer.Controllers
             role.AudioProfileJson = PanelMediaProfiles.Write(dto.Audio);
             role.VideoProfileJson = PanelMediaProfiles.Write(dto.Video);
             await _context.SaveChangesAsync();
-            gty.LogInformation("Set the audio ({Audio}) and video ({Video}) settings of web panel role '{Name}'",
+            _logger.LogInformation("Set the audio ({Audio}) and video ({Video}) settings of web panel role '{Name}'",
                 dto.Audio == null ? "inherited" : "own",
                 dto.Video == null ? "inherited" : "own",
                 role.Name);
-            await gtz.SyncWebPanelUsersToAllInstancesNow();
+            await _grpcWorker.SyncWebPanelUsersToAllInstancesNow();
             return Ok();
         }
 
@@ -211,9 +211,9 @@ namespace ValbeLia.WebServer.Controllers
                 return BadRequest(problem);
 
             await RoleRmkScope.SaveAsync(_context, role, dto.Permission, lines, users);
-            gty.LogInformation("Set RMK for web panel role '{Name}' to {Permission}: {Lines} party line(s), {Users} user(s)",
+            _logger.LogInformation("Set RMK for web panel role '{Name}' to {Permission}: {Lines} party line(s), {Users} user(s)",
                 role.Name, role.RmkPermission, lines.Count, users.Count);
-            await gtz.SyncWebPanelUsersToAllInstancesNow();
+            await _grpcWorker.SyncWebPanelUsersToAllInstancesNow();
             return Ok();
         }
 
@@ -233,9 +233,9 @@ namespace ValbeLia.WebServer.Controllers
 
             role.PanelEncryption = dto.PanelEncryption;
             await _context.SaveChangesAsync();
-            gty.LogInformation("Set ML-KEM for web panel role '{Name}' to {Encryption}",
+            _logger.LogInformation("Set ML-KEM for web panel role '{Name}' to {Encryption}",
                 role.Name, role.PanelEncryption);
-            await gtz.SyncWebPanelUsersToAllInstancesNow();
+            await _grpcWorker.SyncWebPanelUsersToAllInstancesNow();
             return Ok();
         }
 
@@ -307,9 +307,9 @@ namespace ValbeLia.WebServer.Controllers
             role.VideoSourcesJson = sources.Count == 0
                 ? null : JsonSerializer.Serialize(sources);
             await _context.SaveChangesAsync();
-            gty.LogInformation("Set video for web panel role '{Name}': camera sharing {Share}, {Count} source(s)",
+            _logger.LogInformation("Set video for web panel role '{Name}': camera sharing {Share}, {Count} source(s)",
                 role.Name, role.AllowCameraShare, sources.Count);
-            await gtz.SyncWebPanelUsersToAllInstancesNow();
+            await _grpcWorker.SyncWebPanelUsersToAllInstancesNow();
             return Ok();
         }
 
@@ -393,7 +393,7 @@ namespace ValbeLia.WebServer.Controllers
             // Saved first so role.Id exists for the first-page seeder.
             await _context.SaveChangesAsync();
             await WebPanelRoleKeySeeder.EnsureFirstPageAsync(_context, role.Id);
-            gty.LogInformation("Created web panel role '{Name}' (configuration {ConfigId}, core junction {JunctionId})",
+            _logger.LogInformation("Created web panel role '{Name}' (configuration {ConfigId}, core junction {JunctionId})",
                 name, role.AudioNetworkConfigurationModelId, role.AtherInstanceAudioNetworkConfigurationModelId);
             return Ok(ToDto(role));
         }
@@ -442,8 +442,8 @@ namespace ValbeLia.WebServer.Controllers
             var previous = role.Name;
             role.Name = name;
             await _context.SaveChangesAsync();
-            gty.LogInformation("Renamed web panel role {RoleId} from '{Previous}' to '{Name}'", role.Id, previous, name);
-            await gtz.SyncWebPanelUsersToAllInstancesNow();
+            _logger.LogInformation("Renamed web panel role {RoleId} from '{Previous}' to '{Name}'", role.Id, previous, name);
+            await _grpcWorker.SyncWebPanelUsersToAllInstancesNow();
             return Ok(ToDto(role));
         }
 
@@ -583,9 +583,9 @@ namespace ValbeLia.WebServer.Controllers
                 await WebPanelRoleKeySeeder.EnsureFirstPageAsync(_context, copy.Id);
 
             // Counts are taken from the source before duplicates are dropped.
-            gty.LogInformation("Duplicated web panel role '{Source}' ({SourceId}) as '{Name}' ({Id}): {Pages} page(s), {Keys} key(s), {PartyLines} party line(s)",
+            _logger.LogInformation("Duplicated web panel role '{Source}' ({SourceId}) as '{Name}' ({Id}): {Pages} page(s), {Keys} key(s), {PartyLines} party line(s)",
                 source.Name, source.Id, name, copy.Id, pages.Count, keys.Count, partyLineIds.Count);
-            await gtz.SyncWebPanelUsersToAllInstancesNow();
+            await _grpcWorker.SyncWebPanelUsersToAllInstancesNow();
             return Ok(ToDto(copy));
         }
 
@@ -599,8 +599,8 @@ namespace ValbeLia.WebServer.Controllers
 
             _context.WebPanelRole.Remove(role);
             await _context.SaveChangesAsync();
-            gty.LogInformation("Deleted web panel role '{Name}'", role.Name);
-            await gtz.SyncWebPanelUsersToAllInstancesNow();
+            _logger.LogInformation("Deleted web panel role '{Name}'", role.Name);
+            await _grpcWorker.SyncWebPanelUsersToAllInstancesNow();
             return Ok();
         }
 
@@ -665,8 +665,8 @@ namespace ValbeLia.WebServer.Controllers
             foreach (var plId in dto.PartyLineIds.Distinct())
                 _context.WebPanelRolePartyLine.Add(new WebPanelRolePartyLineModel { WebPanelRoleId = dto.RoleId, PartyLineModelId = plId });
             await _context.SaveChangesAsync();
-            gty.LogInformation("Assigned {Count} party line(s) to role {RoleId}", dto.PartyLineIds.Count, dto.RoleId);
-            await gtz.SyncWebPanelUsersToAllInstancesNow();
+            _logger.LogInformation("Assigned {Count} party line(s) to role {RoleId}", dto.PartyLineIds.Count, dto.RoleId);
+            await _grpcWorker.SyncWebPanelUsersToAllInstancesNow();
             return Ok();
         }
 
@@ -744,8 +744,8 @@ namespace ValbeLia.WebServer.Controllers
             }
 
             await _context.SaveChangesAsync();
-            gty.LogInformation("Assigned {Count} user(s) to role {RoleId}", desired.Count, dto.RoleId);
-            await gtz.SyncWebPanelUsersToAllInstancesNow();
+            _logger.LogInformation("Assigned {Count} user(s) to role {RoleId}", desired.Count, dto.RoleId);
+            await _grpcWorker.SyncWebPanelUsersToAllInstancesNow();
             return Ok();
         }
 
@@ -788,8 +788,8 @@ namespace ValbeLia.WebServer.Controllers
                 membership.IsForced = false;
 
             await _context.SaveChangesAsync();
-            gty.LogInformation("Set pin={Forced} for user {UserId} on role {RoleId}", dto.Forced, dto.UserId, dto.RoleId);
-            await gtz.SyncWebPanelUsersToAllInstancesNow();
+            _logger.LogInformation("Set pin={Forced} for user {UserId} on role {RoleId}", dto.Forced, dto.UserId, dto.RoleId);
+            await _grpcWorker.SyncWebPanelUsersToAllInstancesNow();
             return Ok();
         }
     }
