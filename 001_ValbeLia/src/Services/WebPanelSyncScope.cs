@@ -121,7 +121,7 @@ public static class WebPanelSyncScope
         }
     }
 
-    // Hand every dispatched role its panel media profiles (#66): the operator-chosen WebRTC/video
+    // Hand every dispatched role its panel media profiles: the operator-chosen WebRTC/video
     // resolution targets the panel core pins its outgoing streams to. Same shape as AttachVideo —
     // the panel core is the only consumer, so other cores receive and ignore them (an unset field
     // leaves the core on its built-in defaults).
@@ -152,7 +152,7 @@ public static class WebPanelSyncScope
         }
     }
 
-    // Hand every dispatched role its RMK policy (#276): the permission plus whichever DIRECT party
+    // Hand every dispatched role its RMK policy: the permission plus whichever DIRECT party
     // lines and W-URLs the role has been given, each already filtered down to the permitted sets.
     public static void AttachRmk(
         IEnumerable<WebRole> protoRoles,
@@ -190,7 +190,7 @@ public static class WebPanelSyncScope
 
             var rmk = new WebRoleRmk { Permission = (RoleRmkPermission)roleModel.RmkPermission };
 
-            // Pick per permission exactly what that permission supports (#266): a list ignored under
+            // Pick per permission exactly what that permission supports: a list ignored under
             // the current permission must never widen it.
             if (roleModel.RmkPermission == WebPanelRmkPermission.PartyLines &&
                 linesByRole.TryGetValue(roleModel.Id, out var lineIds))
@@ -364,7 +364,7 @@ public static class WebPanelSyncScope
     }
 
     // The pairings a role actually sends. Keys supersede: if ANY key of a role assigns party lines,
-    // those assignments become the role's line set and the role's own pairings are dropped (#117).
+    // those assignments become the role's line set and the role's own pairings are dropped.
     public static List<WebPanelRolePartyLineModel> EffectiveRolePartyLines(
         IEnumerable<WebPanelRolePartyLineModel> stored,
         IEnumerable<WebPanelRoleKeyModel> keys,
@@ -572,7 +572,7 @@ public static class WebPanelSyncScope
         }
     }
     // The role this operator defaults to when it connects. Only memberships on the connected core count,
-    // and forced memberships are left to ForcedRole (#276).
+    // and forced memberships are left to ForcedRole.
     public static long? DefaultRole(
         IEnumerable<WebPanelUserRoleModel> membershipsOnThisCore,
         IReadOnlyDictionary<long, WebPanelRoleModel> rolesById)
@@ -581,7 +581,7 @@ public static class WebPanelSyncScope
             .Where(m => m.IsDefault && !m.IsForced && rolesById.ContainsKey(m.WebPanelRoleId))
             .ToList();
 
-        // A default membership naming a core-role wins over any other default membership (#116).
+        // A default membership naming a core-role wins over any other default membership.
         var chosen = defaults.FirstOrDefault(m => rolesById[m.WebPanelRoleId].AtherInstanceAudioNetworkConfigurationModelId.HasValue)
                      ?? defaults.FirstOrDefault();
 
@@ -589,7 +589,7 @@ public static class WebPanelSyncScope
     }
 
     // A forced membership on this core, if any — the hard login override on panel AND mesh cores,
-    // preferring core-role membership (#229).
+    // preferring core-role membership.
     public static long? ForcedRole(
         IEnumerable<WebPanelUserRoleModel> membershipsOnThisCore,
         IReadOnlyDictionary<long, WebPanelRoleModel> rolesById)

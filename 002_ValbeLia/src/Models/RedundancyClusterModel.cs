@@ -12,7 +12,7 @@ namespace ValbeLia.Models;
 /// One <see cref="RedundancyClusterModel"/> row describes the trio: membership
 /// among exactly three instances in the same audio network, plus the virtual
 /// IP. The registry resolves which row (if any) a distributing instance
-/// belongs to and what its peer and witness IPs are (Issue 127 Phase 1).
+/// belongs to and what its peer and witness IPs are.
 /// </summary>
 public class RedundancyClusterModel
 {

@@ -191,7 +191,7 @@ namespace ValbeLia.Models
     /// <summary>
     /// Operator-configured settings for Ather's built-in TURN server — the only way to turn it on/off or change its listening address,
     /// deliberately kept separate from general application settings, which are scoped to a
-    /// single panel instance (Guideline 14.2, issue #205). Guideline 11.5 (TURN Server Settings).
+    /// single panel instance (Guideline 14.2). Guideline 11.5 (TURN Server Settings).
     /// </summary>
     public class TurnServerSettingsModel
     {

@@ -44,7 +44,7 @@ namespace ValbeLia.Models
         /// ({"entityId":uuid,"streamId":"uuid-or-null"}, JSON array). The per-panel accepted set is the
         /// intersection of (an actual live videoSources entry) × (this role's allowlist); empty/null =
         /// nothing. A role with AllowCameraShare=false gets an empty effective set — the switch only zeroes
-        /// it. Issue #231. No UI yet — hand-edit JSON in the DB.
+        /// it. No UI yet — hand-edit JSON in the DB.
         /// </summary>
         [MaxLength(4000)]
         public string? VideoSourcesJson { get; set; }

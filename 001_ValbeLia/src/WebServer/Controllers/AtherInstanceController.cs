@@ -187,7 +187,7 @@ public partial class AtherInstanceController : ControllerBase
         }
 
         // On success the core has switched its grpc listener onto the new chain, so the bundle
-        // Admin gave it is the one Admin must now trust (#401).
+        // Admin gave it is the one Admin must now trust.
         if (response.Status == AudioActionStatus.Success && !string.IsNullOrEmpty(response.CaCertificatePem))
         {
             // The trusted CA now comes from the core's response, not from a catalogue entry, so
@@ -197,7 +197,7 @@ public partial class AtherInstanceController : ControllerBase
             // A response without certificate status keeps the previous flag.
             instance.GrpcTlsActive = response.CertificateStatus?.GrpcTls ?? instance.GrpcTlsActive;
             // The listener switched to TLS, so the management address the panel was adopted under
-            // no longer serves what the next health poll asks it for (#421).
+            // no longer serves what the next health poll asks it for.
             if (instance.GrpcTlsActive)
                 instance.GrpcUri = CoreTrust.WithHttps(instance.GrpcUri);
             // Saved before the trust cache is updated, so if the save throws, the cache still
@@ -219,7 +219,7 @@ public partial class AtherInstanceController : ControllerBase
         AudioEngineGrpcClient? client = glt.GetClient(id);
         if (instance == null || client == null) return NotFound();
 
-        // The chain must terminate at the CA that was trusted (#401): without this a chain for some
+        // The chain must terminate at the CA that was trusted: without this a chain for some
         // other PKI installs cleanly, and every health call afterwards fails with a trust error.
         // The CA the core is already being trusted against, or the one being installed with this
         // chain.
@@ -250,7 +250,7 @@ public partial class AtherInstanceController : ControllerBase
             return StatusCode(StatusCodes.Status502BadGateway, "Could not reach the instance");
         }
 
-        // What the core actually installed is what Admin ought to trust (#401).
+        // What the core actually installed is what Admin ought to trust.
         // The catalogue entry whose CA issued the chain that is now being served, if it is
         // catalogued at all — chains signed by a CA nobody uploaded leave the link empty.
         if (response.Status == AudioActionStatus.Success)
@@ -268,7 +268,7 @@ public partial class AtherInstanceController : ControllerBase
             instance.TlsCaCertificatePem = trustPem;
             instance.GrpcTlsActive = response.CertificateStatus?.GrpcTls ?? instance.GrpcTlsActive;
             // The listener switched to TLS, so the management address the panel was adopted under
-            // no longer serves what the next health poll asks it for (#421).
+            // no longer serves what the next health poll asks it for.
             if (instance.GrpcTlsActive)
                 instance.GrpcUri = CoreTrust.WithHttps(instance.GrpcUri);
             await glq.SaveChangesAsync(cancellationToken);
