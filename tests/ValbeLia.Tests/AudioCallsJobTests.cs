@@ -10,7 +10,7 @@ using ValbeLia.WebServer.Models;
 
 namespace ValbeLia.Tests;
 
-// J5, J6 and J7 calls that act on what a core holds, through the HTTP API and the websocket, against
+// Calls that act on what a core holds, through the HTTP API and the websocket, against
 // the stand-in core: crosspoints and remote channels, a SIP call between two of its accounts, a web
 // user's panel keys, a video file's loop and a recorded video file.
 [Collection("Server")]

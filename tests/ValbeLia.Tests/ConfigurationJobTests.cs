@@ -72,7 +72,7 @@ public sealed class ServerCollection;
 [Collection("Server")]
 public class ConfigurationJobTests
 {
-    // J4 through the HTTP API: a configuration with a tone channel and two streams sending to one
+    // Audio network configurations through the HTTP API: a configuration with a tone channel and two streams sending to one
     // multicast address and port is warned about until one moves; it is loaded, with its automation
     // rule, HTTP auth profile and stream security, onto the stand-in core, which then holds it; a
     // change made on the core is drift (REST and websocket) until a reload.

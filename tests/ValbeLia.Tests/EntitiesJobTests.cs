@@ -9,7 +9,7 @@ using ValbeLia.WebServer.Services;
 
 namespace ValbeLia.Tests;
 
-// J5, J6 and J7 through the HTTP API, against the stand-in core: what is created, edited and
+// Party lines, streams and media through the HTTP API, against the stand-in core: what is created, edited and
 // deleted over REST is what the core holds after a load; media calls reach the core.
 [Collection("Server")]
 public class EntitiesJobTests : IAsyncLifetime

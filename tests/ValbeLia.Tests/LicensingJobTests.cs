@@ -9,7 +9,7 @@ namespace ValbeLia.Tests;
 [Collection("Server")]
 public class LicensingJobTests
 {
-    // J11 through the HTTP API, with the LicenseSpring settings filled in: the seeded demo licence
+    // Licensing through the HTTP API, with the LicenseSpring settings filled in: the seeded demo licence
     // is expired; an activation and an offline activation with made-up input are refused by the
     // licence server and nothing is licensed after; a profile is made, renamed, given an
     // allocation and activated; the assignment from the demo licence reaches the stand-in core,

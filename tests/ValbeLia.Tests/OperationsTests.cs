@@ -11,7 +11,7 @@ using Core = CoreStandIn::ValbeLia.Protos;
 
 namespace ValbeLia.Tests;
 
-/// <summary>System events of a core (J16), rules of autoscaling (J17) and of the deployment bootstrap (J18).</summary>
+/// <summary>System events of a core, rules of autoscaling and of the deployment bootstrap.</summary>
 public class OperationsTests
 {
     // The core's events of this boot are stored once, also across a reconnect, and a condition it
