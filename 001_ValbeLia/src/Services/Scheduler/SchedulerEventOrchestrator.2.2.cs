@@ -19,9 +19,9 @@ namespace ValbeLia.Services.Scheduler
             CancellationToken cancellationToken)
         {
             var rows = await (
-                from link in ezy.SchedulerEventParticipant
+                from link in context.SchedulerEventParticipant
                 where link.SchedulerEventModelId == schedulerEvent.Id.Value
-                join participant in ezy.SchedulerParticipant on link.SchedulerParticipantModelId equals participant.Id
+                join participant in context.SchedulerParticipant on link.SchedulerParticipantModelId equals participant.Id
                 where !participant.IsLocal && participant.BaseUrl != null
                 select new
                 {
@@ -71,10 +71,10 @@ namespace ValbeLia.Services.Scheduler
             CancellationToken cancellationToken)
         {
             List<SchedulerParticipantModel> rows = await (
-                from link in ezy.SchedulerEventParticipant
+                from link in context.SchedulerEventParticipant
                 where link.SchedulerEventModelId == schedulerEvent.Id.Value
                     && link.InviteStatus == SchedulerParticipantInviteStatus.ACCEPTED
-                join participant in ezy.SchedulerParticipant on link.SchedulerParticipantModelId equals participant.Id
+                join participant in context.SchedulerParticipant on link.SchedulerParticipantModelId equals participant.Id
                 where !participant.IsLocal && participant.BaseUrl != null
                 select participant)
                 .ToListAsync(cancellationToken);
@@ -92,7 +92,7 @@ namespace ValbeLia.Services.Scheduler
             string userName,
             string note)
         {
-            ezy.SchedulerEventChange.Add(new SchedulerEventChangeModel
+            context.SchedulerEventChange.Add(new SchedulerEventChangeModel
             {
                 SchedulerEventModelId = schedulerEvent.Id.Value,
                 ChangeType = type,

@@ -21,7 +21,7 @@ public partial class SchedulerEventService
     public async Task<SchedulerEventResult> Rename(long eventId, string name, string? description,
         string? actor, CancellationToken cancellationToken)
     {
-        var schedulerEvent = await hji.SchedulerEvent
+        var schedulerEvent = await _context.SchedulerEvent
             .FirstOrDefaultAsync(e => e.Id == eventId, cancellationToken);
         if (schedulerEvent is null) return SchedulerEventResult.Fail("no such event");
 
@@ -55,7 +55,7 @@ public partial class SchedulerEventService
             var forbidden = await EditProblem(schedulerEvent, "rename it", cancellationToken);
             if (forbidden is not null) return SchedulerEventResult.Fail(forbidden);
 
-            var local = await hji.SchedulerParticipant
+            var local = await _context.SchedulerParticipant
                 .FirstOrDefaultAsync(participant => participant.IsLocal, cancellationToken);
             return await RelayToAdministrator(schedulerEvent, local, new SchedulerFederationRequestChangeDto
             {
@@ -76,13 +76,13 @@ public partial class SchedulerEventService
         var musician = actor ?? await LocalName(cancellationToken);
         // Only a change made by the local admin is counted; a relayed change, which has an actor,
         // is shared but not counted.
-        SchedulerActivity.Share(hji, schedulerEvent, SchedulerEventChangeType.Edited, musician,
+        SchedulerActivity.Share(_context, schedulerEvent, SchedulerEventChangeType.Edited, musician,
             renamed
                 ? $"{musician} renamed the event from \"{previous}\" to \"{trimmed}\""
                 : $"{musician} changed the event's description",
             counted: actor is null, sharedByGuid: null);
 
-        await hji.SaveChangesAsync(cancellationToken);
+        await _context.SaveChangesAsync(cancellationToken);
         // The nudge comes only after a successful save, and it is skipped when hjk is null.
         hjk?.Nudge();
         return SchedulerEventResult.Ok(eventId);
@@ -117,7 +117,7 @@ public partial class SchedulerEventService
     private async Task<SchedulerEventResult> DecideOnParticipant(
         long eventId, long participantId, bool admit, CancellationToken cancellationToken)
     {
-        var schedulerEvent = await hji.SchedulerEvent
+        var schedulerEvent = await _context.SchedulerEvent
             .FirstOrDefaultAsync(e => e.Id == eventId, cancellationToken);
         if (schedulerEvent is null) return SchedulerEventResult.Fail("no such event");
         // Admin rights are checked before whether the event is over, so a non-admin always gets
@@ -131,7 +131,7 @@ public partial class SchedulerEventService
             return SchedulerEventResult.Fail("this event is over");
         }
 
-        var eventParticipant = await hji.SchedulerEventParticipant
+        var eventParticipant = await _context.SchedulerEventParticipant
             .Include(s => s.Participant)
             .FirstOrDefaultAsync(
                 s => s.SchedulerEventModelId == eventId && s.SchedulerParticipantModelId == participantId,
@@ -168,12 +168,12 @@ public partial class SchedulerEventService
             eventParticipant.InviteStatus = SchedulerParticipantInviteStatus.Rejected;
             eventParticipant.RespondedAtUtcMs = Now();
         }
-        SchedulerActivity.Note(hji, schedulerEvent, SchedulerEventChangeType.Mismatch, name,
+        SchedulerActivity.Note(_context, schedulerEvent, SchedulerEventChangeType.Mismatch, name,
             admit
                 ? $"{name} admitted {who} despite its cores running Quamenia Core {versions}"
                 : $"{name} declined {who}, whose cores run Quamenia Core {versions}");
 
-        await hji.SaveChangesAsync(cancellationToken);
+        await _context.SaveChangesAsync(cancellationToken);
         hjk?.Nudge();
         return SchedulerEventResult.Ok(eventId);
     }
@@ -188,7 +188,7 @@ public partial class SchedulerEventService
         // Rejects integers cast to the enum that name no member, before the database is touched.
         if (!Enum.IsDefined(policy)) return SchedulerEventResult.Fail("unknown policy");
 
-        var schedulerEvent = await hji.SchedulerEvent
+        var schedulerEvent = await _context.SchedulerEvent
             .FirstOrDefaultAsync(e => e.Id == eventId, cancellationToken);
         if (schedulerEvent is null) return SchedulerEventResult.Fail("no such event");
         if (!SchedulerAdministration.IsAdministrator(schedulerEvent))
@@ -202,14 +202,14 @@ public partial class SchedulerEventService
         schedulerEvent.MismatchedCorePolicy = policy;
         SchedulerFederationIngestService.RosterChanged(schedulerEvent);
         var name = await LocalName(cancellationToken);
-        SchedulerActivity.Note(hji, schedulerEvent, SchedulerEventChangeType.MismatchPolicyChanged, name,
+        SchedulerActivity.Note(_context, schedulerEvent, SchedulerEventChangeType.MismatchPolicyChanged, name,
             name + " set participants with other core versions to: " + policy switch
             {
                 SchedulerMismatchedCorePolicy.Admit => "admit automatically",
                 SchedulerMismatchedCorePolicy.Decline => "decline automatically",
                 _ => "ask"
             });
-        await hji.SaveChangesAsync(cancellationToken);
+        await _context.SaveChangesAsync(cancellationToken);
         hjk?.Nudge();
         return SchedulerEventResult.Ok(eventId);
     }
@@ -221,7 +221,7 @@ public partial class SchedulerEventService
     public async Task<SchedulerEventResult> SetLock(long eventId, bool locked,
         CancellationToken cancellationToken = default)
     {
-        var schedulerEvent = await hji.SchedulerEvent
+        var schedulerEvent = await _context.SchedulerEvent
             .FirstOrDefaultAsync(e => e.Id == eventId, cancellationToken);
         if (schedulerEvent is null) return SchedulerEventResult.Fail("no such event");
         if (!SchedulerAdministration.IsAdministrator(schedulerEvent))
@@ -234,12 +234,12 @@ public partial class SchedulerEventService
 
         schedulerEvent.IsLocked = locked;
         var name = await LocalName(cancellationToken);
-        SchedulerActivity.Share(hji, schedulerEvent, SchedulerEventChangeType.LockChanged, name,
+        SchedulerActivity.Share(_context, schedulerEvent, SchedulerEventChangeType.LockChanged, name,
             locked
                 ? name + " locked the event: only the event admin can edit it"
                 : name + " unlocked the event: every participant can edit it",
             counted: true, sharedByGuid: null);
-        await hji.SaveChangesAsync(cancellationToken);
+        await _context.SaveChangesAsync(cancellationToken);
         hjk?.Nudge();
         return SchedulerEventResult.Ok(eventId);
     }
@@ -254,7 +254,7 @@ public partial class SchedulerEventService
     private async Task<SchedulerEventResult> CancelEvent(long eventId, string? reason, bool forEveryone,
         CancellationToken cancellationToken)
     {
-        var schedulerEvent = await hji.SchedulerEvent
+        var schedulerEvent = await _context.SchedulerEvent
             .FirstOrDefaultAsync(e => e.Id == eventId, cancellationToken);
         if (schedulerEvent is null) return SchedulerEventResult.Fail("no such event");
         if (!SchedulerAdministration.IsAdministrator(schedulerEvent))
@@ -266,9 +266,9 @@ public partial class SchedulerEventService
 
         schedulerEvent.Status = SchedulerEventStatus.Cancelled;
         schedulerEvent.CancelledForEveryone = forEveryone;
-        SchedulerActivity.Note(hji, schedulerEvent, SchedulerEventChangeType.Cancelled,
+        SchedulerActivity.Note(_context, schedulerEvent, SchedulerEventChangeType.Cancelled,
             await LocalName(cancellationToken), reason);
-        await hji.SaveChangesAsync(cancellationToken);
+        await _context.SaveChangesAsync(cancellationToken);
         hjk?.Nudge();
         return SchedulerEventResult.Ok(eventId);
     }
@@ -309,7 +309,7 @@ public partial class SchedulerEventService
     /// </summary>
     private async Task<string> LocalName(CancellationToken cancellationToken)
     {
-        var local = await hji.SchedulerParticipant
+        var local = await _context.SchedulerParticipant
             .FirstOrDefaultAsync(p => p.IsLocal, cancellationToken);
         // The fallback keeps activity messages readable when there is no local participant row.
         return local?.Name ?? "this participant";

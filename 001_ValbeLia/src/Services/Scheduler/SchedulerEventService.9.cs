@@ -8,7 +8,7 @@ public partial class SchedulerEventService
 {
     public async Task<SchedulerEventResult> RemoveParticipantAsync(long eventId, long participantId, string? reason, CancellationToken cancellationToken)
     {
-        var eventModel = await hji.SchedulerEvent.FirstOrDefaultAsync(e => e.Id == eventId, cancellationToken);
+        var eventModel = await _context.SchedulerEvent.FirstOrDefaultAsync(e => e.Id == eventId, cancellationToken);
         if (eventModel == null)
         {
             return SchedulerEventResult.Fail("no such event");
@@ -23,7 +23,7 @@ public partial class SchedulerEventService
             return SchedulerEventResult.Fail("this event is over");
         }
 
-        var eventParticipant = await hji.SchedulerEventParticipant
+        var eventParticipant = await _context.SchedulerEventParticipant
             .Include(s => s.Participant)
             .FirstOrDefaultAsync(s => s.SchedulerEventModelId == eventId && s.SchedulerParticipantModelId == participantId, cancellationToken);
         if (eventParticipant == null)
@@ -41,10 +41,10 @@ public partial class SchedulerEventService
             return SchedulerEventResult.Ok(eventId);
         }
 
-        var cores = await hji.SchedulerEventCore
+        var cores = await _context.SchedulerEventCore
             .Where(c => c.SchedulerEventParticipantModelId == eventParticipant.Id!.Value)
             .ToListAsync(cancellationToken);
-        hji.SchedulerEventCore.RemoveRange(cores);
+        _context.SchedulerEventCore.RemoveRange(cores);
 
         eventParticipant.InviteStatus = SchedulerParticipantInviteStatus.Left;
         // Blank reasons become null. Others are trimmed and cut to 256 characters, so a
@@ -55,7 +55,7 @@ public partial class SchedulerEventService
 
         // Saves the removal and the Left status before the routing calls. The mesh and activity
         // changes are saved by the second save below.
-        await hji.SaveChangesAsync(cancellationToken);
+        await _context.SaveChangesAsync(cancellationToken);
 
         await routing.RemoveFeedsOf(eventId, participantId, cancellationToken);
         SchedulerFederationIngestService.RosterChanged(eventModel);
@@ -66,7 +66,7 @@ public partial class SchedulerEventService
         if (cores.Count > 0 && eventModel.MeshFrozenAtUtcMs != null)
         {
             eventModel.MeshFrozenAtUtcMs = null;
-            var instanceCores = await hji.SchedulerEventCore
+            var instanceCores = await _context.SchedulerEventCore
                 .Where(c => c.SchedulerEventModelId == eventId && c.AtherInstanceModelId != null && c.PushState == SchedulerCorePushState.Pushed)
                 .ToListAsync(cancellationToken);
             foreach (var core in instanceCores)
@@ -76,14 +76,14 @@ public partial class SchedulerEventService
         }
 
         // With no local participant, the message falls back to "The event admin".
-        var localParticipant = await hji.SchedulerParticipant.FirstOrDefaultAsync(participant => participant.IsLocal, cancellationToken);
-        SchedulerActivity.Share(hji, eventModel, SchedulerEventChangeType.MemberRemoved, localParticipant?.Name
+        var localParticipant = await _context.SchedulerParticipant.FirstOrDefaultAsync(participant => participant.IsLocal, cancellationToken);
+        SchedulerActivity.Share(_context, eventModel, SchedulerEventChangeType.MemberRemoved, localParticipant?.Name
             , string.Concat(
                 localParticipant?.Name ?? "The event admin", " removed ",
                 eventParticipant.Participant?.Name ?? "a participant", " from the event",
                 eventParticipant.RejectReason != null ? $": {eventParticipant.RejectReason}" : ""
             ), true, null);
-        await hji.SaveChangesAsync(cancellationToken);
+        await _context.SaveChangesAsync(cancellationToken);
         hjk?.Nudge();
 
         return SchedulerEventResult.Ok(eventId);

@@ -23,7 +23,7 @@ public partial class SchedulerFederationIngestService
         if (schedule.EndUtcMs <= schedule.StartUtcMs)
             return SchedulerFederationAckDto.Refused("the event's window ends before it starts");
 
-        var schedulerEvent = await this.hjv.SchedulerEvent
+        var schedulerEvent = await this.context.SchedulerEvent
             .Include(e => e.PartyLines)
             .FirstOrDefaultAsync(e => e.EventGuid == schedule.EventGuid, cancellationToken);
 
@@ -89,7 +89,7 @@ public partial class SchedulerFederationIngestService
         // participant's pushed cores marked to be pushed again.
         if (schedule.PartyLines is not null && this.SyncPartyLines(schedulerEvent, schedule.PartyLines))
         {
-            await this.hjv.SaveChangesAsync(cancellationToken);
+            await this.context.SaveChangesAsync(cancellationToken);
 
             await this.routing.RebuildBindings(schedulerEvent, false, cancellationToken);
             this.RepushLocalCores(schedulerEvent);
@@ -102,13 +102,13 @@ public partial class SchedulerFederationIngestService
         // The changes the administrator described, so the participant's timeline has the same
         // entries the administrator's has: written even when the window did not move.
         changed |= await SchedulerActivity.Ingest(
-            this.hjv, schedulerEvent, schedule.Changes, localParticipant?.Name, cancellationToken);
+            this.context, schedulerEvent, schedule.Changes, localParticipant?.Name, cancellationToken);
 
         if (!MoveWindow(schedulerEvent, schedule.StartUtcMs, schedule.EndUtcMs))
         {
             if (changed)
             {
-                await this.hjv.SaveChangesAsync(cancellationToken);
+                await this.context.SaveChangesAsync(cancellationToken);
 
                 return SchedulerFederationAckDto.Ok("event recorded");
             }
@@ -118,13 +118,13 @@ public partial class SchedulerFederationIngestService
 
         // With no changes described, the move is noted here so the timeline still shows it.
         if (schedule.Changes is null)
-            SchedulerActivity.Notify(this.hjv, schedulerEvent,
+            SchedulerActivity.Notify(this.context, schedulerEvent,
                 SchedulerEventChangeType.EventRescheduled, schedule.OriginParticipant.Name,
                 "window restated by the event admin");
 
         await this.NotePortClash(schedulerEvent, cancellationToken);
 
-        await this.hjv.SaveChangesAsync(cancellationToken);
+        await this.context.SaveChangesAsync(cancellationToken);
 
         // A moved window is picked up by the worker that starts and stops the cores; do not make
         // it wait for its next sweep.
@@ -150,7 +150,7 @@ public partial class SchedulerFederationIngestService
             row.Acknowledged = true;
             row.AcknowledgedAtUtcMs = Now();
 
-            await this.hjv.SaveChangesAsync(cancellationToken);
+            await this.context.SaveChangesAsync(cancellationToken);
         }
 
         return SchedulerFederationAckDto.Ok("acknowledgement recorded");
@@ -195,28 +195,28 @@ public partial class SchedulerFederationIngestService
             return SchedulerFederationAckDto.Refused(
                 "the event admin has locked this event, so only it can change that");
 
-        if (this.hjx is null)
+        if (this.events is null)
             return SchedulerFederationAckDto.Refused("this admin cannot change events right now");
 
         // The requester's name as recorded here, else the name it gave.
-        var participant = await this.hjv.SchedulerParticipant
+        var participant = await this.context.SchedulerParticipant
             .FirstOrDefaultAsync(p => p.Id == requester.SchedulerParticipantModelId, cancellationToken);
 
         string actor = participant?.Name ?? request.RequestingParticipant.Name;
 
         var result = request.Kind switch
         {
-            SchedulerFederationChangeKind.Rename => await this.hjx.Rename(
+            SchedulerFederationChangeKind.Rename => await this.events.Rename(
                 schedulerEvent!.Id!.Value, request.Name ?? schedulerEvent.Name, request.Description,
                 actor, cancellationToken),
 
             SchedulerFederationChangeKind.EndTime when request.EndUtcMs is { } end =>
-                await this.hjx.Reschedule(
+                await this.events.Reschedule(
                     schedulerEvent!.Id!.Value, schedulerEvent.StartUtcMs, end, actor, cancellationToken),
 
             // The base URL to invite, allowed to publish audio outside the party lines.
             SchedulerFederationChangeKind.Invite when !string.IsNullOrWhiteSpace(request.TargetBaseUrl) =>
-                await this.hjx.InviteParticipant(
+                await this.events.InviteParticipant(
                     schedulerEvent!.Id!.Value,
                     new SchedulerInviteInputDto
                     {
@@ -226,7 +226,7 @@ public partial class SchedulerFederationIngestService
                     actor, cancellationToken),
 
             SchedulerFederationChangeKind.PartyLine =>
-                await this.hjx.CreatePartyLine(
+                await this.events.CreatePartyLine(
                     schedulerEvent!.Id!.Value, request.PartyLineLabel, request.PartyLinePage,
                     actor, cancellationToken),
 
@@ -236,7 +236,7 @@ public partial class SchedulerFederationIngestService
         if (!result.Success)
             return SchedulerFederationAckDto.Refused(result.Message);
 
-        this.hjw.LogInformation(
+        this.logger.LogInformation(
             "Scheduler: event {Guid}: applied a {Kind} change asked for by {Participant}",
             schedulerEvent!.EventGuid, request.Kind, actor);
 
@@ -249,7 +249,7 @@ public partial class SchedulerFederationIngestService
     public async Task<SchedulerFederationAckDto> ApplyAdministratorChanged(
         SchedulerFederationAdministratorChangedDto changed, CancellationToken cancellationToken = default)
     {
-        var schedulerEvent = await this.hjv.SchedulerEvent
+        var schedulerEvent = await this.context.SchedulerEvent
             .FirstOrDefaultAsync(e => e.EventGuid == changed.EventGuid, cancellationToken);
 
         if (schedulerEvent is null)
@@ -265,7 +265,7 @@ public partial class SchedulerFederationIngestService
 
         // Unless the new administrator is already the one on record, only the administrator this
         // event knows may name a successor.
-        var origin = await this.hjv.SchedulerParticipant
+        var origin = await this.context.SchedulerParticipant
             .FirstOrDefaultAsync(p => p.Id == schedulerEvent.OriginSchedulerParticipantModelId, cancellationToken);
 
         if (SchedulerAdministration.Normalize(origin?.BaseUrl)
@@ -279,13 +279,13 @@ public partial class SchedulerFederationIngestService
 
             await this.ResolvePeerParticipant(changed.NewAdministrator, cancellationToken);
 
-            await this.hjv.SaveChangesAsync(cancellationToken);
+            await this.context.SaveChangesAsync(cancellationToken);
 
             if (!await SchedulerAdministration.Adopt(
-                    this.hjv, schedulerEvent, changed.NewAdministrator, cancellationToken))
+                    this.context, schedulerEvent, changed.NewAdministrator, cancellationToken))
                 return SchedulerFederationAckDto.Refused("the new event admin is not a participant here");
 
-            this.hjw.LogInformation(
+            this.logger.LogInformation(
                 "Scheduler: event {Guid}: {Former} handed the event to {New}", schedulerEvent.EventGuid,
                 changed.FormerAdministrator.Name, changed.NewAdministrator.Name);
         }
@@ -293,9 +293,9 @@ public partial class SchedulerFederationIngestService
         // What the administrator did on the way over, kept in this participant's own timeline.
         if (changed.Change is not null)
             await SchedulerActivity.Ingest(
-                this.hjv, schedulerEvent, new[] { changed.Change }, local?.Name, cancellationToken);
+                this.context, schedulerEvent, new[] { changed.Change }, local?.Name, cancellationToken);
 
-        await this.hjv.SaveChangesAsync(cancellationToken);
+        await this.context.SaveChangesAsync(cancellationToken);
 
         this.hjy?.Nudge();
 
@@ -311,7 +311,7 @@ public partial class SchedulerFederationIngestService
         SchedulerFederationAckDto? Refusal)> HostedEventParticipant(
         string eventGuid, SchedulerFederationParticipantDto participant, CancellationToken cancellationToken)
     {
-        var schedulerEvent = await this.hjv.SchedulerEvent
+        var schedulerEvent = await this.context.SchedulerEvent
             .FirstOrDefaultAsync(e => e.EventGuid == eventGuid, cancellationToken);
 
         if (schedulerEvent is null)
@@ -326,10 +326,10 @@ public partial class SchedulerFederationIngestService
         }
 
         var peer = await this.ResolvePeerParticipant(participant, cancellationToken);
-        await this.hjv.SaveChangesAsync(cancellationToken);
+        await this.context.SaveChangesAsync(cancellationToken);
 
         // Only a participant invited to the event has a row on it.
-        var row = await this.hjv.SchedulerEventParticipant.FirstOrDefaultAsync(
+        var row = await this.context.SchedulerEventParticipant.FirstOrDefaultAsync(
             s => s.SchedulerEventModelId == schedulerEvent.Id!.Value
                 && s.SchedulerParticipantModelId == peer.Id!.Value, cancellationToken);
 
@@ -349,7 +349,7 @@ public partial class SchedulerFederationIngestService
         if (schedulerEvent.HandedOverToSchedulerParticipantModelId is null)
             return null;
 
-        var administrator = await this.hjv.SchedulerParticipant
+        var administrator = await this.context.SchedulerParticipant
             .FirstOrDefaultAsync(p => p.Id == schedulerEvent.OriginSchedulerParticipantModelId, cancellationToken);
 
         return administrator is null
@@ -365,7 +365,7 @@ public partial class SchedulerFederationIngestService
         SchedulerEventModel schedulerEvent, SchedulerFederationParticipantDto sender,
         CancellationToken cancellationToken)
     {
-        var administrator = await this.hjv.SchedulerParticipant
+        var administrator = await this.context.SchedulerParticipant
             .FirstOrDefaultAsync(p => p.Id == schedulerEvent.OriginSchedulerParticipantModelId, cancellationToken);
 
         // With no administrator address on record, the sender is taken at its word.
@@ -387,7 +387,7 @@ public partial class SchedulerFederationIngestService
     /// </summary>
     private void RepushLocalCores(SchedulerEventModel schedulerEvent)
     {
-        foreach (var core in this.hjv.SchedulerEventCore.Where(c =>
+        foreach (var core in this.context.SchedulerEventCore.Where(c =>
                      c.SchedulerEventModelId == schedulerEvent.Id!.Value
                      && c.AtherInstanceModelId != null
                      && c.PushState == SchedulerCorePushState.Pushed))

@@ -26,24 +26,24 @@ public class SchedulerFirewallService
     public const int BrowserPanelPort = 8443;
     public const string PtpMulticastGroup = "224.0.1.129";
 
-    private AppDbContext fap;
+    private AppDbContext _context;
 
     public SchedulerFirewallService(AppDbContext context)
     {
-        this.fap = context;
+        this._context = context;
     }
     
     //  this site's core + what it touches
     public async Task<SchedulerFirewallDto> ForSite(long siteId, CancellationToken cancellationToken = default)
     {
-        SchedulerSiteModel? site = await fap.SchedulerSite
+        SchedulerSiteModel? site = await _context.SchedulerSite
             .FirstOrDefaultAsync(r => r.Id == siteId, cancellationToken);
         long? instanceId = site?.AtherInstanceModelId;
         // The nullable return type is not declared, but the method returns null when the site or
         // its instance is missing.
         if (instanceId is null) return null;
 
-        AtherInstanceModel? instance = await fap.AtherInstance
+        AtherInstanceModel? instance = await _context.AtherInstance
             .FirstOrDefaultAsync(i => i.Id == instanceId, cancellationToken);
         if (instance is null) return null;
 
@@ -63,7 +63,7 @@ public class SchedulerFirewallService
 
         // Only the first participant flagged local is used. If none exists, or its base url is not
         // absolute, no peer-admin rule is added.
-        SchedulerParticipantModel? local = await fap.SchedulerParticipant
+        SchedulerParticipantModel? local = await _context.SchedulerParticipant
             .FirstOrDefaultAsync(s => s.IsLocal, cancellationToken);
         string? localUrl = local?.BaseUrl;
         if (localUrl != null && Uri.TryCreate(localUrl, UriKind.Absolute, out Uri? adminUri))
@@ -96,7 +96,7 @@ public class SchedulerFirewallService
         long? anc = site!.AtherInstanceAudioNetworkConfigurationModelId;
         if (anc is not null)
         {
-            List<InboundStreamModel> inbound = await fap.InboundStream
+            List<InboundStreamModel> inbound = await _context.InboundStream
                 .Where(s => s.AtherInstanceAudioNetworkConfigurationModelId == anc)
                 .ToListAsync(cancellationToken);
             foreach (InboundStreamModel stream in inbound)
@@ -108,8 +108,8 @@ public class SchedulerFirewallService
             }
 
             var outbound = await (
-                    from s in fap.OutboundStream
-                    join d in fap.OutboundStreamDestinationAddress on s.Id equals d.OutboundStreamModelId
+                    from s in _context.OutboundStream
+                    join d in _context.OutboundStreamDestinationAddress on s.Id equals d.OutboundStreamModelId
                     where s.AtherInstanceAudioNetworkConfigurationModelId == anc
                     select new { s.StreamName, d.IpAddress, d.Port })
                 .ToListAsync(cancellationToken);
@@ -129,11 +129,11 @@ public class SchedulerFirewallService
     /// </summary>
     public async Task<SchedulerFirewallDto> ForEvent(long eventId, CancellationToken cancellationToken = default)
     {
-        List<SchedulerEventCoreModel> cores = await fap.SchedulerEventCore
+        List<SchedulerEventCoreModel> cores = await _context.SchedulerEventCore
             .Where(c => c.SchedulerEventModelId == eventId)
             .OrderBy(c => c.PeerIndex)
             .ToListAsync(cancellationToken);
-        List<SchedulerEventPartyLineModel> partyLines = await fap.SchedulerEventPartyLine
+        List<SchedulerEventPartyLineModel> partyLines = await _context.SchedulerEventPartyLine
             .Where(p => p.SchedulerEventModelId == eventId)
             .OrderBy(p => p.OrderIndex)
             .ToListAsync(cancellationToken);

@@ -19,7 +19,7 @@ public partial class SchedulerController : ControllerBase
     public async Task<ActionResult<SchedulerPortRangeDto>> SetPortRange(
         [FromQuery] long id, [FromBody] SchedulerPortRangeDto dto, CancellationToken cancellationToken)
     {
-        var core = await grl.SchedulerSite.FirstOrDefaultAsync(r => r.Id == id, cancellationToken);
+        var core = await _context.SchedulerSite.FirstOrDefaultAsync(r => r.Id == id, cancellationToken);
         if (core?.AtherInstanceModelId is not { } instanceId)
             return NotFound();
 
@@ -29,14 +29,14 @@ public partial class SchedulerController : ControllerBase
             || dto.SchedulerPortRangeEnd - dto.SchedulerPortRangeStart + 1 < 32)
             return BadRequest($"the scheduler port range must lie within 1024-65535 and span at least {32} ports, enough for one event");
 
-        var instance = await grl.AtherInstance.FirstOrDefaultAsync(i => i.Id == instanceId, cancellationToken);
+        var instance = await _context.AtherInstance.FirstOrDefaultAsync(i => i.Id == instanceId, cancellationToken);
         if (instance is null)
             return NotFound();
 
         // An event counts as unfinished unless it failed, was downloaded, or has already ended.
-        var allocatedPorts = await grl.SchedulerEventCore
+        var allocatedPorts = await _context.SchedulerEventCore
             .Where(c => c.AtherInstanceModelId == instanceId)
-            .Join(grl.SchedulerEvent, c => c.SchedulerEventModelId, e => e.Id, (c, e) => new { Core = c, Event = e })
+            .Join(_context.SchedulerEvent, c => c.SchedulerEventModelId, e => e.Id, (c, e) => new { Core = c, Event = e })
             .Where(x => x.Event.Status != SchedulerEventStatus.Failed && x.Event.Status != SchedulerEventStatus.Downloaded && x.Event.EndUtcMs > DateTimeOffset.UtcNow.ToUnixTimeMilliseconds())
             .Select(x => x.Core)
             .ToListAsync(cancellationToken);
@@ -49,7 +49,7 @@ public partial class SchedulerController : ControllerBase
 
         instance.SchedulerPortRangeStart = dto.SchedulerPortRangeStart;
         instance.SchedulerPortRangeEnd = dto.SchedulerPortRangeEnd;
-        await grl.SaveChangesAsync(cancellationToken);
+        await _context.SaveChangesAsync(cancellationToken);
 
         // The range is saved before the push, so it stays stored whatever the push reports.
         dto.CorePushed = await PushPortRangeToCore(instance, cancellationToken);

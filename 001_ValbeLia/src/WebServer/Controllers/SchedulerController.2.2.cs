@@ -19,7 +19,7 @@ public partial class SchedulerController : ControllerBase
         // NeedsConfirmation is returned as 200 rather than 400 so the client can show the
         // confirmation prompt and repeat the call with confirmed set to true; only a plain failure
         // maps to BadRequest.
-        var res = await eop.DeleteGroup(id, confirmed, cancellationToken);
+        var res = await _sites.DeleteGroup(id, confirmed, cancellationToken);
         return res.Success || res.NeedsConfirmation ? Ok(res) : BadRequest(res);
     }
 
@@ -32,14 +32,14 @@ public partial class SchedulerController : ControllerBase
     {
         // Both bounds are optional and are passed through unchanged, so any defaulting of an open
         // range happens in the service.
-        return await eoo.GetSchedule(fromUtcMs, toUtcMs, cancellationToken);
+        return await _events.GetSchedule(fromUtcMs, toUtcMs, cancellationToken);
     }
 
     [Authorize(Policy = "AudioNetworkConfigurations_Read")]
     [HttpGet("{id:long}")]
     public async Task<ActionResult<SchedulerEventDetailDto>> GetEvent(long id, CancellationToken cancellationToken)
     {
-        return await eoo.GetEvent(id, cancellationToken);
+        return await _events.GetEvent(id, cancellationToken);
     }
 
     // -------------------------------------------------------------------
@@ -49,7 +49,7 @@ public partial class SchedulerController : ControllerBase
     [HttpPost]
     public async Task<ActionResult<SchedulerEventResult>> CreateEvent([FromBody] SchedulerCreateEventDto dto, CancellationToken cancellationToken)
     {
-        var res = await eoo.CreateEvent(dto, cancellationToken);
+        var res = await _events.CreateEvent(dto, cancellationToken);
         return res.Success ? Ok(res) : BadRequest(res);
     }
 
@@ -57,7 +57,7 @@ public partial class SchedulerController : ControllerBase
     [HttpPost("{id:long}")]
     public async Task<ActionResult<SchedulerEventResult>> AcceptInvite(long id, [FromBody] SchedulerAcceptInviteDto dto, CancellationToken cancellationToken)
     {
-        var res = await eoo.AcceptInvite(id, dto.SiteIds, dto.Feeds, dto.Receives, cancellationToken);
+        var res = await _events.AcceptInvite(id, dto.SiteIds, dto.Feeds, dto.Receives, cancellationToken);
         return res.Success ? Ok(res) : BadRequest(res);
     }
 
@@ -65,7 +65,7 @@ public partial class SchedulerController : ControllerBase
     [HttpPost("{id:long}")]
     public async Task<ActionResult<SchedulerEventResult>> AcknowledgeInvite(long id, CancellationToken cancellationToken)
     {
-        var res = await eoo.AcknowledgeInvite(id, cancellationToken);
+        var res = await _events.AcknowledgeInvite(id, cancellationToken);
         return res.Success ? Ok(res) : BadRequest(res);
     }
 
@@ -73,7 +73,7 @@ public partial class SchedulerController : ControllerBase
     [HttpPost("{id:long}")]
     public async Task<ActionResult<SchedulerEventResult>> RejectInvite(long id, [FromBody] SchedulerRejectInviteDto dto, CancellationToken cancellationToken)
     {
-        var res = await eoo.RejectInvite(id, dto.Reason, cancellationToken);
+        var res = await _events.RejectInvite(id, dto.Reason, cancellationToken);
         return res.Success ? Ok(res) : BadRequest(res);
     }
 
@@ -84,7 +84,7 @@ public partial class SchedulerController : ControllerBase
         // The event is loaded here, not in the service, because its origin decides whether the
         // invite is handled locally or forwarded. An unknown id returns 404 before either path
         // runs.
-        SchedulerEventModel? schedulerEvent = await eon.SchedulerEvent.FirstOrDefaultAsync(e => e.Id == id, cancellationToken);
+        SchedulerEventModel? schedulerEvent = await _context.SchedulerEvent.FirstOrDefaultAsync(e => e.Id == id, cancellationToken);
         if (schedulerEvent == null)
         {
             return NotFound();
@@ -94,19 +94,19 @@ public partial class SchedulerController : ControllerBase
         // events are forwarded to their hosting station.
         if (!schedulerEvent.IsRemoteOrigin)
         {
-            var local = await eoo.InviteParticipant(id, dto, cancellationToken);
+            var local = await _events.InviteParticipant(id, dto, cancellationToken);
             return local.Success ? Ok(local) : BadRequest(local);
         }
 
         // We act on a remote event through federation. Forward the request to the hosting station.
-        SchedulerParticipantModel? localParticipant = await eon.SchedulerParticipant.FirstOrDefaultAsync(s => s.IsLocal, cancellationToken);
+        SchedulerParticipantModel? localParticipant = await _context.SchedulerParticipant.FirstOrDefaultAsync(s => s.IsLocal, cancellationToken);
         // The local station's participation is looked up only when a local participant exists;
         // otherwise it stays null and the guard below rejects the request.
         SchedulerEventParticipantModel? ours = localParticipant == null ? null :
-            await eon.SchedulerEventParticipant.FirstOrDefaultAsync(s => s.SchedulerEventModelId == id && s.SchedulerParticipantModelId == localParticipant.Id, cancellationToken);
+            await _context.SchedulerEventParticipant.FirstOrDefaultAsync(s => s.SchedulerEventModelId == id && s.SchedulerParticipantModelId == localParticipant.Id, cancellationToken);
         // The host is the participant recorded as the event's origin. If that row is missing, host
         // is null and the blank-BaseUrl check rejects the request.
-        SchedulerParticipantModel? host = await eon.SchedulerParticipant.FirstOrDefaultAsync(s => s.Id == schedulerEvent.OriginSchedulerParticipantModelId, cancellationToken);
+        SchedulerParticipantModel? host = await _context.SchedulerParticipant.FirstOrDefaultAsync(s => s.Id == schedulerEvent.OriginSchedulerParticipantModelId, cancellationToken);
 
         // Forwarding needs three things: a participant row marked IsLocal, a participation in this
         // event that grants CanInviteOthers, and a host with a non-blank BaseUrl. A null
@@ -119,7 +119,7 @@ public partial class SchedulerController : ControllerBase
 
         // The null-forgiving operators hold because the guard above has already rejected a null
         // host or a blank BaseUrl. A missing local BaseUrl is sent as an empty string, not null.
-        var federationResult = await eos.SendRequestInvite(host!.BaseUrl!, new SchedulerFederationRequestInviteDto
+        var federationResult = await _federation.SendRequestInvite(host!.BaseUrl!, new SchedulerFederationRequestInviteDto
         {
             EventGuid = schedulerEvent.EventGuid,
             RequestingParticipant = new SchedulerFederationParticipantDto
@@ -143,7 +143,7 @@ public partial class SchedulerController : ControllerBase
     [HttpPost("{id:long}")]
     public async Task<ActionResult<SchedulerEventResult>> ResendInvite(long id, [FromQuery] long participantId, CancellationToken cancellationToken)
     {
-        var res = await eoo.ResendInvite(id, participantId, cancellationToken);
+        var res = await _events.ResendInvite(id, participantId, cancellationToken);
         return res.Success ? Ok(res) : BadRequest(res);
     }
 
@@ -152,14 +152,14 @@ public partial class SchedulerController : ControllerBase
     public async Task<ActionResult<IEnumerable<SchedulerInviteResponseDto>>> GetInviteResponses(CancellationToken cancellationToken)
     {
         // Only invite responses known to this station are returned.
-        return Ok(await eoo.GetLocalInviteResponses(cancellationToken));
+        return Ok(await _events.GetLocalInviteResponses(cancellationToken));
     }
 
     [Authorize(Policy = "AudioNetworkConfigurations_Write")]
     [HttpPost("{id:long}")]
     public async Task<ActionResult<SchedulerEventResult>> RemoveParticipant(long id, [FromQuery] long participantId, [FromQuery] String reason, CancellationToken cancellationToken)
     {
-        var res = await eoo.RemoveParticipant(id, participantId, reason, cancellationToken);
+        var res = await _events.RemoveParticipant(id, participantId, reason, cancellationToken);
         return res.Success ? Ok(res) : BadRequest(res);
     }
 
@@ -167,7 +167,7 @@ public partial class SchedulerController : ControllerBase
     [HttpPost("{id:long}")]
     public async Task<ActionResult<SchedulerEventResult>> LeaveEvent(long id, CancellationToken cancellationToken)
     {
-        var res = await eoo.LeaveEvent(id, cancellationToken);
+        var res = await _events.LeaveEvent(id, cancellationToken);
         return res.Success ? Ok(res) : BadRequest(res);
     }
 
@@ -175,7 +175,7 @@ public partial class SchedulerController : ControllerBase
     [HttpPost("{id:long}")]
     public async Task<ActionResult<SchedulerEventResult>> StayInEvent(long id, CancellationToken cancellationToken)
     {
-        var res = await eoo.StayInEvent(id, cancellationToken);
+        var res = await _events.StayInEvent(id, cancellationToken);
         return res.Success ? Ok(res) : BadRequest(res);
     }
 
@@ -183,7 +183,7 @@ public partial class SchedulerController : ControllerBase
     [HttpPost("{id:long}")]
     public async Task<ActionResult<SchedulerEventResult>> Reschedule(long id, [FromBody] SchedulerRescheduleDto dto, CancellationToken cancellationToken)
     {
-        var res = await eoo.Reschedule(id, dto.StartUtcMs, dto.EndUtcMs, cancellationToken);
+        var res = await _events.Reschedule(id, dto.StartUtcMs, dto.EndUtcMs, cancellationToken);
         return res.Success ? Ok(res) : BadRequest(res);
     }
 
@@ -191,7 +191,7 @@ public partial class SchedulerController : ControllerBase
     [HttpPost("{id:long}")]
     public async Task<ActionResult<SchedulerEventResult>> CancelEvent(long id, [FromBody] SchedulerCancelEventDto dto, CancellationToken cancellationToken)
     {
-        var res = await eoo.CancelEvent(id, dto.Reason, cancellationToken);
+        var res = await _events.CancelEvent(id, dto.Reason, cancellationToken);
         return res.Success ? Ok(res) : BadRequest(res);
     }
 
@@ -202,7 +202,7 @@ public partial class SchedulerController : ControllerBase
     [HttpGet("{id:long}")]
     public async Task<ActionResult<SchedulerSiteResourcesDto>> GetSiteResources(long id, CancellationToken cancellationToken)
     {
-        var res = await eop.GetResources(id, cancellationToken);
+        var res = await _sites.GetResources(id, cancellationToken);
         // A null result means the site does not exist and maps to 404, not to an empty resource
         // list.
         return res == null ? NotFound() : Ok(res);
@@ -212,7 +212,7 @@ public partial class SchedulerController : ControllerBase
     [HttpPost("{id:long}")]
     public async Task<ActionResult<SchedulerSetSiteResourcesResultDto>> SetSiteResources(long id, [FromBody] SchedulerSetSiteResourcesDto dto, CancellationToken cancellationToken)
     {
-        var res = await eop.SetResources(id, dto.Resources, dto.Confirmed, cancellationToken);
+        var res = await _sites.SetResources(id, dto.Resources, dto.Confirmed, cancellationToken);
         // As with DeleteGroup, a result that still needs confirmation returns 200 so the caller
         // can resubmit with Confirmed set.
         return res.Success || res.NeedsConfirmation ? Ok(res) : BadRequest(res);
@@ -222,7 +222,7 @@ public partial class SchedulerController : ControllerBase
     [HttpPut("{id:long}")]
     public async Task<IActionResult> SetResourcePartner(long id, [FromBody] SchedulerResourcePartnerSetDto dto, CancellationToken cancellationToken)
     {
-        String? error = await eop.SetPartner(id, dto.PartnerResourceId, cancellationToken);
+        String? error = await _sites.SetPartner(id, dto.PartnerResourceId, cancellationToken);
         // SetPartner signals success with a null error string; any text it returns becomes the 400
         // body.
         return error == null ? Ok() : BadRequest(error);
@@ -232,7 +232,7 @@ public partial class SchedulerController : ControllerBase
     [HttpGet("{id:long}")]
     public async Task<ActionResult<SchedulerFirewallDto>> GetSiteFirewall(long id, CancellationToken cancellationToken)
     {
-        var res = await eoq.ForSite(id, cancellationToken);
+        var res = await _firewall.ForSite(id, cancellationToken);
         // A null result means the site does not exist and maps to 404.
         return res == null ? NotFound() : Ok(res);
     }
@@ -241,7 +241,7 @@ public partial class SchedulerController : ControllerBase
     [HttpPost("{id:long}")]
     public async Task<ActionResult<SchedulerPortRangeDto>> SetSitePortRange(long id, [FromBody] SchedulerPortRangeDto dto, CancellationToken cancellationToken)
     {
-        var res = await eoq.SetSitePortRange(id, dto.RangeStart, dto.RangeEnd, cancellationToken);
+        var res = await _firewall.SetSitePortRange(id, dto.RangeStart, dto.RangeEnd, cancellationToken);
         return res.Success ? Ok(res) : BadRequest(res);
     }
 }

@@ -23,7 +23,7 @@ namespace ValbeLia.WebServer.Controllers
 		[HttpPost("{id:long}")]
 		public async Task<ActionResult<SchedulerSetSiteResourcesResultDto>> SetSiteResources(long id, [FromBody] SchedulerSetSiteResourcesDto dto, CancellationToken cancellationToken)
 		{
-			var result = await grn.SetResources(id, dto.Resources, dto.Confirmed, cancellationToken);
+			var result = await _sites.SetResources(id, dto.Resources, dto.Confirmed, cancellationToken);
 			// A request that still needs confirmation is not an error. It is answered with 200 so
 			// the client can ask the operator and send it again with Confirmed set.
 			return result.Success || result.NeedsConfirmation ? Ok(result) : BadRequest(result);
@@ -39,7 +39,7 @@ namespace ValbeLia.WebServer.Controllers
 		[HttpPut("{id:long}")]
 		public async Task<IActionResult> SetResourcePartner(long id, [FromBody] SchedulerResourcePartnerSetDto dto, CancellationToken cancellationToken)
 		{
-			var error = await grn.SetPartner(id, dto.PartnerResourceId, cancellationToken);
+			var error = await _sites.SetPartner(id, dto.PartnerResourceId, cancellationToken);
 			// A null error means the partner was set.
 			return error == null ? Ok() : BadRequest(error);
 		}
@@ -53,7 +53,7 @@ namespace ValbeLia.WebServer.Controllers
 		[HttpGet("{id:long}")]
 		public async Task<ActionResult<SchedulerFirewallDto>> GetSiteFirewall(long id, CancellationToken cancellationToken)
 		{
-			var firewall = await gro.ForSite(id, cancellationToken);
+			var firewall = await _firewall.ForSite(id, cancellationToken);
 			// Null means there is no such site and answers 404.
 			return firewall == null ? NotFound() : Ok(firewall);
 		}
@@ -67,7 +67,7 @@ namespace ValbeLia.WebServer.Controllers
 		public async Task<ActionResult<SchedulerAudioAddressDto>> SetSiteAudioAddress(long id, [FromBody] SchedulerAudioAddressDto dto, CancellationToken cancellationToken)
 		{
 			// The query is tracked, so SaveChangesAsync below writes the new address.
-			var site = await grl.SchedulerSite.FirstOrDefaultAsync(r => r.Id == id, cancellationToken);
+			var site = await _context.SchedulerSite.FirstOrDefaultAsync(r => r.Id == id, cancellationToken);
 			if (site == null)
 			{
 				return NotFound();
@@ -80,7 +80,7 @@ namespace ValbeLia.WebServer.Controllers
 			}
 
 			site.SchedulerAudioAddress = address;
-			await grl.SaveChangesAsync(cancellationToken);
+			await _context.SaveChangesAsync(cancellationToken);
 			// This echoes the stored form: the trimmed address, or null when it was cleared.
 			return Ok(new SchedulerAudioAddressDto { SchedulerAudioAddress = address });
 		}
@@ -124,7 +124,7 @@ namespace ValbeLia.WebServer.Controllers
 		[HttpGet("{id:long}")]
 		public async Task<ActionResult<IEnumerable<SchedulerResourceUsageDto>>> GetCoreEvents(long id, CancellationToken cancellationToken)
 		{
-			var events = await grn.EventsOnCore(id, cancellationToken);
+			var events = await _sites.EventsOnCore(id, cancellationToken);
 			// Always 200. A core that cannot be reached gives an empty list, not an error.
 			return Ok(events);
 		}
@@ -139,7 +139,7 @@ namespace ValbeLia.WebServer.Controllers
 		[HttpPost("{id:long}")]
 		public async Task<ActionResult<SchedulerEventResult>> SetRouting(long id, [FromBody] SchedulerSetRoutingDto dto, CancellationToken cancellationToken)
 		{
-			var result = await grm.SetRouting(id, dto.Feeds, dto.Receives, cancellationToken);
+			var result = await _events.SetRouting(id, dto.Feeds, dto.Receives, cancellationToken);
 			return result.Success ? Ok(result) : BadRequest(result);
 		}
 
@@ -148,7 +148,7 @@ namespace ValbeLia.WebServer.Controllers
 		public async Task<ActionResult<List<SchedulerPanelRoleChoiceDto>>> GetPanelRoleChoices(long id, CancellationToken cancellationToken)
 		{
 			// Always 200, and an event without choices gives an empty list.
-			var choices = await grm.PanelRoleChoices(id, cancellationToken);
+			var choices = await _events.PanelRoleChoices(id, cancellationToken);
 			return Ok(choices);
 		}
 
@@ -156,7 +156,7 @@ namespace ValbeLia.WebServer.Controllers
 		[HttpPost("{id:long}")]
 		public async Task<ActionResult<SchedulerEventResult>> SetPartyLineRoles(long id, [FromBody] SchedulerSetPartyLineRolesDto dto, CancellationToken cancellationToken)
 		{
-			var result = await grm.SetPartyLineRoles(id, dto.PartyLines, cancellationToken);
+			var result = await _events.SetPartyLineRoles(id, dto.PartyLines, cancellationToken);
 			return result.Success ? Ok(result) : BadRequest(result);
 		}
 
@@ -164,7 +164,7 @@ namespace ValbeLia.WebServer.Controllers
 		[HttpPost("{id:long}")]
 		public async Task<ActionResult<SchedulerEventResult>> SetFeedInPanel(long id, [FromBody] SchedulerSetFeedInPanelDto dto, CancellationToken cancellationToken)
 		{
-			var result = await grm.SetFeedInPanel(id, dto.FeedKey, dto.Show, cancellationToken);
+			var result = await _events.SetFeedInPanel(id, dto.FeedKey, dto.Show, cancellationToken);
 			return result.Success ? Ok(result) : BadRequest(result);
 		}
 
@@ -177,7 +177,7 @@ namespace ValbeLia.WebServer.Controllers
 		{
 			if (dto.AtherInstanceAudioNetworkConfigurationModelId != null)
 			{
-				var configuration = await grl.AtherInstanceAudioNetworkConfiguration.FirstOrDefaultAsync(a => a.Id == dto.AtherInstanceAudioNetworkConfigurationModelId.Value, cancellationToken);
+				var configuration = await _context.AtherInstanceAudioNetworkConfiguration.FirstOrDefaultAsync(a => a.Id == dto.AtherInstanceAudioNetworkConfigurationModelId.Value, cancellationToken);
 				if (configuration == null)
 				{
 					return "no such audio network configuration";
@@ -197,7 +197,7 @@ namespace ValbeLia.WebServer.Controllers
 			if (dto.AtherInstanceModelId != null)
 			{
 				var instanceId = dto.AtherInstanceModelId.Value;
-				var pair = await SchedulerFailover.PairOfSiteAsync(grl, instanceId, dto.AtherInstanceAudioNetworkConfigurationModelId, cancellationToken);
+				var pair = await SchedulerFailover.PairOfSiteAsync(_context, instanceId, dto.AtherInstanceAudioNetworkConfigurationModelId, cancellationToken);
 				return SchedulerFailover.BookingProblem(pair, instanceId);
 			}
 			return null;
@@ -215,7 +215,7 @@ namespace ValbeLia.WebServer.Controllers
 				return null;
 			}
 
-			var pair = await SchedulerFailover.PairOfSiteAsync(grl, site.AtherInstanceModelId.Value, site.AtherInstanceAudioNetworkConfigurationModelId, cancellationToken);
+			var pair = await SchedulerFailover.PairOfSiteAsync(_context, site.AtherInstanceModelId.Value, site.AtherInstanceAudioNetworkConfigurationModelId, cancellationToken);
 			// Only a site on a cluster's active core gets failover details. A standby or witness
 			// site gets null.
 			if (pair == null || pair.RoleOf(site.AtherInstanceModelId.Value) != SchedulerFailoverRole.Active)
@@ -225,7 +225,7 @@ namespace ValbeLia.WebServer.Controllers
 
 			// Both names are fetched in one query. A missing instance leaves its name null through
 			// GetValueOrDefault rather than throwing.
-			var names = await grl.AtherInstance.AsNoTracking()
+			var names = await _context.AtherInstance.AsNoTracking()
 				.Where(i => i.Id == pair.Cluster.StandbyInstanceId || i.Id == pair.Cluster.WitnessInstanceId)
 				.ToDictionaryAsync(i => i.Id!.Value, i => i.Name, cancellationToken);
 

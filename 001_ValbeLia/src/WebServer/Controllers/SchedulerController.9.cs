@@ -13,7 +13,7 @@ public partial class SchedulerController : ControllerBase
     [HttpGet]
     public async Task<ActionResult<SchedulerEventDetailDto>> GetEvent(long eventId, CancellationToken cancellationToken)
     {
-        SchedulerDbContext db = this.grl;
+        SchedulerDbContext db = this._context;
 
         SchedulerEventModel? evt = await db.SchedulerEvent.FirstOrDefaultAsync(x => x.Id == eventId, cancellationToken);
         // An unknown eventId returns 404 before any attendee query runs.
@@ -76,7 +76,7 @@ public partial class SchedulerController : ControllerBase
     [HttpGet]
     public async Task<ActionResult<IEnumerable<SchedulerInviteResponseDto>>> GetPendingInvites(CancellationToken cancellationToken)
     {
-        SchedulerParticipantModel? local = await this.grl.SchedulerParticipant.FirstOrDefaultAsync(s => s.IsLocal, cancellationToken);
+        SchedulerParticipantModel? local = await this._context.SchedulerParticipant.FirstOrDefaultAsync(s => s.IsLocal, cancellationToken);
         // With no local participant this returns 200 with an empty list, not 404.
         if (local == null) return this.Ok(Array.Empty<SchedulerInviteResponseDto>());
 
@@ -84,7 +84,7 @@ public partial class SchedulerController : ControllerBase
         // failed or pending. The inner joins drop rows whose event is not remote or whose host
         // participant is not found.
         var rows =
-            await this.grl.SchedulerEventParticipant
+            await this._context.SchedulerEventParticipant
                 .Where(s =>
                     s.SchedulerParticipantModelId == local.Id &&
                     (
@@ -94,12 +94,12 @@ public partial class SchedulerController : ControllerBase
                         s.Acknowledged
                     )
                 )
-                .Join(this.grl.SchedulerEvent,
+                .Join(this._context.SchedulerEvent,
                     s => s.SchedulerEventModelId,
                     e => e.Id,
                     (s, e) => new { s, e })
                 .Where(x => x.e.IsRemoteOrigin)
-                .Join(this.grl.SchedulerParticipant,
+                .Join(this._context.SchedulerParticipant,
                     x => x.e.OriginSchedulerParticipantModelId,
                     host => host.Id,
                     (x, host) => new

@@ -22,10 +22,10 @@ public class WebPanelController: ControllerBase
     /// Injected per controller instance. Every action delegates to this service, which holds all
     /// state and validation.
     /// </summary>
-    private WebPanelService eps;
+    private WebPanelService webPanels;
     public WebPanelController(WebPanelService webPanels)
     {
-        this.eps = webPanels;
+        this.webPanels = webPanels;
     }
 
     /// <summary>
@@ -39,7 +39,7 @@ public class WebPanelController: ControllerBase
     {
         // A null result from the service means no such instance and becomes 404. Any other value
         // is returned as the 200 body.
-        return await eps.GetAsync(id, cancellationToken) is { } webPanel ? webPanel : NotFound();
+        return await webPanels.GetAsync(id, cancellationToken) is { } webPanel ? webPanel : NotFound();
     }
 
     /// <summary>
@@ -51,7 +51,7 @@ public class WebPanelController: ControllerBase
     [Authorize(Policy = "QuameniaInstances_Read")]
     [AllowDisabledCore]
     public ActionResult<IEnumerable<InstanceWebPanelIssuesDto>> GetIssues()
-        => Ok(eps.Issues);
+        => Ok(webPanels.Issues);
 
     /// <summary>
     /// Neither this action nor the other WebPanelActionResultDto actions maps exceptions to status
@@ -60,7 +60,7 @@ public class WebPanelController: ControllerBase
     [HttpPut("{id:long}")]
     [Authorize(Policy = "QuameniaInstances_Write")]
     public Task<WebPanelActionResultDto> SaveSettings(long id, [FromBody] WebPanelSettingsDto settings, CancellationToken cancellationToken)
-        => eps.SaveSettingsAsync(id, settings, cancellationToken);
+        => webPanels.SaveSettingsAsync(id, settings, cancellationToken);
 
     /// <summary>
     /// Only the Enabled flag of the body reaches the service.
@@ -68,7 +68,7 @@ public class WebPanelController: ControllerBase
     [HttpPost("{id:long}")]
     [Authorize(Policy = "QuameniaInstances_Write")]
     public Task<WebPanelActionResultDto> SetEnabled(long id, [FromBody] SetWebPanelEnabledDto request, CancellationToken cancellationToken)
-        => eps.SetEnabledAsync(id, request.Enabled, cancellationToken);
+        => webPanels.SetEnabledAsync(id, request.Enabled, cancellationToken);
 
     /// <summary>
     /// Speichert die Zugriffsart der Instanz.
@@ -83,7 +83,7 @@ public class WebPanelController: ControllerBase
         // Every other exception propagates.
         try
         {
-            return await eps.SaveExposureAsync(id, exposure, cancellationToken) is { } result
+            return await webPanels.SaveExposureAsync(id, exposure, cancellationToken) is { } result
                 ? result : NotFound();
         }
         catch (ArgumentException e)
@@ -95,12 +95,12 @@ public class WebPanelController: ControllerBase
     [HttpPost("{id:long}")]
     [Authorize(Policy = "QuameniaInstances_Write")]
     public Task<WebPanelActionResultDto> GenerateCertificate(long id, [FromBody] GenerateCertificatesDto request, CancellationToken cancellationToken)
-        => eps.GenerateCertificateAsync(id, request, cancellationToken);
+        => webPanels.GenerateCertificateAsync(id, request, cancellationToken);
 
     [HttpPost("{id:long}")]
     [Authorize(Policy = "QuameniaInstances_Write")]
     public Task<WebPanelActionResultDto> InstallCertificate(long id, [FromBody] InstallCertificatesDto request, CancellationToken cancellationToken)
-        => eps.InstallCertificateAsync(id, request, cancellationToken);
+        => webPanels.InstallCertificateAsync(id, request, cancellationToken);
 
     /// <summary>
     /// Stellt ein Zertifikat aus der Admin-CA aus.
@@ -108,7 +108,7 @@ public class WebPanelController: ControllerBase
     [HttpPost("{id:long}")]
     [Authorize(Policy = "QuameniaInstances_Write")]
     public Task<WebPanelActionResultDto> IssueFromAdminCa(long id, [FromBody] IssueWebPanelCertificateDto request, CancellationToken cancellationToken)
-        => eps.IssueFromAdminCaAsync(id, request, cancellationToken);
+        => webPanels.IssueFromAdminCaAsync(id, request, cancellationToken);
 
     /// <summary>
     /// Has no body. The instance id is the only input.
@@ -116,7 +116,7 @@ public class WebPanelController: ControllerBase
     [HttpPost("{id:long}")]
     [Authorize(Policy = "QuameniaInstances_Write")]
     public Task<WebPanelActionResultDto> UseCoreCertificate(long id, CancellationToken cancellationToken)
-        => eps.UseCoreCertificateAsync(id, cancellationToken);
+        => webPanels.UseCoreCertificateAsync(id, cancellationToken);
 
     /// <summary>
     /// Startet die Let's-Encrypt-Zertifikatsanforderung.
@@ -132,7 +132,7 @@ public class WebPanelController: ControllerBase
         // exceptions propagate.
         try
         {
-            return await eps.StartLetsEncryptAsync(id, request, cancellationToken);
+            return await webPanels.StartLetsEncryptAsync(id, request, cancellationToken);
         }
         catch (KeyNotFoundException)
         {
@@ -155,7 +155,7 @@ public class WebPanelController: ControllerBase
     [AllowDisabledCore]
     public async Task<ActionResult<LetsEncryptDnsCheckDto>> CheckLetsEncryptDns(
         long id, CancellationToken cancellationToken)
-        => await eps.CheckLetsEncryptDnsAsync(id, cancellationToken) is { } result
+        => await webPanels.CheckLetsEncryptDnsAsync(id, cancellationToken) is { } result
             ? result : NotFound();
 
     /// <summary>
@@ -164,7 +164,7 @@ public class WebPanelController: ControllerBase
     [HttpPost("{id:long}")]
     [Authorize(Policy = "QuameniaInstances_Write")]
     public Task<WebPanelActionResultDto> CompleteLetsEncrypt(long id, CancellationToken cancellationToken)
-        => eps.CompleteLetsEncryptAsync(id, cancellationToken);
+        => webPanels.CompleteLetsEncryptAsync(id, cancellationToken);
 
     /// <summary>
     /// Bricht die Let's-Encrypt-Anforderung ab.
@@ -173,6 +173,6 @@ public class WebPanelController: ControllerBase
     [Authorize(Policy = "QuameniaInstances_Write")]
     [AllowDisabledCore]
     public async Task<IActionResult> CancelLetsEncrypt(long id, CancellationToken cancellationToken)
-        => await eps.CancelLetsEncryptAsync(id, cancellationToken)
+        => await webPanels.CancelLetsEncryptAsync(id, cancellationToken)
             ? NoContent() : NotFound();
 }
