@@ -27,7 +27,7 @@ public partial class AtherInstanceController : ControllerBase
     [GrpcAsAdmin]
     public async Task<ActionResult<List<StreamPartnerDto>>> ListStreamPartners(long id, CancellationToken cancellationToken)
     {
-        var client = glt.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client is null)
             return NotFound();
 
@@ -49,7 +49,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            gls.LogError(ex, "ListStreamPartners failed for instance {Id}", id);
+            _logger.LogError(ex, "ListStreamPartners failed for instance {Id}", id);
             return StatusCode(StatusCodes.Status502BadGateway, "Could not reach the instance");
         }
     }
@@ -69,7 +69,7 @@ public partial class AtherInstanceController : ControllerBase
         [FromBody] SetStreamPartnersDto request,
         CancellationToken cancellationToken)
     {
-        var client = glt.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client is null)
             return NotFound();
 
@@ -83,7 +83,7 @@ public partial class AtherInstanceController : ControllerBase
 
             var success = response.Status == AudioActionStatus.Success;
             if (success)
-                gls.LogInformation("Set {Count} stream partner certificates on instance {Id}", response.Partners.Count, id);
+                _logger.LogInformation("Set {Count} stream partner certificates on instance {Id}", response.Partners.Count, id);
 
             // On failure the core's own error is used when it has one, otherwise a default
             // message.
@@ -110,7 +110,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            gls.LogError(ex, "SetStreamPartners failed for instance {Id}", id);
+            _logger.LogError(ex, "SetStreamPartners failed for instance {Id}", id);
             return StatusCode(StatusCodes.Status502BadGateway, "Could not reach the instance");
         }
     }
@@ -135,7 +135,7 @@ public partial class AtherInstanceController : ControllerBase
     [GrpcAsAdmin]
     public async Task<ActionResult<RestartCoreResultDto>> RestartCore(long id, [FromBody] RestartCoreDto request, CancellationToken cancellationToken)
     {
-        var client = glt.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client is null)
             return NotFound();
 
@@ -162,7 +162,7 @@ public partial class AtherInstanceController : ControllerBase
             var confirmed = await client.ConfirmRestart(requested.Token, cancellationToken);
             var success = confirmed.Status == AudioActionStatus.Success;
             if (success)
-                gls.LogInformation("Instance {Id} is restarting: {Reason}", id, reason);
+                _logger.LogInformation("Instance {Id} is restarting: {Reason}", id, reason);
 
             return new RestartCoreResultDto
             {
@@ -181,7 +181,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            gls.LogError(ex, "Restart failed for instance {Id}", id);
+            _logger.LogError(ex, "Restart failed for instance {Id}", id);
             return StatusCode(StatusCodes.Status502BadGateway, "Could not reach the instance");
         }
     }
@@ -193,7 +193,7 @@ public partial class AtherInstanceController : ControllerBase
     async Task<CoreAuthStatusDto> GrpcAuthStatus(AtherInstanceModel instance, CancellationToken cancellationToken)
     {
         // The instance must have an id, because Value throws on a null one.
-        var client = glt.GetClient(instance.Id!.Value);
+        var client = _atherInstanceManager.GetClient(instance.Id!.Value);
 
         CoreAuthStatusDto dto;
         try
@@ -217,7 +217,7 @@ public partial class AtherInstanceController : ControllerBase
 
         // The admin record is read whatever the outcome above, so the ownership flags are always
         // set.
-        var admin = await gly.GetAsync(cancellationToken);
+        var admin = await _adminIdentity.GetAsync(cancellationToken);
 
         // Which of these is us.
         if (dto.Controller is not null)
@@ -229,13 +229,13 @@ public partial class AtherInstanceController : ControllerBase
 
         // Whether this core lets its controller be set. Without reflection the call is assumed to be there.
         dto.ControllerSupported = dto.Supported
-            && (glx.Get(instance.Id!.Value) is not { ReflectionAvailable: true } report
+            && (_coreCapabilities.Get(instance.Id!.Value) is not { ReflectionAvailable: true } report
                 || report.Supports("audio_worker.AuthService/SetController"));
 
         dto.ThisAdminId = admin.Id;
 
         // The core has refused this Admin's calls; say so.
-        if (gma.Get(instance.Id!.Value) is { } denied)
+        if (_coreAccess.Get(instance.Id!.Value) is { } denied)
         {
             dto.AccessDenied = true;
 
@@ -251,7 +251,7 @@ public partial class AtherInstanceController : ControllerBase
         }
 
         // Who owns what, read from the directory.
-        var directory = gmb.Cached();
+        var directory = _adminDirectory.Cached();
         // This runs after the denial merge, so a controller or CAs taken from the denial get
         // ownership data too.
         CaOwnership.Enrich(dto.Controller, directory);
@@ -276,12 +276,12 @@ public partial class AtherInstanceController : ControllerBase
     public async Task<ActionResult<GrpcAuthActionResultDto>> ClaimControl(long id, [FromQuery] bool force, CancellationToken cancellationToken)
     {
         // This is a read-only load, used only to build the status view.
-        var instance = await glq.AtherInstance.AsNoTracking().FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
+        var instance = await _context.AtherInstance.AsNoTracking().FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
         if (instance is null)
             return NotFound();
 
         // The status is read after the claim, so it shows the result even when the claim failed.
-        var result = await glz.ClaimAsync(id, force, cancellationToken);
+        var result = await _coreController.ClaimAsync(id, force, cancellationToken);
 
         return new GrpcAuthActionResultDto
         {
@@ -298,11 +298,11 @@ public partial class AtherInstanceController : ControllerBase
     [GrpcAsAdmin]
     public async Task<ActionResult<GrpcAuthActionResultDto>> ClearControl(long id, CancellationToken cancellationToken)
     {
-        var instance = await glq.AtherInstance.AsNoTracking().FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
+        var instance = await _context.AtherInstance.AsNoTracking().FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
         if (instance is null)
             return NotFound();
 
-        var result = await glz.ClearAsync(id, cancellationToken);
+        var result = await _coreController.ClearAsync(id, cancellationToken);
 
         return new GrpcAuthActionResultDto
         {
@@ -326,7 +326,7 @@ public partial class AtherInstanceController : ControllerBase
     {
         // This read is tracked, unlike the read-only ones, because the instance is changed and
         // saved below.
-        var instance = await glq.AtherInstance.FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
+        var instance = await _context.AtherInstance.FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
         if (instance is null)
             return NotFound();
 
@@ -381,17 +381,17 @@ public partial class AtherInstanceController : ControllerBase
 
         // If saving throws, the trust entry, the recorded refusal and the workers are left
         // untouched, because all of those come after this line.
-        await glq.SaveChangesAsync(cancellationToken);
+        await _context.SaveChangesAsync(cancellationToken);
 
         CoreTrust.Set(id, instance.GrpcUri, instance.TlsCaCertificatePem, instance.GrpcTlsActive, instance.GrpcApiKey);
 
         // A recorded refusal belongs to the old key.
-        gma.Forget(id);
+        _coreAccess.Forget(id);
         // Workers are told only after the row is saved and the refusal is cleared.
         await NotifyWorkers(CrudOperation.Update, instance);
 
         // The Tls placeholder is empty unless the address was switched.
-        gls.LogInformation("Using a pasted admin API key {KeyId} for instance {Id}{Tls}", caller.Id, id,
+        _logger.LogInformation("Using a pasted admin API key {KeyId} for instance {Id}{Tls}", caller.Id, id,
             switchedToTls ? ", now over TLS" : "");
 
         return new GrpcAuthActionResultDto

@@ -27,7 +27,7 @@ namespace ValbeLia.WebServer.Controllers
         {
             // FindAsync returns a tracked entity, so every assignment below is written by
             // SaveChangesAsync.
-            var AtherInstanceItem = await glq.AtherInstance.FindAsync(id);
+            var AtherInstanceItem = await _context.AtherInstance.FindAsync(id);
             if (AtherInstanceItem == null)
             {
                 return NotFound();
@@ -68,12 +68,12 @@ namespace ValbeLia.WebServer.Controllers
 
                 // Nothing is saved if any read or mapping step above throws. The catch turns that,
                 // and a failed save, into the same 500.
-                await glq.SaveChangesAsync();
+                await _context.SaveChangesAsync();
                 return Ok(AtherInstanceItem);
             }
             catch (Exception ex)
             {
-                gls.LogError(ex, "Could not get the system settings from endpoint");
+                _logger.LogError(ex, "Could not get the system settings from endpoint");
                 return StatusCode(500, "Failed to retrieve configuration from instance");
             }
         }
@@ -88,7 +88,7 @@ namespace ValbeLia.WebServer.Controllers
         {
             // AsNoTracking means the assignments below change only the returned object. The
             // database row stays as it was, even if a save were added later in this request.
-            var AtherInstanceItem = await glq.AtherInstance.AsNoTracking().FirstOrDefaultAsync(instance => instance.Id == id);
+            var AtherInstanceItem = await _context.AtherInstance.AsNoTracking().FirstOrDefaultAsync(instance => instance.Id == id);
             if (AtherInstanceItem == null)
             {
                 return NotFound();
@@ -124,7 +124,7 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                gls.LogError(ex, "Could not get the system settings from endpoint");
+                _logger.LogError(ex, "Could not get the system settings from endpoint");
                 return StatusCode(500, "Failed to retrieve configuration from instance");
             }
 
@@ -136,14 +136,14 @@ namespace ValbeLia.WebServer.Controllers
         public async Task<ActionResult<FullConfigurationDto>> GetFullConfiguration(long id, CancellationToken cancellationToken)
         {
             // Look up the instance by its stable id, like the other lookups in this controller.
-            var instance = await glq.AtherInstance.FindAsync(new object[] { id }, cancellationToken);
+            var instance = await _context.AtherInstance.FindAsync(new object[] { id }, cancellationToken);
             if (instance == null)
             {
                 return NotFound();
             }
 
             // Resolve the client through AtherInstanceManager by the row id.
-            var client = glt.GetClient(id);
+            var client = _atherInstanceManager.GetClient(id);
             // The row exists but no client is held for it, so this is 503 rather than the 404 used
             // for a missing row.
             if (client == null)
@@ -161,12 +161,12 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Grpc.Core.RpcException ex) when (ex.StatusCode == Grpc.Core.StatusCode.DeadlineExceeded)
             {
-                gls.LogWarning("GetFullConfiguration timed out for instance {Id}", id);
+                _logger.LogWarning("GetFullConfiguration timed out for instance {Id}", id);
                 return StatusCode(504, "Ather instance did not respond in time");
             }
             catch (Grpc.Core.RpcException ex) when (ex.StatusCode == Grpc.Core.StatusCode.Unavailable)
             {
-                gls.LogWarning(ex, "GetFullConfiguration unavailable for instance {Id}", id);
+                _logger.LogWarning(ex, "GetFullConfiguration unavailable for instance {Id}", id);
                 return StatusCode(503, "Ather instance is unreachable");
             }
             catch (Grpc.Core.RpcException ex) when (ex.StatusCode == Grpc.Core.StatusCode.Cancelled)
@@ -181,8 +181,8 @@ namespace ValbeLia.WebServer.Controllers
         public async Task<ActionResult<InstancePtpStatusWebSocketDto>> GetPtpStatusSnapshot(long id)
         {
             // Read endpoints look up the client by the row id directly. The routing and panel-key
-            // endpoints go through gmc.CurrentActiveAsync first.
-            var atherInstanceClient = glt.GetClient(id);
+            // endpoints go through _activeCores.CurrentActiveAsync first.
+            var atherInstanceClient = _atherInstanceManager.GetClient(id);
             if (atherInstanceClient == null)
             {
                 return NotFound();
@@ -195,7 +195,7 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                gls.LogError(ex, "Error getting PTP status for instance {Id}", id);
+                _logger.LogError(ex, "Error getting PTP status for instance {Id}", id);
                 return StatusCode(500, "Error retrieving PTP status");
             }
         }
@@ -204,7 +204,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpGet("{id:long}")]
         public async Task<ActionResult<List<NetworkInterfaceSnapshotDto>>> GetNetworkInterfaces(long id)
         {
-            var atherInstanceClient = glt.GetClient(id);
+            var atherInstanceClient = _atherInstanceManager.GetClient(id);
             if (atherInstanceClient == null)
             {
                 return NotFound();
@@ -217,7 +217,7 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                gls.LogError(ex, "Error getting network interfaces for instance {Id}", id);
+                _logger.LogError(ex, "Error getting network interfaces for instance {Id}", id);
                 return StatusCode(500, "Error retrieving network interfaces");
             }
         }
@@ -226,10 +226,10 @@ namespace ValbeLia.WebServer.Controllers
         [HttpPost("{id:long}")]
         public async Task<ActionResult<List<AudioActionStatusDto>>> AddOutboundStreamCrosspoints(long id, [FromBody] List<AudioStreamChannelAssociationDto> associations)
         {
-            // The client comes from the id returned by gmc.CurrentActiveAsync, not from id itself,
+            // The client comes from the id returned by _activeCores.CurrentActiveAsync, not from id itself,
             // so the change can land on a different row's client. A null client gives 404 whatever
             // the cause. The log below still records the requested id.
-            var atherInstanceClient = glt.GetClient(await gmc.CurrentActiveAsync(id, HttpContext.RequestAborted));
+            var atherInstanceClient = _atherInstanceManager.GetClient(await _activeCores.CurrentActiveAsync(id, HttpContext.RequestAborted));
             if (atherInstanceClient == null)
             {
                 return NotFound();
@@ -242,7 +242,7 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                gls.LogError(ex, "Error adding outbound crosspoints for instance {Id}", id);
+                _logger.LogError(ex, "Error adding outbound crosspoints for instance {Id}", id);
                 return StatusCode(500, "Error adding crosspoints");
             }
         }
@@ -251,7 +251,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpDelete("{id:long}")]
         public async Task<ActionResult<List<AudioActionStatusDto>>> RemoveOutboundStreamCrosspoints(long id, [FromBody] List<AudioStreamChannelAssociationDto> associations)
         {
-            var atherInstanceClient = glt.GetClient(await gmc.CurrentActiveAsync(id, HttpContext.RequestAborted));
+            var atherInstanceClient = _atherInstanceManager.GetClient(await _activeCores.CurrentActiveAsync(id, HttpContext.RequestAborted));
             if (atherInstanceClient == null)
             {
                 return NotFound();
@@ -264,7 +264,7 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                gls.LogError(ex, "Error removing outbound crosspoints for instance {Id}", id);
+                _logger.LogError(ex, "Error removing outbound crosspoints for instance {Id}", id);
                 return StatusCode(500, "Error removing crosspoints");
             }
         }
@@ -273,7 +273,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpPatch("{id:long}")]
         public async Task<ActionResult<List<AudioActionStatusDto>>> AdjustOutboundStreamCrosspointGain(long id, [FromBody] List<AudioStreamChannelAssociationDto> associations)
         {
-            var atherInstanceClient = glt.GetClient(await gmc.CurrentActiveAsync(id, HttpContext.RequestAborted));
+            var atherInstanceClient = _atherInstanceManager.GetClient(await _activeCores.CurrentActiveAsync(id, HttpContext.RequestAborted));
             if (atherInstanceClient == null)
             {
                 return NotFound();
@@ -286,7 +286,7 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                gls.LogError(ex, "Error adjusting outbound crosspoint gain for instance {Id}", id);
+                _logger.LogError(ex, "Error adjusting outbound crosspoint gain for instance {Id}", id);
                 return StatusCode(500, "Error adjusting crosspoint gain");
             }
         }
@@ -295,7 +295,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpGet("{id:long}")]
         public async Task<ActionResult<List<MediaClockDto>>> GetCurrentMediaClocks(long id)
         {
-            var atherInstanceClient = glt.GetClient(id);
+            var atherInstanceClient = _atherInstanceManager.GetClient(id);
             if (atherInstanceClient == null)
             {
                 return NotFound();
@@ -308,7 +308,7 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                gls.LogError(ex, "Error getting media clocks for instance {Id}", id);
+                _logger.LogError(ex, "Error getting media clocks for instance {Id}", id);
                 return StatusCode(500, "Error retrieving media clocks");
             }
         }
@@ -321,7 +321,7 @@ namespace ValbeLia.WebServer.Controllers
             [FromQuery] uint sessionId,
             [FromQuery] ValbeLia.Models.Enums.EntityType entityType)
         {
-            var atherInstanceClient = glt.GetClient(id);
+            var atherInstanceClient = _atherInstanceManager.GetClient(id);
             if (atherInstanceClient == null)
             {
                 return NotFound();
@@ -347,7 +347,7 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                gls.LogError(ex, "Error getting audio channel buffer for instance {Id}, channel {ChannelId}", id, channelId);
+                _logger.LogError(ex, "Error getting audio channel buffer for instance {Id}, channel {ChannelId}", id, channelId);
                 return StatusCode(500, "Error retrieving audio channel buffer");
             }
         }
@@ -361,15 +361,15 @@ namespace ValbeLia.WebServer.Controllers
                 return BadRequest("Name the panel user.");
 
             // Same active-instance resolution as the crosspoint endpoints, so keys are read from
-            // the client of the id gmc.CurrentActiveAsync returns.
-            var client = glt.GetClient(await gmc.CurrentActiveAsync(id, HttpContext.RequestAborted));
+            // the client of the id _activeCores.CurrentActiveAsync returns.
+            var client = _atherInstanceManager.GetClient(await _activeCores.CurrentActiveAsync(id, HttpContext.RequestAborted));
             if (client == null)
             {
                 return NotFound();
             }
 
             // Display names live on the PanelUser row, keyed by user name.
-            var displayName = await glq.PanelUser
+            var displayName = await _context.PanelUser
                 .Where(u => u.Username == userId)
                 .Select(u => u.DisplayName)
                 .FirstOrDefaultAsync(HttpContext.RequestAborted)
@@ -384,7 +384,7 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                gls.LogError(ex, "Error getting panel key states of {UserId} on instance {Id}", userId, id);
+                _logger.LogError(ex, "Error getting panel key states of {UserId} on instance {Id}", userId, id);
             }
 
             return Ok(LivePanelKeysMapping.ToDto(reply, userId, displayName));

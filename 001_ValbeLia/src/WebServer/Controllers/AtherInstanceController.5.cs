@@ -25,7 +25,7 @@ public partial class AtherInstanceController : ControllerBase
         var operatorName = RemoteMicKillCommand.OperatorName(User);
         // BuildAsync may reject the body. Only a null target is tested, and whatever it reports as
         // the error is returned unchanged in the 400.
-        var (target, error) = await RemoteMicKillCommand.BuildAsync(glq, dto, operatorName, HttpContext.RequestAborted);
+        var (target, error) = await RemoteMicKillCommand.BuildAsync(_context, dto, operatorName, HttpContext.RequestAborted);
         if (target is null)
         {
             return BadRequest(error);
@@ -33,15 +33,15 @@ public partial class AtherInstanceController : ControllerBase
 
         // The route id is mapped to the instance currently serving it. That id, not the route id,
         // picks the gRPC client, the core name and the log context.
-        var servingId = await gmc.CurrentActiveAsync(id, HttpContext.RequestAborted);
-        var client = glt.GetClient(servingId);
+        var servingId = await _activeCores.CurrentActiveAsync(id, HttpContext.RequestAborted);
+        var client = _atherInstanceManager.GetClient(servingId);
         if (client is null)
         {
             return NotFound();
         }
         // Falls back to "Core {servingId}", e.g. "Core 7", when no row or name is found. The log,
         // audit and error response always have a name to show.
-        var coreName = await glq.AtherInstance
+        var coreName = await _context.AtherInstance
             .Where(i => i.Id == servingId)
             .Select(i => i.Name)
             .FirstOrDefaultAsync(HttpContext.RequestAborted) ?? $"Core {servingId}";
@@ -56,7 +56,7 @@ public partial class AtherInstanceController : ControllerBase
         {
             // Only RpcException is handled here. Any other failure from the call propagates out of
             // the action, and in both cases no audit record is written.
-            gls.LogWarning(ex, "Remote mic kill of {Target} by {Operator} failed on instance {Id}",
+            _logger.LogWarning(ex, "Remote mic kill of {Target} by {Operator} failed on instance {Id}",
                 target.Description, operatorName, servingId);
             return RemoteMicKillCommand.RpcError(ex, coreName);
         }
@@ -66,7 +66,7 @@ public partial class AtherInstanceController : ControllerBase
         var result = RemoteMicKillCommand.ToDto(response, coreName);
         // Logged at warning level on success as well, so a forced disconnect stands out next to
         // the failure entry above.
-        gls.LogWarning("{Operator} mic killed {Target} via {Core}: {Users} user(s), {Keys} key(s)",
+        _logger.LogWarning("{Operator} mic killed {Target} via {Core}: {Users} user(s), {Keys} key(s)",
             operatorName, target.Description, coreName, result.KilledUsers, result.KilledKeys);
         // The audit is written only after a successful RPC and after the log line. A failed kill
         // leaves only the warning log.
@@ -87,7 +87,7 @@ public partial class AtherInstanceController : ControllerBase
         // Reads resolve the currently active instance first. The catch below still logs the route
         // id, not the resolved one.
         var client =
-            glt.GetClient(await gmc.CurrentActiveAsync(id, HttpContext.RequestAborted));
+            _atherInstanceManager.GetClient(await _activeCores.CurrentActiveAsync(id, HttpContext.RequestAborted));
         if (client == null)
             return NotFound();
 
@@ -98,7 +98,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            gls.LogError(ex, "Error getting audio channels for instance {Id}", id);
+            _logger.LogError(ex, "Error getting audio channels for instance {Id}", id);
             return StatusCode(500, "Error retrieving audio channels");
         }
     }
@@ -112,8 +112,8 @@ public partial class AtherInstanceController : ControllerBase
         [FromBody] List<LabeledAudioChannelDto> channels)
     {
         // The client is looked up by the route id itself, without resolving the active instance
-        // through gmc.
-        var client = glt.GetClient(id);
+        // through _activeCores.
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
             return NotFound();
 
@@ -126,7 +126,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            gls.LogError(ex, "Error setting channel labels for instance {Id}", id);
+            _logger.LogError(ex, "Error setting channel labels for instance {Id}", id);
             return StatusCode(500, "Error setting channel labels");
         }
     }
@@ -139,7 +139,7 @@ public partial class AtherInstanceController : ControllerBase
     public async Task<ActionResult<List<LabeledAudioChannelDto>>> GetChannelLabels(long id)
     {
         var client =
-            glt.GetClient(await gmc.CurrentActiveAsync(id, HttpContext.RequestAborted));
+            _atherInstanceManager.GetClient(await _activeCores.CurrentActiveAsync(id, HttpContext.RequestAborted));
         if (client == null)
             return NotFound();
 
@@ -150,7 +150,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            gls.LogError(ex, "Error getting channel labels for instance {Id}", id);
+            _logger.LogError(ex, "Error getting channel labels for instance {Id}", id);
             return StatusCode(500, "Error retrieving channel labels");
         }
     }
@@ -163,7 +163,7 @@ public partial class AtherInstanceController : ControllerBase
     public async Task<ActionResult<List<OutputAudioDeviceDto>>> GetOutputAudioDevices(long id)
     {
         // The client is keyed by the route id directly, not by the resolved active instance.
-        var client = glt.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
             return NotFound();
 
@@ -174,7 +174,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            gls.LogError(ex, "Error getting output audio devices for instance {Id}", id);
+            _logger.LogError(ex, "Error getting output audio devices for instance {Id}", id);
             return StatusCode(500, "Error retrieving output audio devices");
         }
     }
@@ -187,7 +187,7 @@ public partial class AtherInstanceController : ControllerBase
     public async Task<ActionResult<List<OutputDeviceDto>>> GetOutputDeviceAudioStreams(long id)
     {
         var client =
-            glt.GetClient(await gmc.CurrentActiveAsync(id, HttpContext.RequestAborted));
+            _atherInstanceManager.GetClient(await _activeCores.CurrentActiveAsync(id, HttpContext.RequestAborted));
         if (client == null)
             return NotFound();
 
@@ -198,7 +198,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            gls.LogError(ex, "Error getting output device audio streams for instance {Id}", id);
+            _logger.LogError(ex, "Error getting output device audio streams for instance {Id}", id);
             return StatusCode(500, "Error retrieving output device audio streams");
         }
     }
@@ -212,7 +212,7 @@ public partial class AtherInstanceController : ControllerBase
         long id)
     {
         var client =
-            glt.GetClient(await gmc.CurrentActiveAsync(id, HttpContext.RequestAborted));
+            _atherInstanceManager.GetClient(await _activeCores.CurrentActiveAsync(id, HttpContext.RequestAborted));
         if (client == null)
             return NotFound();
 
@@ -223,7 +223,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            gls.LogError(ex, "Error getting remote channels to output device audio streams for instance {Id}",
+            _logger.LogError(ex, "Error getting remote channels to output device audio streams for instance {Id}",
                 id);
             return StatusCode(500, "Error retrieving remote channels to output device audio streams");
         }
@@ -238,7 +238,7 @@ public partial class AtherInstanceController : ControllerBase
         int deviceId)
     {
         var client =
-            glt.GetClient(await gmc.CurrentActiveAsync(id, HttpContext.RequestAborted));
+            _atherInstanceManager.GetClient(await _activeCores.CurrentActiveAsync(id, HttpContext.RequestAborted));
         if (client == null)
             return NotFound();
 
@@ -251,7 +251,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            gls.LogError(ex,
+            _logger.LogError(ex,
                 "Error getting remote channels to output device audio stream for instance {Id}, device {DeviceId}",
                 id, deviceId);
             return StatusCode(500, "Error retrieving remote channels to output device audio stream");
@@ -267,7 +267,7 @@ public partial class AtherInstanceController : ControllerBase
         [FromBody] List<OutputDeviceDto> devices)
     {
         // The client is keyed by the route id directly, not by the resolved active instance.
-        var client = glt.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
             return NotFound();
 
@@ -279,7 +279,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            gls.LogError(ex, "Error adding output device audio streams for instance {Id}", id);
+            _logger.LogError(ex, "Error adding output device audio streams for instance {Id}", id);
             return StatusCode(500, "Error adding output device audio streams");
         }
     }
@@ -293,7 +293,7 @@ public partial class AtherInstanceController : ControllerBase
         [FromBody] List<int> deviceIds)
     {
         // The client is keyed by the route id directly, not by the resolved active instance.
-        var client = glt.GetClient(id);
+        var client = _atherInstanceManager.GetClient(id);
         if (client == null)
             return NotFound();
 
@@ -308,7 +308,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            gls.LogError(ex, "Error removing output device audio streams for instance {Id}", id);
+            _logger.LogError(ex, "Error removing output device audio streams for instance {Id}", id);
             return StatusCode(500, "Error removing output device audio streams");
         }
     }
@@ -323,7 +323,7 @@ public partial class AtherInstanceController : ControllerBase
     {
         // Routing and level changes target the currently active instance for this id.
         var client =
-            glt.GetClient(await gmc.CurrentActiveAsync(id, HttpContext.RequestAborted));
+            _atherInstanceManager.GetClient(await _activeCores.CurrentActiveAsync(id, HttpContext.RequestAborted));
         if (client == null)
             return NotFound();
 
@@ -335,7 +335,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            gls.LogError(ex, "Error adding remote channels to output device audio streams for instance {Id}", id);
+            _logger.LogError(ex, "Error adding remote channels to output device audio streams for instance {Id}", id);
             return StatusCode(500, "Error adding remote channels to output device audio streams");
         }
     }
@@ -350,7 +350,7 @@ public partial class AtherInstanceController : ControllerBase
             [FromBody] List<RemoteChannelToOutputDeviceDto> levelAdjust)
     {
         var client =
-            glt.GetClient(await gmc.CurrentActiveAsync(id, HttpContext.RequestAborted));
+            _atherInstanceManager.GetClient(await _activeCores.CurrentActiveAsync(id, HttpContext.RequestAborted));
         if (client == null)
             return NotFound();
 
@@ -364,7 +364,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            gls.LogError(ex,
+            _logger.LogError(ex,
                 "Error adjusting level of remote channels to output device audio streams for instance {Id}", id);
             return StatusCode(500, "Error adjusting level of remote channels to output device audio streams");
         }

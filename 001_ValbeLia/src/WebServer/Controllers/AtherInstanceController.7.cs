@@ -17,7 +17,7 @@ namespace ValbeLia.WebServer.Controllers
         {
             // GetClient runs outside the try, so a null result gives 404 and anything it throws is
             // not turned into the 500 below.
-            var client = glt.GetClient(id);
+            var client = _atherInstanceManager.GetClient(id);
             if (client == null) return NotFound();
 
             try
@@ -30,7 +30,7 @@ namespace ValbeLia.WebServer.Controllers
                 // Every failure from the instance call becomes a 500 with a fixed message. The
                 // exception is only logged and never returned to the caller. The same pattern is
                 // used throughout this controller.
-                gls.LogError(ex, "Error getting stream routing outgoing streams for instance {Id}", id);
+                _logger.LogError(ex, "Error getting stream routing outgoing streams for instance {Id}", id);
                 return StatusCode(500, "Error retrieving stream routing outgoing streams");
             }
         }
@@ -39,7 +39,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpPost("{id:long}/outbound-streams")]
         public async Task<ActionResult<List<AudioActionStatusDto>>> AddOutboundStreams(long id, [FromBody] List<OutboundStreamDto> streams)
         {
-            var client = glt.GetClient(id);
+            var client = _atherInstanceManager.GetClient(id);
             if (client == null) return NotFound();
 
             try
@@ -52,7 +52,7 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                gls.LogError(ex, "Error adding outbound streams for instance {Id}", id);
+                _logger.LogError(ex, "Error adding outbound streams for instance {Id}", id);
                 return StatusCode(500, "Error adding outbound streams");
             }
         }
@@ -61,7 +61,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpDelete("{id:long}/outbound-streams")]
         public async Task<ActionResult<List<AudioActionStatusDto>>> RemoveOutboundStreams(long id, [FromBody] List<uint> sessionIds)
         {
-            var client = glt.GetClient(id);
+            var client = _atherInstanceManager.GetClient(id);
             if (client == null) return NotFound();
 
             try
@@ -71,7 +71,7 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                gls.LogError(ex, "Error removing outbound streams for instance {Id}", id);
+                _logger.LogError(ex, "Error removing outbound streams for instance {Id}", id);
                 return StatusCode(500, "Error removing outbound streams");
             }
         }
@@ -80,7 +80,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpGet("{id:long}/panels")]
         public async Task<ActionResult<List<PanelDto>>> GetPanels(long id)
         {
-            var client = glt.GetClient(id);
+            var client = _atherInstanceManager.GetClient(id);
             if (client == null) return NotFound();
 
             try
@@ -90,7 +90,7 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                gls.LogError(ex, "Error getting panels for instance {Id}", id);
+                _logger.LogError(ex, "Error getting panels for instance {Id}", id);
                 return StatusCode(500, "Error retrieving panels");
             }
         }
@@ -99,7 +99,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpPost("{id:long}/panels")]
         public async Task<ActionResult<List<AudioActionStatusDto>>> AddPanels(long id, [FromBody] List<PanelDto> panels)
         {
-            var client = glt.GetClient(id);
+            var client = _atherInstanceManager.GetClient(id);
             if (client == null) return NotFound();
 
             try
@@ -111,7 +111,7 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                gls.LogError(ex, "Error adding panels for instance {Id}", id);
+                _logger.LogError(ex, "Error adding panels for instance {Id}", id);
                 return StatusCode(500, "Error adding panels");
             }
         }
@@ -120,7 +120,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpDelete("{id:long}/panels")]
         public async Task<ActionResult<List<AudioActionStatusDto>>> RemovePanels(long id, [FromBody] List<int> panelIds)
         {
-            var client = glt.GetClient(id);
+            var client = _atherInstanceManager.GetClient(id);
             if (client == null) return NotFound();
 
             try
@@ -132,7 +132,7 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                gls.LogError(ex, "Error removing panels for instance {Id}", id);
+                _logger.LogError(ex, "Error removing panels for instance {Id}", id);
                 return StatusCode(500, "Error removing panels");
             }
         }
@@ -141,7 +141,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpGet("{id:long}/party-lines")]
         public async Task<ActionResult<List<PartyLineDto>>> GetPartyLines(long id)
         {
-            var client = glt.GetClient(id);
+            var client = _atherInstanceManager.GetClient(id);
             if (client == null) return NotFound();
 
             try
@@ -151,7 +151,7 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                gls.LogError(ex, "Error getting party lines for instance {Id}", id);
+                _logger.LogError(ex, "Error getting party lines for instance {Id}", id);
                 return StatusCode(500, "Error retrieving party lines");
             }
         }
@@ -173,9 +173,9 @@ namespace ValbeLia.WebServer.Controllers
                 return BadRequest("Choose a party line.");
 
             // Unlike the other endpoints, the client is looked up by the result of
-            // gmc.CurrentActiveAsync for id, not by id itself. The request's abort token is passed
+            // _activeCores.CurrentActiveAsync for id, not by id itself. The request's abort token is passed
             // so that lookup can stop when the caller disconnects.
-            var client = glt.GetClient(await gmc.CurrentActiveAsync(id, HttpContext.RequestAborted));
+            var client = _atherInstanceManager.GetClient(await _activeCores.CurrentActiveAsync(id, HttpContext.RequestAborted));
             if (client == null) return NotFound();
 
             try
@@ -190,7 +190,7 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                gls.LogError(ex, "Error getting the members of party line {PartyLineId} on instance {Id}", partyLineId, id);
+                _logger.LogError(ex, "Error getting the members of party line {PartyLineId} on instance {Id}", partyLineId, id);
                 return StatusCode(500, "Error retrieving party line members");
             }
         }
@@ -200,13 +200,13 @@ namespace ValbeLia.WebServer.Controllers
         [HttpPost("{id:long}")]
         public async Task<IActionResult> StartPartyLineMembersLive(long id)
         {
-            if (glt.GetClient(id) == null) return NotFound();
+            if (_atherInstanceManager.GetClient(id) == null) return NotFound();
             // StartAsync receives both how to start the live view and how to stop it. The start
-            // delegate wraps a synchronous glu call in a completed task so both delegates share
+            // delegate wraps a synchronous _grpcWorker call in a completed task so both delegates share
             // one asynchronous shape.
-            await glw.StartAsync(HttpContext, id, PartyLineMembersStream,
-                () => { glu.StartPartyLineMembersLive(id); return Task.CompletedTask; },
-                () => glu.StopPartyLineMembersLiveAsync(id), false);
+            await _liveStreamViewers.StartAsync(HttpContext, id, PartyLineMembersStream,
+                () => { _grpcWorker.StartPartyLineMembersLive(id); return Task.CompletedTask; },
+                () => _grpcWorker.StopPartyLineMembersLiveAsync(id), false);
             return NoContent();
         }
 
@@ -214,9 +214,9 @@ namespace ValbeLia.WebServer.Controllers
         [HttpPost("{id:long}")]
         public async Task<IActionResult> StopPartyLineMembersLive(long id)
         {
-            // Stop does not check for a client first, so it still reaches StopAsync when glt has
+            // Stop does not check for a client first, so it still reaches StopAsync when _atherInstanceManager has
             // no client for id.
-            await glw.StopAsync(HttpContext, id, PartyLineMembersStream);
+            await _liveStreamViewers.StopAsync(HttpContext, id, PartyLineMembersStream);
             return NoContent();
         }
 
@@ -224,12 +224,12 @@ namespace ValbeLia.WebServer.Controllers
         [HttpPost("{id:long}")]
         public async Task<IActionResult> StartNetworkInterfacesLive(long id)
         {
-            if (glt.GetClient(id) == null) return NotFound();
+            if (_atherInstanceManager.GetClient(id) == null) return NotFound();
             // Same start/stop pairing as the party line members view, keyed by
             // NetworkInterfacesStream.
-            await glw.StartAsync(HttpContext, id, NetworkInterfacesStream,
-                () => { glu.StartNetworkInterfacesLive(id); return Task.CompletedTask; },
-                () => glu.StopNetworkInterfacesLiveAsync(id), false);
+            await _liveStreamViewers.StartAsync(HttpContext, id, NetworkInterfacesStream,
+                () => { _grpcWorker.StartNetworkInterfacesLive(id); return Task.CompletedTask; },
+                () => _grpcWorker.StopNetworkInterfacesLiveAsync(id), false);
             return NoContent();
         }
 
@@ -237,7 +237,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpPost("{id:long}")]
         public async Task<IActionResult> StopNetworkInterfacesLive(long id)
         {
-            await glw.StopAsync(HttpContext, id, NetworkInterfacesStream);
+            await _liveStreamViewers.StopAsync(HttpContext, id, NetworkInterfacesStream);
             return NoContent();
         }
 
@@ -245,11 +245,11 @@ namespace ValbeLia.WebServer.Controllers
         [HttpPost("{id:long}")]
         public async Task<IActionResult> StartSipStatusLive(long id)
         {
-            if (glt.GetClient(id) == null) return NotFound();
+            if (_atherInstanceManager.GetClient(id) == null) return NotFound();
             // Same start/stop pairing, keyed by SipStatusStream.
-            await glw.StartAsync(HttpContext, id, SipStatusStream,
-                () => { glu.StartSipStatusLive(id); return Task.CompletedTask; },
-                () => glu.StopSipStatusLiveAsync(id), false);
+            await _liveStreamViewers.StartAsync(HttpContext, id, SipStatusStream,
+                () => { _grpcWorker.StartSipStatusLive(id); return Task.CompletedTask; },
+                () => _grpcWorker.StopSipStatusLiveAsync(id), false);
             return NoContent();
         }
 
@@ -257,7 +257,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpPost("{id:long}")]
         public async Task<IActionResult> StopSipStatusLive(long id)
         {
-            await glw.StopAsync(HttpContext, id, SipStatusStream);
+            await _liveStreamViewers.StopAsync(HttpContext, id, SipStatusStream);
             return NoContent();
         }
 
@@ -265,11 +265,11 @@ namespace ValbeLia.WebServer.Controllers
         [HttpPost("{id:long}")]
         public async Task<IActionResult> StartIncomingCallsLive(long id)
         {
-            if (glt.GetClient(id) == null) return NotFound();
+            if (_atherInstanceManager.GetClient(id) == null) return NotFound();
             // Same start/stop pairing, keyed by IncomingCallsStream.
-            await glw.StartAsync(HttpContext, id, IncomingCallsStream,
-                () => { glu.StartIncomingCallsLive(id); return Task.CompletedTask; },
-                () => glu.StopIncomingCallsLiveAsync(id), false);
+            await _liveStreamViewers.StartAsync(HttpContext, id, IncomingCallsStream,
+                () => { _grpcWorker.StartIncomingCallsLive(id); return Task.CompletedTask; },
+                () => _grpcWorker.StopIncomingCallsLiveAsync(id), false);
             return NoContent();
         }
 
@@ -277,7 +277,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpPost("{id:long}")]
         public async Task<IActionResult> StopIncomingCallsLive(long id)
         {
-            await glw.StopAsync(HttpContext, id, IncomingCallsStream);
+            await _liveStreamViewers.StopAsync(HttpContext, id, IncomingCallsStream);
             return NoContent();
         }
 
@@ -285,11 +285,11 @@ namespace ValbeLia.WebServer.Controllers
         [HttpPost("{id:long}")]
         public async Task<IActionResult> StartDtmfLive(long id)
         {
-            if (glt.GetClient(id) == null) return NotFound();
+            if (_atherInstanceManager.GetClient(id) == null) return NotFound();
             // Same start/stop pairing, keyed by DtmfStream.
-            await glw.StartAsync(HttpContext, id, DtmfStream,
-                () => { glu.StartDtmfLive(id); return Task.CompletedTask; },
-                () => glu.StopDtmfLiveAsync(id), false);
+            await _liveStreamViewers.StartAsync(HttpContext, id, DtmfStream,
+                () => { _grpcWorker.StartDtmfLive(id); return Task.CompletedTask; },
+                () => _grpcWorker.StopDtmfLiveAsync(id), false);
             return NoContent();
         }
 
@@ -297,7 +297,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpPost("{id:long}")]
         public async Task<IActionResult> StopDtmfLive(long id)
         {
-            await glw.StopAsync(HttpContext, id, DtmfStream);
+            await _liveStreamViewers.StopAsync(HttpContext, id, DtmfStream);
             return NoContent();
         }
 
@@ -305,7 +305,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpPost("{id:long}/party-lines")]
         public async Task<ActionResult<List<AudioActionStatusDto>>> AddPartyLines(long id, [FromBody] List<PartyLineDto> partyLines)
         {
-            var client = glt.GetClient(id);
+            var client = _atherInstanceManager.GetClient(id);
             if (client == null) return NotFound();
 
             try
@@ -315,7 +315,7 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                gls.LogError(ex, "Error adding party lines for instance {Id}", id);
+                _logger.LogError(ex, "Error adding party lines for instance {Id}", id);
                 return StatusCode(500, "Error adding party lines");
             }
         }
@@ -324,7 +324,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpDelete("{id:long}/party-lines")]
         public async Task<ActionResult<List<AudioActionStatusDto>>> RemovePartyLines(long id, [FromBody] List<uint> partyLineIds)
         {
-            var client = glt.GetClient(id);
+            var client = _atherInstanceManager.GetClient(id);
             if (client == null) return NotFound();
 
             try
@@ -336,7 +336,7 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                gls.LogError(ex, "Error removing party lines for instance {Id}", id);
+                _logger.LogError(ex, "Error removing party lines for instance {Id}", id);
                 return StatusCode(500, "Error removing party lines");
             }
         }
@@ -345,7 +345,7 @@ namespace ValbeLia.WebServer.Controllers
         [HttpGet("{id:long}/automation-rules")]
         public async Task<ActionResult<List<AutomationRuleWireDto>>> GetAutomationRulesFromWorker(long id)
         {
-            var client = glt.GetClient(id);
+            var client = _atherInstanceManager.GetClient(id);
             if (client == null) return NotFound();
 
             try
@@ -359,7 +359,7 @@ namespace ValbeLia.WebServer.Controllers
             }
             catch (Exception ex)
             {
-                gls.LogError(ex, "Error getting automation rules for instance {Id}", id);
+                _logger.LogError(ex, "Error getting automation rules for instance {Id}", id);
                 return StatusCode(500, "Error retrieving automation rules");
             }
         }

@@ -134,7 +134,7 @@ public partial class AtherInstanceController : ControllerBase
     public async Task<ActionResult<CoreCertificateStatusDto>> GetCertificates(long id, CancellationToken cancellationToken)
     {
         // Read-only, so the entity isn't tracked.
-        AtherInstanceModel? instance = await glq.AtherInstance.AsNoTracking().FirstOrDefaultAsync(i => i.Id == id,
+        AtherInstanceModel? instance = await _context.AtherInstance.AsNoTracking().FirstOrDefaultAsync(i => i.Id == id,
             cancellationToken);
         if (instance == null) return NotFound();
 
@@ -149,8 +149,8 @@ public partial class AtherInstanceController : ControllerBase
         [FromBody] GenerateCertificatesDto request, CancellationToken cancellationToken)
     {
         // Tracked, because a successful action saves changes to it.
-        AtherInstanceModel? instance = await glq.AtherInstance.FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
-        AudioEngineGrpcClient? client = glt.GetClient(id);
+        AtherInstanceModel? instance = await _context.AtherInstance.FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
+        AudioEngineGrpcClient? client = _atherInstanceManager.GetClient(id);
         if (instance == null || client == null) return NotFound();
 
         // Blank entries are dropped so empty form rows don't become empty SANs.
@@ -180,7 +180,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            gls.LogError(ex, "GenerateCertificates failed for instance {Id}", id);
+            _logger.LogError(ex, "GenerateCertificates failed for instance {Id}", id);
             // Only a transport failure gives 502. A failure the core reports comes back in the
             // result body.
             return StatusCode(StatusCodes.Status502BadGateway, "Could not reach the instance");
@@ -202,7 +202,7 @@ public partial class AtherInstanceController : ControllerBase
                 instance.GrpcUri = CoreTrust.WithHttps(instance.GrpcUri);
             // Saved before the trust cache is updated, so if the save throws, the cache still
             // matches the stored record.
-            await glq.SaveChangesAsync(cancellationToken);
+            await _context.SaveChangesAsync(cancellationToken);
             CoreTrust.Set(id, instance.GrpcUri, instance.TlsCaCertificatePem, instance.GrpcTlsActive, instance.GrpcApiKey);
         }
 
@@ -215,8 +215,8 @@ public partial class AtherInstanceController : ControllerBase
     public async Task<ActionResult<CertificateActionResultDto>> InstallCertificates(long id,
         [FromBody] InstallCertificatesDto request, CancellationToken cancellationToken)
     {
-        AtherInstanceModel? instance = await glq.AtherInstance.FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
-        AudioEngineGrpcClient? client = glt.GetClient(id);
+        AtherInstanceModel? instance = await _context.AtherInstance.FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
+        AudioEngineGrpcClient? client = _atherInstanceManager.GetClient(id);
         if (instance == null || client == null) return NotFound();
 
         // The chain must terminate at the CA that was trusted: without this a chain for some
@@ -246,7 +246,7 @@ public partial class AtherInstanceController : ControllerBase
         }
         catch (Exception ex)
         {
-            gls.LogError("InstallCertificates failed for instance {Id}: {Error}", id, ex.Message);
+            _logger.LogError("InstallCertificates failed for instance {Id}: {Error}", id, ex.Message);
             return StatusCode(StatusCodes.Status502BadGateway, "Could not reach the instance");
         }
 
@@ -259,7 +259,7 @@ public partial class AtherInstanceController : ControllerBase
             string leafPem = request.CertificateChainPem;
             // The issuer check runs in memory, so the whole catalogue is loaded. The first entry
             // that issued the leaf wins, and no match leaves the link null.
-            var catalogue = await glq.CertificateAuthority.AsNoTracking().ToListAsync(cancellationToken);
+            var catalogue = await _context.CertificateAuthority.AsNoTracking().ToListAsync(cancellationToken);
             // IssuedBySafe turns a malformed catalogue PEM into "not the issuer", so one bad entry
             // can't abort a successful install.
             instance.CertificateAuthorityId = catalogue.FirstOrDefault(ca => IssuedBySafe(leafPem, ca.CertificatePem))?.Id;
@@ -271,7 +271,7 @@ public partial class AtherInstanceController : ControllerBase
             // no longer serves what the next health poll asks it for.
             if (instance.GrpcTlsActive)
                 instance.GrpcUri = CoreTrust.WithHttps(instance.GrpcUri);
-            await glq.SaveChangesAsync(cancellationToken);
+            await _context.SaveChangesAsync(cancellationToken);
             CoreTrust.Set(id, instance.GrpcUri, instance.TlsCaCertificatePem, instance.GrpcTlsActive, instance.GrpcApiKey);
         }
 
@@ -295,14 +295,14 @@ public partial class AtherInstanceController : ControllerBase
     [HttpPost("{id:long}")]
     public async Task<IActionResult> ForgetCoreTrust(long id, CancellationToken cancellationToken)
     {
-        AtherInstanceModel? instance = await glq.AtherInstance.FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
+        AtherInstanceModel? instance = await _context.AtherInstance.FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
         if (instance == null) return NotFound();
 
         // The management address is left as it is; only the trust and the TLS flag are cleared.
         instance.CertificateAuthorityId = null;
         instance.TlsCaCertificatePem = null;
         instance.GrpcTlsActive = false;
-        await glq.SaveChangesAsync(cancellationToken);
+        await _context.SaveChangesAsync(cancellationToken);
         // The trust cache is updated only after the save, with no CA and TLS off.
         CoreTrust.Set(id, instance.GrpcUri, null, false, instance.GrpcApiKey);
         return NoContent();
@@ -313,7 +313,7 @@ public partial class AtherInstanceController : ControllerBase
     {
         CoreCertificateStatusDto dto;
         // The record was loaded from the database, so it has an Id.
-        var client = glt.GetClient(instance.Id!.Value);
+        var client = _atherInstanceManager.GetClient(instance.Id!.Value);
         try
         {
             // Failures become an unreachable status instead of an error response. The admin trust
@@ -367,7 +367,7 @@ public partial class AtherInstanceController : ControllerBase
     [GrpcAsAdmin]
     public async Task<ActionResult<CoreAuthStatusDto>> GetGrpcAuth(long id, CancellationToken cancellationToken)
     {
-        AtherInstanceModel? instance = await glq.AtherInstance.AsNoTracking().FirstOrDefaultAsync(i => i.Id == id,
+        AtherInstanceModel? instance = await _context.AtherInstance.AsNoTracking().FirstOrDefaultAsync(i => i.Id == id,
             cancellationToken);
         if (instance == null) return NotFound();
 
@@ -381,8 +381,8 @@ public partial class AtherInstanceController : ControllerBase
     public async Task<ActionResult<GrpcAuthActionResultDto>> EnrollGrpcApiKey(long id,
         [FromServices] CoreGrpcAuthService grpcAuth, CancellationToken cancellationToken)
     {
-        AtherInstanceModel? instance = await glq.AtherInstance.FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
-        AudioEngineGrpcClient? client = glt.GetClient(id);
+        AtherInstanceModel? instance = await _context.AtherInstance.FirstOrDefaultAsync(i => i.Id == id, cancellationToken);
+        AudioEngineGrpcClient? client = _atherInstanceManager.GetClient(id);
         if (instance == null || client == null) return NotFound();
 
         CoreGrpcAuthResult result;
@@ -391,12 +391,12 @@ public partial class AtherInstanceController : ControllerBase
         try { result = await grpcAuth.EnrollAdminKeyAsync(id, cancellationToken); }
         catch (RpcException ex)
         {
-            gls.LogError("CreateApiKey failed for instance {Id}: {Status} {Detail}", id, ex.StatusCode, ex.Status.Detail);
+            _logger.LogError("CreateApiKey failed for instance {Id}: {Status} {Detail}", id, ex.StatusCode, ex.Status.Detail);
             return new GrpcAuthActionResultDto { Success = false, Error = GrpcAuthError(ex) };
         }
         catch (Exception ex)
         {
-            gls.LogError(ex, "CreateApiKey failed for instance {Id}", id);
+            _logger.LogError(ex, "CreateApiKey failed for instance {Id}", id);
             return StatusCode(StatusCodes.Status502BadGateway, "Could not reach the instance");
         }
 
@@ -404,7 +404,7 @@ public partial class AtherInstanceController : ControllerBase
             return new GrpcAuthActionResultDto { Success = false, Error = result.Error };
 
         // The service saved the key itself; this tracked instance is stale until reloaded.
-        await glq.Entry(instance).ReloadAsync(cancellationToken);
+        await _context.Entry(instance).ReloadAsync(cancellationToken);
         // Success is whether the core accepted the new key on a fresh call, not merely whether the
         // key was created.
         CoreAuthStatusDto status = await GrpcAuthStatus(instance, cancellationToken);
