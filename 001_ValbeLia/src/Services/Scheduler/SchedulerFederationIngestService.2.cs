@@ -51,7 +51,7 @@ public partial class SchedulerFederationIngestService
         {
             // The feeds changed: the bindings are rebuilt and the worker is woken.
             await this.routing.RebuildBindings(schedulerEvent, false, cancellationToken);
-            this.hjy?.Nudge();
+            this.signal?.Nudge();
         }
 
         // The roster as the admin has it, for this participant. It saves along with the rest.
@@ -96,7 +96,7 @@ public partial class SchedulerFederationIngestService
 
             changed = true;
 
-            this.hjy?.Nudge();
+            this.signal?.Nudge();
         }
 
         // The changes the administrator described, so the participant's timeline has the same
@@ -128,7 +128,7 @@ public partial class SchedulerFederationIngestService
 
         // A moved window is picked up by the worker that starts and stops the cores; do not make
         // it wait for its next sweep.
-        this.hjy?.Nudge();
+        this.signal?.Nudge();
 
         return SchedulerFederationAckDto.Ok("window recorded");
     }
@@ -297,7 +297,7 @@ public partial class SchedulerFederationIngestService
 
         await this.context.SaveChangesAsync(cancellationToken);
 
-        this.hjy?.Nudge();
+        this.signal?.Nudge();
 
         return SchedulerFederationAckDto.Ok("new event admin recorded");
     }
