@@ -213,7 +213,7 @@ public static class DatabaseServiceCollectionExtensions
         {
             var builder = new MySqlConnectionStringBuilder(connectionString)
             {
-                ConnectionTimeout = (uint)ProbeTimeoutSeconds,
+                ConnectionTimeout = ProbeTimeoutSeconds,
                 // Probe the server rather than the configured database.
                 Database = string.Empty,
             };

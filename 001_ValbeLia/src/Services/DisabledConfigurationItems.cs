@@ -70,7 +70,7 @@ public sealed class DisabledConfigurationItems
     /// <summary>
     /// A null entity is never owned. The object cast keeps any overloaded == out of the check.
     /// </summary>
-    public bool Owns(AudioEntityModel entity) => (object)entity != null
+    public bool Owns(AudioEntityModel entity) => entity != null
         && _channels.Contains((entity.AtherInstanceAudioNetworkConfigurationModelId, entity.EntityType, entity.SessionId));
 
     public static async Task<List<AudioEntityModel>> MarkAsync(AppDbContext context, List<AudioEntityModel> entities)

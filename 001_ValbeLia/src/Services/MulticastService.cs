@@ -230,7 +230,7 @@ public sealed class CoreMulticastObservationSource : IMulticastObservationSource
         return [.. streams
             .Where(s => s.RemoteAddress?.LiveStatus is { Multicast: true })
             .Select(s => new MulticastObservation(
-                SessionId: (long)s.SessionId,
+                SessionId: s.SessionId,
                 Address: s.RemoteAddress.IpAddress,
                 Joined: s.RemoteAddress.LiveStatus.MulticastJoined,
                 JoinFailed: s.RemoteAddress.LiveStatus.Errors.Contains(

@@ -161,9 +161,9 @@ public static class NetworkTopologyBuilder
             SipPort = Port(live?.Server?.SipPort, c.SipPort, DefaultSipPort),
             PanelEnabled = live?.Panel?.Enabled,
             PanelTls = live?.Panel?.Tls,
-            PanelPort = Port((int?)(live?.Panel is { WebPort: > 0 } p ? (int)p.WebPort : null), null, DefaultPanelPort),
-            PanelMediaPort = Port((int?)(live?.Panel is { WebrtcUdpPort: > 0 } p2 ? (int)p2.WebrtcUdpPort : null), null, DefaultPanelPort),
-            MeshPort = Port((int?)(live?.Node is { RaftPort: > 0 } n ? (int)n.RaftPort : null), null, DefaultMeshPort),
+            PanelPort = Port(live?.Panel is { WebPort: > 0 } p ? (int)p.WebPort : null, null, DefaultPanelPort),
+            PanelMediaPort = Port(live?.Panel is { WebrtcUdpPort: > 0 } p2 ? (int)p2.WebrtcUdpPort : null, null, DefaultPanelPort),
+            MeshPort = Port(live?.Node is { RaftPort: > 0 } n ? (int)n.RaftPort : null, null, DefaultMeshPort),
             MeshAudioPortStart = Port(config?.PortRangeStart is > 0 ? config.PortRangeStart : null, null, DefaultMeshAudioStart),
             MeshAudioPortEnd = Port(config?.PortRangeEnd is > 0 ? config.PortRangeEnd : null, null, DefaultMeshAudioEnd),
             // Unicast-by-default: only an explicitly multicast mesh endpoint is drawn on the multicast group.

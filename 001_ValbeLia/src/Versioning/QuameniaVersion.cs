@@ -69,7 +69,7 @@ public static class QuameniaVersion
 
     public static int? Compare(string? a, string? b)
     {
-        return TryParse(a, out var left) && TryParse(b, out var right) ? left.CompareTo(right) : (int?)null;
+        return TryParse(a, out var left) && TryParse(b, out var right) ? left.CompareTo(right) : null;
     }
 
     public static bool IsReleaseVersion(Version version)

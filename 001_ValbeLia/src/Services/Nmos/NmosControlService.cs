@@ -109,7 +109,7 @@ public class NmosControlService
         Task<string?> constraints = GetPartialAsync("constraints", true);
         // Only senders expose a transportfile, and its raw SDP text is kept without JSON
         // reformatting.
-        Task<string?> transportFile = (kind == NmosConnectionKind.Sender ? GetPartialAsync("transportfile", false) : Task.FromResult<string?>((string?)null));
+        Task<string?> transportFile = (kind == NmosConnectionKind.Sender ? GetPartialAsync("transportfile", false) : Task.FromResult<string?>(null));
         await Task.WhenAll(staged, active, constraints, transportFile);
         state.Staged = staged.Result;
         state.Active = active.Result;

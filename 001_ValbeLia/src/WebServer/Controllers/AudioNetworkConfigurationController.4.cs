@@ -793,7 +793,7 @@ namespace ValbeLia.WebServer.Controllers
                                     // An entity not in this junction's map keeps its source id.
                                     // Transcribers and party line associations behave differently:
                                     // there an unmapped entity becomes null.
-                                    var mappedAudioEntityId = audioEntityMap.TryGetValue((long)channelConfiguration.AudioEntityModelId, out var mappedEntityId)
+                                    var mappedAudioEntityId = audioEntityMap.TryGetValue(channelConfiguration.AudioEntityModelId, out var mappedEntityId)
                                         ? mappedEntityId
                                         : channelConfiguration.AudioEntityModelId;
 

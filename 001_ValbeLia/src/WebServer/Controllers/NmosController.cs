@@ -185,11 +185,11 @@ namespace ValbeLia.WebServer.Controllers
             NmosEndpointModel entity = await _context.NmosEndpoint.FindAsync(new object[1] { id }, cancellationToken);
             if (entity == null)
             {
-                return (IActionResult)NotFound();
+                return NotFound();
             }
             _context.NmosEndpoint.Remove(entity);
             await _context.SaveChangesAsync(cancellationToken);
-            return (IActionResult)NoContent();
+            return NoContent();
         }
 
         /// <summary>
@@ -228,11 +228,11 @@ namespace ValbeLia.WebServer.Controllers
                 _logger.LogWarning("NMOS request failed: {Message}", new object[1] { ex2.Message });
                 // Only transport failures get the "Node unreachable" prefix. Other matched
                 // exceptions pass their message through unchanged as the 502 body.
-                return (ActionResult<T>)StatusCode(502, (object)((ex2 is HttpRequestException) ? ("Node unreachable: " + ex2.Message) : ex2.Message));
+                return (ActionResult<T>)StatusCode(502, ((ex2 is HttpRequestException) ? ("Node unreachable: " + ex2.Message) : ex2.Message));
             }
             catch (TaskCanceledException) when (!base.HttpContext.RequestAborted.IsCancellationRequested)
             {
-                return (ActionResult<T>)StatusCode(504, (object)"The NMOS node did not respond in time.");
+                return (ActionResult<T>)StatusCode(504, "The NMOS node did not respond in time.");
             }
         }
     }

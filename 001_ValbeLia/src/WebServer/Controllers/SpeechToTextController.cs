@@ -206,7 +206,7 @@ public class SpeechToTextController(
 
             // The cast is reached only after the check above, so MeshCoreId is known to be
             // positive here.
-            request.Mesh = new MeshModelSource { CoreId = (int)donor.MeshCoreId!.Value, ModelId = dto.FromModelId! };
+            request.Mesh = new MeshModelSource { CoreId = donor.MeshCoreId!.Value, ModelId = dto.FromModelId! };
             modelId = dto.FromModelId!;
             source = "core:" + donor.Name;
         }

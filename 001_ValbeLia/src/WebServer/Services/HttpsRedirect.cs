@@ -77,7 +77,7 @@ public static class HttpsRedirect
                 if (node is JsonObject o)
                     endpoints.Add((name, o, sectionRedirect && !IsMarked(o)));
         }
-        var alwaysHttp = Redirecting(endpoints.Select(e => ((string?)e.Object["Url"]?.ToString(), e.Redirect)).ToList()).ToHashSet();
+        var alwaysHttp = Redirecting(endpoints.Select(e => (e.Object["Url"]?.ToString(), e.Redirect)).ToList()).ToHashSet();
 
         for (var i = 0; i < endpoints.Count; i++)
         {
