@@ -19,7 +19,7 @@ public partial class SchedulerController : ControllerBase
     /// when no instance is linked.
     /// </summary>
     private IQueryable<SchedulerSiteDto> SiteQuery() =>
-        eon.SchedulerSite.OrderBy(r => r.SchedulerParticipantModelId).ThenBy(r => r.Name).Select(r => new SchedulerSiteDto
+        _context.SchedulerSite.OrderBy(r => r.SchedulerParticipantModelId).ThenBy(r => r.Name).Select(r => new SchedulerSiteDto
         {
             Id = r.Id,
             SchedulerParticipantModelId = r.SchedulerParticipantModelId,
@@ -29,7 +29,7 @@ public partial class SchedulerController : ControllerBase
             AtherInstanceName = r.AtherInstance == null ? null : r.AtherInstance.Name,
             AtherInstanceAudioNetworkConfigurationModelId = r.AtherInstanceAudioNetworkConfigurationModelId,
             AudioNetworkConfigurationName = r.AudioNetworkConfiguration != null && r.AudioNetworkConfiguration.AudioNetworkConfiguration != null ? r.AudioNetworkConfiguration.AudioNetworkConfiguration.Name : null,
-            ConfigurationNotActive = r.AudioNetworkConfiguration != null && !eon.LicenseProfile.Any(p => p.IsActive && p.ActiveConfigurationId == (long?)r.AudioNetworkConfiguration.AudioNetworkConfigurationModelId),
+            ConfigurationNotActive = r.AudioNetworkConfiguration != null && !_context.LicenseProfile.Any(p => p.IsActive && p.ActiveConfigurationId == (long?)r.AudioNetworkConfiguration.AudioNetworkConfigurationModelId),
             SchedulerPortRangeStart = r.AtherInstance != null ? r.AtherInstance.SchedulerPortRangeStart : null,
             SchedulerPortRangeEnd = r.AtherInstance != null ? r.AtherInstance.SchedulerPortRangeEnd : null,
             AllowedResourceCount = r.Resources != null ? r.Resources.Count : 0,
@@ -54,18 +54,18 @@ public partial class SchedulerController : ControllerBase
         // An empty list sends empty IN filters, so every lookup is empty and each summary falls
         // back to zero counts and empty lists.
         var eventIds = events.Select(r => r.Id).ToList();
-        var rolesByEventId = await eon.SchedulerEventRoles.Where(r => eventIds.Contains(r.SchedulerEventModelId)).Select(r => new { r.SchedulerEventModelId, r.SchedulerParticipantModelId, r.ExternalParticipantIdentityKey, r.PartyLineKey, r.WebPanelRoleModelId }).ToListAsync(cancellationToken);
+        var rolesByEventId = await _context.SchedulerEventRoles.Where(r => eventIds.Contains(r.SchedulerEventModelId)).Select(r => new { r.SchedulerEventModelId, r.SchedulerParticipantModelId, r.ExternalParticipantIdentityKey, r.PartyLineKey, r.WebPanelRoleModelId }).ToListAsync(cancellationToken);
         // The > 0 test also excludes null ids, because a lifted comparison with null is false. The
         // ! is therefore safe here.
         var roleParticipantIds = rolesByEventId.Where(r => r.SchedulerParticipantModelId > 0).Select(r => r.SchedulerParticipantModelId!.Value).Distinct().ToList();
-        var roleParticipants = await eon.SchedulerParticipants.Where(r => roleParticipantIds.Contains(r.Id)).ToListAsync(cancellationToken);
+        var roleParticipants = await _context.SchedulerParticipants.Where(r => roleParticipantIds.Contains(r.Id)).ToListAsync(cancellationToken);
         var rolesByParticipantId = roleParticipants.ToDictionary(r => r.Id, r => (r.ParticipantName, r.ExternalParticipantIdentityKey, r.CotURI));
         // Grouping and counting run in the database, so one row comes back per event that has at
         // least one participant row. SiteResponseCount counts only "Accepted" and "Declined", so
         // "AcceptedWithIssues" and "AwaitingSiteConfirmation" rows count toward
         // InvitedParticipantCount but not toward site responses. For example, 2 Accepted, 1
         // AcceptedWithIssues and 1 Declined give 3 site responses out of 4 invited.
-        var responseSummary = await eon.SchedulerEventParticipants.Where(r => eventIds.Contains(r.SchedulerEventModelId)).GroupBy(r => r.SchedulerEventModelId).Select(g => new { g.Key, SiteResponseCount = g.Count(r => r.ResponseStatus == "Accepted" || r.ResponseStatus == "Declined"), InvitedParticipantCount = g.Count(), AwaitingSiteConfirmationCount = g.Count(r => r.ResponseStatus == "AwaitingSiteConfirmation"), AcceptedParticipantCount = g.Count(r => r.ResponseStatus == "Accepted"), AcceptedWithIssuesParticipantCount = g.Count(r => r.ResponseStatus == "AcceptedWithIssues"), DeclinedParticipantCount = g.Count(r => r.ResponseStatus == "Declined") }).ToListAsync(cancellationToken);
+        var responseSummary = await _context.SchedulerEventParticipants.Where(r => eventIds.Contains(r.SchedulerEventModelId)).GroupBy(r => r.SchedulerEventModelId).Select(g => new { g.Key, SiteResponseCount = g.Count(r => r.ResponseStatus == "Accepted" || r.ResponseStatus == "Declined"), InvitedParticipantCount = g.Count(), AwaitingSiteConfirmationCount = g.Count(r => r.ResponseStatus == "AwaitingSiteConfirmation"), AcceptedParticipantCount = g.Count(r => r.ResponseStatus == "Accepted"), AcceptedWithIssuesParticipantCount = g.Count(r => r.ResponseStatus == "AcceptedWithIssues"), DeclinedParticipantCount = g.Count(r => r.ResponseStatus == "Declined") }).ToListAsync(cancellationToken);
         var responseSummaryByEventId = responseSummary.ToDictionary(r => r.Key, r => r);
         // One entry per role that has a party line. A key shared by several roles appears once for
         // each role.
@@ -76,7 +76,7 @@ public partial class SchedulerController : ControllerBase
         // Keyed by event id, so each event gets one invitee response. When an event has two or
         // more invited participants, the row with the lowest id is used. The inner joins drop any
         // participant row whose participant or event is missing.
-        var inviteeResponsesByEventId = (await (from r in eon.SchedulerEventParticipants where eventIds.Contains(r.SchedulerEventModelId) join p in eon.SchedulerParticipants on r.SchedulerParticipantModelId equals p.Id join e in eon.SchedulerEvents on r.SchedulerEventModelId equals e.Id orderby r.Id select new { r, ConfiguredResponseEmailAddress = r.ResponseEmailAddress ?? p.EmailAddress, TemplateVersion = e.InviteEmailTemplateVersion, r.AudioResollEnabled, p.CotURI }).ToListAsync(cancellationToken)).DistinctBy(r => r.r.SchedulerEventModelId).ToDictionary(r => r.r.SchedulerEventModelId, r => new SchedulerInviteResponseDto
+        var inviteeResponsesByEventId = (await (from r in _context.SchedulerEventParticipants where eventIds.Contains(r.SchedulerEventModelId) join p in _context.SchedulerParticipants on r.SchedulerParticipantModelId equals p.Id join e in _context.SchedulerEvents on r.SchedulerEventModelId equals e.Id orderby r.Id select new { r, ConfiguredResponseEmailAddress = r.ResponseEmailAddress ?? p.EmailAddress, TemplateVersion = e.InviteEmailTemplateVersion, r.AudioResollEnabled, p.CotURI }).ToListAsync(cancellationToken)).DistinctBy(r => r.r.SchedulerEventModelId).ToDictionary(r => r.r.SchedulerEventModelId, r => new SchedulerInviteResponseDto
         {
             Id = r.r.Id,
             SchedulerParticipantModelId = r.r.SchedulerParticipantModelId,

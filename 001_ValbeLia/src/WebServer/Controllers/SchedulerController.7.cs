@@ -27,12 +27,12 @@ public partial class SchedulerController : ControllerBase
     {
         const int hardMaxPageSize = 200;
 
-        var events = grl.SchedulerEvent.AsNoTracking()
+        var events = _context.SchedulerEvent.AsNoTracking()
             .Where(e => !e.Deleted);
         if (!includeInactive) events = events.Where(e => e.IsActive);
         if (orderBy != 0) events = events.Where(e => e.Id > orderBy);
 
-        await using var transaction = await grl.Database.BeginTransactionAsync(cancellationToken);
+        await using var transaction = await _context.Database.BeginTransactionAsync(cancellationToken);
         var total = await events.AsNoTracking().LongCountAsync(cancellationToken);
 
         var items = await events.OrderBy(x => x.Id)
@@ -55,30 +55,30 @@ public partial class SchedulerController : ControllerBase
         var name = (request.Name ?? "").Trim();
         if (string.IsNullOrEmpty(name)) return BadRequest();
 
-        await using var transaction = await grl.Database.BeginTransactionAsync(cancellationToken);
+        await using var transaction = await _context.Database.BeginTransactionAsync(cancellationToken);
 
         var entity = new SchedulerEventModel
         {
             Name = name,
             IsActive = true,
         };
-        grl.SchedulerEvent.Add(entity);
-        await grl.SaveChangesAsync(cancellationToken);
+        _context.SchedulerEvent.Add(entity);
+        await _context.SaveChangesAsync(cancellationToken);
 
-        await grl.SchedulerEventParticipantStatus.AddAsync(
+        await _context.SchedulerEventParticipantStatus.AddAsync(
             new SchedulerEventParticipantStatusModel
             {
                 SchedulerEventModelId = entity.Id,
                 ParticipantId = await masterDb.EnsureParticipantId(User.Identity.Name)
             }, cancellationToken);
 
-        await grl.SchedulerEventChange.AddAsync(new SchedulerEventChangeModel
+        await _context.SchedulerEventChange.AddAsync(new SchedulerEventChangeModel
         {
             SchedulerEventModelId = entity.Id,
             ChangeType = SchedulerEventChangeType.EventCreated
         }, cancellationToken);
 
-        await grl.SaveChangesAsync(cancellationToken);
+        await _context.SaveChangesAsync(cancellationToken);
         await transaction.CommitAsync(cancellationToken);
         return Ok(entity.Id);
     }
@@ -93,20 +93,20 @@ public partial class SchedulerController : ControllerBase
     {
         if (id < 0) return BadRequest();
 
-        await using var transaction = await grl.Database.BeginTransactionAsync(cancellationToken);
+        await using var transaction = await _context.Database.BeginTransactionAsync(cancellationToken);
 
-        var row = await grl.SchedulerEvent.FirstOrDefaultAsync(x => x.Id == id, cancellationToken);
+        var row = await _context.SchedulerEvent.FirstOrDefaultAsync(x => x.Id == id, cancellationToken);
         if (row == null) return Ok();
 
         row.IsActive = isActive;
         
-        await grl.SchedulerEventChange.AddAsync(new SchedulerEventChangeModel
+        await _context.SchedulerEventChange.AddAsync(new SchedulerEventChangeModel
         {
             SchedulerEventModelId = row.Id,
             ChangeType = isActive ? SchedulerEventChangeType.EventActivate : SchedulerEventChangeType.EventDeactivate
         }, cancellationToken);
 
-        await grl.SaveChangesAsync(cancellationToken);
+        await _context.SaveChangesAsync(cancellationToken);
         await transaction.CommitAsync(cancellationToken);
         return Ok();
     }
@@ -117,14 +117,14 @@ public partial class SchedulerController : ControllerBase
     {
         if (id < 0) return BadRequest();
 
-        await using var transaction = await grl.Database.BeginTransactionAsync(cancellationToken);
+        await using var transaction = await _context.Database.BeginTransactionAsync(cancellationToken);
 
-        var row = await grl.SchedulerEvent.FirstOrDefaultAsync(x => x.Id == id, cancellationToken);
+        var row = await _context.SchedulerEvent.FirstOrDefaultAsync(x => x.Id == id, cancellationToken);
         if (row == null) return Ok();
 
         row.Deleted = deleted;
 
-        await grl.SaveChangesAsync(cancellationToken);
+        await _context.SaveChangesAsync(cancellationToken);
         await transaction.CommitAsync(cancellationToken);
         return Ok();
     }
@@ -141,14 +141,14 @@ public partial class SchedulerController : ControllerBase
     {
         if (eventId < 0) return BadRequest();
 
-        var eventPostsQuery = grl.SchedulerEventPost.AsNoTracking()
+        var eventPostsQuery = _context.SchedulerEventPost.AsNoTracking()
             .Where(p => p.SchedulerEventModelId == eventId);
         if (orderBy != 0) eventPostsQuery = eventPostsQuery.Where(p => p.Id > orderBy);
         
         var total = await eventPostsQuery.AsNoTracking().LongCountAsync(cancellationToken);
 
         var items = await eventPostsQuery
-            .Join(grl.Participant,
+            .Join(_context.Participant,
                 p => p.ParticipantModelId,
                 u => u.Id,
                 (p, u) => new { p = p, u = u })
@@ -177,19 +177,19 @@ public partial class SchedulerController : ControllerBase
         
         var myParticipant = await masterDb.EnsureParticipantId(User.Identity.Name);
         var myParticipation =
-            await grl.SchedulerEventParticipantStatus.FirstOrDefaultAsync(s =>
+            await _context.SchedulerEventParticipantStatus.FirstOrDefaultAsync(s =>
                 s.SchedulerEventModelId == eventId && s.ParticipantId == myParticipant, cancellationToken);
         if (myParticipation == null) return BadRequest();
         if (myParticipation.DateAccepted is null || myParticipation.LeaveDateAccepted is not null) return Ok(null);
 
-        var eventPostsQuery = grl.SchedulerEventPost.AsNoTracking()
+        var eventPostsQuery = _context.SchedulerEventPost.AsNoTracking()
             .Where(p => p.SchedulerEventModelId == eventId);
         if (orderBy != 0) eventPostsQuery = eventPostsQuery.Where(p => p.Id > orderBy);
 
         var total = await eventPostsQuery.AsNoTracking().LongCountAsync(cancellationToken);
 
         var items = await eventPostsQuery
-            .Join(grl.Participant,
+            .Join(_context.Participant,
                 p => p.ParticipantModelId,
                 u => u.Id,
                 (p, u) => new { p = p, u = u })
@@ -213,7 +213,7 @@ public partial class SchedulerController : ControllerBase
     {
         if (request.SchedulerEventModelId < 0 || string.IsNullOrWhiteSpace(request.Content)) return BadRequest();
 
-        await using var transaction = await grl.Database.BeginTransactionAsync(cancellationToken);
+        await using var transaction = await _context.Database.BeginTransactionAsync(cancellationToken);
 
         var post = new SchedulerEventPostModel
         {
@@ -223,8 +223,8 @@ public partial class SchedulerController : ControllerBase
             PublishedAtUtcMs = AppClock.ToUtcEpochMs(DateTime.UtcNow)
         };
 
-        grl.SchedulerEventPost.Add(post);
-        await grl.SaveChangesAsync(cancellationToken);
+        _context.SchedulerEventPost.Add(post);
+        await _context.SaveChangesAsync(cancellationToken);
         await transaction.CommitAsync(cancellationToken);
 
         return Ok(post);
@@ -236,12 +236,12 @@ public partial class SchedulerController : ControllerBase
     {
         if (postId < 0) return BadRequest();
 
-        await using var transaction = await grl.Database.BeginTransactionAsync(cancellationToken);
-        var post = await grl.SchedulerEventPost.FindAsync([postId], cancellationToken: cancellationToken);
+        await using var transaction = await _context.Database.BeginTransactionAsync(cancellationToken);
+        var post = await _context.SchedulerEventPost.FindAsync([postId], cancellationToken: cancellationToken);
         if (post == null) return NotFound();
 
-        grl.SchedulerEventPost.Remove(post);
-        await grl.SaveChangesAsync(cancellationToken);
+        _context.SchedulerEventPost.Remove(post);
+        await _context.SaveChangesAsync(cancellationToken);
         await transaction.CommitAsync(cancellationToken);
 
         return Ok();
@@ -258,7 +258,7 @@ public partial class SchedulerController : ControllerBase
     {
         var clamped = int.Clamp(recent ?? 30, 0, 200);
 
-        var eventChanges = grl.SchedulerEventChange.Join(grl.SchedulerEvent,
+        var eventChanges = _context.SchedulerEventChange.Join(_context.SchedulerEvent,
             c => c.SchedulerEventModelId,
             e => e.Id,
             (c, e) => new SchedulerActivityDto
@@ -294,7 +294,7 @@ public partial class SchedulerController : ControllerBase
     {
         var list = readList as SchedulerActivityDto[] ?? readList.ToArray();
         if (list.Length == 0) return Ok();
-        await using var transaction = await grl.Database.BeginTransactionAsync(cancellationToken);
+        await using var transaction = await _context.Database.BeginTransactionAsync(cancellationToken);
 
         var ids = new List<long>();
         var novel = new List<SchedulerEventChangeModel>();
@@ -317,11 +317,11 @@ public partial class SchedulerController : ControllerBase
             novel.Add(model);
         }
 
-        foreach (var change in grl.SchedulerEventChange.Where(x => ids.Contains(x.Id))) change.ReadAtUtcMs = 0;
-        foreach (var change in grl.SchedulerContactUsChange.Where(x => ids.Contains(x.Id))) change.ReadAtUtcMs = 0;
+        foreach (var change in _context.SchedulerEventChange.Where(x => ids.Contains(x.Id))) change.ReadAtUtcMs = 0;
+        foreach (var change in _context.SchedulerContactUsChange.Where(x => ids.Contains(x.Id))) change.ReadAtUtcMs = 0;
 
-        await grl.SchedulerEventChange.AddRangeAsync(novel, cancellationToken);
-        await grl.SaveChangesAsync(cancellationToken);
+        await _context.SchedulerEventChange.AddRangeAsync(novel, cancellationToken);
+        await _context.SaveChangesAsync(cancellationToken);
         await transaction.CommitAsync(cancellationToken);
         
         return Ok();
@@ -339,13 +339,13 @@ public partial class SchedulerController : ControllerBase
         const int hardMaxPageSize = 200;
         var participantId = await masterDb.EnsureParticipantId(User.Identity.Name);
 
-        var events = grl.SchedulerEvent.AsNoTracking()
+        var events = _context.SchedulerEvent.AsNoTracking()
             .Where(e => !e.Deleted && e.IsActive);
 
-        await using var transaction = await grl.Database.BeginTransactionAsync(cancellationToken);
+        await using var transaction = await _context.Database.BeginTransactionAsync(cancellationToken);
         var total = await events.AsNoTracking().LongCountAsync(cancellationToken);
 
-        var joined = events.Join(grl.SchedulerEventParticipantStatus, e => e.Id,
+        var joined = events.Join(_context.SchedulerEventParticipantStatus, e => e.Id,
                 status => status.SchedulerEventModelId, (e, status) => new { e, status })
             .Take(hardMaxPageSize)
             .Select(row => new SchedulerEventCoreDto
@@ -371,14 +371,14 @@ public partial class SchedulerController : ControllerBase
         const int hardMaxPageSize = 200;
         var participantId = await masterDb.EnsureParticipantId(User.Identity.Name);
 
-        var events = grl.SchedulerEvent.AsNoTracking()
+        var events = _context.SchedulerEvent.AsNoTracking()
             .Where(e => !e.Deleted);
         if (onlyEnabled ?? false) events = events.Where(e => e.IsActive);
 
-        await using var transaction = await grl.Database.BeginTransactionAsync(cancellationToken);
+        await using var transaction = await _context.Database.BeginTransactionAsync(cancellationToken);
 
         var joined
-            = events.Join(grl.SchedulerEventParticipantStatus, e => e.Id,
+            = events.Join(_context.SchedulerEventParticipantStatus, e => e.Id,
                     status => status.SchedulerEventModelId, (e, status) => new { e, status })
                 .Where(row => row.status.ParticipantId == participantId);
 
@@ -408,8 +408,8 @@ public partial class SchedulerController : ControllerBase
     {
         var participantId = await masterDb.EnsureParticipantId(User.Identity.Name);
 
-        await using var transaction = await grl.Database.BeginTransactionAsync(cancellationToken);
-        var row = await grl.SchedulerEvent
+        await using var transaction = await _context.Database.BeginTransactionAsync(cancellationToken);
+        var row = await _context.SchedulerEvent
             .AsNoTracking()
             .Where(x => x.Id == id && !x.Deleted)
             .FirstOrDefaultAsync(cancellationToken);
@@ -418,10 +418,10 @@ public partial class SchedulerController : ControllerBase
         var summary = await GetEventSummary(id, cancellationToken);
         if (summary is null) return NotFound();
 
-        var participantsQuery = grl.SchedulerEventParticipantStatus
+        var participantsQuery = _context.SchedulerEventParticipantStatus
             .AsNoTracking()
             .Where(s => s.SchedulerEventModelId == id)
-            .Join(grl.Participant,
+            .Join(_context.Participant,
                 s => s.ParticipantId,
                 p => p.Id,
                 (s, p) => new { s, username = p.Username });
@@ -442,10 +442,10 @@ public partial class SchedulerController : ControllerBase
             .Take(15)
             .ToList();
 
-        var feedItems = await grl.SchedulerEventPost
+        var feedItems = await _context.SchedulerEventPost
             .AsNoTracking()
             .Where(p => p.SchedulerEventModelId == id)
-            .Join(grl.Participant,
+            .Join(_context.Participant,
                 p => p.ParticipantModelId,
                 u => u.Id,
                 (p, u) => new { p = p, u = u })
@@ -461,7 +461,7 @@ public partial class SchedulerController : ControllerBase
             })
             .ToListAsync(cancellationToken);
 
-        var schedule = await grl.SchedulerEventSchedule
+        var schedule = await _context.SchedulerEventSchedule
             .AsNoTracking()
             .Where(s => s.SchedulerEventModelId == id)
             .OrderByDescending(s => s.StartUtcMs)
@@ -475,7 +475,7 @@ public partial class SchedulerController : ControllerBase
             })
             .ToListAsync(cancellationToken);
 
-        var calendar = await grl.SchedulerEventCalendar
+        var calendar = await _context.SchedulerEventCalendar
             .AsNoTracking()
             .Where(c => c.SchedulerEventModelId == id)
             .OrderByDescending(c => c.TimeZoneOffsetMs)
@@ -492,10 +492,10 @@ public partial class SchedulerController : ControllerBase
                 TimeZoneOffsetMs = c.TimeZoneOffsetMs
             }).ToListAsync(cancellationToken);
 
-        var collaborators = await grl.SchedulerEventCollaborator
+        var collaborators = await _context.SchedulerEventCollaborator
             .AsNoTracking()
             .Where(b => b.SchedulerEventModelId == id)
-            .Join(grl.Participant, b => b.ParticipantId, u => u.Id, (b, u) => new SchedulerEventBindingDto
+            .Join(_context.Participant, b => b.ParticipantId, u => u.Id, (b, u) => new SchedulerEventBindingDto
             {
                 UserId = u.Id,
                 UserName = u.Username!,
@@ -503,10 +503,10 @@ public partial class SchedulerController : ControllerBase
             }).Take(25)
             .ToListAsync(cancellationToken);
 
-        var lobby = await grl.SchedulerEventParticipantStatus
+        var lobby = await _context.SchedulerEventParticipantStatus
             .AsNoTracking()
             .Where(b => b.SchedulerEventModelId == id && b.IsPluginHub)
-            .Join(grl.Participant, b => b.ParticipantId, u => u.Id, (b, u) => new SchedulerEventPluginHubDto
+            .Join(_context.Participant, b => b.ParticipantId, u => u.Id, (b, u) => new SchedulerEventPluginHubDto
             {
                 UserId = u.Id,
                 UserName = u.Username!,
@@ -516,7 +516,7 @@ public partial class SchedulerController : ControllerBase
             }).Take(1)
             .ToListAsync(cancellationToken);
 
-        var firewall = await grl.SchedulerFirewall
+        var firewall = await _context.SchedulerFirewall
             .AsNoTracking().FirstOrDefaultAsync(s => s.Id == id, cancellationToken: cancellationToken)
                        ?? new SchedulerFirewallModel();
         var canSend = firewall.CanParticipantsPost;
@@ -583,13 +583,13 @@ public partial class SchedulerController : ControllerBase
     {
         const int hardMaxPageSize = 500;
 
-        var query = grl.SchedulerEventParticipantStatus
+        var query = _context.SchedulerEventParticipantStatus
             .AsNoTracking()
             .Where(s => s.SchedulerEventModelId == eventId)
-            .Join(grl.Participant, s => s.ParticipantId, u => u.Id, (s, u) => new { s, u })
+            .Join(_context.Participant, s => s.ParticipantId, u => u.Id, (s, u) => new { s, u })
             .Where(a => a.u.Id > startId);
 
-        await using var transaction = await grl.Database.BeginTransactionAsync(cancellationToken);
+        await using var transaction = await _context.Database.BeginTransactionAsync(cancellationToken);
         var total = await query.AsNoTracking().LongCountAsync(cancellationToken);
 
         var items = await query.Take(hardMaxPageSize)
@@ -616,15 +616,15 @@ public partial class SchedulerController : ControllerBase
     {
         var participantId = await masterDb.EnsureParticipantId(User.Identity.Name);
 
-        await using var transaction = await grl.Database.BeginTransactionAsync(cancellationToken);
+        await using var transaction = await _context.Database.BeginTransactionAsync(cancellationToken);
 
-        var statusRow = await grl.SchedulerEventParticipantStatus
+        var statusRow = await _context.SchedulerEventParticipantStatus
             .FirstOrDefaultAsync(x => x.SchedulerEventModelId == eventId && x.ParticipantId == participantId,
                 cancellationToken);
 
         if (statusRow is null)
         {
-            await grl.SchedulerEventParticipantStatus.AddAsync(new SchedulerEventParticipantStatusModel
+            await _context.SchedulerEventParticipantStatus.AddAsync(new SchedulerEventParticipantStatusModel
             {
                 SchedulerEventModelId = eventId,
                 ParticipantId = participantId,
@@ -642,7 +642,7 @@ public partial class SchedulerController : ControllerBase
             statusRow.LeaveDateAccepted = null;
         }
 
-        await grl.SchedulerEventChange.AddAsync(new SchedulerEventChangeModel
+        await _context.SchedulerEventChange.AddAsync(new SchedulerEventChangeModel
         {
             SchedulerEventModelId = eventId,
             ParticipantModelId = participantId,
@@ -650,7 +650,7 @@ public partial class SchedulerController : ControllerBase
             ChangeType = SchedulerEventChangeType.ParticipantJoin
         }, cancellationToken);
 
-        await grl.SaveChangesAsync(cancellationToken);
+        await _context.SaveChangesAsync(cancellationToken);
         await transaction.CommitAsync(cancellationToken);
         return Ok();
     }
@@ -660,9 +660,9 @@ public partial class SchedulerController : ControllerBase
     {
         var participantId = await masterDb.EnsureParticipantId(User.Identity.Name);
 
-        await using var transaction = await grl.Database.BeginTransactionAsync(cancellationToken);
+        await using var transaction = await _context.Database.BeginTransactionAsync(cancellationToken);
 
-        var statusRow = await grl.SchedulerEventParticipantStatus.FirstOrDefaultAsync(
+        var statusRow = await _context.SchedulerEventParticipantStatus.FirstOrDefaultAsync(
             x => x.SchedulerEventModelId == eventId && x.ParticipantId == participantId,
             cancellationToken);
         if (statusRow is null) return Ok();
@@ -670,7 +670,7 @@ public partial class SchedulerController : ControllerBase
         statusRow.LeaveDateApplied = AppClock.ToUtcEpochMs(DateTime.UtcNow);
         statusRow.LeaveDateAccepted = null;
 
-        await grl.SchedulerEventChange.AddAsync(new SchedulerEventChangeModel
+        await _context.SchedulerEventChange.AddAsync(new SchedulerEventChangeModel
         {
             SchedulerEventModelId = eventId,
             ParticipantModelId = participantId,
@@ -678,7 +678,7 @@ public partial class SchedulerController : ControllerBase
             ChangeType = SchedulerEventChangeType.ParticipantLeft
         }, cancellationToken);
 
-        await grl.SaveChangesAsync(cancellationToken);
+        await _context.SaveChangesAsync(cancellationToken);
         await transaction.CommitAsync(cancellationToken);
         return Ok();
     }
@@ -691,23 +691,23 @@ public partial class SchedulerController : ControllerBase
         if (request.EventId <= 0 || string.IsNullOrWhiteSpace(request.UserName))
             return BadRequest();
 
-        await using var transaction = await grl.Database.BeginTransactionAsync(cancellationToken);
+        await using var transaction = await _context.Database.BeginTransactionAsync(cancellationToken);
 
-        var eventExists = await grl.SchedulerEvent.AsNoTracking()
+        var eventExists = await _context.SchedulerEvent.AsNoTracking()
             .AnyAsync(e => e.Id == request.EventId && !e.Deleted, cancellationToken);
         if (!eventExists) return NotFound();
 
         var username = request.UserName.Trim();
         var row = await masterDb.EnsureParticipant(username);
 
-        var participantJoinApplied = await grl.SchedulerEventParticipantStatus.FirstOrDefaultAsync(
+        var participantJoinApplied = await _context.SchedulerEventParticipantStatus.FirstOrDefaultAsync(
             c => c.SchedulerEventModelId == request.EventId && c.ParticipantId == row.Item2,
             cancellationToken);
         if (participantJoinApplied is not null)
             participantJoinApplied.DateAccepted = AppClock.ToUtcEpochMs(DateTime.UtcNow);
         else
         {
-            await grl.SchedulerEventParticipantStatus.AddAsync(new SchedulerEventParticipantStatusModel
+            await _context.SchedulerEventParticipantStatus.AddAsync(new SchedulerEventParticipantStatusModel
             {
                 SchedulerEventModelId = request.EventId,
                 ParticipantId = row.Item2,
@@ -715,14 +715,14 @@ public partial class SchedulerController : ControllerBase
             }, cancellationToken);
         }
         
-        await grl.SchedulerEventChange.AddAsync(new SchedulerEventChangeModel
+        await _context.SchedulerEventChange.AddAsync(new SchedulerEventChangeModel
         {
             SchedulerEventModelId = request.EventId,
             ParticipantModelId = row.Item2,
             ChangeType = SchedulerEventChangeType.ParticipantJoin
         }, cancellationToken);
 
-        await grl.SaveChangesAsync(cancellationToken);
+        await _context.SaveChangesAsync(cancellationToken);
         await transaction.CommitAsync(cancellationToken);
         return Ok();
     }
@@ -735,16 +735,16 @@ public partial class SchedulerController : ControllerBase
         if (request.EventId <= 0 || string.IsNullOrWhiteSpace(request.UserName))
             return BadRequest();
 
-        await using var transaction = await grl.Database.BeginTransactionAsync(cancellationToken);
+        await using var transaction = await _context.Database.BeginTransactionAsync(cancellationToken);
 
-        var eventExists = await grl.SchedulerEvent.AsNoTracking()
+        var eventExists = await _context.SchedulerEvent.AsNoTracking()
             .AnyAsync(e => e.Id == request.EventId && !e.Deleted, cancellationToken);
         if (!eventExists) return NotFound();
 
         var username = request.UserName.Trim();
         var row = await masterDb.EnsureParticipant(username);
 
-        var participantJoinApplied = await grl.SchedulerEventParticipantStatus.FirstOrDefaultAsync(
+        var participantJoinApplied = await _context.SchedulerEventParticipantStatus.FirstOrDefaultAsync(
             c => c.SchedulerEventModelId == request.EventId && c.ParticipantId == row.Item2,
             cancellationToken);
         if (participantJoinApplied is not null)
@@ -754,7 +754,7 @@ public partial class SchedulerController : ControllerBase
         }
         else
         {
-            await grl.SchedulerEventParticipantStatus.AddAsync(new SchedulerEventParticipantStatusModel
+            await _context.SchedulerEventParticipantStatus.AddAsync(new SchedulerEventParticipantStatusModel
             {
                 SchedulerEventModelId = request.EventId,
                 ParticipantId = row.Item2,
@@ -763,14 +763,14 @@ public partial class SchedulerController : ControllerBase
             }, cancellationToken);
         }
         
-        await grl.SchedulerEventChange.AddAsync(new SchedulerEventChangeModel
+        await _context.SchedulerEventChange.AddAsync(new SchedulerEventChangeModel
         {
             SchedulerEventModelId = request.EventId,
             ParticipantModelId = row.Item2,
             ChangeType = SchedulerEventChangeType.ParticipantJoin
         }, cancellationToken);
 
-        await grl.SaveChangesAsync(cancellationToken);
+        await _context.SaveChangesAsync(cancellationToken);
         await transaction.CommitAsync(cancellationToken);
         return Ok();
     }
@@ -782,19 +782,19 @@ public partial class SchedulerController : ControllerBase
         if (request.EventId <= 0 || string.IsNullOrWhiteSpace(request.UserName) || request.UserId <= 0)
             return BadRequest();
 
-        await using var transaction = await grl.Database.BeginTransactionAsync(cancellationToken);
+        await using var transaction = await _context.Database.BeginTransactionAsync(cancellationToken);
 
-        var eventExists = await grl.SchedulerEvent.AsNoTracking()
+        var eventExists = await _context.SchedulerEvent.AsNoTracking()
             .AnyAsync(e => e.Id == request.EventId && !e.Deleted, cancellationToken);
         if (!eventExists) return NotFound();
 
-        var archivist = await grl.SchedulerEventParticipantStatus
+        var archivist = await _context.SchedulerEventParticipantStatus
             .FirstOrDefaultAsync(
                 x => x.SchedulerEventModelId == request.EventId && x.ParticipantId == request.UserId,
                 cancellationToken);
         if (archivist is null) return NotFound();
         
-        await grl.SchedulerEventChange.AddAsync(new SchedulerEventChangeModel
+        await _context.SchedulerEventChange.AddAsync(new SchedulerEventChangeModel
         {
             SchedulerEventModelId = request.EventId,
             ParticipantModelId = request.UserId,
@@ -805,7 +805,7 @@ public partial class SchedulerController : ControllerBase
         archivist.IsMuted = request.IsMuted;
         archivist.IsSoundOff = request.IsSoundOff;
 
-        await grl.SaveChangesAsync(cancellationToken);
+        await _context.SaveChangesAsync(cancellationToken);
         await transaction.CommitAsync(cancellationToken);
         return Ok();
     }
@@ -818,22 +818,22 @@ public partial class SchedulerController : ControllerBase
         if (request.EventId <= 0 || string.IsNullOrWhiteSpace(request.UserName))
             return BadRequest();
 
-        await using var transaction = await grl.Database.BeginTransactionAsync(cancellationToken);
+        await using var transaction = await _context.Database.BeginTransactionAsync(cancellationToken);
 
         var username = request.UserName.Trim();
-        var participant = await grl.Participant
+        var participant = await _context.Participant
             .AsNoTracking().FirstOrDefaultAsync(u => u.Username == username, cancellationToken);
         if (participant is null) return NotFound();
 
-        var statusRow = await grl.SchedulerEventParticipantStatus.FirstOrDefaultAsync(
+        var statusRow = await _context.SchedulerEventParticipantStatus.FirstOrDefaultAsync(
             x => x.SchedulerEventModelId == request.EventId && x.ParticipantId == participant.Id,
             cancellationToken);
         if (statusRow is null) return Ok();
 
         statusRow.LeaveDateAccepted = AppClock.ToUtcEpochMs(DateTime.UtcNow);
 
-        grl.SchedulerEventParticipantStatus.Remove(statusRow);
-        await grl.SchedulerEventChange.AddAsync(new SchedulerEventChangeModel
+        _context.SchedulerEventParticipantStatus.Remove(statusRow);
+        await _context.SchedulerEventChange.AddAsync(new SchedulerEventChangeModel
         {
             SchedulerEventModelId = request.EventId,
             ParticipantModelId = participant.Id,
@@ -841,7 +841,7 @@ public partial class SchedulerController : ControllerBase
             ChangeType = SchedulerEventChangeType.ParticipantKicked
         }, cancellationToken);
 
-        await grl.SaveChangesAsync(cancellationToken);
+        await _context.SaveChangesAsync(cancellationToken);
         await transaction.CommitAsync(cancellationToken);
         return Ok();
     }
@@ -854,20 +854,20 @@ public partial class SchedulerController : ControllerBase
         if (request.EventId <= 0 || string.IsNullOrWhiteSpace(request.UserName))
             return BadRequest();
 
-        await using var transaction = await grl.Database.BeginTransactionAsync(cancellationToken);
+        await using var transaction = await _context.Database.BeginTransactionAsync(cancellationToken);
 
         var username = request.UserName.Trim();
-        var participant = await grl.Participant
+        var participant = await _context.Participant
             .AsNoTracking().FirstOrDefaultAsync(u => u.Username == username, cancellationToken);
         if (participant is null) return NotFound();
 
-        var statusRow = await grl.SchedulerEventParticipantStatus.FirstOrDefaultAsync(
+        var statusRow = await _context.SchedulerEventParticipantStatus.FirstOrDefaultAsync(
             x => x.SchedulerEventModelId == request.EventId && x.ParticipantId == participant.Id,
             cancellationToken);
         if (statusRow is null) return Ok();
 
         statusRow.IsMuted = request.IsMuted;
-        await grl.SchedulerEventChange.AddAsync(new SchedulerEventChangeModel
+        await _context.SchedulerEventChange.AddAsync(new SchedulerEventChangeModel
         {
             SchedulerEventModelId = request.EventId,
             ParticipantModelId = participant.Id,
@@ -875,7 +875,7 @@ public partial class SchedulerController : ControllerBase
             ChangeType = SchedulerEventChangeType.CollaboratorMuted
         }, cancellationToken);
 
-        await grl.SaveChangesAsync(cancellationToken);
+        await _context.SaveChangesAsync(cancellationToken);
         await transaction.CommitAsync(cancellationToken);
         return Ok();
     }
@@ -888,20 +888,20 @@ public partial class SchedulerController : ControllerBase
         if (request.EventId <= 0 || string.IsNullOrWhiteSpace(request.UserName))
             return BadRequest();
 
-        await using var transaction = await grl.Database.BeginTransactionAsync(cancellationToken);
+        await using var transaction = await _context.Database.BeginTransactionAsync(cancellationToken);
 
         var username = request.UserName.Trim();
-        var participant = await grl.Participant
+        var participant = await _context.Participant
             .AsNoTracking().FirstOrDefaultAsync(u => u.Username == username, cancellationToken);
         if (participant is null) return NotFound();
 
-        var statusRow = await grl.SchedulerEventParticipantStatus.FirstOrDefaultAsync(
+        var statusRow = await _context.SchedulerEventParticipantStatus.FirstOrDefaultAsync(
             x => x.SchedulerEventModelId == request.EventId && x.ParticipantId == participant.Id,
             cancellationToken);
         if (statusRow is null) return Ok();
 
         statusRow.IsSoundOff = request.IsSoundOff;
-        await grl.SchedulerEventChange.AddAsync(new SchedulerEventChangeModel
+        await _context.SchedulerEventChange.AddAsync(new SchedulerEventChangeModel
         {
             SchedulerEventModelId = request.EventId,
             ParticipantModelId = participant.Id,
@@ -911,7 +911,7 @@ public partial class SchedulerController : ControllerBase
                 : SchedulerEventChangeType.AssistanceRestored
         }, cancellationToken);
 
-        await grl.SaveChangesAsync(cancellationToken);
+        await _context.SaveChangesAsync(cancellationToken);
         await transaction.CommitAsync(cancellationToken);
         return Ok();
     }
@@ -923,14 +923,14 @@ public partial class SchedulerController : ControllerBase
     {
         if (eventId <= 0) return BadRequest();
 
-        await using var transaction = await grl.Database.BeginTransactionAsync(cancellationToken);
+        await using var transaction = await _context.Database.BeginTransactionAsync(cancellationToken);
 
         var participantId = await masterDb.EnsureParticipantId(User.Identity.Name);
-        var rows = await grl.SchedulerEventParticipantStatus.AsNoTracking()
+        var rows = await _context.SchedulerEventParticipantStatus.AsNoTracking()
             .Where(x => x.SchedulerEventModelId == eventId && x.ParticipantId == participantId)
             .ToDictionaryAsync(p => p.ParticipantId, cancellationToken);
 
-        var items = await grl.Participant.AsNoTracking()
+        var items = await _context.Participant.AsNoTracking()
             .Where(u => rows.Keys.Contains(u.Id))
             .OrderBy(u => u.Id)
             .Select(u => new SchedulerEventBindingDto
@@ -955,14 +955,14 @@ public partial class SchedulerController : ControllerBase
     {
         if (eventId <= 0) return BadRequest();
 
-        await using var transaction = await grl.Database.BeginTransactionAsync(cancellationToken);
+        await using var transaction = await _context.Database.BeginTransactionAsync(cancellationToken);
 
-        var participant = await grl.SchedulerEventParticipantStatus.AsNoTracking()
+        var participant = await _context.SchedulerEventParticipantStatus.AsNoTracking()
             .FirstOrDefaultAsync(p => p.SchedulerEventModelId == eventId && p.ParticipantId == userId,
                 cancellationToken: cancellationToken);
         if (participant is null) return NotFound();
 
-        var user = await grl.Participant.AsNoTracking()
+        var user = await _context.Participant.AsNoTracking()
             .FirstOrDefaultAsync(u => u.Id == userId, cancellationToken);
         if (user is null) return NotFound();
 
@@ -1001,7 +1001,7 @@ public partial class SchedulerController : ControllerBase
 
         if (includeCalendar)
         {
-            var calendarQuery = grl.SchedulerEventCalendar
+            var calendarQuery = _context.SchedulerEventCalendar
                 .AsNoTracking()
                 .Where(x => x.SchedulerEventModelId == eventId);
 
@@ -1030,7 +1030,7 @@ public partial class SchedulerController : ControllerBase
 
         if (includeSchedules)
         {
-            var scheduleQuery = grl.SchedulerEventSchedule
+            var scheduleQuery = _context.SchedulerEventSchedule
                 .AsNoTracking()
                 .Where(x => x.SchedulerEventModelId == eventId);
 
@@ -1071,7 +1071,7 @@ public partial class SchedulerController : ControllerBase
 
         const int hardMaxPageSize = 500;
 
-        var scheduleQuery = grl.SchedulerEventSchedule
+        var scheduleQuery = _context.SchedulerEventSchedule
             .AsNoTracking()
             .Where(x => x.SchedulerEventModelId == eventId);
 
@@ -1113,7 +1113,7 @@ public partial class SchedulerController : ControllerBase
 
         const int hardMaxPageSize = 500;
         
-        var calendarQuery = grl.SchedulerEventCalendar
+        var calendarQuery = _context.SchedulerEventCalendar
             .AsNoTracking()
             .Where(x => x.SchedulerEventModelId == eventId);
         if (startId != 0) calendarQuery = calendarQuery.Where(x => x.TimeZoneOffsetMs >= startId);
@@ -1144,7 +1144,7 @@ public partial class SchedulerController : ControllerBase
     public async Task<ActionResult<SchedulerEventCalendarDto>> GetEventCalendarItem([FromQuery] long id,
         CancellationToken cancellationToken = default)
     {
-        var row = await grl.SchedulerEventCalendar.AsNoTracking().FirstOrDefaultAsync(x => x.Id == id);
+        var row = await _context.SchedulerEventCalendar.AsNoTracking().FirstOrDefaultAsync(x => x.Id == id);
         if (row is null) return NotFound();
         return Ok(new SchedulerEventCalendarDto
         {
@@ -1161,10 +1161,10 @@ public partial class SchedulerController : ControllerBase
     [HttpPost]
     public async Task<ActionResult> DeleteEventCalendarItem([FromQuery] long id)
     {
-        var row = await grl.SchedulerEventCalendar.AsNoTracking().FirstOrDefaultAsync(x => x.Id == id);
+        var row = await _context.SchedulerEventCalendar.AsNoTracking().FirstOrDefaultAsync(x => x.Id == id);
         if (row is null) return NotFound();
-        grl.SchedulerEventCalendar.Remove(row);
-        await grl.SaveChangesAsync();
+        _context.SchedulerEventCalendar.Remove(row);
+        await _context.SaveChangesAsync();
         return Ok();
     }
 
@@ -1175,7 +1175,7 @@ public partial class SchedulerController : ControllerBase
     {
         if (request.SchedulerEventModelId <= 0) return BadRequest();
 
-        var eventExists = await grl.SchedulerEvent.AsNoTracking()
+        var eventExists = await _context.SchedulerEvent.AsNoTracking()
             .AnyAsync(e => e.Id == request.SchedulerEventModelId && !e.Deleted, cancellationToken);
         if (!eventExists) return NotFound();
 
@@ -1188,11 +1188,11 @@ public partial class SchedulerController : ControllerBase
                 {
                     SchedulerEventModelId = request.SchedulerEventModelId
                 };
-                grl.SchedulerEventCalendar.Add(row);
+                _context.SchedulerEventCalendar.Add(row);
                 break;
             default:
             {
-                row = await grl.SchedulerEventCalendar.FirstOrDefaultAsync(c => c.Id == request.Id,
+                row = await _context.SchedulerEventCalendar.FirstOrDefaultAsync(c => c.Id == request.Id,
                     cancellationToken);
                 if (row is null) return NotFound();
                 break;
@@ -1206,9 +1206,9 @@ public partial class SchedulerController : ControllerBase
         row.ContentImage = request.ContentImage;
         row.ContentImageThumbnail = request.ContentImageThumbnail;
 
-        await grl.SaveChangesAsync(cancellationToken);
+        await _context.SaveChangesAsync(cancellationToken);
 
-        await grl.SchedulerEventChange.AddAsync(new SchedulerEventChangeModel
+        await _context.SchedulerEventChange.AddAsync(new SchedulerEventChangeModel
         {
             SchedulerEventModelId = row.SchedulerEventModelId,
             ParticipantModelId = await masterDb.EnsureParticipantId(User.Identity.Name),
@@ -1217,7 +1217,7 @@ public partial class SchedulerController : ControllerBase
                 ? SchedulerEventChangeType.CalendarCreated
                 : SchedulerEventChangeType.CalendarUpdated
         }, cancellationToken);
-        await grl.SaveChangesAsync(cancellationToken);
+        await _context.SaveChangesAsync(cancellationToken);
 
         return Ok(new SchedulerEventCalendarDto
         {
@@ -1240,7 +1240,7 @@ public partial class SchedulerController : ControllerBase
         if (eventId < 0) return BadRequest();
 
         const int hardMaxPageSize = 500;
-        IQueryable<SchedulerEventScheduleModel> query = grl.SchedulerEventSchedule.AsNoTracking().Where(x => x.SchedulerEventModelId == eventId).OrderBy(s => s.StartUtcMs);
+        IQueryable<SchedulerEventScheduleModel> query = _context.SchedulerEventSchedule.AsNoTracking().Where(x => x.SchedulerEventModelId == eventId).OrderBy(s => s.StartUtcMs);
         if (startId != 0) query = query.Where(x => x.StartUtcMs >= startId);
         
         var totalSchedules = await query.AsNoTracking().LongCountAsync(cancellationToken);
@@ -1260,7 +1260,7 @@ public partial class SchedulerController : ControllerBase
     [HttpGet]
     public async Task<ActionResult<SchedulerEventScheduleDto>> GetEventScheduleItem([FromQuery] long id)
     {
-        var row = await grl.SchedulerEventSchedule.AsNoTracking().FirstOrDefaultAsync(x => x.Id == id);
+        var row = await _context.SchedulerEventSchedule.AsNoTracking().FirstOrDefaultAsync(x => x.Id == id);
         if (row is null) return NotFound();
         return Ok(new SchedulerEventScheduleDto
         {
@@ -1274,10 +1274,10 @@ public partial class SchedulerController : ControllerBase
     [HttpPost]
     public async Task<ActionResult> DeleteEventScheduleItem([FromQuery] long id)
     {
-        var row = await grl.SchedulerEventSchedule.AsNoTracking().FirstOrDefaultAsync(x => x.Id == id);
+        var row = await _context.SchedulerEventSchedule.AsNoTracking().FirstOrDefaultAsync(x => x.Id == id);
         if (row is null) return NotFound();
-        grl.SchedulerEventSchedule.Remove(row);
-        await grl.SaveChangesAsync();
+        _context.SchedulerEventSchedule.Remove(row);
+        await _context.SaveChangesAsync();
         return Ok();
     }
 
@@ -1287,7 +1287,7 @@ public partial class SchedulerController : ControllerBase
     {
         if (request.SchedulerEventModelId < 0) return BadRequest();
 
-        var eventExists = await grl.SchedulerEvent.AsNoTracking()
+        var eventExists = await _context.SchedulerEvent.AsNoTracking()
             .AnyAsync(e => e.Id == request.SchedulerEventModelId && !e.Deleted, cancellationToken);
         if (!eventExists) return NotFound();
 
@@ -1300,11 +1300,11 @@ public partial class SchedulerController : ControllerBase
                 {
                     SchedulerEventModelId = request.SchedulerEventModelId
                 };
-                grl.SchedulerEventSchedule.Add(row);
+                _context.SchedulerEventSchedule.Add(row);
                 break;
             default:
             {
-                row = await grl.SchedulerEventSchedule.FirstOrDefaultAsync(c => c.Id == request.Id,
+                row = await _context.SchedulerEventSchedule.FirstOrDefaultAsync(c => c.Id == request.Id,
                     cancellationToken);
                 if (row is null) return NotFound();
                 break;
@@ -1314,9 +1314,9 @@ public partial class SchedulerController : ControllerBase
         row.StartUtcMs = request.StartUtcMs;
         row.DurationMinutes = request.DurationMinutes;
 
-        await grl.SaveChangesAsync(cancellationToken);
+        await _context.SaveChangesAsync(cancellationToken);
 
-        await grl.SchedulerEventChange.AddAsync(new SchedulerEventChangeModel
+        await _context.SchedulerEventChange.AddAsync(new SchedulerEventChangeModel
         {
             SchedulerEventModelId = row.SchedulerEventModelId,
             ParticipantModelId = await masterDb.EnsureParticipantId(User.Identity.Name),
@@ -1325,7 +1325,7 @@ public partial class SchedulerController : ControllerBase
                 ? SchedulerEventChangeType.ScheduleCreated
                 : SchedulerEventChangeType.ScheduleUpdated
         }, cancellationToken);
-        await grl.SaveChangesAsync(cancellationToken);
+        await _context.SaveChangesAsync(cancellationToken);
 
         return Ok(new SchedulerEventScheduleDto
         {
@@ -1346,9 +1346,9 @@ public partial class SchedulerController : ControllerBase
     {
         if (eventId <= 0) return BadRequest();
 
-        await using var transaction = await grl.Database.BeginTransactionAsync(cancellationToken);
+        await using var transaction = await _context.Database.BeginTransactionAsync(cancellationToken);
 
-        var row = await grl.SchedulerFirewall.AsNoTracking()
+        var row = await _context.SchedulerFirewall.AsNoTracking()
             .FirstOrDefaultAsync(x => x.Id == eventId, cancellationToken);
         if (row is null) return NotFound();
 
@@ -1368,9 +1368,9 @@ public partial class SchedulerController : ControllerBase
     {
         if (request.EventId <= 0) return BadRequest();
 
-        await using var transaction = await grl.Database.BeginTransactionAsync(cancellationToken);
+        await using var transaction = await _context.Database.BeginTransactionAsync(cancellationToken);
 
-        var row = await grl.SchedulerFirewall
+        var row = await _context.SchedulerFirewall
             .FirstOrDefaultAsync(x => x.Id == request.EventId, cancellationToken);
         if (row is null) return NotFound();
 
@@ -1378,7 +1378,7 @@ public partial class SchedulerController : ControllerBase
         row.CanCollaboratorsChangeProposals = request.CanCollaboratorsChangeProposals;
         row.CanCollaboratorsTakeLead = request.CanCollaboratorsTakeLead;
 
-        await grl.SaveChangesAsync(cancellationToken);
+        await _context.SaveChangesAsync(cancellationToken);
         await transaction.CommitAsync(cancellationToken);
         return Ok();
     }
@@ -1390,9 +1390,9 @@ public partial class SchedulerController : ControllerBase
     {
         if (request.EventId <= 0) return BadRequest();
 
-        await using var transaction = await grl.Database.BeginTransactionAsync(cancellationToken);
+        await using var transaction = await _context.Database.BeginTransactionAsync(cancellationToken);
 
-        var row = await grl.SchedulerFirewall
+        var row = await _context.SchedulerFirewall
             .FirstOrDefaultAsync(x => x.Id == request.EventId, cancellationToken);
         if (row is null) return NotFound();
 
@@ -1415,7 +1415,7 @@ public partial class SchedulerController : ControllerBase
         row.CanCollaboratorsTakeLead = active;
         row.CanCollaboratorsChangeProposals = change;
         
-        await grl.SaveChangesAsync(cancellationToken);
+        await _context.SaveChangesAsync(cancellationToken);
         await transaction.CommitAsync(cancellationToken);
         return Ok();
     }
@@ -1426,13 +1426,13 @@ public partial class SchedulerController : ControllerBase
 
     async Task<SchedulerEventSummaryDto?> GetEventSummary(long eventId, CancellationToken cancellationToken)
     {
-        var evt = await grl.SchedulerEvent
+        var evt = await _context.SchedulerEvent
             .AsNoTracking()
             .Where(e => e.Id == eventId)
             .FirstOrDefaultAsync(cancellationToken);
         if (evt is null) return null;
 
-        var participants = await grl.SchedulerEventParticipantStatus.AsNoTracking()
+        var participants = await _context.SchedulerEventParticipantStatus.AsNoTracking()
             .Where(s => s.SchedulerEventModelId == eventId
                         && s.DateAccepted != null
                         && s.LeaveDateAccepted == null)
@@ -1448,7 +1448,7 @@ public partial class SchedulerController : ControllerBase
             .Take(15)
             .ToListAsync(cancellationToken);
 
-        var applications = await grl.SchedulerEventParticipantStatus.AsNoTracking()
+        var applications = await _context.SchedulerEventParticipantStatus.AsNoTracking()
             .Where(s => s.SchedulerEventModelId == eventId
                         && s.DateApplied != null
                         && s.DateAccepted == null
@@ -1465,14 +1465,14 @@ public partial class SchedulerController : ControllerBase
             .Take(15)
             .ToListAsync(cancellationToken);
 
-        var approvals = await grl.SchedulerEventProposal.AsNoTracking()
+        var approvals = await _context.SchedulerEventProposal.AsNoTracking()
             .Where(p => p.SchedulerEventModelId == eventId)
             .SumAsync(p => (int?)p.VotesApprove, cancellationToken) ?? 0;
-        var objections = await grl.SchedulerEventProposal.AsNoTracking()
+        var objections = await _context.SchedulerEventProposal.AsNoTracking()
             .Where(p => p.SchedulerEventModelId == eventId)
             .SumAsync(p => (int?)p.VotesObject, cancellationToken) ?? 0;
 
-        var schedule = await grl.SchedulerEventSchedule.AsNoTracking()
+        var schedule = await _context.SchedulerEventSchedule.AsNoTracking()
             .Where(s => s.SchedulerEventModelId == eventId)
             .OrderByDescending(s => s.StartUtcMs)
             .Take(24)
@@ -1485,7 +1485,7 @@ public partial class SchedulerController : ControllerBase
             })
             .ToListAsync(cancellationToken);
 
-        var calendar = await grl.SchedulerEventCalendar.AsNoTracking()
+        var calendar = await _context.SchedulerEventCalendar.AsNoTracking()
             .Where(c => c.SchedulerEventModelId == eventId)
             .OrderByDescending(c => c.TimeZoneOffsetMs)
             .Take(140)
@@ -1501,13 +1501,13 @@ public partial class SchedulerController : ControllerBase
             })
             .ToListAsync(cancellationToken);
 
-        var participantsCount = await grl.SchedulerEventParticipantStatus.AsNoTracking()
+        var participantsCount = await _context.SchedulerEventParticipantStatus.AsNoTracking()
             .Where(s => s.SchedulerEventModelId == eventId && s.DateAccepted != null && s.LeaveDateAccepted == null)
             .LongCountAsync(cancellationToken);
 
-        var collaborators = await grl.SchedulerEventCollaborator.AsNoTracking()
+        var collaborators = await _context.SchedulerEventCollaborator.AsNoTracking()
             .Where(c => c.SchedulerEventModelId == eventId && c.IsActive)
-            .Join(grl.Participant, b => b.ParticipantId, u => u.Id,
+            .Join(_context.Participant, b => b.ParticipantId, u => u.Id,
                 (b, u) => u.Username)
             .Take(10).ToListAsync();
 

@@ -20,15 +20,15 @@ namespace ValbeLia.WebServer.Controllers
         {
             var cancellationToken = HttpContext.RequestAborted;
 
-            var local = await eon.SchedulerParticipant.FirstOrDefaultAsync(s => s.IsLocal, cancellationToken);
+            var local = await _context.SchedulerParticipant.FirstOrDefaultAsync(s => s.IsLocal, cancellationToken);
             if (local == null) return NotFound();
 
             // The joined "host" is the participant row for the event's origin, and HostName is
             // taken from that record. Only
             // invites in status 2, 3 or 4, or ones already acknowledged, make the event visible.
-            var participant = await (from part in eon.SchedulerEventParticipant
-                                     join ev in eon.SchedulerEvent on part.SchedulerEventModelId equals ev.Id
-                                     join host in eon.SchedulerParticipant on ev.OriginSchedulerParticipantModelId equals host.Id
+            var participant = await (from part in _context.SchedulerEventParticipant
+                                     join ev in _context.SchedulerEvent on part.SchedulerEventModelId equals ev.Id
+                                     join host in _context.SchedulerParticipant on ev.OriginSchedulerParticipantModelId equals host.Id
                                      where part.SchedulerEventModelId == id && part.SchedulerParticipantModelId == local.Id
                                       && (part.InviteStatus == 2 || part.InviteStatus == 3 || part.InviteStatus == 4 || part.Acknowledged)
                                      select new
@@ -41,7 +41,7 @@ namespace ValbeLia.WebServer.Controllers
 
             // This lookup is not given the request's cancellation token, unlike the other queries
             // here. Events created locally are reported as not found, the same as missing ones.
-            var evt = await eon.SchedulerEvent.FirstOrDefaultAsync(e => e.Id == id);
+            var evt = await _context.SchedulerEvent.FirstOrDefaultAsync(e => e.Id == id);
             if (evt == null || !evt.IsRemoteOrigin) return NotFound();
 
             var dtUtc = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
@@ -54,7 +54,7 @@ namespace ValbeLia.WebServer.Controllers
                 if (participant.Invite.InviteStatus != 4)
                 {
                     participant.Invite.InviteStatus = 4;
-                    await eon.SaveChangesAsync(cancellationToken);
+                    await _context.SaveChangesAsync(cancellationToken);
                 }
                 return NotFound();
             }
@@ -62,7 +62,7 @@ namespace ValbeLia.WebServer.Controllers
 
             // This lists everyone with a participant row for the event, whatever their invite
             // status, including the local participant.
-            var participants = await eon.SchedulerParticipant
+            var participants = await _context.SchedulerParticipant
                 .Where(p => p.SchedulerEventParticipantModels.Any(sep => sep.SchedulerEventModelId == id))
                 .Select(p => new SchedulerParticipantDto
                 {
@@ -106,18 +106,18 @@ namespace ValbeLia.WebServer.Controllers
         public async Task<ActionResult<IEnumerable<SchedulerInviteResponseDto>>> GetEventParticipantResponses(CancellationToken cancellationToken)
         {
             // Me'in katilimci kimligini bul
-            var local = await eon.SchedulerParticipant.FirstOrDefaultAsync(s => s.IsLocal, cancellationToken);
+            var local = await _context.SchedulerParticipant.FirstOrDefaultAsync(s => s.IsLocal, cancellationToken);
             // With no local participant this returns an empty list, where GetEventDetail returns
             // NotFound.
             if (local == null)
                 return Ok(Array.Empty<SchedulerInviteResponseDto>());
 
-            var raws = await (from p in eon.SchedulerEventParticipant
-                              join e in eon.SchedulerEvent on p.SchedulerEventModelId equals e.Id
+            var raws = await (from p in _context.SchedulerEventParticipant
+                              join e in _context.SchedulerEvent on p.SchedulerEventModelId equals e.Id
                               where p.SchedulerParticipantModelId == local.Id &&
                               (p.InviteStatus == 2 || p.InviteStatus == 3 || p.InviteStatus == 4 || p.Acknowledged)
                               where e.IsRemoteOrigin
-                              join host in eon.SchedulerParticipant on e.OriginSchedulerParticipantModelId equals host.Id
+                              join host in _context.SchedulerParticipant on e.OriginSchedulerParticipantModelId equals host.Id
                               select new
                               {
                                   s = p,
