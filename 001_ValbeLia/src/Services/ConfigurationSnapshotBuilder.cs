@@ -112,8 +112,8 @@ public static class ConfigurationSnapshotBuilder
         // The legs to send: a leg marked redundant isn't itself sent - it's a second
         // receiving path for the leg it mirrors, and that leg's message carries it as a
         // redundant_leg (it and its settings only ever exist as a pair). A leg whose primary
-        // is missing or disabled still runs on its own. The audio entities belong to the
-        // mirrored leg, which is the one subscribing to the audio.
+        // is disabled isn't sent either, as the primary's channels count as disabled. The
+        // audio entities belong to the mirrored leg, which is the one subscribing to the audio.
         var activeInboundStreams = allInboundStreams
             .Where(s => !s.RedundantOfInboundStreamId.HasValue && s.Enabled)
             .SelectMany(primary =>
