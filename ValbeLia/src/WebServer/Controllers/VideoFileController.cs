@@ -47,9 +47,8 @@ namespace ValbeLia.WebServer.Controllers
             {
                 return BadRequest(localProblem);
             }
-            // Clearing the ids, nested destinations included, leaves key assignment to the
-            // database rather than the client.
-            item.Id = null;
+            // Clearing the nested destinations' ids too leaves key assignment to the database
+            // rather than the client.
             item.ProvisionedAt = Utilities.ProvisionedAtNow();
             foreach (var a in item.DestinationAddresses ?? [])
             {

@@ -30,12 +30,11 @@ namespace ValbeLia.WebServer.Controllers
         [HttpPost]
         public async Task<ActionResult<VideoInboundStreamModel>> PostItem([FromBody] VideoInboundStreamModel item)
         {
+            // The database assigns the key, so any id sent by the client is dropped.
             item.Id = null;
             var problem = await Problem(item);
             if (problem is not null) return BadRequest(problem);
 
-            // The database assigns the key, so any id sent by the client is dropped.
-            item.Id = null;
             item.ProvisionedAt = Utilities.ProvisionedAtNow();
 
             _context.VideoInboundStream.Add(item);

@@ -45,9 +45,8 @@ namespace ValbeLia.WebServer.Controllers
             if (error != null)
                 return BadRequest(error);
 
-            // Clearing the ids makes the database assign new keys to the stream and its
-            // destinations, whatever the client sent.
-            item.Id = null;
+            // With the stream's id cleared above, clearing its destinations' ids makes the database
+            // assign new keys to all of them, whatever the client sent.
             item.ProvisionedAt = Utilities.ProvisionedAtNow();
             foreach (var destination in item.DestinationAddresses ?? new List<VideoOutboundDestinationModel>())
                 destination.Id = null;

@@ -38,9 +38,7 @@ namespace ValbeLia.WebServer.Controllers
             if (await Problem(item) is string failure)
                 return BadRequest(failure);
 
-            // Clearing the id lets the database assign it, and the server sets ProvisionedAt
-            // rather than taking it from the body.
-            item.Id = null;
+            // The server sets ProvisionedAt rather than taking it from the body.
             item.ProvisionedAt = Utilities.ProvisionedAtNow();
             _context.VideoRecording.Add(item);
             await _context.SaveChangesAsync();

@@ -46,7 +46,6 @@ namespace ValbeLia.WebServer.Controllers
             if (await Problem(item) is string failure)
                 return BadRequest(failure);
 
-            item.Id = null;
             item.ProvisionedAt = Utilities.ProvisionedAtNow();
             _context.Webcam.Add(item);
             await _context.SaveChangesAsync();
