@@ -20,6 +20,30 @@ namespace ValbeLia.Tests;
 // to their multicast groups, and a peer's feed list that names one key twice is refused.
 public class SchedulerJobTests
 {
+    /// <summary>Stores a core at <paramref name="grpcUri"/> and a site "Studio" of the local participant on it.</summary>
+    private static async Task<(AtherInstanceModel Instance, SchedulerSiteModel Site)> AddStudioSiteAsync(AppDbContext context, string grpcUri)
+    {
+        var instance = new AtherInstanceModel
+        {
+            Id = null, Name = "Core", GrpcUri = grpcUri, InstanceType = default, PtpInterfaceAddress = "",
+            // Only handed to the core as the event's audio address; nothing is sent to it.
+            AudioInterfaceAddress = "192.0.2.10", PtpDomain = 0, SyncInterval = 0, AudioRecordingLength = 60, AudioRecordingFilePathTemplate = "",
+            MulticastTtl = 32, IgnoreMasterClock = true, RpcPort = 50051, WsPort = 0, HttpPort = 0, WebRtcUdpPort = 0, LogFile = "",
+            LogLevel = 2, AudioProvider = "", AudioDriftPackets = 0, InboundJitterMs = 10, OutboundJitterMs = 10,
+            SdpAddress = "239.255.255.255", SdpPort = 9875,
+        };
+        context.AtherInstance.Add(instance);
+        await context.SaveChangesAsync();
+        var site = new SchedulerSiteModel
+        {
+            SchedulerParticipantModelId = context.SchedulerParticipant.Single().Id!.Value, Name = "Studio", Code = "ST",
+            AtherInstanceModelId = instance.Id,
+        };
+        context.SchedulerSite.Add(site);
+        await context.SaveChangesAsync();
+        return (instance, site);
+    }
+
     private static async Task<AppDbContext> NewDatabaseAsync()
     {
         var options = new DbContextOptionsBuilder<AppDbContext>().UseSqlite("Data Source=:memory:").Options;
@@ -89,24 +113,7 @@ public class SchedulerJobTests
         await using var core = CoreStandIn::CoreStandIn.StandInCore.Build(port);
         await core.StartAsync();
         await using var context = await NewDatabaseAsync();
-        var instance = new AtherInstanceModel
-        {
-            Id = null, Name = "Core", GrpcUri = $"http://127.0.0.1:{port}", InstanceType = default, PtpInterfaceAddress = "",
-            // Only handed to the core as the event's audio address; nothing is sent to it.
-            AudioInterfaceAddress = "192.0.2.10", PtpDomain = 0, SyncInterval = 0, AudioRecordingLength = 60, AudioRecordingFilePathTemplate = "",
-            MulticastTtl = 32, IgnoreMasterClock = true, RpcPort = 50051, WsPort = 0, HttpPort = 0, WebRtcUdpPort = 0, LogFile = "",
-            LogLevel = 2, AudioProvider = "", AudioDriftPackets = 0, InboundJitterMs = 10, OutboundJitterMs = 10,
-            SdpAddress = "239.255.255.255", SdpPort = 9875,
-        };
-        context.AtherInstance.Add(instance);
-        await context.SaveChangesAsync();
-        var site = new SchedulerSiteModel
-        {
-            SchedulerParticipantModelId = context.SchedulerParticipant.Single().Id!.Value, Name = "Studio", Code = "ST",
-            AtherInstanceModelId = instance.Id,
-        };
-        context.SchedulerSite.Add(site);
-        await context.SaveChangesAsync();
+        var (instance, site) = await AddStudioSiteAsync(context, $"http://127.0.0.1:{port}");
 
         long start = DateTimeOffset.UtcNow.AddSeconds(1).ToUnixTimeMilliseconds();
         var created = await new SchedulerEventService(context, NullLogger<SchedulerEventService>.Instance).CreateEvent(new SchedulerCreateEventDto
@@ -175,23 +182,7 @@ public class SchedulerJobTests
     public async Task SiteFirewallAcceptsPtpAndSapSentToTheirMulticastGroups()
     {
         await using var context = await NewDatabaseAsync();
-        var instance = new AtherInstanceModel
-        {
-            Id = null, Name = "Core", GrpcUri = "http://127.0.0.1:9", InstanceType = default, PtpInterfaceAddress = "",
-            AudioInterfaceAddress = "192.0.2.10", PtpDomain = 0, SyncInterval = 0, AudioRecordingLength = 60, AudioRecordingFilePathTemplate = "",
-            MulticastTtl = 32, IgnoreMasterClock = true, RpcPort = 50051, WsPort = 0, HttpPort = 0, WebRtcUdpPort = 0, LogFile = "",
-            LogLevel = 2, AudioProvider = "", AudioDriftPackets = 0, InboundJitterMs = 10, OutboundJitterMs = 10,
-            SdpAddress = "239.255.255.255", SdpPort = 9875,
-        };
-        context.AtherInstance.Add(instance);
-        await context.SaveChangesAsync();
-        var site = new SchedulerSiteModel
-        {
-            SchedulerParticipantModelId = context.SchedulerParticipant.Single().Id!.Value, Name = "Studio", Code = "ST",
-            AtherInstanceModelId = instance.Id,
-        };
-        context.SchedulerSite.Add(site);
-        await context.SaveChangesAsync();
+        var (_, site) = await AddStudioSiteAsync(context, "http://127.0.0.1:9");
 
         var firewall = await new SchedulerFirewallService(context).ForSite(site.Id!.Value);
 
