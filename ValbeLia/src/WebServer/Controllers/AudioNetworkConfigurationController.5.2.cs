@@ -6,6 +6,7 @@ using Grpc.Net.Client;
 using ValbeLia.Agents;
 using ValbeLia.Data;
 using ValbeLia.Models;
+using ValbeLia.Security;
 using ValbeLia.Services;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
@@ -22,7 +23,8 @@ namespace ValbeLia.WebServer.Controllers
         [HttpGet]
         public async Task<ActionResult<IEnumerable<AudioNetworkConfigurationModel>>> GetItems()
         {
-            var itemList = await _context.AudioNetworkConfiguration.ToListAsync();
+            var visible = await this.Access(_context).VisiblePartitionIdsAsync();
+            var itemList = await _context.AudioNetworkConfiguration.Where(c => visible.Contains(c.PartitionId)).ToListAsync();
 
             return itemList;
         }

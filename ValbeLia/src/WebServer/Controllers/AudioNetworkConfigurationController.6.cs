@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using ValbeLia.Models;
+using ValbeLia.Security;
 using ValbeLia.Services;
 using ValbeLia.Services.Licensing;
 using ValbeLia.WebServer.DataTransferObjects;
@@ -38,7 +39,9 @@ public partial class AudioNetworkConfigurationController : ControllerBase
 	[HttpGet]
 	public async Task<ActionResult<IEnumerable<AudioNetworkConfigurationModel>>> GetItems()
 	{
+		var visible = await this.Access(this.Context).VisiblePartitionIdsAsync();
 		return await this.Context.AudioNetworkConfiguration
+			.Where(config => visible.Contains(config.PartitionId))
 			.ToListAsync();
 	}
 
