@@ -1,3 +1,4 @@
+using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
 using ValbeLia.Data;
@@ -16,6 +17,7 @@ public partial class SchedulerController : ControllerBase
     // Validated before touching anything, and no unfinished event may be
     // left holding ports outside the new range.
     [HttpPost]
+    [Authorize(Policy = IdentityPolicies.Admin)]
     public async Task<ActionResult<SchedulerPortRangeDto>> SetPortRange(
         [FromQuery] long id, [FromBody] SchedulerPortRangeDto dto, CancellationToken cancellationToken)
     {
