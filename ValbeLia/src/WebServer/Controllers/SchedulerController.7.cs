@@ -309,7 +309,7 @@ public partial class SchedulerController : ControllerBase
             var model = new SchedulerEventChangeModel
             {
                 SchedulerEventModelId = item.EventId,
-                ParticipantModelId = await masterDb.EnsureParticipantId(item.UserName),
+                ParticipantModelId = await masterDb.EnsureParticipantId(User.Identity.Name),
                 ChangeType = SchedulerEventChangeType.EventViewed,
                 Note = $"Event Change {item.Id} marked read by 1 user"
             };
