@@ -150,6 +150,7 @@ namespace ValbeLia.WebServer.Controllers
 
             _context.AudioRecording.Remove(audioRecordingItem);
             _context.RemoveAudioEntities(_context.AudioEntity.Where(ae =>
+                ae.AtherInstanceAudioNetworkConfigurationModelId == audioRecordingItem.AtherInstanceAudioNetworkConfigurationModelId &&
                 ae.SessionId == (uint)audioRecordingItem.RecordingId && ae.EntityType == ATEntityType.AudioRecordingControl));
             await _context.SaveChangesAsync();
 
