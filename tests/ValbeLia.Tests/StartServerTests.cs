@@ -12,6 +12,8 @@ using MySqlConnector;
 using PeldaRen;
 using ValbeLia.Configuration;
 using ValbeLia.Security;
+using ValbeLia.WebServer.Models;
+using ValbeLia.WebServer.Services;
 
 namespace ValbeLia.Tests;
 
@@ -165,6 +167,67 @@ public sealed class StartServerTests : IDisposable
         var message = JsonDocument.Parse(buffer.AsMemory(0, received.Count)).RootElement;
         Assert.Equal(2, message.GetProperty("Channel").GetInt32());
         Assert.True(message.GetProperty("Payload").TryGetProperty("GrpcWorkerRunning", out _));
+    }
+
+    // A new subscriber's replay of the cached payload and a broadcast of a newer one reach its
+    // socket one after the other, the newer one last.
+    [Fact]
+    public async Task ASubscribersReplayAndABroadcastReachItsSocketInTurn()
+    {
+        var hub = new WebsocketsService();
+        await hub.BroadcastMessage(WebSocketChannel.SystemStatus, "old");
+        var socket = new HeldSocket();
+        var connection = hub.HandleConnection(socket);
+        await socket.ReplayHeld.Task;
+
+        var broadcast = hub.BroadcastMessage(WebSocketChannel.SystemStatus, "new");
+        socket.Release.SetResult();
+        await broadcast;
+        socket.Closed.SetResult();
+        await connection;
+        Assert.Equal(["old", "new"], socket.Sent);
+    }
+
+    // A socket that receives one subscription to SystemStatus and then its close; it holds its
+    // first send until released and keeps the payloads of the sends it finished, in order.
+    private sealed class HeldSocket : WebSocket
+    {
+        public readonly TaskCompletionSource ReplayHeld = new(TaskCreationOptions.RunContinuationsAsynchronously);
+        public readonly TaskCompletionSource Release = new(TaskCreationOptions.RunContinuationsAsynchronously);
+        public readonly TaskCompletionSource Closed = new(TaskCreationOptions.RunContinuationsAsynchronously);
+        public readonly List<string> Sent = [];
+        private bool _subscribed;
+
+        public override WebSocketState State => WebSocketState.Open;
+        public override WebSocketCloseStatus? CloseStatus => null;
+        public override string? CloseStatusDescription => null;
+        public override string? SubProtocol => null;
+        public override void Abort() { }
+        public override void Dispose() { }
+        public override Task CloseAsync(WebSocketCloseStatus status, string? description, CancellationToken token) => Task.CompletedTask;
+        public override Task CloseOutputAsync(WebSocketCloseStatus status, string? description, CancellationToken token) => Task.CompletedTask;
+
+        public override async Task<WebSocketReceiveResult> ReceiveAsync(ArraySegment<byte> buffer, CancellationToken token)
+        {
+            if (_subscribed)
+            {
+                await Closed.Task;
+                return new WebSocketReceiveResult(0, WebSocketMessageType.Close, true, WebSocketCloseStatus.NormalClosure, null);
+            }
+            _subscribed = true;
+            var count = Encoding.UTF8.GetBytes("""{"Channel":2,"Action":"Subscribe"}""".AsSpan(), buffer.AsSpan());
+            return new WebSocketReceiveResult(count, WebSocketMessageType.Text, true);
+        }
+
+        public override async Task SendAsync(ArraySegment<byte> buffer, WebSocketMessageType messageType, bool endOfMessage, CancellationToken token)
+        {
+            var payload = JsonDocument.Parse(buffer.AsMemory()).RootElement.GetProperty("Payload").GetString()!;
+            if (ReplayHeld.TrySetResult())
+            {
+                await Release.Task;
+            }
+            Sent.Add(payload);
+        }
     }
 
     // The build puts the server (QuameniaAdmin) next to the desktop program, where its locator looks

@@ -224,24 +224,23 @@ public sealed class WebsocketsService
             }
 
             await Sem.WaitAsync();
-            // Read under the lock, then sent after it is released.
+            // Read and replayed under the lock, as broadcasts send under it, so the replay never
+            // overlaps a broadcast on this socket nor arrives after a newer payload.
             bool hasCachedPayload;
             object? cachedPayload;
             try
             {
                 connection.Subscriptions.Add(request.Channel);
                 hasCachedPayload = LastPayloadByChannel.TryGetValue(request.Channel, out cachedPayload);
+
+                if (hasCachedPayload && connection.Socket.State == WebSocketState.Open)
+                {
+                    await SendMessage(connection.Socket, request.Channel, cachedPayload!);
+                }
             }
             finally
             {
                 Sem.Release();
-            }
-
-            // Replay under no lock: SendMessage awaits a network write and must not extend the
-            // channel semaphore duration.
-            if (hasCachedPayload && connection.Socket.State == WebSocketState.Open)
-            {
-                await SendMessage(connection.Socket, request.Channel, cachedPayload!);
             }
         }
         catch (OperationCanceledException)
