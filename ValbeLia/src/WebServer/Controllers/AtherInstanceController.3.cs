@@ -506,6 +506,10 @@ namespace ValbeLia.WebServer.Controllers
                 var response = await client.SetSystemSettingsAsync(
                     new global::ValbeLia.Protos.SetSystemSettingsRequest() { UserData = 0, SystemSettings = merged },
                     deadline: deadline);
+                if (response.Status != SystemActionStatus.Success)
+                {
+                    return StatusCode(StatusCodes.Status502BadGateway, "The instance did not apply the settings");
+                }
 
                 // After a provider switch, re-read the sound cards from the new audio system.
                 if (response.Status == SystemActionStatus.Success &&

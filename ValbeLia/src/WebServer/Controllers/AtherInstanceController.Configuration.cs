@@ -166,12 +166,18 @@ namespace ValbeLia.WebServer.Controllers
 
                 // The settings sent back are the core's own values with only the panel-owned
                 // fields changed, so fields the panel does not own keep their values on the core.
-                // A failure in either call is logged and answered with 502.
+                // A failure in either call is logged and answered with 502; a write the core
+                // rejects is answered with 502 too.
                 var systemSettingsUpdateResponse = await client.SetSystemSettingsAsync(new SetSystemSettingsRequest
                 {
                     UserData = 0,
                     SystemSettings = systemSettings
                 }, deadline: deadline);
+
+                if (systemSettingsUpdateResponse.Status != SystemActionStatus.Success)
+                {
+                    return StatusCode(502, "The instance did not apply the settings");
+                }
             }
             catch (Exception ex)
             {
