@@ -91,7 +91,7 @@ namespace ValbeLia.WebServer.DataTransferObjects.Scheduler
     /// <param name="PartitionId">The partition this event is presented under; null for the catch-all partition.</param>
     /// <param name="Description">Optional notes on the event.</param>
     /// <param name="OwnerName">Who runs the handover.</param>
-    /// <param name="StartUtcMs">When the event is to start; null for immediately.</param>
+    /// <param name="StartUtcMs">When the event is to start; a time already past starts it immediately.</param>
     /// <param name="EndUtcMs">When it is to finish.</param>
     /// <param name="IsOngoing">True for an open-ended event ending by handover, when there is no end time.</param>
     /// <param name="Timezone">The IANA timezone the event is shown in.</param>
