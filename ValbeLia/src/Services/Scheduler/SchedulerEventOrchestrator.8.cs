@@ -31,7 +31,7 @@ public partial class SchedulerEventOrchestrator {
             foreach (string problem in problems) {
                 logger.LogError("Scheduler: event {Guid} cannot be distributed: {Problem}", schedulerEvent.EventGuid, problem);
             }
-            SchedulerActivity.Notify(dbContext, schedulerEvent, SchedulerEventChangeType.Cancelled, null, "could not be started: " + string.Join("; ", problems));
+            SchedulerActivity.Notify(dbContext, schedulerEvent, SchedulerEventChangeType.MeshFailed, null, "could not be started: " + string.Join("; ", problems));
             await dbContext.SaveChangesAsync(cancellationToken);
             return false;
         }
