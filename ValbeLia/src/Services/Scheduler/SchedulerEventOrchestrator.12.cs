@@ -984,8 +984,9 @@ namespace ValbeLia.Services.Scheduler
         }
 
         /// <summary>
-        /// Queues the cancellation package of an event this participant published, unless the
-        /// event is routed locally.
+        /// Queues the cancellation package of an event this participant published for the
+        /// participant the event is routed to, unless the event is routed locally or an update of
+        /// the current version was already queued for that host.
         /// </summary>
         private async Task DeliverCancellation(
             SchedulerEventModel schedulerEvent,
@@ -1005,11 +1006,30 @@ namespace ValbeLia.Services.Scheduler
                 return;
             }
 
+            long holderId = await routing.ParticipantIdOf(schedulerEvent.AtherInstanceModelId ?? 0) ?? 0;
+            SchedulerParticipantModel? holder = await dbContext.SchedulerParticipant
+                .FirstOrDefaultAsync(p => p.Id == holderId, cancellationToken);
+
+            if (holder == null || holder.Hostname == null)
+            {
+                return;
+            }
+
+            string hostname = GrpcEventHelper.ServerName(holder.Hostname);
+
+            // An event that stays Cancelling is seen on every pass; its cancellation is queued once.
+            if (dbContext.SchedulerEventUpdate.Any(c => c.SchedulerEventModelId == schedulerEvent.Id
+                    && c.VersionNumber == schedulerEvent.ScheduleVersion
+                    && c.HostName == hostname))
+            {
+                return;
+            }
+
             dbContext.SchedulerEventUpdate.Add(new SchedulerEventUpdateModel
             {
                 SchedulerEventModelId = schedulerEvent.Id!.Value,
                 VersionNumber = schedulerEvent.ScheduleVersion,
-                HostName = schedulerEvent.RemoteOriginHostname,
+                HostName = hostname,
                 Schedule = SchedulerPackageFactory.BuildCancellation(schedulerEvent, localParticipant).Export(),
             });
 
