@@ -37,7 +37,7 @@ namespace ValbeLia.Services.Scheduler
 			var ours = (await _context.SchedulerEventCore
 				.Where(c => c.SchedulerEventModelId == schedulerEvent.Id!.Value && c.AtherInstanceModelId != null)
 				.Select(c => c.AtherInstanceModelId).ToListAsync(cancellationToken))
-				.Select(id => id!.ToString()).ToList();
+				.Select(id => SchedulerCoreVersions.OfLocalCore(_instanceManager, id)).ToList();
 
 			if (!SchedulerCoreVersions.Differ(ours, theirs))
 			{
