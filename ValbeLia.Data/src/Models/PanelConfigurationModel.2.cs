@@ -66,13 +66,13 @@ namespace ValbeLia.Models
         public required long? Id { get; set; }
         
         /// <summary>
-        /// Declared as int, while the key it points at has a long? Id.
+        /// Declared as long, the type of the Id on the key it points at.
         /// </summary>
         [Required]
-        public required int PanelKeyModelId { get; set; }
+        public required long PanelKeyModelId { get; set; }
         
         [Required]
-        public required int AudioEntityModelId { get; set; }
+        public required long AudioEntityModelId { get; set; }
         
         public PanelKeyModel? PanelKey { get; set; }
         
