@@ -36,8 +36,15 @@ namespace ValbeLia.Migrations
                 name: "FK_OutputDeviceAudio_AudioConfiguration_AudioConfigurationModelId",
                 table: "OutputDeviceAudio");
 
-            // AudioConfiguration goes only after every foreign key pointing at it is gone; its
-            // rows are lost and are not copied into the new link table.
+            // SQLite applies the foreign key drops above only when it rebuilds those tables at the
+            // end, so foreign keys stay off until the items are moved below: the drop would delete
+            // the stream and device rows that still cascade from AudioConfiguration, and moving them
+            // would fail on its missing table. Its rows are lost; only each row's instance is kept.
+            migrationBuilder.Sql(
+                "CREATE TEMP TABLE \"AudioConfigurationInstances\" AS SELECT \"Id\", \"AtherInstanceModelId\" FROM \"AudioConfiguration\";");
+
+            migrationBuilder.Sql("PRAGMA foreign_keys = 0;", suppressTransaction: true);
+
             migrationBuilder.DropTable(
                 name: "AudioConfiguration");
 
@@ -82,8 +89,8 @@ namespace ValbeLia.Migrations
                 table: "AtherInstance");
 
             // Renaming keeps each existing value, so rows still hold ids from the dropped
-            // AudioConfiguration table and read them as link-row ids. No foreign key is added, so
-            // nothing checks that the ids match.
+            // AudioConfiguration table until they are moved onto their instance's link row below.
+            // No foreign key is added, so nothing checks that the ids match.
             migrationBuilder.RenameColumn(
                 name: "AudioConfigurationModelId",
                 table: "ToneChannel",
@@ -175,7 +182,22 @@ namespace ValbeLia.Migrations
                 "SELECT p.\"AtherInstanceModelId\", p.\"AudioNetworkConfigurationModelId\" FROM \"AtherInstanceNetworkPairs\" p " +
                 "WHERE p.\"AudioNetworkConfigurationModelId\" IN (SELECT \"Id\" FROM \"AudioNetworkConfiguration\");");
 
+            // Each item moves from its old configuration to its instance's first link row, or to 0
+            // when that instance has none, so no old id is read as an unrelated link row's id.
+            foreach (var table in new[] { "ToneChannel", "PartyLine", "PanelConfiguration", "OutputDeviceAudio", "OutboundStream",
+                "InputDeviceAudioStream", "InboundStream", "AudioRecording", "AudioFile", "AudioEntity" })
+            {
+                migrationBuilder.Sql(
+                    $"UPDATE \"{table}\" SET \"AtherInstanceAudioNetworkConfigurationModelId\" = COALESCE((SELECT MIN(l.\"Id\") " +
+                    "FROM \"AtherInstanceAudioNetworkConfiguration\" l JOIN \"AudioConfigurationInstances\" c ON c.\"AtherInstanceModelId\" = l.\"AtherInstanceModelId\" " +
+                    $"WHERE c.\"Id\" = \"{table}\".\"AtherInstanceAudioNetworkConfigurationModelId\"), 0);");
+            }
+
             migrationBuilder.Sql("DROP TABLE \"AtherInstanceNetworkPairs\";");
+
+            migrationBuilder.Sql("DROP TABLE \"AudioConfigurationInstances\";");
+
+            migrationBuilder.Sql("PRAGMA foreign_keys = 1;", suppressTransaction: true);
 
             // Each foreign key column gets its own index so lookups and cascade deletes from
             // either side avoid a full scan.
