@@ -512,8 +512,7 @@ namespace ValbeLia.WebServer.Controllers
                 }
 
                 // After a provider switch, re-read the sound cards from the new audio system.
-                if (response.Status == SystemActionStatus.Success &&
-                    AudioProviderChanged(providerBefore, merged.AudioProvider))
+                if (AudioProviderChanged(providerBefore, merged.AudioProvider))
                 {
                     // The result object is not kept, so a refresh failure shows up only in the
                     // log.

@@ -226,14 +226,12 @@ public sealed class WebsocketsService
             await Sem.WaitAsync();
             // Read and replayed under the lock, as broadcasts send under it, so the replay never
             // overlaps a broadcast on this socket nor arrives after a newer payload.
-            bool hasCachedPayload;
-            object? cachedPayload;
             try
             {
                 connection.Subscriptions.Add(request.Channel);
-                hasCachedPayload = LastPayloadByChannel.TryGetValue(request.Channel, out cachedPayload);
 
-                if (hasCachedPayload && connection.Socket.State == WebSocketState.Open)
+                if (LastPayloadByChannel.TryGetValue(request.Channel, out object? cachedPayload) &&
+                    connection.Socket.State == WebSocketState.Open)
                 {
                     await SendMessage(connection.Socket, request.Channel, cachedPayload!);
                 }
