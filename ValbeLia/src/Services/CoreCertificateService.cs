@@ -71,11 +71,12 @@ public sealed class CoreCertificateService
         var dnsNames = Clean(extraDnsNames);
         var ipAddresses = Clean(extraIpAddresses);
         // The core's own host is always on the certificate, filed as an IP address or a DNS name
-        // by its form (an IPv6 host without its brackets); an unparseable address adds nothing.
+        // by its form (an IPv6 host without brackets or scope); an unparseable address adds nothing.
         if (Uri.TryCreate(instance.GrpcUri, UriKind.Absolute, out var coreUri))
         {
-            (IPAddress.TryParse(coreUri.Host, out _) ? ipAddresses : dnsNames)
-                .Add(coreUri.Host.Trim('[', ']'));
+            var coreHost = Networking.HostAddress.CertificateHost(coreUri);
+            (IPAddress.TryParse(coreHost, out _) ? ipAddresses : dnsNames)
+                .Add(coreHost);
         }
 
         try
