@@ -150,9 +150,10 @@ namespace ValbeLia.WebServer.Controllers
             // SaveChangesAsync below.
             AppDbContext.InboundStream.Remove(inboundStreamItem);
             // Clean up the AudioEntity rows that represented this provisioned
-            // hub input, matched by SessionId.
+            // hub input, matched by its junction and SessionId.
             AppDbContext.RemoveAudioEntities(AppDbContext.AudioEntity
-                .Where(ae => ae.SessionId == inboundStreamItem.SessionId
+                .Where(ae => ae.AtherInstanceAudioNetworkConfigurationModelId == inboundStreamItem.AtherInstanceAudioNetworkConfigurationModelId
+                             && ae.SessionId == inboundStreamItem.SessionId
                              && ae.AudioDirection == AudioEntityModel.Direction.Input
                              && ae.EntityType == AudioEntityModel.EntityTypeEnum.HostSrtInput));
             await AppDbContext.SaveChangesAsync();
