@@ -148,9 +148,9 @@ namespace ValbeLia.WebServer.Controllers
             _context.InputDeviceAudioStream.Remove(InputDeviceAudioStreamItem);
 
             // Only outbound entities of the local-input-device type that share this stream's
-            // session are removed. Other entities in the same session stay.
+            // junction and session are removed. Other entities in the same session stay.
             _context.RemoveAudioEntities(
-                _context.AudioEntity.Where(ae => ae.SessionId == InputDeviceAudioStreamItem.SessionId && ae.AudioDirection == AudioDirectionDto.Outbound && ae.EntityType == AudioEntityDto.Streamslocalinputdevice));
+                _context.AudioEntity.Where(ae => ae.AtherInstanceAudioNetworkConfigurationModelId == InputDeviceAudioStreamItem.AtherInstanceAudioNetworkConfigurationModelId && ae.SessionId == InputDeviceAudioStreamItem.SessionId && ae.AudioDirection == AudioDirectionDto.Outbound && ae.EntityType == AudioEntityDto.Streamslocalinputdevice));
 
             // The stream and its audio entities are deleted in this single save, so they are
             // removed together.
