@@ -58,7 +58,7 @@ public class AutoscaleController : ControllerBase
         // Only the ten newest scale operations, newest first.
         var operations = await _context.ScaleOperation.AsNoTracking()
             .Where(o => o.IntrameshClusterModelId == clusterId)
-            .OrderByDescending(o => o.StartedAt)
+            .OrderByDescending(o => o.Id)
             .Take(10)
             .ToListAsync(cancellationToken);
 
