@@ -73,7 +73,7 @@ namespace ValbeLia.WebServer.Controllers
         {
             _context.AudioEntity.Add(AudioEntityItem);
             await _context.SaveChangesAsync();
-            await ReindexChannelIndices(AudioEntityItem.SessionId, AudioEntityItem.EntityType, AudioEntityItem.AudioDirection);
+            await ReindexChannelIndices(AudioEntityItem.AtherInstanceAudioNetworkConfigurationModelId, AudioEntityItem.SessionId, AudioEntityItem.EntityType, AudioEntityItem.AudioDirection);
 
             return CreatedAtAction(nameof(PostItem), new { id = AudioEntityItem.Id }, AudioEntityItem);
         }
@@ -102,13 +102,13 @@ namespace ValbeLia.WebServer.Controllers
             }
 
             var groups = audioEntityItems
-                .GroupBy(e => new { e.SessionId, e.EntityType, e.AudioDirection })
+                .GroupBy(e => new { e.AtherInstanceAudioNetworkConfigurationModelId, e.SessionId, e.EntityType, e.AudioDirection })
                 .ToList();
             _context.AudioEntity.AddRange(audioEntityItems);
             await _context.SaveChangesAsync();
             foreach (var group in groups)
             {
-                await ReindexChannelIndices(group.Key.SessionId, group.Key.EntityType, group.Key.AudioDirection);
+                await ReindexChannelIndices(group.Key.AtherInstanceAudioNetworkConfigurationModelId, group.Key.SessionId, group.Key.EntityType, group.Key.AudioDirection);
             }
 
             return CreatedAtAction("GetItems", audioEntityItems);
@@ -153,6 +153,7 @@ namespace ValbeLia.WebServer.Controllers
             {
                 return NotFound();
             }
+            long configurationId = AudioEntityItem.AtherInstanceAudioNetworkConfigurationModelId;
             uint sessionId = AudioEntityItem.SessionId;
             EntityType entityType = AudioEntityItem.EntityType;
             AudioDirection audioDirection = AudioEntityItem.AudioDirection;
@@ -160,18 +161,20 @@ namespace ValbeLia.WebServer.Controllers
             _context.RemoveAudioStreamChannelAssociationsForEntities([id]);
             _context.AudioEntity.Remove(AudioEntityItem);
             await _context.SaveChangesAsync();
-            await ReindexChannelIndices(sessionId, entityType, audioDirection);
+            await ReindexChannelIndices(configurationId, sessionId, entityType, audioDirection);
 
             return NoContent();
         }
 
         private async Task ReindexChannelIndices(
+            long configurationId,
             uint sessionId,
             EntityType entityType,
             AudioDirection audioDirection)
         {
             var entities = await _context.AudioEntity.Where(e =>
-                e.SessionId == sessionId
+                e.AtherInstanceAudioNetworkConfigurationModelId == configurationId
+                && e.SessionId == sessionId
                 && e.EntityType == entityType
                 && e.AudioDirection == audioDirection)
             .OrderBy(e => e.Id)
