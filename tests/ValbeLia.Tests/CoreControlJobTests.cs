@@ -5,12 +5,17 @@ using System.IO.Compression;
 using System.Net;
 using System.Net.Http.Json;
 using System.Net.Sockets;
+using System.Net.WebSockets;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.DependencyInjection;
 using ValbeLia.Services.Updates;
 
 namespace ValbeLia.Tests;
@@ -142,5 +147,44 @@ public class CoreControlJobTests : IAsyncLifetime
             var status = await _api.GetFromJsonAsync<JsonNode>($"/api/Updates/CoreStatus/{_id}");
             Assert.Equal(state, (string)status!["State"]!);
         }
+    }
+
+    // A browser on the server's HTTPS endpoint speaks HTTP/2 and opens the core's monitor socket
+    // with CONNECT: the relay takes it, and closes it as the core's panel port (0) isn't served.
+    [Fact]
+    public async Task TheCoresMonitorSocketOpensOverHttp2()
+    {
+        _api.Dispose();
+        await _server.DisposeAsync();
+        using var key = RSA.Create(2048);
+        using var certificate = new CertificateRequest("CN=localhost", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
+            .CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(30));
+        var pfx = Path.GetTempFileName();
+        await File.WriteAllBytesAsync(pfx, certificate.Export(X509ContentType.Pfx, "pw"));
+        _server = new ServerFactory(new()
+        {
+            ["Kestrel:Endpoints:Http:Url"] = "http://127.0.0.1:0", ["Kestrel:Endpoints:Https:Url"] = "https://127.0.0.1:0",
+            ["Kestrel:Endpoints:Https:Certificate:Path"] = pfx, ["Kestrel:Endpoints:Https:Certificate:Password"] = "pw",
+        });
+        _server.UseKestrel();
+        _server.StartServer();
+        var https = _server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()!.Addresses.Single(a => a.StartsWith("https:"));
+        var handler = new SocketsHttpHandler();
+        handler.SslOptions.RemoteCertificateValidationCallback = (_, _, _, _) => true;
+        _api = new HttpClient(handler) { BaseAddress = new Uri(https) };
+        var login = await _api.PostAsJsonAsync("/api/Authentication/Login", new { username = "admin", password = "admin", domain = "local" });
+        var cookie = string.Join("; ", login.Headers.GetValues("Set-Cookie").Select(c => c.Split(';')[0]));
+        _api.DefaultRequestHeaders.Add("Cookie", cookie);
+        _id = await ServerFactory.RegisterCoreAsync(_api, _port);
+        Assert.True(await FleetServer.Soon(async () => (await _api.GetAsync($"/api/CoreMaintenance/ListSourceRoutes/{_id}")).IsSuccessStatusCode));
+
+        using var socket = new ClientWebSocket();
+        socket.Options.HttpVersion = HttpVersion.Version20;
+        socket.Options.HttpVersionPolicy = HttpVersionPolicy.RequestVersionExact;
+        socket.Options.SetRequestHeader("Cookie", cookie);
+        await socket.ConnectAsync(new Uri($"wss{https[5..]}/api/Websocket/Monitor/{_id}"), _api, CancellationToken.None);
+        using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(10));
+        await socket.ReceiveAsync(new byte[64], timeout.Token);
+        Assert.Equal("core monitor unavailable", socket.CloseStatusDescription);
     }
 }

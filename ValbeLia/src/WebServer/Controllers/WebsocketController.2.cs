@@ -71,7 +71,8 @@ public class WebsocketController : ControllerBase
     }
 
     [Authorize(Policy = "AtherInstances_Read")]
-    [HttpGet("{id:long}")]
+    // Any method: a browser on HTTP/2 opens the socket with CONNECT, not GET.
+    [Route("{id:long}")]
     [ApiExplorerSettings(IgnoreApi = true)]
     public async Task Monitor(long id)
     {
