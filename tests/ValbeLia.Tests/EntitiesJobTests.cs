@@ -94,11 +94,12 @@ public class EntitiesJobTests : IAsyncLifetime
         };
         var inbound = (long)(await Post("/api/InboundStream/PostItem", Inbound("In")))!["Id"]!;
         await Post("/api/OutboundStream/PostItem", new { Id = (long?)null, StreamName = "Out", SessionId = 500, Codec = "L24", SampleRate = 48000, PacketTimeMicroseconds = 1000, SessionVersion = 1, AtherInstanceAudioNetworkConfigurationModelId = _junction });
-        await Post("/api/DuplexStream/PostItem", new
+        // No MulticastSenderIp: a duplex stream without a source-specific sender leaves it out.
+        Assert.Equal(HttpStatusCode.Created, (await _api.PostAsJsonAsync("/api/DuplexStream/PostItem", new
         {
             Id = (long?)null, StreamName = "Duplex", SessionId = 600, Codec = "L24", NumberOfChannels = 1, SampleRate = 48000, PacketTimeMicroseconds = 1000,
-            ReceiveAddress = "239.3.0.1", ReceivePort = 5004, SendAddress = "239.3.1.1", SendPort = 5004, MulticastSenderIp = "", AtherInstanceAudioNetworkConfigurationModelId = _junction,
-        });
+            ReceiveAddress = "239.3.0.1", ReceivePort = 5004, SendAddress = "239.3.1.1", SendPort = 5004, AtherInstanceAudioNetworkConfigurationModelId = _junction,
+        })).StatusCode);
         await Post("/api/InputDeviceAudioStream/PostItem", new { Id = (long?)null, DeviceId = 0, StreamName = "Mic", SampleRate = 48000, SessionId = 700, AtherInstanceAudioNetworkConfigurationModelId = _junction });
         await Post("/api/OutputDeviceAudio/PostItem", new { Id = (long?)null, DeviceId = 0, StreamName = "Speaker", SampleRate = 48000, SessionId = 800, AtherInstanceAudioNetworkConfigurationModelId = _junction });
         var refused = await _api.PostAsJsonAsync("/api/OutboundStream/PostItem", new { Id = (long?)null, StreamName = "Lossy", SessionId = 501, Codec = "L24", SampleRate = 48000, PacketTimeMicroseconds = 1000, SessionVersion = 1, PlcEnabled = true, PlcFadeAfterLostPackets = 0, AtherInstanceAudioNetworkConfigurationModelId = _junction });

@@ -53,7 +53,7 @@ namespace ValbeLia.Models {
 		/// 45 characters fit the longest text form of an IPv6 address.
 		/// </summary>
 		[MaxLength(45)]
-		public string MulticastSenderIp { get; set; }
+		public string MulticastSenderIp { get; set; } = string.Empty;
 
 		[Required]
 		[MaxLength(100)]
