@@ -39,5 +39,5 @@ public class AudioNetworkConfigurationModel
     /// The link rows to instances. The model does not initialize this collection, so it is null
     /// unless loaded or assigned.
     /// </summary>
-    public ICollection<AtherInstanceAudioNetworkConfigurationModel> AtherInstances { get; set; }
+    public ICollection<AtherInstanceAudioNetworkConfigurationModel>? AtherInstances { get; set; }
 }
